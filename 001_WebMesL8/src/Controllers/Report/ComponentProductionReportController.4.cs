@@ -1,0 +1,401 @@
+using Microsoft.AspNetCore.Mvc;
+using Microsoft.Extensions.Logging;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+using NPOI.HSSF.UserModel;
+using NPOI.HSSF.Util;
+using NPOI.OpenXmlFormats.Dml.Diagram;
+using NPOI.SS.UserModel;
+using NPOI.XSSF.UserModel;
+using OfficeOpenXml;
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Data;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Threading.Tasks;
+using WebMes_L8.Application.Commands.ELCommand;
+using WebMes_L8.Application.Queries.ELQuery;
+using WebMes_L8.Application.Services;
+using WebMes_L8.Application.Services.IService.IEL;
+using WebMes_L8.Application.Services.IService.IProductManagementService;
+using WebMes_L8.Application.Services.IService.IReport;
+using WebMes_L8.Domain.Validator;
+using WebMes_L8.Domain.ViewModel;
+using static WebMes_L8.Application.Services.ExcelExportHelper;
+using static WebMes_L8.Domain.ViewModel.IVDataDetail;
+
+namespace WebMes_L8.Controllers.Report
+{
+    public partial class ComponentProductionReportController : BaseController
+    {
+        /// <summary>
+        /// 下载图片到本地并压缩
+        /// </summary>
+        /// <param name="model"></param>
+        /// <returns></returns>
+        [HttpPost]
+        [Route("api/report/ELReportDown")]
+        public async Task<IActionResult> GetELInfoDown(GetELReportModel model)
+        {
+            try
+            {
+                var validationResult = new GetELReportModelValidator().Validate(model);
+                if (!validationResult.IsValid)
+                {
+                    return Failure(validationResult.Errors[0].ErrorMessage);
+                }
+                var dataList = _ielTestDataService.GetFtpSetting();
+                if (dataList.Count == 0)
+                {
+                    return Failure(Lang.KH2(130602L, "未获取服务器配置数据，请检查FTPSetting表"));
+                }
+                string serials = model.inputSerials.Trim().Replace("\r", "");
+                string[] paramArr = serials.Split("\n");
+                string condition = serials.Replace("\n", "','");
+                string basePath = AppDomain.CurrentDomain.BaseDirectory;
+                List<ELData> data = _componentProductionReportService.GetELInfor(model.elType, model.elSource, model.isList, condition, model.barcodeType, model.isDelegate, model.startTime, model.endTime, model.wksid).ToList();
+                string pathx = basePath + "EL下载" + "\\EL_" + DateTime.Now.ToString("yyyyMMddHHmmss");
+                foreach (string ser in paramArr)
+                {
+                    string ser2 = ser;
+                    var item = new List<ELData>();
+                    if (model.barcodeType == "SERIAL") item = data.FindAll((ELData s) => s.serial_nbr == ser2);
+                    if (model.barcodeType == "PALLET") item = data.FindAll((ELData s) => s.pallet_nbr == ser2);
+                    if (model.barcodeType == "CONTAINER") item = data.FindAll((ELData s) => s.container_nbr == ser2);
+                    if (model.barcodeType == "WMSCONTAINER") item = data.FindAll((ELData s) => s.container_nbr == ser2);
+                    if (model.barcodeType == "CHKNBR") item = data;
+                    foreach (ELData i in item)
+                    {
+                        string href = i.el_path;
+                        if (!string.IsNullOrEmpty(href))
+                        {
+                            //nomeStr为下载时的文件名字
+                            string nomeStr = href.Substring(href.LastIndexOf('/')).Replace("/", "");
+                            //文件路径
+                            string filePath = pathx + $"\\download\\{ser2}" + "\\" + nomeStr;
+                            string p = pathx + $"\\download\\{ser2}";
+                            if (!System.IO.Directory.Exists(p))
+                            {
+                                System.IO.Directory.CreateDirectory(p);
+                            }
+                            var dd = dataList.Find(s => s.Sort== i.process_code);
+                            var dsda = "ftp://" + dd.Address + href;
+                            DownloadFile(filePath, dsda, dd.Address, dd.Account, dd.Password);
+                        }
+                    }
+                }
+                string zipPath = basePath + "EL下载" + "\\" + "ELDown" + DateTime.Now.ToString("yyyyMMddHHmmss") + ".zip";
+                new ZipClass().ZipFileFromDirectory(pathx, zipPath, 3);
+
+                if (Directory.Exists(pathx)) Directory.Delete(pathx, true);
+                MemoryStream ms = new MemoryStream();
+                using (FileStream stream = new FileStream(zipPath, FileMode.Open))
+                {
+                    await stream.CopyToAsync(ms);
+                    ms.Seek(0, SeekOrigin.Begin);
+                    return File(ms, "application/zip");
+                }
+            }
+            catch (Exception)
+            {
+                throw;
+            }
+        }
+        /// <summary>
+        /// 下载图片到本地并压缩 For EL下载DownloadDog使用
+        /// </summary>
+        /// <param name="model"></param>
+        /// <returns></returns>
+        [HttpPost]
+        [Route("api/report/ELReportDownByDownloadDog")]
+        public async Task<IActionResult> GetELInfoDownByDownloadDog(GetELReportModel model)
+        {
+            try
+            {
+                var validationResult = new GetELReportModelValidator().Validate(model);
+                if (!validationResult.IsValid)
+                {
+                    return Failure(validationResult.Errors[0].ErrorMessage);
+                }
+                var allServers = _ielTestDataService.GetFtpSetting();
+                if (allServers.Count == 0)
+                {
+                    return Failure(Lang.KH2(130602L, "未获取服务器配置数据，请检查FTPSetting表"));
+                }
+                string serials = model.inputSerials.Trim().Replace("\r", "");
+                string[] paramArr = serials.Split("\n");
+                string condition = serials.Replace("\n", "','");
+                string basePath = AppDomain.CurrentDomain.BaseDirectory;
+                List<ELData> data = _componentProductionReportService.GetELInfor(model.elType, model.elSource, model.isList, condition, model.barcodeType, model.isDelegate, model.startTime, model.endTime, model.wksid).ToList();
+                string pathx = basePath + "EL下载" + "\\EL_" + DateTime.Now.ToString("yyyyMMddHHmmss");
+                foreach (string ser in paramArr)
+                {
+                    string ser2 = ser;
+                    var item = new List<ELData>();
+                    if (model.barcodeType == "SERIAL") item = data.FindAll((ELData s) => s.serial_nbr == ser2);
+                    if (model.barcodeType == "PALLET") item = data.FindAll((ELData s) => s.pallet_nbr == ser2);
+                    if (model.barcodeType == "CONTAINER") item = data.FindAll((ELData s) => s.container_nbr == ser2);
+                    if (model.barcodeType == "WMSCONTAINER") item = data.FindAll((ELData s) => s.container_nbr == ser2);
+                    if (model.barcodeType == "CHKNBR") item = data;
+                    foreach (ELData i in item)
+                    {
+                        string href = i.el_path;
+                        if (!string.IsNullOrEmpty(href))
+                        {
+                            //nomeStr为下载时的文件名字
+                            string nomeStr = href.Substring(href.LastIndexOf('/')).Replace("/", "");
+                            //文件路径
+                            string filePath = pathx + $"\\download\\{ser2}" + "\\" + nomeStr;
+                            string p = pathx + $"\\download\\{ser2}";
+                            if (!System.IO.Directory.Exists(p))
+                            {
+                                System.IO.Directory.CreateDirectory(p);
+                            }
+                            var ftpServer = allServers.Find(s => s.Sort == i.process_code);
+                            var dsda = "ftp://" + ftpServer.Address + href;
+                            DownloadFile(filePath, dsda, ftpServer.Address, ftpServer.Account, ftpServer.Password);
+                        }
+                    }
+                }
+                string zipPath = basePath + "EL下载" + "\\" + "ELDown" + DateTime.Now.ToString("yyyyMMddHHmmss") + ".zip";
+                new ZipClass().ZipFileFromDirectory(pathx, zipPath, 3);
+
+                if (Directory.Exists(pathx)) Directory.Delete(pathx, true);
+                MemoryStream ms = new MemoryStream();
+                using (FileStream stream = new FileStream(zipPath, FileMode.Open))
+                {
+                    await stream.CopyToAsync(ms);
+                    ms.Seek(0, SeekOrigin.Begin);
+                    return File(ms, "application/zip");
+                }
+            }
+            catch (Exception)
+            {
+                throw;
+            }
+        }
+        /// <summary>
+        /// 下载图片到本地并压缩 For EL下载DownloadDog使用
+        /// </summary>
+        /// <param name="model"></param>
+        /// <returns></returns>
+        [HttpPost]
+        [Route("api/report/ELReportMultipleDownByDownloadDog")]
+        public async Task<IActionResult> GetELInfoMultipleDownByDownloadDog(GetELReportMultipleModel model)
+        {
+            try
+            {
+                var validationResult = new GetELReportMultipleModelValidator().Validate(model);
+                if (!validationResult.IsValid)
+                {
+                    return Failure(validationResult.Errors[0].ErrorMessage);
+                }
+                var allServers = _ielTestDataService.GetFtpSetting();
+                if (allServers.Count == 0)
+                {
+                    return Failure(Lang.KH2(130602L, "未获取服务器配置数据，请检查FTPSetting表"));
+                }
+                string serials = model.inputSerials.Trim().Replace("\r", "");
+                string[] paramArr = serials.Split("\n");
+                string condition = serials.Replace("\n", "','");
+                var elTypes = model.elType == null? new string[] { } : model.elType.Split(",");
+                var elSources = model.elSource == null ? new string[] { } : model.elSource.Split(",");
+                var isLists = model.isList == null ? new string[] { } : model.isList.Split(",");
+                var barcodeTypes = model.barcodeType == null ? new string[] { } : model.barcodeType.Split(",");
+                var isDelegates = model.isDelegate == null ? new string[] { } : model.isDelegate.Split(",");
+                var startTimes = model.startTime == null ? new string[] { } : model.startTime.Split(",");
+                var endTimes = model.endTime == null ? new string[] { } : model.endTime.Split(",");
+                var wksids = model.wksid == null ? new string[] { } : model.wksid.Split(",");
+                string basePath = AppDomain.CurrentDomain.BaseDirectory;
+                List<ELData> data = new List<ELData>();
+                for (int i = 0; i < elTypes.Length; i++)
+                {
+                    var single = _componentProductionReportService.GetELInfor(elTypes[i], elSources[i], isLists[i], condition, barcodeTypes[i], isDelegates[i], startTimes[i], endTimes[i],wksids[i]).ToList();
+                    data = data.Concat(single).ToList();
+                }
+                 
+                string pathx = basePath + "EL下载" + "\\EL_" + DateTime.Now.ToString("yyyyMMddHHmmss");
+                foreach (string ser in paramArr)
+                {
+                    string ser2 = ser;
+                    var item = new List<ELData>();
+                    if (model.barcodeType.Contains("SERIAL")) item = data.FindAll((ELData s) => s.serial_nbr == ser2);
+                    if (model.barcodeType.Contains("PALLET")) item = data.FindAll((ELData s) => s.pallet_nbr == ser2);
+                    if (model.barcodeType.Contains("CONTAINER")) item = data.FindAll((ELData s) => s.container_nbr == ser2);
+                    if (model.barcodeType.Contains("WMSCONTAINER")) item = data.FindAll((ELData s) => s.container_nbr == ser2);
+                    if (model.barcodeType.Contains("CHKNBR")) item = data;
+                    foreach (ELData i in item)
+                    {
+                        string href = i.el_path;
+                        if (!string.IsNullOrEmpty(href))
+                        {
+                            //nomeStr为下载时的文件名字
+                            string nomeStr = href.Substring(href.LastIndexOf('/')).Replace("/", "");
+                            //文件路径
+                            string filePath = pathx + $"\\download\\{ser2}" + "\\" + nomeStr;
+                            string p = pathx + $"\\download\\{ser2}";
+                            if (!System.IO.Directory.Exists(p))
+                            {
+                                System.IO.Directory.CreateDirectory(p);
+                            }
+                            var ftpServer = allServers.Find(s => s.Sort == i.process_code);
+                            var dsda = "ftp://" + ftpServer.Address + href;
+                            DownloadFile(filePath, dsda, ftpServer.Address, ftpServer.Account, ftpServer.Password);
+                        }
+                    }
+                }
+                string zipPath = basePath + "EL下载" + "\\" + "ELDown" + DateTime.Now.ToString("yyyyMMddHHmmss") + ".zip";
+                new ZipClass().ZipFileFromDirectory(pathx, zipPath, 3);
+
+                if (Directory.Exists(pathx)) Directory.Delete(pathx, true);
+                MemoryStream ms = new MemoryStream();
+                using (FileStream stream = new FileStream(zipPath, FileMode.Open))
+                {
+                    await stream.CopyToAsync(ms);
+                    ms.Seek(0, SeekOrigin.Begin);
+                    return File(ms, "application/zip");
+                }
+            }
+            catch (Exception)
+            {
+                throw;
+            }
+        }
+        //下载查询出来的数据(excel地址)
+        [HttpGet]
+        [Route("api/getExcelMode/down")]
+        public FileStreamResult GetExcelMode(string path, string name)
+        {
+            string baseDir = Path.GetFullPath(AppDomain.CurrentDomain.BaseDirectory);
+            if (!baseDir.EndsWith(Path.DirectorySeparatorChar))
+            {
+                baseDir += Path.DirectorySeparatorChar;
+            }
+            path = Path.GetFullPath(baseDir + path);
+            if (!path.StartsWith(baseDir, StringComparison.OrdinalIgnoreCase))
+            {
+                throw new UnauthorizedAccessException();
+            }
+            //在HTTP响应中添加自定义的头信息
+            Response.Headers.Add("Content-Dispostition", name);//执行名下载
+            FileStream stream = GetExcelByPath(path);
+            return File(stream, "application/vnd.openxmlformats-officedocument.spreadsheetml.sheet");
+        }
+        //下载查询出来的数据（excel）
+        [NonAction]
+        public FileContentResult ExportExcel(List<IVData> dt, string path, string filename, string names)
+        {
+            DataTable dt2 = ListToDataTable(dt);
+            string[] nbs = names.Split(",");
+            int i = 0;
+            foreach (string top in nbs)
+            {
+                dt2.Columns[i++].ColumnName = top;
+            }
+            byte[] file = ExcelExportHelper.ExportExcel(dt2, "", false, nbs.ToArray());
+            FileStream sw = new FileStream(path + "\\el" + DateTime.Now.ToString("yyyy-MM-dd") + ".xls", FileMode.Create, FileAccess.Write);
+            sw.Write(file, 0, file.Length);
+            sw.Flush();
+            sw.Close();
+            return File(file, ExcelContentType, path + ".xlsx");
+        }
+        //支持多样数据(list转datatable)
+        [NonAction]
+        public static DataTable ListToDataTable<T>(List<T> data)
+        {
+            PropertyDescriptorCollection props = TypeDescriptor.GetProperties(typeof(T));
+            DataTable t = new();
+            for (int i = 0; i < props.Count; i++)
+            {
+                PropertyDescriptor prop = props[i];
+                t.Columns.Add(prop.Name, Nullable.GetUnderlyingType(prop.PropertyType) ?? prop.PropertyType);
+            }
+            object[] values = new object[props.Count];
+            foreach (T item in data)
+            {
+                for (int i = 0; i < values.Length; i++)
+                {
+                    values[i] = props[i].GetValue(item);
+                }
+                t.Rows.Add(values);
+            }
+            return t;
+        }
+        [NonAction]
+        public void DownloadFile(string filePath, string fileName, string RemoteHost, string RemoteUser, string RemotePass)
+        {
+            try
+            {
+                using FileStream outputStream = new FileStream(filePath, FileMode.Create);
+                FtpWebRequest request = (FtpWebRequest)WebRequest.Create(new Uri(fileName));
+                request.Method = WebRequestMethods.Ftp.DownloadFile;
+                request.UseBinary = true;
+                request.Credentials = new NetworkCredential(RemoteUser, RemotePass);
+                FtpWebResponse response = (FtpWebResponse)request.GetResponse();
+                Stream ftpStream = response.GetResponseStream();
+                byte[] buffer = new byte[1024];
+                int readCount = ftpStream.Read(buffer, 0, buffer.Length);
+                while (readCount > 0)
+                {
+                    outputStream.Write(buffer, 0, readCount);
+                    readCount = ftpStream.Read(buffer, 0, buffer.Length);
+                }
+                ftpStream.Close();
+                outputStream.Close();
+                response.Close();
+            }
+            catch (Exception ex)
+            {
+                Console.WriteLine(ex.Message);
+            }
+        }
+        [HttpPost]
+        [Route("api/report/IVInport")]
+        public IActionResult DoNormalPack(IVInportModel model)
+        {
+            try
+            {
+                var msg = _componentProductionReportService.IVInport(model);
+                if (!string.IsNullOrEmpty(msg))
+                {
+                    return Failure(msg);
+                }
+                return Success();
+            }
+            catch (Exception ex)
+            {
+                _logger.LogError(ex, ex.Message + "--" + ex.StackTrace);
+                return Failure(Lang.KH2(130694L, "获取数据异常"));
+            }
+        }
+        [HttpPost]
+        [Route("api/report/Componentupdate")]
+        public IActionResult componentupdate(ComponentVerdictModel model)
+        {
+            try
+            {
+                var msg = _componentProductionReportService.ComponentVerdict(model);
+                if (!string.IsNullOrEmpty(msg))
+                {
+                    return Failure(msg);
+                }
+                return Success();
+            }
+            catch (Exception ex)
+            {
+                _logger.LogError(ex, ex.Message + "--" + ex.StackTrace);
+                return Failure(Lang.KH2(130668L, "获取数据异常"));
+            }
+        }
+        [HttpPost]
+        [Route("api/report/getComponentVerdict")]
+        public IActionResult GetComponentVerdictInfo(searchComponentVerdictList model)
+        {
+            var ssse = _componentProductionReportService.GetComponentVerdict(model.serial_nbr, model.grade, model.create_date, model.endtime);
+            return Success(ssse);
+        }
+    }
+}

@@ -1,0 +1,13 @@
+using WebMes_L8.Infrastructure.Entity.L8;
+using WebMes_L8.Infrastructure.Helper;
+
+namespace WebMes_L8.Infrastructure.Interfaces.IManufacture
+{
+    /// <summary>
+    /// Repository for MaterialBinding rows; returns true when the insert succeeds.
+    /// </summary>
+    public interface IMaterialBindingRepository : IRepository<MaterialBinding>
+    {
+        bool Insert(MaterialBinding data);
+    }
+}

@@ -1,0 +1,13 @@
+using WebMes_L8.Infrastructure.Entity.L8;
+using WebMes_L8.Infrastructure.Helper;
+
+namespace WebMes_L8.Infrastructure.Interfaces.IPreparation
+{
+    /// <summary>
+    /// Log of assembly reprints.
+    /// </summary>
+    public interface IAssemblyReprintLogRepository : IRepository<assembly_Reprintlog>
+    {
+        bool Insert(assembly_Reprintlog data);
+    }
+}

@@ -1,0 +1,19 @@
+using System.Collections.Generic;
+using WebMes_L8.Infrastructure.Entity.L8;
+using WebMes_L8.Infrastructure.Helper;
+
+namespace WebMes_L8.Infrastructure.Interfaces.IPreparation
+{
+    /// <summary>
+    /// Pack rules of each workstation.
+    /// </summary>
+    public interface IConfigPackRuleRepository : IRepository<config_pack_rule>
+    {
+        bool Insert(config_pack_rule data);
+
+        /// <summary>
+        /// Lists the pack rules of one workstation.
+        /// </summary>
+        List<config_pack_rule> GetList(string wksid);
+    }
+}

@@ -1,0 +1,17 @@
+using WebMes_L8.Infrastructure.Entity.L8;
+
+namespace WebMes_L8.Infrastructure.Interfaces.IWorkOrder
+{
+    /// <summary>
+    /// Repository for separator request logs.
+    /// </summary>
+    public interface ISeparatorRrequestLogRepository : IRepository<separator_request_log>
+    {
+        /// <summary>
+        /// 添加日志：正常的添加成功日志，!=1成功，都是失败
+        /// </summary>
+        /// <param name="log"></param>
+        /// <returns></returns>
+        string Addlog(separator_request_log log);
+    }
+}

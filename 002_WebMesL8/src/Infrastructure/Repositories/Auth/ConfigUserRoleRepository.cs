@@ -1,0 +1,15 @@
+/*
+ * Gives access to config_userrole rows only through the generic members inherited from Repository,
+ * using the shared unit of work.
+ */
+using WebMes_L8.Infrastructure.Entity.L8;
+using WebMes_L8.Infrastructure.Interfaces.Auth;
+using WebMes_L8.Infrastructure.unitOfWork;
+
+namespace WebMes_L8.Infrastructure.Repositories.Auth
+{
+    public class ConfigUserRoleRepository : Repository<config_userrole>, IConfigUserRoleRepository
+    {
+        public ConfigUserRoleRepository(IUnitOfWork unitOfWork) : base(unitOfWork) { }
+    }
+}

@@ -1,0 +1,16 @@
+using WebMes_L8.Infrastructure.Entity.L8;
+using WebMes_L8.Infrastructure.Interfaces.IManufacture;
+using WebMes_L8.Infrastructure.unitOfWork;
+
+namespace WebMes_L8.Infrastructure.Repositories.Manufacture
+{
+    /// <summary>
+    /// Repository over nx_parameter with only the base Repository operations.
+    /// </summary>
+    public class NxNameplateCheckRepository : Repository<nx_parameter>, INxNameplateCheckRepository
+    {
+        public NxNameplateCheckRepository(IUnitOfWork unitOfWork) : base(unitOfWork)
+        {
+        }
+    }
+}

@@ -1,0 +1,34 @@
+using System.Collections.Generic;
+using System.Linq;
+using WebMes_L8.Infrastructure.Interfaces.IMaterial;
+using WebMes_L8.Infrastructure.unitOfWork;
+using Apewer;
+using WebMes_L8.Infrastructure.Interfaces;
+using WebMes_L8.Infrastructure.Entity.L8;
+using WebMes_L8.Infrastructure.Model;
+using SqlSugar;
+using WebMes_L8.Infrastructure.AdoModel;
+using WebMes_L8.Infrastructure.Utilities;
+using WebMes_L8.Infrastructure.Parameters.Material;
+
+namespace WebMes_L8.Infrastructure.Repositories.Material
+{
+    public class ConfigWoGradeBindingPowerGradeRepository : Repository<config_WoGradeBindingPowerGrade>, IConfigWoGradeBindingPowerGradeRepository
+    {
+        public ConfigWoGradeBindingPowerGradeRepository(IUnitOfWork unitOfWork)
+            : base(unitOfWork)
+        { }
+        public List<config_WoGradeBindingPowerGrade> GetListByOrder(string workorder)
+        {
+            var list = Db.Queryable<config_WoGradeBindingPowerGrade>().Where(it=>it.workorder== workorder).ToList();
+            return list;
+        }
+
+        public List<object> GetDataBySql(string sqlParam)
+        {
+            var result = Db.SqlQueryable<dynamic>(sqlParam).ToList();
+            return result;
+        }
+    }
+
+}

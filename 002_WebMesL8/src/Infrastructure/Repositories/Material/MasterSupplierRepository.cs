@@ -1,0 +1,38 @@
+using System.Collections.Generic;
+using System.Linq;
+using WebMes_L8.Infrastructure.Entity.L8;
+using WebMes_L8.Infrastructure.Interfaces.IMaterial;
+using WebMes_L8.Infrastructure.unitOfWork;
+
+namespace WebMes_L8.Infrastructure.Repositories.Material
+{
+    public class MasterSupplierRepository : Repository<master_supplier>, IMasterSupplierRepository
+    {
+        public MasterSupplierRepository(IUnitOfWork unitOfWork)
+            : base(unitOfWork)
+        {
+
+        }
+
+        public List<master_supplier> GetMasterSupplierList(string sqlParam)
+        {
+            var sql = "select * from  [mes_level4_iface].[dbo].[master_supplier] WHERE 1=1 " + sqlParam;
+            return Db.SqlQueryable<master_supplier>(sql).ToList();
+        }
+
+        public bool AddOrEditMasterSupplier(master_supplier request)
+        {
+            return Db.Saveable<master_supplier>(request).ExecuteCommand() > 0;
+        }
+
+        public List<object> GetAllSupplierList()
+        {
+            var sql = @"SELECT supplier_code,descriptions,active_flag,v_flag_cell,v_flag_bks,
+            v_flag_eva,v_flag_glass,v_flag_hulian,v_flag_huiliu,v_flag_jbox,
+            v_flag_glue,v_flag_frame,v_flag_solder,v_flag_abglue,v_flag_frameglue,v_flag_jboxglue,v_flag_isolatingbar
+             FROM master_supplier";
+            return Db.Ado.SqlQuery<object>(sql).ToList();
+        }
+
+    }
+}

@@ -1,0 +1,17 @@
+/*
+ * Repository over pallets_recyclable that uses only the inherited Repository operations and the
+ * injected unit of work.
+ */
+using WebMes_L8.Infrastructure.Entity.L8;
+using WebMes_L8.Infrastructure.Interfaces.IPack;
+using WebMes_L8.Infrastructure.unitOfWork;
+
+namespace WebMes_L8.Infrastructure.Repositories.Pack
+{
+    public class PalletsRecyclableRepository:Repository<pallets_recyclable>,IPalletsRecyclableRepository
+    {
+        public PalletsRecyclableRepository(IUnitOfWork unitOfWork) : base(unitOfWork)
+        {
+        }
+    }
+}

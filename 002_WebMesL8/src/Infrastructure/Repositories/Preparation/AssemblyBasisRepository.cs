@@ -1,0 +1,26 @@
+/*
+ * Adds rows to assembly_basis through the Db object inherited from the Repository base class.
+ */
+using WebMes_L8.Infrastructure.Entity.L8;
+using WebMes_L8.Infrastructure.Interfaces.IPreparation;
+using WebMes_L8.Infrastructure.unitOfWork;
+
+namespace WebMes_L8.Infrastructure.Repositories.Preparation
+{
+    public class AssemblyBasisRepository : Repository<assembly_basis>, IAssemblyBasisRepository
+    {
+        public AssemblyBasisRepository(IUnitOfWork unitOfWork) : base(unitOfWork) {}
+
+        /// <summary>
+        /// Assembly_Basis 数据表新增一行数据
+        /// </summary>
+        /// <param name="data"></param>
+        /// <returns></returns>
+        public bool Insert(assembly_basis data)
+        {
+            // True when the insert reports at least one affected row, false otherwise.
+            return Db.Insertable(data).ExecuteCommand() > 0;
+        }
+
+    }
+}

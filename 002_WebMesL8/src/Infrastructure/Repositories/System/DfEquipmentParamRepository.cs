@@ -1,0 +1,46 @@
+using System.Collections.Generic;
+using System.Linq;
+using WebMes_L8.Domain.ViewModel;
+using WebMes_L8.Infrastructure.Entity.L8;
+using WebMes_L8.Infrastructure.Interfaces.ISystem;
+using WebMes_L8.Infrastructure.unitOfWork;
+
+namespace WebMes_L8.Infrastructure.Repositories.System
+{
+    /// <summary>设备参数配置表Repo</summary>
+    public class DfEquipmentParamRepository : Repository<df_eqp_paraconfig>, IDfEquipmentParamRepository
+    {
+        /// <summary>设备参数配置表Repo</summary>
+        public DfEquipmentParamRepository(IUnitOfWork unitOfWork) : base(unitOfWork) { }
+
+        public List<df_eqp_paraconfig> GetEquipmentParamList()
+        {
+            return Db.Queryable<df_eqp_paraconfig>().ToList();
+        }
+
+        //新增
+        public int AddData(df_eqp_paraconfig model)
+        {
+            return Db.Insertable(model).ExecuteCommand();
+        }
+
+        //condition
+        public List<df_eqp_paraconfig> GetEquipmentParamUnique(string eqpId, string paramName)
+        {
+            return Db.Queryable<df_eqp_paraconfig>().Where(it => it.EqpID == eqpId && it.ParaName == paramName).ToList();
+        }
+
+        /// <summary>修改html数据</summary>
+        public bool UpdateEquipmentParam(UpdateEquipmentParamModel model)
+        {
+            var sql = @"UPDATE [mes_main].[dbo].[df_eqp_paraconfig] SET StandardValues = @StandardValues, CurrentValues = @CurrentValues WHERE EqpID = @EqpId";
+            return Db.Ado.ExecuteCommand(sql, new { StandardValues = model.StandardValues, CurrentValues = model.CurrentValues, EqpId = model.EqpId }) > 0;
+        }
+
+        public bool DeleteEquipmentParam(string eqpId, string paramName)
+        {
+            var sql = @"DELETE FROM [mes_main].[dbo].[df_eqp_paraconfig] WHERE EqpID = @EqpId AND ParaName = @ParaName";
+            return Db.Ado.ExecuteCommand(sql, new { EqpId = eqpId, ParaName = paramName }) > 0;
+        }
+    }
+}

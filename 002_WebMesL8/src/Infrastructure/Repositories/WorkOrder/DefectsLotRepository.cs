@@ -1,0 +1,14 @@
+using WebMes_L8.Infrastructure.Entity.L8;
+using WebMes_L8.Infrastructure.Interfaces.IWorkOrder;
+using WebMes_L8.Infrastructure.unitOfWork;
+
+namespace WebMes_L8.Infrastructure.Repositories.WorkOrder
+{
+    public class DefectsLotRepository : Repository<defects_lot>, IDefectsLotRepository
+    {
+        public DefectsLotRepository(IUnitOfWork unitOfWork) : base(unitOfWork)
+        {
+
+        }
+    }
+}

@@ -1,0 +1,18 @@
+using WebMes_L8.Infrastructure.Entity.L8;
+using WebMes_L8.Infrastructure.Interfaces;
+using WebMes_L8.Infrastructure.Interfaces.IWorkOrder;
+using WebMes_L8.Infrastructure.unitOfWork;
+
+namespace WebMes_L8.Infrastructure.Repositories.WorkOrder
+{
+    /// <summary>
+    /// Repository for log_FQC_UpdateExteriorGrade rows, using only the inherited generic
+    /// operations.
+    /// </summary>
+    public class LogFQCUpdateExteriorGradeRepository: Repository<log_FQC_UpdateExteriorGrade>,ILogFQCUpdateExteriorGradeRepository
+    {
+        public LogFQCUpdateExteriorGradeRepository(IUnitOfWork unitOfWork) : base(unitOfWork)
+        {
+        }
+    }
+}

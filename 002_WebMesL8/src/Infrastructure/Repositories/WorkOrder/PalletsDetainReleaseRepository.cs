@@ -1,0 +1,18 @@
+/*
+ * Exposes PalletsDetainRelease records through the generic base repository, which receives the
+ * injected unit of work and adds nothing more.
+ */
+using WebMes_L8.Infrastructure.Entity.L8;
+using WebMes_L8.Infrastructure.Interfaces.IWorkOrder;
+using WebMes_L8.Infrastructure.unitOfWork;
+
+namespace WebMes_L8.Infrastructure.Repositories.WorkOrder
+{
+    public class PalletsDetainReleaseRepository : Repository<PalletsDetainRelease>, IPalletsDetainReleaseRepository
+    {
+        public PalletsDetainReleaseRepository(IUnitOfWork unitOfWork)
+            : base(unitOfWork)
+        {
+        }
+    }
+}

@@ -1,0 +1,17 @@
+using WebMes_L8.Infrastructure.Entity.L8;
+using WebMes_L8.Infrastructure.Interfaces;
+using WebMes_L8.Infrastructure.Interfaces.IWorkOrder;
+using WebMes_L8.Infrastructure.unitOfWork;
+
+namespace WebMes_L8.Infrastructure.Repositories.WorkOrder
+{
+    /// <summary>
+    /// Repository for rule_apply_warehousing rows, using only the inherited generic operations.
+    /// </summary>
+    public class RuleApplyWarehousingRepository : Repository<rule_apply_warehousing>, IRuleApplyWarehousingRepository
+    {
+        public RuleApplyWarehousingRepository(IUnitOfWork unitOfWork) : base(unitOfWork)
+        {
+        }
+    }
+}

@@ -1,0 +1,6 @@
+namespace WebMes_L8.Application.Utils
+{
+    public partial class CodeGenerate
+    {
+    }
+}
