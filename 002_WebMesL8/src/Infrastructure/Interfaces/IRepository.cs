@@ -22,15 +22,19 @@ namespace WebMes_L8.Infrastructure.Interfaces
         IQuery Query(string sql, IEnumerable<IDataParameter> parameters);
         TRecord[] Query<TRecord>(string sql) where TRecord : class, new();
         TRecord[] Query<TRecord>(string sql, IEnumerable<IDataParameter> parameters) where TRecord : class, new();
+        TRecord[] Query<TRecord>(string sql, bool throwEx) where TRecord : class, new();
         IExecute Execute(string sql);
         IExecute Execute(string sql, IEnumerable<IDataParameter> parameters);
+        IExecute Execute(string sql, bool throwEx);
         /// <summary>
         /// Returns a string result rather than a count or a bool.
         /// </summary>
         string Insert<TRecord>(TRecord record);
+        string Insert<TRecord>(TRecord record, bool throwEx);
         string MultiInsertToMesMain<T>(T[] records) where T : class, new();
-        string Update<TRecord>(TRecord record) where TRecord : IRecord;
-        TRecord Get<TRecord>(string key, long flag = 0L) where TRecord : class, IRecord, new();
+        string Update<TRecord>(TRecord record) where TRecord : Apewer.Source.IRecord;
+        string Update<TRecord>(TRecord record, bool throwEx) where TRecord : Apewer.Source.IRecord;
+        TRecord Get<TRecord>(string key, long flag = 0L) where TRecord : class, Apewer.Source.IRecord, new();
         /// <summary>
         /// The defaults are resetKey = true and flag = 1, so a plain Add resets the record key and
         /// writes flag 1.
@@ -40,12 +44,12 @@ namespace WebMes_L8.Infrastructure.Interfaces
         /// With the default flag 1, List returns only records whose flag matches. Get defaults to
         /// flag 0 instead.
         /// </summary>
-        TRecord[] List<TRecord>(long flag = 1L) where TRecord : class, IRecord, new();
+        TRecord[] List<TRecord>(long flag = 1L) where TRecord : class, Apewer.Source.IRecord, new();
         /// <summary>
         /// Changes the flag of one record by key. Together with flag-filtered reads, this can hide
         /// a record without deleting it.
         /// </summary>
-        string SetFlag<TRecord>(string key, long flag) where TRecord : class, IRecord, new();
+        string SetFlag<TRecord>(string key, long flag) where TRecord : class, Apewer.Source.IRecord, new();
         object[] Dynamic(string sql);
         int ExecuteSql(string sql);
     }

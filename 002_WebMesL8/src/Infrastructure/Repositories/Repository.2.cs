@@ -114,6 +114,25 @@ namespace WebMes_L8.Infrastructure.Repositories
             return UseSource(source => source.Query<TRecord>(sql));
         }
 
+        /// <summary>
+        /// With throwEx false a failed query gives an empty array instead of an exception.
+        /// </summary>
+        public TRecord[] Query<TRecord>(string sql, bool throwEx)
+        where TRecord : class, new()
+        {
+            return UseSource(source =>
+            {
+                using (var query = source.Query(sql))
+                {
+                    if (query.Success)
+                        return SourceUtility.Fill<TRecord>(query);
+                    if (throwEx)
+                        throw new Exception(query.Message);
+                    return new TRecord[0];
+                }
+            });
+        }
+
         public TRecord[] Query<TRecord>(string sql, IEnumerable<IDataParameter> parameters)
         where TRecord : class, new()
         {
@@ -132,6 +151,17 @@ namespace WebMes_L8.Infrastructure.Repositories
         {
             var ex = UseSource(source => source.Execute(sql));
             if (!ex.Success)
+                throw new Exception(ex.Message);
+            return ex;
+        }
+
+        /// <summary>
+        /// With throwEx false a failed statement is returned with its message instead of thrown.
+        /// </summary>
+        public IExecute Execute(string sql, bool throwEx)
+        {
+            var ex = UseSource(source => source.Execute(sql));
+            if (throwEx && !ex.Success)
                 throw new Exception(ex.Message);
             return ex;
         }
@@ -155,6 +185,22 @@ namespace WebMes_L8.Infrastructure.Repositories
                 // the store is looked up from the record type.
                 return default(TRecord);
             });
+            return message;
+        }
+
+        /// <summary>
+        /// With throwEx false the error message is returned instead of thrown; empty means success.
+        /// </summary>
+        public string Insert<TRecord>(TRecord record, bool throwEx)
+        {
+            string message = null;
+            UseSource(source =>
+            {
+                message = source.Insert(record);
+                return default(TRecord);
+            });
+            if (throwEx && message.NotEmpty())
+                throw new SqlException(message);
             return message;
         }
 
@@ -208,6 +254,18 @@ namespace WebMes_L8.Infrastructure.Repositories
         {
             var message = UseSource(source => source.Update(record));
             if (message.NotEmpty())
+                throw new Exception(message);
+            return message;
+        }
+
+        /// <summary>
+        /// With throwEx false the error message is returned instead of thrown; empty means success.
+        /// </summary>
+        public string Update<TRecord>(TRecord record, bool throwEx)
+        where TRecord : IRecord
+        {
+            var message = UseSource(source => source.Update(record));
+            if (throwEx && message.NotEmpty())
                 throw new Exception(message);
             return message;
         }
