@@ -1,4 +1,3 @@
-using WebMes_L8.Infrastructure.Utility;
 using System.Collections.Generic;
 
 namespace WebMes_L8.Infrastructure.Model

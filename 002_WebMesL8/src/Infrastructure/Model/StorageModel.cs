@@ -1,4 +1,3 @@
-using WebMes_L8.Infrastructure.Utility;
 
 namespace WebMes_L8.Infrastructure.Model
 {

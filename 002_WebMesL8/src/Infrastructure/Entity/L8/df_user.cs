@@ -8,7 +8,6 @@ using Microsoft.CSharp.RuntimeBinder;
 using SqlSugar;
 using System.ComponentModel.DataAnnotations;
 using System.Security.Cryptography;
-using WebMes_L8.Infrastructure.Entity.MesAuth;
 using WebMes_L8.Infrastructure.Entity.MesMain;
 
 namespace WebMes_L8.Infrastructure.Entity.L8 {

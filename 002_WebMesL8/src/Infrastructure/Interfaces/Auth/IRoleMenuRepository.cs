@@ -2,7 +2,6 @@
 
 using System.Collections.Generic;
 using WebMes_L8.Infrastructure.Entity.L8;
-using WebMes_L8.Infrastructure.Helper;
 
 #endregion using
 

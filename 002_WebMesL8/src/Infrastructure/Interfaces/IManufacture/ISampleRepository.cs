@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using WebMes_L8.Infrastructure.Entity.L8;
-using WebMes_L8.Infrastructure.Helper;
 
 namespace WebMes_L8.Infrastructure.Interfaces.IManufacture
 {

@@ -1,7 +1,6 @@
 #region using
 
 using WebMes_L8.Infrastructure.Entity.L8;
-using WebMes_L8.Infrastructure.Helper;
 
 #endregion using
 

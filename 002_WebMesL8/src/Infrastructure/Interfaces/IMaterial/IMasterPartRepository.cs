@@ -3,7 +3,6 @@
 using System.Collections.Generic;
 using WebMes_L8.Domain.ViewModel;
 using WebMes_L8.Infrastructure.Entity.L8;
-using WebMes_L8.Infrastructure.Helper;
 
 #endregion using
 

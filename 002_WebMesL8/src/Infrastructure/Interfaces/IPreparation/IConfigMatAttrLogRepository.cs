@@ -1,5 +1,4 @@
 using WebMes_L8.Infrastructure.Entity.L8;
-using WebMes_L8.Infrastructure.Helper;
 
 namespace WebMes_L8.Infrastructure.Interfaces.IPreparation
 {

@@ -2,7 +2,6 @@ using Apewer.Source;
 using WebMes_L8.Infrastructure.Entity.L8;
 using WebMes_L8.Domain.ViewModel;
 using System.Collections.Generic;
-using MyPageHelper;
 using System;
 using static WebMes_L8.Domain.ViewModel.ElectronicVisual;
 

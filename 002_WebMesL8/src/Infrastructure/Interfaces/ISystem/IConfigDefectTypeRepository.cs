@@ -1,6 +1,5 @@
 using Apewer.Source;
 using System.Collections.Generic;
-using MyPageHelper;
 using WebMes_L8.Infrastructure.Entity.L8;
 using WebMes_L8.Domain.ViewModel;
 

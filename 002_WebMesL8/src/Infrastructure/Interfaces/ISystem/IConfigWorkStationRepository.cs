@@ -2,7 +2,6 @@ using Apewer.Source;
 using System.Collections.Generic;
 using WebMes_L8.Infrastructure.Entity.L8;
 using WebMes_L8.Domain.ViewModel;
-using MyPageHelper;
 
 namespace WebMes_L8.Infrastructure.Interfaces.ISystem
 {

@@ -1,5 +1,4 @@
 using Apewer.Source;
-using MyPageHelper;
 using System.Collections.Generic;
 using WebMes_L8.Domain.ViewModel;
 using WebMes_L8.Infrastructure.Entity.L8;

@@ -7,10 +7,7 @@ using WebMes_L8.Infrastructure.Interfaces;
 using WebMes_L8.Infrastructure.Entity.L8;
 using WebMes_L8.Infrastructure.Model;
 using SqlSugar;
-using WebMes_L8.Infrastructure.AdoModel;
-using WebMes_L8.Infrastructure.Utilities;
 using WebMes_L8.Domain.ViewModel;
-using WebMes_L8.Infrastructure.Parameters.Material;
 
 namespace WebMes_L8.Infrastructure.Repositories.Material
 {

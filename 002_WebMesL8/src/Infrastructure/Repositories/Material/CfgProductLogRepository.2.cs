@@ -5,7 +5,6 @@ using WebMes_L8.Infrastructure.Interfaces;
 using WebMes_L8.Infrastructure.Entity.L8;
 using WebMes_L8.Infrastructure.Model;
 using SqlSugar;
-using WebMes_L8.Infrastructure.Parameters.Material;
 
 namespace WebMes_L8.Infrastructure.Repositories.Material
 {

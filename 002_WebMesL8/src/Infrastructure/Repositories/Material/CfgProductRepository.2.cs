@@ -3,11 +3,9 @@ using System.Data;
 using System.Linq;
 using SqlSugar;
 using WebMes_L8.Domain.ViewModel;
-using WebMes_L8.Infrastructure.AdoModel;
 using WebMes_L8.Infrastructure.Entity.L8;
 using WebMes_L8.Infrastructure.Interfaces.IMaterial;
 using WebMes_L8.Infrastructure.Model;
-using WebMes_L8.Infrastructure.Parameters.Material;
 using WebMes_L8.Infrastructure.unitOfWork;
 using Apewer;
 

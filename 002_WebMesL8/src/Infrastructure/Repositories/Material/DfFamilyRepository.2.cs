@@ -7,7 +7,6 @@ using WebMes_L8.Infrastructure.Entity.L8;
 using WebMes_L8.Infrastructure.Interfaces.IMaterial;
 using WebMes_L8.Infrastructure.unitOfWork;
 using Apewer;
-using WebMes_L8.Infrastructure.Parameters.Material;
 
 namespace WebMes_L8.Infrastructure.Repositories.Material
 {

@@ -1,14 +1,10 @@
 using System.Collections.Generic;
 using System.Data.SqlClient;
 using System.Linq;
-using WebMes_L8.Domain.DomainService;
-using WebMes_L8.Domain.Unity;
 using WebMes_L8.Domain.ViewModel;
-using WebMes_L8.Infrastructure.DbContext;
 using WebMes_L8.Infrastructure.Entity.L8;
 using WebMes_L8.Infrastructure.Interfaces;
 using WebMes_L8.Infrastructure.Interfaces.IMaterial;
-using WebMes_L8.Infrastructure.Settings.Options;
 using WebMes_L8.Infrastructure.unitOfWork;
 
 namespace WebMes_L8.Infrastructure.Repositories.Material

@@ -5,7 +5,6 @@ using System.Data;
 using System.Data.SqlClient;
 using System.Linq;
 using WebMes_L8.Infrastructure.Entity.L8;
-using WebMes_L8.Infrastructure.Entity.L8.logical;
 using WebMes_L8.Infrastructure.Interfaces.IProduce;
 using WebMes_L8.Infrastructure.unitOfWork;
 

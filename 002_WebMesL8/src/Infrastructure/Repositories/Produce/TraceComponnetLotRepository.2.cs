@@ -5,7 +5,6 @@ using WebMes_L8.Infrastructure.Entity;
 using WebMes_L8.Infrastructure.Entity.L8;
 using WebMes_L8.Infrastructure.unitOfWork;
 using SqlSugar;
-using WebMes_L8.Infrastructure.Controllers;
 using Apewer;
 using WebMes_L8.Domain.ViewModel;
 

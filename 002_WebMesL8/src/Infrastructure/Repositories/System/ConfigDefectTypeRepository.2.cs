@@ -5,7 +5,6 @@ using WebMes_L8.Infrastructure.Entity.L8;
 using WebMes_L8.Infrastructure.Interfaces.ISystem;
 using WebMes_L8.Infrastructure.unitOfWork;
 using SqlSugar;
-using WebMes_L8.Domain.Response.WorkOrder;
 
 namespace WebMes_L8.Infrastructure.Repositories.System
 {

@@ -5,7 +5,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using WebMes_L8.Domain.ViewModel;
-using WebMes_L8.Domain.ViewModel.MMS.Request;
 using WebMes_L8.Infrastructure.Entity.L8;
 using WebMes_L8.Infrastructure.Interfaces.ISystem;
 using WebMes_L8.Infrastructure.unitOfWork;

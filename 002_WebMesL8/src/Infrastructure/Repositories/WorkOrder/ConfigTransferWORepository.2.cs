@@ -1,5 +1,4 @@
 using WebMes_L8.Domain.ViewModel;
-using WebMes_L8.Entity;
 using WebMes_L8.Infrastructure.Entity.L8;
 using WebMes_L8.Infrastructure.Interfaces;
 using WebMes_L8.Infrastructure.Interfaces.IWorkOrder;

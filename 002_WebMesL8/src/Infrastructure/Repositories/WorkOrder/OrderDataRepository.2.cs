@@ -3,7 +3,6 @@ using SqlSugar;
 using System.Collections.Generic;
 using System.Linq;
 using System.Linq.Expressions;
-using WebMes_L8.Domain.ResponseRequest.Response;
 using WebMes_L8.Domain.ViewModel;
 using WebMes_L8.Infrastructure.Entity.L8;
 using WebMes_L8.Infrastructure.unitOfWork;

@@ -10,7 +10,6 @@ using SqlSugar;
 using System.Collections.Generic;
 using WebMes_L8.Domain.ViewModel;
 using WebMes_L8.Infrastructure.Entity.L8;
-using WebMes_L8.Infrastructure.Interfaces.IRepository;
 using WebMes_L8.Infrastructure.Interfaces.IWorkOrder;
 using WebMes_L8.Infrastructure.unitOfWork;
 using System.Linq;

@@ -5,7 +5,6 @@
 using System.Collections.Generic;
 using SqlSugar;
 using WebMes_L8.Infrastructure.Entity.L8;
-using WebMes_L8.Infrastructure.Interfaces.IRepository;
 using WebMes_L8.Infrastructure.Interfaces.IWorkOrder;
 using WebMes_L8.Infrastructure.unitOfWork;
 using System.Linq;
