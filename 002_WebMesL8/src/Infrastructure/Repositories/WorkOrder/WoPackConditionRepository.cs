@@ -312,7 +312,7 @@ WHERE WorkOrder = @WorkOrder";
         /// other work orders are stored under the first one. An empty list throws on list[0] before
         /// any database work.
         /// </summary>
-        public bool AddNameplateModel(List<Domain.ViewModel.NampeplatModel> list)
+        public bool AddNameplateModel(List<WebMes_L8.Domain.ViewModel.NampeplatModel> list)
         {
             var workorder = list[0].workorder;
             // Resolves product_code and family_code through the work order's product; because the

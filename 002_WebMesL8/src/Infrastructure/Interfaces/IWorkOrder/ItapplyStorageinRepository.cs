@@ -1,0 +1,11 @@
+using WebMes_L8.Infrastructure.Entity.L8;
+
+namespace WebMes_L8.Infrastructure.Interfaces.IWorkOrder
+{
+    /// <summary>
+    /// Repository of tapplystoragein rows.
+    /// </summary>
+    public interface ItapplyStorageinRepository : IRepository<tapplystoragein>
+    {
+    }
+}
