@@ -3,7 +3,6 @@ using WebMes_L8.Infrastructure.Entity.L8;
 using WebMes_L8.Domain.ViewModel;
 using System.Collections.Generic;
 using System;
-using static WebMes_L8.Domain.ViewModel.ElectronicVisual;
 
 namespace WebMes_L8.Infrastructure.Interfaces.IProduce
 {

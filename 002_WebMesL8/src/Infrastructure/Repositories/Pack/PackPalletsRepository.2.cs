@@ -154,9 +154,9 @@ update mes_main.dbo.pack_pallets
 set pallet_status = {(int) Status.进叠箱}
 where pallet_nbr = @pallet_nbr
 ";
-            var parameters = new List<System.Data.IDataParameter>
+            var parameters = new List<global::System.Data.IDataParameter>
             {
-                new System.Data.SqlClient.SqlParameter("@pallet_nbr", palletNbr)
+                new global::System.Data.SqlClient.SqlParameter("@pallet_nbr", palletNbr)
             };
             using (var source = NewSource())
             {
@@ -199,7 +199,7 @@ where b.workorder is not null and b.workorder <> ''  and c.SaleOrder is not null
         {
             // An empty array throws before any SQL is built.
             if (palletNbrs.Count() < 1) throw new ArgumentNullException();
-            var parameters = new List<System.Data.IDataParameter>();
+            var parameters = new List<global::System.Data.IDataParameter>();
             // The status is written as an integer literal; the pallet numbers are bound as
             // parameters. No row count is checked, so the method returns true even when no pallet
             // matched.
@@ -232,10 +232,10 @@ where pallet_nbr in ({BuildPalletInList(palletNbrs, parameters)})
             if (palletNbrs.Count() < 1) throw new ArgumentNullException();
             // A null work order or product code is stored as an empty string. Both the current and
             // the original columns receive the new values.
-            var parameters = new List<System.Data.IDataParameter>
+            var parameters = new List<global::System.Data.IDataParameter>
             {
-                new System.Data.SqlClient.SqlParameter("@workorder", (object)WorkOrderImport.workorder ?? string.Empty),
-                new System.Data.SqlClient.SqlParameter("@product_code", (object)WorkOrderImport.product_code ?? string.Empty)
+                new global::System.Data.SqlClient.SqlParameter("@workorder", (object)WorkOrderImport.workorder ?? string.Empty),
+                new global::System.Data.SqlClient.SqlParameter("@product_code", (object)WorkOrderImport.product_code ?? string.Empty)
             };
             var sql = $@"
 update mes_main.dbo.pack_pallets
@@ -253,14 +253,14 @@ where pallet_nbr in ({BuildPalletInList(palletNbrs, parameters)})
             }
         }
 
-        private static string BuildPalletInList(string[] palletNbrs, List<System.Data.IDataParameter> parameters)
+        private static string BuildPalletInList(string[] palletNbrs, List<global::System.Data.IDataParameter> parameters)
         {
             var names = new List<string>();
             for (var i = 0; i < palletNbrs.Length; i++)
             {
                 var name = "@pallet_nbr" + i;
                 names.Add(name);
-                parameters.Add(new System.Data.SqlClient.SqlParameter(name, (object)palletNbrs[i] ?? string.Empty));
+                parameters.Add(new global::System.Data.SqlClient.SqlParameter(name, (object)palletNbrs[i] ?? string.Empty));
             }
             return string.Join(",", names);
         }

@@ -8,7 +8,6 @@ using WebMes_L8.Infrastructure.unitOfWork;
 using SqlSugar;
 using WebMes_L8.Domain.ViewModel;
 using Microsoft.AspNetCore.Http;
-using LinqHelper=WebMes_L8.Infrastructure.Helper;
 
 namespace WebMes_L8.Infrastructure.Repositories.System
 {
