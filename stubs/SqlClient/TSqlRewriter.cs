@@ -1,0 +1,1114 @@
+// Stand-in for System.Data.SqlClient (SQL Server) on SQLite: turns the project's T-SQL into SQLite SQL at run time
+// (the project's SQL strings stay as they are). It works on tokens, so text inside '...' is never touched.
+//
+// Covered:
+// - N'...' -> '...'; comments dropped.
+// - names: cat.dbo.t, [cat].[dbo].[t], cat..t -> cat.t (the connection's own catalog -> main; other catalogs
+//   are attached on demand); dbo.t and [dbo].[t] -> t.
+// - table hints WITH (NOLOCK, ROWLOCK, UPDLOCK, ...) and bare (NOLOCK) are dropped.
+// - SELECT [DISTINCT] TOP n | TOP (n) [PERCENT] [WITH TIES] -> LIMIT n at the end of that SELECT (a compound member
+//   is wrapped in a subquery); UPDATE/DELETE TOP (n) -> rowid IN (SELECT rowid ... LIMIT n).
+// - OFFSET n ROWS FETCH NEXT m ROWS ONLY -> LIMIT m OFFSET n.
+// - isnull( -> ifnull(; @@identity, scope_identity() -> last_insert_rowid(); @@rowcount -> changes();
+//   current_timestamp -> getdate(); getdate() +/- n -> dateadd('day', +/-n, getdate());
+//   DEFAULT getdate() -> a constant-free SQLite default with the same text format.
+// - date parts: datediff(day, ...), dateadd(mm, ...), datepart(...), datename(...) -> the part quoted ('day').
+// - convert(varchar(100), x, 120) -> convert('varchar(100)', x, 120); cast(x as type) -> convert('type', x)
+//   (both run in the registered convert function); nvarchar(max) in DDL -> nvarchar.
+// - STUFF((SELECT ',' + x FROM ... [ORDER BY ...] FOR XML PATH('')), 1, 1, '') -> the subquery becomes
+//   (SELECT group_concat(v, '') FROM (SELECT ',' || x AS v FROM ... [ORDER BY ...])) and stuff() is registered.
+// - '+' -> '||' in a chain of '+' operands when one operand is clearly a string: a '...' literal, a parameter whose
+//   value is a string, a string function (convert to a char type, left, right, substring, upper, ltrim, replace,
+//   ifnull/coalesce with a literal '...', ...), or a parenthesised chain that is itself a string.
+//   Not covered: column + column with no literal (e.g. a.wo + b.sn): stays numeric '+' (gives 0 in SQLite).
+// - batches: statements without ';' are split and joined with ';'. IF [NOT] EXISTS (...) / IF cond with one statement
+//   or BEGIN ... END, and ELSE: each statement of a branch gets the condition folded in (INSERT ... VALUES ->
+//   INSERT ... SELECT ... WHERE cond; UPDATE/DELETE -> WHERE ... AND cond; SELECT -> SELECT * FROM (...) WHERE cond).
+//   The ELSE branch tests NOT cond after the first branch ran (right for the usual IF EXISTS UPDATE ELSE INSERT).
+// - DECLARE @v type [= x], SET @v = x, SELECT @v = x FROM ...: the variable is replaced by its expression in the
+//   statements that follow. SET NOCOUNT/DATEFIRST/..., PRINT, BEGIN/COMMIT TRAN in a batch are dropped.
+// Not covered: stored procedures (EXEC), MERGE, temp tables (#t), cursors, WHILE, TRY/CATCH, PIVOT, APPLY,
+// UPDATE ... FROM with joins, OUTPUT clauses, case-insensitive text comparison (SQLite compares '=' as binary
+// unless the column was declared COLLATE NOCASE).
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
+using System.Text;
+
+namespace System.Data.SqlClient
+{
+
+    internal static class TSqlRewriter
+    {
+
+        internal enum K { Word, Bracket, Quoted, String, Number, Param, Op, Space }
+
+        internal sealed class Tok
+        {
+            public K Kind;
+            public string Text;
+            public Tok(K kind, string text) { Kind = kind; Text = text; }
+            public override string ToString() => Text;
+        }
+
+        /// <summary>The outcome of a rewrite: the SQLite text and the catalogs that it names.</summary>
+        internal sealed class Result
+        {
+            public string Sql;
+            /// <summary>Whether a statement writes (INSERT, UPDATE, DELETE, DDL).</summary>
+            public bool Writes;
+            public HashSet<string> Catalogs = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
+        }
+
+        static readonly HashSet<string> _lockHints = new HashSet<string>(StringComparer.OrdinalIgnoreCase)
+        {
+            "nolock", "readuncommitted", "readcommitted", "rowlock", "updlock", "holdlock", "readpast", "tablock", "tablockx",
+            "paglock", "xlock", "nowait", "serializable", "repeatableread", "forceseek", "readcommittedlock", "index",
+        };
+
+        static readonly HashSet<string> _stringFunctions = new HashSet<string>(StringComparer.OrdinalIgnoreCase)
+        {
+            "left", "right", "substring", "substr", "upper", "lower", "ltrim", "rtrim", "trim", "replace", "format", "datename",
+            "concat", "stuff", "replicate", "space", "char", "nchar", "str", "newid", "group_concat", "quotename",
+        };
+
+        static readonly HashSet<string> _charTypes = new HashSet<string>(StringComparer.OrdinalIgnoreCase)
+        {
+            "varchar", "nvarchar", "char", "nchar", "text", "ntext", "sysname",
+        };
+
+        static readonly HashSet<string> _statementStarts = new HashSet<string>(StringComparer.OrdinalIgnoreCase)
+        {
+            "insert", "update", "delete", "if", "else", "begin", "end", "declare", "set", "exec", "execute", "print", "return",
+            "merge", "create", "drop", "alter", "truncate", "select", "commit", "rollback", "while",
+        };
+
+        // ---------------------------------------------------------------- tokens
+
+        internal static List<Tok> Tokenize(string sql)
+        {
+            var list = new List<Tok>();
+            int i = 0, n = sql.Length;
+            while (i < n)
+            {
+                char c = sql[i];
+                int start = i;
+                if (char.IsWhiteSpace(c))
+                {
+                    while (i < n && char.IsWhiteSpace(sql[i])) i++;
+                    list.Add(new Tok(K.Space, sql.Substring(start, i - start)));
+                }
+                else if (c == '-' && i + 1 < n && sql[i + 1] == '-')
+                {
+                    while (i < n && sql[i] != '\n') i++;
+                    list.Add(new Tok(K.Space, " "));
+                }
+                else if (c == '/' && i + 1 < n && sql[i + 1] == '*')
+                {
+                    var end = sql.IndexOf("*/", i + 2, StringComparison.Ordinal);
+                    i = end < 0 ? n : end + 2;
+                    list.Add(new Tok(K.Space, " "));
+                }
+                else if (c == '\'' || ((c == 'N' || c == 'n') && i + 1 < n && sql[i + 1] == '\'' && !PrevIsWordChar(sql, i)))
+                {
+                    if (c != '\'') { i++; start = i; }
+                    i++;
+                    while (i < n)
+                    {
+                        if (sql[i] == '\'')
+                        {
+                            if (i + 1 < n && sql[i + 1] == '\'') { i += 2; continue; }
+                            i++;
+                            break;
+                        }
+                        i++;
+                    }
+                    list.Add(new Tok(K.String, sql.Substring(start, i - start)));
+                }
+                else if (c == '[')
+                {
+                    while (i < n && sql[i] != ']') i++;
+                    i = Math.Min(n, i + 1);
+                    list.Add(new Tok(K.Bracket, sql.Substring(start, i - start)));
+                }
+                else if (c == '"')
+                {
+                    i++;
+                    while (i < n && sql[i] != '"') i++;
+                    i = Math.Min(n, i + 1);
+                    list.Add(new Tok(K.Quoted, sql.Substring(start, i - start)));
+                }
+                else if (c == '@' || c == ':' && i + 1 < n && IsWordStart(sql[i + 1]) || c == '$' && i + 1 < n && IsWordStart(sql[i + 1]))
+                {
+                    i++;
+                    if (i < n && sql[i] == '@') i++;
+                    while (i < n && IsWordChar(sql[i])) i++;
+                    list.Add(new Tok(K.Param, sql.Substring(start, i - start)));
+                }
+                else if (char.IsDigit(c) || (c == '.' && i + 1 < n && char.IsDigit(sql[i + 1])))
+                {
+                    while (i < n && (char.IsLetterOrDigit(sql[i]) || sql[i] == '.')) i++;
+                    list.Add(new Tok(K.Number, sql.Substring(start, i - start)));
+                }
+                else if (IsWordStart(c))
+                {
+                    while (i < n && IsWordChar(sql[i])) i++;
+                    list.Add(new Tok(K.Word, sql.Substring(start, i - start)));
+                }
+                else
+                {
+                    string op = c.ToString();
+                    if (i + 1 < n)
+                    {
+                        var two = sql.Substring(i, 2);
+                        if (two == "<>" || two == "!=" || two == ">=" || two == "<=" || two == "||" || two == "!<" || two == "!>") op = two;
+                    }
+                    i += op.Length;
+                    list.Add(new Tok(K.Op, op));
+                }
+            }
+            return list;
+        }
+
+        static bool PrevIsWordChar(string sql, int i) => i > 0 && IsWordChar(sql[i - 1]);
+
+        static bool IsWordStart(char c) => char.IsLetter(c) || c == '_' || c == '#' || c > 127 && !char.IsWhiteSpace(c) && !char.IsPunctuation(c);
+
+        static bool IsWordChar(char c) => char.IsLetterOrDigit(c) || c == '_' || c == '#' || c == '$' || c > 127 && !char.IsWhiteSpace(c) && !char.IsPunctuation(c);
+
+        static string Join(List<Tok> toks, int from, int to)
+        {
+            var sb = new StringBuilder();
+            for (int i = from; i < to && i < toks.Count; i++) sb.Append(toks[i].Text);
+            return sb.ToString();
+        }
+
+        static bool Is(List<Tok> t, int i, string word) => i >= 0 && i < t.Count && t[i].Kind == K.Word && string.Equals(t[i].Text, word, StringComparison.OrdinalIgnoreCase);
+
+        static bool IsOp(List<Tok> t, int i, string op) => i >= 0 && i < t.Count && t[i].Kind == K.Op && t[i].Text == op;
+
+        static int Next(List<Tok> t, int i)
+        {
+            i++;
+            while (i < t.Count && t[i].Kind == K.Space) i++;
+            return i;
+        }
+
+        static int Prev(List<Tok> t, int i)
+        {
+            i--;
+            while (i >= 0 && t[i].Kind == K.Space) i--;
+            return i;
+        }
+
+        /// <summary>The index of the ')' that closes the '(' at i, or t.Count.</summary>
+        static int Close(List<Tok> t, int i)
+        {
+            int depth = 0;
+            for (int j = i; j < t.Count; j++)
+            {
+                if (IsOp(t, j, "(")) depth++;
+                else if (IsOp(t, j, ")")) { depth--; if (depth == 0) return j; }
+            }
+            return t.Count;
+        }
+
+        /// <summary>The index of the '(' that opens the ')' at i, or -1.</summary>
+        static int Open(List<Tok> t, int i)
+        {
+            int depth = 0;
+            for (int j = i; j >= 0; j--)
+            {
+                if (IsOp(t, j, ")")) depth++;
+                else if (IsOp(t, j, "(")) { depth--; if (depth == 0) return j; }
+            }
+            return -1;
+        }
+
+        static bool IsName(Tok t) => t.Kind == K.Word || t.Kind == K.Bracket || t.Kind == K.Quoted;
+
+        static string Bare(Tok t)
+        {
+            if (t.Kind == K.Bracket || t.Kind == K.Quoted) return t.Text.Substring(1, Math.Max(0, t.Text.Length - 2));
+            return t.Text;
+        }
+
+        // ---------------------------------------------------------------- entry
+
+        /// <summary>Rewrites a T-SQL batch for SQLite.</summary>
+        /// <param name="sql">The T-SQL text.</param>
+        /// <param name="ownCatalog">The connection's own catalog (named main in SQLite).</param>
+        /// <param name="isStringParameter">Tells whether a parameter (by name, with its prefix) holds a string.</param>
+        public static Result Rewrite(string sql, string ownCatalog, Func<string, bool> isStringParameter)
+        {
+            var result = new Result();
+            var t = Tokenize(sql ?? "");
+            Names(t, ownCatalog, result.Catalogs);
+            Simple(t);
+            ForXmlPath(t);
+            Concat(t, isStringParameter ?? (_ => false));
+            var statements = Statements(t);
+            result.Writes = statements.Any(Writes);
+            var sb = new StringBuilder();
+            foreach (var statement in statements)
+            {
+                var text = statement.Trim();
+                if (text.Length < 1) continue;
+                if (sb.Length > 0) sb.Append(";\n");
+                sb.Append(text);
+            }
+            result.Sql = sb.ToString();
+            return result;
+        }
+
+        // ---------------------------------------------------------------- names
+
+        static void Names(List<Tok> t, string ownCatalog, HashSet<string> catalogs)
+        {
+            for (int i = 0; i < t.Count; i++)
+            {
+                if (!IsName(t[i])) continue;
+                if (i > 0 && IsOp(t, i - 1, ".")) continue;
+                // Collect name.name.name with empty parts for "..".
+                var parts = new List<int> { i };
+                int j = i;
+                while (j + 1 < t.Count && IsOp(t, j + 1, "."))
+                {
+                    if (j + 2 < t.Count && IsName(t[j + 2])) { parts.Add(j + 2); j += 2; }
+                    else if (j + 2 < t.Count && IsOp(t, j + 2, ".")) { parts.Add(-1); j += 1; }
+                    else break;
+                }
+                if (parts.Count >= 3 && (parts[1] < 0 || Bare(t[parts[1]]).Equals("dbo", StringComparison.OrdinalIgnoreCase)) && parts[2] >= 0)
+                {
+                    var catalog = Bare(t[i]).ToLowerInvariant();
+                    var replacement = catalog == (ownCatalog ?? "").ToLowerInvariant() ? "main" : catalog;
+                    if (replacement != "main") catalogs.Add(catalog);
+                    // Keep "catalog." and drop the schema part up to the third part.
+                    var third = parts[2];
+                    t[i] = new Tok(K.Word, replacement);
+                    for (int k = i + 2; k < third; k++) t[k] = new Tok(K.Space, "");
+                    i = j;
+                }
+                else if (parts.Count >= 2 && parts[1] >= 0 && Bare(t[i]).Equals("dbo", StringComparison.OrdinalIgnoreCase))
+                {
+                    t[i] = new Tok(K.Space, "");
+                    t[i + 1] = new Tok(K.Space, "");
+                    i = j;
+                }
+                else i = j;
+            }
+            t.RemoveAll(x => x.Kind == K.Space && x.Text.Length == 0);
+        }
+
+        // ---------------------------------------------------------------- simple rewrites
+
+        static void Simple(List<Tok> t)
+        {
+            for (int i = 0; i < t.Count; i++)
+            {
+                var tok = t[i];
+                if (tok.Kind == K.Param)
+                {
+                    if (tok.Text.Equals("@@identity", StringComparison.OrdinalIgnoreCase)) t[i] = new Tok(K.Word, "last_insert_rowid()");
+                    else if (tok.Text.Equals("@@rowcount", StringComparison.OrdinalIgnoreCase)) t[i] = new Tok(K.Word, "changes()");
+                    continue;
+                }
+                if (tok.Kind == K.Op && tok.Text == "(")
+                {
+                    // Bare (NOLOCK) after a table name.
+                    int a = Next(t, i);
+                    if (a < t.Count && t[a].Kind == K.Word && _lockHints.Contains(t[a].Text) && IsOp(t, Next(t, a), ")")
+                        && i > 0 && Prev(t, i) >= 0 && IsName(t[Prev(t, i)]) && !Is(t, Prev(t, i), "with"))
+                    {
+                        int close = Next(t, a);
+                        t.RemoveRange(i, close - i + 1);
+                        i--;
+                    }
+                    continue;
+                }
+                if (tok.Kind != K.Word) continue;
+                var word = tok.Text.ToLowerInvariant();
+                int next = Next(t, i);
+                bool call = IsOp(t, next, "(");
+                switch (word)
+                {
+                    case "isnull":
+                        if (call) t[i] = new Tok(K.Word, "ifnull");
+                        break;
+                    case "current_timestamp":
+                        t[i] = new Tok(K.Word, "getdate()");
+                        break;
+                    case "scope_identity":
+                        if (call)
+                        {
+                            int close = Close(t, next);
+                            t.RemoveRange(i, close - i + 1);
+                            t.Insert(i, new Tok(K.Word, "last_insert_rowid()"));
+                        }
+                        break;
+                    case "with":
+                        if (call)
+                        {
+                            int close = Close(t, next);
+                            bool hints = close < t.Count;
+                            for (int k = next + 1; k < close && hints; k++)
+                            {
+                                if (t[k].Kind == K.Word && !_lockHints.Contains(t[k].Text)) hints = false;
+                                else if (t[k].Kind == K.Op && t[k].Text != "," && t[k].Text != "(" && t[k].Text != ")" && t[k].Text != "=") hints = false;
+                                else if (t[k].Kind == K.String || t[k].Kind == K.Param) hints = false;
+                            }
+                            if (hints)
+                            {
+                                t.RemoveRange(i, close - i + 1);
+                                t.Insert(i, new Tok(K.Space, " "));
+                            }
+                        }
+                        break;
+                    case "datediff": case "dateadd": case "datepart": case "datename": case "datetrunc":
+                        if (call)
+                        {
+                            int a = Next(t, next);
+                            if (a < t.Count && t[a].Kind == K.Word) t[a] = new Tok(K.String, "'" + t[a].Text.ToLowerInvariant() + "'");
+                        }
+                        break;
+                    case "convert":
+                        if (call)
+                        {
+                            int a = Next(t, next);
+                            if (a < t.Count && t[a].Kind == K.Word)
+                            {
+                                int end = TypeEnd(t, a);
+                                if (IsOp(t, Next(t, end - 1), ","))
+                                {
+                                    var type = Join(t, a, end).Trim();
+                                    t.RemoveRange(a, end - a);
+                                    t.Insert(a, new Tok(K.String, "'" + type.Replace("'", "''") + "'"));
+                                }
+                            }
+                        }
+                        break;
+                    case "cast":
+                        if (call)
+                        {
+                            int close = Close(t, next);
+                            int depth = 0, asAt = -1;
+                            for (int k = next + 1; k < close; k++)
+                            {
+                                if (IsOp(t, k, "(")) depth++;
+                                else if (IsOp(t, k, ")")) depth--;
+                                else if (depth == 0 && Is(t, k, "as")) asAt = k;
+                            }
+                            if (asAt > 0 && close < t.Count)
+                            {
+                                var type = Join(t, asAt + 1, close).Trim();
+                                var expr = t.GetRange(next + 1, asAt - next - 1);
+                                var replacement = new List<Tok> { new Tok(K.Word, "convert"), new Tok(K.Op, "("), new Tok(K.String, "'" + type.Replace("'", "''") + "'"), new Tok(K.Op, ","), new Tok(K.Space, " ") };
+                                replacement.AddRange(expr);
+                                replacement.Add(new Tok(K.Op, ")"));
+                                t.RemoveRange(i, close - i + 1);
+                                t.InsertRange(i, replacement);
+                            }
+                        }
+                        break;
+                    case "getdate": case "sysdatetime":
+                        if (call && IsOp(t, Next(t, next), ")"))
+                        {
+                            // getdate() + 1 adds days, as datetime + number does in T-SQL.
+                            int close = Next(t, next);
+                            int op = Next(t, close);
+                            int num = Next(t, op);
+                            if ((IsOp(t, op, "+") || IsOp(t, op, "-")) && num < t.Count && t[num].Kind == K.Number)
+                            {
+                                var days = (t[op].Text == "-" ? "-" : "") + t[num].Text;
+                                t.RemoveRange(i, num - i + 1);
+                                t.Insert(i, new Tok(K.Word, "dateadd('day', " + days + ", " + word + "())"));
+                            }
+                        }
+                        break;
+                    case "default":
+                        {
+                            // DEFAULT getdate() / DEFAULT (getdate()) in DDL: SQLite wants a built-in there.
+                            int a = next;
+                            int depth = 0;
+                            while (IsOp(t, a, "(")) { depth++; a = Next(t, a); }
+                            if (!Is(t, a, "getdate") && !Is(t, a, "sysdatetime")) break;
+                            int end = Next(t, a);
+                            if (!IsOp(t, end, "(") || !IsOp(t, Next(t, end), ")")) break;
+                            end = Next(t, end);
+                            bool ok = true;
+                            for (int d = 0; d < depth; d++)
+                            {
+                                end = Next(t, end);
+                                if (!IsOp(t, end, ")")) { ok = false; break; }
+                            }
+                            if (!ok) break;
+                            t.RemoveRange(next, end - next + 1);
+                            t.Insert(next, new Tok(K.Word, "(strftime('%Y-%m-%d %H:%M:%f', 'now', 'localtime'))"));
+                        }
+                        break;
+                    case "max":
+                        // nvarchar(max) in DDL.
+                        if (IsOp(t, i - 1, "(") && IsOp(t, i + 1, ")") && i >= 2 && t[i - 2].Kind == K.Word && (_charTypes.Contains(t[i - 2].Text) || t[i - 2].Text.Equals("varbinary", StringComparison.OrdinalIgnoreCase)))
+                        {
+                            t.RemoveRange(i - 1, 3);
+                            i -= 2;
+                        }
+                        break;
+                }
+            }
+        }
+
+        /// <summary>The end (exclusive) of a type name such as varchar(100) or decimal(18, 2) starting at i.</summary>
+        static int TypeEnd(List<Tok> t, int i)
+        {
+            int end = i + 1;
+            int open = Next(t, i);
+            if (IsOp(t, open, "("))
+            {
+                int close = Close(t, open);
+                if (close < t.Count) end = close + 1;
+            }
+            return end;
+        }
+
+        // ---------------------------------------------------------------- FOR XML PATH('')
+
+        static void ForXmlPath(List<Tok> t)
+        {
+            for (int i = 0; i < t.Count; i++)
+            {
+                if (!Is(t, i, "for") || !Is(t, Next(t, i), "xml")) continue;
+                int path = Next(t, Next(t, i));
+                if (!Is(t, path, "path")) continue;
+                int pathOpen = Next(t, path);
+                int pathClose = Close(t, pathOpen);
+                if (pathClose >= t.Count) continue;
+                int end = Next(t, pathClose);
+                // FOR XML PATH(''), TYPE).value('.', 'nvarchar(max)')
+                int typeEnd = -1;
+                if (IsOp(t, end, ",") && Is(t, Next(t, end), "type")) { typeEnd = Next(t, end); end = Next(t, typeEnd); }
+                if (!IsOp(t, end, ")")) continue;
+                int open = Open(t, end);
+                int select = Next(t, open);
+                if (open < 0 || !Is(t, select, "select")) continue;
+                // The select items run up to FROM at depth 0.
+                int depth = 0, from = -1;
+                for (int k = select + 1; k < i; k++)
+                {
+                    if (IsOp(t, k, "(")) depth++;
+                    else if (IsOp(t, k, ")")) depth--;
+                    else if (depth == 0 && Is(t, k, "from")) { from = k; break; }
+                }
+                int itemsStart = Next(t, select);
+                bool distinct = Is(t, itemsStart, "distinct");
+                if (distinct) itemsStart = Next(t, itemsStart);
+                int itemsEnd = from < 0 ? i : from;
+                // Drop an alias of the item: AS [text()] / AS x.
+                int itemsLast = Prev(t, itemsEnd);
+                if (itemsLast > itemsStart && Is(t, Prev(t, itemsLast), "as")) itemsEnd = Prev(t, itemsLast);
+                var items = t.GetRange(itemsStart, itemsEnd - itemsStart);
+                var rest = from < 0 ? new List<Tok>() : t.GetRange(from, i - from);
+                // After ").value(...)" of the TYPE form.
+                int tail = end;
+                if (typeEnd > 0 && IsOp(t, Next(t, end), ".") && Is(t, Next(t, Next(t, end)), "value"))
+                {
+                    int valueOpen = Next(t, Next(t, Next(t, end)));
+                    if (IsOp(t, valueOpen, "(")) tail = Close(t, valueOpen);
+                }
+                var replacement = new List<Tok>();
+                replacement.AddRange(Tokenize("(select group_concat(v, '') from (select " + (distinct ? "distinct " : "")));
+                replacement.AddRange(items);
+                replacement.AddRange(Tokenize(" as v "));
+                replacement.AddRange(rest);
+                replacement.AddRange(Tokenize("))"));
+                t.RemoveRange(open, tail - open + 1);
+                t.InsertRange(open, replacement);
+                i = open;
+            }
+        }
+
+        // ---------------------------------------------------------------- '+' -> '||'
+
+        static void Concat(List<Tok> t, Func<string, bool> isStringParameter)
+        {
+            // Chains are looked at from every operand on, inner parentheses included; rounds repeat until nothing
+            // changes, so that a parenthesised string chain counts as a string operand outside it.
+            bool changed = true;
+            int rounds = 0;
+            while (changed && rounds++ < 8)
+            {
+                changed = false;
+                var match = Matches(t);
+                for (int i = 0; i < t.Count; i++)
+                {
+                    if (!Operand(t, i, match, out int end)) continue;
+                    var operands = new List<(int, int)> { (i, end) };
+                    var plus = new List<int>();
+                    int j = end;
+                    while (true)
+                    {
+                        int op = Next(t, j - 1);
+                        if (!IsOp(t, op, "+") && !IsOp(t, op, "||")) break;
+                        int start = Next(t, op);
+                        if (!Operand(t, start, match, out int e)) break;
+                        plus.Add(op);
+                        operands.Add((start, e));
+                        j = e;
+                    }
+                    if (plus.Count == 0 || !plus.Any(p => t[p].Text == "+")) continue;
+                    bool text = plus.Any(p => t[p].Text == "||") || operands.Any(o => IsStringOperand(t, o.Item1, o.Item2, isStringParameter));
+                    if (!text) continue;
+                    foreach (var p in plus) t[p] = new Tok(K.Op, "||");
+                    changed = true;
+                }
+            }
+        }
+
+        /// <summary>For each '(' the index of its ')' (and the reverse).</summary>
+        static int[] Matches(List<Tok> t)
+        {
+            var match = new int[t.Count];
+            var stack = new Stack<int>();
+            for (int i = 0; i < t.Count; i++)
+            {
+                match[i] = -1;
+                if (IsOp(t, i, "(")) stack.Push(i);
+                else if (IsOp(t, i, ")") && stack.Count > 0) { var o = stack.Pop(); match[o] = i; match[i] = o; }
+            }
+            return match;
+        }
+
+        static bool Operand(List<Tok> t, int i, out int end) => Operand(t, i, null, out end);
+
+        /// <summary>An operand: literal, parameter, name (with dots), call, (group), CASE ... END.</summary>
+        static bool Operand(List<Tok> t, int i, int[] match, out int end)
+        {
+            end = i;
+            if (i < 0 || i >= t.Count) return false;
+            var tok = t[i];
+            switch (tok.Kind)
+            {
+                case K.String:
+                case K.Number:
+                case K.Param:
+                    end = i + 1;
+                    return true;
+                case K.Op:
+                    if (tok.Text == "(")
+                    {
+                        int close = match != null ? (match[i] < 0 ? t.Count : match[i]) : Close(t, i);
+                        if (close >= t.Count) return false;
+                        end = close + 1;
+                        return true;
+                    }
+                    return false;
+                case K.Word:
+                case K.Bracket:
+                case K.Quoted:
+                    {
+                        if (tok.Kind == K.Word && IsKeyword(tok.Text))
+                        {
+                            if (!tok.Text.Equals("case", StringComparison.OrdinalIgnoreCase)) return false;
+                            int depth = 0;
+                            for (int k = i; k < t.Count; k++)
+                            {
+                                if (Is(t, k, "case")) depth++;
+                                else if (Is(t, k, "end")) { depth--; if (depth == 0) { end = k + 1; return true; } }
+                            }
+                            return false;
+                        }
+                        int j = i;
+                        while (IsOp(t, j + 1, ".") && j + 2 < t.Count && (IsName(t[j + 2]) || t[j + 2].Kind == K.Op && t[j + 2].Text == "*")) j += 2;
+                        int next = Next(t, j);
+                        if (IsOp(t, next, "(") && j == i)
+                        {
+                            int close = match != null ? (match[next] < 0 ? t.Count : match[next]) : Close(t, next);
+                            if (close >= t.Count) return false;
+                            end = close + 1;
+                            return true;
+                        }
+                        end = j + 1;
+                        return true;
+                    }
+                default:
+                    return false;
+            }
+        }
+
+        static readonly HashSet<string> _keywords = new HashSet<string>(StringComparer.OrdinalIgnoreCase)
+        {
+            "select", "from", "where", "and", "or", "not", "on", "join", "left", "right", "inner", "outer", "full", "cross", "group", "order",
+            "by", "having", "union", "all", "as", "in", "is", "null", "like", "between", "case", "when", "then", "else", "end", "distinct",
+            "top", "into", "values", "set", "update", "insert", "delete", "exists", "asc", "desc", "limit", "offset", "with", "if",
+            "begin", "declare", "exec", "execute", "create", "table", "drop", "alter", "escape", "collate", "over", "partition", "except",
+            "intersect", "return", "print", "while",
+        };
+
+        static bool IsKeyword(string word) => _keywords.Contains(word);
+
+        static bool IsStringOperand(List<Tok> t, int start, int end, Func<string, bool> isStringParameter)
+        {
+            var tok = t[start];
+            if (tok.Kind == K.String) return true;
+            if (tok.Kind == K.Param) return isStringParameter(tok.Text);
+            if (tok.Kind == K.Op && tok.Text == "(")
+            {
+                for (int k = start + 1; k < end - 1; k++)
+                {
+                    if (IsOp(t, k, "(")) { k = Close(t, k); continue; }
+                    if (IsOp(t, k, "||")) return true;
+                    if (Is(t, k, "select"))
+                    {
+                        // (select 'x' + ...) or a scalar subquery of a string function.
+                        int item = Next(t, k);
+                        if (item < end && Operand(t, item, out int e) && IsStringOperand(t, item, e, isStringParameter)) return true;
+                    }
+                }
+                int only = Next(t, start);
+                if (only < end - 1 && Operand(t, only, out int oe) && Next(t, oe - 1) == end - 1) return IsStringOperand(t, only, oe, isStringParameter);
+                return false;
+            }
+            if (Is(t, start, "case"))
+            {
+                for (int k = start; k < end; k++)
+                {
+                    if ((Is(t, k, "then") || Is(t, k, "else")) && Next(t, k) < t.Count && t[Next(t, k)].Kind == K.String) return true;
+                }
+                return false;
+            }
+            if (tok.Kind == K.Word)
+            {
+                int open = Next(t, start);
+                if (open >= end || !IsOp(t, open, "(")) return false;
+                var name = tok.Text;
+                if (_stringFunctions.Contains(name)) return true;
+                if (name.Equals("convert", StringComparison.OrdinalIgnoreCase))
+                {
+                    int a = Next(t, open);
+                    if (a < end && t[a].Kind == K.String)
+                    {
+                        var type = t[a].Text.Trim('\'').Trim();
+                        var paren = type.IndexOf('(');
+                        return _charTypes.Contains(paren < 0 ? type : type.Substring(0, paren).Trim());
+                    }
+                    return false;
+                }
+                if (name.Equals("ifnull", StringComparison.OrdinalIgnoreCase) || name.Equals("coalesce", StringComparison.OrdinalIgnoreCase)
+                    || name.Equals("nullif", StringComparison.OrdinalIgnoreCase) || name.Equals("max", StringComparison.OrdinalIgnoreCase)
+                    || name.Equals("min", StringComparison.OrdinalIgnoreCase))
+                {
+                    // A string literal or a string operand among the arguments.
+                    int close = end - 1;
+                    int k = Next(t, open);
+                    while (k < close)
+                    {
+                        if (!Operand(t, k, out int e)) { k++; continue; }
+                        if (IsStringOperand(t, k, e, isStringParameter) && (IsOp(t, Next(t, e - 1), ",") || Next(t, e - 1) == close)) return true;
+                        k = e;
+                    }
+                }
+                return false;
+            }
+            return false;
+        }
+
+        // ---------------------------------------------------------------- statements
+
+        sealed class Statement
+        {
+            public List<Tok> Toks = new List<Tok>();
+            public string Condition;
+        }
+
+        static List<string> Statements(List<Tok> t)
+        {
+            var variables = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
+            int pos = 0;
+            var list = new List<Statement>();
+            while (true)
+            {
+                var block = ParseStatement(t, ref pos, null, 0);
+                if (block == null) break;
+                list.AddRange(block);
+            }
+            var output = new List<string>();
+            foreach (var statement in list)
+            {
+                var toks = statement.Toks;
+                int first = Next(toks, -1);
+                if (first >= toks.Count) continue;
+                var head = toks[first].Kind == K.Word ? toks[first].Text.ToLowerInvariant() : "";
+                // Variables: replaced by their expression in the statements that follow (not where they are assigned).
+                for (int i = 0; i < toks.Count && head != "declare"; i++)
+                {
+                    if (toks[i].Kind != K.Param || !variables.TryGetValue(toks[i].Text, out string expr)) continue;
+                    if ((head == "set" || head == "select") && IsOp(toks, Next(toks, i), "=")) continue;
+                    toks[i] = new Tok(K.Word, "(" + expr + ")");
+                }
+                if (head == "declare")
+                {
+                    Declare(toks, first, variables);
+                    continue;
+                }
+                if (head == "set")
+                {
+                    int v = Next(toks, first);
+                    if (v < toks.Count && toks[v].Kind == K.Param && IsOp(toks, Next(toks, v), "="))
+                    {
+                        variables[toks[v].Text] = Join(toks, Next(toks, Next(toks, v)), toks.Count).Trim();
+                    }
+                    continue;
+                }
+                if (head == "print" || head == "return" || (head == "begin" || head == "commit" || head == "rollback") && IsTranWord(toks, Next(toks, first)))
+                    continue;
+                if (head == "select")
+                {
+                    int v = Next(toks, first);
+                    if (v < toks.Count && toks[v].Kind == K.Param && IsOp(toks, Next(toks, v), "="))
+                    {
+                        SelectAssign(toks, first, variables);
+                        continue;
+                    }
+                }
+                Top(toks);
+                OffsetFetch(toks);
+                var text = Join(toks, 0, toks.Count).Trim();
+                if (statement.Condition != null) text = Conditioned(toks, head, statement.Condition);
+                output.Add(text);
+            }
+            return output;
+        }
+
+        static readonly HashSet<string> _writes = new HashSet<string>(StringComparer.OrdinalIgnoreCase)
+        {
+            "insert", "update", "delete", "create", "drop", "alter", "replace", "merge", "truncate", "vacuum", "reindex",
+        };
+
+        static bool Writes(string statement)
+        {
+            int i = 0;
+            while (i < statement.Length && (char.IsWhiteSpace(statement[i]) || statement[i] == '(')) i++;
+            int start = i;
+            while (i < statement.Length && char.IsLetter(statement[i])) i++;
+            return _writes.Contains(statement.Substring(start, i - start));
+        }
+
+        static bool IsTranWord(List<Tok> t, int i) => Is(t, i, "tran") || Is(t, i, "transaction") || i >= t.Count;
+
+        /// <summary>Parses one statement (or an IF / BEGIN ... END block) from pos.</summary>
+        static List<Statement> ParseStatement(List<Tok> t, ref int pos, string condition, int blockDepth)
+        {
+            // Skip spaces and ';'.
+            while (pos < t.Count && (t[pos].Kind == K.Space || IsOp(t, pos, ";"))) pos++;
+            if (pos >= t.Count) return null;
+            if (Is(t, pos, "if"))
+            {
+                int start = Next(t, pos);
+                int end = start;
+                int depth = 0;
+                // The condition runs up to the first statement keyword at depth 0.
+                while (end < t.Count)
+                {
+                    if (IsOp(t, end, "(")) depth++;
+                    else if (IsOp(t, end, ")")) depth--;
+                    else if (depth == 0 && t[end].Kind == K.Word && _statementStarts.Contains(t[end].Text) && end > start) break;
+                    end++;
+                }
+                var condToks = t.GetRange(start, end - start);
+                Top(condToks);
+                var cond = Join(condToks, 0, condToks.Count).Trim();
+                pos = end;
+                var then = ParseStatement(t, ref pos, And(condition, cond), blockDepth) ?? new List<Statement>();
+                int save = pos;
+                while (pos < t.Count && (t[pos].Kind == K.Space || IsOp(t, pos, ";"))) pos++;
+                if (Is(t, pos, "else"))
+                {
+                    pos++;
+                    var otherwise = ParseStatement(t, ref pos, And(condition, "not (" + cond + ")"), blockDepth);
+                    if (otherwise != null) then.AddRange(otherwise);
+                }
+                else pos = save;
+                return then;
+            }
+            if (Is(t, pos, "begin") && !IsTranWord(t, Next(t, pos)))
+            {
+                pos++;
+                var all = new List<Statement>();
+                while (true)
+                {
+                    while (pos < t.Count && (t[pos].Kind == K.Space || IsOp(t, pos, ";"))) pos++;
+                    if (pos >= t.Count) break;
+                    if (Is(t, pos, "end")) { pos++; break; }
+                    var inner = ParseStatement(t, ref pos, condition, blockDepth + 1);
+                    if (inner == null) break;
+                    all.AddRange(inner);
+                }
+                return all;
+            }
+            // A plain statement: up to ';' or the next statement keyword at depth 0.
+            var statement = new Statement { Condition = condition };
+            int begin = pos;
+            int parens = 0, cases = 0;
+            string kind = t[pos].Kind == K.Word ? t[pos].Text.ToLowerInvariant() : "";
+            bool setSeen = false, sourceSeen = false;
+            int i = pos;
+            for (; i < t.Count; i++)
+            {
+                var tok = t[i];
+                if (tok.Kind == K.Op)
+                {
+                    if (tok.Text == "(") parens++;
+                    else if (tok.Text == ")") parens--;
+                    else if (tok.Text == ";" && parens == 0) break;
+                    continue;
+                }
+                if (tok.Kind != K.Word || parens != 0) continue;
+                var word = tok.Text.ToLowerInvariant();
+                if (word == "case") { cases++; continue; }
+                if (word == "end" && cases > 0) { cases--; continue; }
+                if (i == begin) continue;
+                if (word == "values") { sourceSeen = true; continue; }
+                if (!_statementStarts.Contains(word)) continue;
+                if (word == "end" && blockDepth == 0) continue;
+                if (word == "else" && condition == null) continue;
+                if (word == "set" && kind == "update" && !setSeen) { setSeen = true; continue; }
+                if (word == "select")
+                {
+                    int prev = Prev(t, i);
+                    if (prev >= 0 && (Is(t, prev, "union") || Is(t, prev, "all") || Is(t, prev, "except") || Is(t, prev, "intersect") || IsOp(t, prev, "("))) continue;
+                    if (kind == "insert" && !sourceSeen) { sourceSeen = true; continue; }
+                    if (kind == "create" || kind == "with") continue;
+                }
+                if (word == "insert" || word == "update" || word == "delete")
+                {
+                    // "on delete", "instead of insert" in DDL.
+                    if (kind == "create" || kind == "alter" || kind == "merge") continue;
+                }
+                if ((word == "begin" || word == "commit" || word == "rollback") && kind == "create") continue;
+                if (word == "exec" || word == "execute") { if (kind == "insert" && !sourceSeen) { sourceSeen = true; continue; } }
+                break;
+            }
+            statement.Toks = t.GetRange(begin, i - begin);
+            pos = i;
+            return new List<Statement> { statement };
+        }
+
+        static string And(string a, string b) => a == null ? b : "(" + a + ") and (" + b + ")";
+
+        static void Declare(List<Tok> t, int first, Dictionary<string, string> variables)
+        {
+            // DECLARE @a int [= x], @b varchar(10) [= y]
+            int i = Next(t, first);
+            while (i < t.Count)
+            {
+                if (t[i].Kind != K.Param) { i++; continue; }
+                var name = t[i].Text;
+                int depth = 0, k = Next(t, i), eq = -1;
+                int end = k;
+                for (; end < t.Count; end++)
+                {
+                    if (IsOp(t, end, "(")) depth++;
+                    else if (IsOp(t, end, ")")) depth--;
+                    else if (depth == 0 && IsOp(t, end, "=") && eq < 0) eq = end;
+                    else if (depth == 0 && IsOp(t, end, ",")) break;
+                }
+                variables[name] = eq < 0 ? "NULL" : Join(t, eq + 1, end).Trim();
+                i = end + 1;
+            }
+        }
+
+        static void SelectAssign(List<Tok> t, int first, Dictionary<string, string> variables)
+        {
+            // SELECT @a = x, @b = y FROM ... -> @a = (SELECT x FROM ... LIMIT 1)
+            int depth = 0, from = t.Count;
+            for (int k = first + 1; k < t.Count; k++)
+            {
+                if (IsOp(t, k, "(")) depth++;
+                else if (IsOp(t, k, ")")) depth--;
+                else if (depth == 0 && Is(t, k, "from")) { from = k; break; }
+            }
+            var rest = new List<Tok>(t.GetRange(from, t.Count - from));
+            Top(rest);
+            var restText = Join(rest, 0, rest.Count).Trim();
+            int i = Next(t, first);
+            while (i < from)
+            {
+                if (t[i].Kind != K.Param || !IsOp(t, Next(t, i), "=")) { i++; continue; }
+                var name = t[i].Text;
+                int start = Next(t, Next(t, i));
+                int end = start;
+                depth = 0;
+                for (; end < from; end++)
+                {
+                    if (IsOp(t, end, "(")) depth++;
+                    else if (IsOp(t, end, ")")) depth--;
+                    else if (depth == 0 && IsOp(t, end, ",")) break;
+                }
+                var expr = Join(t, start, end).Trim();
+                variables[name] = restText.Length > 0 ? "select " + expr + " " + restText + (restText.IndexOf(" limit ", StringComparison.OrdinalIgnoreCase) < 0 ? " limit 1" : "") : expr;
+                i = end + 1;
+            }
+        }
+
+        /// <summary>Folds an IF condition into a statement.</summary>
+        static string Conditioned(List<Tok> t, string head, string condition)
+        {
+            int first = Next(t, -1);
+            if (head == "insert")
+            {
+                int values = -1, depth = 0;
+                for (int k = first; k < t.Count; k++)
+                {
+                    if (IsOp(t, k, "(")) depth++;
+                    else if (IsOp(t, k, ")")) depth--;
+                    else if (depth == 0 && (Is(t, k, "values") || Is(t, k, "select"))) { values = k; break; }
+                }
+                if (values < 0) return Join(t, 0, t.Count);
+                var target = Join(t, first, values).Trim();
+                if (Is(t, values, "select"))
+                    return target + " select * from (" + Join(t, values, t.Count).Trim() + ") where " + condition;
+                // VALUES (a), (b) -> SELECT a WHERE cond UNION ALL SELECT b WHERE cond
+                var rows = new List<string>();
+                int i = Next(t, values);
+                while (i < t.Count && IsOp(t, i, "("))
+                {
+                    int close = Close(t, i);
+                    rows.Add("select " + Join(t, i + 1, close).Trim() + " where " + condition);
+                    i = Next(t, close);
+                    if (IsOp(t, i, ",")) i = Next(t, i);
+                }
+                return target + " " + string.Join(" union all ", rows);
+            }
+            if (head == "update" || head == "delete")
+            {
+                int where = -1, depth = 0;
+                for (int k = first; k < t.Count; k++)
+                {
+                    if (IsOp(t, k, "(")) depth++;
+                    else if (IsOp(t, k, ")")) depth--;
+                    else if (depth == 0 && Is(t, k, "where")) { where = k; break; }
+                }
+                if (where < 0) return Join(t, 0, t.Count).Trim() + " where " + condition;
+                return Join(t, 0, where + 1) + " (" + Join(t, where + 1, t.Count).Trim() + ") and (" + condition + ")";
+            }
+            if (head == "select")
+                return "select * from (" + Join(t, 0, t.Count).Trim() + ") where " + condition;
+            return Join(t, 0, t.Count);
+        }
+
+        // ---------------------------------------------------------------- TOP and OFFSET/FETCH
+
+        static void Top(List<Tok> t)
+        {
+            for (int i = 0; i < t.Count; i++)
+            {
+                if (!Is(t, i, "top")) continue;
+                int prev = Prev(t, i);
+                bool afterDistinct = Is(t, prev, "distinct") || Is(t, prev, "all");
+                int select = afterDistinct ? Prev(t, prev) : prev;
+                bool isSelect = Is(t, select, "select");
+                bool isUpdate = Is(t, select, "update") || Is(t, select, "delete");
+                if (!isSelect && !isUpdate) continue;
+                int a = Next(t, i);
+                string count;
+                int countEnd;
+                if (IsOp(t, a, "("))
+                {
+                    int close = Close(t, a);
+                    count = Join(t, a + 1, close).Trim();
+                    countEnd = close;
+                }
+                else if (a < t.Count && (t[a].Kind == K.Number || t[a].Kind == K.Param))
+                {
+                    count = t[a].Text;
+                    countEnd = a;
+                }
+                else continue;
+                bool percent = Is(t, Next(t, countEnd), "percent");
+                if (percent) countEnd = Next(t, countEnd);
+                if (Is(t, Next(t, countEnd), "with") && Is(t, Next(t, Next(t, countEnd)), "ties")) countEnd = Next(t, Next(t, countEnd));
+                t.RemoveRange(i, countEnd - i + 1);
+                t.Insert(i, new Tok(K.Space, " "));
+                if (percent) continue;
+                if (isUpdate)
+                {
+                    TopUpdate(t, select, count);
+                    return;
+                }
+                // The end of this SELECT: ')' closing its level, ';', UNION/EXCEPT/INTERSECT or a new statement.
+                int depth = 0, cases = 0, end = t.Count;
+                bool compound = Is(t, Prev(t, select), "union") || Is(t, Prev(t, select), "all") || Is(t, Prev(t, select), "except") || Is(t, Prev(t, select), "intersect");
+                for (int k = i; k < t.Count; k++)
+                {
+                    if (IsOp(t, k, "(")) depth++;
+                    else if (IsOp(t, k, ")")) { if (depth == 0) { end = k; break; } depth--; }
+                    else if (depth == 0 && IsOp(t, k, ";")) { end = k; break; }
+                    else if (depth == 0 && t[k].Kind == K.Word)
+                    {
+                        var w = t[k].Text.ToLowerInvariant();
+                        if (w == "case") cases++;
+                        else if (w == "end" && cases > 0) cases--;
+                        else if (w == "union" || w == "except" || w == "intersect") { end = k; compound = true; break; }
+                        else if (w != "end" && w != "else" && w != "set" && w != "select" && _statementStarts.Contains(w)) { end = k; break; }
+                    }
+                }
+                var limit = new Tok(K.Word, " limit " + count + " ");
+                if (compound)
+                {
+                    t.Insert(end, new Tok(K.Word, " limit " + count + ") "));
+                    t.Insert(select, new Tok(K.Word, "select * from ("));
+                    i++;
+                }
+                else t.Insert(end, limit);
+            }
+        }
+
+        static void TopUpdate(List<Tok> t, int head, string count)
+        {
+            // UPDATE TOP (n) x SET ... WHERE w -> UPDATE x SET ... WHERE rowid IN (SELECT rowid FROM x WHERE w LIMIT n)
+            bool delete = Is(t, head, "delete");
+            int name = Next(t, head);
+            if (delete && Is(t, name, "from")) name = Next(t, name);
+            int nameEnd = name;
+            while (IsOp(t, nameEnd + 1, ".")) nameEnd += 2;
+            var table = Join(t, name, nameEnd + 1);
+            int where = -1;
+            for (int k = nameEnd; k < t.Count; k++) if (Is(t, k, "where")) { where = k; break; }
+            var condition = where < 0 ? "" : " where " + Join(t, where + 1, t.Count).Trim();
+            var sub = "rowid in (select rowid from " + table + condition + " limit " + count + ")";
+            if (where < 0) { t.Add(new Tok(K.Word, " where " + sub)); return; }
+            t.RemoveRange(where + 1, t.Count - where - 1);
+            t.Add(new Tok(K.Word, " " + sub));
+        }
+
+        static void OffsetFetch(List<Tok> t)
+        {
+            for (int i = 0; i < t.Count; i++)
+            {
+                if (!Is(t, i, "offset")) continue;
+                int a = Next(t, i);
+                int aEnd = a;
+                if (IsOp(t, a, "(")) aEnd = Close(t, a);
+                int rows = Next(t, aEnd);
+                if (!Is(t, rows, "rows") && !Is(t, rows, "row")) continue;
+                var offset = Join(t, a, aEnd + 1).Trim();
+                string fetch = "-1";
+                int end = rows;
+                int f = Next(t, rows);
+                if (Is(t, f, "fetch"))
+                {
+                    int b = Next(t, Next(t, f));
+                    int bEnd = b;
+                    if (IsOp(t, b, "(")) bEnd = Close(t, b);
+                    fetch = Join(t, b, bEnd + 1).Trim();
+                    end = Next(t, Next(t, bEnd));
+                }
+                t.RemoveRange(i, end - i + 1);
+                t.Insert(i, new Tok(K.Word, "limit " + fetch + " offset " + offset));
+            }
+        }
+
+    }
+
+}
