@@ -93,15 +93,7 @@ namespace System.Data.SqlClient
         protected override DbParameter CreateDbParameter() => CreateParameter();
 
         /// <summary>The SQLite text that the command runs.</summary>
-        internal string SqliteText => TSqlRewriter.Rewrite(_text, _connection?.Database, IsStringParameter).Sql;
-
-        bool IsStringParameter(string name)
-        {
-            var index = _parameters.IndexOf(name);
-            if (index < 0) return false;
-            var value = _parameters[index].Value;
-            return value is string || value is char || value is Guid;
-        }
+        internal string SqliteText => TSqlRewriter.Rewrite(_text, _connection?.Database).Sql;
 
         /// <summary>Builds the SQLite command: rewritten text, bound parameters, transaction.</summary>
         SqliteCommand Build() => Build(out _);
@@ -116,13 +108,14 @@ namespace System.Data.SqlClient
             TSqlRewriter.Result rewritten;
             try
             {
-                rewritten = TSqlRewriter.Rewrite(_text, _connection.Database, IsStringParameter);
+                rewritten = TSqlRewriter.Rewrite(_text, _connection.Database);
             }
             catch (Exception e)
             {
                 throw new InvalidOperationException("T-SQL rewrite failed: " + e.Message + "\nSQL: " + _text, e);
             }
             foreach (var catalog in rewritten.Catalogs) _connection.EnsureCatalog(catalog);
+            if (rewritten.SystemViews) _connection.EnsureSystemViews();
             var command = sqlite.CreateCommand();
             command.CommandText = rewritten.Sql;
             command.CommandTimeout = CommandTimeout;

@@ -170,6 +170,33 @@ namespace System.Data.SqlClient
             Attach(_sqlite, catalog);
         }
 
+        bool _systemViews;
+
+        /// <summary>
+        /// SQL Server's sysobjects and syscolumns as temporary views over this connection's own catalog
+        /// (xtype and length as SQL Server gives them for the declared column types).
+        /// </summary>
+        internal void EnsureSystemViews()
+        {
+            if (_systemViews || _sqlite == null) return;
+            using (var command = _sqlite.CreateCommand())
+            {
+                command.CommandText =
+                    "create temp view if not exists sysobjects as " +
+                    "select m.rowid as id, m.name as name, (case m.type when 'view' then 'V' else 'U' end) collate nocase as type, " +
+                    "(case m.type when 'view' then 'V' else 'U' end) collate nocase as xtype " +
+                    "from main.sqlite_master m where m.type in ('table', 'view') and m.name not like 'sqlite%';" +
+                    "create temp view if not exists syscolumns as " +
+                    "select m.rowid as id, p.name as name, p.cid + 1 as colid, tsql_xtype(p.type) as xtype, tsql_length(p.type) as length, " +
+                    "(case when p.[notnull] then 0 else 1 end) as isnullable " +
+                    "from main.sqlite_master m join pragma_table_info(m.name, 'main') p where m.type in ('table', 'view') and m.name not like 'sqlite%';";
+                var transaction = ActiveTransaction;
+                if (transaction != null) command.Transaction = transaction.SqliteTransaction;
+                command.ExecuteNonQuery();
+            }
+            _systemViews = true;
+        }
+
         public override void Close()
         {
             if (_sqlite == null) return;
@@ -182,6 +209,7 @@ namespace System.Data.SqlClient
             _sqlite.Dispose();
             _sqlite = null;
             _attached.Clear();
+            _systemViews = false;
             OnStateChange(new StateChangeEventArgs(ConnectionState.Open, ConnectionState.Closed));
         }
 

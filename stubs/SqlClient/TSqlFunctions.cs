@@ -3,7 +3,7 @@
 // Registered: getdate, sysdatetime, getutcdate, len, datalength, datediff, dateadd, datepart, datename,
 // year, month, day, convert (the rewriter turns convert(type, x[, style]) and cast(x as type) into
 // convert('type', x[, style])), charindex, left, right, stuff, replicate, space, newid, format, ceiling,
-// isnumeric, str.
+// isnumeric, str, round with three arguments, fn_find, tsql_add (T-SQL '+' where the operand types decide).
 using System;
 using System.Globalization;
 using System.Text;
@@ -113,6 +113,14 @@ namespace System.Data.SqlClient
             connection.CreateFunction("ceiling", (object[] a) => TryNumber(Arg(a, 0), out double d) ? (object)Math.Ceiling(d) : DBNull.Value, true);
             connection.CreateFunction("isnumeric", (object[] a) => (object)(TryNumber(Arg(a, 0), out _) ? 1L : 0L), true);
             connection.CreateFunction("str", (object[] a) => Str(a), true);
+            // round(x, n, f): f other than 0 truncates (the builtin round takes one or two arguments).
+            connection.CreateFunction("tsql_xtype", (object[] a) => (object)XType(Text(Arg(a, 0))), true);
+            connection.CreateFunction("tsql_length", (object[] a) => (object)XLength(Text(Arg(a, 0))), true);
+            connection.CreateFunction("tsql_add", (object[] a) => Add(Arg(a, 0), Arg(a, 1)), true);
+            connection.CreateFunction("round", (object[] a) => Round(a), true);
+            // fn_find(find, text, n): the position of the n-th find in text, 0 where there is none (a function
+            // of the project's database).
+            connection.CreateFunction("fn_find", (object[] a) => FnFind(a), true);
         }
 
         static string Repeat(string text, long count)
@@ -265,6 +273,114 @@ namespace System.Data.SqlClient
             if (value is long l) return l.ToString(format, culture);
             if (TryNumber(value, out double d)) return ((decimal)d).ToString(format, culture);
             return Text(value);
+        }
+
+        static string BaseType(string declared, out int size)
+        {
+            size = -1;
+            var type = (declared ?? "").Trim().ToLowerInvariant();
+            var open = type.IndexOf('(');
+            if (open < 0) return type;
+            var inner = type.Substring(open + 1).TrimEnd(')', ' ').Split(',')[0].Trim();
+            if (inner == "max") size = -1;
+            else int.TryParse(inner, out size);
+            return type.Substring(0, open).Trim();
+        }
+
+        /// <summary>The xtype that SQL Server's syscolumns gives for a declared type.</summary>
+        static long XType(string declared)
+        {
+            switch (BaseType(declared, out _))
+            {
+                case "image": return 34;
+                case "text": return 35;
+                case "uniqueidentifier": return 36;
+                case "date": return 40;
+                case "time": return 41;
+                case "datetime2": return 42;
+                case "tinyint": return 48;
+                case "smallint": return 52;
+                case "int": case "integer": return 56;
+                case "smalldatetime": return 58;
+                case "real": return 59;
+                case "money": return 60;
+                case "datetime": return 61;
+                case "float": return 62;
+                case "ntext": return 99;
+                case "bit": return 104;
+                case "decimal": return 106;
+                case "numeric": return 108;
+                case "bigint": return 127;
+                case "varbinary": return 165;
+                case "varchar": return 167;
+                case "binary": return 173;
+                case "char": return 175;
+                case "nvarchar": return 231;
+                case "nchar": return 239;
+                default: return 231;
+            }
+        }
+
+        /// <summary>The length in bytes that SQL Server's syscolumns gives for a declared type.</summary>
+        static long XLength(string declared)
+        {
+            var type = BaseType(declared, out int size);
+            switch (type)
+            {
+                case "nvarchar": case "nchar": return size < 0 ? -1 : 2 * size;
+                case "varchar": case "char": case "varbinary": case "binary": return size < 0 ? -1 : size;
+                case "tinyint": case "bit": return 1;
+                case "smallint": return 2;
+                case "int": case "integer": case "real": case "smalldatetime": return 4;
+                case "bigint": case "float": case "datetime": case "money": return 8;
+                case "decimal": case "numeric": return 9;
+                case "uniqueidentifier": return 16;
+                case "date": return 3;
+                case "datetime2": return 8;
+                default: return 16;
+            }
+        }
+
+        /// <summary>T-SQL '+': text + text concatenates, numbers add, a date plus a number adds days.</summary>
+        static object Add(object a, object b)
+        {
+            if (IsNull(a) || IsNull(b)) return DBNull.Value;
+            if (a is string sa && b is string sb) return sa + sb;
+            if (a is string da && !(b is string) && TryNumber(b, out double days) && !TryNumber(a, out _) && TryParseDate(da, out DateTime date)) return FormatDate(date.AddDays(days));
+            if (b is string db && !(a is string) && TryNumber(a, out double days2) && !TryNumber(b, out _) && TryParseDate(db, out DateTime date2)) return FormatDate(date2.AddDays(days2));
+            if (a is long la && b is long lb) return la + lb;
+            if (TryNumber(a, out double x) && TryNumber(b, out double y))
+            {
+                if (x == Math.Floor(x) && y == Math.Floor(y) && !(a is double) && !(b is double) && Math.Abs(x + y) < 9e15) return (long)(x + y);
+                return x + y;
+            }
+            return Text(a) + Text(b);
+        }
+
+        static object Round(object[] a)
+        {
+            if (!TryNumber(Arg(a, 0), out double d)) return DBNull.Value;
+            var digits = a.Length > 1 && !IsNull(a[1]) ? (int)Int(a[1]) : 0;
+            var truncate = a.Length > 2 && !IsNull(a[2]) && Int(a[2]) != 0;
+            var factor = Math.Pow(10, digits);
+            var result = truncate ? Math.Truncate(d * factor) / factor : Math.Round(d * factor, MidpointRounding.AwayFromZero) / factor;
+            if (Arg(a, 0) is long && digits >= 0) return (long)result;
+            return result;
+        }
+
+        static object FnFind(object[] a)
+        {
+            var find = Text(Arg(a, 0));
+            var text = Text(Arg(a, 1));
+            if (string.IsNullOrEmpty(find) || text == null || IsNull(Arg(a, 2))) return DBNull.Value;
+            var n = Int(a[2]);
+            int at = -1;
+            for (long i = 0; i < n; i++)
+            {
+                at = text.IndexOf(find, at + 1, StringComparison.OrdinalIgnoreCase);
+                if (at < 0) return 0L;
+            }
+            return (long)(at + 1);
         }
 
         static object Str(object[] a)

@@ -17,16 +17,19 @@
 //   (both run in the registered convert function); nvarchar(max) in DDL -> nvarchar.
 // - STUFF((SELECT ',' + x FROM ... [ORDER BY ...] FOR XML PATH('')), 1, 1, '') -> the subquery becomes
 //   (SELECT group_concat(v, '') FROM (SELECT ',' || x AS v FROM ... [ORDER BY ...])) and stuff() is registered.
-// - '+' -> '||' in a chain of '+' operands when one operand is clearly a string: a '...' literal, a parameter whose
-//   value is a string, a string function (convert to a char type, left, right, substring, upper, ltrim, replace,
-//   ifnull/coalesce with a literal '...', ...), or a parenthesised chain that is itself a string.
-//   Not covered: column + column with no literal (e.g. a.wo + b.sn): stays numeric '+' (gives 0 in SQLite).
+// - '+' -> '||' in a chain of '+' operands when one operand is clearly a string: a '...' literal, a string function
+//   (convert to a char type, left, right, substring, upper, ltrim, replace, ifnull/coalesce with a literal '...', ...),
+//   a CASE that gives '...', or a parenthesised chain that is itself a string.
+//   Any other chain of '+' (column + column, column + @n, ...) -> tsql_add(a, b), a registered function that
+//   concatenates two texts and adds numbers (date + number adds days), as T-SQL does by the operands' types;
+//   left as '+' where '*', '/', '%' or '-' touches the chain.
 // - batches: statements without ';' are split and joined with ';'. IF [NOT] EXISTS (...) / IF cond with one statement
 //   or BEGIN ... END, and ELSE: each statement of a branch gets the condition folded in (INSERT ... VALUES ->
 //   INSERT ... SELECT ... WHERE cond; UPDATE/DELETE -> WHERE ... AND cond; SELECT -> SELECT * FROM (...) WHERE cond).
 //   The ELSE branch tests NOT cond after the first branch ran (right for the usual IF EXISTS UPDATE ELSE INSERT).
 // - DECLARE @v type [= x], SET @v = x, SELECT @v = x FROM ...: the variable is replaced by its expression in the
 //   statements that follow. SET NOCOUNT/DATEFIRST/..., PRINT, BEGIN/COMMIT TRAN in a batch are dropped.
+// - sysobjects / syscolumns: temporary views over the connection's own catalog (SqlConnection.EnsureSystemViews).
 // Not covered: stored procedures (EXEC), MERGE, temp tables (#t), cursors, WHILE, TRY/CATCH, PIVOT, APPLY,
 // UPDATE ... FROM with joins, OUTPUT clauses, case-insensitive text comparison (SQLite compares '=' as binary
 // unless the column was declared COLLATE NOCASE).
@@ -56,6 +59,8 @@ namespace System.Data.SqlClient
         internal sealed class Result
         {
             public string Sql;
+            /// <summary>Whether the SQL reads SQL Server's catalog views (sysobjects, syscolumns).</summary>
+            public bool SystemViews;
             /// <summary>Whether a statement writes (INSERT, UPDATE, DELETE, DDL).</summary>
             public bool Writes;
             public HashSet<string> Catalogs = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
@@ -239,15 +244,28 @@ namespace System.Data.SqlClient
         /// <summary>Rewrites a T-SQL batch for SQLite.</summary>
         /// <param name="sql">The T-SQL text.</param>
         /// <param name="ownCatalog">The connection's own catalog (named main in SQLite).</param>
-        /// <param name="isStringParameter">Tells whether a parameter (by name, with its prefix) holds a string.</param>
-        public static Result Rewrite(string sql, string ownCatalog, Func<string, bool> isStringParameter)
+        public static Result Rewrite(string sql, string ownCatalog)
+        {
+            var key = (ownCatalog ?? "") + "\n" + (sql ?? "");
+            if (_cache.TryGetValue(key, out Result cached)) return cached;
+            var result = Translate(sql, ownCatalog);
+            if (_cache.Count > 4096) _cache.Clear();
+            _cache[key] = result;
+            return result;
+        }
+
+        static readonly System.Collections.Concurrent.ConcurrentDictionary<string, Result> _cache = new System.Collections.Concurrent.ConcurrentDictionary<string, Result>();
+
+        static Result Translate(string sql, string ownCatalog)
         {
             var result = new Result();
             var t = Tokenize(sql ?? "");
+            result.SystemViews = t.Any(x => x.Kind == K.Word && (x.Text.Equals("sysobjects", StringComparison.OrdinalIgnoreCase) || x.Text.Equals("syscolumns", StringComparison.OrdinalIgnoreCase)));
             Names(t, ownCatalog, result.Catalogs);
             Simple(t);
             ForXmlPath(t);
-            Concat(t, isStringParameter ?? (_ => false));
+            Concat(t);
+            Plus(t);
             var statements = Statements(t);
             result.Writes = statements.Any(Writes);
             var sb = new StringBuilder();
@@ -286,7 +304,7 @@ namespace System.Data.SqlClient
                     if (replacement != "main") catalogs.Add(catalog);
                     // Keep "catalog." and drop the schema part up to the third part.
                     var third = parts[2];
-                    t[i] = new Tok(K.Word, replacement);
+                    t[i] = t[i].Kind == K.Word ? new Tok(K.Word, replacement) : new Tok(K.Bracket, "[" + replacement + "]");
                     for (int k = i + 2; k < third; k++) t[k] = new Tok(K.Space, "");
                     i = j;
                 }
@@ -314,6 +332,20 @@ namespace System.Data.SqlClient
                     else if (tok.Text.Equals("@@rowcount", StringComparison.OrdinalIgnoreCase)) t[i] = new Tok(K.Word, "changes()");
                     continue;
                 }
+                if (tok.Kind == K.Op && (tok.Text == "+" || tok.Text == "-" || tok.Text == "*" || tok.Text == "/") && IsOp(t, i + 1, "="))
+                {
+                    // SET a += x -> SET a = a + x
+                    int end = Prev(t, i);
+                    int start = end;
+                    while (start >= 2 && IsOp(t, start - 1, ".") && IsName(t[start - 2])) start -= 2;
+                    if (end >= 0 && IsName(t[end]))
+                    {
+                        var target = Join(t, start, end + 1);
+                        t[i] = new Tok(K.Op, "=");
+                        t[i + 1] = new Tok(K.Word, " " + target + " " + tok.Text);
+                    }
+                    continue;
+                }
                 if (tok.Kind == K.Op && tok.Text == "(")
                 {
                     // Bare (NOLOCK) after a table name.
@@ -335,6 +367,26 @@ namespace System.Data.SqlClient
                 {
                     case "isnull":
                         if (call) t[i] = new Tok(K.Word, "ifnull");
+                        break;
+                    case "delete":
+                        {
+                            // DELETE t WHERE ... -> DELETE FROM t WHERE ...
+                            int prev = Prev(t, i);
+                            if (next < t.Count && IsName(t[next]) && !Is(t, prev, "on") && !Is(t, next, "from") && !Is(t, next, "top") && !Is(t, NameEnd(t, next), "from")
+                                && !(t[next].Kind == K.Word && _keywords.Contains(t[next].Text)) && !Is(t, next, "cascade") && !Is(t, next, "restrict") && !Is(t, next, "no"))
+                            {
+                                t.Insert(next, new Tok(K.Word, "from"));
+                                t.Insert(next + 1, new Tok(K.Space, " "));
+                            }
+                        }
+                        break;
+                    case "collate":
+                        if (next < t.Count && t[next].Kind == K.Word)
+                        {
+                            var name = t[next].Text;
+                            if (!name.Equals("binary", StringComparison.OrdinalIgnoreCase) && !name.Equals("nocase", StringComparison.OrdinalIgnoreCase) && !name.Equals("rtrim", StringComparison.OrdinalIgnoreCase))
+                                t[next] = new Tok(K.Word, name.IndexOf("_CI", StringComparison.OrdinalIgnoreCase) >= 0 ? "nocase" : "binary");
+                        }
                         break;
                     case "current_timestamp":
                         t[i] = new Tok(K.Word, "getdate()");
@@ -459,6 +511,13 @@ namespace System.Data.SqlClient
             }
         }
 
+        /// <summary>The token after a dotted name that starts at i.</summary>
+        static int NameEnd(List<Tok> t, int i)
+        {
+            while (IsOp(t, i + 1, ".") && i + 2 < t.Count && IsName(t[i + 2])) i += 2;
+            return Next(t, i);
+        }
+
         /// <summary>The end (exclusive) of a type name such as varchar(100) or decimal(18, 2) starting at i.</summary>
         static int TypeEnd(List<Tok> t, int i)
         {
@@ -530,7 +589,7 @@ namespace System.Data.SqlClient
 
         // ---------------------------------------------------------------- '+' -> '||'
 
-        static void Concat(List<Tok> t, Func<string, bool> isStringParameter)
+        static void Concat(List<Tok> t)
         {
             // Chains are looked at from every operand on, inner parentheses included; rounds repeat until nothing
             // changes, so that a parenthesised string chain counts as a string operand outside it.
@@ -542,7 +601,7 @@ namespace System.Data.SqlClient
                 var match = Matches(t);
                 for (int i = 0; i < t.Count; i++)
                 {
-                    if (!Operand(t, i, match, out int end)) continue;
+                    if (!OperandStart(t, i) || !Operand(t, i, match, out int end)) continue;
                     var operands = new List<(int, int)> { (i, end) };
                     var plus = new List<int>();
                     int j = end;
@@ -557,12 +616,68 @@ namespace System.Data.SqlClient
                         j = e;
                     }
                     if (plus.Count == 0 || !plus.Any(p => t[p].Text == "+")) continue;
-                    bool text = plus.Any(p => t[p].Text == "||") || operands.Any(o => IsStringOperand(t, o.Item1, o.Item2, isStringParameter));
+                    bool text = plus.Any(p => t[p].Text == "||") || operands.Any(o => IsStringOperand(t, o.Item1, o.Item2));
                     if (!text) continue;
                     foreach (var p in plus) t[p] = new Tok(K.Op, "||");
                     changed = true;
                 }
             }
+        }
+
+        /// <summary>
+        /// A chain of '+' that is not known to be text becomes tsql_add(tsql_add(a, b), c): the registered function
+        /// concatenates two texts and adds numbers (a date plus a number adds days), as T-SQL does by the operands'
+        /// types. Only where no operator of higher precedence touches the chain.
+        /// </summary>
+        static void Plus(List<Tok> t)
+        {
+            var match = Matches(t);
+            var starts = new List<int>();
+            for (int i = 0; i < t.Count; i++)
+            {
+                if (!OperandStart(t, i) || !Operand(t, i, match, out int end)) continue;
+                if (!IsOp(t, Next(t, end - 1), "+")) continue;
+                int prev = Prev(t, i);
+                if (prev >= 0 && t[prev].Kind == K.Op && "*/%-+|&^~".IndexOf(t[prev].Text[0]) >= 0) continue;
+                starts.Add(i);
+            }
+            for (int s = starts.Count - 1; s >= 0; s--)
+            {
+                int i = starts[s];
+                match = Matches(t);
+                if (!Operand(t, i, match, out int end)) continue;
+                var operands = new List<string> { Join(t, i, end).Trim() };
+                int j = end;
+                bool ok = true;
+                while (true)
+                {
+                    int op = Next(t, j - 1);
+                    if (!IsOp(t, op, "+")) break;
+                    int start = Next(t, op);
+                    if (!Operand(t, start, match, out int e)) { ok = false; break; }
+                    operands.Add(Join(t, start, e).Trim());
+                    j = e;
+                }
+                int after = Next(t, j - 1);
+                if (!ok || operands.Count < 2) continue;
+                if (after < t.Count && t[after].Kind == K.Op && (t[after].Text == "*" || t[after].Text == "/" || t[after].Text == "%" || t[after].Text == "||")) continue;
+                var text = operands[0];
+                for (int k = 1; k < operands.Count; k++) text = "tsql_add(" + text + ", " + operands[k] + ")";
+                t.RemoveRange(i, j - i);
+                t.Insert(i, new Tok(K.Word, text));
+            }
+        }
+
+        /// <summary>Whether an operand may start at i: not the argument list of a call, not the middle of a dotted name.</summary>
+        static bool OperandStart(List<Tok> t, int i)
+        {
+            if (IsOp(t, i - 1, ".")) return false;
+            if (IsOp(t, i, "("))
+            {
+                int prev = Prev(t, i);
+                if (prev >= 0 && (t[prev].Kind == K.Bracket || t[prev].Kind == K.Quoted || t[prev].Kind == K.Word && !_keywords.Contains(t[prev].Text))) return false;
+            }
+            return true;
         }
 
         /// <summary>For each '(' the index of its ')' (and the reverse).</summary>
@@ -647,11 +762,10 @@ namespace System.Data.SqlClient
 
         static bool IsKeyword(string word) => _keywords.Contains(word);
 
-        static bool IsStringOperand(List<Tok> t, int start, int end, Func<string, bool> isStringParameter)
+        static bool IsStringOperand(List<Tok> t, int start, int end)
         {
             var tok = t[start];
             if (tok.Kind == K.String) return true;
-            if (tok.Kind == K.Param) return isStringParameter(tok.Text);
             if (tok.Kind == K.Op && tok.Text == "(")
             {
                 for (int k = start + 1; k < end - 1; k++)
@@ -662,11 +776,11 @@ namespace System.Data.SqlClient
                     {
                         // (select 'x' + ...) or a scalar subquery of a string function.
                         int item = Next(t, k);
-                        if (item < end && Operand(t, item, out int e) && IsStringOperand(t, item, e, isStringParameter)) return true;
+                        if (item < end && Operand(t, item, out int e) && IsStringOperand(t, item, e)) return true;
                     }
                 }
                 int only = Next(t, start);
-                if (only < end - 1 && Operand(t, only, out int oe) && Next(t, oe - 1) == end - 1) return IsStringOperand(t, only, oe, isStringParameter);
+                if (only < end - 1 && Operand(t, only, out int oe) && Next(t, oe - 1) == end - 1) return IsStringOperand(t, only, oe);
                 return false;
             }
             if (Is(t, start, "case"))
@@ -704,7 +818,7 @@ namespace System.Data.SqlClient
                     while (k < close)
                     {
                         if (!Operand(t, k, out int e)) { k++; continue; }
-                        if (IsStringOperand(t, k, e, isStringParameter) && (IsOp(t, Next(t, e - 1), ",") || Next(t, e - 1) == close)) return true;
+                        if (IsStringOperand(t, k, e) && (IsOp(t, Next(t, e - 1), ",") || Next(t, e - 1) == close)) return true;
                         k = e;
                     }
                 }
@@ -771,6 +885,7 @@ namespace System.Data.SqlClient
                         continue;
                     }
                 }
+                if (head == "update" || head == "delete") toks = JoinedWrite(toks, first, head);
                 Top(toks);
                 OffsetFetch(toks);
                 var text = Join(toks, 0, toks.Count).Trim();
@@ -949,6 +1064,91 @@ namespace System.Data.SqlClient
                 variables[name] = restText.Length > 0 ? "select " + expr + " " + restText + (restText.IndexOf(" limit ", StringComparison.OrdinalIgnoreCase) < 0 ? " limit 1" : "") : expr;
                 i = end + 1;
             }
+        }
+
+        /// <summary>
+        /// UPDATE a SET a.x = e FROM t a [JOIN ...] WHERE w -> UPDATE t AS __u SET x = (SELECT e FROM t a ... WHERE
+        /// a.rowid = __u.rowid AND (w) LIMIT 1) WHERE __u.rowid IN (SELECT a.rowid FROM t a ... WHERE w);
+        /// DELETE a FROM t a [JOIN ...] WHERE w -> DELETE FROM t WHERE rowid IN (SELECT a.rowid FROM t a ... WHERE w).
+        /// </summary>
+        static List<Tok> JoinedWrite(List<Tok> t, int first, string head)
+        {
+            int target = Next(t, first);
+            if (head == "update" && Is(t, target, "top")) return t;
+            if (target >= t.Count || !IsName(t[target])) return t;
+            int afterTarget = NameEnd(t, target);
+            int set = -1, from = -1, where = -1, depth = 0;
+            for (int k = afterTarget; k < t.Count; k++)
+            {
+                if (IsOp(t, k, "(")) depth++;
+                else if (IsOp(t, k, ")")) depth--;
+                else if (depth == 0 && Is(t, k, "set") && set < 0) set = k;
+                else if (depth == 0 && Is(t, k, "from") && from < 0) from = k;
+                else if (depth == 0 && Is(t, k, "where") && where < 0 && from >= 0) where = k;
+            }
+            if (head == "update" && (set < 0 || from < set)) return t;
+            if (head == "delete" && (from < 0 || from != afterTarget)) return t;
+            if (from < 0) return t;
+            var alias = Bare(t[NameEndLast(t, target)]);
+            int fromEnd = where < 0 ? t.Count : where;
+            // The table whose alias (or name) is the target.
+            string table = null, innerAlias = alias;
+            for (int k = Next(t, from); k < fromEnd; k++)
+            {
+                if (!IsName(t[k]) || t[k].Kind == K.Word && _keywords.Contains(t[k].Text)) continue;
+                int prev = Prev(t, k);
+                if (!(prev == from || Is(t, prev, "join") || IsOp(t, prev, ","))) continue;
+                int last = NameEndLast(t, k);
+                var name = Join(t, k, last + 1);
+                int a = Next(t, last);
+                if (Is(t, a, "as")) a = Next(t, a);
+                string itsAlias = a < fromEnd && IsName(t[a]) && !(t[a].Kind == K.Word && _keywords.Contains(t[a].Text)) ? Bare(t[a]) : Bare(t[last]);
+                if (string.Equals(itsAlias, alias, StringComparison.OrdinalIgnoreCase)) { table = name; innerAlias = itsAlias; break; }
+            }
+            if (table == null) return t;
+            var fromText = Join(t, from, fromEnd).Trim();
+            var whereText = where < 0 ? "1 = 1" : Join(t, where + 1, t.Count).Trim();
+            string sql;
+            if (head == "delete")
+            {
+                sql = "delete from " + table + " where rowid in (select " + innerAlias + ".rowid " + fromText + " where " + whereText + ")";
+            }
+            else
+            {
+                var assignments = new List<string>();
+                int k = Next(t, set);
+                while (k < from)
+                {
+                    int eq = k;
+                    while (eq < from && !IsOp(t, eq, "=")) eq++;
+                    if (eq >= from) break;
+                    int colLast = Prev(t, eq);
+                    var column = Join(t, colLast, colLast + 1).Trim();
+                    int end = Next(t, eq);
+                    int d = 0;
+                    for (; end < from; end++)
+                    {
+                        if (IsOp(t, end, "(")) d++;
+                        else if (IsOp(t, end, ")")) d--;
+                        else if (d == 0 && IsOp(t, end, ",")) break;
+                    }
+                    var expr = Join(t, eq + 1, end).Trim();
+                    assignments.Add(column + " = (select " + expr + " " + fromText + " where " + innerAlias + ".rowid = __u.rowid and (" + whereText + ") limit 1)");
+                    k = Next(t, end);
+                    if (k < t.Count && IsOp(t, end, ",")) continue;
+                    break;
+                }
+                if (assignments.Count < 1) return t;
+                sql = "update " + table + " as __u set " + string.Join(", ", assignments) + " where __u.rowid in (select " + innerAlias + ".rowid " + fromText + " where " + whereText + ")";
+            }
+            return Tokenize(sql);
+        }
+
+        /// <summary>The last name token of a dotted name that starts at i.</summary>
+        static int NameEndLast(List<Tok> t, int i)
+        {
+            while (IsOp(t, i + 1, ".") && i + 2 < t.Count && IsName(t[i + 2])) i += 2;
+            return i;
         }
 
         /// <summary>Folds an IF condition into a statement.</summary>
