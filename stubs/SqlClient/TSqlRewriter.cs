@@ -29,6 +29,7 @@
 //   The ELSE branch tests NOT cond after the first branch ran (right for the usual IF EXISTS UPDATE ELSE INSERT).
 // - DECLARE @v type [= x], SET @v = x, SELECT @v = x FROM ...: the variable is replaced by its expression in the
 //   statements that follow. SET NOCOUNT/DATEFIRST/..., PRINT, BEGIN/COMMIT TRAN in a batch are dropped.
+// - CREATE/ALTER TABLE: text columns get COLLATE NOCASE (SQL Server's default collation ignores case).
 // - sysobjects / syscolumns: temporary views over the connection's own catalog (SqlConnection.EnsureSystemViews).
 // Not covered: stored procedures (EXEC), MERGE, temp tables (#t), cursors, WHILE, TRY/CATCH, PIVOT, APPLY,
 // UPDATE ... FROM with joins, OUTPUT clauses, case-insensitive text comparison (SQLite compares '=' as binary
@@ -886,6 +887,7 @@ namespace System.Data.SqlClient
                     }
                 }
                 if (head == "update" || head == "delete") toks = JoinedWrite(toks, first, head);
+                if ((head == "create" || head == "alter") && Is(toks, Next(toks, first), "table")) NoCase(toks);
                 Top(toks);
                 OffsetFetch(toks);
                 var text = Join(toks, 0, toks.Count).Trim();
@@ -1149,6 +1151,23 @@ namespace System.Data.SqlClient
         {
             while (IsOp(t, i + 1, ".") && i + 2 < t.Count && IsName(t[i + 2])) i += 2;
             return i;
+        }
+
+        /// <summary>
+        /// Text columns in CREATE/ALTER TABLE compare without regard to case, as under SQL Server's default (CI)
+        /// collation: "name nvarchar(50)" -> "name nvarchar(50) collate nocase" unless a collation is given.
+        /// </summary>
+        static void NoCase(List<Tok> t)
+        {
+            for (int i = 0; i < t.Count; i++)
+            {
+                if (t[i].Kind != K.Word || !_charTypes.Contains(t[i].Text)) continue;
+                int prev = Prev(t, i);
+                if (prev < 0 || !IsName(t[prev]) || t[prev].Kind == K.Word && _keywords.Contains(t[prev].Text)) continue;
+                int end = TypeEnd(t, i);
+                if (Is(t, Next(t, end - 1), "collate")) continue;
+                t.Insert(end, new Tok(K.Word, " collate nocase"));
+            }
         }
 
         /// <summary>Folds an IF condition into a statement.</summary>
