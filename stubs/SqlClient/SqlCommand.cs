@@ -1,9 +1,11 @@
 // Stand-in for System.Data.SqlClient (SQL Server) on SQLite: the command. This is the one place where T-SQL
-// becomes SQLite SQL (TSqlRewriter) before it runs on the connection's SqliteConnection.
+// becomes SQLite SQL (TSqlRewriter) before it runs on the connection's SqliteConnection, statement by statement.
 using System;
 using System.Data;
 using System.Data.Common;
+using System.Collections.Generic;
 using System.Linq;
+using System.Text.RegularExpressions;
 using Microsoft.Data.Sqlite;
 
 namespace System.Data.SqlClient
@@ -92,13 +94,8 @@ namespace System.Data.SqlClient
 
         protected override DbParameter CreateDbParameter() => CreateParameter();
 
-        /// <summary>The SQLite text that the command runs.</summary>
-        internal string SqliteText => TSqlRewriter.Rewrite(_text, _connection?.Database).Sql;
-
-        /// <summary>Builds the SQLite command: rewritten text, bound parameters, transaction.</summary>
-        SqliteCommand Build() => Build(out _);
-
-        SqliteCommand Build(out bool gated)
+        /// <summary>Rewrites the text and makes the connection ready for it (catalogs attached, catalog views).</summary>
+        TSqlRewriter.Result Prepare(out SqlTransaction transaction)
         {
             if (_connection == null) throw new InvalidOperationException("SqlCommand: the Connection property has not been initialized.");
             var sqlite = _connection.SqliteConnection;
@@ -116,19 +113,35 @@ namespace System.Data.SqlClient
             }
             foreach (var catalog in rewritten.Catalogs) _connection.EnsureCatalog(catalog);
             if (rewritten.SystemViews) _connection.EnsureSystemViews();
-            var command = sqlite.CreateCommand();
-            command.CommandText = rewritten.Sql;
+            transaction = _transaction != null && !_transaction.Completed ? _transaction : _connection.ActiveTransaction;
+            return rewritten;
+        }
+
+        /// <summary>An SQLite command for one piece, with the parameters that it names and the outcomes of the IFs before it.</summary>
+        SqliteCommand Piece(string sql, SqlTransaction transaction, Dictionary<int, long> ifs, TSqlRewriter.Result rewritten)
+        {
+            if (sql.IndexOf("__tsql_if_", StringComparison.Ordinal) >= 0)
+            {
+                sql = Regex.Replace(sql, @"\b__tsql_if_(\d+)\b", m =>
+                {
+                    var n = int.Parse(m.Groups[1].Value);
+                    if (ifs.TryGetValue(n, out long value)) return value.ToString();
+                    // Not evaluated yet (it comes after the rows that a reader returns): evaluate it in place.
+                    var piece = rewritten.Pieces.First(p => p.If == n);
+                    return "(" + piece.Sql + ")";
+                });
+            }
+            var command = _connection.SqliteConnection.CreateCommand();
+            command.CommandText = sql;
             command.CommandTimeout = CommandTimeout;
-            var transaction = _transaction != null && !_transaction.Completed ? _transaction : _connection.ActiveTransaction;
             if (transaction != null) command.Transaction = transaction.SqliteTransaction;
-            gated = transaction == null && rewritten.Writes;
             foreach (SqlParameter parameter in _parameters)
             {
                 if (parameter.Direction == ParameterDirection.ReturnValue) continue;
                 var name = parameter.BindName;
                 if (name.Length < 1) continue;
                 // A parameter that the text does not name is left out, as SQL Server ignores it.
-                if (rewritten.Sql.IndexOf(name, StringComparison.OrdinalIgnoreCase) < 0) continue;
+                if (sql.IndexOf(name, StringComparison.OrdinalIgnoreCase) < 0) continue;
                 if (command.Parameters.Contains(name)) continue;
                 command.Parameters.Add(new SqliteParameter(name, parameter.BindValue()));
             }
@@ -142,19 +155,46 @@ namespace System.Data.SqlClient
             return new SqliteException(message, e.SqliteErrorCode, e.SqliteExtendedErrorCode);
         }
 
-        public override int ExecuteNonQuery()
+        /// <summary>Runs one piece that gives no rows; returns its changed rows.</summary>
+        int Run(TSqlRewriter.Piece piece, SqlTransaction transaction, Dictionary<int, long> ifs, TSqlRewriter.Result rewritten)
         {
-            using (var command = Build(out bool gated))
-            using (gated ? WriteGate.Enter() : null)
+            using (var command = Piece(piece.Sql, transaction, ifs, rewritten))
             {
                 try
                 {
+                    if (piece.If > 0)
+                    {
+                        ifs[piece.If] = Convert.ToInt64(command.ExecuteScalar());
+                        return 0;
+                    }
                     return command.ExecuteNonQuery();
                 }
                 catch (SqliteException e)
                 {
                     throw Fail(e, command);
                 }
+            }
+        }
+
+        public override int ExecuteNonQuery()
+        {
+            var rewritten = Prepare(out SqlTransaction transaction);
+            var ifs = new Dictionary<int, long>();
+            // Statements run one by one; the rows that INSERT, UPDATE and DELETE change add up (-1 where there are none).
+            using (transaction == null && rewritten.Writes ? WriteGate.Enter() : null)
+            {
+                int total = 0;
+                bool dml = false;
+                foreach (var piece in rewritten.Pieces)
+                {
+                    var changed = Run(piece, transaction, ifs, rewritten);
+                    if (piece.Dml)
+                    {
+                        total += changed;
+                        dml = true;
+                    }
+                }
+                return dml ? total : -1;
             }
         }
 
@@ -171,24 +211,35 @@ namespace System.Data.SqlClient
 
         public new SqlDataReader ExecuteReader(CommandBehavior behavior)
         {
-            var command = Build(out bool gated);
-            // A writing statement outside of a transaction holds the write gate until its reader closes.
-            var gate = gated ? WriteGate.Enter() : null;
+            var rewritten = Prepare(out SqlTransaction transaction);
+            var ifs = new Dictionary<int, long>();
+            // A writing batch outside of a transaction holds the write gate until its reader closes.
+            var gate = transaction == null && rewritten.Writes ? WriteGate.Enter() : null;
+            SqliteCommand command = null;
             try
             {
-                var inner = command.ExecuteReader(behavior & ~CommandBehavior.CloseConnection);
+                // The statements before the first one that gives rows run on their own; the rest makes the reader.
+                var pieces = rewritten.Pieces;
+                int first = pieces.FindIndex(p => p.Rows);
+                if (first < 0) first = Math.Max(0, pieces.Count - 1);
+                for (int i = 0; i < first; i++) Run(pieces[i], transaction, ifs, rewritten);
+                var rest = string.Join(";\n", pieces.Skip(first).Where(p => p.If == 0).Select(p => p.Sql));
+                command = Piece(rest, transaction, ifs, rewritten);
+                SqliteDataReader inner;
+                try
+                {
+                    inner = command.ExecuteReader(behavior & ~CommandBehavior.CloseConnection);
+                }
+                catch (SqliteException e)
+                {
+                    throw Fail(e, command);
+                }
                 return new SqlDataReader(inner, command, (behavior & CommandBehavior.CloseConnection) != 0 ? _connection : null, gate);
-            }
-            catch (SqliteException e)
-            {
-                gate?.Dispose();
-                command.Dispose();
-                throw Fail(e, command);
             }
             catch
             {
                 gate?.Dispose();
-                command.Dispose();
+                command?.Dispose();
                 throw;
             }
         }

@@ -26,7 +26,8 @@
 // - batches: statements without ';' are split and joined with ';'. IF [NOT] EXISTS (...) / IF cond with one statement
 //   or BEGIN ... END, and ELSE: each statement of a branch gets the condition folded in (INSERT ... VALUES ->
 //   INSERT ... SELECT ... WHERE cond; UPDATE/DELETE -> WHERE ... AND cond; SELECT -> SELECT * FROM (...) WHERE cond).
-//   The ELSE branch tests NOT cond after the first branch ran (right for the usual IF EXISTS UPDATE ELSE INSERT).
+//   The condition is evaluated once, before the branches: it becomes a piece of its own that SqlCommand runs first,
+//   and the branches name its outcome as __tsql_if_n. SqlCommand runs the statements of a batch one by one.
 // - DECLARE @v type [= x], SET @v = x, SELECT @v = x FROM ...: the variable is replaced by its expression in the
 //   statements that follow. SET NOCOUNT/DATEFIRST/..., PRINT, BEGIN/COMMIT TRAN in a batch are dropped.
 // - CREATE/ALTER TABLE: text columns get COLLATE NOCASE (SQL Server's default collation ignores case).
@@ -56,9 +57,25 @@ namespace System.Data.SqlClient
             public override string ToString() => Text;
         }
 
-        /// <summary>The outcome of a rewrite: the SQLite text and the catalogs that it names.</summary>
+        /// <summary>One SQLite statement of a rewritten batch.</summary>
+        internal sealed class Piece
+        {
+            public string Sql;
+            /// <summary>INSERT, UPDATE or DELETE: its changed rows count for ExecuteNonQuery.</summary>
+            public bool Dml;
+            /// <summary>Whether it writes (DML or DDL).</summary>
+            public bool Writes;
+            /// <summary>Whether it gives rows (SELECT ...).</summary>
+            public bool Rows;
+            /// <summary>Above 0: the statement evaluates the condition of that IF (0 or 1), which the later statements
+            /// name as __tsql_if_n.</summary>
+            public int If;
+        }
+
+        /// <summary>The outcome of a rewrite: the SQLite statements, their text and the catalogs that they name.</summary>
         internal sealed class Result
         {
+            public List<Piece> Pieces;
             public string Sql;
             /// <summary>Whether the SQL reads SQL Server's catalog views (sysobjects, syscolumns).</summary>
             public bool SystemViews;
@@ -267,15 +284,13 @@ namespace System.Data.SqlClient
             ForXmlPath(t);
             Concat(t);
             Plus(t);
-            var statements = Statements(t);
-            result.Writes = statements.Any(Writes);
+            result.Pieces = Statements(t);
+            result.Writes = result.Pieces.Any(p => p.Writes);
             var sb = new StringBuilder();
-            foreach (var statement in statements)
+            foreach (var piece in result.Pieces)
             {
-                var text = statement.Trim();
-                if (text.Length < 1) continue;
                 if (sb.Length > 0) sb.Append(";\n");
-                sb.Append(text);
+                sb.Append(piece.Sql);
             }
             result.Sql = sb.ToString();
             return result;
@@ -407,6 +422,7 @@ namespace System.Data.SqlClient
                             bool hints = close < t.Count;
                             for (int k = next + 1; k < close && hints; k++)
                             {
+                                if (Is(t, k, "index") && IsOp(t, Next(t, k), "(")) { k = Close(t, Next(t, k)); continue; }
                                 if (t[k].Kind == K.Word && !_lockHints.Contains(t[k].Text)) hints = false;
                                 else if (t[k].Kind == K.Op && t[k].Text != "," && t[k].Text != "(" && t[k].Text != ")" && t[k].Text != "=") hints = false;
                                 else if (t[k].Kind == K.String || t[k].Kind == K.Param) hints = false;
@@ -834,20 +850,22 @@ namespace System.Data.SqlClient
         {
             public List<Tok> Toks = new List<Tok>();
             public string Condition;
+            public int If;
         }
 
-        static List<string> Statements(List<Tok> t)
+        static List<Piece> Statements(List<Tok> t)
         {
             var variables = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
             int pos = 0;
             var list = new List<Statement>();
+            var context = new Context();
             while (true)
             {
-                var block = ParseStatement(t, ref pos, null, 0);
+                var block = ParseStatement(t, ref pos, null, 0, context);
                 if (block == null) break;
                 list.AddRange(block);
             }
-            var output = new List<string>();
+            var output = new List<Piece>();
             foreach (var statement in list)
             {
                 var toks = statement.Toks;
@@ -892,7 +910,15 @@ namespace System.Data.SqlClient
                 OffsetFetch(toks);
                 var text = Join(toks, 0, toks.Count).Trim();
                 if (statement.Condition != null) text = Conditioned(toks, head, statement.Condition);
-                output.Add(text);
+                if (text.Length < 1) continue;
+                output.Add(new Piece
+                {
+                    Sql = text,
+                    If = statement.If,
+                    Dml = head == "insert" || head == "update" || head == "delete" || head == "replace",
+                    Writes = _writes.Contains(head),
+                    Rows = statement.If == 0 && (head == "select" || head == "with" || head == "pragma" || head == "values"),
+                });
             }
             return output;
         }
@@ -902,19 +928,15 @@ namespace System.Data.SqlClient
             "insert", "update", "delete", "create", "drop", "alter", "replace", "merge", "truncate", "vacuum", "reindex",
         };
 
-        static bool Writes(string statement)
-        {
-            int i = 0;
-            while (i < statement.Length && (char.IsWhiteSpace(statement[i]) || statement[i] == '(')) i++;
-            int start = i;
-            while (i < statement.Length && char.IsLetter(statement[i])) i++;
-            return _writes.Contains(statement.Substring(start, i - start));
-        }
-
         static bool IsTranWord(List<Tok> t, int i) => Is(t, i, "tran") || Is(t, i, "transaction") || i >= t.Count;
 
+        sealed class Context
+        {
+            public int Ifs;
+        }
+
         /// <summary>Parses one statement (or an IF / BEGIN ... END block) from pos.</summary>
-        static List<Statement> ParseStatement(List<Tok> t, ref int pos, string condition, int blockDepth)
+        static List<Statement> ParseStatement(List<Tok> t, ref int pos, string condition, int blockDepth, Context context)
         {
             // Skip spaces and ';'.
             while (pos < t.Count && (t[pos].Kind == K.Space || IsOp(t, pos, ";"))) pos++;
@@ -936,17 +958,25 @@ namespace System.Data.SqlClient
                 Top(condToks);
                 var cond = Join(condToks, 0, condToks.Count).Trim();
                 pos = end;
-                var then = ParseStatement(t, ref pos, And(condition, cond), blockDepth) ?? new List<Statement>();
+                // The condition is evaluated once, before either branch runs (SqlCommand runs the pieces in turn).
+                int n = ++context.Ifs;
+                var all = new List<Statement>
+                {
+                    new Statement { Toks = Tokenize("select case when " + cond + " then 1 else 0 end"), If = n },
+                };
+                var yes = "__tsql_if_" + n + " = 1";
+                var no = "__tsql_if_" + n + " = 0";
+                all.AddRange(ParseStatement(t, ref pos, And(condition, yes), blockDepth, context) ?? new List<Statement>());
                 int save = pos;
                 while (pos < t.Count && (t[pos].Kind == K.Space || IsOp(t, pos, ";"))) pos++;
                 if (Is(t, pos, "else"))
                 {
                     pos++;
-                    var otherwise = ParseStatement(t, ref pos, And(condition, "not (" + cond + ")"), blockDepth);
-                    if (otherwise != null) then.AddRange(otherwise);
+                    var otherwise = ParseStatement(t, ref pos, And(condition, no), blockDepth, context);
+                    if (otherwise != null) all.AddRange(otherwise);
                 }
                 else pos = save;
-                return then;
+                return all;
             }
             if (Is(t, pos, "begin") && !IsTranWord(t, Next(t, pos)))
             {
@@ -957,7 +987,7 @@ namespace System.Data.SqlClient
                     while (pos < t.Count && (t[pos].Kind == K.Space || IsOp(t, pos, ";"))) pos++;
                     if (pos >= t.Count) break;
                     if (Is(t, pos, "end")) { pos++; break; }
-                    var inner = ParseStatement(t, ref pos, condition, blockDepth + 1);
+                    var inner = ParseStatement(t, ref pos, condition, blockDepth + 1, context);
                     if (inner == null) break;
                     all.AddRange(inner);
                 }
