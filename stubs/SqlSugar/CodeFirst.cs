@@ -45,6 +45,8 @@ namespace SqlSugar
                 return;
             }
             var keys = info.Keys.ToList();
+            // An identity column without a key column is the table's key, as SQL Server tables have it.
+            if (keys.Count == 0 && info.Identity != null) keys.Add(info.Identity);
             var sql = new StringBuilder("CREATE TABLE " + table + " (");
             var first = true;
             foreach (var column in info.Columns)
@@ -53,8 +55,8 @@ namespace SqlSugar
                 first = false;
                 sql.Append('[').Append(column.Name).Append("] ").Append(SqlType(column));
                 if (column.IsIdentity) sql.Append(" IDENTITY(1,1)");
-                if (keys.Count == 1 && column.IsPrimaryKey) sql.Append(" NOT NULL PRIMARY KEY");
-                else sql.Append(column.IsPrimaryKey || column.IsIdentity ? " NOT NULL" : " NULL");
+                if (keys.Count == 1 && keys[0] == column) sql.Append(" NOT NULL PRIMARY KEY");
+                else sql.Append(keys.Contains(column) || column.IsIdentity ? " NOT NULL" : " NULL");
             }
             if (keys.Count > 1) sql.Append(", PRIMARY KEY (").Append(string.Join(", ", keys.Select(k => "[" + k.Name + "]"))).Append(')');
             sql.Append(')');

@@ -84,6 +84,21 @@ namespace SqlSugar
                 || t == typeof(DateTimeOffset) || t == typeof(TimeSpan) || t == typeof(Guid) || t == typeof(byte[]);
         }
 
+        /// <summary>The public property of a name: the one of that exact name, else one whose name differs only
+        /// in case; the most derived one when a property is redeclared.</summary>
+        public static PropertyInfo Property(Type type, string name)
+        {
+            PropertyInfo found = null;
+            foreach (var p in type.GetProperties(BindingFlags.Public | BindingFlags.Instance))
+            {
+                if (p.GetIndexParameters().Length > 0 || !string.Equals(p.Name, name, StringComparison.OrdinalIgnoreCase)) continue;
+                if (found == null) found = p;
+                else if (p.Name == name && found.Name != name) found = p;
+                else if (p.Name == found.Name && p.DeclaringType.IsSubclassOf(found.DeclaringType)) found = p;
+            }
+            return found;
+        }
+
         /// <summary>Converts a value read from the database (or given by a caller) to the type asked for.</summary>
         public static object To(object value, Type type)
         {
@@ -204,8 +219,8 @@ namespace SqlSugar
             var setters = new PropertyInfo[names.Length];
             for (int i = 0; i < names.Length; i++)
             {
-                var p = type.GetProperty(names[i], BindingFlags.Public | BindingFlags.Instance | BindingFlags.IgnoreCase);
-                if (p != null && p.CanWrite && p.GetIndexParameters().Length == 0 && IsScalar(p.PropertyType)) setters[i] = p;
+                var p = Property(type, names[i]);
+                if (p != null && p.CanWrite && IsScalar(p.PropertyType)) setters[i] = p;
             }
             while (reader.Read())
             {

@@ -162,7 +162,7 @@ namespace SqlSugar
                     if (string.Equals(pair.Key, name, StringComparison.OrdinalIgnoreCase)) return pair.Value;
                 throw new ArgumentException("Invalid column name '" + name + "'.");
             }
-            var property = row?.GetType().GetProperty(name, BindingFlags.Public | BindingFlags.Instance | BindingFlags.IgnoreCase);
+            var property = row == null ? null : Values.Property(row.GetType(), name);
             if (property == null) throw new ArgumentException("Invalid column name '" + name + "'.");
             return property.GetValue(row);
         }
