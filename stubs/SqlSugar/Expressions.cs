@@ -1,9 +1,9 @@
 // Stand-in for SqlSugar, written from the project's calls: runs the callers' lambda expressions over rows in
 // memory with the meaning that SQL Server gives them. Text compares without regard to case or trailing
-// blanks (the default collation), LIKE-style Contains/StartsWith/EndsWith too; a comparison with a NULL
-// column is not true (so x.A != "b" skips rows whose A is NULL, while x.A != null is IS NOT NULL); a NULL
-// met on the way (x.A.Trim() with A NULL) makes a condition unknown, so the row is left out, and makes a
-// projected value NULL.
+// blanks (the default collation), LIKE-style Contains/StartsWith/EndsWith too. Conditions have three values:
+// a comparison with NULL is unknown (so x.A != "b" skips rows whose A is NULL, while x.A != null is IS NOT
+// NULL), as is a part that meets a NULL on the way (x.A.Trim() == "b" with A NULL); AND, OR and NOT combine
+// them as SQL does, and only rows whose condition is true pass. A projected value that meets a NULL is NULL.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -15,33 +15,19 @@ namespace SqlSugar
 {
     internal static class SqlExpression
     {
-        /// <summary>A condition as SQL Server reads it; a row whose condition fails on a NULL is left out.</summary>
+        /// <summary>A condition as SQL Server reads it: only a row for which it is true passes, not one for
+        /// which it is false or unknown (NULL).</summary>
         public static Func<T, bool> Predicate<T>(Expression<Func<T, bool>> expression)
         {
-            var body = new SqlSemantics().Visit(expression.Body);
+            var body = Expression.Equal(Tri(expression.Body), Expression.Constant(true, typeof(bool?)));
             var compiled = Expression.Lambda<Func<T, bool>>(body, expression.Parameters).Compile();
-            return row =>
-            {
-                try
-                {
-                    return compiled(row);
-                }
-                catch (NullReferenceException)
-                {
-                    return false;
-                }
-                catch (InvalidOperationException)
-                {
-                    // Nullable<T>.Value of a NULL.
-                    return false;
-                }
-            };
+            return row => compiled(row);
         }
 
         /// <summary>A projection or key; a NULL met on the way gives NULL.</summary>
         public static Func<T, TResult> Projection<T, TResult>(Expression<Func<T, TResult>> expression)
         {
-            var body = new SqlSemantics().Visit(expression.Body);
+            var body = new SqlValues().Visit(expression.Body);
             return Expression.Lambda<Func<T, TResult>>(body, expression.Parameters).Compile();
         }
 
@@ -81,20 +67,14 @@ namespace SqlSugar
             return names;
         }
 
-        // ---- the functions that the rewritten expressions call ----
+        // ---- the functions that the rewritten expressions call; null stands for unknown ----
 
         private static string Trimmed(string s) => s.TrimEnd(' ');
 
-        public static bool TextEqual(string a, string b)
+        public static bool? TextEqual(string a, string b)
         {
-            if (a == null || b == null) return false;
+            if (a == null || b == null) return null;
             return string.Equals(Trimmed(a), Trimmed(b), StringComparison.OrdinalIgnoreCase);
-        }
-
-        public static bool TextNotEqual(string a, string b)
-        {
-            if (a == null || b == null) return false;
-            return !string.Equals(Trimmed(a), Trimmed(b), StringComparison.OrdinalIgnoreCase);
         }
 
         public static int TextCompare(string a, string b)
@@ -103,15 +83,9 @@ namespace SqlSugar
             return string.Compare(Trimmed(a), Trimmed(b), StringComparison.OrdinalIgnoreCase);
         }
 
-        public static bool NotEqual<TValue>(TValue? a, TValue? b) where TValue : struct
+        public static bool? Like(string text, string part, int where)
         {
-            if (!a.HasValue || !b.HasValue) return false;
-            return !a.Value.Equals(b.Value);
-        }
-
-        public static bool Like(string text, string part, int where)
-        {
-            if (text == null || part == null) throw new NullReferenceException();
+            if (text == null || part == null) return null;
             switch (where)
             {
                 case 0: return text.IndexOf(part, StringComparison.OrdinalIgnoreCase) >= 0;
@@ -120,10 +94,11 @@ namespace SqlSugar
             }
         }
 
-        public static bool In<TValue>(IEnumerable<TValue> values, TValue value)
+        public static bool? In<TValue>(IEnumerable<TValue> values, TValue value)
         {
+            if (value == null) return null;
             if (values == null) return false;
-            if (value is string text) return values.Any(v => TextEqual(v as string, text));
+            if (value is string text) return values.Any(v => TextEqual(v as string, text) == true);
             return values.Contains(value);
         }
 
@@ -146,38 +121,169 @@ namespace SqlSugar
             private static bool IsNumber(object v) => v is int || v is long || v is short || v is byte || v is decimal || v is double || v is float;
         }
 
-        /// <summary>The rewriting itself.</summary>
-        private class SqlSemantics : ExpressionVisitor
+        private static readonly MethodInfo TextEqualMethod = typeof(SqlExpression).GetMethod(nameof(TextEqual));
+        private static readonly MethodInfo TextCompareMethod = typeof(SqlExpression).GetMethod(nameof(TextCompare));
+        private static readonly MethodInfo LikeMethod = typeof(SqlExpression).GetMethod(nameof(Like));
+        private static readonly MethodInfo InMethod = typeof(SqlExpression).GetMethod(nameof(In));
+        private static readonly Expression Unknown = Expression.Constant(null, typeof(bool?));
+        private static readonly Expression True = Expression.Constant(true, typeof(bool?));
+        private static readonly Expression False = Expression.Constant(false, typeof(bool?));
+
+        private static bool IsNullConstant(Expression e)
         {
-            private static readonly MethodInfo TextEqualMethod = typeof(SqlExpression).GetMethod(nameof(TextEqual));
-            private static readonly MethodInfo TextNotEqualMethod = typeof(SqlExpression).GetMethod(nameof(TextNotEqual));
-            private static readonly MethodInfo TextCompareMethod = typeof(SqlExpression).GetMethod(nameof(TextCompare));
-            private static readonly MethodInfo NotEqualMethod = typeof(SqlExpression).GetMethod(nameof(NotEqual));
-            private static readonly MethodInfo LikeMethod = typeof(SqlExpression).GetMethod(nameof(Like));
-            private static readonly MethodInfo InMethod = typeof(SqlExpression).GetMethod(nameof(In));
+            while (e is UnaryExpression u && e.NodeType == ExpressionType.Convert) e = u.Operand;
+            return e is ConstantExpression c && c.Value == null;
+        }
 
-            private static bool IsNullConstant(Expression e)
+        private static bool IsComparison(ExpressionType type)
+        {
+            return type == ExpressionType.Equal || type == ExpressionType.NotEqual || type == ExpressionType.LessThan
+                || type == ExpressionType.LessThanOrEqual || type == ExpressionType.GreaterThan || type == ExpressionType.GreaterThanOrEqual;
+        }
+
+        /// <summary>A condition whose truth SQL decides in three values (Tri handles it).</summary>
+        private static bool IsCondition(Expression e)
+        {
+            if (e.Type != typeof(bool)) return false;
+            switch (e.NodeType)
             {
-                while (e is UnaryExpression u && e.NodeType == ExpressionType.Convert) e = u.Operand;
-                return e is ConstantExpression c && c.Value == null;
+                case ExpressionType.AndAlso:
+                case ExpressionType.OrElse:
+                case ExpressionType.Not:
+                    return true;
+                case ExpressionType.Call:
+                    return Predicate((MethodCallExpression)e) != null;
+                default:
+                    return IsComparison(e.NodeType);
             }
+        }
 
-            protected override Expression VisitBinary(BinaryExpression node)
+        /// <summary>A bool expression rewritten to bool?, where null is SQL's unknown: AND, OR and NOT in three
+        /// values; a comparison with NULL, or a NULL met while working out a part, is unknown.</summary>
+        private static Expression Tri(Expression e)
+        {
+            switch (e.NodeType)
             {
-                if (node.NodeType == ExpressionType.Equal || node.NodeType == ExpressionType.NotEqual)
+                case ExpressionType.AndAlso:
+                case ExpressionType.OrElse:
                 {
-                    var left = Visit(node.Left);
-                    var right = Visit(node.Right);
-                    // x.A == null and x.A != null are IS NULL and IS NOT NULL.
-                    if (IsNullConstant(left) || IsNullConstant(right))
-                        return node.Update(left, node.Conversion, right);
-                    if (left.Type == typeof(string) && right.Type == typeof(string))
-                        return Expression.Call(node.NodeType == ExpressionType.Equal ? TextEqualMethod : TextNotEqualMethod, left, right);
-                    if (node.NodeType == ExpressionType.NotEqual && left.Type == right.Type && Nullable.GetUnderlyingType(left.Type) != null && node.Method == null)
-                        return Expression.Call(NotEqualMethod.MakeGenericMethod(Nullable.GetUnderlyingType(left.Type)), left, right);
-                    return node.Update(left, node.Conversion, right);
+                    var node = (BinaryExpression)e;
+                    var and = e.NodeType == ExpressionType.AndAlso;
+                    var left = Expression.Variable(typeof(bool?));
+                    // false AND x is false and true OR x is true without working out x, as C# does.
+                    return Expression.Block(new[] { left },
+                        Expression.Assign(left, Tri(node.Left)),
+                        Expression.Condition(Expression.Equal(left, and ? False : True), and ? False : True,
+                            and ? Expression.And(left, Tri(node.Right)) : Expression.Or(left, Tri(node.Right))));
                 }
-                return base.VisitBinary(node);
+                case ExpressionType.Not:
+                    if (e.Type == typeof(bool)) return Expression.Not(Tri(((UnaryExpression)e).Operand));
+                    break;
+                case ExpressionType.Conditional:
+                {
+                    var node = (ConditionalExpression)e;
+                    return Expression.Condition(Expression.Equal(Tri(node.Test), True), Tri(node.IfTrue), Tri(node.IfFalse));
+                }
+                case ExpressionType.Call:
+                {
+                    var predicate = Predicate((MethodCallExpression)e);
+                    if (predicate != null) return Guard(predicate);
+                    break;
+                }
+            }
+            if (IsComparison(e.NodeType)) return Guard(Compare((BinaryExpression)e));
+            return Guard(Expression.Convert(new SqlValues().Visit(e), typeof(bool?)));
+        }
+
+        /// <summary>A part whose working out meets a NULL (x.A.Length with A NULL) is unknown.</summary>
+        private static Expression Guard(Expression e)
+        {
+            return Expression.TryCatch(e,
+                Expression.Catch(typeof(NullReferenceException), Unknown),
+                Expression.Catch(typeof(InvalidOperationException), Unknown));
+        }
+
+        /// <summary>A comparison as bool?: text without regard to case or trailing blanks; anything compared
+        /// with NULL is unknown, but x.A == null and x.A != null are IS NULL and IS NOT NULL.</summary>
+        private static Expression Compare(BinaryExpression node)
+        {
+            var values = new SqlValues();
+            var left = values.Visit(node.Left);
+            var right = values.Visit(node.Right);
+            var equality = node.NodeType == ExpressionType.Equal || node.NodeType == ExpressionType.NotEqual;
+            if (equality && (IsNullConstant(left) || IsNullConstant(right)))
+                return Expression.Convert(node.Update(left, node.Conversion, right), typeof(bool?));
+            if (equality && left.Type == typeof(string) && right.Type == typeof(string))
+            {
+                var equal = Expression.Call(TextEqualMethod, left, right);
+                return node.NodeType == ExpressionType.Equal ? (Expression)equal : Expression.Not(equal);
+            }
+            if (left.Type == right.Type && Nullable.GetUnderlyingType(left.Type) != null)
+                return Expression.MakeBinary(node.NodeType, left, right, true, node.Method);
+            return Expression.Convert(node.Update(left, node.Conversion, right), typeof(bool?));
+        }
+
+        /// <summary>Calls that are SQL conditions, as bool?: text Contains/StartsWith/EndsWith/Equals (LIKE and =)
+        /// and list.Contains(x.A) (IN); null for any other call.</summary>
+        private static Expression Predicate(MethodCallExpression node)
+        {
+            var method = node.Method;
+            var args = node.Arguments;
+            if (method.DeclaringType == typeof(string))
+            {
+                if (!method.IsStatic && args.Count == 1 && args[0].Type == typeof(string))
+                {
+                    var values = new SqlValues();
+                    switch (method.Name)
+                    {
+                        case "Contains": return Expression.Call(LikeMethod, values.Visit(node.Object), values.Visit(args[0]), Expression.Constant(0));
+                        case "StartsWith": return Expression.Call(LikeMethod, values.Visit(node.Object), values.Visit(args[0]), Expression.Constant(1));
+                        case "EndsWith": return Expression.Call(LikeMethod, values.Visit(node.Object), values.Visit(args[0]), Expression.Constant(2));
+                        case "Equals": return Expression.Call(TextEqualMethod, values.Visit(node.Object), values.Visit(args[0]));
+                    }
+                }
+                if (method.IsStatic && method.Name == "Equals" && args.Count == 2 && args[0].Type == typeof(string) && args[1].Type == typeof(string))
+                {
+                    var values = new SqlValues();
+                    return Expression.Call(TextEqualMethod, values.Visit(args[0]), values.Visit(args[1]));
+                }
+                return null;
+            }
+            if (method.Name == "Contains")
+            {
+                Expression list = null, value = null;
+                if (method.IsStatic && method.DeclaringType == typeof(Enumerable) && args.Count == 2)
+                {
+                    list = args[0];
+                    value = args[1];
+                }
+                else if (!method.IsStatic && args.Count == 1 && node.Object != null)
+                {
+                    list = node.Object;
+                    value = args[0];
+                }
+                if (list != null)
+                {
+                    var enumerable = typeof(IEnumerable<>).MakeGenericType(value.Type);
+                    if (enumerable.IsAssignableFrom(list.Type))
+                    {
+                        var values = new SqlValues();
+                        return Expression.Call(InMethod.MakeGenericMethod(value.Type), Expression.Convert(values.Visit(list), enumerable), values.Visit(value));
+                    }
+                }
+            }
+            return null;
+        }
+
+        /// <summary>Values: a call on a NULL gives NULL (or, where nothing can stand for NULL, fails, so that the
+        /// condition around it is unknown); text compares as SQL does; a condition inside a value is true only
+        /// when SQL finds it true.</summary>
+        private class SqlValues : ExpressionVisitor
+        {
+            public override Expression Visit(Expression node)
+            {
+                if (node != null && IsCondition(node)) return Expression.Equal(Tri(node), True);
+                return base.Visit(node);
             }
 
             protected override Expression VisitMethodCall(MethodCallExpression node)
@@ -186,47 +292,11 @@ namespace SqlSugar
                 var args = node.Arguments;
                 if (method.DeclaringType == typeof(string))
                 {
-                    if (!method.IsStatic && args.Count == 1 && args[0].Type == typeof(string))
-                    {
-                        var target = Visit(node.Object);
-                        var arg = Visit(args[0]);
-                        switch (method.Name)
-                        {
-                            case "Contains": return Expression.Call(LikeMethod, target, arg, Expression.Constant(0));
-                            case "StartsWith": return Expression.Call(LikeMethod, target, arg, Expression.Constant(1));
-                            case "EndsWith": return Expression.Call(LikeMethod, target, arg, Expression.Constant(2));
-                            case "Equals": return Expression.Call(TextEqualMethod, target, arg);
-                            case "CompareTo": return Expression.Call(TextCompareMethod, target, arg);
-                        }
-                    }
-                    if (method.IsStatic && args.Count == 2 && args[0].Type == typeof(string) && args[1].Type == typeof(string))
-                    {
-                        if (method.Name == "Equals") return Expression.Call(TextEqualMethod, Visit(args[0]), Visit(args[1]));
-                        if (method.Name == "Compare") return Expression.Call(TextCompareMethod, Visit(args[0]), Visit(args[1]));
-                    }
+                    if (!method.IsStatic && method.Name == "CompareTo" && args.Count == 1 && args[0].Type == typeof(string))
+                        return Expression.Call(TextCompareMethod, Visit(node.Object), Visit(args[0]));
+                    if (method.IsStatic && method.Name == "Compare" && args.Count == 2 && args[0].Type == typeof(string) && args[1].Type == typeof(string))
+                        return Expression.Call(TextCompareMethod, Visit(args[0]), Visit(args[1]));
                 }
-                // list.Contains(x.A) and Enumerable.Contains(list, x.A) are IN (...).
-                if (method.Name == "Contains")
-                {
-                    Expression values = null, value = null;
-                    if (method.IsStatic && method.DeclaringType == typeof(Enumerable) && args.Count == 2)
-                    {
-                        values = args[0];
-                        value = args[1];
-                    }
-                    else if (!method.IsStatic && args.Count == 1 && node.Object != null && node.Object.Type != typeof(string))
-                    {
-                        values = node.Object;
-                        value = args[0];
-                    }
-                    if (values != null)
-                    {
-                        var enumerable = typeof(IEnumerable<>).MakeGenericType(value.Type);
-                        if (enumerable.IsAssignableFrom(values.Type))
-                            return Expression.Call(InMethod.MakeGenericMethod(value.Type), Expression.Convert(Visit(values), enumerable), Visit(value));
-                    }
-                }
-                // Any other call on a NULL gives NULL (or leaves the row out, when nothing can stand for NULL).
                 if (!method.IsStatic && node.Object != null && !node.Object.Type.IsValueType && !(node.Object is ParameterExpression)
                     && (!node.Type.IsValueType || Nullable.GetUnderlyingType(node.Type) != null))
                 {
