@@ -5,7 +5,6 @@
 // NULL), as is a part that meets a NULL on the way (x.A.Trim() == "b" with A NULL); AND, OR and NOT combine
 // them as SQL does, and only rows whose condition is true pass. A projected value that meets a NULL is NULL.
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Linq.Expressions;

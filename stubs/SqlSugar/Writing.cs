@@ -3,7 +3,6 @@
 // evaluated in memory over the table's rows (SqlExpression); each matching row is then written by its key,
 // or by all its values when the entity has no key.
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Linq.Expressions;
