@@ -141,6 +141,11 @@ namespace SqlSugar
             var columns = Columns();
             if (_rows.Count == 0) return 0;
             var count = 0;
+            if (columns.Count == 0)
+            {
+                foreach (var row in _rows) count += Client.AdoProvider.Execute(InsertInto(columns), null);
+                return count;
+            }
             // Several rows go in one statement, as many as keep the parameters below SQL Server's limit.
             var perStatement = Math.Max(1, Math.Min(1000, 2000 / Math.Max(1, columns.Count)));
             for (int start = 0; start < _rows.Count; start += perStatement)
