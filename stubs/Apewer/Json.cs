@@ -156,7 +156,7 @@ namespace Apewer
                     foreach (var item in enumerable) array.Add(ToToken(item, lowerCase, depth - 1, force, path));
                     return array;
                 }
-                if (!force && !type.IsSerializable && !IsAnonymous(type)) return JValue.CreateNull();
+                if (!force && !type.IsDefined(typeof(SerializableAttribute), false) && !IsAnonymous(type)) return JValue.CreateNull();
                 var result = new JObject();
                 foreach (var property in type.GetProperties(BindingFlags.Public | BindingFlags.Instance))
                 {
@@ -350,6 +350,9 @@ namespace Apewer
         {
             return JsonConvert.SerializeObject(value, type, indented ? Formatting.Indented : Formatting.None, settings);
         }
+
+        /// <summary>Compact JSON text.</summary>
+        public string Text { get { return ToString(false); } }
 
         /// <summary>Compact JSON text.</summary>
         public override string ToString() => ToString(false);

@@ -80,7 +80,9 @@ namespace Apewer.Source
                 var defaultName = recordKey ? "_key" : recordFlag ? "_flag" : property.Name;
                 var primary = Attribute.IsDefined(property, typeof(PrimaryKeyAttribute), true);
                 var incremental = Attribute.IsDefined(property, typeof(IncrementalAttribute), true);
-                var column = ColumnAttribute.Bind(declared, property, defaultName, primary, incremental);
+                var column = declared == null && recordKey
+                    ? ColumnAttribute.Bind(new ColumnAttribute(defaultName, ColumnType.NVarChar, 191), property, defaultName, primary, incremental)
+                    : ColumnAttribute.Bind(declared, property, defaultName, primary, incremental);
                 if (distinctFieldName && names.Contains(column.Field)) continue;
                 names.Add(column.Field);
                 columns.Add(column);
