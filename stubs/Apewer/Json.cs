@@ -66,9 +66,6 @@ namespace Apewer
         /// <summary>A new empty object.</summary>
         public static Json NewObject() => new Json(new JObject());
 
-        /// <summary>A new empty array.</summary>
-        public static Json NewArray() => new Json(new JArray());
-
         static JsonSerializerSettings ParseSettings = new JsonSerializerSettings { DateParseHandling = DateParseHandling.None, FloatParseHandling = FloatParseHandling.Decimal };
 
         /// <summary>Parses JSON text; null when the text is empty or not valid JSON.</summary>
@@ -187,9 +184,6 @@ namespace Apewer
 
         /// <summary>This value is an object.</summary>
         public bool IsObject { get { return _token is JObject; } }
-
-        /// <summary>This value is an array.</summary>
-        public bool IsArray { get { return _token is JArray; } }
 
         /// <summary>The name of a property item (see <see cref="GetProperties"/>); null otherwise.</summary>
         public string Name { get { return _property?.Name; } }

@@ -87,8 +87,8 @@ namespace Apewer.Source
         /// <summary>The transaction that commands join; null when there is none.</summary>
         public IDbTransaction Transaction { get { return _transaction; } }
 
-        /// <summary>Opens the connection; returns an error message or null.</summary>
-        public string Connect()
+        /// <summary>Opens the connection (when closed); returns an error message or null.</summary>
+        string Connect()
         {
             try
             {
