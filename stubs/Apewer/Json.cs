@@ -138,6 +138,15 @@ namespace Apewer
                     obj[PropertyName(Convert.ToString(key, CultureInfo.InvariantCulture) ?? "", lowerCase)] = ToToken(type.GetProperty("Value").GetValue(value), lowerCase, depth - 1, force, path);
                     return obj;
                 }
+                if (value is IEnumerable<KeyValuePair<string, object>> pairs)
+                {
+                    var obj = new JObject();
+                    foreach (var pair in pairs)
+                    {
+                        obj[PropertyName(pair.Key ?? "", lowerCase)] = ToToken(pair.Value, lowerCase, depth - 1, force, path);
+                    }
+                    return obj;
+                }
                 if (value is IDictionary dictionary)
                 {
                     var obj = new JObject();
@@ -326,6 +335,13 @@ namespace Apewer
                 if (throwException) throw;
                 return default(T);
             }
+        }
+
+        /// <summary>The items of an array as objects of T; empty when this is not an array.</summary>
+        public T[] Array<T>(bool throwException = false)
+        {
+            if (!(_token is JArray)) return new T[0];
+            return Object<T[]>(throwException) ?? new T[0];
         }
 
         /// <summary>The value of a Json as an object of T; default for null.</summary>

@@ -30,7 +30,8 @@ namespace Apewer
         /// <summary>The folder of the log files.</summary>
         static string Directory { get { return Path.Combine(AppContext.BaseDirectory, "logs"); } }
 
-        /// <summary>Writes a line with the default logger; the first item is the sender (a type gives its name).</summary>
+        /// <summary>Writes a line with the default logger; the first item is the sender (a type, or an object without
+        /// its own text, gives the name of its type).</summary>
         public static void Write(params object[] content) => _default.Text(content);
 
         /// <summary>Writes a line; the first item is the sender (a type gives its name).</summary>
@@ -81,6 +82,7 @@ namespace Apewer
                     if (item == null) continue;
                     string text;
                     if (item is Type type) text = type.Name;
+                    else if (i == 0 && item.ToString() == item.GetType().ToString()) text = item.GetType().Name;
                     else if (item is Exception ex) text = ex.GetType().Name + ": " + ex.Message();
                     else text = item.ToString();
                     if (!string.IsNullOrEmpty(text)) items.Add(text);
