@@ -15,7 +15,7 @@ namespace Apewer.Source
         IDbConnection Connection { get; }
         IDbTransaction Transaction { get; }
         bool ThrowAdoException { get; set; }
-        string Begin(IsolationLevel isolation = IsolationLevel.ReadCommitted);
+        string Begin();
         string Commit();
         string Rollback();
         string Change(string store);
@@ -112,14 +112,14 @@ namespace Apewer.Source
         }
 
         /// <summary>Begins a transaction; returns an error message or null.</summary>
-        public string Begin(IsolationLevel isolation = IsolationLevel.ReadCommitted)
+        public string Begin()
         {
             if (_transaction != null) return "已存在未完成的事务。";
             var error = Connect();
             if (error != null) return error;
             try
             {
-                _transaction = _connection.BeginTransaction(isolation);
+                _transaction = _connection.BeginTransaction();
                 _ownTransaction = true;
                 return null;
             }
