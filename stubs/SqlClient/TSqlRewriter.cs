@@ -909,6 +909,7 @@ namespace System.Data.SqlClient
                 Top(toks);
                 OffsetFetch(toks);
                 var text = Join(toks, 0, toks.Count).Trim();
+                if (head == "create" && Is(toks, Next(toks, first), "table")) text = Identity(text);
                 if (statement.Condition != null) text = Conditioned(toks, head, statement.Condition);
                 if (text.Length < 1) continue;
                 output.Add(new Piece
@@ -1198,6 +1199,23 @@ namespace System.Data.SqlClient
                 if (Is(t, Next(t, end - 1), "collate")) continue;
                 t.Insert(end, new Tok(K.Word, " collate nocase"));
             }
+        }
+
+        /// <summary>
+        /// An identity column numbers itself only as SQLite's rowid: "[id] int IDENTITY(1,1) NOT NULL PRIMARY KEY"
+        /// -> "[id] integer primary key autoincrement", and a table-level PRIMARY KEY naming that column alone is dropped.
+        /// </summary>
+        static string Identity(string sql)
+        {
+            var column = System.Text.RegularExpressions.Regex.Match(sql,
+                @"(?<name>\[[^\]]+\]|\w+)\s+(big|small|tiny)?int(eger)?\s+identity\s*(\(\s*\d+\s*,\s*\d+\s*\))?(?<rest>[^,()]*)",
+                System.Text.RegularExpressions.RegexOptions.IgnoreCase);
+            if (!column.Success) return sql;
+            var name = column.Groups["name"].Value;
+            sql = sql.Substring(0, column.Index) + name + " integer primary key autoincrement" + sql.Substring(column.Index + column.Length);
+            var bare = System.Text.RegularExpressions.Regex.Escape(name.Trim('[', ']'));
+            return System.Text.RegularExpressions.Regex.Replace(sql, @",\s*(constraint\s+\S+\s+)?primary\s+key\s*(clustered\s*)?\(\s*\[?" + bare + @"\]?\s*(asc\s*)?\)",
+                "", System.Text.RegularExpressions.RegexOptions.IgnoreCase);
         }
 
         /// <summary>Folds an IF condition into a statement.</summary>
