@@ -454,16 +454,10 @@ namespace Apewer.Source
             {
                 if (!first) create.Append(", ");
                 first = false;
-                create.Append('[').Append(column.Field).Append("] ");
-                if (column == structure.PrimaryKey && column.Incremental)
-                {
-                    // The SQL Server stand-in (SQLite) numbers a column itself only in this form.
-                    create.Append("INTEGER PRIMARY KEY AUTOINCREMENT");
-                    continue;
-                }
-                create.Append(SqlType(column));
+                create.Append('[').Append(column.Field).Append("] ").Append(SqlType(column));
                 if (column == structure.PrimaryKey)
                 {
+                    if (column.Incremental) create.Append(" IDENTITY(1,1)");
                     create.Append(" NOT NULL PRIMARY KEY");
                 }
                 else
