@@ -84,8 +84,16 @@ namespace Apewer.Source
         /// <summary>Throw the exception of a failed query or command instead of returning it as a message.</summary>
         public bool ThrowAdoException { get; set; }
 
-        /// <summary>The transaction that commands join; null when there is none.</summary>
-        public IDbTransaction Transaction { get { return _transaction; } }
+        /// <summary>The transaction that commands join; null when there is none (or it has ended).</summary>
+        public IDbTransaction Transaction
+        {
+            get
+            {
+                // A transaction set from outside may have been committed or rolled back there; it has no connection then.
+                if (_transaction != null && !_ownTransaction && _transaction.Connection == null) _transaction = null;
+                return _transaction;
+            }
+        }
 
         /// <summary>Opens the connection (when closed); returns an error message or null.</summary>
         string Connect()
@@ -114,7 +122,7 @@ namespace Apewer.Source
         /// <summary>Begins a transaction; returns an error message or null.</summary>
         public string Begin()
         {
-            if (_transaction != null) return "已存在未完成的事务。";
+            if (Transaction != null) return "已存在未完成的事务。";
             var error = Connect();
             if (error != null) return error;
             try
@@ -208,7 +216,8 @@ namespace Apewer.Source
         {
             var command = _connection.CreateCommand();
             command.CommandText = sql;
-            if (_transaction != null) command.Transaction = _transaction;
+            var transaction = Transaction;
+            if (transaction != null) command.Transaction = transaction;
             if (parameters != null)
             {
                 foreach (var parameter in parameters)
@@ -259,7 +268,7 @@ namespace Apewer.Source
             var begun = false;
             try
             {
-                if (autoTransaction && _transaction == null)
+                if (autoTransaction && Transaction == null)
                 {
                     var begin = Begin();
                     if (begin != null) return Failed(new Execute(new Exception(begin)));
@@ -702,7 +711,7 @@ namespace Apewer.Source
             var sql = "insert into " + name + " (" + names.ToString() + ") values (" + values.ToString() + ")";
 
             var begun = false;
-            if (_transaction == null)
+            if (Transaction == null)
             {
                 var begin = Begin();
                 if (begin != null) throw new Exception(begin);
