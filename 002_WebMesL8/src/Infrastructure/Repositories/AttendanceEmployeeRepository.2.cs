@@ -41,7 +41,7 @@ namespace WebMes_L8.Infrastructure.Repositories
                 stat = "下班";
 
             // The time is taken from the web server clock and written into the SQL as a literal.
-            var update_date = System.DateTime.Now.Lucid();
+            var update_date = global::System.DateTime.Now.Lucid();
             var sql = $"update {Table} set {field} = {value},StatusDesc='{stat}',update_user=@username,update_date='{update_date}' where aiid = @key";
             SqlSugarClient.Ado.ExecuteCommand(sql,
                 new SqlSugar.SugarParameter("@username", username ?? ""),

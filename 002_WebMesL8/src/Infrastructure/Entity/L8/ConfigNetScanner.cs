@@ -30,7 +30,7 @@ namespace WebMes_L8.Infrastructure.Entity.L8
         /// <summary>
         /// 创建时间
         /// </summary>
-        public string CreatedLucid => Extensions.DateTime(Created).Lucid();
+        public string CreatedLucid => global::Extensions.DateTime(Created).Lucid();
 
         /// <summary>
         /// 更新时间
@@ -41,7 +41,7 @@ namespace WebMes_L8.Infrastructure.Entity.L8
         /// <summary>
         /// 更新时间
         /// </summary>
-        public string UpdatedLucid => Extensions.DateTime(Updated).Lucid();
+        public string UpdatedLucid => global::Extensions.DateTime(Updated).Lucid();
 
         /// <summary>
         /// Supplies the numeric stamp required by IRecordStamp for Created and Updated.

@@ -29,7 +29,7 @@ namespace WebMes_L8.Infrastructure.Entity.L8
         /// <summary>
         /// 创建时间
         /// </summary>
-        public string CreatedLucid => Extensions.DateTime(Created).Lucid();
+        public string CreatedLucid => global::Extensions.DateTime(Created).Lucid();
 
         /// <summary>
         /// 更新时间
@@ -40,7 +40,7 @@ namespace WebMes_L8.Infrastructure.Entity.L8
         /// <summary>
         /// 更新时间
         /// </summary>
-        public string UpdatedLucid => Extensions.DateTime(Updated).Lucid();
+        public string UpdatedLucid => global::Extensions.DateTime(Updated).Lucid();
 
         /// <summary>
         /// Gives the millisecond stamp used for Created and Updated. Keep it as a long, because

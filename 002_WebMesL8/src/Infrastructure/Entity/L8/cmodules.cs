@@ -1,5 +1,6 @@
 using System;
 using Apewer;
+using Source = Apewer.Source;
 using SqlSugar;
 
 namespace WebMes_L8.Infrastructure.Entity.L8

@@ -84,7 +84,7 @@ select *
 from virtualid_print_request
 where _flag = 1 and wks_id = @wksid {ex}
 order by _created desc";
-                var conditions = new System.Collections.Generic.Dictionary<string, object>()
+                var conditions = new global::System.Collections.Generic.Dictionary<string, object>()
                 {
                     { "@wksid", wksId },
                 };
@@ -94,7 +94,7 @@ order by _created desc";
             {
                 string ex = "";
                 if (after != 0) { ex += $" and r._created > {after} "; }
-                var conditions = new System.Collections.Generic.Dictionary<string, object>();
+                var conditions = new global::System.Collections.Generic.Dictionary<string, object>();
                 if (areaCode.NotEmpty()) { ex += " and w.area_code = @areacode "; conditions.Add("@areacode", areaCode); }
                 if (lineId.NotEmpty()) { ex += " and w.line_id = @lineid "; conditions.Add("@lineid", lineId); }
                 string sql = $@"

@@ -151,7 +151,7 @@ where a.pallet_nbr = @palletNbr
             if (palletNbr.IsEmpty()) throw new ArgumentNullException();
             var sql = $@"
 update mes_main.dbo.pack_pallets
-set pallet_status = {(int) Status.进叠箱}
+set pallet_status = {4}
 where pallet_nbr = @pallet_nbr
 ";
             var parameters = new List<global::System.Data.IDataParameter>

@@ -227,7 +227,7 @@ where a.serial_nbr = @serial_nbr ";
                 // link to this row.
                 if (uni.uni == "")
                 {
-                    uni.uni = System.Guid.NewGuid().ToString();
+                    uni.uni = global::System.Guid.NewGuid().ToString();
                     // The subquery picks the latest H row by create_date again, so the update hits
                     // the same row that was read above, matched by aiid.
                     string strUpdateSql = $@"update mes_main.dbo.qc_visit set UniqueId='{uni.uni}' where aiid = (SELECT top (1)  aiid
@@ -242,7 +242,7 @@ where a.serial_nbr = @serial_nbr ";
                 // written.
                 if (uni != null && uni.uni == "")
                 {
-                    uni.uni = System.Guid.NewGuid().ToString();
+                    uni.uni = global::System.Guid.NewGuid().ToString();
                     string strUpdateSql = $@"update mes_main.dbo.qc_visit set UniqueId='{uni.uni}' where aiid = (SELECT top (1)  aiid
               FROM mes_main.dbo.qc_visit  WHERE serial_nbr = @serial_nbr AND visit_type = 'PENDING'   ORDER BY create_date DESC)";
                     Db.Ado.ExecuteCommand(strUpdateSql, new SugarParameter("@serial_nbr", serialNbr));
@@ -273,7 +273,7 @@ where a.serial_nbr = @serial_nbr ";
             // P or PENDING row by aiid.
             if (uni != null && uni.uni == "")
             {
-                uni.uni = System.Guid.NewGuid().ToString();
+                uni.uni = global::System.Guid.NewGuid().ToString();
                 string strUpdateSql = $@"update mes_main.dbo.qc_visit set UniqueId='{uni.uni}' where aiid = (SELECT top (1)  aiid
                 FROM mes_main.dbo.qc_visit  WHERE serial_nbr = @serial_nbr  AND visit_type in ( 'P', 'PENDING')  ORDER BY create_date DESC)";
                 Db.Ado.ExecuteCommand(strUpdateSql, new SugarParameter("@serial_nbr", serialNbr));
@@ -309,7 +309,7 @@ where a.serial_nbr = @serial_nbr ";
             {
                 if (uni.uni == "")
                 {
-                    uni.uni = System.Guid.NewGuid().ToString();
+                    uni.uni = global::System.Guid.NewGuid().ToString();
                     string strUpdateSql = $@"update mes_main.dbo.qc_visit set UniqueId='{uni.uni}' where aiid = (SELECT top (1)  aiid
               FROM mes_main.dbo.qc_visit  WHERE serial_nbr = @serial_nbr AND visit_type = 'S'   ORDER BY create_date DESC)";
                     Db.Ado.ExecuteCommand(strUpdateSql, new SugarParameter("@serial_nbr", serialNbr));
@@ -320,7 +320,7 @@ where a.serial_nbr = @serial_nbr ";
                 uni = Db.SqlQueryable<object>(strQcSql).AddParameters(new SugarParameter("@serial_nbr", serialNbr)).First();
                 if (uni != null && uni.uni == "")
                 {
-                    uni.uni = System.Guid.NewGuid().ToString();
+                    uni.uni = global::System.Guid.NewGuid().ToString();
                     string strUpdateSql = $@"update mes_main.dbo.qc_visit set UniqueId='{uni.uni}' where aiid = (SELECT top (1)  aiid
               FROM mes_main.dbo.qc_visit  WHERE serial_nbr = @serial_nbr AND visit_type = 'S'   ORDER BY create_date DESC)";
                     Db.Ado.ExecuteCommand(strUpdateSql, new SugarParameter("@serial_nbr", serialNbr));

@@ -8,7 +8,6 @@ using SqlSugar;
 using WebMes_L8.Domain.ViewModel;
 using Microsoft.AspNetCore.Http;
 using FluentValidation.Internal;
-using SelectExtension = Apewer.SelectExtension;
 
 namespace WebMes_L8.Infrastructure.Repositories.System
 {

@@ -73,7 +73,7 @@ FROM mes_main.dbo.config_marklabels a WITH (NOLOCK)
             {
                 desc = model.Desc ?? string.Empty,
                 workOrder = model.WorkOrder ?? string.Empty,
-                dataType = model.DataType?.ToString() ?? string.Empty,
+                dataType = model.DataType.ToString(),
                 id = model.Id?.ToString() ?? string.Empty
             }) > 0;
         }

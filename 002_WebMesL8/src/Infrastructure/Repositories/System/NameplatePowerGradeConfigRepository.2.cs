@@ -20,13 +20,13 @@ namespace WebMes_L8.Infrastructure.Repositories.System
             string sqlwhere = "select * from mes_level2_iface.dbo.NameplatePowerGradeConfig where workorder = @workorder";
             // Power and current grade filters are added only when a value is given, so broader
             // queries can still match.
-            if (Extensions.NotEmpty(powerGrade))
+            if (global::Extensions.NotEmpty(powerGrade))
                 sqlwhere = sqlwhere + " and power_grade = @powerGrade";
             // The "norvanix" profile never filters by current grade.
-            if (Config.Profile != "norvanix" && Extensions.NotEmpty(currentGrade))
+            if (Config.Profile != "norvanix" && global::Extensions.NotEmpty(currentGrade))
                 sqlwhere = sqlwhere + " and current_grade = @currentGrade";
             // When several rows match, the first one returned is used; null when none match.
-            return Extensions.First(Db.Ado.SqlQuery<NameplatePowerGradeConfig>(sqlwhere, new { workorder = workorder, powerGrade = powerGrade, currentGrade = currentGrade }), null);
+            return global::Extensions.First(Db.Ado.SqlQuery<NameplatePowerGradeConfig>(sqlwhere, new { workorder = workorder, powerGrade = powerGrade, currentGrade = currentGrade }), null);
         }
     }
 }

@@ -21,7 +21,7 @@ namespace WebMes_L8.Infrastructure.Repositories.WorkOrder
         /// </summary>
         public int ExecuteSql(string sql)
         {
-            return Db.Ado.ExecuteCommand(sql, System.Array.Empty<SqlSugar.SugarParameter>());
+            return Db.Ado.ExecuteCommand(sql, global::System.Array.Empty<SqlSugar.SugarParameter>());
         }
 
         public List<assembly_Scraplog> GetAssemblyList(string sql)
