@@ -7,9 +7,5 @@ namespace WebMes_L8.Infrastructure.Interfaces.IPack
     /// </summary>
     public interface ISeqCtrlPalletRepository : IRepository<seq_ctrl_pallet>
     {
-        /// <summary>
-        /// Gives the next finished-goods pallet number of the area and records its serial.
-        /// </summary>
-        string GetFgPalletNoNew(string area, string wksId, string grade);
     }
 }
