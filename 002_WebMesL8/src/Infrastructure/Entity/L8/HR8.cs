@@ -6,7 +6,7 @@ namespace WebMes_L8.Infrastructure.Entity.L8
     /// <summary>
     /// 考勤：部门
     /// </summary>
-    [Caption("考勤：部门")]
+    [Caption("考勤：部门"), Table("AttendanceDepartment", "mes_main", AllProperties = true), SqlSugar.SugarTable("AttendanceDepartment", "mes_main")]
     public class AttendanceDepartment
     {
         /// <summary>
@@ -43,7 +43,7 @@ namespace WebMes_L8.Infrastructure.Entity.L8
     /// <summary>
     /// 考勤：员工
     /// </summary>
-    [Caption("考勤：员工")]
+    [Caption("考勤：员工"), Table("AttendanceEmployee", "mes_main", AllProperties = true), SqlSugar.SugarTable("AttendanceEmployee", "mes_main")]
     public class AttendanceEmployee
     {
         /// <summary>

@@ -5,12 +5,10 @@ using System.ComponentModel.DataAnnotations;
 using System;
 
 namespace WebMes_L8.Infrastructure.Entity.L8 {
-    /// <summary>
-    /// Carries no table attributes, unlike the other entities, so it maps only by naming
-    /// convention.
-    /// </summary>
+    [Table("config_products_attr", "mes_main", AllProperties = true), SugarTable("config_products_attr", "mes_main")]
     public class config_products_attr {
 
+        [PrimaryKey, Incremental, SugarColumn(IsPrimaryKey = true, IsIdentity = true)]
         [Caption("ID")]
         public int Id { get; set; }
 
