@@ -191,7 +191,7 @@ namespace System.Data.SqlClient
         List<Column> DestinationColumns()
         {
             // The destination name as the T-SQL rewriter reads it: catalog.dbo.table -> catalog.table.
-            var name = TSqlRewriter.Rewrite("select * from " + DestinationTableName, _connection.Database).Sql.Substring("select * from ".Length).Trim();
+            var name = TSqlRewriter.Rewrite("select * from " + DestinationTableName, _connection.FileCatalog).Sql.Substring("select * from ".Length).Trim();
             string schema = "main", table = name;
             var parts = SplitName(name);
             if (parts.Count >= 2) { schema = parts[parts.Count - 2]; table = parts[parts.Count - 1]; }

@@ -105,7 +105,7 @@ namespace System.Data.SqlClient
             TSqlRewriter.Result rewritten;
             try
             {
-                rewritten = TSqlRewriter.Rewrite(_text, _connection.Database);
+                rewritten = TSqlRewriter.Rewrite(_text, _connection.FileCatalog);
             }
             catch (Exception e)
             {

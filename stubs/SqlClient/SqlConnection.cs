@@ -27,6 +27,9 @@ namespace System.Data.SqlClient
         string _connectionString = "";
         string _dataSource = "";
         string _catalog = "master";
+
+        /// <summary>The catalog whose file is open as SQLite's main schema (ChangeDatabase keeps it).</summary>
+        internal string FileCatalog { get; private set; } = "master";
         SqliteConnection _sqlite;
         SqlTransaction _transaction;
         readonly HashSet<string> _attached = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
@@ -99,6 +102,7 @@ namespace System.Data.SqlClient
             if (_sqlite != null && _sqlite.State == ConnectionState.Open) throw new InvalidOperationException("The connection is already open.");
             var folder = Folder;
             Directory.CreateDirectory(folder);
+            FileCatalog = _catalog;
             var file = CatalogFile(_catalog);
             var builder = new SqliteConnectionStringBuilder
             {
@@ -148,7 +152,7 @@ namespace System.Data.SqlClient
         void Attach(SqliteConnection sqlite, string catalog)
         {
             catalog = catalog.ToLowerInvariant();
-            if (catalog == _catalog || catalog == "main" || catalog == "temp" || _attached.Contains(catalog)) return;
+            if (catalog == FileCatalog || catalog == "main" || catalog == "temp" || _attached.Contains(catalog)) return;
             var file = CatalogFile(catalog);
             using (var command = sqlite.CreateCommand())
             {
@@ -165,7 +169,7 @@ namespace System.Data.SqlClient
         {
             if (_sqlite == null || string.IsNullOrEmpty(catalog)) return;
             catalog = catalog.ToLowerInvariant();
-            if (catalog == _catalog || _attached.Contains(catalog) || catalog == "main" || catalog == "temp") return;
+            if (catalog == FileCatalog || _attached.Contains(catalog) || catalog == "main" || catalog == "temp") return;
             if (ActiveTransaction != null) return;
             Attach(_sqlite, catalog);
         }
@@ -216,11 +220,10 @@ namespace System.Data.SqlClient
         public override void ChangeDatabase(string databaseName)
         {
             if (string.IsNullOrWhiteSpace(databaseName)) throw new ArgumentException("The database name is empty.", nameof(databaseName));
-            var open = State == ConnectionState.Open;
-            if (open && ActiveTransaction != null) throw new InvalidOperationException("Can't change the database inside a transaction.");
-            if (open) Close();
+            // As "USE db" on SQL Server, also inside a transaction: every catalog is attached to this connection, so
+            // the open file stays SQLite's main schema and unqualified names find their table in whichever catalog holds it.
             _catalog = databaseName.Trim().ToLowerInvariant();
-            if (open) Open();
+            EnsureCatalog(_catalog);
         }
 
         protected override DbTransaction BeginDbTransaction(IsolationLevel isolationLevel)
