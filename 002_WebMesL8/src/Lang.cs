@@ -94,6 +94,33 @@ namespace WebMes_L8
         }
 
         /// <summary>
+        /// The forms that take only the chinese text: it is both the key (matched against zh) and
+        /// the text given back when no entry matches.
+        /// </summary>
+        private static string Text(string chinese, string[] variables)
+        {
+            return Svc.KH2(chinese, chinese, variables);
+        }
+
+        public static string _(string chinese, params string[] variables) => Text(chinese, variables);
+
+        public static string ZW(string chinese, params string[] variables) => Text(chinese, variables);
+
+        public static string Str(string chinese, params string[] variables) => Text(chinese, variables);
+
+        public static string Get(string chinese, params string[] variables) => Text(chinese, variables);
+
+        public static string 标(string chinese, params string[] variables) => Text(chinese, variables);
+
+        public static string Tran(string chinese, params string[] variables) => Text(chinese, variables);
+
+        public static string KH1(string chinese, params string[] variables) => Text(chinese, variables);
+
+        public static string KH(string chinese, params string[] variables) => Text(chinese, variables);
+
+        public static string Get(long id, string chinese, params string[] variables) => Svc.KH(id, chinese, variables);
+
+        /// <summary>
         /// These overloads pass the chinese text through, where the plain ones pass null.
         /// </summary>
         public static string First2(long id, string chinese, params string[] variables)

@@ -1,5 +1,4 @@
 using System;
-using Lang=Apewer.Core;
 
 namespace WebMes_L8.Domain.Enum
 {

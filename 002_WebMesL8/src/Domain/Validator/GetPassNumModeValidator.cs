@@ -1,3 +1,4 @@
+using FluentValidation;
 using WebMes_L8.Domain.ViewModel;
 
 namespace WebMes_L8.Domain.Validator

@@ -1,4 +1,5 @@
 using System.Security.Cryptography;
+using FluentValidation;
 using WebMes_L8.Domain.ViewModel;
 
 namespace WebMes_L8.Domain.Validator

@@ -1,7 +1,6 @@
 using FluentValidation;
 using Newtonsoft.Json;
 using WebMes_L8.Domain.ViewModel;
-using Lang = Apewer.Core;
 
 namespace WebMes_L8.Domain.Validator
 {

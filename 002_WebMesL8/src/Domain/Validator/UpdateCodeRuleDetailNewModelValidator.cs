@@ -2,7 +2,6 @@ using FluentValidation;
 using Newtonsoft.Json;
 using System;
 using WebMes_L8.Domain.ViewModel;
-using Lang = Apewer.Core;
 
 namespace WebMes_L8.Domain.Validator
 {

@@ -1,6 +1,5 @@
 using FluentValidation;
 using WebMes_L8.Domain.ViewModel;
-using WebMes_L8.Tool;
 
 namespace WebMes_L8.Domain.Validator
 {

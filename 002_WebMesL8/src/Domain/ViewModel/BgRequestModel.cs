@@ -7,7 +7,7 @@ namespace WebMes_L8.Domain.ViewModel
     /// <summary>
     /// 位置
     /// </summary>
-    public class Position
+    public partial class Position
     {
         public string position { get; set; }
         public int quantity { get; set; }

@@ -32,7 +32,7 @@ namespace WebMes_L8.Domain.ViewModel
     /// <summary>
     /// 定位数据
     /// </summary>
-    public class Position
+    public partial class Position
     {
 
 

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using WebMes_L8.Domain.Entity;
 
 namespace WebMes_L8.Domain.ViewModel
 {
