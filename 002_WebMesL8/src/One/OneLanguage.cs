@@ -358,7 +358,7 @@ namespace One
         /// <param name="chinese"></param>
         /// <param name="variables"></param>
         /// <returns></returns>
-        public string KH(long id, string chinese, params string[] variables) => Combine(id, chinese, variables, values => string.Join("(", values) + ")");
+        public string KH(long id, string chinese, params string[] variables) => Combine(id, chinese, variables, KH);
 
         /// <summary>
         /// 用括号隔开多个。
@@ -367,7 +367,18 @@ namespace One
         /// <param name="chinese"></param>
         /// <param name="variables"></param>
         /// <returns></returns>
-        public string KH2(string id, string chinese, params string[] variables) => Combine2(id, chinese, variables, values => string.Join("(", values) + ")");
+        public string KH2(string id, string chinese, params string[] variables) => Combine2(id, chinese, variables, KH);
+
+        /// <summary>
+        /// Gives "A (B)" from the first two values. Further values are ignored, and a single value
+        /// is returned alone.
+        /// </summary>
+        static string KH(string[] values)
+        {
+            if (values == null || values.Length < 1) return "";
+            if (values.Length < 2) return values[0] ?? "";
+            return values[0] + " (" + values[1] + ")";
+        }
 
         /// <summary>
         /// 语言数据表。
