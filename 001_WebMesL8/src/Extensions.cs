@@ -2,7 +2,7 @@ using Microsoft.AspNetCore.Http;
 using WebMes_L8.Configurations;
 
 namespace WebMes_L8 {
-    internal static class Extensions {
+    public static partial class Extensions {
         /// <summary>
         /// Lets a request context call PerfWatcher.Catch as an extension method.
         /// </summary>

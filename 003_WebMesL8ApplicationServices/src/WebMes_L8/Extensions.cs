@@ -12,7 +12,7 @@ namespace WebMes_L8
     /// <summary>
     /// 为 NPOI 工作簿及相关类型提供扩展。
     /// </summary>
-    public static class Extensions
+    public static partial class Extensions
     {
 
         /// <summary>

@@ -1,10 +1,7 @@
 using Apewer;
 using Apewer.Source;
-using Infrastructure.DependencyInjection;
 using System.Data.Common;
 using System.Data.SqlClient;
-using WebMes_L8.Core.Interface;
-using WebMes_L8.Info.Interface;
 
 namespace WebMes_L8.Application.Crons
 {

@@ -1,8 +1,6 @@
 using Apewer;
 using Apewer.Source;
 using System;
-using WebMes_L8.Core.Interface;
-using WebMes_L8.Info.Interface;
 
 namespace WebMes_L8.Application.Crons
 {

@@ -3,8 +3,6 @@ using Apewer.Source;
 using System;
 using System.Data;
 using System.Data.SqlClient;
-using WebMes_L8.Core.Interface;
-using WebMes_L8.Info.Interface;
 
 namespace WebMes_L8.Application.Crons
 {
