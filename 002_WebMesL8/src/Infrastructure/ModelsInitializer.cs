@@ -1,0 +1,225 @@
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.Linq;
+using System.Reflection;
+using Apewer;
+using Apewer.Source;
+using SqlSugar;
+using WebMes_L8.Infrastructure.Entity.L8;
+
+namespace WebMes_L8.Infrastructure
+{
+    /// <summary>
+    /// 按实体特性建表，并写入代码中预置的数据。
+    /// </summary>
+    public static partial class ModelsInitializer
+    {
+        /// <summary>
+        /// 本程序中带 Table 特性的全部实体。
+        /// </summary>
+        public static TableAttribute[] EnumModels()
+        {
+            return typeof(ModelsInitializer).Assembly.GetTypes()
+                .Where(x => x.IsClass && !x.IsAbstract && !x.IsGenericTypeDefinition)
+                .Select(x => TableAttribute.Parse(x))
+                .Where(x => x != null)
+                .ToArray();
+        }
+
+        /// <summary>
+        /// 创建 store 库中每个实体的表：Table 特性的实体经 SqlClient.Initialize 创建，
+        /// 只有 SugarTable 特性的实体经 SqlSugar 的 CodeFirst 创建。已存在的表只补充缺少的列。
+        /// </summary>
+        public static void Initialize(string store, string connStr, Logger logger)
+        {
+            var models = EnumModels().Where(x => x.Store == store).ToArray();
+            var success = 0;
+            using (var db = new SqlClient(connStr))
+            {
+                foreach (var model in models)
+                {
+                    var error = db.Initialize(model.Model);
+                    if (error.IsEmpty()) success += 1;
+                    else Logger.Write(nameof(ModelsInitializer), store, model.Model.Name, "Error", error);
+                }
+            }
+
+            var sugarModels = typeof(ModelsInitializer).Assembly.GetTypes()
+                .Where(x => x.IsClass && !x.IsAbstract && !x.IsGenericTypeDefinition)
+                .Where(x => x.GetCustomAttribute<SugarTable>() is SugarTable sugar && sugar.Store == store)
+                .Where(x => !models.Any(m => m.Model == x))
+                .ToArray();
+            if (sugarModels.Length > 0)
+            {
+                var config = new ConnectionConfig() { ConfigId = store, ConnectionString = connStr, DbType = SqlSugar.DbType.SqlServer, IsAutoCloseConnection = true };
+                using (var client = new SqlSugarClient(new List<ConnectionConfig> { config }))
+                {
+                    foreach (var model in sugarModels)
+                    {
+                        try
+                        {
+                            client.CodeFirst.InitTables(model);
+                            success += 1;
+                        }
+                        catch (Exception ex)
+                        {
+                            Logger.Write(nameof(ModelsInitializer), store, model.Name, "Error", ex.Message);
+                        }
+                    }
+                }
+            }
+
+            Logger.Write(nameof(ModelsInitializer), nameof(Initialize), store, $"Success = {success}", $"Total = {models.Length + sugarModels.Length}");
+        }
+
+        /// <summary>
+        /// 权限：菜单。代码中没有预置菜单，只确认菜单表存在。
+        /// </summary>
+        public static void InitMenu()
+        {
+            using (var db = Config.MesAuth())
+            {
+                EnsureTables(db, nameof(InitMenu), typeof(Menu), typeof(df_menu), typeof(RoleMenu), typeof(df_menurole), typeof(config_menurole), typeof(config_userrole_menurole));
+            }
+        }
+
+        /// <summary>
+        /// 权限：按钮。按钮名称由前端提交，代码中没有预置按钮，只确认按钮权限表存在。
+        /// </summary>
+        public static void ButtonPermission(SqlClient db)
+        {
+            EnsureTables(db, nameof(ButtonPermission), typeof(button), typeof(button_group), typeof(config_button_group), typeof(config_btn_group_user));
+        }
+
+        /// <summary>
+        /// mes_main 的数据。代码中没有为它预置数据。
+        /// </summary>
+        public static void InitMesMain(string store, string connStr, Logger logger)
+        {
+            Logger.Write(nameof(ModelsInitializer), nameof(InitMesMain), store, "代码中没有预置数据。");
+        }
+
+        /// <summary>
+        /// 代码中按工序代码判断的工序。
+        /// </summary>
+        private static readonly string[] ProcessCodes =
+        {
+            "M10", "M15", "M45", "M50", "M51", "M52", "M53", "M54", "M55",
+            "N05", "N30", "N40", "N50", "N55", "N60", "P01", "P100", "P101", "R13",
+            "HEL", "QEL", "MEL", "OEL", "CYHEL", "IV", "PIV", "JXH", "MENDING", "MENDED", "BatchHold",
+            "CYHLCHECKZUPLOAD", "CYHLCHECKFUPLOAD",
+        };
+
+        /// <summary>
+        /// 工序定义：补充代码中用到、表中尚无的工序（描述即代码）。
+        /// </summary>
+        public static void DefineProcess(SqlClient db)
+        {
+            var error = db.Initialize(typeof(df_processes));
+            if (error.NotEmpty())
+            {
+                Logger.Write(nameof(ModelsInitializer), nameof(DefineProcess), error);
+                return;
+            }
+            var existing = Existing(db, "select process_code from df_processes");
+            if (existing == null) return;
+            var added = 0;
+            foreach (var code in ProcessCodes)
+            {
+                if (existing.Contains(code)) continue;
+                error = db.Insert(new df_processes { process_code = code, descriptions = code, active_flag = 1 });
+                if (error.IsEmpty()) added += 1;
+                else Logger.Write(nameof(ModelsInitializer), nameof(DefineProcess), code, error);
+            }
+            Logger.Write(nameof(ModelsInitializer), nameof(DefineProcess), $"Added = {added}");
+        }
+
+        /// <summary>
+        /// 代码中按组代码读取的选项源组。
+        /// </summary>
+        private static readonly string[] SourceGroups = { "MOD_COLOR", "CELL_COLOR", "CELL_QTY", "CRYS_TYPE", "Department", "OEMCustomer" };
+
+        /// <summary>
+        /// 选项源：补充代码中用到、表中尚无的选项源组（选项由用户维护）。
+        /// </summary>
+        public static void DefineSource(SqlClient db)
+        {
+            var error = db.Initialize(typeof(df_source_group));
+            if (error.NotEmpty())
+            {
+                Logger.Write(nameof(ModelsInitializer), nameof(DefineSource), error);
+                return;
+            }
+            var existing = Existing(db, "select source_group_name from df_source_group");
+            if (existing == null) return;
+            var added = 0;
+            foreach (var name in SourceGroups)
+            {
+                if (existing.Contains(name)) continue;
+                error = db.Insert(new df_source_group { source_group_name = name, source_group_desc = name, active_flag = 1 });
+                if (error.IsEmpty()) added += 1;
+                else Logger.Write(nameof(ModelsInitializer), nameof(DefineSource), name, error);
+            }
+            Logger.Write(nameof(ModelsInitializer), nameof(DefineSource), $"Added = {added}");
+        }
+
+        /// <summary>
+        /// 组件铭牌功率档位。代码中没有预置档位，只确认表存在。
+        /// </summary>
+        public static void InitNameplatePowerGradeConfig()
+        {
+            using (var db = Config.MesLevel2())
+            {
+                EnsureTables(db, nameof(InitNameplatePowerGradeConfig), typeof(NameplatePowerGradeConfig));
+            }
+        }
+
+        /// <summary>
+        /// mes_level2_iface 的数据。代码中没有为它预置数据。
+        /// </summary>
+        public static void Level2Source(SqlClient db)
+        {
+            Logger.Write(nameof(ModelsInitializer), nameof(Level2Source), "代码中没有预置数据。");
+        }
+
+        /// <summary>
+        /// mes_level4_iface 的数据。代码中没有为它预置数据。
+        /// </summary>
+        public static void Level4Source(SqlClient db)
+        {
+            Logger.Write(nameof(ModelsInitializer), nameof(Level4Source), "代码中没有预置数据。");
+        }
+
+        /// <summary>
+        /// 确认表存在（缺少时创建），并记录代码中没有预置数据。
+        /// </summary>
+        private static void EnsureTables(SqlClient db, string step, params Type[] models)
+        {
+            foreach (var model in models)
+            {
+                var error = db.Initialize(model);
+                if (error.NotEmpty()) Logger.Write(nameof(ModelsInitializer), step, model.Name, error);
+            }
+            Logger.Write(nameof(ModelsInitializer), step, "代码中没有预置数据，已确认表存在。");
+        }
+
+        /// <summary>
+        /// 读取第一列的值；查询失败时记录日志并返回 null。
+        /// </summary>
+        private static HashSet<string> Existing(SqlClient db, string sql)
+        {
+            using (var query = db.Query(sql))
+            {
+                if (!query.Success)
+                {
+                    Logger.Write(nameof(ModelsInitializer), sql, query.Message);
+                    return null;
+                }
+                var set = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
+                for (var i = 0; i < query.Rows; i++) set.Add(query.Text(i, 0));
+                return set;
+            }
+        }
+    }
+}
