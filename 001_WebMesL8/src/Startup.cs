@@ -21,13 +21,9 @@ using System.Text.Encodings.Web;
 using System.Text.Json;
 using System.Text.Json.Serialization;
 using System.Text.Unicode;
-using WebMes_L8.Application.Interfaces;
-using WebMes_L8.Application.Services.IService.ICommon;
-using WebMes_L8.Application.Services.IService.ILogin;
 using WebMes_L8.Application.Services.IService.IProduction;
 using WebMes_L8.Application.Services.Service.Production;
 using WebMes_L8.Configurations;
-using WebMes_L8.Core.Extension;
 using WebMes_L8.Domain.Localization;
 
 namespace WebMes_L8 {

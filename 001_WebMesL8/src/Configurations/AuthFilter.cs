@@ -5,7 +5,6 @@ using Microsoft.AspNetCore.Http;
 using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.Logging;
 using Microsoft.Extensions.Options;
-using Maticsoft.DBUtility;
 using Newtonsoft.Json;
 using System;
 using System.IO;
@@ -14,17 +13,9 @@ using System.Net;
 using System.Net.NetworkInformation;
 using System.Threading.Tasks;
 using WebMes_L8.Core;
-using WebMes_L8.Core.Reids;
-using WebMes_L8.Core.Websocket;
-using WebMes_L8.Domain.Entity.Systems;
 using WebMes_L8.Domain.ViewModel;
-using WebMes_L8.Domain.ViewModel.Systems;
 using WebMes_L8.Domain.Enum;
-using WebMes_L8.Domain.Entity.DataBase.RD_WorkStation;
-using WebMes_L8.Domain.Entity.DataBase.STF;
 using WebMes_L8.Infrastructure.unitOfWork;
-using WebMes_L8.Infrastructure.User;
-using WebMes_L8.Options;
 using WebMes_L8.Utils;
 
 namespace WebMes_L8.Configurations

@@ -1,10 +1,6 @@
 using Microsoft.AspNetCore.Http;
 using System;
-using WebMes_L8.Domain.Entity.Systems;
 using WebMes_L8.Domain.Enum;
-using WebMes_L8.Domain.ViewModel.DefaultReport;
-using WebMes_L8.Domain.ViewModel.Systems;
-using Enums = WebMes_L8.Domain.Enum.Enums;
 namespace WebMes_L8.Utils
 {
     public class ParamHelper
