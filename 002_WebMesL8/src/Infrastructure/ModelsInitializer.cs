@@ -28,8 +28,8 @@ namespace WebMes_L8.Infrastructure
         }
 
         /// <summary>
-        /// 创建 store 库中每个实体的表：Table 特性的实体经 SqlClient.Initialize 创建，
-        /// 只有 SugarTable 特性的实体经 SqlSugar 的 CodeFirst 创建。已存在的表只补充缺少的列。
+        /// 创建 store 库中每个实体的表：Table 特性的实体经 SqlClient.Initialize，SugarTable 特性（第二个参数为库名）
+        /// 的实体经 SqlSugar 的 CodeFirst。已存在的表只补充缺少的列，所以两种映射的列都会建出。
         /// </summary>
         public static void Initialize(string store, string connStr, Logger logger)
         {
@@ -47,8 +47,7 @@ namespace WebMes_L8.Infrastructure
 
             var sugarModels = typeof(ModelsInitializer).Assembly.GetTypes()
                 .Where(x => x.IsClass && !x.IsAbstract && !x.IsGenericTypeDefinition)
-                .Where(x => x.GetCustomAttribute<SugarTable>() is SugarTable sugar && sugar.Store == store)
-                .Where(x => !models.Any(m => m.Model == x))
+                .Where(x => x.GetCustomAttribute<SugarTable>() is SugarTable sugar && sugar.TableDescription == store)
                 .ToArray();
             if (sugarModels.Length > 0)
             {
