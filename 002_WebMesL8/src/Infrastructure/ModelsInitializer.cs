@@ -1,11 +1,14 @@
 using System;
 using System.Collections.Generic;
+using System.ComponentModel;
 using System.Data;
+using System.Data.SqlClient;
 using System.Linq;
 using System.Reflection;
 using Apewer;
 using Apewer.Source;
 using SqlSugar;
+using WebMes_L8.Domain.Enum;
 using WebMes_L8.Infrastructure.Entity.L8;
 
 namespace WebMes_L8.Infrastructure
@@ -92,11 +95,38 @@ namespace WebMes_L8.Infrastructure
         }
 
         /// <summary>
-        /// mes_main 的数据。代码中没有为它预置数据。
+        /// mes_main 的数据：代码以枚举给出的状态（DfSerialStatus、PalletStatusEnum）补入状态表 df_serial_status、df_pallet_status。
         /// </summary>
         public static void InitMesMain(string store, string connStr, Logger logger)
         {
-            Logger.Write(nameof(ModelsInitializer), nameof(InitMesMain), store, "代码中没有预置数据。");
+            using (var db = new SqlClient(connStr))
+            {
+                var serial = System.Enum.GetNames(typeof(DfSerialStatus)).Select(name => new KeyValuePair<string, string>(name,
+                    typeof(DfSerialStatus).GetField(name).GetCustomAttribute<DescriptionAttribute>()?.Description ?? name));
+                InsertMissing(db, "select serial_status from df_serial_status",
+                    "insert into df_serial_status (serial_status, descriptions, active_flag) values (@code, @desc, 1)", serial);
+
+                var pallet = System.Enum.GetValues(typeof(PalletStatusEnum)).Cast<PalletStatusEnum>()
+                    .Select(x => new KeyValuePair<string, string>(((int)x).ToString(), x.ToString()));
+                InsertMissing(db, "select pallet_status from df_pallet_status",
+                    "insert into df_pallet_status (pallet_status, pallet_status_desc) values (@code, @desc)", pallet);
+            }
+            Logger.Write(nameof(ModelsInitializer), nameof(InitMesMain), store, "Done");
+        }
+
+        /// <summary>
+        /// 补入代码与描述：select 读出已有的代码，insert 以 @code、@desc 写入缺少的。
+        /// </summary>
+        private static void InsertMissing(SqlClient db, string select, string insert, IEnumerable<KeyValuePair<string, string>> items)
+        {
+            var existing = Existing(db, select);
+            if (existing == null) return;
+            foreach (var item in items)
+            {
+                if (existing.Contains(item.Key)) continue;
+                var result = db.Execute(insert, new IDataParameter[] { new SqlParameter("@code", item.Key), new SqlParameter("@desc", item.Value) });
+                if (!result.Success) Logger.Write(nameof(ModelsInitializer), insert, item.Key, result.Message);
+            }
         }
 
         /// <summary>
