@@ -9,7 +9,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using WebMes_L8.Application.Services.IService;
-using WebMes_L8.Application.Services.IService.System;
 using WebMes_L8.Core;
 
 namespace WebMes_L8.Controllers

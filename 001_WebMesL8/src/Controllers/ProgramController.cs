@@ -3,7 +3,6 @@ using Microsoft.AspNetCore.Mvc;
 using System;
 using System.Web;
 using WebMes_L8.Application.Services.IService;
-using WebMes_L8.Infrastructure.Entity.mes_level2;
 using WebMes_L8.Infrastructure.unitOfWork;
 
 namespace WebMes_L8.Controllers
