@@ -56,7 +56,7 @@ namespace One.DataDictionary
                         Name = c.Field,
                         Type = c.ColumnType == default(ColumnType) ? TypeName(c.Property.PropertyType) : c.ColumnType.ToString(),
                         Length = c.Length,
-                        PrimaryKey = c.PrimaryKey,
+                        PrimaryKey = c.PrimaryKey || (c.Property.GetCustomAttribute<SugarColumn>(true)?.IsPrimaryKey ?? false),
                         Caption = Caption(c.Property),
                     }).ToArray(),
                 };
