@@ -59,6 +59,9 @@ namespace Apewer.Source
         /// <summary>A cell as a Double; 0 when it is NULL or not a number.</summary>
         double Double(int row, string column);
 
+        /// <summary>A cell as a Decimal; 0 when it is NULL or not a number.</summary>
+        decimal Decimal(int row = 0, int column = 0);
+
         /// <summary>A cell as a date; null when it is NULL or not a date.</summary>
         System.DateTime? DateTime(int row = 0, int column = 0);
 
@@ -143,6 +146,8 @@ namespace Apewer.Source
         public double Double(int row = 0, int column = 0) => NumberUtility.Double(Value(row, column));
 
         public double Double(int row, string column) => NumberUtility.Double(Value(row, column));
+
+        public decimal Decimal(int row = 0, int column = 0) => NumberUtility.Decimal(Value(row, column));
 
         public System.DateTime? DateTime(int row = 0, int column = 0) => ToDateTime(Value(row, column));
 
