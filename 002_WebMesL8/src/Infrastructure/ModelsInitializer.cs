@@ -46,6 +46,7 @@ namespace WebMes_L8.Infrastructure
                     if (error.IsEmpty()) success += 1;
                     else Logger.Write(nameof(ModelsInitializer), store, model.Model.Name, "Error", error);
                 }
+                InitializeSchema(db, store);
             }
 
             var sugarModels = typeof(ModelsInitializer).Assembly.GetTypes()
@@ -73,6 +74,25 @@ namespace WebMes_L8.Infrastructure
             }
 
             Logger.Write(nameof(ModelsInitializer), nameof(Initialize), store, $"Success = {success}", $"Total = {models.Length + sugarModels.Length}");
+        }
+
+        /// <summary>
+        /// SQL 读写、却没有实体声明的表：Schema/库名/表名.sql 各含一张表的 CREATE TABLE，表不存在时执行。
+        /// </summary>
+        private static void InitializeSchema(SqlClient db, string store)
+        {
+            var folder = System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Schema", store);
+            if (!System.IO.Directory.Exists(folder)) return;
+            foreach (var file in System.IO.Directory.GetFiles(folder, "*.sql"))
+            {
+                var table = System.IO.Path.GetFileNameWithoutExtension(file);
+                using (var exists = db.Query($"select * from [{store}].[dbo].[{table}] where 1 = 0"))
+                {
+                    if (exists.Success) continue;
+                }
+                var result = db.Execute(System.IO.File.ReadAllText(file));
+                Logger.Write(nameof(ModelsInitializer), store, table, result.Success ? "Created" : result.Message);
+            }
         }
 
         /// <summary>
