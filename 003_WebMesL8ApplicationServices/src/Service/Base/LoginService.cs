@@ -148,7 +148,7 @@ namespace WebMes_L8.Application.Services.Service.Base
                 throw new Exception(Lang.KH2(21496, "当前账号未分配角色，请先分配角色信息。"));
             }
 
-            var roleIds = userRole.Select(x => x.userrole_id).ToList();
+            var roleIds = userRole.Select(x => (int)x.userrole_id).ToList();
 
             var menuIds = _roleMenuRepository.GetRoleMenu(roleIds);
 
