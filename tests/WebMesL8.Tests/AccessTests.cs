@@ -93,5 +93,154 @@ namespace WebMesL8.Tests
             var again = await _app.Client().Call("GET", "/api/login/dormevex-login?code=" + code);
             Assert.Equal("使用 code 获取 token 失败，token 为空。", (string)again.Json["msg"]);
         }
+
+        [Fact]
+        public async Task UserRoleAndMenuRoutesAnswerThroughTheirServices()
+        {
+            var client = _app.Client("access-admin");
+            var user = await client.Call("POST", "/api/user/add", new { UserName = "", Password = "x" });
+            Assert.Equal(0, (int)user.Json["status"]);
+            Assert.Contains("用户名不能为空", (string)user.Json["msg"]);
+            var menu = await client.Call("POST", "/api/menu/add", new { Name = "", Path = "/m" });
+            Assert.Contains("菜单名不能为空", (string)menu.Json["msg"]);
+
+            // RoleService and UserService ship without bodies: they answer with their fixed results.
+            Assert.Equal("添加角色失败", (string)(await client.Call("POST", "/api/role/add", new { Name = "r" })).Json["msg"]);
+            Assert.Empty((JArray)(await client.Call("GET", "/api/role/select")).Json["data"]);
+            Assert.Equal("没有权限", (string)(await client.Call("POST", "/api/user/checkAuthority", new { UserName = "a", Password = "b" })).Json["msg"]);
+        }
+
+        [Fact]
+        public async Task ProgramShowsTheSettingsAndTheDataDictionary()
+        {
+            var program = await _app.Client().Call("GET", "/api/program");
+            Assert.Equal(_app.SysVars["profile"], (string)program.Json["sysvars"]["profile"]);
+
+            var md = await _app.Client().Call("GET", "/api/program/data-dict?format=md");
+            Assert.Contains("## mes_auth.df_user 用户", md.Text);
+            Assert.Contains("| username | String |  | 是 | 用户名（登录） |", md.Text);
+            var json = await _app.Client().Call("GET", "/api/program/data-dict");
+            Assert.Contains(json.Json["tables"], t => (string)t["store"] == "mes_main" && (string)t["name"] == "config_license_cert");
+            Assert.DoesNotContain(json.Json["tables"], t => (string)t["store"] == "mes_report");
+        }
+
+        [Fact]
+        public async Task ModelsListsTheStoredWorkstations()
+        {
+            using (var db = Config.MesMain())
+                Exec(db, "insert into config_workstation (wks_id, wks_desc, process_code, area_code, line_id) values ('MODELS-1', '模型测试', 'P1', 'A1', 'L1')");
+            var client = _app.Client("models-tester");
+            var list = await client.Call("GET", "/api/models/config_workstation");
+            Assert.Equal(1, (int)list.Json["status"]);
+            Assert.Contains(list.Json["data"], w => (string)w["wks_id"] == "MODELS-1" && (string)w["wks_desc"] == "模型测试");
+
+            var small = await client.Call("GET", "/api/models/querySmallFields");
+            Assert.Equal(1, (int)small.Json["status"]);
+            Assert.NotNull(small.Json["data"]["main"]["tables"]);
+        }
+
+        static byte[] Workbook(params string[][] rows)
+        {
+            var book = new XSSFWorkbook();
+            var sheet = book.CreateSheet("dict");
+            for (var r = 0; r < rows.Length; r++)
+            {
+                var row = sheet.CreateRow(r);
+                for (var c = 0; c < rows[r].Length; c++) row.CreateCell(c).SetCellValue(rows[r][c]);
+            }
+            using (var stream = new MemoryStream())
+            {
+                book.Write(stream, true);
+                return stream.ToArray();
+            }
+        }
+
+        [Fact]
+        public async Task LanguageImportsTheDictionaryWorkbook()
+        {
+            var client = _app.Client("language-tester");
+            var import = await client.PostAsync("/api/oneLanguage/importDictXlsx", new ByteArrayContent(Workbook(new[] { "id", "zh", "en" }, new[] { "990001", "导入测试", "import test" })));
+            Assert.Equal(1, (int)JObject.Parse(await import.Content.ReadAsStringAsync())["status"]);
+            // A second import with another text updates the stored string.
+            await client.PostAsync("/api/oneLanguage/importDictXlsx", new ByteArrayContent(Workbook(new[] { "id", "zh", "en" }, new[] { "990001", "导入测试", "imported" })));
+
+            var strings = await client.Call("GET", "/api/oneLanguage/listStrings");
+            var item = strings.Json["data"].Single(x => (long)x["id"] == 990001);
+            Assert.Equal("imported", (string)item["en"]);
+            Assert.Equal("导入测试", (string)item["zh"]);
+
+            var empty = JObject.Parse(await (await client.PostAsync("/api/oneLanguage/importDictXlsx", new ByteArrayContent(new byte[0]))).Content.ReadAsStringAsync());
+            Assert.Equal("没有上传字典文件。", (string)empty["msg"]);
+        }
+
+        static async Task<JObject> Upload(HttpClient client, string route, string fileName, byte[] bytes, string url = null)
+        {
+            var form = new MultipartFormDataContent();
+            form.Add(new ByteArrayContent(bytes), "file", fileName);
+            if (url != null) form.Add(new StringContent(url), "url");
+            return JObject.Parse(await (await client.PostAsync(route, form)).Content.ReadAsStringAsync());
+        }
+
+        [Fact]
+        public async Task FileStoresUploadsInsideTheProgramFolderOnly()
+        {
+            var client = _app.Client("file-tester");
+            var bytes = Encoding.UTF8.GetBytes("picture");
+            var stored = await Upload(client, "/api/file/uploadPic", "a.png", bytes, "upload/access-tests/a.png");
+            Assert.Equal(1, (int)stored["status"]);
+            Assert.Equal(bytes, File.ReadAllBytes((string)stored["data"]));
+            Assert.Equal("上传失败", (string)(await Upload(client, "/api/file/uploadPic", "a.png", bytes, "../outside.png"))["msg"]);
+
+            Assert.Equal(1, (int)(await Upload(client, "/api/file/uploadExcel", "a.xlsx", Workbook(new[] { "h" }, new[] { "v" })))["status"]);
+            Assert.Equal("上传文件格式不正确", (string)(await Upload(client, "/api/file/uploadExcel", "a.txt", bytes))["msg"]);
+        }
+
+        [Fact]
+        public async Task ImageAnswersACaptchaPicture()
+        {
+            var response = await _app.Client("image-tester").GetAsync("/api/image/verify");
+            Assert.Equal("image/png", response.Content.Headers.ContentType.MediaType);
+            var png = await response.Content.ReadAsByteArrayAsync();
+            Assert.Equal(new byte[] { 0x89, (byte)'P', (byte)'N', (byte)'G' }, png.Take(4).ToArray());
+            Assert.True(response.Headers.Contains("Set-Cookie"));
+        }
+
+        [Fact]
+        public async Task TestRoutesReachTheServiceAndTheValidator()
+        {
+            var client = _app.Client("test-tester");
+            Assert.Equal("Test - TestService", (await client.Call("GET", "/api/test/test")).Text);
+            Assert.Equal("Test", (await client.Call("POST", "/api/test/update", new { Name = "" })).Text);
+            Assert.Equal("", (await client.Call("POST", "/api/test/update", new { Name = "x" })).Text);
+        }
+
+        static async Task<JObject> UploadCert(HttpClient client, object cert)
+        {
+            var response = await client.PostAsync("/api/License/UploadCert", new StringContent(JsonConvert.SerializeObject(cert)));
+            return JObject.Parse(await response.Content.ReadAsStringAsync());
+        }
+
+        [Fact]
+        public async Task LicenceRefusesCertificatesOfOtherMachinesOrWithABadSignature()
+        {
+            var client = _app.Client("licence-tester");
+            var request = JObject.Parse((string)(await client.Call("GET", "/api/License/GenerateRequest")).Json["data"]["request"]);
+            var machine = (string)request["Machine"];
+            Assert.Equal(One.MesPortal.License.LicenseUtility.Machine(), machine);
+
+            var cert = new { AppName = "MesL8", Profile = Config.Profile, Machine = "ANOTHER-MACHINE", Functions = "LogIn", ValidFrom = "2000-01-01", ValidTo = "2099-01-01", Signature = "AAAA" };
+            var other = await UploadCert(client, cert);
+            Assert.Equal(0, (int)other["status"]);
+            Assert.Equal("Invalid certificate.", (string)other["msg"]);
+
+            // This machine, but a signature not made with the licence key: stored, then turned off at the load.
+            await UploadCert(client, new { cert.AppName, cert.Profile, Machine = machine, cert.Functions, cert.ValidFrom, cert.ValidTo, cert.Signature });
+            Assert.Empty((JArray)(await client.Call("GET", "/api/License/ListCert")).Json["data"]);
+            Assert.Empty((JArray)(await client.Call("GET", "/api/License/ListValidFunction")).Json["data"]);
+            using (var db = Config.MesMain())
+                Assert.Equal(0, db.Query("select count(*) n from config_license_cert where _flag = 1").Int32(0, "n"));
+
+            Assert.Equal(0, (int)(await client.Call("GET", "/api/License/Enroll?remark=test")).Json["status"]);
+        }
     }
 }
