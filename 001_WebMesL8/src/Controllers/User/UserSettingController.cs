@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using AutoMapper.Configuration;
-using Extension;
 using FluentValidation.Results;
 using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Mvc;
@@ -10,20 +9,14 @@ using Microsoft.AspNetCore.Cors;
 using Microsoft.AspNetCore.Session;
 using Microsoft.Extensions.Caching.Distributed;
 using Microsoft.Extensions.Logging;
-using MySqlConnector;
 using Newtonsoft.Json;
-using WebMes_L8.Application.IService;
-using WebMes_L8.Application.Services.Check;
 using WebMes_L8.Application.Services.IService;
 using WebMes_L8.Application.Services.IService.IUser;
 using WebMes_L8.Application.Utils;
-using WebMes_L8.Core.JwtAuthorize;
 using WebMes_L8.Domain.ViewModel;
 using WebMes_L8.Domain.Validator;
 using WebMes_L8.Infrastructure.Entity;
 using WebMes_L8.Infrastructure.Entity.L8;
-using WebMes_L8.Infrastructure.Repository;
-using WebMes_L8.Infrastructure.Repository.BaseRepo;
 using ZXing;
 using SearchUserModel = WebMes_L8.Domain.ViewModel.SearchUserModel;
 

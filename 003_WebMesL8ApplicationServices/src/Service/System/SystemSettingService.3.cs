@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Extensions;
 using FluentValidation.Results;
 using Microsoft.Extensions.Logging;
 using WebMes_L8.Application.Services.IService.ISystem;

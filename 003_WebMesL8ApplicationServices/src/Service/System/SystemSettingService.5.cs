@@ -8,7 +8,6 @@ using WebMes_L8.Application.Services.IService.ISystem;
 using WebMes_L8.Domain.ViewModel;
 using WebMes_L8.Domain.Validator;
 using WebMes_L8.Infrastructure.Entity.L8;
-using WebMes_L8.Infrastructure.Interfaces.IL8Respsitory;
 
 namespace WebMes_L8.Application.Services.Service.System
 {

@@ -10,7 +10,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Security.Cryptography;
 using System.Text;
-using WebMes_L8.Application.Utils.Lang;
 using WebMes_L8.Infrastructure.Entity.L8;
 using WebMes_L8.Infrastructure.Interfaces;
 using WebMes_L8.Infrastructure.Interfaces.Auth;
