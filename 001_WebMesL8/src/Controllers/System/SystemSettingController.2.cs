@@ -7,15 +7,12 @@ using WebMes_L8.Domain.ViewModel;
 using Apewer;
 using System.Collections.Generic;
 using Apewer.Internals;
-using Apewer.Text;
-using WebMes_L8.Application.Services.IService.IQAM;
 using WebMes_L8.Core;
 using WebMes_L8.Infrastructure;
 using WebMes_L8.Infrastructure.Domain.ViewModel;
 using WebMes_L8.Infrastructure.Entity.L8;
 
 using static Extensions;
-using static Lang;
 
 namespace WebMes_L8.Controllers.System
 {
@@ -908,7 +905,7 @@ namespace WebMes_L8.Controllers.System
             // The attempt is logged before the update runs, so the log records it even when the
             // update fails.
             Logger.Write("UpdateDefaultPosition", "User = " + UserName, "Area = " + area, "Line = " + line, $"Position = {position}");
-            var resultText = _systemSettingService.UpdateDefaultPosition(area, line, position);
+            var resultText = _systemSettingService.UpdateDefaultPosition(area, line, position.ToString());
             // An empty result text means success. On failure the service text is not passed on, so
             // the client gets a failure with no message.
             if (resultText.IsEmpty())

@@ -2182,30 +2182,6 @@ namespace WebMes_L8.Controllers.System
             return Failure(Lang.Line2(130603, "操作异常"));
         }
 
-        [HttpPost]
-        [Route("api/sysSetting/copySeparatorRuleSetting")]
-        public IActionResult CopySeparatorRuleSetting(WebMes_L8.Infrastructure.Domain.ViewModel.CopySeparatorRuleSetting request)
-        {
-            // These checks run before the lock is taken, so a bad request never waits behind
-            // another copy. They throw instead of returning Failure, so the caller gets whatever
-            // the exception pipeline produces, not the usual failure body.
-            if (request.SeparatorLine.IsEmpty()) throw new ArgumentNullException("SeparatorLine");
-            if (request.Workorder.IsEmpty()) throw new ArgumentNullException("Workorder");
-            if (request.Reference.IsEmpty()) throw new ArgumentNullException("Reference");
-            
-            // Every copy request goes through one fixed lock key, so copies run one at a time
-            // across all lines and work orders. Two requests for the same target therefore cannot
-            // interleave their reads and inserts. A per-line key would let copies for different
-            // lines overlap, but would also lose this guarantee.
-            return StringLocker.InLock("CopySeparatorRuleSetting", () =>
-            {
-                // The user name comes from the session, not from the request. The response echoes
-                // the three inputs along with the list the service returns.
-                var trueList = _systemSettingService.CopySeparatorRuleSetting(request.SeparatorLine, request.Workorder, request.Reference, UserName);
-                return Success(new {request.SeparatorLine, request.Workorder, request.Reference, Target = trueList});
-            });
-        }
-
         /// <summary>
         /// 删除
         /// </summary>

@@ -353,7 +353,7 @@ namespace WebMes_L8.Application.Services.Service.System
         public PageItem<master_part> GetMasterPartPageList(GetMasterPartPageModel model)
         {
             var total = 0;
-            var list=  _masterPartRepository.GetMasterPartPageList(model, out total);
+            var list=  _masterPartRepository.GetMasterPartPageList(model, ref total);
             var result = new PageItem<master_part>
             {
                 DataList = list,
@@ -406,7 +406,7 @@ namespace WebMes_L8.Application.Services.Service.System
         public PageItem<df_source> GetSourcePageList(GetSourcePageModel model)
         {
             var total = 0;
-            var list = _dfSourceRepository.GetSourcePageList(model, out total);
+            var list = _dfSourceRepository.GetSourcePageList(model, ref total);
             var result = new PageItem<df_source>()
             {
                 DataList = list,
@@ -525,7 +525,7 @@ namespace WebMes_L8.Application.Services.Service.System
         public PageItem<rule_CodeRuleConfig> GetCodeRulePageList(GetCodeRulePage model)
         {
             var total = 0;
-            var list = _codeRuleRepository.GetCodeRulePageList(model, out total);
+            var list = _codeRuleRepository.GetCodeRulePageList(model, ref total);
             var result = new PageItem<rule_CodeRuleConfig>
             {
                 DataList = list,
@@ -560,7 +560,7 @@ namespace WebMes_L8.Application.Services.Service.System
         public PageItem<object> GetProductPageList(GetProductPageModel model)
         {
             var total = 0;
-            var list = _cfgProductRepository.GetProductPageList(model, out total);
+            var list = _cfgProductRepository.GetProductPageList(model, ref total);
             var result = new PageItem<object>
             {
                 DataList = list,
@@ -648,7 +648,7 @@ namespace WebMes_L8.Application.Services.Service.System
         public PageItem<customers> GetCustomerPageList(GetCustomerPage model)
         {
             var total = 0;
-            var list = _customerRepository.GetCustomerPageList(model, out total);
+            var list = _customerRepository.GetCustomerPageList(model, ref total);
             var result = new PageItem<customers>
             {
                 DataList = list,
@@ -699,7 +699,7 @@ namespace WebMes_L8.Application.Services.Service.System
         public PageItem<object> GetOrderPageList(GetOrderPageModel model)
         {
             var total = 0;
-            var list = _orderDataRepository.GetOrderPageList(model, out total);
+            var list = _orderDataRepository.GetOrderPageList(model, ref total);
             var result = new PageItem<object>
             {
                 DataList = list,
@@ -888,7 +888,7 @@ namespace WebMes_L8.Application.Services.Service.System
         public PageItem<df_familys> GetDfFamilyPageList(GetDfFamilyPageModel model)
         {
             var totalCount = 0;
-            var datalist = _dfFamilyRepository.GetDfFamilyPageList(model, out totalCount);
+            var datalist = _dfFamilyRepository.GetDfFamilyPageList(model, ref totalCount);
             var result = new PageItem<df_familys>
             {
                 DataList = datalist,

@@ -62,7 +62,7 @@ namespace WebMes_L8.Application.Services.Service.System
                     outRules.Add(out_rule);
 
                     // 生成日志记录
-                    var log = GenerateLogRecord(src_rule, $"CopyRules from [{workorder}]", username);
+                    var log = GenerateLogRecord(src_rule, $"CopyRules from [{workorder}]", username, null, null);
                     logs.Add(log);
                 }
             }

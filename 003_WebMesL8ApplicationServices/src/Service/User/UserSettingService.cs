@@ -1281,13 +1281,13 @@ namespace WebMes_L8.Application.Services.Service.User
             ScheduleGroup mSchIns = new ScheduleGroup();
             mSchIns.area_code = areaCode;
             mSchIns.scheduleDate = scheduleTime;
-            mSchIns.scheduleStamp = Extensions.Stamp(Convert.ToDateTime(scheduleTime));
+            mSchIns.scheduleStamp = global::Extensions.Stamp(Convert.ToDateTime(scheduleTime));
             mSchIns.scheduleEndDate = scheduleEndTime;
-            mSchIns.scheduleEndStamp = Extensions.Stamp(Convert.ToDateTime(scheduleEndTime));
+            mSchIns.scheduleEndStamp = global::Extensions.Stamp(Convert.ToDateTime(scheduleEndTime));
             mSchIns.shiftCode = shiftCode;
             mSchIns.user = userName;
             mSchIns.createDate = DateTime.Now.ToString();
-            mSchIns.createStamp = Extensions.Stamp(DateTime.Now);
+            mSchIns.createStamp = global::Extensions.Stamp(DateTime.Now);
 
             bool isAdd = _scheduleGroupRepository.AddSingleBool(mSchIns);
             if (!isAdd)
@@ -1457,9 +1457,9 @@ namespace WebMes_L8.Application.Services.Service.User
 
             mSchIns.area_code = areaCode;
             mSchIns.scheduleDate = scheduleTime;
-            mSchIns.scheduleStamp = Extensions.Stamp(Convert.ToDateTime(scheduleTime));
+            mSchIns.scheduleStamp = global::Extensions.Stamp(Convert.ToDateTime(scheduleTime));
             mSchIns.scheduleEndDate = scheduleEndTime;
-            mSchIns.scheduleEndStamp = Extensions.Stamp(Convert.ToDateTime(scheduleEndTime));
+            mSchIns.scheduleEndStamp = global::Extensions.Stamp(Convert.ToDateTime(scheduleEndTime));
             mSchIns.shiftCode = shiftCode;
             mSchIns.user = userName;
 
