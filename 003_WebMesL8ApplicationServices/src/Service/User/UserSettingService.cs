@@ -177,7 +177,7 @@ namespace WebMes_L8.Application.Services.Service.User
                 if (Config.Profile == "norvanix" || Config.Profile == "bribelix")
                 {
                     var res = PasswordValidator.CheckValid(model.Password);
-                    if (Extensions.NotNull(res)) return $"【用户：{model.UserName}】" +  res;
+                    if (global::Extensions.NotNull(res)) return $"【用户：{model.UserName}】" +  res;
                 }
 
                 var oldUser = _dfUserRepository.GetUnActiveUserByName(model.UserName);
@@ -242,7 +242,7 @@ namespace WebMes_L8.Application.Services.Service.User
                     if (Config.Profile == "norvanix" || Config.Profile == "bribelix")
                     {
                         var res = PasswordValidator.CheckValid(itm.Password);
-                        if (Extensions.NotNull(res))
+                        if (global::Extensions.NotNull(res))
                         {
                             errorUserList.Add("【用户：" + itm.UserName + "】" + res);
                             continue;
