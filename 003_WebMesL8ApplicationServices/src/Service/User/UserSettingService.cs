@@ -10,7 +10,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Security.Cryptography;
 using System.Text;
-using WebMes_L8.Application.Utils.Lang;
 using WebMes_L8.Infrastructure.Entity.L8;
 using WebMes_L8.Infrastructure.Interfaces;
 using WebMes_L8.Infrastructure.Interfaces.Auth;
@@ -178,7 +177,7 @@ namespace WebMes_L8.Application.Services.Service.User
                 if (Config.Profile == "norvanix" || Config.Profile == "bribelix")
                 {
                     var res = PasswordValidator.CheckValid(model.Password);
-                    if (Extensions.NotNull(res)) return $"【用户：{model.UserName}】" +  res;
+                    if (global::Extensions.NotNull(res)) return $"【用户：{model.UserName}】" +  res;
                 }
 
                 var oldUser = _dfUserRepository.GetUnActiveUserByName(model.UserName);
@@ -243,7 +242,7 @@ namespace WebMes_L8.Application.Services.Service.User
                     if (Config.Profile == "norvanix" || Config.Profile == "bribelix")
                     {
                         var res = PasswordValidator.CheckValid(itm.Password);
-                        if (Extensions.NotNull(res))
+                        if (global::Extensions.NotNull(res))
                         {
                             errorUserList.Add("【用户：" + itm.UserName + "】" + res);
                             continue;
@@ -1282,13 +1281,13 @@ namespace WebMes_L8.Application.Services.Service.User
             ScheduleGroup mSchIns = new ScheduleGroup();
             mSchIns.area_code = areaCode;
             mSchIns.scheduleDate = scheduleTime;
-            mSchIns.scheduleStamp = Extensions.Stamp(Convert.ToDateTime(scheduleTime));
+            mSchIns.scheduleStamp = global::Extensions.Stamp(Convert.ToDateTime(scheduleTime));
             mSchIns.scheduleEndDate = scheduleEndTime;
-            mSchIns.scheduleEndStamp = Extensions.Stamp(Convert.ToDateTime(scheduleEndTime));
+            mSchIns.scheduleEndStamp = global::Extensions.Stamp(Convert.ToDateTime(scheduleEndTime));
             mSchIns.shiftCode = shiftCode;
             mSchIns.user = userName;
             mSchIns.createDate = DateTime.Now.ToString();
-            mSchIns.createStamp = Extensions.Stamp(DateTime.Now);
+            mSchIns.createStamp = global::Extensions.Stamp(DateTime.Now);
 
             bool isAdd = _scheduleGroupRepository.AddSingleBool(mSchIns);
             if (!isAdd)
@@ -1458,9 +1457,9 @@ namespace WebMes_L8.Application.Services.Service.User
 
             mSchIns.area_code = areaCode;
             mSchIns.scheduleDate = scheduleTime;
-            mSchIns.scheduleStamp = Extensions.Stamp(Convert.ToDateTime(scheduleTime));
+            mSchIns.scheduleStamp = global::Extensions.Stamp(Convert.ToDateTime(scheduleTime));
             mSchIns.scheduleEndDate = scheduleEndTime;
-            mSchIns.scheduleEndStamp = Extensions.Stamp(Convert.ToDateTime(scheduleEndTime));
+            mSchIns.scheduleEndStamp = global::Extensions.Stamp(Convert.ToDateTime(scheduleEndTime));
             mSchIns.shiftCode = shiftCode;
             mSchIns.user = userName;
 
