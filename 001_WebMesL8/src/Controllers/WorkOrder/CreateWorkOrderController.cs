@@ -389,10 +389,10 @@ namespace WebMes_L8.Controllers.WorkOrder
 
         [HttpGet]
         [Route("api/createWorkOrder/addMbomItem")]
-        public IActionResult AddMBomItem(string workorder, string part_nbr)
+        public IActionResult AddMBomItem(string workorder, string part_nbr, string process_code)
         {
             // There is no try/catch, so service exceptions are not logged by this controller.
-            var data = _createWorkOrderService.AddMBomItem(workorder, part_nbr);
+            var data = _createWorkOrderService.AddMBomItem(workorder, part_nbr, process_code);
             return Success(data);
         }
         [HttpPost]
@@ -401,7 +401,7 @@ namespace WebMes_L8.Controllers.WorkOrder
         {
             // The GET and POST forms share one route. The POST form unpacks the body model and
             // delegates, so both verbs run the same service call and return the same result shape.
-            return AddMBomItem(model.workorder, model.part_nbr);
+            return AddMBomItem(model.workorder, model.part_nbr, model.process_code);
         }
 
         [HttpGet]
@@ -790,6 +790,18 @@ namespace WebMes_L8.Controllers.WorkOrder
             // arrives as a success response whose payload the client must inspect.
             var isSuccess = _createWorkOrderService.CheckPackages(model, userName);
             return Success(isSuccess);
+        }
+
+        [HttpPost]
+        [Route("api/backMaterial/getPackages")]
+        public IActionResult GetPackages(PackageCheck model)
+        {
+            // Only the packages member of PackageCheck is used. PackagesCheck passes the whole
+            // model instead.
+            var packages = model.packages;
+            string username=this.UserName;
+            var res = _createWorkOrderService.GetPackages(packages, username);
+            return Success(res);
         }
 
         /// <summary>

@@ -161,5 +161,63 @@ namespace WebMes_L8.Application.Services.Service.WorkOrder
             // "replate" carries the value of replace.
             return resultsList;
         }
+
+        /// <summary>
+        /// 新建工单时的工单号规则：工单尚不存在，各段取自车间、订单类型、工单类型与开始时间
+        /// </summary>
+        public List<object> GetRuleDetailList3(string codeRule, string areaCode, df_areas areaCodeInfo, string saleorderType, string workType, string startTime)
+        {
+            var resultsList = new List<object>();
+            try
+            {
+                var sources = _dfSourceRepository.GetSourceOption();
+                var start = DateTime.TryParse(startTime, out var time) ? time : DateTime.Now;
+                _codeSectionRepository.GetRuleList2(codeRule).ForEach(x =>
+                {
+                    string code = x.CodeSection_Code;
+                    int length = (int)x.CodeSection_Lenght;
+                    string value = "";
+                    if (code == "Plant_Code" && areaCodeInfo.NotNull()) value = areaCodeInfo.plant_code ?? "";
+                    else if (code == "WorkAreas") value = areaCode ?? "";
+                    else if (code == "DATETIME" && !string.IsNullOrEmpty((string)x.remark))
+                    {
+                        // 备注首段为日期种类：Y 年、M 月、D 日
+                        switch (((string)x.remark).Split('_')[0].Trim().ToUpper())
+                        {
+                            case "Y": value = start.Year.ToString(); break;
+                            case "M": value = start.Month.ToString(); break;
+                            case "D": value = start.Day.ToString(); break;
+                        }
+                    }
+                    else
+                    {
+                        // 订单类型、工单类型取该段选项组中与之相同的选项
+                        var source = sources.Find(s => s.source_group_name == code && (s.source_value == saleorderType || s.source_value == workType));
+                        value = source?.source_value ?? (string)x.source_value ?? "";
+                    }
+                    if (value != "" && length > 0)
+                    {
+                        value = value.Length > length ? value.Substring(value.Length - length) : value.PadLeft(length, '0');
+                    }
+                    resultsList.Add(new
+                    {
+                        id = x.id,
+                        sourceId = x.source_id,
+                        CodeSection_Code = code,
+                        CodeSection_Decs = x.CodeSection_Decs,
+                        remark = value != "" ? value : (string.IsNullOrEmpty((string)x.remark) ? new string('*', Math.Max(length, 0)) : x.remark),
+                        sourceValue = value,
+                        sourceDesc = x.source_desc,
+                        CodeSection_Lenght = length,
+                        CodeSection_Change = x.CodeSection_Change
+                    });
+                });
+            }
+            catch (Exception ex)
+            {
+                _logger.LogError(ex, ex.Message + "--" + ex.StackTrace);
+            }
+            return resultsList;
+        }
     }
 }

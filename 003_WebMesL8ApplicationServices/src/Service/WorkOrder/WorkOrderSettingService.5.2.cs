@@ -386,9 +386,9 @@ namespace WebMes_L8.Application.Services.Service.WorkOrder
         /// </summary>
         /// <param name="wo"></param>
         /// <returns></returns>
-        public List<object> GetNamePlatePower(string wo)
+        public List<dynamic> GetNamePlatePower(string wo)
         {
-            List<object> list = new();
+            List<dynamic> list = new();
             try
             {
                 list = _normalGearRepository.GetNormalPlatePowerList(wo);

@@ -244,5 +244,14 @@ namespace WebMes_L8.Application.Services.Service.WorkOrder
             // is returned.
             return res.NotEmpty() ? res : null;
         }
+
+        /// <summary>
+        /// 工单的铭牌参数设置
+        /// </summary>
+        private List<NameplatePowerGradeConfig> GetNamePlatePowerGradeConfig(string workorder)
+        {
+            var sql = "SELECT * FROM [mes_level2_iface].[dbo].[NameplatePowerGradeConfig] WHERE workorder = @workorder";
+            return _woPackConditionRepository.Query<NameplatePowerGradeConfig>(sql, new[] { _woPackConditionRepository.Parameter("@workorder", workorder) }).ToList();
+        }
     }
 }

@@ -13,7 +13,7 @@ namespace WebMes_L8.Application.Utils
     /// <summary>
     /// 编码生成组件
     /// </summary>
-    public class CodeGenerate
+    public partial class CodeGenerate
     {
         private readonly CreateBarCodeModel _model;
         private Dictionary<int, int> _subDic;

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using Apewer;
+using Apewer.Source;
 using WebMes_L8.Infrastructure.Entity.L8;
 
 
@@ -13,6 +14,15 @@ namespace WebMes_L8.Application.Utils
     {
         private Dictionary<string, Dictionary<string, List<NormalGear>>> _ngd;
         private Dictionary<int, WoSettingOption> _sod;
+
+
+        /// <summary>读取工单档位与档位比对符号。</summary>
+        public GradeGrouper(IDbClient db)
+        {
+            _ngd = Group(db.Query<NormalGear>("select * from NormalGear").Value ?? new NormalGear[0]);
+            _sod = new Dictionary<int, WoSettingOption>();
+            foreach (var option in db.Query<WoSettingOption>("select * from WoSettingOption")) _sod[option.Id] = option;
+        }
 
 
         public Json ToJson() => Json.From(_ngd);

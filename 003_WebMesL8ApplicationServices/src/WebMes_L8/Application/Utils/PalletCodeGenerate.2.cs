@@ -246,5 +246,35 @@ namespace WebMes_L8.Application.Utils
 
             return GetBarCodeList(s1, s2, code2, wcl);
         }
+
+        /// <summary>
+        /// 下一个托盘流水码：同前后段（及轮变段）已有托盘号的最大流水码加一，不小于设定的起始流水
+        /// </summary>
+        private string GetMaxWaterCode(string s1, int wcl, string s2, int cpl, int palletWaterCode)
+        {
+            var max = _workOrderRepository.GetMaxWaterCodeForPallet(s1.Length, wcl, s1 + "1".PadLeft(wcl, '0') + s2, _subDic);
+            int next = string.IsNullOrEmpty(max) ? 1 : Convert.ToInt32(max) + 1;
+            return Math.Max(next, palletWaterCode).ToString();
+        }
+
+        /// <summary>
+        /// 托盘号：前段 + 流水码 + 后段
+        /// </summary>
+        private string GetBarCodeList(string s1, string s2, string waterCode, int waterCodeLength)
+        {
+            return s1 + waterCode + s2;
+        }
+
+        /// <summary>
+        /// 工单属性段：工单规则细节中该段的代码（没有时取段备注），按段长度截取或补零
+        /// </summary>
+        private string StrConcat(dynamic rule)
+        {
+            var row = (IDictionary<string, object>)rule;
+            string value = (row.TryGetValue("Source_Code", out var code) ? code?.ToString() : null) ?? (string)rule.remark ?? "";
+            int length = Convert.ToInt32(rule.CodeSection_Lenght);
+            if (length <= 0) return "";
+            return value.Length > length ? value.Substring(0, length) : value.PadLeft(length, '0');
+        }
     }
 }
