@@ -406,6 +406,114 @@ namespace WebMes_L8.Application.Services.Service.WorkOrder
             return result;
         }
 
+        /// <summary>
+        /// 得到源批次
+        /// </summary>
+        /// <param name="workOrder"></param>
+        /// <returns></returns>
+        public List<object> GetBatchesByMaterial(string workOrder, string material, string lineid)
+        {
+            var result = new List<object>();
+            if (string.IsNullOrEmpty(workOrder) || string.IsNullOrEmpty(material))
+            {
+                return result;
+            }
+
+            result = _originBatchesRepository.GetOriginByMaterialDynamic(workOrder, material);
+            if (Config.AutoTraceMode && result.Count > 0)
+            {
+                foreach (dynamic item in result)
+                {
+                    List<pack_material_lot> lots = _packMaterialLotRepository.GetLotNumberList(workOrder, item.orig_batch_nbr);
+                    item.remaining_qty = lots.Sum(x => x.lot_qty_remaining);
+                    //掃描整捲后获取识别码列表
+                    var barLots = _workOrderInfoRepository.GetBindListByLots(workOrder, lots.Select(x => x.lot_nbr).ToArray(), lineid);
+                    if (barLots.Count > 0)
+                    {
+                        item.is_used = 1;
+                    }
+                    else
+                    {
+                        item.is_used = 0;
+                    }
+                }
+            }
+            return result;
+        }
+
+        /// <summary>
+        /// Saves the order's attribute list and returns an empty string on success or a localized
+        /// message. Every entry is taken to belong to the order named by the first entry.
+        /// </summary>
+        public string SaveWorkOrderProperty(List<WoProperty> list)
+        {
+            // An empty list is refused before anything is queried, so First() below always finds
+            // an entry.
+            if (list.Count==0)
+            {
+                return Lang.KH2(131901, $"请维护工单属性");
+            }
+            if(!_workOrderRepository.GetWoListByWorkOrder(list.First()?.WorkOrder).Any())
+            {
+                return Lang.KH2(131898, $"工单不存在，无法执行操作");
+            }
+            // Once codes have been generated for the order, its attributes are frozen.
+            if (_assemblyStatusRepository.GetAssemblyStatusByWorkOrder(list.First()?.WorkOrder).Any())
+            {
+                return Lang.KH2(131899, $"工单已生码，无法操作");
+            }
+            var model = new WoPropertyModel();
+
+            // Only these three codes are copied into the order itself. A missing code leaves its
+            // field null rather than failing.
+            model.CellQty = list.Find(s => s.Code == "CELL_QTY")?.Value;
+            model.CryType= list.Find(s => s.Code == "CRYS_TYPE")?.Value;
+            model.WorkOrder= list.First()?.WorkOrder;
+            model.ModColor = list.Find(s => s.Code == "MOD_COLOR")?.Value;
+
+            var alist = new List<WoAttributeData>();
+
+            foreach (var s in list)
+            {
+                // Every row is written as a master row, which is the set the delete below clears.
+                // The same list is fully replaced on each save.
+                alist.Add(new WoAttributeData()
+                {
+                    AttributeId = 0,
+                    Code = s.Code,
+                    Description = s.Name,
+                    Value = s.Value,
+                    ValueDesc = s.ValueDesc,
+                    WorkOrder=model.WorkOrder,
+                    CreateUser=string.Empty,
+                    CreateTime=DateTime.Now,
+                IsMaster = 1});
+            }
+            var errmsg = string.Empty;
+            _unitOfWork.InTran(() => {
+                // Single quotes are doubled because the order number is placed directly in the SQL
+                // text.
+                var sql = $"DELETE from WoAttributeData where WorkOrder='{model.WorkOrder?.Replace("'", "''")}' and IsMaster = 1";
+                _woAttributeDataRepository.ExecuteSql(sql);
+                // Returning false from the callback rejects the transaction, so the delete is not
+                // kept on its own.
+                if (!_workOrderRepository.UpdateProperty(model))
+                {
+                    errmsg = Lang.KH2(20812, $"修改工单数据失败");
+                    return false;
+                }
+           
+                if (!_woAttributeDataRepository.AddList(alist))
+                {
+                    errmsg = Lang.KH2(20813, $"属性列表录入失败");
+                    return false;
+                }
+                return true;
+            });
+            // Stays empty when every step succeeds.
+            return errmsg;
+        }
+
         public string SaveWorkOrderProperty(WoPropertyModel model)
         {
             string result = "";

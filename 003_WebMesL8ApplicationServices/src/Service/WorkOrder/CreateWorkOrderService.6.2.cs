@@ -153,57 +153,6 @@ namespace WebMes_L8.Application.Services.Service.WorkOrder
         }
 
         /// <summary>
-        /// 退料事务，撤回操作
-        /// </summary>
-        /// <returns></returns>
-        public void MaterialBackRollBack(List<BackOrigMaterialList> batchBackList, List<BackLotMaterialList> zpBackList, string backNum, string workorder)
-        {
-            // 拼接SQL,退料回滚 人工批次
-            StringBuilder batchSql = new StringBuilder();
-            // 拼接SQL,退料回滚 组箱批次
-            StringBuilder zpSql = new StringBuilder();
-
-
-            //退料回滚
-            foreach (var item in batchBackList)
-            {
-                double backQty = Convert.ToDouble(item.BackQty);
-                long origId = Convert.ToInt64(item.OrigId);
-                // 更新拼接批次信息表  batches_OriginBatches 下批次有的IsNull(back_qty,0) - 10; surplus_qty = isnull(surplus_qty,0) + item.BackQty;
-                      var batchUpdateSql =    $@"  UPDATE mes_main.dbo.batches_OriginBatches SET back_qty = ISNULL(back_qty, 0) - {backQty},surplus_qty = ISNULL(surplus_qty, 0) + {backQty} ,used_qty =ISNULL(used_qty, 0) - {backQty} where orig_batch_nbr = '{EscapeSqlText(item.OrigLot)}' and Id = {origId} and workorder = '{EscapeSqlText(workorder)}';";
-                   batchSql.Append(batchUpdateSql);
-
-            }
-            foreach (var item in zpBackList)
-            {
-                double backQty = Convert.ToDouble(item.BackQty);
-                // 更新组批次信息表 pack_material_lot
-                var zpUpdateSql = $@"  UPDATE [mes_main].[dbo].[pack_material_lot] SET back_qty = ISNULL(back_qty, 0) - {backQty},lot_qty_remaining = ISNULL(lot_qty_remaining, 0) + {backQty} where lot_nbr = '{EscapeSqlText(item.LotNbr)}' and workorder = '{EscapeSqlText(workorder)}' ;";
-                zpSql.Append(zpUpdateSql);
-            }
-
-
-            //删除原来的退料记录
-               string delSql = "delete MaterialBack where backNum = '"+ EscapeSqlText(backNum) + "'";
-              _cfgBomMfgRepository.ExecuteSql(delSql);
-                string delBatchSql = "delete BatchMaterialBack where backNum = '"+ EscapeSqlText(backNum) + "'";
-                    _cfgBomMfgRepository.ExecuteSql(delBatchSql);
-                string delZpSql = "delete ZPMaterialBack where backNum = '"+ EscapeSqlText(backNum) + "'";
-                    _cfgBomMfgRepository.ExecuteSql(delZpSql);
-
-            //更新批次信息为退料前
-            if (!string.IsNullOrEmpty(batchSql.ToString()))
-            {
-                _cfgBomMfgRepository.ExecuteSql(batchSql.ToString());
-            }
-            if (!string.IsNullOrEmpty(zpSql.ToString()))
-            {
-                _cfgBomMfgRepository.ExecuteSql(zpSql.ToString());
-            }
-
-        }
-
-        /// <summary>
         /// 物料退料
         /// </summary>
         /// <param name="model"></param>
@@ -341,28 +290,6 @@ namespace WebMes_L8.Application.Services.Service.WorkOrder
             return msg;
         }
 
-
-        /// <summary>
-        /// 获取物料退料单
-        /// </summary>
-        /// <returns></returns>
-        public List<object> GetSaveApply()
-        {
-            List<object> list = new List<object>();
-            list = _cfgBomMfgRepository.GetApply();
-            return list;
-        }
-
-        /// <summary>
-        /// 查询退料申请
-        /// </summary>
-        /// <returns></returns>
-        public List<object> GetMaterialCheck()
-        {
-            List<object> list = new List<object>();
-            list = _cfgBomMfgRepository.GetMaterialCheck();
-            return list;
-        }
 
         /// <summary>
         /// 获取申请退料列表
@@ -674,25 +601,6 @@ namespace WebMes_L8.Application.Services.Service.WorkOrder
 
         #region 作废
         
-        /// <summary>
-        /// 获取批次号明细 
-        /// </summary>
-        /// <returns></returns>
-        public List<object> GetSaveBatchMaterial(string backNum)
-        {
-            List<object> list = new List<object>();
-            try
-            {
-                list = _cfgBomMfgRepository.GetBatchMaterial(backNum);
-               
-            }
-            catch (Exception ex)
-            {
-                _logger.LogError(ex, ex.Message + "--" + ex.StackTrace);
-            }
-
-            return list;
-        }
         #endregion
 
         /// <summary>

@@ -31,7 +31,6 @@ namespace WebMes_L8.Application.Services.Service.WorkOrder
         private readonly ICfgBomRepository _cfgBomRepository;
         private readonly IWoPackConditionRepository _woPackConditionRepository;
         private readonly IDfSourceRepository _dfSourceRepository;
-        private readonly IDfSourceGroupRepository _dfSourceGroupRepository;
         private readonly IWoRuleBandRepository _woRuleBandRepository;
         private readonly IRuleCreateNewWorkOrderRepository _ruleCreateNewWorkOrderRepository;
         private readonly ICodeSectionRepository _codeSectionRepository;
@@ -56,7 +55,6 @@ namespace WebMes_L8.Application.Services.Service.WorkOrder
             ICfgBomRepository cfgBomRepository,
             IWoPackConditionRepository woPackConditionRepository,
             IDfSourceRepository dfSourceRepository,
-            IDfSourceGroupRepository dfSourceGroupRepository,
             IWoRuleBandRepository woRuleBandRepository,
             IRuleCreateNewWorkOrderRepository ruleCreateNewWorkOrderRepository,
             IWoAttributeOptionRepository woAttributeOptionRepository,
@@ -79,7 +77,6 @@ namespace WebMes_L8.Application.Services.Service.WorkOrder
             _cfgBomRepository = cfgBomRepository;
             _woPackConditionRepository = woPackConditionRepository;
             _dfSourceRepository = dfSourceRepository;
-            _dfSourceGroupRepository = dfSourceGroupRepository;
             _woRuleBandRepository = woRuleBandRepository;
             _ruleCreateNewWorkOrderRepository = ruleCreateNewWorkOrderRepository;
             _codeSectionRepository = codeSectionRepository;

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using Apewer;
 using Newtonsoft.Json;
 using RestSharp;
