@@ -48,7 +48,7 @@ namespace WebMes_L8.Controllers.Production
                 // generic failure below.
                 if (!dataList.Any())
                 {
-                    return Failure(Lang.KH2(20630L, "工单号【{0}】不存在", model.WorkOrder), null);
+                    return Failure(Lang.KH2(20630L, "工单号【{0}】不存在", model.WorkOrder));
                 }
 
                 return Success(dataList);
@@ -58,7 +58,7 @@ namespace WebMes_L8.Controllers.Production
                 _logger.LogError(ex, ex.Message + "--" + ex.StackTrace);
             }
 
-            return Failure(Lang.KH2(130735L, "操作异常", Array.Empty<string>()), null);
+            return Failure(Lang.KH2(130735L, "操作异常", Array.Empty<string>()));
         }
         [HttpPost]
         [Route("api/workorderClose/disposeWorkorder")]
@@ -72,7 +72,7 @@ namespace WebMes_L8.Controllers.Production
                 // work order was handled and an empty payload is returned.
                 if (!string.IsNullOrEmpty(disWo))
                 {
-                    return Failure(disWo, null);
+                    return Failure(disWo);
                 }
 
                 return Success(""); 
@@ -82,7 +82,7 @@ namespace WebMes_L8.Controllers.Production
                 _logger.LogError(ex, ex.Message + "--" + ex.StackTrace);
             }
 
-            return Failure(Lang.KH2(130735L, "操作异常", Array.Empty<string>()), null);
+            return Failure(Lang.KH2(130735L, "操作异常", Array.Empty<string>()));
         }
     }
 }

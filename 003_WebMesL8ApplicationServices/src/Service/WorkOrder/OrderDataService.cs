@@ -41,12 +41,12 @@ namespace WebMes_L8.Application.Services.Service.WorkOrder
 
         /// <summary>
         /// Page and PageSize are echoed from the request unchanged, while Total is the count the
-        /// repository writes to the out parameter, not the size of DataList.
+        /// repository writes to the ref parameter, not the size of DataList.
         /// </summary>
         public PageItem<object> GetOrderDataList(OrderTypePageModel model)
         {
             int total = 0;
-            var dataList = _orderDataRepository.GetOrderDataList(model, out total);
+            var dataList = _orderDataRepository.GetOrderDataList(model, ref total);
             return new PageItem<object>()
             {
                 DataList = dataList,

@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Data;
 using System.Globalization;
 using WebMes_L8.Domain.ViewModel;

@@ -81,7 +81,7 @@ namespace WebMes_L8.Application.Utils
 
             if (_model.CreateType == 1)
             {
-                var smRuleCode = _workOrderRepository.GetWorkOrderSmRuleCode(workOrder);
+                List<dynamic> smRuleCode = _workOrderRepository.GetWorkOrderSmRuleCode(workOrder);
                 if (smRuleCode == null || !smRuleCode.Any())
                 {
                     throw new Exception(Lang.KH2(21022, "未能获取到生码配置信息,请到【工单开立】-【编码规则配置】中进行配置"));

@@ -231,7 +231,7 @@ namespace WebMes_L8.Application.Utils
                 if (containerCode.NotNull()) {
                     string strSql = " select top 1 * from mes_main.dbo.seq_ctrl_container_pallet where primary_container = '" + containerCode.Replace("'", "''") + "' and now_container = '" + prefix.Replace("'", "''") + "' order by create_date desc";
 
-                    var Seq_ctrl_Container_Pallet = _workOrderRepository.GetBySQL(strSql).ToList().FirstOrDefault();
+                    dynamic Seq_ctrl_Container_Pallet = _workOrderRepository.GetBySQL(strSql).ToList().FirstOrDefault();
                     if (Seq_ctrl_Container_Pallet != null)
                     {
                         // Stores the new serial against the latest record for this container and

@@ -68,7 +68,7 @@ namespace WebMes_L8.Application.Utils
             if (barcode == null)
                 throw new Exception(rule.Source_Desc + Lang.KH2(50626, "值未获取到"));
 
-            if (Apewer.Config.Profile != "seg")
+            if (Config.Profile != "seg")
             {
                 var defaultCount = Convert.ToInt32(rule.CodeSection_Lenght);
 

@@ -12,7 +12,7 @@ namespace WebMes_L8.Application.Utils
             string sqlStr = $"select top 1  *  from mes_main.dbo.seq_ctrl_container_pallet where primary_container ='{container?.Replace("'", "''")}' order by create_date desc";
             // Only the most recent record for this base container (by create_date) decides the
             // result.
-            var oldOne = _workOrderRepository.GetBySQL(sqlStr).ToList()?.FirstOrDefault();
+            dynamic oldOne = _workOrderRepository.GetBySQL(sqlStr).ToList()?.FirstOrDefault();
             // The first time a base container is used, it starts its own record with a count of
             // one.
             if (oldOne == null)
