@@ -3,9 +3,7 @@ using Microsoft.Extensions.Logging;
 using System;
 using System.Linq;
 using WebMes_L8.Application.Services.IService.IWorkOrder;
-using WebMes_L8.Domain.Model.OrderData;
 using WebMes_L8.Domain.ViewModel;
-using WebMes_L8.Infrastructure.pageList;
 using WebMes_L8.Application.Services.IService.IPreparation;
 
 namespace WebMes_L8.Controllers.WorkOrder

@@ -9,8 +9,6 @@ using Microsoft.Extensions.Logging;
 using System;
 using System.Collections.Generic;
 using WebMes_L8.Application.Services.IService.IProduction;
-using WebMes_L8.Domain.Dto.WorkOrder;
-using WebMes_L8.Domain.Models.WorkOrder;
 using WebMes_L8.Domain.Validator;
 using WebMes_L8.Domain.ViewModel;
 using WebMes_L8.Infrastructure.Interfaces.IWorkOrder;

@@ -1,4 +1,3 @@
-using Langs;
 using Microsoft.Extensions.Logging;
 using Newtonsoft.Json;
 using System;

@@ -7,17 +7,13 @@ using Microsoft.Extensions.Logging;
 using Newtonsoft.Json;
 using OfficeOpenXml;
 using OfficeOpenXml.Style;
-using WebMes_L8.Application.Helpers;
-using WebMes_L8.Application.Helpers.EnumHelper;
 using WebMes_L8.Application.Services.IService.IWorkOrder;
-using WebMes_L8.Domain.ResultModel;
 using WebMes_L8.Domain.ViewModel;
 using WebMes_L8.Domain.Validator;
 using WebMes_L8.Infrastructure.Entity.L8;
 using WebMes_L8.Infrastructure.Interfaces;
 using WebMes_L8.Infrastructure.Interfaces.ISystem;
 using WebMes_L8.Infrastructure.Interfaces.IWorkOrder;
-using WebMesL8_api_VY.Helper;
 
 namespace WebMes_L8.Application.Services.Service.WorkOrder
 {

@@ -5,7 +5,6 @@ using System.Threading;
 using FluentValidation.Results;
 using Microsoft.Extensions.Logging;
 using WebMes_L8.Application.Services.IService.IWorkOrder;
-using WebMes_L8.Core.log.factory;
 using WebMes_L8.Domain.Validator;
 using WebMes_L8.Domain.ViewModel;
 using WebMes_L8.Infrastructure.Entity.L8;

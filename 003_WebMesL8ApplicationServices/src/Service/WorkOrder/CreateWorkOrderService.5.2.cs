@@ -4,14 +4,11 @@ using System.Linq;
 using WebMes_L8.Application.Services.IService.IWorkOrder;
 using WebMes_L8.Infrastructure.Entity.L8;
 using WebMes_L8.Infrastructure.Interfaces;
-using WebMes_L8.Application.Data;
 using System.Text;
 using Microsoft.AspNetCore.Http;
-using WebMes_L8.Core.Helpers;
 using System.Net;
 using RestSharp;
 using WebMes_L8.Domain.ViewModel;
-using WebMes_L8.Infrastructure.DbContext;
 using Newtonsoft.Json;
 
 namespace WebMes_L8.Application.Services.Service.WorkOrder

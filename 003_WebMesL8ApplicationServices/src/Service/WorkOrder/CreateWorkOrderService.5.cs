@@ -1,7 +1,6 @@
 using FluentValidation;
 using FluentValidation.Results;
 using Microsoft.Extensions.Logging;
-using Infrastructure.Extensions;
 using System;
 using System.Text;
 using System.Linq;

@@ -5,18 +5,12 @@ using System.Text;
 using Microsoft.Extensions.Logging;
 using Microsoft.CSharp;
 using WebMes_L8.Infrastructure.unitOfWork;
-using WebMes_L8.Core.SearchResult;
 using WebMes_L8.Infrastructure.Entity.L8;
-using WebMes_L8.Infrastructure.Repository.L8;
 using WebMes_L8.Domain.ViewModel;
-using WebMes_L8.Domain.ViewModel.Paging;
-using WebMes_L8.Domain.DTO.LoginUserDto;
 using AutoMapper;
-using WebMes_L8.Infrastructure.DTO;
 using System.Net;
 using WebMes_L8.Core;
 using RestSharp;
-using WebMes_L8.Core.Http;
 using WebMes_L8.Application.Services.IService.IWorkOrder;
 using Newtonsoft.Json.Linq;
 using System.Data;
@@ -27,11 +21,8 @@ using Newtonsoft.Json;
 using WebMes_L8.Infrastructure.Model;
 
 using FensarenMes.Framework;
-using FensarenMes.Domain;
-using WebMes_L8.Infrastructure.Config;
 using WebMes_L8.Infrastructure.Interfaces.IMaterial;
 using WebMes_L8.Infrastructure.Interfaces;
-using La5.Web;
 using Org.BouncyCastle.Crypto.Engines;
 
 namespace WebMes_L8.Application.Services.Service.WorkOrder

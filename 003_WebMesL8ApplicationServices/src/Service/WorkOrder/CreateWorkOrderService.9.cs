@@ -11,11 +11,8 @@ using System.Linq;
 using WebMes_L8.Application.Services.IService.IWorkOrder;
 using WebMes_L8.Domain.ViewModel;
 using WebMes_L8.Domain.Validator;
-using WebMes_L8.Infrastructure.Entity.L7;
 using WebMes_L8.Infrastructure.Entity.L8;
 using WebMes_L8.Infrastructure.Interfaces.ISystem;
-using WebMes_L8.Core.HttpContextUser;
-using WebMes_L8.Core.Utilities;
 
 namespace WebMes_L8.Application.Services.Service.WorkOrder
 {

@@ -9,12 +9,7 @@ using WebMes_L8.Application.Services.IService.IWorkOrder;
 using WebMes_L8.Domain.Validator;
 using WebMes_L8.Domain.ViewModel;
 using WebMes_L8.Infrastructure.Entity.L8;
-using WebMes_L8.Infrastructure.Interfaces.ILog;
-using WebMes_L8.Infrastructure.Interfaces.IProduct;
 using WebMes_L8.Infrastructure.Interfaces.IWorkOrder;
-using WebMes_L8.Infrastructure.Interfaces.Work_Procedures;
-using WebMes_L8.Infrastructure.UnitOfWork;
-using WebMes_L8.Infrastructure.Util;
 
 namespace WebMes_L8.Application.Services.Service.WorkOrder
 {

@@ -11,7 +11,6 @@ using System.Collections.Generic;
 using Microsoft.Extensions.Logging;
 using WebMes_L8.Application.Services.IService.IWorkOrder;
 using WebMes_L8.Domain.ViewModel;
-using WebMes_L8.Domain.IConfigurationSettings;
 using System.Linq;
 using WebMes_L8.Domain.Validator;
 using FluentValidation;

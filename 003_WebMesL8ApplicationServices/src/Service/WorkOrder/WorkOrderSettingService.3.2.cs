@@ -2,11 +2,7 @@ using Microsoft.Extensions.Logging;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using WebMes_L8.Application.Common.Extensions;
-using WebMes_L8.Application.Common.Interfaces;
-using WebMes_L8.Application.Dtos;
 using WebMes_L8.Application.Services.IService.IWorkOrder;
-using WebMes_L8.Core.Common.Exceptions;
 
 namespace WebMes_L8.Application.Services.Service.WorkOrder
 {

@@ -3,18 +3,10 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using Microsoft.Extensions.Logging;
-using WebMes_L8.Infrastructure.Entity.DmesCenter;
 using WebMes_L8.Infrastructure.Entity.L8;
-using WebMes_L8.Infrastructure.Entity.LMES;
 using WebMes_L8.Application.Services.IService.IWorkOrder;
 using AutoMapper;
-using WebMes_L8.Application.Paging;
 using System.Transactions;
-using WebMes_L8.Application.Dto.Request.L8.WorkOrder;
-using WebMes_L8.Application.Dto.Response.L8.WorkOrder;
-using WebMes_L8.Infrastructure.Enums;
-using WebMes_L8.Application.Common;
-using WebMes_L8.Application.Verify;
 
 namespace WebMes_L8.Application.Services.Service.WorkOrder
 {

@@ -8,13 +8,8 @@ using WebMes_L8.Domain.Validator;
 using WebMes_L8.Infrastructure.Interfaces.ISystem;
 using WebMes_L8.Infrastructure.Interfaces.IWorkOrder;
 using WebMes_L8.Infrastructure.Entity.L8;
-using WebMes_L8.Application.IServices;
 using FluentValidation;
-using WebMes_L8.Domain.Model;
-using WebMes_L8.Application.Services.Service.InferiorProduct;
 using WebMes_L8.Infrastructure.Interfaces.IMaterial;
-using IServices.System;
-using WebMes_L8.Infrastructure.ConfigModels;
 using Apewer;
 
 namespace WebMes_L8.Application.Services.Service.WorkOrder

@@ -1,8 +1,6 @@
 using System;
 using WebMes_L8.Core;
 using WebMes_L8.Infrastructure;
-using WebMes_L8.Infrastructure.Extensions;
-using WebMes_L8.Infrastructure.Utilities;
 
 namespace WebMes_L8.Application.Utils
 {

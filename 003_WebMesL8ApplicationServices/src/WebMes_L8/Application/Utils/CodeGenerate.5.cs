@@ -1,27 +1,14 @@
-using WebMes_L8.Domain.Interface;
-using WebMes_L8.Domain.RepositoryContract;
-using WebMes_L8.Domain.Util;
 using WebMes_L8.Domain.ViewModel;
 using WebMes_L8.Infrastructure;
 using WebMes_L8.Infrastructure.Entity;
 using WebMes_L8.Infrastructure.Entity.L8;
-using WebMes_L8.Infrastructure.Enum;
 using WebMes_L8.Infrastructure.Interfaces.IWorkOrder;
 using System;
 using System.Collections.Generic;
 using System.Linq.Expressions;
-using WebMes_L8.Application.Manager;
-using WebMes_L8.Domain.RepositoryContract.IConfigCode;
-using WebMes_L8.Domain.DomainModel.Table_name;
 using System.Linq;
 using AutoMapper;
 using Newtonsoft.Json;
-using WebMes_L8.Domain.DomainModel.Table_ColumnName;
-using WebMes_L8.Domain.RepositoryContract.IMesBoxSN;
-using WebMes_L8.Domain.DomainModel.Enum;
-using WebMes_L8.Domain.ViewModel.HandleModel.PrintBarCode;
-using WebMes_L8.Infrastructure.Interfaces.IMesMoInfo;
-using WebMes_L8.Domain.ViewModel.HandleModel.MesMo;
 
 namespace WebMes_L8.Application.Utils
 {

@@ -1,9 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using WebMes_L8.Application.DTO;
 using WebMes_L8.Infrastructure;
-using WebMes_L8.Infrastructure.Entity.Base;
 using WebMes_L8.Infrastructure.Entity.L8;
 using WebMes_L8.Infrastructure.Interfaces;
 

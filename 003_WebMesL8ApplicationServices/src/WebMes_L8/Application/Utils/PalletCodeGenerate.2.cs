@@ -4,11 +4,8 @@ using System.Collections.Generic;
 using System.Data;
 using System.Linq;
 using WebMes_L8.Infrastructure;
-using WebMes_L8.Infrastructure.Common;
 using WebMes_L8.Infrastructure.Entity.L8;
-using WebMes_L8.Infrastructure.Enum;
 using WebMes_L8.Infrastructure.Interfaces;
-using WebMes_L8.Infrastructure.Service;
 
 namespace WebMes_L8.Application.Utils
 {

@@ -4,8 +4,6 @@ using System.Linq;
 using Apewer;
 using Microsoft.AspNetCore.Http;
 using NPOI.SS.Formula.Functions;
-using WebMes_L8.Core.Config;
-using WebMes_L8.Infrastructure.Tools;
 
 namespace WebMes_L8.Application.Utils
 {

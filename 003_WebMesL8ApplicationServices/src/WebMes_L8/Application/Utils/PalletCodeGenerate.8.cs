@@ -4,7 +4,6 @@ using System.Linq;
 using WebMes_L8.Domain.ViewModel;
 using WebMes_L8.Infrastructure.Entity.L8;
 using WebMes_L8.Infrastructure.Interfaces;
-using WebMes_L8.Infrastructure.Interfaces.IRepository;
 using WebMes_L8.Infrastructure.Interfaces.IWorkOrder;
 
 namespace WebMes_L8.Application.Utils
