@@ -5,18 +5,12 @@ using System.Text;
 using Microsoft.Extensions.Logging;
 using Microsoft.CSharp;
 using WebMes_L8.Infrastructure.unitOfWork;
-using WebMes_L8.Core.SearchResult;
 using WebMes_L8.Infrastructure.Entity.L8;
-using WebMes_L8.Infrastructure.Repository.L8;
 using WebMes_L8.Domain.ViewModel;
-using WebMes_L8.Domain.ViewModel.Paging;
-using WebMes_L8.Domain.DTO.LoginUserDto;
 using AutoMapper;
-using WebMes_L8.Infrastructure.DTO;
 using System.Net;
 using WebMes_L8.Core;
 using RestSharp;
-using WebMes_L8.Core.Http;
 using WebMes_L8.Application.Services.IService.IWorkOrder;
 using Newtonsoft.Json.Linq;
 using System.Data;
@@ -27,11 +21,8 @@ using Newtonsoft.Json;
 using WebMes_L8.Infrastructure.Model;
 
 using FensarenMes.Framework;
-using FensarenMes.Domain;
-using WebMes_L8.Infrastructure.Config;
 using WebMes_L8.Infrastructure.Interfaces.IMaterial;
 using WebMes_L8.Infrastructure.Interfaces;
-using La5.Web;
 using Org.BouncyCastle.Crypto.Engines;
 
 namespace WebMes_L8.Application.Services.Service.WorkOrder
@@ -150,57 +141,6 @@ namespace WebMes_L8.Application.Services.Service.WorkOrder
             }
 
             return packagesBatchList;
-        }
-
-        /// <summary>
-        /// 退料事务，撤回操作
-        /// </summary>
-        /// <returns></returns>
-        public void MaterialBackRollBack(List<BackOrigMaterialList> batchBackList, List<BackLotMaterialList> zpBackList, string backNum, string workorder)
-        {
-            // 拼接SQL,退料回滚 人工批次
-            StringBuilder batchSql = new StringBuilder();
-            // 拼接SQL,退料回滚 组箱批次
-            StringBuilder zpSql = new StringBuilder();
-
-
-            //退料回滚
-            foreach (var item in batchBackList)
-            {
-                double backQty = Convert.ToDouble(item.BackQty);
-                long origId = Convert.ToInt64(item.OrigId);
-                // 更新拼接批次信息表  batches_OriginBatches 下批次有的IsNull(back_qty,0) - 10; surplus_qty = isnull(surplus_qty,0) + item.BackQty;
-                      var batchUpdateSql =    $@"  UPDATE mes_main.dbo.batches_OriginBatches SET back_qty = ISNULL(back_qty, 0) - {backQty},surplus_qty = ISNULL(surplus_qty, 0) + {backQty} ,used_qty =ISNULL(used_qty, 0) - {backQty} where orig_batch_nbr = '{EscapeSqlText(item.OrigLot)}' and Id = {origId} and workorder = '{EscapeSqlText(workorder)}';";
-                   batchSql.Append(batchUpdateSql);
-
-            }
-            foreach (var item in zpBackList)
-            {
-                double backQty = Convert.ToDouble(item.BackQty);
-                // 更新组批次信息表 pack_material_lot
-                var zpUpdateSql = $@"  UPDATE [mes_main].[dbo].[pack_material_lot] SET back_qty = ISNULL(back_qty, 0) - {backQty},lot_qty_remaining = ISNULL(lot_qty_remaining, 0) + {backQty} where lot_nbr = '{EscapeSqlText(item.LotNbr)}' and workorder = '{EscapeSqlText(workorder)}' ;";
-                zpSql.Append(zpUpdateSql);
-            }
-
-
-            //删除原来的退料记录
-               string delSql = "delete MaterialBack where backNum = '"+ EscapeSqlText(backNum) + "'";
-              _cfgBomMfgRepository.ExecuteSql(delSql);
-                string delBatchSql = "delete BatchMaterialBack where backNum = '"+ EscapeSqlText(backNum) + "'";
-                    _cfgBomMfgRepository.ExecuteSql(delBatchSql);
-                string delZpSql = "delete ZPMaterialBack where backNum = '"+ EscapeSqlText(backNum) + "'";
-                    _cfgBomMfgRepository.ExecuteSql(delZpSql);
-
-            //更新批次信息为退料前
-            if (!string.IsNullOrEmpty(batchSql.ToString()))
-            {
-                _cfgBomMfgRepository.ExecuteSql(batchSql.ToString());
-            }
-            if (!string.IsNullOrEmpty(zpSql.ToString()))
-            {
-                _cfgBomMfgRepository.ExecuteSql(zpSql.ToString());
-            }
-
         }
 
         /// <summary>
@@ -341,28 +281,6 @@ namespace WebMes_L8.Application.Services.Service.WorkOrder
             return msg;
         }
 
-
-        /// <summary>
-        /// 获取物料退料单
-        /// </summary>
-        /// <returns></returns>
-        public List<object> GetSaveApply()
-        {
-            List<object> list = new List<object>();
-            list = _cfgBomMfgRepository.GetApply();
-            return list;
-        }
-
-        /// <summary>
-        /// 查询退料申请
-        /// </summary>
-        /// <returns></returns>
-        public List<object> GetMaterialCheck()
-        {
-            List<object> list = new List<object>();
-            list = _cfgBomMfgRepository.GetMaterialCheck();
-            return list;
-        }
 
         /// <summary>
         /// 获取申请退料列表
@@ -674,25 +592,6 @@ namespace WebMes_L8.Application.Services.Service.WorkOrder
 
         #region 作废
         
-        /// <summary>
-        /// 获取批次号明细 
-        /// </summary>
-        /// <returns></returns>
-        public List<object> GetSaveBatchMaterial(string backNum)
-        {
-            List<object> list = new List<object>();
-            try
-            {
-                list = _cfgBomMfgRepository.GetBatchMaterial(backNum);
-               
-            }
-            catch (Exception ex)
-            {
-                _logger.LogError(ex, ex.Message + "--" + ex.StackTrace);
-            }
-
-            return list;
-        }
         #endregion
 
         /// <summary>
