@@ -1019,6 +1019,42 @@ WHERE
             return _packMaterialLotRepository.ExecuteSql(sql);
         }
 
+        //返回销售订单明细
+        public List<OrderDataDetail> GetOrderDataDetail(string saleorder)
+        {
+            var rep = new List<OrderDataDetail>();
+            var sql = $"SELECT * FROM OrderDataDetail WHERE SaleOrder = '{EscapeSql(saleorder)}'";
+            var data = _packMaterialLotRepository.Query<OrderDataDetail>(sql).ToList();
+            return data;
+        }
+
+        public List<string> GetErrorSerials(DisableSNRequest request)
+        {
+            List<string> result = new List<string>();
+            string serials = string.Join("','", request.serials.Select(s => EscapeSql(s)));
+            var sql = $"SELECT serial_nbr FROM assembly_status WHERE serial_nbr IN ('{serials}') AND process_code != 'P01'";
+            if (Config.Profile == "天津英利")
+            {
+                sql = $"SELECT serial_nbr FROM assembly_status WHERE serial_nbr IN ('{serials}') AND process_code != 'M10'";
+            }
+
+            foreach (var data in _assemblyStatusRepository.Query<assembly_status>(sql))
+            {
+                result.Add(data.serial_nbr);
+            }
+
+            return result;
+        }
+        //作废序列号 
+        public int ReissueSN(DisableSNRequest request)
+        {
+            string serials = string.Join("','", request.serials.Select(s => EscapeSql(s)));
+            var sql = $"DELETE FROM [mes_main].[dbo].[serial_Distribute_log] WHERE [serial_nbr] IN ('{serials}')";
+            var row = _packMaterialLotRepository.ExecuteSql(sql);
+            return row;
+
+        }
+
         private static string EscapeSql(string value)
         {
             return value?.Replace("'", "''");

@@ -1436,6 +1436,338 @@ namespace WebMes_L8.Application.Services.Service.Preparation
             return result;
         }
 
+        /// <summary>
+        /// Feeds each selected BOM line onto the line's stations in one transaction and returns an
+        /// empty string on success or a message otherwise. A line either tops up the newest
+        /// existing parent batch and sub-batch or creates both fresh. Only freshly created
+        /// sub-batches get attribute rows and station bindings.
+        /// </summary>
+        public string AutoFeeding(AutoFeedingModel model, string user)
+        {
+            var result = "";
+            if (model.WorkOrder.IsEmpty())
+            {
+                return Lang.KH2(20808, "工单号不能为空");
+            }
+            if (model.AreaCode.IsEmpty())
+            {
+                return Lang.KH2(20515, "车间编码不能为空");
+            }
+            if (model.LineId.IsEmpty())
+            {
+                return Lang.KH2(21234, "线别不能为空");
+            }
+            if (!model.BomList.Any())
+            {
+                return Lang.KH2(21232, "请至少选择一条上料物料");
+            }
+            try
+            {
+                //开启事务
+                _unitOfWork.BeginTran();
+
+                //获取当前启用的上料机台
+                string[] processCodes = model.BomList.Select(x => x.process_code).Distinct();
+                //获取需要的工站信息
+                var wksList = _configWorkStationRepository.GetWksList(model.AreaCode, model.LineId, processCodes);
+                // These statement texts collect the top-up updates across all BOM lines so they
+                // can run together after validation.
+                string originsql = string.Empty;
+                string packsql = string.Empty;
+                //批次信息批量添加
+                var insertOrigin = new List<batches_OriginBatches>();
+                //存放按照工艺站点分的子批信息
+                var insertLot = new List<autoFeedingLot>();
+                //单子批信息批量添加
+                var insertLotAttr = new List<config_mat_cell_attr>();
+                var wksComponentAuto = new List<wks_component_auto>();
+
+                foreach (var item in model.BomList)
+                {
+
+                    #region 母批迭代
+                    // Parent batches are matched on work order, material and supplier together.
+                    // Ordering by CreateDate makes Last() the newest one, and that batch receives
+                    // the quantity.
+                    var originList = _originBatchesRepository.GetOriginBySupplier(item.workorder, item.bom_part_nbr, item.supplier_code).OrderBy(x => x.CreateDate);
+                    if (originList.Count() > 0)
+                    {
+                        //母批量增加
+                        var originSingle = originList.Last();
+                        // Issue and used quantities both grow by the fed amount, so surplus stays
+                        // the same. Example: number 50 on a parent with issue 200 and used 120
+                        // gives 250 and 170. The statements are only collected here and run after
+                        // the loop.
+                        originsql += $@"UPDATE [mes_main].[dbo].[batches_OriginBatches]
+                        SET originIssue_qty = originIssue_qty + {item.number},used_qty = used_qty  + {item.number}
+                        WHERE orig_batch_nbr = '{SqlValue(originSingle.orig_batch_nbr)}'
+                        AND workorder = '{SqlValue(item.workorder)}'";
+
+                        // The newest sub-batch of the chosen parent is topped up in place. A new
+                        // sub-batch is built only when the parent has none.
+                        var insertLotList = _packMaterialLotRepository.GetLotNumberList(item.workorder, originSingle.orig_batch_nbr);
+                        if (insertLotList.Count() > 0)
+                        {
+                            var insertLotSingle = insertLotList.Last();
+                            packsql += $@"UPDATE [mes_main].[dbo].[pack_material_lot]
+                            SET lot_qty = lot_qty + {item.number},lot_qty_remaining = lot_qty_remaining  + {item.number}
+                            WHERE lot_nbr = '{SqlValue(insertLotSingle.lot_nbr)}' and orig_batch_nbr = '{SqlValue(originSingle.orig_batch_nbr)}'
+                            AND workorder = '{SqlValue(item.workorder)}'";
+                        }
+                        else
+                        {
+                            //子批量增加
+                            var insertLotEntity = new pack_material_lot()
+                            {
+                                lot_nbr = $"{originSingle.orig_batch_nbr}_{DateTime.Now.Stamp(true)}",
+                                lot_qty = item.number,
+                                create_date = DateTime.Now,
+                                part_nbr = item.bom_part_nbr,
+                                supplier_code = item.supplier_code,
+                                supplier_lot = item.supplier_code,
+                                orig_batch_nbr = originSingle.orig_batch_nbr,
+                                workorder = item.workorder,
+                                schedule_nbr = "N/A",
+                                wks_id = "N/A",
+                                uom = originSingle.uom,
+                                lot_qty_remaining = item.number,
+                                serial_requirement = item.serial_requirement,
+                                @operator = user,
+                                mark = "",
+                                gluetype = "",
+                                source = "上料"
+                            };
+                            insertLot.Add(new autoFeedingLot()
+                            {
+                                process_code = item.process_code,
+                                part_type = item.part_type,
+                                insertLot = insertLotEntity
+                            });
+
+                            #region 属性信息
+                            // Only CELL material gets per-sub-batch attribute rows, copied from
+                            // the material's issue attributes. Topped-up sub-batches keep the rows
+                            // they already have.
+                            if (item.part_type == "CELL")
+                            {
+                                var cellList = _configMatAttrRepository.GetIssueAttr(item.bom_part_nbr);
+                                if (cellList.Count() > 0)
+                                {
+                                    foreach (var cell in cellList)
+                                    {
+                                        var insertCell = new config_mat_cell_attr()
+                                        {
+                                            lot_nbr = insertLotEntity.lot_nbr,
+                                            part_nbr = item.bom_part_nbr,
+                                            attr_code = cell.attr_code,
+                                            attr_value = cell.attr_value,
+                                            attr_valuecode = cell.attr_valuecode
+                                        };
+                                        insertLotAttr.Add(insertCell);
+                                    }
+                                }
+                            }
+                            #endregion
+                        }
+                        #endregion
+                    }
+                    else
+                    {
+                        //批量添加
+                        var insertOriginEntity = new batches_OriginBatches()
+                        {
+                            workorder = item.workorder,
+                            part_nbr = item.bom_part_nbr,
+                            orig_batch_nbr = $"{item.bom_part_nbr}_{DateTime.Now.Stamp(true)}",
+                            part_type = item.part_type,
+                            uom = item.uom,
+                            originIssue_qty = item.number,
+                            surplus_qty = item.number,
+                            used_qty = 0,
+                            damage_qty = 0,
+                            ERP_Flag = "上料",
+                            remark = "",
+                            @operator = user,
+                            CreateDate = DateTime.Now,
+                            gluetype = "",
+                            supplier_code = item.supplier_code
+                        };
+                        insertOrigin.Add(insertOriginEntity);
+
+                        // The new sub-batch carries the new parent's batch number and unit, and
+                        // its full quantity is still remaining.
+                        var insertLotEntity = new pack_material_lot()
+                        {
+                            lot_nbr = $"{insertOriginEntity.orig_batch_nbr}_{DateTime.Now.Stamp(true)}",
+                            lot_qty = item.number,
+                            create_date = DateTime.Now,
+                            part_nbr = item.bom_part_nbr,
+                            supplier_code = item.supplier_code,
+                            supplier_lot = item.supplier_code,
+                            orig_batch_nbr = insertOriginEntity.orig_batch_nbr,
+                            workorder = item.workorder,
+                            schedule_nbr = "N/A",
+                            wks_id = "N/A",
+                            uom = insertOriginEntity.uom,
+                            lot_qty_remaining = item.number,
+                            serial_requirement = item.serial_requirement,
+                            @operator = user,
+                            mark = "",
+                            gluetype = "",
+                            source = "上料"
+                        };
+                        insertLot.Add(new autoFeedingLot()
+                        {
+                            process_code = item.process_code,
+                            part_type = item.part_type,
+                            insertLot = insertLotEntity
+                        });
+
+                        #region 属性信息
+                        if (item.part_type == "CELL")
+                        {
+                            var cellList = _configMatAttrRepository.GetIssueAttr(item.bom_part_nbr);
+                            if (cellList.Count() > 0)
+                            {
+                                foreach (var cell in cellList)
+                                {
+                                    var insertCell = new config_mat_cell_attr()
+                                    {
+                                        lot_nbr = insertLotEntity.lot_nbr,
+                                        part_nbr = item.bom_part_nbr,
+                                        attr_code = cell.attr_code,
+                                        attr_value = cell.attr_value,
+                                        attr_valuecode = cell.attr_valuecode
+                                    };
+                                    //批量添加
+                                    insertLotAttr.Add(insertCell);
+                                }
+                            }
+                        }
+                        #endregion
+                    }
+                }
+
+
+                #region 获取机台信息
+                // Every new sub-batch gets one wks_component_auto row for each station whose
+                // process code matches. If one process has no station, the whole feed rolls back
+                // before anything is written.
+                if (insertLot.Count() > 0)
+                {
+                    foreach (var insertLotSingle in insertLot)
+                    {
+                        var wksListTemp = wksList.Where(x => x.process_code == insertLotSingle.process_code).ToList();
+                        //上料机台添加
+                        if (wksListTemp.Count() > 0)
+                        {
+                            wksListTemp.ForEach(x =>
+                            {
+                                var wksCompentSingel = new wks_component_auto()
+                                {
+                                    _key = Apewer.TextUtility.Key(),
+                                    _flag = 1L,
+                                    wks_id = x.wks_id,
+                                    workorder = insertLotSingle.insertLot.workorder,
+                                    lot_nbr = insertLotSingle.insertLot.lot_nbr,
+                                    part_type = insertLotSingle.part_type,
+                                    part_nbr = insertLotSingle.insertLot.part_nbr,
+                                    created = DateTime.Now.Stamp(true),
+                                    created_lucid = DateTime.Now.Lucid(true, true, true, true)
+                                };
+                                wksComponentAuto.Add(wksCompentSingel);
+                            });
+                        }
+                        else
+                        {
+                            _unitOfWork.RollBackTran();
+                            return Lang.KH2(132507, "站点{0}没有机台号，请检查！", insertLotSingle.process_code);
+                        }
+                    }
+                }
+                #endregion
+
+                //sql批量更新母批与子批数量
+                if (originsql.NotEmpty())
+                {
+                    // The collected UPDATE statements are joined without separators and sent as
+                    // one batch. Fewer than one affected row counts as a failure.
+                    if (_originBatchesRepository.ExecuteSql(originsql) < 1)
+                    {
+                        _unitOfWork.RollBackTran();
+                        return Lang.KH2(21236, "母批次数据更新失败");
+                    }
+                }
+                if (packsql.NotEmpty())
+                {
+                    if (_packMaterialLotRepository.ExecuteSql(packsql) < 1)
+                    {
+                        _unitOfWork.RollBackTran();
+                        return Lang.KH2(21237, "子批次数据更新失败");
+                    }
+                }
+
+                //新添加母批信息
+                if (insertOrigin.Count() > 0)
+                {
+                    foreach (var item in insertOrigin)
+                    {
+                        if (!_originBatchesRepository.Insert(item))
+                        {
+                            _unitOfWork.RollBackTran();
+                            return Lang.KH2(132514, "日志插入失败。【{0}】", JsonConvert.SerializeObject(item));
+                        }
+                    }
+                }
+                //新添加子批信息
+                if (insertLot.Count() > 0)
+                {
+                    foreach (var item in insertLot)
+                    {
+                        if (!_packMaterialLotRepository.Insert(item.insertLot))
+                        {
+                            _unitOfWork.RollBackTran();
+                            return Lang.KH2(132514, "日志插入失败。【{0}】", JsonConvert.SerializeObject(item.insertLot));
+                        }
+                    }
+                }
+                //新添加子批属性信息
+                if (insertLotAttr.Count() > 0)
+                {
+                    foreach (var item in insertLotAttr)
+                    {
+                        if (!_configMatCellAttrRepository.Insert(item))
+                        {
+                            _unitOfWork.RollBackTran();
+                            return Lang.KH2(132514, "日志插入失败。【{0}】", JsonConvert.SerializeObject(item));
+                        }
+                    }
+                }
+                if (wksComponentAuto.Count() > 0)
+                {
+                    foreach (var item in wksComponentAuto)
+                    {
+                        // InsertWksComponent reports failure through a non-empty text instead of a
+                        // bool. That text goes into the returned message.
+                        var result2 = _workOrderInfoRepository.InsertWksComponent(item);
+                        if (result2.NotEmpty())
+                        {
+                            _unitOfWork.RollBackTran();
+                            return Lang.KH2(132514, "日志插入失败。【{0}】", result2);
+                        }
+                    }
+                }
+                _unitOfWork.CommitTran();
+            }
+            catch (Exception ex)
+            {
+                _unitOfWork.RollBackTran();
+                _logger.LogError(ex, ex.Message + "--" + ex.StackTrace);
+                result = Lang.KH2(130666, "执行异常");
+            }
+            return result;
+        }
+
         //  历史领料数据中 未回库的做逆操作
         public string ReturnMaterial(AutoFeedingModel model, string user)
         {
