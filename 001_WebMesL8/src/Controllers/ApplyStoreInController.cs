@@ -5,7 +5,6 @@ using Microsoft.AspNetCore.Mvc;
 using Microsoft.Extensions.Logging;
 using WebMes_L8.Application.Services.IService.IEL;
 using WebMes_L8.Domain.ViewModel;
-using WebMes_L8.Infrastructure.ConfigModel;
 using WebMes_L8.Infrastructure.unitOfWork;
 
 namespace WebMes_L8.Controllers

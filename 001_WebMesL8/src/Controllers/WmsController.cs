@@ -2,7 +2,6 @@ using Microsoft.AspNetCore.Mvc;
 using Newtonsoft.Json;
 using WebMes_L8.Application.Services.IService;
 using WebMes_L8.Domain.ViewModel;
-using WebMes_L8.Infrastructure.pageList;
 using WebMes_L8.Infrastructure.unitOfWork;
 
 namespace WebMes_L8.Controllers

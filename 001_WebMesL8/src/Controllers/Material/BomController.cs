@@ -1,10 +1,5 @@
 using Apewer;
 
-using Core.Utils;
-
-using Infrastructure.entity;
-using Infrastructure.Utils;
-
 using Microsoft.AspNetCore.Hosting;
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.Extensions.Logging;
@@ -219,7 +214,7 @@ namespace WebMes_L8.Controllers.Material
 
         [HttpPost]
         [Route("api/bom/exportBomExcel")]
-        public System.Net.Http.HttpResponseMessage ExportBomExcel(BomSearchModel model)
+        public global::System.Net.Http.HttpResponseMessage ExportBomExcel(BomSearchModel model)
         {
             try
             {
@@ -234,7 +229,7 @@ namespace WebMes_L8.Controllers.Material
             }
             // An error yields a 204 response with no body instead of the usual failure payload, so
             // callers must treat an empty export as failed.
-            return new System.Net.Http.HttpResponseMessage(System.Net.HttpStatusCode.NoContent);
+            return new global::System.Net.Http.HttpResponseMessage(global::System.Net.HttpStatusCode.NoContent);
         }
 
         [HttpPost]
