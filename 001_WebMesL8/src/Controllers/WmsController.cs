@@ -29,7 +29,7 @@ namespace WebMes_L8.Controllers
             return Call(() =>
             {
                 
-                var list = _wms.GetPackPallets(pallet_nbr);
+                var list = _wms.GetPallet(new[] { pallet_nbr });
                 return list;
             });
             

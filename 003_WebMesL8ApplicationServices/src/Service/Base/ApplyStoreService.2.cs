@@ -317,5 +317,128 @@ namespace WebMes_L8.Application.Services.Service.Base
             return Result;
         }
 
+        /// <summary>
+        /// 执行入库申请: the pallets of the list are applied for storage-in under model.ApplyId. Each pallet must be
+        /// sealed, not yet applied for, and match the first pallet's values that ConditionInfo names. The application
+        /// (header and one row per pallet, MESApplyRequest) goes to the WMS, and the rows are stored in
+        /// tapplystoragein in the same transaction, so a refusal of the WMS stores nothing. Returns an empty string on
+        /// success, else the message.
+        /// </summary>
+        public string ExecuteApplyStorageIn(string userName, ReturnApplyStorageModel ConditionInfo, ExecuteApplyStorageIn model)
+        {
+            var pallets = (model?.PalletsList ?? new string[0]).Where(s => !string.IsNullOrEmpty(s)).Distinct().ToList();
+            if (pallets.Count == 0 || string.IsNullOrEmpty(model.ApplyId))
+            {
+                return Lang.KH2(131037, "参数异常");
+            }
+            var rows = new List<InsertApplyStorageModel>();
+            foreach (var pallet in pallets)
+            {
+                var data = _packPalletsRepository.GetPalletInfoList(pallet).FirstOrDefault();
+                if (data == null)
+                {
+                    return Lang.KH2(130374, "托盘号【{0}】不存在或者不是封箱状态", new string[] { pallet });
+                }
+                if (_tapplyStorageinRepository.QueryList(s => s.pallet == pallet && s.status == 1).Count > 0)
+                {
+                    return Lang.KH2(130375, "托盘号【{0}】已经执行申请入库", new string[] { pallet });
+                }
+                if (!string.IsNullOrEmpty(ConditionInfo.PowerGrade) && ConditionInfo.PowerGrade != data.power_grade.ToString())
+                {
+                    return Lang.KH2(130198, "托盘【{0}】功率等级【{1}】与当前第一托申请入库功率等级【{2}】不符", new string[] { pallet, data.power_grade.ToString(), ConditionInfo.PowerGrade });
+                }
+                if (!string.IsNullOrEmpty(ConditionInfo.FinalGrade) && ConditionInfo.FinalGrade != data.final_grade.ToString())
+                {
+                    return Lang.KH2(130200, "托盘【{0}】最终功率【{1}】与当前第一托申请入库最终功率【{2}】不符", new string[] { pallet, data.final_grade.ToString(), ConditionInfo.FinalGrade });
+                }
+                rows.Add(new InsertApplyStorageModel
+                {
+                    DbName = "mes_main",
+                    ApplyId = model.ApplyId,
+                    Pallet = pallet,
+                    Areacode = Convert.ToInt32(model.workshopId.IsEmpty() ? "0" : model.workshopId),
+                    Workstation = model.WorkStation,
+                    Shift = model.Shift,
+                    Status = 1,
+                    PowerGrade = ConditionInfo.PowerGrade,
+                    IGrade = ConditionInfo.IGrade,
+                    Color = ConditionInfo.Color,
+                    FinalGrade = ConditionInfo.FinalGrade,
+                    CellQty = ConditionInfo.CellQty,
+                    BarType = ConditionInfo.BarType,
+                    ModuleSpec = ConditionInfo.ModuleSpec,
+                    CreateData = DateTime.Now.Lucid(),
+                    PackNumber = Convert.ToInt32(data.pallet_qty),
+                    PalletPowerGrade = data.power_grade?.ToString(),
+                    PalletCurrentGrade = data.current_grade?.ToString(),
+                    PalletFinalGrade = data.final_grade?.ToString(),
+                    PalletCellQuantity = data.cell_qty == null ? 0L : Convert.ToInt64(data.cell_qty),
+                    PalletCrystalType = data.crys_type_id?.ToString(),
+                    PalletSerialColor = data.cell_color?.ToString()
+                });
+            }
+            var request = new MESApplyRequest
+            {
+                profile = Config.Profile,
+                userId = userName,
+                applyMode = new InsertApplyIdModel
+                {
+                    DbName = "mes_main",
+                    workshopId = model.workshopId,
+                    ApplyId = model.ApplyId,
+                    Areacode = model.Workshop,
+                    Workstation = model.WorkStation,
+                    Shift = model.Shift,
+                    CreateUser = model.nickName.IsEmpty() ? userName : model.nickName,
+                    Remark = model.Remark
+                },
+                palletApplyMode = rows
+            };
+            return _unitOfWork.InTran(() =>
+            {
+                foreach (var row in rows)
+                {
+                    var apply = new tapplystoragein { id = TextUtility.Key(), applyId = model.ApplyId, pallet = row.Pallet, status = 1, createUser = userName, Remark = model.Remark };
+                    if (!_tapplyStorageinRepository.AddSingleBool(apply))
+                    {
+                        throw new Exception(Lang.KH2(132507, "数据插入失败"));
+                    }
+                }
+                var res = new One.ApiClient(Config.WmsApiUrl).Post("WhOpen", "ApplyStorageIn", request, null, timeout: 30000);
+                if (res.Status != "ok")
+                {
+                    throw new Exception(res.Message.IsEmpty() ? res.Status : res.Message);
+                }
+                Logger.Write("ExecuteApplyStorageIn", "申请单号【" + model.ApplyId + "】", "托盘【" + string.Join(",", pallets) + "】", userName);
+                return "";
+            });
+        }
+
+        /// <summary>
+        /// 搬出: the WMS takes the pallet out of stock through the port of req.type (4: its own port, 5: transfer
+        /// port); its storage-in application row then counts as returned (status 2) by the user. Returns an empty
+        /// string on success, else the message.
+        /// </summary>
+        public string Bringout(PackPalletRequset req, string userId, string userName)
+        {
+            if (req == null || string.IsNullOrEmpty(req.pack_pallet))
+            {
+                return Lang.KH2(131037, "参数异常");
+            }
+            var res = new One.ApiClient(Config.WmsApiUrl).Post("WhOpen", "BringOut", new { profile = Config.Profile, pallet_nbr = req.pack_pallet, type = req.type, userId = userId, userName = userName }, null, timeout: 30000);
+            if (res.Status != "ok")
+            {
+                return res.Message.IsEmpty() ? res.Status : res.Message;
+            }
+            var parameters = new List<global::System.Data.IDataParameter>
+            {
+                _tapplyStorageinRepository.Parameter("@time", DateTime.Now.Stamp()),
+                _tapplyStorageinRepository.Parameter("@name", userName),
+                _tapplyStorageinRepository.Parameter("@pallet", req.pack_pallet)
+            };
+            _tapplyStorageinRepository.Execute("update mes_main.dbo.tapplystoragein set status = 2, ReturnTime = @time, ReturnName = @name where pallet = @pallet and status = 1", parameters);
+            return "";
+        }
+
     }
 }

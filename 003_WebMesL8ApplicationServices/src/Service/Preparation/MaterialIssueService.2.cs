@@ -1815,6 +1815,62 @@ namespace WebMes_L8.Application.Services.Service.Preparation
         }
 
         /// <summary>
+        /// 上料: the forward of ReturnMaterial. The sub-batches of the work order's batch are bound (wks_component_auto)
+        /// to the line's stations of the processes that BomList names, as AutoFeeding binds the sub-batches it creates.
+        /// Returns an empty string on success, else the message.
+        /// </summary>
+        public string LoadingMaterial(AutoFeedingModel model, string user)
+        {
+            if (model.WorkOrder.IsEmpty()) return Lang.KH2(20808, "工单号不能为空");
+            if (model.AreaCode.IsEmpty()) return Lang.KH2(20515, "车间编码不能为空");
+            if (model.LineId.IsEmpty()) return Lang.KH2(21234, "线别不能为空");
+            if (model.Batch.IsEmpty()) return Lang.KH2(41048, "批次号不能为空");
+            if (model.BomList == null || !model.BomList.Any()) return Lang.KH2(21232, "请至少选择一条上料物料");
+            var batchInfo = _packMaterialLotRepository.GetLotNumberList(model.WorkOrder, model.Batch);
+            if (batchInfo.Count == 0)
+            {
+                return Lang.KH2(41049, "工单【{0}】、批次【{1}】不存在明细信息", model.WorkOrder, model.Batch);
+            }
+            var wksList = _configWorkStationRepository.GetWksList(model.AreaCode, model.LineId, model.BomList.Select(x => x.process_code).Distinct().ToArray());
+            foreach (var item in model.BomList)
+            {
+                if (!wksList.Any(x => x.process_code == item.process_code))
+                {
+                    return Lang.KH2(132507, "站点{0}没有机台号，请检查！", item.process_code);
+                }
+            }
+            return _unitOfWork.InTran(() =>
+            {
+                foreach (var item in model.BomList)
+                {
+                    foreach (var wks in wksList.Where(x => x.process_code == item.process_code))
+                    {
+                        foreach (var lot in batchInfo)
+                        {
+                            var result2 = _workOrderInfoRepository.InsertWksComponent(new wks_component_auto()
+                            {
+                                _key = Apewer.TextUtility.Key(),
+                                _flag = 1L,
+                                wks_id = wks.wks_id,
+                                workorder = lot.workorder,
+                                lot_nbr = lot.lot_nbr,
+                                part_type = item.part_type,
+                                part_nbr = lot.part_nbr,
+                                created = DateTime.Now.Stamp(true),
+                                created_lucid = DateTime.Now.Lucid(true, true, true, true)
+                            });
+                            if (result2.NotEmpty())
+                            {
+                                throw new Exception(Lang.KH2(132514, "日志插入失败。【{0}】", result2));
+                            }
+                        }
+                    }
+                }
+                return "";
+            });
+        }
+
+        /// <summary>
         /// SQL 字符串字面量转义
         /// </summary>
         private static string SqlValue(string value)

@@ -1,0 +1,221 @@
+// Stand-in for the warehouse management system (WMS) that the program reaches at Config.WmsApiUrl through
+// One.ApiClient: POST <url>/WhOpen/<function> with {"application","function","data"}, answered with
+// {"status":"ok"|"error","message","data"}. It keeps, per profile, the storage-in applications the program sends,
+// the pallets they put in stock (which the return list shows and bring-out takes out), the ERP stock-ins, and the
+// warehouse's own option lists (groups, deal types, departments), and answers every query from what it holds.
+// Start: dotnet run --project stubs/Systems/Wms -- --urls http://127.0.0.1:53302
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Microsoft.AspNetCore.Builder;
+using Microsoft.AspNetCore.Http;
+using Microsoft.Extensions.Hosting;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+
+public static class WmsStub
+{
+    /// <summary>What the warehouse holds, per profile.</summary>
+    class Store
+    {
+        public readonly List<JObject> Applies = new List<JObject>();
+        public readonly List<JObject> Stock = new List<JObject>();
+        public readonly List<JObject> ErpStockIns = new List<JObject>();
+    }
+
+    static readonly Dictionary<string, Store> Stores = new Dictionary<string, Store>();
+
+    // The warehouse's own option lists (its master data), served by the option queries.
+    static readonly JArray Groups = JArray.FromObject(new[]
+    {
+        new { code = "D01", desc = "正常入库", groupCode = "DEAL" },
+        new { code = "D02", desc = "返工入库", groupCode = "DEAL" },
+        new { code = "P01", desc = "默认项目", groupCode = "PROJECT" },
+    });
+    static readonly JArray DealTypes = JArray.FromObject(new[]
+    {
+        new { Id = "1", TypeId = "R01", TypeName = "成品入库", Code = "R01", Status = 1, NccCode = "4A01" },
+        new { Id = "2", TypeId = "R02", TypeName = "退货入库", Code = "R02", Status = 1, NccCode = "4A02" },
+    });
+    static readonly JArray Departments = JArray.FromObject(new[]
+    {
+        new { departmentcode = "PD01", departmentname = "生产一部" },
+        new { departmentcode = "WH01", departmentname = "成品仓" },
+    });
+
+    static Store Of(JObject data)
+    {
+        var profile = (string)data?["profile"] ?? (string)data?["Profile"] ?? "";
+        lock (Stores)
+        {
+            if (!Stores.TryGetValue(profile, out var store)) Stores[profile] = store = new Store();
+            return store;
+        }
+    }
+
+    static object Ok(object data) => new { status = "ok", message = "", data };
+    static object Error(string message) => new { status = "error", message, data = (object)null };
+
+    static long Now() => DateTimeOffset.Now.ToUnixTimeMilliseconds();
+
+    /// <summary>The functions of the WhOpen application, by name.</summary>
+    static readonly Dictionary<string, Func<JObject, object>> WhOpen = new Dictionary<string, Func<JObject, object>>(StringComparer.OrdinalIgnoreCase)
+    {
+        // A storage-in application: the header (applyMode) and one row per pallet (palletApplyMode).
+        // The pallets go into stock under the application.
+        ["ApplyStorageIn"] = data =>
+        {
+            var store = Of(data);
+            var head = data["applyMode"] as JObject;
+            var rows = data["palletApplyMode"] as JArray;
+            if (head == null || string.IsNullOrEmpty((string)head["ApplyId"]) || rows == null || rows.Count == 0)
+                return Error("申请单为空");
+            lock (store)
+            {
+                var taken = rows.Select(r => (string)r["Pallet"]).Where(p => store.Stock.Any(s => (string)s["pallet_nbr"] == p)).ToList();
+                if (taken.Count > 0) return Error("托盘已在库：" + string.Join(",", taken));
+                var key = Guid.NewGuid().ToString("N");
+                store.Applies.Add(new JObject
+                {
+                    ["applyKey"] = key, ["applyId"] = head["ApplyId"], ["Areacode"] = head["Areacode"], ["_profile"] = data["profile"],
+                    ["userName"] = head["CreateUser"], ["remark"] = head["Remark"], ["status"] = 0, ["_created"] = Now(), ["_updated"] = Now(),
+                    ["pallect_nbr"] = string.Join(",", rows.Select(r => (string)r["Pallet"])),
+                    ["palletQty"] = rows.Count.ToString(),
+                    ["power_grade"] = rows[0]["PowerGrade"], ["current_grade"] = rows[0]["IGrade"], ["final_grade"] = rows[0]["FinalGrade"],
+                    ["rows"] = rows,
+                });
+                foreach (var r in rows)
+                    store.Stock.Add(new JObject { ["_key"] = Guid.NewGuid().ToString("N"), ["pallet_nbr"] = r["Pallet"], ["qty"] = r["PackNumber"], ["applyKey"] = key });
+                return Ok(new { applyKey = key });
+            }
+        },
+
+        // Pallets in stock, as the program's return list reads them: {list:[{_key, container_nbr, qty}], count}.
+        ["ListForMesStockReturn"] = data =>
+        {
+            var store = Of(data);
+            var code = (string)data["code"] ?? (string)data["pallet_nbr"];
+            lock (store)
+            {
+                var list = store.Stock.Where(s => string.IsNullOrEmpty(code) || (string)s["pallet_nbr"] == code)
+                    .Select(s => new JObject { ["_key"] = s["_key"], ["container_nbr"] = s["pallet_nbr"], ["qty"] = s["qty"] }).ToList();
+                return Ok(new { list, count = list.Count });
+            }
+        },
+
+        // Takes a pallet out of stock through a port (type 4: its own port, 5: transfer port).
+        ["BringOut"] = data =>
+        {
+            var store = Of(data);
+            var pallet = (string)data["pallet_nbr"];
+            lock (store)
+            {
+                var item = store.Stock.FirstOrDefault(s => (string)s["pallet_nbr"] == pallet);
+                if (item == null) return Error($"托盘【{pallet}】不在库");
+                store.Stock.Remove(item);
+                var apply = store.Applies.FirstOrDefault(a => (string)a["applyKey"] == (string)item["applyKey"]);
+                if (apply != null) { apply["status"] = 3; apply["_updated"] = Now(); }
+                return Ok(new { pallet_nbr = pallet, port = data["type"] });
+            }
+        },
+
+        // Applications, newest first, filtered by status (type) and application number, one page.
+        ["GetApplyStorageInList"] = data =>
+        {
+            var store = Of(data);
+            string type = (string)data["type"] ?? (string)data["ApplyType"], applyno = (string)data["applyno"];
+            int page = (int?)data["page"] ?? (int?)data["pageNum"] ?? 1, size = (int?)data["pagesize"] ?? 0;
+            lock (store)
+            {
+                var rows = store.Applies.Where(a => (string.IsNullOrEmpty(type) || (string)a["status"] == type)
+                        && (string.IsNullOrEmpty(applyno) || ((string)a["applyId"] ?? "").Contains(applyno)))
+                    .OrderByDescending(a => (long)a["_created"]).ToList();
+                if (size > 0) rows = rows.Skip(Math.Max(page - 1, 0) * size).Take(size).ToList();
+                var list = rows.Select((a, i) => { var o = (JObject)a.DeepClone(); o.Remove("rows"); o["row_number"] = (i + 1).ToString(); return o; }).ToList();
+                return Ok(new { dataList = list, list, count = list.Count });
+            }
+        },
+
+        // The pallet rows of one application: a bare array.
+        ["GetApplyDetailList"] = data =>
+        {
+            var store = Of(data);
+            lock (store)
+            {
+                var apply = store.Applies.FirstOrDefault(a => (string)a["applyKey"] == (string)data["applykey"]);
+                if (apply == null) return Ok(new JArray());
+                return Ok(new JArray(((JArray)apply["rows"]).Select(r => new JObject
+                {
+                    ["userName"] = apply["userName"], ["pallet_nbr"] = r["Pallet"], ["wks_id"] = r["Workstation"],
+                    ["pallet_qty"] = r["PackNumber"], ["power_grade"] = int.TryParse((string)r["PalletPowerGrade"], out var p) ? p : 0,
+                    ["final_grade"] = r["PalletFinalGrade"], ["current_grade"] = r["PalletCurrentGrade"], ["cell_color"] = r["PalletSerialColor"],
+                })));
+            }
+        },
+
+        ["GetGroupListByGroup"] = data =>
+        {
+            var code = (string)data["groupCode"];
+            return Ok(new { list = Groups.Where(g => string.IsNullOrEmpty(code) || (string)g["groupCode"] == code) });
+        },
+        ["GetRmOptionList"] = data => Ok(new { dataList = DealTypes, count = DealTypes.Count }),
+        ["GetGroupDepartmentList"] = data => Ok(new { list = Departments }),
+
+        // ERP stock-in of pallets: kept, and answered with the pallets taken in.
+        ["ErpStockIn"] = data =>
+        {
+            var store = Of(data);
+            var pallets = (data["pallets"] as JArray)?.Select(p => (string)p).Where(p => !string.IsNullOrEmpty(p)).ToList() ?? new List<string>();
+            if (pallets.Count == 0) return Error("托盘号为空");
+            if (string.IsNullOrEmpty((string)data["stock"])) return Error("ERP仓库为空");
+            lock (store)
+            {
+                var again = pallets.Where(p => store.ErpStockIns.Any(s => (string)s["pallet_nbr"] == p)).ToList();
+                if (again.Count > 0) return Error("托盘已入ERP：" + string.Join(",", again));
+                foreach (var p in pallets)
+                    store.ErpStockIns.Add(new JObject
+                    {
+                        ["pallet_nbr"] = p, ["stock"] = data["stock"], ["location"] = data["location"], ["salesman"] = data["salesman"],
+                        ["type"] = data["type"], ["lotno"] = data["lotno"], ["userName"] = data["userName"], ["_created"] = Now(),
+                    });
+                return Ok(new { list = pallets, count = pallets.Count });
+            }
+        },
+    };
+
+    public static WebApplication Start(string url)
+    {
+        var app = WebApplication.CreateBuilder().Build();
+        app.Urls.Add(url);
+        app.Run(async context =>
+        {
+            // One.ApiClient joins the base and the path with a doubled slash: the empty segments are skipped.
+            var parts = context.Request.Path.Value.Split('/', StringSplitOptions.RemoveEmptyEntries);
+            object answer;
+            if (parts.Length == 2 && parts[0] == "WhOpen" && WhOpen.TryGetValue(parts[1], out var function))
+            {
+                var text = await new StreamReader(context.Request.Body).ReadToEndAsync();
+                JObject body = null;
+                try { body = JObject.Parse(string.IsNullOrEmpty(text) ? "{}" : text); } catch (JsonException) { }
+                answer = body == null ? Error("请求不是 JSON") : function(body["data"] as JObject ?? new JObject());
+            }
+            else
+            {
+                context.Response.StatusCode = StatusCodes.Status404NotFound;
+                answer = Error("未知接口：" + context.Request.Path);
+            }
+            context.Response.ContentType = "application/json";
+            await context.Response.WriteAsync(JsonConvert.SerializeObject(answer));
+        });
+        app.Start();
+        return app;
+    }
+
+    public static void Main(string[] args)
+    {
+        var url = "http://127.0.0.1:53302";
+        for (var i = 0; i + 1 < args.Length; i++) if (args[i] == "--urls") url = args[i + 1];
+        Start(url).WaitForShutdown();
+    }
+}
