@@ -43,7 +43,7 @@ namespace WebMes_L8.Controllers.Material
             }
             // Reached only after an exception has been logged. The caller gets the generic
             // message, not the exception detail.
-            return Failure(Lang.KH2(130598L, "获取异常"), null);
+            return Failure(Lang.KH2(130598L, "获取异常"));
         }
 
 
@@ -76,7 +76,7 @@ namespace WebMes_L8.Controllers.Material
             {
                 _logger.LogError(e, $"{e.Message}--{e.StackTrace}");
             }
-            return Failure(Lang.KH2(130598L, "获取异常"), null);
+            return Failure(Lang.KH2(130598L, "获取异常"));
         }
 
         /// <summary>
@@ -97,7 +97,7 @@ namespace WebMes_L8.Controllers.Material
             {
                 _logger.LogError(e, $"{e.Message}--{e.StackTrace}");
             }
-            return Failure(Lang.KH2(130598L, "获取异常"), null);
+            return Failure(Lang.KH2(130598L, "获取异常"));
         }
 
         /// <summary>
@@ -133,7 +133,7 @@ namespace WebMes_L8.Controllers.Material
             {
                 _logger.LogError(e, $"{e.Message}--{e.StackTrace}");
             }
-            return Failure(Lang.KH2(130667L, "获取异常"), null);
+            return Failure(Lang.KH2(130667L, "获取异常"));
         }
         /// <summary>
         /// 编辑Supplier
@@ -152,7 +152,7 @@ namespace WebMes_L8.Controllers.Material
             {
                 _logger.LogError(e, $"{e.Message}--{e.StackTrace}");
             }
-            return Failure(Lang.KH2(130667L, "获取异常"), null);
+            return Failure(Lang.KH2(130667L, "获取异常"));
         }
 
         /// <summary>
@@ -169,7 +169,7 @@ namespace WebMes_L8.Controllers.Material
                 // creates. The addoredit route calls the same service method without this check.
                 if (_materialAttributeService.MasterSupplierIs(request.supplier_code).Count > 0)
                 {
-                    return Failure($"Code为：{request.supplier_code}的数据已经存在，无法重复添加", null);
+                    return Failure($"Code为：{request.supplier_code}的数据已经存在，无法重复添加");
                 }
                
                 var result = _materialAttributeService.AddOrEditMasterSupplier(request);
@@ -182,7 +182,7 @@ namespace WebMes_L8.Controllers.Material
             }
             // This message is a literal and is not passed through Lang.KH2 like the other
             // failures.
-            return Failure("获取异常", null);
+            return Failure("获取异常");
         }
 
         // =================================================================================
@@ -206,7 +206,7 @@ namespace WebMes_L8.Controllers.Material
             catch (Exception e)
             {
                 _logger.LogError(e, $"{e.Message}--{e.StackTrace}");
-                return Failure($"{e}", null);
+                return Failure($"{e}");
             }
         }
         /// <summary>
@@ -225,7 +225,7 @@ namespace WebMes_L8.Controllers.Material
             catch (Exception e)
             {
                 _logger.LogError(e, $"{e.Message}--{e.StackTrace}");
-                return Failure($"{e}", null);
+                return Failure($"{e}");
             }
         }
 
@@ -324,7 +324,7 @@ namespace WebMes_L8.Controllers.Material
             catch (Exception e)
             {
                 Apewer.Logger.Write("GetLotList", e.Message);
-                return Failure(e.Message, null);
+                return Failure(e.Message);
             }
         }
 
@@ -348,7 +348,7 @@ namespace WebMes_L8.Controllers.Material
             catch (Exception e)
             {
                 Apewer.Logger.Write("UnBindLot", e.Message);
-                return Failure(e.Message, null);
+                return Failure(e.Message);
             }
         }
 
@@ -373,7 +373,7 @@ namespace WebMes_L8.Controllers.Material
             catch (Exception e)
             {
                 Apewer.Logger.Write("BindLot", e.Message);
-                return Failure(e.Message, null);
+                return Failure(e.Message);
             }
         }
     }

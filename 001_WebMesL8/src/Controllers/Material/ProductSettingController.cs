@@ -51,7 +51,7 @@ namespace WebMes_L8.Controllers.Material
                 _logger.LogError(e, e.Message);
             }
 
-            return Failure(Lang.KH2(130628L, "获取数据失败"), null);
+            return Failure(Lang.KH2(130628L, "获取数据失败"));
         }
 
 
@@ -72,7 +72,7 @@ namespace WebMes_L8.Controllers.Material
             var result = _productSettingService.AddProduct(model);
             if (!string.IsNullOrEmpty(result))
             {
-                return Failure(result, null);
+                return Failure(result);
             }
             // On success, the client gets back the product code it sent.
             return Success(model.ProductCode);
@@ -94,7 +94,7 @@ namespace WebMes_L8.Controllers.Material
                 var result = _productSettingService.CopyProduct(model);
                 if (!string.IsNullOrEmpty(result))
                 {
-                    return Failure(result, null);
+                    return Failure(result);
                 }
                 return Success(model.ProductCode);
             }
@@ -102,7 +102,7 @@ namespace WebMes_L8.Controllers.Material
             {
                 _logger.LogError(e, e.Message);
             }
-            return Failure(Lang.KH2(50639L, "复制异常"), null);
+            return Failure(Lang.KH2(50639L, "复制异常"));
         }
 
         /// <summary>
@@ -119,7 +119,7 @@ namespace WebMes_L8.Controllers.Material
                 var result = _productSettingService.EditProduct(model);
                 if (!string.IsNullOrEmpty(result))
                 {
-                    return Failure(result, null);
+                    return Failure(result);
                 }
                 return Success(model.ProductCode);
             }
@@ -127,7 +127,7 @@ namespace WebMes_L8.Controllers.Material
             {
                 _logger.LogError(e, e.Message);
             }
-            return Failure(Lang.KH2(50640L, "修改异常"), null);
+            return Failure(Lang.KH2(50640L, "修改异常"));
         }
 
         /// <summary>
@@ -149,7 +149,7 @@ namespace WebMes_L8.Controllers.Material
             {
                 _logger.LogError(e, e.Message);
             }
-            return Failure(Lang.KH2(130754L, "删除异常"), null);
+            return Failure(Lang.KH2(130754L, "删除异常"));
         }
 
         /// <summary>
@@ -170,7 +170,7 @@ namespace WebMes_L8.Controllers.Material
             {
                 _logger.LogError(e, e.Message);
             }
-            return Failure(Lang.KH2(130699L, "修改状态异常"), null);
+            return Failure(Lang.KH2(130699L, "修改状态异常"));
         }
 
         // =================================================================================
@@ -194,7 +194,7 @@ namespace WebMes_L8.Controllers.Material
             {
                 _logger.LogError(e, $"{e.Message}--{e.StackTrace}");
             }
-            return Failure(Lang.KH2(130666L, "执行异常"), null);
+            return Failure(Lang.KH2(130666L, "执行异常"));
         }
 
         /// <summary>
@@ -210,7 +210,7 @@ namespace WebMes_L8.Controllers.Material
                 var result = _productSettingService.AddEBom(model);
                 if (!string.IsNullOrEmpty(result))
                 {
-                    return Failure(result, null);
+                    return Failure(result);
                 }
                 // On success, the echo is the BOM part number, not the product code.
                 return Success(model.BomPartNbr);
@@ -220,7 +220,7 @@ namespace WebMes_L8.Controllers.Material
                 _logger.LogError(e, $"{e.Message}--{e.StackTrace}");
             }
 
-            return Failure(Lang.KH2(130735L, "操作异常"), null);
+            return Failure(Lang.KH2(130735L, "操作异常"));
         }
         /// <summary>
         /// 增加批次特殊配置
@@ -240,7 +240,7 @@ namespace WebMes_L8.Controllers.Material
             {
                 _logger.LogError(e, $"{e.Message}--{e.StackTrace}");
             }
-            return Failure(Lang.KH2(130735L, "操作异常"), null);
+            return Failure(Lang.KH2(130735L, "操作异常"));
         }
         /// <summary>
         /// 删除bom
@@ -288,7 +288,7 @@ namespace WebMes_L8.Controllers.Material
                 var result = _productSettingService.AddProcessGroup(model);
                 if (!string.IsNullOrEmpty(result))
                 {
-                    return Failure(result, null);
+                    return Failure(result);
                 }
                 // The echo joins the three values with '|'. For example, ProductCode "P100",
                 // AreaCode "A1" and ProcessTypeId 3 give "P100|A1|3".
@@ -299,7 +299,7 @@ namespace WebMes_L8.Controllers.Material
 
                 _logger.LogError(e, $"{e.Message}--{e.StackTrace}");
             }
-            return Failure(Lang.KH2(130603L, "操作异常"), null);
+            return Failure(Lang.KH2(130603L, "操作异常"));
         }
         /// <summary>
         /// 删除工艺组
@@ -318,7 +318,7 @@ namespace WebMes_L8.Controllers.Material
             {
                 _logger.LogError(e, $"{e.Message}--{e.StackTrace}");
             }
-            return Failure(Lang.KH2(130735L, "操作异常"), null);
+            return Failure(Lang.KH2(130735L, "操作异常"));
         }
         /// <summary>
         /// 获取工艺组
@@ -338,7 +338,7 @@ namespace WebMes_L8.Controllers.Material
             {
                 _logger.LogError(e, $"{e.Message}--{e.StackTrace}");
             }
-            return Failure(Lang.KH2(130735L, "操作异常"), null);
+            return Failure(Lang.KH2(130735L, "操作异常"));
         }
 
         // =================================================================================
@@ -356,7 +356,7 @@ namespace WebMes_L8.Controllers.Material
             var result = _productSettingService.UpdateProductSerialCodeRule(model);
             if (!string.IsNullOrEmpty(result))
             {
-                return Failure(result, null);
+                return Failure(result);
             }
             // Success carries an empty string, and the client should rely on the success flag
             // only.
@@ -375,7 +375,7 @@ namespace WebMes_L8.Controllers.Material
                 var result = _productSettingService.UpdateProductPalletCodeRule(model);
                 if (!string.IsNullOrEmpty(result))
                 {
-                    return Failure(result, null);
+                    return Failure(result);
                 }
                 return Success("");
             }
@@ -384,7 +384,7 @@ namespace WebMes_L8.Controllers.Material
                 _logger.LogError(e, $"{e.Message}--{e.StackTrace}");
             }
 
-            return Failure(Lang.KH2(130735L, "操作异常"), null);
+            return Failure(Lang.KH2(130735L, "操作异常"));
         }
     }
 

@@ -55,7 +55,7 @@ namespace WebMes_L8.Controllers.Preparation
                 _logger.LogError(ex, ex.Message + "--" + ex.StackTrace);
             }
 
-            return Failure(Lang.KH2(130668L, "获取数据异常", Array.Empty<string>()), null);
+            return Failure(Lang.KH2(130668L, "获取数据异常", Array.Empty<string>()));
         }
         
         /// <summary>
@@ -81,7 +81,7 @@ namespace WebMes_L8.Controllers.Preparation
                 _logger.LogError(ex, ex.Message + "--" + ex.StackTrace);
             }
 
-            return Failure(Lang.KH2(130668L, "获取数据异常", Array.Empty<string>()), null);
+            return Failure(Lang.KH2(130668L, "获取数据异常", Array.Empty<string>()));
         }
 
         /// <summary>
@@ -106,7 +106,7 @@ namespace WebMes_L8.Controllers.Preparation
                 _logger.LogError(ex, ex.Message + "--" + ex.StackTrace);
             }
 
-            return Failure(Lang.KH2(130668L, "获取数据异常", Array.Empty<string>()), null);
+            return Failure(Lang.KH2(130668L, "获取数据异常", Array.Empty<string>()));
         }
 
         /// <summary>
@@ -132,7 +132,7 @@ namespace WebMes_L8.Controllers.Preparation
                 _logger.LogError(ex, ex.Message + "--" + ex.StackTrace);
             }
 
-            return Failure(Lang.KH2(130668L, "获取数据异常", Array.Empty<string>()), null);
+            return Failure(Lang.KH2(130668L, "获取数据异常", Array.Empty<string>()));
         }
 
 
@@ -175,7 +175,7 @@ namespace WebMes_L8.Controllers.Preparation
                 _logger.LogError(ex, ex.Message + "--" + ex.StackTrace);
             }
 
-            return Failure(Lang.KH2(130668L, "获取数据异常", Array.Empty<string>()), null);
+            return Failure(Lang.KH2(130668L, "获取数据异常", Array.Empty<string>()));
         }
 
         /// <summary>
@@ -201,7 +201,7 @@ namespace WebMes_L8.Controllers.Preparation
                 return Success(new{ data = statusList, print = printModel });
             }
 
-            return Failure(result, null);
+            return Failure(result);
         }
 
         /// <summary>
@@ -223,7 +223,7 @@ namespace WebMes_L8.Controllers.Preparation
                 var result = _createBarCodeService.ReprintBarCode(model, userName ,out var printModel);
                 if (!String.IsNullOrEmpty(result))
                 {
-                    return Failure(result, null);
+                    return Failure(result);
                 }
 
                 return Success(printModel);
@@ -233,7 +233,7 @@ namespace WebMes_L8.Controllers.Preparation
                 _logger.LogError(ex, ex.Message + "--" + ex.StackTrace);
             }
 
-            return Failure(Lang.KH2(130694L, "获取数据异常", Array.Empty<string>()), null);
+            return Failure(Lang.KH2(130694L, "获取数据异常", Array.Empty<string>()));
         }
 
 
@@ -261,7 +261,7 @@ namespace WebMes_L8.Controllers.Preparation
             else
             {
                 // 如果创建失败，可以返回相应的错误信息
-                return Failure(result, null);
+                return Failure(result);
             }
         }
 
@@ -285,7 +285,7 @@ namespace WebMes_L8.Controllers.Preparation
             {
                 _logger.LogError(ex, ex.Message + "--" + ex.StackTrace);
             }
-            return Failure(Lang.KH2(130668L, "获取数据异常", Array.Empty<string>()), null);
+            return Failure(Lang.KH2(130668L, "获取数据异常", Array.Empty<string>()));
         }
 
         /// <summary>
@@ -314,7 +314,7 @@ namespace WebMes_L8.Controllers.Preparation
                 {
                     if (String.IsNullOrEmpty(item.data))
                     {
-                        return Failure(item.content, null);
+                        return Failure(item.content);
                     }
                 }
 
@@ -327,7 +327,7 @@ namespace WebMes_L8.Controllers.Preparation
                 _logger.LogError(ex, ex.Message + "--" + ex.StackTrace);
             }
 
-            return Failure(Lang.KH2(130668L, "获取数据异常", Array.Empty<string>()), null);
+            return Failure(Lang.KH2(130668L, "获取数据异常", Array.Empty<string>()));
         }
 
         /// <summary>
@@ -348,11 +348,11 @@ namespace WebMes_L8.Controllers.Preparation
                 // below.
                 if (global::Extensions.IsEmpty(request.workorder))
                 {
-                    return Failure("未获取到工单", null);
+                    return Failure("未获取到工单");
                 }
                 if (request.serials.Count <1)
                 {
-                    return Failure("未获取到有效条码", null);
+                    return Failure("未获取到有效条码");
                 }
                 var msg = _createBarCodeService.DisableSN(request);
                 // The service returns a number. Any value above zero counts as success and is sent
@@ -361,7 +361,7 @@ namespace WebMes_L8.Controllers.Preparation
                     return Success(msg);
                 else
                 {
-                    return Failure("禁用失败,请重试", null);
+                    return Failure("禁用失败,请重试");
                 }
             }
             catch (Exception ex)
@@ -369,7 +369,7 @@ namespace WebMes_L8.Controllers.Preparation
                  _logger.LogError(ex, ex.Message + "--" + ex.StackTrace);
             }
 
-            return Failure(Lang.KH2(130668L, "获取数据异常", Array.Empty<string>()), null);
+            return Failure(Lang.KH2(130668L, "获取数据异常", Array.Empty<string>()));
         }
     }
 }

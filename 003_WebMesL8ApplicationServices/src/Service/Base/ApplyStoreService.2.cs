@@ -222,13 +222,13 @@ namespace WebMes_L8.Application.Services.Service.Base
                             // row from this call carries the same applyId. When Type is not 1 on
                             // entry, str stays empty.
                             Type = 2;
-                            ConditionInfo.PowerGrade = Result.Condition.PowerGrade;
-                            ConditionInfo.IGrade = Result.Condition.IGrade;
-                            ConditionInfo.Color = Result.Condition.Color;
-                            ConditionInfo.FinalGrade = Result.Condition.FinalGrade;
-                            ConditionInfo.CellQty = Result.Condition.CellQty;
-                            ConditionInfo.BarType = Result.Condition.BarType;
-                            ConditionInfo.ModuleSpec = Result.Condition.ModuleSpec;
+                            ConditionInfo.PowerGrade = ((ReturnApplyStorageModel)Result.Condition).PowerGrade;
+                            ConditionInfo.IGrade = ((ReturnApplyStorageModel)Result.Condition).IGrade;
+                            ConditionInfo.Color = ((ReturnApplyStorageModel)Result.Condition).Color;
+                            ConditionInfo.FinalGrade = ((ReturnApplyStorageModel)Result.Condition).FinalGrade;
+                            ConditionInfo.CellQty = ((ReturnApplyStorageModel)Result.Condition).CellQty;
+                            ConditionInfo.BarType = ((ReturnApplyStorageModel)Result.Condition).BarType;
+                            ConditionInfo.ModuleSpec = ((ReturnApplyStorageModel)Result.Condition).ModuleSpec;
 
                         }
                         else

@@ -19,7 +19,7 @@ namespace WebMes_L8.Application.Services.Service.Base
 		/// </summary>
 		public List<WMSReturnData> GetReturnData(string code, ref string msg)
 		{
-			string wmsUrl = WebMes_L8.Application.Config.WmsApiUrl;
+			string wmsUrl = Config.WmsApiUrl;
 			string Profile = Config.Profile;
 			List<WMSReturnData> DataList = new List<WMSReturnData>();
 			One.ApiClient client = new One.ApiClient(wmsUrl);
@@ -173,7 +173,7 @@ namespace WebMes_L8.Application.Services.Service.Base
 
 		public List<OptionBaseResponse> GetWMSDealAndProject(string groupCode, ref string msg)
 		{
-			string wmsUrl = WebMes_L8.Application.Config.WmsApiUrl;
+			string wmsUrl = Config.WmsApiUrl;
 			string Profile = Config.Profile;
 			List<OptionBaseResponse> DataList = new List<OptionBaseResponse>();
 			One.ApiClient client = new One.ApiClient(wmsUrl);
@@ -206,7 +206,7 @@ namespace WebMes_L8.Application.Services.Service.Base
 
 		public List<ROptionPageModel> GetDealTypeInfo(ref string msg)
 		{
-			string wmsUrl = WebMes_L8.Application.Config.WmsApiUrl;
+			string wmsUrl = Config.WmsApiUrl;
 			string Profile = Config.Profile;
 			List<ROptionPageModel> DataList = new List<ROptionPageModel>();
 			One.ApiClient client = new One.ApiClient(wmsUrl);
@@ -238,7 +238,7 @@ namespace WebMes_L8.Application.Services.Service.Base
 
 		public List<DepartmentResponse> GetGroupDepartmentList(ref string msg)
 		{
-			string wmsUrl = WebMes_L8.Application.Config.WmsApiUrl;
+			string wmsUrl = Config.WmsApiUrl;
 			string Profile = Config.Profile;
 			List<DepartmentResponse> DataList = new List<DepartmentResponse>();
 			One.ApiClient client = new One.ApiClient(wmsUrl);
@@ -267,7 +267,7 @@ namespace WebMes_L8.Application.Services.Service.Base
 		}
 		public List<ApplyResponse> GetApplyStorageInList(string type, int page, int pagesize, string applyno, ref string msg)
 		{
-			string wmsUrl = WebMes_L8.Application.Config.WmsApiUrl;
+			string wmsUrl = Config.WmsApiUrl;
 			string Profile = Config.Profile;
 			List<ApplyResponse> DataList = new List<ApplyResponse>();
 			One.ApiClient client = new One.ApiClient(wmsUrl);
@@ -296,7 +296,7 @@ namespace WebMes_L8.Application.Services.Service.Base
 		}
 		public List<ApplyDetailResponse> GetApplyDetailList(string applykey, ref string msg)
 		{
-			string wmsUrl = WebMes_L8.Application.Config.WmsApiUrl;
+			string wmsUrl = Config.WmsApiUrl;
 			string Profile = Config.Profile;
 			List<ApplyDetailResponse> DataList = new List<ApplyDetailResponse>();
 			One.ApiClient client = new One.ApiClient(wmsUrl);

@@ -911,7 +911,7 @@ namespace WebMes_L8.Application.Services.Service.Preparation
                     _unitOfWork.RollBackTran();
                     return "【条码补站】执行异常";
                 }
-                string up_sql = $@" update assembly_status set process_idx= {idx_list[0].process_idx},process_code='" + EscapeSql(req.v_process_code) + "'  where serial_nbr='" + EscapeSql(req.v_serial) + "'";
+                string up_sql = $@" update assembly_status set process_idx= {((dynamic)idx_list[0]).process_idx},process_code='" + EscapeSql(req.v_process_code) + "'  where serial_nbr='" + EscapeSql(req.v_serial) + "'";
                 if (_assemblyStatusRepository.ExecuteSql(up_sql) < 1)
                 {
                     _logger.LogError("条码补站", "条码补站assembly_status修改失败,参数:" + up_sql);
@@ -945,7 +945,7 @@ namespace WebMes_L8.Application.Services.Service.Preparation
         {
             var sqlStr = "SELECT Serial_status FROM mes_main.dbo.assembly_status WHERE serial_nbr IN ('" + EscapeSql(firstSerial) + "','" + EscapeSql(secondSerial) + "')";
             var res = _assemblyStatusRepository.GetAssemblyStatusBySql(sqlStr);
-            return res[0].Serial_status == "G" && res[1].Serial_status == "G";
+            return ((dynamic)res[0]).Serial_status == "G" && ((dynamic)res[1]).Serial_status == "G";
         }
 
         public List<TransMoonTransWoRequest> GetWoCanTransInfo(string workOrder)

@@ -1355,7 +1355,7 @@ namespace WebMes_L8.Application.Services.Service.Preparation
                 //查下是否有关联绑定环节  有的话不能删除
                 string sql = $"select count(*) as [count] from wks_component_auto where workorder = '{SqlValue(workorder)}' and lot_nbr = '{SqlValue(lotNbr)}'";
                 var result = _wksComponentRepository.GetBySQL(sql);
-                if (result.First().count > 0)
+                if (((dynamic)result.First()).count > 0)
                 {
                     throw new Exception(Lang.KH2(130251, "子批【{0}】已绑定机台，不能删除。", lotNbr));
 
