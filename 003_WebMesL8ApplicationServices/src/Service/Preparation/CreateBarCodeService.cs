@@ -911,7 +911,7 @@ namespace WebMes_L8.Application.Services.Service.Preparation
                     _unitOfWork.RollBackTran();
                     return "【条码补站】执行异常";
                 }
-                string up_sql = $@" update assembly_status set process_idx= {idx_list[0].process_idx},process_code='" + EscapeSql(req.v_process_code) + "'  where serial_nbr='" + EscapeSql(req.v_serial) + "'";
+                string up_sql = $@" update assembly_status set process_idx= {((dynamic)idx_list[0]).process_idx},process_code='" + EscapeSql(req.v_process_code) + "'  where serial_nbr='" + EscapeSql(req.v_serial) + "'";
                 if (_assemblyStatusRepository.ExecuteSql(up_sql) < 1)
                 {
                     _logger.LogError("条码补站", "条码补站assembly_status修改失败,参数:" + up_sql);
@@ -945,7 +945,7 @@ namespace WebMes_L8.Application.Services.Service.Preparation
         {
             var sqlStr = "SELECT Serial_status FROM mes_main.dbo.assembly_status WHERE serial_nbr IN ('" + EscapeSql(firstSerial) + "','" + EscapeSql(secondSerial) + "')";
             var res = _assemblyStatusRepository.GetAssemblyStatusBySql(sqlStr);
-            return res[0].Serial_status == "G" && res[1].Serial_status == "G";
+            return ((dynamic)res[0]).Serial_status == "G" && ((dynamic)res[1]).Serial_status == "G";
         }
 
         public List<TransMoonTransWoRequest> GetWoCanTransInfo(string workOrder)
@@ -1017,6 +1017,42 @@ WHERE
             value = value.TrimEnd(',');
             string sql = $@"INSERT INTO [mes_main].[dbo].[serial_Distribute_log] ([serial_nbr], [workorder], [request_time], [wks_id], [api_requset], [api_response], [vid]) VALUES {value}";
             return _packMaterialLotRepository.ExecuteSql(sql);
+        }
+
+        //返回销售订单明细
+        public List<OrderDataDetail> GetOrderDataDetail(string saleorder)
+        {
+            var rep = new List<OrderDataDetail>();
+            var sql = $"SELECT * FROM OrderDataDetail WHERE SaleOrder = '{EscapeSql(saleorder)}'";
+            var data = _packMaterialLotRepository.Query<OrderDataDetail>(sql).ToList();
+            return data;
+        }
+
+        public List<string> GetErrorSerials(DisableSNRequest request)
+        {
+            List<string> result = new List<string>();
+            string serials = string.Join("','", request.serials.Select(s => EscapeSql(s)));
+            var sql = $"SELECT serial_nbr FROM assembly_status WHERE serial_nbr IN ('{serials}') AND process_code != 'P01'";
+            if (Config.Profile == "天津英利")
+            {
+                sql = $"SELECT serial_nbr FROM assembly_status WHERE serial_nbr IN ('{serials}') AND process_code != 'M10'";
+            }
+
+            foreach (var data in _assemblyStatusRepository.Query<assembly_status>(sql))
+            {
+                result.Add(data.serial_nbr);
+            }
+
+            return result;
+        }
+        //作废序列号 
+        public int ReissueSN(DisableSNRequest request)
+        {
+            string serials = string.Join("','", request.serials.Select(s => EscapeSql(s)));
+            var sql = $"DELETE FROM [mes_main].[dbo].[serial_Distribute_log] WHERE [serial_nbr] IN ('{serials}')";
+            var row = _packMaterialLotRepository.ExecuteSql(sql);
+            return row;
+
         }
 
         private static string EscapeSql(string value)
