@@ -5,7 +5,6 @@ using Microsoft.AspNetCore.Mvc;
 using Microsoft.AspNetCore.Mvc.Filters;
 using Microsoft.Extensions.Primitives;
 using WebMes_L8.Application.Services.IService;
-using WebMes_L8.Infrastructure.Util;
 
 namespace WebMes_L8.Controllers
 {

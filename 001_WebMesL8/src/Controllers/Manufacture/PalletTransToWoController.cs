@@ -12,8 +12,6 @@ using System;
 using System.Collections.Generic;
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.Extensions.Logging;
-using WebMes_L8.Domain.Entity.L8;
-using WebMes_L8.Domain.Params;
 using WebMes_L8.Domain.ViewModel;
 using WebMes_L8.Infrastructure.Entity.L8;
 using WebMes_L8.Application.Services.IService.IManufacture;

@@ -1,4 +1,5 @@
 using Microsoft.AspNetCore.Mvc;
+using Microsoft.Extensions.Logging;
 using WebMes_L8.Application.Services.IService.IManufacture;
 using WebMes_L8.Domain.ViewModel;
 

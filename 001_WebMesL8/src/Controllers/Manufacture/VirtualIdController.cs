@@ -1,5 +1,6 @@
 using Apewer;
 using Microsoft.AspNetCore.Mvc;
+using Microsoft.Extensions.Logging;
 using WebMes_L8.Application.Services.IService.IManufacture;
 using WebMes_L8.Domain;
 using WebMes_L8.Domain.ViewModel;

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using WebMes_L8.Core.Result;
 
 namespace WebMes_L8.Application.Services.IService.IManufacture
 {

@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using WebMes_L8.Application.Services.Service.Production.DhjService;
+using static WebMes_L8.Application.Services.Service.Production.DhjService;
 using WebMes_L8.Infrastructure.Entity.L8;
 
 namespace WebMes_L8.Application.Services.IService.IProduction

@@ -4,8 +4,6 @@ using Microsoft.Extensions.Logging;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using WebMes_L8.Application.Dtos;
-using WebMes_L8.Application.Extensions;
 using WebMes_L8.Application.Services.Service.Base;
 using WebMes_L8.Application.Services.IService.IManufacture;
 using WebMes_L8.Infrastructure.Entity.L8;
@@ -17,12 +15,8 @@ using WebMes_L8.Infrastructure.Interfaces.ISystem;
 using WebMes_L8.Infrastructure.Interfaces.IWorkOrder;
 using WebMes_L8.Infrastructure.unitOfWork;
 using WebMes_L8.Application.Utils;
-using WebMes_L8.Domain.Dtos;
-using WebMes_L8.Domain.Dtos.Component;
 using WebMes_L8.Domain.ViewModel;
 using WebMes_L8.Application.Services.IService.IMaterial;
-using Infrastructure.Core;
-using WebMes_L8.Core.Common;
 
 namespace WebMes_L8.Application.Services.Service.Manufacture
 {

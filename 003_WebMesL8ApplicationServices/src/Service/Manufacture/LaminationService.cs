@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Linq.Expressions;
 using System.Threading;
-using WebMes_L8.Application.Helpers;
 using WebMes_L8.Application.Services.IService.IManufacture;
 using WebMes_L8.Application.Services.IService.IMaterial;
 using WebMes_L8.Application.Services.Service.Base;

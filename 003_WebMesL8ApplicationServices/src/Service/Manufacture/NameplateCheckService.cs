@@ -6,7 +6,6 @@ using System.IO;
 using System.Linq;
 using WebMes_L8.Application.Services.IService.IManufacture;
 using WebMes_L8.Core;
-using WebMes_L8.Infrastructure.Dto.Manufacture;
 using WebMes_L8.Infrastructure.Entity;
 using WebMes_L8.Infrastructure.Entity.L8;
 using WebMes_L8.Infrastructure.Interfaces.IManufacture;

@@ -7,7 +7,6 @@
  * serial gets a log row, and any failed step rolls the transaction back.
  */
 using Apewer.Source;
-using Extension;
 using FluentValidation;
 using FluentValidation.Results;
 using Microsoft.Extensions.Logging;
@@ -15,7 +14,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Linq.Expressions;
-using WebMes_L8.Application.Services.IService.Common;
 using WebMes_L8.Application.Services.IService.IManufacture;
 using WebMes_L8.Domain.ViewModel;
 using WebMes_L8.Domain.Validator;
@@ -23,7 +21,6 @@ using WebMes_L8.Infrastructure.Entity.L8;
 using WebMes_L8.Infrastructure.Interfaces.IWorkOrder;
 using WebMes_L8.Infrastructure.Interfaces.IPack;
 using WebMes_L8.Infrastructure.unitOfWork;
-using WebMes_L8.Shared.Extensions;
 using WebMes_L8.Infrastructure.Interfaces;
 
 namespace WebMes_L8.Application.Services.Service.Manufacture

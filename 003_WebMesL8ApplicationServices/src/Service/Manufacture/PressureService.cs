@@ -10,7 +10,6 @@ using WebMes_L8.Infrastructure.Entity.L8;
 using WebMes_L8.Infrastructure.Interfaces.ISystem;
 using WebMes_L8.Infrastructure.Interfaces.IManufacture;
 using WebMes_L8.Infrastructure.Interfaces.IMaterial;
-using WebMes_L8.Infrastructure.Interfaces.IApproving;
 using WebMes_L8.Infrastructure.Interfaces.IPreparation;
 using WebMes_L8.Infrastructure.Interfaces.IWorkOrder;
 using WebMes_L8.Infrastructure.Interfaces.IProduce;

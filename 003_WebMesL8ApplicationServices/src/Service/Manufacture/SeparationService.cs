@@ -14,7 +14,6 @@ using System.Collections.Generic;
 using System.Linq;
 using WebMes_L8.Application.Services.IService.IManufacture;
 using WebMes_L8.Application.Services.IService.IMaterial;
-using WebMes_L8.Core.SkinModel;
 using WebMes_L8.Domain.Validator;
 using WebMes_L8.Domain.ViewModel;
 using WebMes_L8.Infrastructure.Entity.L8;

@@ -6,11 +6,9 @@ using System.Linq;
 using WebMes_L8.Application.Services.IService.IManufacture;
 using WebMes_L8.Domain.ViewModel;
 using WebMes_L8.Infrastructure.Entity.L8;
-using WebMes_L8.Infrastructure.Implements;
 using WebMes_L8.Infrastructure.Interfaces;
 using WebMes_L8.Infrastructure.Interfaces.IManufacture;
 using WebMes_L8.Infrastructure.Interfaces.IPack;
-using WebMes_L8.Infrastructure.Interfaces.IPack.IPackDb;
 using WebMes_L8.Infrastructure.Interfaces.IProduce;
 using WebMes_L8.Infrastructure.Interfaces.IWorkOrder;
 

@@ -8,8 +8,6 @@ using System.Linq;
 using WebMes_L8.Application.Services.IService.IMaterial;
 using WebMes_L8.Application.Services.IService.ISystem;
 using WebMes_L8.Application.Services.IService.IWorkOrder;
-using WebMes_L8.Domain.Models;
-using WebMes_L8.Domain.Models.Material;
 using WebMes_L8.Domain.ViewModel;
 using WebMes_L8.Infrastructure.Entity.L8;
 using WebMes_L8.Infrastructure.Interfaces.IManufacture;

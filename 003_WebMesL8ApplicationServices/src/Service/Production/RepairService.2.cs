@@ -3,33 +3,20 @@ using NPOI.Util;
 using System;
 using WebMes_L8.Application.Services.IService.IProduction;
 using WebMes_L8.Application.Services.Service.Base;
-using WebMes_L8.Application.Util;
 using WebMes_L8.Domain.ViewModel;
-using WebMes_L8.Domain.ViewModel.Base;
-using WebMes_L8.Domain.ViewModel.Production;
 using WebMes_L8.Infrastructure.Entity.L8;
-using WebMes_L8.Infrastructure.Repository.L8M;
 using WebMes_L8.Infrastructure.unitOfWork;
-using WebMes_L8.WebAPI.AppLib;
-using WebMes_L8.WebAPI.Model;
 
 using System.Collections.Generic;
 using System.Linq;
 using ICSharpCode.SharpZipLib.Tar;
-using WebMes_L8.Infrastructure.Entity.L8.PMC;
-using ProductModel = WebMes_L8.Infrastructure.Entity.L8.product_model;
 using Apewer.Internals;
-using Rsp = WebMes_L8.WebAPI.Model.Response;
 using WebMes_L8.Infrastructure.Interfaces.ISystem;
 using WebMes_L8.Infrastructure.Interfaces.IPreparation;
-using Infrastructure.Entity.L8.WorkOrder;
 using Apewer;
-using Extensions = Apewer.Extensions;
 using WebMes_L8.Infrastructure.Interfaces.IWorkOrder;
 using WebMes_L8.Infrastructure.Interfaces.IProduce;
-using Infrastructure.Interfaces.IWorkOrder;
 using NPOI.SS.Formula.Functions;
-using WebMes_L8.Infrastructure.Entity.L8.WorkOrder;
 using Org.BouncyCastle.Utilities;
 
 
