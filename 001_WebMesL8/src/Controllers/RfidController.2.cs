@@ -2,7 +2,6 @@ using System;
 using Apewer;
 using Apewer.Source;
 using WebMes_L8.Configurations;
-using WebMes_L8.Utilities;
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.Extensions.Logging;
 using Extensions = global::Extensions;
@@ -22,13 +21,13 @@ namespace WebMes_L8.Controllers
         [Route("api/rfid/getTagInfo")]
         public IActionResult GetTagInfo(string sn, int month)
         {
-            if (Extensions.IsEmpty(sn))
+            if (global::Extensions.IsEmpty(sn))
             {
                 Apewer.Logger.Write("RFID", "GetTagInfo", "Error", "SN = " + sn, "组件序列号无效。");
                 return Failure("组件序列号无效。");
             }
 
-            if (Extensions.SafeKey(sn) != sn)
+            if (global::Extensions.SafeKey(sn) != sn)
             {
                 Apewer.Logger.Write("RFID", "GetTagInfo", "Error", "SN = " + sn, "组件序列号中含有非法字符。");
                 return Failure("组件序列号中含有非法字符。");
@@ -63,10 +62,10 @@ namespace WebMes_L8.Controllers
                 var ff = code.Double(0, "ff");
 
                 var module = code.DateTime(0, "ModuleDate");
-                var moduleDate = module == null ? null : Extensions.Lucid(module.Value, true, true, true, false);
+                var moduleDate = module == null ? null : global::Extensions.Lucid(module.Value, true, true, true, false);
 
                 var cell = code.DateTime(0, "CellDate");
-                var cellDate = cell == null ? null : Extensions.Lucid(cell.Value.AddMonths(month), true, true, true, false);
+                var cellDate = cell == null ? null : global::Extensions.Lucid(cell.Value.AddMonths(month), true, true, true, false);
 
                 var result = new
                 {

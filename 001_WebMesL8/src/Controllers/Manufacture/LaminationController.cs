@@ -500,7 +500,7 @@ namespace WebMes_L8.Controllers.Manufacture
         [Route("api/lamination/GetLotData")]
         public IActionResult changeLot(visitlogRequet requet)
         {
-            var obj = _laminationService.GetWoBomNew(requet.lotNo);
+            List<dynamic> obj = _laminationService.GetWoBomNew(requet.lotNo);
             // Without BOM rows there is no work order to read the lot list from, so this fails
             // early.
             if (obj.Count == 0)

@@ -1,3 +1,4 @@
+using System;
 using Microsoft.AspNetCore.Mvc;
 using WebMes_L8.Controllers;
 using WebMes_L8.Application.Services.IService.IManufacture;
@@ -111,7 +112,7 @@ public class SampleController: BaseController
         }
         catch(Exception e)
         {
-            Apewer.Logger.Write("SampleService", "ParseTemplate", Lang.KH2(130673, "读取 Excel 文件失败。"), Extensions.Message(e));
+            Apewer.Logger.Write("SampleService", "ParseTemplate", Lang.KH2(130673, "读取 Excel 文件失败。"), global::Extensions.Message(e));
             return Failure(Lang.KH2(130673, "读取 Excel 文件失败。"), e);
         }
     }
@@ -139,7 +140,7 @@ public class SampleController: BaseController
         {
             // The log entry is labelled ParseTemplate here too, although the call failed during
             // parse or import.
-            Apewer.Logger.Write("SampleService", "ParseTemplate", Lang.KH2(130673, "读取 Excel 文件失败。"), Extensions.Message(e));
+            Apewer.Logger.Write("SampleService", "ParseTemplate", Lang.KH2(130673, "读取 Excel 文件失败。"), global::Extensions.Message(e));
             return Failure(e);
         }
     }

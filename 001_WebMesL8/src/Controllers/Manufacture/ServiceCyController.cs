@@ -1,3 +1,4 @@
+using System;
 using Apewer;
 using Apewer.Source;
 using Microsoft.AspNetCore.Mvc;

@@ -1,3 +1,4 @@
+using System;
 using Apewer;
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.Extensions.Logging;

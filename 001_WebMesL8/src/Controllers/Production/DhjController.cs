@@ -34,7 +34,7 @@ namespace WebMes_L8.Controllers.Production
             vid = _dhjService.GetVid(request.station);
             if (vid.IsEmpty())
                 return this.Failure("未获取到虚拟ID");
-          DhjService.DhjPic dhjPic=   _dhjService.GetDhjPic(vid);
+          DhjService.DhjPic dhjPic=   _dhjService.GetDhjPic(vid, _dhjService.GetProcessCodeByStation(request.station));
 
             // The service reports failure through the message field instead of an exception, so
             // any non-null message fails the request even when picture data is present.

@@ -472,7 +472,7 @@ namespace WebMes_L8.Controllers.Production
             {
                 // A non-empty string is a rejection message, and an empty string means the lot may
                 // be used.
-                string result = _repairService.GetLotInfo(LotNbr, Number);
+                string result = _repairService.GetLotInfo(LotNbr, Number, null);
                 if (!string.IsNullOrEmpty(result))
                 {
                     return Failure(result);

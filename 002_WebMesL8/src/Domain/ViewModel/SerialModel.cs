@@ -11,7 +11,7 @@ namespace WebMes_L8.Domain.ViewModel
         public List<object> BEDefectsLotList { get; set; }
         public  AssStaticInf DetailsInfo { get; set; }
         public List<object> PassInfoList { get; set; }
-        public object BadWorkstation { get; set; }
+        public dynamic BadWorkstation { get; set; }
         public List<object> ComponentLot { get; set; }
         public List<object> QCvisit { get; set; }
         public List<object> BEDefects { get; set; }

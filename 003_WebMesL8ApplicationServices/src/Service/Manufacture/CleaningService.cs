@@ -455,7 +455,7 @@ namespace WebMes_L8.Application.Services.Service.Manufacture
             string updateTestingSql = string.Empty;
             if (res3 != null && res3.Count > 0)
             {
-                var dtoList2 = res3.FirstOrDefault();
+                dynamic dtoList2 = res3.FirstOrDefault();
                 updateTestingSql = $@"UPDATE assembly_status
                                         SET process_idx={dtoList2.process_idx}, process_code='{SqlText(Convert.ToString(dtoList2.process_code))}' WHERE serial_nbr='{SqlText(SerialNo)}'";
             }
@@ -576,7 +576,7 @@ namespace WebMes_L8.Application.Services.Service.Manufacture
                 LEFT JOIN mes_level2_iface.dbo.iv b ON a.serial_nbr = b.serial_nbr
                 WHERE a.serial_nbr = '{SqlText(serial_nbr)}'
                 ORDER BY b.wks_visit_date DESC";
-                var res0 = _assemblyStatusRepository.GetAssemblyStatusBySql(sql).ToList().FirstOrDefault();
+                dynamic res0 = _assemblyStatusRepository.GetAssemblyStatusBySql(sql).ToList().FirstOrDefault();
                 if (res0?.workorder != null && res0.pmax != null && res0.isc != null && res0.ipm != null)
                 {
                     var grouper = new GradeGrouper(iv2_conn);
@@ -611,7 +611,7 @@ namespace WebMes_L8.Application.Services.Service.Manufacture
                                   left join mes_main.dbo.config_workstation f on a.wks_id =f.wks_id
                                   left join mes_main.dbo.df_processes g on f.process_code=g.process_code
                                   where serial_nbr='{SqlText(serial_nbr)}' ";
-            var result = _assemblyStatusRepository.GetAssemblyStatusBySql(sql2);
+            List<dynamic> result = _assemblyStatusRepository.GetAssemblyStatusBySql(sql2);
             return result.OrderBy(s => s.aiid).ToList();
         }
         /// <summary>

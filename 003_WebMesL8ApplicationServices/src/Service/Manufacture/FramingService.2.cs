@@ -285,7 +285,7 @@ namespace WebMes_L8.Application.Services.Service.Manufacture
                 res.ErrMsg = Lang.KH2(131326, "机台已绑定同类型的材料，无需再绑定");
                 return res;
             }
-            var requireMaterial = _workOrderRepository.GetUsingMaterial(model.v_wo);
+            List<dynamic> requireMaterial = _workOrderRepository.GetUsingMaterial(model.v_wo);
             if (requireMaterial.FindAll(S => S.process_code == model.process_code && S.part_type == parttype.part_type).Count == 0)
             {
                 res.ErrMsg = Lang.KH2(131327, "该站点无需绑定此物料，请检查");

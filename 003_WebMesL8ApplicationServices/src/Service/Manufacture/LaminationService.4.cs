@@ -237,7 +237,7 @@ namespace WebMes_L8.Application.Services.Service.Manufacture
                                left join New_WorkOrder_info b on a.workorder = b.workorder
                                left join config_process c on c.process_group_id = b.ProcessGroupId and c.process_code = 'M15'
                                 where serial_nbr = '{0}'", EscapeSql(SerialNo));
-            var v_assemblyStatus = _assemblyStatusRepository.GetBySQL(SQLStr);
+            List<dynamic> v_assemblyStatus = _assemblyStatusRepository.GetBySQL(SQLStr);
             // Sql stays empty when no status row is found, and the status update is then skipped.
             var Sql = string.Empty;
             if (v_assemblyStatus != null && v_assemblyStatus.Count > 0)
@@ -367,13 +367,6 @@ namespace WebMes_L8.Application.Services.Service.Manufacture
             }
 
             return result;
-        }
-
-        private static string EscapeSql(string value)
-        {
-            // Doubles single quotes so values can sit inside the quoted SQL literals built above.
-            // A null value stays null.
-            return value?.Replace("'", "''");
         }
     }
 }

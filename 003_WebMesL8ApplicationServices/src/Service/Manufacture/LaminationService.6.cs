@@ -9,23 +9,14 @@ using WebMes_L8.Infrastructure.Interfaces.IMaterial;
 using WebMes_L8.Infrastructure.Interfaces.IProduce;
 using WebMes_L8.Infrastructure.Interfaces.ISystem;
 using WebMes_L8.Infrastructure.Interfaces.IWorkOrder;
-using static WebMes_L8.Domain.ViewModel.EnumService;
 
 namespace WebMes_L8.Application.Services.Service.Manufacture
 {
     /// <summary>
     /// 叠片过站接口实现
     /// </summary>
-    public class LaminationService : ILaminationService
+    public partial class LaminationService : ILaminationService
     {
-        private readonly IAssemblyStatusRepository _assemblyStatusRepository;
-        private readonly ICfgProcessRepository _cfgProcessRepository;
-        private readonly ITraceWorkstationVisitRepository _traceWorkstationVisitRepository;
-        private readonly ICfgBomMfgRepository _cfgBomMfgRepository;
-        private readonly ITraceComponnetLotRepository _traceComponnetLotRepository;
-        private readonly IConfigWorkStationRepository _configWorkStationRepository;
-        private readonly IWorkOrderInfoRepository _workOrderInfoRepository;
-        private readonly IELRepository _elRepository;
 
         public string WeldVisit(string Sn, string virtual_id, string wks_id_code)
         {
@@ -308,49 +299,6 @@ AND workorder='{snInfo.workorder?.Replace("'", "''")}' ";
         }
 
 
-        /// <summary>
-        /// 功能描述    :修改条码的焊接机台信息
-        /// </summary>
-        public string UpdateWksIdBySerialNo(string serialNo, string wksId)
-        {
-            string result = string.Empty;
-            try
-            {
-                // 查找工站配置
-                var Config_Workstation = new config_workstation();
-                // wksId here is the machine code (M10_code), not a wks_id; it is translated before
-                // updating.
-                Config_Workstation = _configWorkStationRepository.QuerySingle(s => s.M10_code == wksId && s.process_code == "M10");
-                if (Config_Workstation == null || Config_Workstation.wks_id.IsEmpty())
-                {
-                    return "未获取到" + wksId + "对应的焊接机台";
-                }
-
-                // Rewrites only the newest welding visit of the serial, picked by highest aiid
-                // among visits at M10 machines.
-                string updQuery = $@"UPDATE mes_main.dbo.trace_workstation_visit 
-                SET wks_id = '{Config_Workstation.wks_id.Replace("'", "''")}'
-                WHERE aiid = (
-                    SELECT TOP 1 a.aiid 
-                    FROM mes_main.dbo.trace_workstation_visit a
-                        LEFT JOIN mes_main.dbo.config_workstation b ON a.wks_id = b.wks_id
-                    WHERE a.serial_nbr = '{serialNo?.Replace("'", "''")}' 
-                    AND b.process_code = 'M10'
-                    ORDER BY aiid DESC
-                )";
-
-                int rowsAffected = _traceWorkstationVisitRepository.ExecuteSql(updQuery);
-
-                // An empty string means success; zero rows means the serial has no welding visit.
-                return rowsAffected > 0 ? "" : "条码" + serialNo + "焊接机台信息更新失败。";
-            }
-            catch (Exception ex)
-            {
-                // Errors are returned as text instead of thrown.
-                result = ex.Message;
-            }
-            return result;
-        }
 
 
     }

@@ -4,6 +4,7 @@ using global::System.Collections.Generic;
 using global::System.Linq;
 using global::System.Net;
 using global::System.Threading.Tasks;
+using Apewer;
 using WebMes_L8.Application.Services.IService.IManufacture;
 using WebMes_L8.Core;
 using WebMes_L8.Domain.ViewModel;
@@ -38,7 +39,7 @@ namespace WebMes_L8.Application.Services.Service.Manufacture
                 // of the layout machine and machine_map. It must also exist as an M10 workstation.
                 string ss = $" select top 1 m.HJJwks_id from mes_level2_iface.dbo.compose h left join mes_level2_iface.dbo.machine_map m on h.device_code = m.PBJwks_id where h.virtual_id = '{EscapeSqlLiteral(virtual_id)}'";
 
-                var s = _elRepository.GetBySQL(ss)?.FirstOrDefault();
+                dynamic s = _elRepository.GetBySQL(ss)?.FirstOrDefault();
 
                 if (s!=null)
                 {

@@ -11,7 +11,6 @@ using WebMes_L8.Infrastructure.Interfaces.IPreparation;
 using WebMes_L8.Infrastructure.Interfaces.IProduce;
 using WebMes_L8.Infrastructure.Interfaces.ISystem;
 using WebMes_L8.Infrastructure.Interfaces.IWorkOrder;
-using WebMes_L8.Infrastructure.Repository.Busines;
 
 namespace WebMes_L8.Application.Services.Service.Manufacture
 {
@@ -117,7 +116,7 @@ namespace WebMes_L8.Application.Services.Service.Manufacture
                     if (Config.AutoTraceMode && acti.NotNull() && acti.is_makeup_station == 1)//全自动并且编辑了流程组判断是否补全站点信息
                     {
                         //补全站点信息
-                        if (_passingStationService.CheckAndSupplyPassStation(snInfo.serial_nbr, snInfo.workorder, snInfo.process_idx.ToString(), "M15", thisWksId) != "")
+                        if (_passingStationService.CheckAndSupplyPassStation(snInfo.serial_nbr, snInfo.workorder, snInfo.process_idx.ToString(), "M15", thisWksId, "") != "")
                         {
                             _logger.LogInformation(DateTime.Now.ToString() + "叠层站点补充过站信息:" + passinfo.ToString());
                         }
@@ -286,85 +285,6 @@ namespace WebMes_L8.Application.Services.Service.Manufacture
                 // null means success; every failure returns a localized message instead.
                 return null;
             });
-        }
-
-        /// <summary>
-        /// Stamp and lucid both come from one DateTime.Now reading, so they always describe the
-        /// same moment.
-        /// </summary>
-        private void Log(AutoVisitM15 log, string msg, string action = null)
-        {
-            var now = DateTime.Now;
-            log.stamp = now.Stamp();
-            log.lucid = now.Lucid();
-            log.msg = msg;
-            log.action = action;
-            _autoSnVisitLogRepository.AddSingle(log);
-        }
-
-        /// <summary>
-        /// Each filter is added only when given, so all-empty filters list the newest 300 log rows
-        /// of every station.
-        /// </summary>
-        public List<dynamic> GetLoggerInfo(string area_code, string line_id, string wks_id)
-        {
-            string Sql = @"select top 300   vis.*,wor.wks_desc,area.descriptions,li.descriptions lineName from  mes_main.[dbo].[AutoVisitM15] vis
-                           left join mes_main.[dbo].config_workstation wor on vis.wks_id = wor.wks_id
-							 left join mes_main.[dbo].df_areas area on area.area_code = wor.area_code
-							 left join mes_main.[dbo].df_lines li on li.line_id=wor.line_id where 1=1 ";
-            if (!string.IsNullOrEmpty(area_code))
-            {
-                Sql += @"  and wor.area_code = '" + area_code.Replace("'", "''") + "'";
-            }
-            if (!string.IsNullOrEmpty(line_id))
-            {
-                Sql += @"  and wor.line_id = '" + line_id.Replace("'", "''") + "'";
-            }
-            if (!string.IsNullOrEmpty(wks_id))
-            {
-                Sql += @"  and wor.wks_id = '" + wks_id.Replace("'", "''") + "'";
-            }
-            Sql += @"  ORDER BY vis.stamp desc ";
-            return _autoSnVisitLogRepository.GetBySQL(Sql);
-        }
-
-        /// <summary>
-        /// Same filters as GetLoggerInfo, but returns only the newest entry along with the serial's
-        /// current work order.
-        /// </summary>
-        public List<dynamic> GetLastLoggerInfo(string area_code, string line_id, string wks_id)
-        {
-            string Sql = @"select top 1  vis.sn ,st.workorder,vis.wks_id  from  mes_main.[dbo].[AutoVisitM15] vis
-                           left join mes_main.[dbo].config_workstation wor on vis.wks_id = wor.wks_id  
-						   LEFT JOIN mes_main.dbo.assembly_status st on st.serial_nbr = vis.sn where 1=1 ";
-            if (!string.IsNullOrEmpty(area_code))
-            {
-                Sql += @"  and wor.area_code = '" + area_code.Replace("'", "''") + "'";
-            }
-            if (!string.IsNullOrEmpty(line_id))
-            {
-                Sql += @"  and wor.line_id = '" + line_id.Replace("'", "''") + "'";
-            }
-            if (!string.IsNullOrEmpty(wks_id))
-            {
-                Sql += @"  and wor.wks_id = '" + wks_id.Replace("'", "''") + "'";
-            }
-            Sql += @"  ORDER BY vis.stamp desc ";
-            return _autoSnVisitLogRepository.GetBySQL(Sql);
-        }
-
-        /// <summary>
-        /// Areas are limited to active ones and grouped, so a code shared by several stations
-        /// appears once.
-        /// </summary>
-        public List<dynamic> GetAreaByWks(string icbcode)
-        {
-            string sql = @"select b.area_code,b.descriptions,b.showREsponseID,b.weldautoconsume,b.overlaycomposerurl from mes_main.dbo.config_workstation a
-                          LEFT JOIN mes_main.dbo.df_areas b
-                          on a.area_code = b.area_code
-                          where b.area_code is not null and b.active_flag = 1 and a.icb_ecode='" + icbcode?.Replace("'", "''") + @"'
-                          GROUP BY b.area_code,b.descriptions,b.showREsponseID,b.weldautoconsume,b.overlaycomposerurl";
-            return _assemblyStatusRepository.GetAssemblyStatusBySql(sql);
         }
     }
 }

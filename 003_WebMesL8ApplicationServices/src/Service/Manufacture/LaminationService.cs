@@ -19,7 +19,7 @@ using WebMes_L8.Infrastructure.unitOfWork;
 
 namespace WebMes_L8.Application.Services.Service.Manufacture
 {
-    public class LaminationService : ILaminationService
+    public partial class LaminationService : ILaminationService
     {
         private readonly Microsoft.Extensions.Logging.ILogger<LaminationService> _logger;
         private readonly IUnitOfWork _unitOfWork;
@@ -356,7 +356,7 @@ WHERE a.serial_nbr = '{EscapeSql(code)}' and a.process_code = cp.process_code";
         /// </summary>
         /// <param name="SerialNo"></param>
         /// <returns></returns>
-        public List<object> GetWoBom(string SerialNo, string ProcessCode)
+        public List<dynamic> GetWoBom(string SerialNo, string ProcessCode)
         {
             var sql = @"SELECT b.workorder,c.bom_part_nbr,d.descriptions part_desc,
                                   c.is_primary,c.primary_part,c.serial_requirement,c.uom,c.process_code,d.part_type,c.part_type_desc
@@ -474,7 +474,7 @@ WHERE a.serial_nbr = '{EscapeSql(code)}' and a.process_code = cp.process_code";
             }
 
 
-            if (_workOrderRepository.GetUsingMaterial(model.v_wo).FindAll(S => S.process_code == model.process_code && S.part_type == info.v_part_type).Count == 0)
+            if (_workOrderRepository.GetUsingMaterial(model.v_wo).FindAll((dynamic S) => S.process_code == model.process_code && S.part_type == info.v_part_type).Count == 0)
             {
                 response.ErrMsg = Lang.KH2(131327L, "该站点无需绑定此物料，请检查");
                 return response;
@@ -723,7 +723,7 @@ WHERE a.serial_nbr = '{EscapeSql(code)}' and a.process_code = cp.process_code";
                 return response;
             }
 
-            if (_workOrderRepository.GetUsingMaterial(model.v_wo).FindAll(S => S.process_code == model.process_code && S.part_type == info.v_part_type).Count == 0)
+            if (_workOrderRepository.GetUsingMaterial(model.v_wo).FindAll((dynamic S) => S.process_code == model.process_code && S.part_type == info.v_part_type).Count == 0)
             {
                 response.ErrMsg = Lang.KH2(131327L, "该站点无需绑定此物料，请检查");
                 return response;
@@ -825,7 +825,7 @@ WHERE a.serial_nbr = '{EscapeSql(code)}' and a.process_code = cp.process_code";
             }            
 
 
-            if (_workOrderRepository.GetUsingMaterial(model.v_wo).FindAll(S => S.process_code == model.process_code).Count == 0)
+            if (_workOrderRepository.GetUsingMaterial(model.v_wo).FindAll((dynamic S) => S.process_code == model.process_code).Count == 0)
             {
                 response.ErrMsg = "该站点无需绑定此物料，请检查";
                 return response;
@@ -921,7 +921,7 @@ WHERE a.serial_nbr = '{EscapeSql(code)}' and a.process_code = cp.process_code";
                     return response;
                 }
 
-                var sqls = @" SELECT a.lot_nbr,a.lot_qty,'" + EscapeSql(primaryMaterial.v_p_part_nbr) + @"' part_nbr,c.part_type,
+                sqls = @" SELECT a.lot_nbr,a.lot_qty,'" + EscapeSql(primaryMaterial.v_p_part_nbr) + @"' part_nbr,c.part_type,
                                         '" + EscapeSql(primaryMaterial.v_p_part_desc) + @"' part_desc, '" + EscapeSql(primaryMaterial.v_p_supplier_code) + @"' supplier_code,'" + EscapeSql(primaryMaterial.v_p_supplier) + @"'  supplier, a.orig_batch_nbr,
                                        a.workorder,a.schedule_nbr,a.uom,a.lot_qty_remaining,a.serial_requirement,
                                        a.create_date,a.operator,d.descriptions part_type_desc, isnull(a.supplier_lot, '') supplier_lot
@@ -1427,7 +1427,7 @@ WHERE a.serial_nbr = '{EscapeSql(code)}' and a.process_code = cp.process_code";
             _unitOfWork.BeginTran();
             try
             {
-                snInfo.process_idx = snInfo.process_idx + 1;
+                snInfo.process_idx = (byte)(snInfo.process_idx + 1);
                 snInfo.process_code = "M15";
                 snInfo.last_update = DateTime.Now;
 

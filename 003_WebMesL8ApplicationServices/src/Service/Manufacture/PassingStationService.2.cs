@@ -28,7 +28,7 @@ namespace WebMes_L8.Application.Services.Service.Manufacture
     /// 过站操作服务实现
     /// 包含组件过站、物料批次维护、组件补站等业务逻辑
     /// </summary>
-    public class PassingStationService : IPassingStationService
+    public partial class PassingStationService : IPassingStationService
     {
         private readonly ILogger<PassingStationService> _logger;
         private readonly IUnitOfWork _unitOfWork;

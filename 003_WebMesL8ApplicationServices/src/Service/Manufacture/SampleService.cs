@@ -79,7 +79,7 @@ namespace WebMes_L8.Application.Services.Service.Manufacture
             var sheet = foundation.CreateSheet();
             // The column order here is the order ParseTemplate reads by index, so the two must
             // change together.
-            sheet.CreateRow(0).AddCells(
+            sheet.CreateRow(0).AddCells(new object[] {
                 Lang.First2(50563, "标板号"), // 标板号
                 "Pmax",
                 "VOC",
@@ -93,7 +93,7 @@ namespace WebMes_L8.Application.Services.Service.Manufacture
                 Lang.First2(50642, "到期时间(日期输入格式:yyyy/MM/dd hh:mm:ss)"),  // 到期时间
                 Lang.First2(50567, "组件工艺类型"),  //组件工艺类型
                 Lang.First2(50568, "组件版型")  //组件版型
-                );
+                });
             return foundation.ToBytes();
 
         }
@@ -106,7 +106,7 @@ namespace WebMes_L8.Application.Services.Service.Manufacture
             var foundation = new XSSFWorkbook();
             var sheet = foundation.CreateSheet("sheet1");
             // This header row is only a blank template. ParseTemplate does not read this layout.
-            sheet.CreateRow(0).AddCells(
+            sheet.CreateRow(0).AddCells(new object[] {
                 Lang.First2(20254, "组件序列号"),//组件序列号
                 Lang.First2(80254, "测试机台号"), //测试机台号
                 Lang.First2(40533, "VOC"),//VOC
@@ -121,7 +121,7 @@ namespace WebMes_L8.Application.Services.Service.Manufacture
                 Lang.First2(20451, "Envtmp"),
                 Lang.First2(20452, "Tmod"),
                 Lang.First2(20453, "SUN_REF")
-              );
+              });
             return foundation.ToBytes();
 
         }

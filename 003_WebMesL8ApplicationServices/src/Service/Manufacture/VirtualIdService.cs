@@ -158,7 +158,7 @@ namespace WebMes_L8.Application.Services.Service.Manufacture
                 result.WorkOrder = model.WorkOrder;
 
             // 查询工单
-            var res1 = _workOrderRepository.GetWoInfo(result.WorkOrder).FirstOrDefault();
+            dynamic res1 = _workOrderRepository.GetWoInfo(result.WorkOrder).FirstOrDefault();
             if (res1 != null)
             {
                 result.WorkType = res1.workorder_type_desc;

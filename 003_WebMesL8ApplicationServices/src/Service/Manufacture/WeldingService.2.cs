@@ -14,7 +14,7 @@ using WebMes_L8.Infrastructure.Interfaces.IWorkOrder;
 
 namespace WebMes_L8.Application.Services.Service.Manufacture
 {
-    public class WeldingService : IWeldingService
+    public partial class WeldingService : IWeldingService
     {
 
         IAssemblyStatusRepository _assemblyStatusRepository;

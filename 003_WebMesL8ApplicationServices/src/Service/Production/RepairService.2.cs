@@ -693,7 +693,7 @@ order by x.wks_visit_date desc) y ";
                             LEFT JOIN mes_main.dbo.config_workstation b ON a.wks_id = b.wks_id
                             WHERE a.serial_nbr = '" + EscapeSql(serialNbr) + @"' AND b.process_code = 'M10'
                             ORDER BY a.aiid DESC";
-            var data = _assemblyStatusRepository.GetAssemblyStatusBySql(strSql);
+            List<dynamic> data = _assemblyStatusRepository.GetAssemblyStatusBySql(strSql);
            return data?.FirstOrDefault()?.wks_desc ?? "";
         }
 
