@@ -39,7 +39,7 @@ namespace WebMes_L8.Controllers
 
             try
             {
-                result = _ielTestDataService.GetSeparatorPosAll(request.serialNbr, request.useLine, request.fullPosition, out sep_str, out msg);
+                result = _ielTestDataService.GetSeparatorPosAll(request.serialNbr, request.useLine, request.fullPosition, ref sep_str, ref msg);
                 result.msg = msg;
                 _logger.LogInformation(DateTime.Now.ToString() + ",分档机执行完成:" + JsonConvert.SerializeObject(result));
                 //下次分档位置

@@ -25,7 +25,7 @@ using Controllers;
 
 namespace WebMes_L8.Controllers
 {   [ApiController]
-    public class ELTestDataController : BaseController
+    public partial class ELTestDataController : BaseController
     {
         private ILogger<ELTestDataController> _logger; // 日志
         private IELTestDataService _ielTestDataService; // EL测试数据操作

@@ -504,7 +504,7 @@ namespace WebMes_L8.Controllers.Inspection
             try
             {
                 string userName = UserName;
-                string result = _fullInspectionService.ReleaseSer(request.serialNber, request.wksId, request.exGrade, userName, request.wksType);
+                string result = _fullInspectionService.ReleaseSer(request.serialNber, request.wksId, request.exGrade, request.elGrade, userName, request.wksType);
                 if (!string.IsNullOrEmpty(result))
                 {
                     _unitOfWork.RollBackTran();

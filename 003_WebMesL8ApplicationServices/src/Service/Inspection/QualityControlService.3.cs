@@ -205,6 +205,75 @@ namespace WebMes_L8.Application.Services.Service.Inspection
             return res;
         }
         /// <summary>
+        /// 改变序列号状态为已返
+        /// </summary>
+        /// <param name="serialNbr"></param>
+        /// <param name="user"></param>
+        /// <returns></returns>
+        public string DoReworked(string serialNbr, string user)
+        {
+            string msg = "";
+            if (string.IsNullOrEmpty(serialNbr))
+            {
+                return Lang.KH2(130749L, "请输入序列号");
+            }
+            string serialCode = serialNbr.Trim().ToUpper();
+            var asData = _assemblyStatusRepository.QuerySingle(it => it.serial_nbr == serialCode);
+            if (asData == null)
+            {
+                return Lang.KH2(130087L, "组件【{0}】不存在", serialCode);
+            }
+            // Only a pending ("P") module can be marked reworked. This makes the order H, then P,
+            // then G.
+            if (asData.serial_status != "P")
+            {
+                return Lang.KH2(130096L, "组件【{0}】状态不是待返，无法改变状态为已返", serialCode);
+            }
+
+            if (!string.IsNullOrEmpty(asData.pallet_nbr))
+            {
+                return Lang.KH2(130090L, "组件【{0}】已包装，无法改变状态为已返", serialCode);
+            }
+
+            // The reworked record reuses the UniqueId returned by GetUni, which ties it to the
+            // earlier hold record. If no such record is found, the module is refused and nothing
+            // is written.
+            var qcDatas = _qcVisitRepository.GetUni(serialCode);
+            if (qcDatas == null)
+            {
+                return Lang.KH2(130901L, "已返组件时未找到对应不良扣留记录");
+            }
+
+            // Both writes run inside InTran. A failed write sets msg, and a non-empty msg is
+            // returned to the caller.
+            _unitOfWork.InTran(() => {
+                var qcData = new qc_visit
+                {
+                    serial_nbr = serialCode,
+                    schedule_nbr = asData.workorder,
+                    serial_status = asData.serial_status,
+                    create_date = DateTime.Now,
+                    visit_type = "RW", // 已返
+                    Operator = user,
+                    wks_id = "QC",
+                    UniqueId = qcDatas.uni,
+                    Mark = "品质管控已返：QualityControl 420"
+                };
+                if (!_qcVisitRepository.AddSingleBool(qcData))
+                {
+                    msg = Lang.KH2(130896L, "qc新增异常，请联系管理员");
+                }
+                // "G" is the state a module returns to after rework. DoRestore sets the same
+                // state.
+                if (!_assemblyStatusRepository.UpdateSerialStatus("G", serialCode))
+                {
+                    msg = Lang.KH2(130845L, "组件状态更新异常，请联系管理员");
+                }
+            });
+
+            return msg;
+        }
+        /// <summary>
         /// 报废
         /// </summary>
         /// <param name="serialNbr"></param>
