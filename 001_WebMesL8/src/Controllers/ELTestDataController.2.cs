@@ -9,13 +9,8 @@ using WebMes_L8.Application.Services.IService.IEL;
 using WebMes_L8.Application.Services.IService.IManufacture;
 using WebMes_L8.Domain.ViewModel;
 using WebMes_L8.Infrastructure;
-using WebMes_L8.Infrastructure.Data.L8;
-using WebMes_L8.Infrastructure.Data.L8.Context;
-using WebMes_L8.Infrastructure.Entity.Document;
 using WebMes_L8.Infrastructure.Entity.L8;
-using WebMes_L8.Infrastructure.Library;
 using WebMes_L8.Infrastructure.Model;
-using WebMes_L8.Infrastructure.ViewModel;
 
 namespace WebMes_L8.Controllers
 {

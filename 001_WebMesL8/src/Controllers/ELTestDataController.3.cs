@@ -5,22 +5,16 @@ using WebMes_L8.Core;
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.Extensions.Caching.Memory;
 using Microsoft.Extensions.Configuration;
-using Com.Britevia.Portal.Controllers;
 using Microsoft.Extensions.Logging;
 using Newtonsoft.Json;
-using WebMes_L8.Infrastructure.Interfaces.IELTest;
 using WebMes_L8.Infrastructure.Entity;
 using WebMes_L8.Infrastructure.Entity.L8;
 using WebMes_L8.Infrastructure.Entity.MesMain;
-using Com.Nordefen.WZIotPlatform.Util;
 using System.Linq;
-using WebMes_L8.Infrastructure.Entity.Page;
-using WebMes_L8.Domain.Utils;
 using Apewer.Internals;
 using WebMes_L8.Infrastructure.Interfaces;
 using WebMes_L8.Infrastructure.Interfaces.IManufacture;
 using WebMes_L8.Application.Services.IService.IManufacture;
-using WebMes_L8.Application.Services.IService.IWMSService;
 namespace WebMes_L8.Controllers
 {
     public partial class ELTestDataController : BaseController

@@ -1,5 +1,4 @@
 using FluentValidation;
-using Infrastructure;
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.Logging;
@@ -7,21 +6,14 @@ using Microsoft.Extensions.Options;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
-using WebMes_L8.Application.Config;
 using WebMes_L8.Application.Services.IService.IEL;
 using WebMes_L8.Application.Services.IService.IInspection;
 using WebMes_L8.Application.Services.IService.IManufacture;
 using WebMes_L8.Application.Services.IService.IProduction;
 using WebMes_L8.Application.Services.Service.Manufacture;
-using WebMes_L8.Domain.Entities.Manufacture;
 using WebMes_L8.Domain.Validator;
 using WebMes_L8.Domain.ViewModel;
-using WebMes_L8.Infrastructure.Gateways;
 using WebMes_L8.Infrastructure.Interfaces.IManufacture;
-using WebMes_L8.Infrastructure.Interfaces.IProduction;
-using WebMes_L8.Infrastructure.Repsitory.Manufacture;
-using WebMes_L8.Models.Response;
-using Controllers;
 
 namespace WebMes_L8.Controllers
 {   [ApiController]

@@ -15,7 +15,6 @@ using Microsoft.Extensions.Logging;
 using System.Collections.Generic;
 using System.Linq;
 using Microsoft.AspNetCore.Hosting;
-using WebMes_L8.Application.Services.IService.IProduce;
 using WebMes_L8.Application.Services.IService.IManufacture;
 using WebMes_L8.Application.Services.IService.IInspection;
 using WebMes_L8.Domain.ViewModel;

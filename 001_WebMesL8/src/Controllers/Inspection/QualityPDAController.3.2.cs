@@ -4,8 +4,6 @@ using Microsoft.AspNetCore.Mvc;
 using Microsoft.Extensions.Logging;
 using AutoMapper;
 using Newtonsoft.Json;
-using WebMes_L8.Core.Http;
-using WebMes_L8.Core.Base;
 using WebMes_L8.Application.Services.IService.IInspection;
 
 namespace WebMes_L8.Controllers.Inspection

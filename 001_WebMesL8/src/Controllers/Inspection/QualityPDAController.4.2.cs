@@ -1,8 +1,6 @@
 using Microsoft.AspNetCore.Mvc;
 using System.Collections.Generic;
 using WebMes_L8.Application.Services.IService.IInspection;
-using WebMes_L8.Core.Attributes;
-using WebMes_L8.Security.Attributes;
 using System;
 using Newtonsoft.Json;
 

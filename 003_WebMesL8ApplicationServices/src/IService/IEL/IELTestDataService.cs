@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using WebMes_L8.Domain.ViewModel;
-using WebMes_L8.Infrastructure.Customize.Response;
 using WebMes_L8.Infrastructure.Entity.L8;
 using WebMes_L8.Infrastructure.Entity.Dravafen;
 using WebMes_L8.Infrastructure.Entity.MesMain;

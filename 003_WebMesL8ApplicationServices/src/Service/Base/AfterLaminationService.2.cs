@@ -11,19 +11,16 @@ using System.Data;
 using System.Linq;
 using System.Net.Http;
 using WebMes_L8.Application.Services.IService.IInspection;
-using WebMes_L8.Domain.Dto.Base;
 using WebMes_L8.Domain.ViewModel;
 using WebMes_L8.Infrastructure.Entity.L8;
 using WebMes_L8.Infrastructure.Interfaces.Auth;
 using WebMes_L8.Infrastructure.Interfaces.IProduce;
 using WebMes_L8.Infrastructure.Interfaces.ISystem;
 using WebMes_L8.Infrastructure.Interfaces.IWorkOrder;
-using WebMes_L8.Infrastructure.Repository.IRepositories.IProduce;
 using WebMes_L8.Infrastructure.unitOfWork;
 using WebMes_L8.Application.Services.IService.IMaterial;
 using System.Security.Cryptography;
 using System.Transactions;
-using WebMes_L8.Infrastructure.Repository.IRepositories.E_ReportForm;
 using WebMes_L8.Application.Services.IService.IManufacture;
 
 namespace WebMes_L8.Application.Services.Service.Base

@@ -2,31 +2,17 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Apewer;
-using Apewer.Excel;
-using Apewer.Packages;
 using Apewer.Source;
 using AutoMapper;
 using Microsoft.AspNetCore.Http;
 using NPOI.SS.UserModel;
-using WebMes_L8.Application.AutoMapper.Mapper;
 using WebMes_L8.Application.Services.IService.IEL;
-using WebMes_L8.Application.Services.Service.Base.Method.EL;
-using WebMes_L8.Application.Services.Service.Base.Util;
-using WebMes_L8.Commons;
-using WebMes_L8.Core.Resource;
-using WebMes_L8.Core.Sys;
 using WebMes_L8.Domain.ViewModel;
-using WebMes_L8.Domain.ViewModel.Duke;
-using WebMes_L8.Domain.ViewModel.Print;
-using WebMes_L8.Domain.ViewModel.Report;
-using WebMes_L8.Domain.ViewModel.SerialSecurityCode;
 using WebMes_L8.Infrastructure.Entity.L8;
 using WebMes_L8.Infrastructure.Entity.MesMain;
-using WebMes_L8.Infrastructure.Interfaces.IEL;
 using WebMes_L8.Infrastructure.Interfaces.IManufacture;
 using WebMes_L8.Infrastructure.Interfaces.ISystem;
 using WebMes_L8.Infrastructure.Interfaces.IWorkOrder;
-using WebMes_L8.Infrastructure.Repositories.IEL;
 
 namespace WebMes_L8.Application.Services.Service.Base
 {

@@ -10,22 +10,12 @@ using System.Diagnostics.CodeAnalysis;
 using System.Linq.Expressions;
 using System.Security.AccessControl;
 using System.Security.Policy;
-using Umc.Helper;
-using Umc.Logging;
-using Umc.Session.Main;
-using Umc.Web;
 using WebMes_L8.Application.Services.IService.IEL;
 using WebMes_L8.Application.Services.IService.ISystem;
-using WebMes_L8.Application.ViewModel;
 using WebMes_L8.Domain.ViewModel;
-using WebMes_L8.Infrastructure.DbContext;
 using WebMes_L8.Infrastructure.Entity;
 using WebMes_L8.Infrastructure.Entity.L8;
 using WebMes_L8.Infrastructure.Interfaces.ISystem;
-using WebMes_L8.Infrastructure.Repository;
-using WebMes_L8.Infrastructure.Repository.L8;
-using WebMes_L8.Infrastructure.Util;
-using WebMes_L8.Util;
 
 namespace WebMes_L8.Application.Services.Service.Base
 {

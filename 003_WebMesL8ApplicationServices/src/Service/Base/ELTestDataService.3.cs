@@ -4,27 +4,15 @@ using System.Linq;
 using AutoMapper;
 using Microsoft.CSharp.RuntimeBinder;
 using NPOI.HSSF.Util;
-using WebMes_L8.Application.Common.Attributes;
-using WebMes_L8.Application.Models;
-using WebMes_L8.Application.Services.IService.Auth;
 using WebMes_L8.Application.Services.IService.IEL;
 using WebMes_L8.Application.Services.IService.IInspection;
 using WebMes_L8.Application.Services.IService.IProduction;
 using WebMes_L8.Application.Services.IService.IWorkOrder;
-using WebMes_L8.Core.Tools;
-using WebMes_L8.Domain.DTO.Auth;
-using WebMes_L8.Domain.DTO.Base;
-using WebMes_L8.Domain.DTO.IWorkOrder;
 using WebMes_L8.Domain.ViewModel;
-using WebMes_L8.Domain.ViewModel.Action;
 using WebMes_L8.Infrastructure.Entity.L8;
 using WebMes_L8.Infrastructure.Interfaces;
 using WebMes_L8.Infrastructure.Interfaces.Auth;
-using WebMes_L8.Infrastructure.Interfaces.Base;
-using WebMes_L8.Infrastructure.Interfaces.IInspection;
 using WebMes_L8.Infrastructure.Interfaces.IWorkOrder;
-using WebMes_L8.Infrastructure.Service.Base;
-using WebMes_L8.Infrastructure.Service.Mapper;
 
 namespace WebMes_L8.Application.Services.Service.Base
 {

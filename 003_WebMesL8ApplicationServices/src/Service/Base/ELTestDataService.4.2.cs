@@ -6,18 +6,13 @@ using WebMes_L8.Application.Services.IService.IEL;
 using WebMes_L8.Infrastructure.Entity.L8;
 using WebMes_L8.Infrastructure.Entity.Dravafen;
 using WebMes_L8.Infrastructure.Interfaces;
-using WebMes_L8.Infrastructure.Interfaces.IBase;
 using WebMes_L8.Infrastructure.Interfaces.IWorkOrder;
 using WebMes_L8.Infrastructure.Interfaces.ISystem;
-using WebMes_L8.Infrastructure.Repositories.Repository.Base;
 using WebMes_L8.Domain.ViewModel;
 using System.Linq.Expressions;
-using WebMes_L8.Infrastructure.RedisDB.Interface;
 using WebMes_L8.Infrastructure.unitOfWork;
 using Microsoft.Extensions.Logging;
-using static WebMes_L8.Core.SecureHelper;
 using Newtonsoft.Json;
-using static WebMes_L8.Core.DatabaseHelper;
 
 namespace WebMes_L8.Application.Services.Service.Base
 {

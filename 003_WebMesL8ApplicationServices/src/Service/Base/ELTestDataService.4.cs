@@ -4,18 +4,10 @@ using Apewer;
 using Apewer.Network;
 using Microsoft.Extensions.Logging;
 using WebMes_L8.Application.Services.IService.IEL;
-using WebMes_L8.Core.Utilitys;
-using WebMes_L8.Core.Utilitys.Message;
-using WebMes_L8.Domain.Contract.Repositorys;
-using WebMes_L8.Domain.Service.IService.IBase;
-using WebMes_L8.Domain.Service.IService.IBase.IEL;
-using WebMes_L8.Domain.Service.IService.IBase.IPack;
 using WebMes_L8.Domain.ViewModel;
 using WebMes_L8.Infrastructure;
-using WebMes_L8.Infrastructure.Data;
 using WebMes_L8.Infrastructure.Entity.L8;
 using WebMes_L8.Infrastructure.Interfaces;
-using WebMes_L8.Infrastructure.Repositorys.L8;
 
 namespace WebMes_L8.Application.Services.Service.Base
 {

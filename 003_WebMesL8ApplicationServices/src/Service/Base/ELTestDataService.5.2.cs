@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Net.Http;
 using System.Text;
-using MinerConfiger.Util;
 using Apewer;
 
 using WebMes_L8.Domain.ViewModel;

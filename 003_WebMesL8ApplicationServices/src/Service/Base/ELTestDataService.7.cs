@@ -1,16 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using WebMes_L8.Application.Profiles;
 using WebMes_L8.Application.Services.IService;
 using WebMes_L8.Application.Services.IService.IEL;
-using WebMes_L8.Application.Services.IService.IL8;
-using WebMes_L8.Domain.DTO.Base;
-using WebMes_L8.Domain.DTO.EL;
-using WebMes_L8.Domain.DTO.L8;
 using WebMes_L8.Domain.ViewModel;
-using WebMes_L8.Domain.ViewModel.Base;
-using WebMes_L8.Domain.ViewModel.L8;
 using WebMes_L8.Infrastructure.Entity.L8;
 using WebMes_L8.Infrastructure.Interfaces;
 

@@ -9,13 +9,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Linq.Expressions;
-using WebMes_L8.Application.ViewModels.Organization;
-using WebMes_L8.Application.ViewModels.EL;
-using WebMes_L8.Core.PageModel;
-using WebMes_L8.Core.Utilities;
 using WebMes_L8.Domain;
-using WebMes_L8.Infrastructure.Core.Extensions;
-using WebMes_L8.Infrastructure.Db.DbContext;
 using WebMes_L8.Application.Services.IService;
 using WebMes_L8.Application.Services.IService.IEL;
 

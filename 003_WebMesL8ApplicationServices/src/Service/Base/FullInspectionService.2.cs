@@ -1,19 +1,11 @@
-using Infrastructure.Helper;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using WebMes_L8.Application.Services.IService.IInspection;
-using WebMes_L8.Core.Interfaces;
 using WebMes_L8.Domain.ViewModel;
-using WebMes_L8.Domain.ViewModel.Iview;
 using WebMes_L8.Infrastructure;
-using WebMes_L8.Infrastructure.Configurations;
 using WebMes_L8.Infrastructure.Entity.L8;
-using WebMes_L8.Infrastructure.Helper;
 using WebMes_L8.Infrastructure.Model;
-using WebMes_L8.Infrastructure.Repositories.IRepositories.L8;
-using WebMes_L8.Infrastructure.Services.IServices;
-using WebMes_L8.Services.Services;
 
 namespace WebMes_L8.Application.Services.Service.Base
 {

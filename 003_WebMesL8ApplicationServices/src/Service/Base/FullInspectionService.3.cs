@@ -1,4 +1,3 @@
-using DataAccess;
 using System;
 using System.Linq;
 using WebMes_L8.Application.Services.IService.IInspection;

@@ -2,8 +2,6 @@ using Microsoft.Extensions.Logging;
 using System;
 using System.Linq;
 using WebMes_L8.Application.Services.IService.IInspection;
-using WebMes_L8.Core.LanguageHandler;
-using WebMes_L8.Domain.Models;
 using WebMes_L8.Domain.ViewModel;
 using WebMes_L8.Infrastructure.Interfaces;
 using WebMes_L8.Infrastructure.Interfaces.IMaterial;

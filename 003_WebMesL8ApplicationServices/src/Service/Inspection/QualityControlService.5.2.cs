@@ -1,12 +1,10 @@
 using AutoMapper;
 using Apewer;
-using ExportFile.MSOffice.Excel;
 using System;
 using Microsoft.Extensions.Primitives;
 using WebMes_L8.Application.Services.IService.IInspection;
 using System.Collections.Generic;
 using WebMes_L8.Infrastructure;
-using WebMes_L8.Infrastructure.Dto;
 using WebMes_L8.Infrastructure.unitOfWork;
 using Microsoft.Extensions.Logging;
 using WebMes_L8.Infrastructure.Entity.L8;

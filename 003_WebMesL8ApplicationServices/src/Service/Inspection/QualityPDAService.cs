@@ -3,19 +3,11 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Microsoft.AspNetCore.Http;
-using WebMes_L8.Application.Dtos;
-using WebMes_L8.Application.Extensions;
-using WebMes_L8.Application.IncludeExtension;
 using WebMes_L8.Application.Services.IService.IInspection;
-using WebMes_L8.Infrastructure.Context;
 using WebMes_L8.Infrastructure.Entity.L8;
-using WebMes_L8.Infrastructure.Entity.L8View;
-using WebMes_L8.Infrastructure.Help;
 using WebMes_L8.Infrastructure.Interfaces;
-using WebMes_L8.Infrastructure.Repository;
 using WebMes_L8.Infrastructure.unitOfWork;
 using WebMes_L8.Infrastructure.Entity;
-using WebMes_L8.Infrastructure.Extensions;
 using WebMes_L8.Infrastructure.Interfaces.IWorkOrder;
 
 namespace WebMes_L8.Application.Services.Service.Inspection
