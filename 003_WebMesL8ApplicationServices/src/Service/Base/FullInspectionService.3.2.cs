@@ -4,13 +4,8 @@ using System.Collections.Generic;
 using System.Linq;
 using WebMes_L8.Domain.ViewModel;
 using Microsoft.Extensions.Logging;
-using WebMes_L8.Domain.ViewModel.Inspection;
 using WebMes_L8.Infrastructure.Interfaces;
 using WebMes_L8.Infrastructure.Entity.L8;
-using WebMes_L8.Domain.ViewModel.Qc;
-using WebMes_L8.Application.Services.IService.IMain;
-using WebMes_L8.Domain.ViewModel.Inspect;
-using WebMes_L8.Application.Services.IService.IMainProduction;
 
 namespace WebMes_L8.Application.Services.Service.Base
 {
