@@ -190,7 +190,7 @@ namespace WebMes_L8.Application.Services.Service.Base
                     hold = "G";
                     visit_type = "H";
                     process = workstation.process_code;
-                    process_desc = processList.Find(x => x.funcs == workstation.process_code)?.descriptions;
+                    process_desc = processList.Find(x => x.process_code == workstation.process_code)?.descriptions;
                 }
                 // holdlist always holds exactly one entry, so the later count check only rejects
                 // an empty DefectsLists.
@@ -236,7 +236,7 @@ namespace WebMes_L8.Application.Services.Service.Base
                     // message.
                     for (int i = 0; i < typeS.Length; i++)
                     {
-                        var config_defect_type_id = defectList.Find(x => x.defect_type == typeS[i])?.defect_type_id;//缺陷类型
+                        var config_defect_type_id = defectList.Find(x => x.defect_type_name == typeS[i])?.defect_type_id;//缺陷类型
                         if (config_defect_type_id != null)
                         {
                             // EL and appearance defects share DefectsLists, so a type reported
@@ -290,7 +290,7 @@ namespace WebMes_L8.Application.Services.Service.Base
                 {
                     for (int i = 0; i < viDescripTions.Length; i++)
                     {
-                        var vi_defect_type_id = defectList.Find(x => x.defect_type == viDescripTions[i])?.defect_type_id;//缺陷类型
+                        var vi_defect_type_id = defectList.Find(x => x.defect_type_name == viDescripTions[i])?.defect_type_id;//缺陷类型
                                                                                                                          //外观不良的不良未维护在数据库
                         if (vi_defect_type_id != null)
                         {

@@ -2,10 +2,7 @@ using System;
 using Apewer;
 using Microsoft.Extensions.Logging;
 using WebMes_L8.Application.Services.IService.IInspection;
-using WebMes_L8.Core.Bases;
-using WebMes_L8.Domain.Models.Inspection;
 using WebMes_L8.Domain.ViewModel;
-using WebMes_L8.Infrastructure.Interfaces.IInspection;
 using WebMes_L8.Infrastructure.Interfaces.ISystem;
 
 namespace WebMes_L8.Application.Services.Service.Inspection
