@@ -180,7 +180,7 @@ namespace WebMes_L8.Application.Services.Service.Base
                         product_code = ass.product_code,       
                         workorder = ass.ex_workorder,             
                         mark_label = "",
-                        power_grade = (int)ass.power_grade,    
+                        power_grade = (short)ass.power_grade,    
                         current_grade = ass.current_grade,         
                         final_grade = ass.final_grade,       
                         cell_color = "",

@@ -293,8 +293,8 @@ namespace WebMes_L8.Application.Services.Service.Base
                 {
                     // Gear names a column of the iv table. It is bracket-quoted with "]" doubled
                     // so it can't end the identifier early.
-                    var v_sql3 = "select  [" + (v_qx.Gear ?? string.Empty).Replace("]", "]]") + "] v_values   from  mes_level2_iface.dbo.iv f  where serial_nbr='" + v_serial_sql + "'";
-                    var v_barrier_data = _ivRepository.GetDataBySql(v_sql3);
+                    var v_sql_barrier = "select  [" + (v_qx.Gear ?? string.Empty).Replace("]", "]]") + "] v_values   from  mes_level2_iface.dbo.iv f  where serial_nbr='" + v_serial_sql + "'";
+                    var v_barrier_data = _ivRepository.GetDataBySql(v_sql_barrier);
 
                     var v_current =   new BaseService<ContinueFlag>().ConvertDynamicGetFirst(v_barrier_data);
 

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Microsoft.Extensions.Logging;
 using WebMes_L8.Application.Services.IService.IInspection;
 using WebMes_L8.Domain.ViewModel;
