@@ -86,6 +86,11 @@ namespace WebMes_L8
         public static bool CyhjHold { get => Get("cyhj-hold").Boolean(); }
 
         /// <summary>
+        /// 层压后检验释放时是否同时写入释放记录并把组件状态改为 G
+        /// </summary>
+        public static bool CyhjAutoRelease { get => Get("cyhj-auto-release").Boolean(); }
+
+        /// <summary>
         /// 分选撤销开路策略：true：撤销开路后需要开路前工序打开工艺路径，false：不允许工序转移
         /// </summary>
         public static bool QjHold { get => Get("qj-hold").Boolean(); }

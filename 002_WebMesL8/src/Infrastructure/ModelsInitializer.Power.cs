@@ -15,7 +15,7 @@ namespace WebMes_L8.Infrastructure
         /// ex_workorder），powerType、currentType 为 NormalGear.Type。档位的 WoSettingOption.Value 说明比较的量（ISC 或 IPM，
         /// 其它为 Pmax）和边界（≤ 含边界，&lt; 或 ＜ 不含；没有写明上界时不含上界）。没有 IV 数据或不在任何档位时对应的档为空。
         /// </summary>
-        public static Grear GetPower(string serial, string woColumn, string powerType, string currentType)
+        public static Grear GetPower(string serial, string woColumn = "workorder", string powerType = "NormalPowerGear", string currentType = "NormalCurrentGear")
         {
             var grear = new Grear { power_greade = "", current_greade = "" };
             if (!Regex.IsMatch(woColumn ?? "", "^[A-Za-z_]+$")) throw new ArgumentException(woColumn, nameof(woColumn));
