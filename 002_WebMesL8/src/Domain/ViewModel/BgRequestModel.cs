@@ -531,7 +531,7 @@ namespace WebMes_L8.Domain.ViewModel
     }
     public class DataResponse
     {
-        public object upperLeftinfo { get; set; }
+        public dynamic upperLeftinfo { get; set; }
         public List<object> listEntWksVisit { get; set; }
         public List<object> listEntDefects { get; set; }
         public List<object> listEntQCVisit { get; set; }
@@ -576,7 +576,7 @@ namespace WebMes_L8.Domain.ViewModel
 
     public class QualityControlReturnModel
     {
-        public object SerialInfo { get; set; }
+        public dynamic SerialInfo { get; set; }
         public List<string> CellList { get; set; }
         public List<object> GradeList { get; set; }
         public List<object> TraceList { get; set; }

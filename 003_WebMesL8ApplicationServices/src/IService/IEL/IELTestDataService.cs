@@ -22,7 +22,7 @@ namespace WebMes_L8.Application.Services.IService.IEL
         /// <summary>
         /// With a sort it returns one FTP setting; without arguments it returns all of them.
         /// </summary>
-        object GetFtpSetting(string sort);
+        dynamic GetFtpSetting(string sort);
         List<object> GetFtpSetting();
         string GetPicUrl(string serialNbr, string sort);
         /// <summary>

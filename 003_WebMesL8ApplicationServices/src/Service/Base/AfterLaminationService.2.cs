@@ -1014,7 +1014,7 @@ namespace WebMes_L8.Application.Services.Service.Base
                 var sql = $@"select top 1 * FROM mes_level2_iface.dbo.laminate where LotNumber = '{serial_nbr}'";
                 try
                 {
-                    var data = _assemblyStatusRepository.GetBySQL(sql);
+                    List<dynamic> data = _assemblyStatusRepository.GetBySQL(sql);
                     if (!data.Any())
                     {
                         return Lang.KH2(130832, "无位置");
@@ -1029,7 +1029,7 @@ namespace WebMes_L8.Application.Services.Service.Base
                     sql = $@"select top(1) * FROM [EAPinformation].[dbo].[LaminatorData] where LotNumber = '{serial_nbr}'";
                     try
                     {
-                        var data = _assemblyStatusRepository.GetBySQL(sql);
+                        List<dynamic> data = _assemblyStatusRepository.GetBySQL(sql);
                         if (!data.Any())
                         {
                             return Lang.KH2(130832, "无位置");

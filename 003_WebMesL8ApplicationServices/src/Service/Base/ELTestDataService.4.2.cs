@@ -46,7 +46,7 @@ namespace WebMes_L8.Application.Services.Service.Base
             var list = _normalGearRepository.GetWorkOrder(serialInfo.workorder);
             if (list.Count == 0)
                 throw new Exception("组件条码:" + serialInfo.serial_nbr + ",工单不存在");
-            var ge = list.FirstOrDefault();
+            dynamic ge = list.FirstOrDefault();
             if (string.IsNullOrEmpty(serialInfo.el_grade))
             {
                 throw new Exception("组件条码:" + serialInfo.serial_nbr + ",EL未测试");

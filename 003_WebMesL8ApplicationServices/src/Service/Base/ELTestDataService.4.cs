@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using Apewer;
 using Apewer.Network;
@@ -80,7 +81,7 @@ namespace WebMes_L8.Application.Services.Service.Base
                 // string literal.
                 string wosql = @"SELECT OEMcustomer v_oemcustomer  from mes_main.dbo.wo_mfg  WHERE workorder = '" + serialInfo.workorder?.Replace("'", "''") + "'";
                 var wo = _iAssemblyStatusRepository.GetBySQL(wosql);
-                var woData = wo != null ? wo.FirstOrDefault() : null;
+                dynamic woData = wo != null ? wo.FirstOrDefault() : null;
                 if (woData != null && woData.v_oemcustomer == "协鑫")
                 {
                     var http_data_Type = "http://www.w3.org/2001/XMLSchema-instance";
@@ -134,13 +135,13 @@ namespace WebMes_L8.Application.Services.Service.Base
                 printInfo.ErrMsg = "组件条码:" + serialInfo.serial_nbr + ",工单不存在";
                 return printInfo;
             }
-            var order = list.FirstOrDefault();
+            dynamic order = list.FirstOrDefault();
             printInfo.nameplate_template = order.Nameplate_Template;
             printInfo.border_template = order.Border_Template;
             // Each config row names a grade value that blocks printing for this workorder. With no
             // rows, no grade blocks printing.
             var sql = "select * from [mes_main].[dbo].[NameplateGradeTypeConfig] where workorder ='" + serialInfo.workorder?.Replace("'", "''") + "'";
-            var gradeTypeData = _iAssemblyStatusRepository.GetNPGradeDataBySql(sql);     
+            List<dynamic> gradeTypeData = _iAssemblyStatusRepository.GetNPGradeDataBySql(sql);     
             if (gradeTypeData.Count != 0)
             {
                 // The checks run in the order EL, exterior, final. Only the first match is
@@ -358,7 +359,7 @@ namespace WebMes_L8.Application.Services.Service.Base
             // when no colour record exists.
             if (Config.Profile == "沛县中宇")
             {
-                var result = _iAssemblyStatusRepository.GetSnCellColor(serialNbr);
+                dynamic result = _iAssemblyStatusRepository.GetSnCellColor(serialNbr);
                 if (result == null)
                 {
                     printInfo.reserved1 = "无颜色";
@@ -401,7 +402,7 @@ namespace WebMes_L8.Application.Services.Service.Base
                 var oldTime = DateTime.Now;
                 string wosql = @"SELECT OEMcustomer v_oemcustomer  from mes_main.dbo.wo_mfg  WHERE workorder = '" + serialInfo.workorder?.Replace("'", "''") + "'";
                 var wo = _iAssemblyStatusRepository.GetBySQL(wosql);
-                var woData = wo != null ? wo.FirstOrDefault() : null;
+                dynamic woData = wo != null ? wo.FirstOrDefault() : null;
                 if (woData != null && woData.v_oemcustomer == "协鑫")
                 {
                     var http_data_Type = "http://www.w3.org/2001/XMLSchema-instance";

@@ -98,7 +98,7 @@ namespace WebMes_L8.Application.Services.Service.Base
                     $"\r\n                            left join mes_main.dbo.WoSettingOption b on a.OptionId = b.Id" +
                     $"\r\n                            left join mes_main.dbo.assembly_status c on a.WorkOrder = c.ex_workorder" +
                     $"\r\n                            where c.serial_nbr = '{v_serial_sql}' and a.Type = '{v_packtype_gear}'";
-            var currentGearList = _normalGearRepository.GetBySQL(sql4);
+            List<dynamic> currentGearList = _normalGearRepository.GetBySQL(sql4);
             decimal v_current_value = 0;
             if (currentGearList.Any())
             {

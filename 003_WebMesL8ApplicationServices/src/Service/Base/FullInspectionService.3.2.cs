@@ -109,7 +109,7 @@ namespace WebMes_L8.Application.Services.Service.Base
                 "                FROM assembly_status b \n" +
                 "                left join mes_level2_iface.dbo.el a on a.serial_nbr=b.serial_nbr and a.process_code='JXH'\n" +
                 $"                left join pack_pallets c on b.pallet_nbr=c.pallet_nbr where b.serial_nbr= '{EscapeSql(serial)}' order by a.wks_visit_date desc";
-            var elData = _assemblyStatusRepository.GetAssemblyStatusBySql(sql5).FirstOrDefault();
+            dynamic elData = _assemblyStatusRepository.GetAssemblyStatusBySql(sql5).FirstOrDefault();
             _showDataMode.elData = elData;
             if (elData != null)
             {

@@ -27,7 +27,7 @@ namespace WebMes_L8.Application.Services.Service.Inspection
 
                 // Every lookup below uses this trimmed, upper-cased serial, not the raw input.
                 var serial_no = serialNbr.Trim().ToUpper();
-                var serial_info = _assemblyStatusRepository.GetQualityInfo(serial_no);
+                dynamic serial_info = _assemblyStatusRepository.GetQualityInfo(serial_no);
 
                 if(serial_info == null)
                 {

@@ -41,7 +41,7 @@ namespace WebMes_L8.Application.Services.Service.Inspection
                 // Normalizing here means " ab12 " and "AB12" find the same unit, matching the form
                 // DoHold and AddDefect store.
                 var serialCode = serialNbr.Trim().ToUpper();
-                var serialInfo = _assemblyStatusRepository.GetQualityInfo(serialCode);
+                dynamic serialInfo = _assemblyStatusRepository.GetQualityInfo(serialCode);
                 if (serialInfo == null)
                 {
                     return Lang.KH2(130915, "序列号【{0}】基础信息不存在", serialCode);
@@ -136,7 +136,7 @@ namespace WebMes_L8.Application.Services.Service.Inspection
 
                 // Ordering by create_date descending with top 1 means a unit held several times
                 // links its defect to the latest hold.
-                var qcList = _qcVisitRepository.GetBySQL($" select top 1 * from qc_visit where visit_type = 'H' and serial_nbr = '{serialCode.Replace("'", "''")}' order by create_date desc ");
+                List<dynamic> qcList = _qcVisitRepository.GetBySQL($" select top 1 * from qc_visit where visit_type = 'H' and serial_nbr = '{serialCode.Replace("'", "''")}' order by create_date desc ");
                 if (qcList.Count ==0)
                 {
                     _unitOfWork.RollBackTran();
