@@ -76,7 +76,7 @@ namespace WebMes_L8.Application.Services.Service.Inspection
                 throw new Exception(Lang.KH2(131184L, "更新托盘报检单号信息失败"));
             }
 
-            if (_qcVisitRepository.ExecuteSql("INSERT INTO dbo.pallets_check(check_nbr,operator,create_date,check_status) VALUES('" + checkNO.Replace("'", "''") + @"','" + username?.Replace("'", "''") + @"',GETDATE(),'W')") < 1)
+            if (_qcVisitRepository.ExecuteSql("INSERT INTO dbo.pallets_check(check_nbr,operator,create_date) VALUES('" + checkNO.Replace("'", "''") + @"','" + username?.Replace("'", "''") + @"',GETDATE())") < 1)
             {
                 throw new Exception(Lang.KH2(131185L, "记录报检单失败"));
             }
