@@ -6,18 +6,13 @@ using WebMes_L8.Application.Services.IService.IEL;
 using WebMes_L8.Infrastructure.Entity.L8;
 using WebMes_L8.Infrastructure.Entity.Dravafen;
 using WebMes_L8.Infrastructure.Interfaces;
-using WebMes_L8.Infrastructure.Interfaces.IBase;
 using WebMes_L8.Infrastructure.Interfaces.IWorkOrder;
 using WebMes_L8.Infrastructure.Interfaces.ISystem;
-using WebMes_L8.Infrastructure.Repositories.Repository.Base;
 using WebMes_L8.Domain.ViewModel;
 using System.Linq.Expressions;
-using WebMes_L8.Infrastructure.RedisDB.Interface;
 using WebMes_L8.Infrastructure.unitOfWork;
 using Microsoft.Extensions.Logging;
-using static WebMes_L8.Core.SecureHelper;
 using Newtonsoft.Json;
-using static WebMes_L8.Core.DatabaseHelper;
 
 namespace WebMes_L8.Application.Services.Service.Base
 {
@@ -51,7 +46,7 @@ namespace WebMes_L8.Application.Services.Service.Base
             var list = _normalGearRepository.GetWorkOrder(serialInfo.workorder);
             if (list.Count == 0)
                 throw new Exception("组件条码:" + serialInfo.serial_nbr + ",工单不存在");
-            var ge = list.FirstOrDefault();
+            dynamic ge = list.FirstOrDefault();
             if (string.IsNullOrEmpty(serialInfo.el_grade))
             {
                 throw new Exception("组件条码:" + serialInfo.serial_nbr + ",EL未测试");
