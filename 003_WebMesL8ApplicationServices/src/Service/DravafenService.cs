@@ -609,7 +609,7 @@ namespace WebMes_L8.Application.Services.Service
             using (var query = _dravafen.Query(SQL, plist))
             {
                 if (query.Success == false) throw new SqlException(query.Message);
-                var sn = query.Int64(0, 0L) + 1;
+                var sn = query.Int64(0, 0) + 1;
                 var record = new DravafenSN
                 {
                     Flag = 1,

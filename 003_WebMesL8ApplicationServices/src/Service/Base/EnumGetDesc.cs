@@ -6,7 +6,7 @@ namespace WebMes_L8.Application.Services.Service.Base
 {
     public static class EnumGetDesc
     {
-        public static string FetchDescription(this System.Enum value)
+        public static string FetchDescription(this global::System.Enum value)
         {
             FieldInfo field = value.GetType().GetField(value.ToString());
             if (field == null)
