@@ -6,9 +6,9 @@ namespace One
     public static class MesGroupApiClient
     {
         /// <summary>
-        /// Each call builds a new client against this fixed local address, with no ticket.
+        /// Each call builds a new client against the group API address of the settings (group-api), with no ticket.
         /// </summary>
-        private static readonly string HostUrl = "http://127.0.0.1:8033/";
+        private static string HostUrl { get => WebMes_L8.Config.GroupApiUrl; }
         private static readonly string Application = "Mes";
 
 
