@@ -55,7 +55,7 @@ namespace WebMes_L8.Controllers
                 }
 
 
-                System.IO.MemoryStream stream = new MemoryStream();
+                global::System.IO.MemoryStream stream = new MemoryStream();
                 file.CopyTo(stream);
                 // Only the first worksheet is read.
                 var worksheet = new OfficeOpenXml.ExcelPackage(stream).Workbook.Worksheets.First();

@@ -21,7 +21,7 @@ namespace WebMes_L8.Controllers
         IActionResult Records<T>(string sql) where T : class, new()
         {
             try { return Success(_repo.Query<T>(sql)); }
-            catch (System.Exception ex) { return Failure(ex); }
+            catch (global::System.Exception ex) { return Failure(ex); }
         }
 
         [Route("api/models/config_workstation"), HttpGet]

@@ -71,7 +71,7 @@ namespace WebMes_L8.Controllers
 
         public static IActionResult Text(string text, string contentType = "text/plain; charset=utf-8")
         {
-            return new RawResult(System.Text.Encoding.UTF8.GetBytes(text), contentType);
+            return new RawResult(global::System.Text.Encoding.UTF8.GetBytes(text), contentType);
         }
     }
 }

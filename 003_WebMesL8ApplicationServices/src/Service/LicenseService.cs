@@ -62,8 +62,8 @@ namespace WebMes_L8.Application.Services.Service
                 using (var db = Config.MesMain())
                 {
                     var models = db.List<WebMes_L8.Infrastructure.Entity.MesMain.ConfigLicenseCert>(1);
-                    var records = new System.Collections.Generic.List<WebMes_L8.Infrastructure.Entity.MesMain.ConfigLicenseCert>();
-                    var functions = new System.Collections.Generic.List<One.MesPortal.License.LicenseFunction>();
+                    var records = new global::System.Collections.Generic.List<WebMes_L8.Infrastructure.Entity.MesMain.ConfigLicenseCert>();
+                    var functions = new global::System.Collections.Generic.List<One.MesPortal.License.LicenseFunction>();
                     foreach (var model in models)
                     {
                         // Despite its name, this flag is true when the certificate passed every
