@@ -130,9 +130,9 @@ namespace WebMes_L8.Application.Services.Service.Preparation
                     if (!result.IsValid) return result.Errors[0].ErrorMessage;
                     CodeGenerate codeGen = new CodeGenerate(model, _assemblyStatusRepository, _workOrderInfoRepository);
                     int waterCodeLength = 0;
-                    model.BarCodeList = codeGen.CreateCode(_workOrderRepository, out waterCodeLength);
+                    model.BarCodeList = codeGen.CreateCode(_workOrderRepository, model.Module_identifier, model.Production_line, model.Solar_cell_identifier, out waterCodeLength);
                     //查找生码的前缀后缀
-                    var prefixSuffix = codeGen.GetPrefixSuffix(model.WorkOrder);
+                    var prefixSuffix = codeGen.GetPrefixSuffix(model.WorkOrder, model.Module_identifier, model.Production_line, model.Solar_cell_identifier);
                     model.Prefix = prefixSuffix.Prefix;
                     model.Suffix = prefixSuffix.Suffix;
                     model.WaterCodeLength = prefixSuffix.WaterCode;
@@ -151,7 +151,7 @@ namespace WebMes_L8.Application.Services.Service.Preparation
                         int oemWaterCodeLength = 0;
                         try
                         {
-                            model.BarCodeList = oemCodeGen.CreateCode(_workOrderRepository, out oemWaterCodeLength);
+                            model.BarCodeList = oemCodeGen.CreateCode(_workOrderRepository, model.Module_identifier, model.Production_line, model.Solar_cell_identifier, out oemWaterCodeLength);
                             model.Prefix = model.Prefix;
                             model.Suffix = model.Suffix;
                             model.WaterCodeLength = model.WaterCodeLength;
