@@ -38,6 +38,7 @@ namespace WebMes_L8 {
             services.AddControllers(o => {
                 // 全局异常过滤
                 o.Filters.Add(typeof(WebMes_L8.Configurations.GlobalExceptionFilter));
+                o.OutputFormatters.Insert(0, new WebMes_L8.Configurations.HttpResponseMessageOutputFormatter());
             }).AddJsonOptions(options => {
                 // Both AddJsonOptions calls configure the same JSON options. Controllers therefore
                 // get camelCase names, the DateTimeConverter and the unescaped encoder together.

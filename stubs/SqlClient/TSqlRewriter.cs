@@ -30,6 +30,8 @@
 //   and the branches name its outcome as __tsql_if_n. SqlCommand runs the statements of a batch one by one.
 // - DECLARE @v type [= x], SET @v = x, SELECT @v = x FROM ...: the variable is replaced by its expression in the
 //   statements that follow. SET NOCOUNT/DATEFIRST/..., PRINT, BEGIN/COMMIT TRAN in a batch are dropped.
+// - ORDER BY name, where name is the output name of a qualified column of that SELECT (select a.x ... order by x),
+//   -> ORDER BY a.x: T-SQL takes the select list's name first, SQLite finds x ambiguous when several tables have it.
 // - CREATE/ALTER TABLE: text columns get COLLATE NOCASE (SQL Server's default collation ignores case).
 // - sysobjects / syscolumns: temporary views over the connection's own catalog (SqlConnection.EnsureSystemViews).
 // Not covered: stored procedures (EXEC), MERGE, temp tables (#t), cursors, WHILE, TRY/CATCH, PIVOT, APPLY,
@@ -284,6 +286,7 @@ namespace System.Data.SqlClient
             ForXmlPath(t);
             Concat(t);
             Plus(t);
+            OrderByNames(t);
             result.Pieces = Statements(t);
             result.Writes = result.Pieces.Any(p => p.Writes);
             var sb = new StringBuilder();
@@ -1347,6 +1350,70 @@ namespace System.Data.SqlClient
             if (where < 0) { t.Add(new Tok(K.Word, " where " + sub)); return; }
             t.RemoveRange(where + 1, t.Count - where - 1);
             t.Add(new Tok(K.Word, " " + sub));
+        }
+
+        /// <summary>
+        /// ORDER BY x, where the same SELECT lists a qualified column a.x without an alias and names no other output
+        /// x, -> ORDER BY a.x (T-SQL resolves x to that output column; SQLite finds it ambiguous between tables).
+        /// </summary>
+        static void OrderByNames(List<Tok> t)
+        {
+            for (int i = 0; i < t.Count; i++)
+            {
+                if (!Is(t, i, "order") || !Is(t, Next(t, i), "by")) continue;
+                // The SELECT of this ORDER BY: back at the same level, stopping at a compound or an opening '('.
+                int select = -1, depth = 0;
+                for (int k = Prev(t, i); k >= 0; k--)
+                {
+                    if (IsOp(t, k, ")")) depth++;
+                    else if (IsOp(t, k, "(")) { if (depth == 0) break; depth--; }
+                    else if (depth == 0 && (Is(t, k, "union") || Is(t, k, "except") || Is(t, k, "intersect") || IsOp(t, k, ";"))) break;
+                    else if (depth == 0 && Is(t, k, "select")) { select = k; break; }
+                }
+                if (select < 0 || Is(t, Prev(t, select), "union") || Is(t, Prev(t, select), "all") || Is(t, Prev(t, select), "except") || Is(t, Prev(t, select), "intersect")) continue;
+                // Its select list: the items up to FROM, split at the commas of that level.
+                var qualified = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
+                var outputs = new Dictionary<string, int>(StringComparer.OrdinalIgnoreCase);
+                int start = Next(t, select);
+                if (Is(t, start, "distinct") || Is(t, start, "all")) start = Next(t, start);
+                if (Is(t, start, "top")) start = Next(t, IsOp(t, Next(t, start), "(") ? Close(t, Next(t, start)) : Next(t, start));
+                depth = 0;
+                for (int k = start; k <= i; k++)
+                {
+                    bool endOfItem = k == i || depth == 0 && (IsOp(t, k, ",") || Is(t, k, "from"));
+                    if (IsOp(t, k, "(")) depth++;
+                    else if (IsOp(t, k, ")")) depth--;
+                    if (!endOfItem) continue;
+                    int last = Prev(t, k);
+                    if (last >= start && IsName(t[last]))
+                    {
+                        var name = Bare(t[last]);
+                        outputs[name] = outputs.TryGetValue(name, out int n) ? n + 1 : 1;
+                        int dot = Prev(t, last);
+                        if (IsOp(t, dot, ".") && Prev(t, dot) == start && IsName(t[start])) qualified[name] = Join(t, start, last + 1).Trim();
+                    }
+                    if (Is(t, k, "from")) break;
+                    start = Next(t, k);
+                }
+                // The terms of the ORDER BY that are a bare name.
+                depth = 0;
+                for (int k = Next(t, Next(t, i)); k < t.Count; k++)
+                {
+                    if (IsOp(t, k, "(")) depth++;
+                    else if (IsOp(t, k, ")")) { if (depth == 0) break; depth--; }
+                    else if (depth == 0 && IsOp(t, k, ";")) break;
+                    if (depth != 0 || !IsName(t[k]) || t[k].Kind == K.Quoted) continue;
+                    var word = Bare(t[k]);
+                    if (t[k].Kind == K.Word && (_keywords.Contains(word) || _statementStarts.Contains(word) || word.Equals("for", StringComparison.OrdinalIgnoreCase)))
+                    {
+                        if (Is(t, k, "asc") || Is(t, k, "desc") || Is(t, k, "case") || Is(t, k, "when") || Is(t, k, "then") || Is(t, k, "else") || Is(t, k, "end")) continue;
+                        break;
+                    }
+                    int before = Prev(t, k);
+                    if (!(IsOp(t, before, ",") || Is(t, before, "by")) || IsOp(t, Next(t, k), ".") || IsOp(t, Next(t, k), "(")) continue;
+                    if (qualified.TryGetValue(word, out string column) && outputs[word] == 1) t[k] = new Tok(K.Word, column);
+                }
+            }
         }
 
         static void OffsetFetch(List<Tok> t)
