@@ -432,6 +432,7 @@ namespace WebMes_L8.Application.Services.Service.Manufacture
             result.part_nbr = info.v_part_nbr;
             result.lot_nbr = model.v_lot_nbr;
             result.lot_status = 1;
+            _wksComponentRepository.AddSingleBool(result);
 
             //6. 返回物料批次详情
             var woInfo = wo;

@@ -21,6 +21,22 @@ namespace WebMes_L8.Application.Services.Service.Manufacture
     public partial class WeldingService : IWeldingService
     {
         /// <summary>
+        /// 托盘状态（pack_pallets.pallet_status）
+        /// </summary>
+        private static class PalletStatusEnum
+        {
+            public enum List : byte
+            {
+                None = 0,
+                Pacing = 1,
+                Stocktrans = 2,
+                Stocktransed = 3,
+                Container = 4,
+                Deliver = 5
+            }
+        }
+
+        /// <summary>
         /// 托盘号删除
         /// </summary>
         /// <param name="palletNbr"></param>

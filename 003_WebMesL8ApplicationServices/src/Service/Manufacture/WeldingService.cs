@@ -20,11 +20,90 @@ using Microsoft.Extensions.Logging;
 using WebMes_L8.Domain.ViewModel;
 using WebMes_L8.Domain.Validator;
 using WebMes_L8.Infrastructure.Interfaces;
+using System.Collections.Generic;
+using Apewer;
+using WebMes_L8.Application.Services.IService.IEL;
+using WebMes_L8.Infrastructure.Interfaces.Auth;
+using WebMes_L8.Infrastructure.Interfaces.IManufacture;
+using WebMes_L8.Infrastructure.Interfaces.IMaterial;
+using WebMes_L8.Infrastructure.Interfaces.IPack;
+using WebMes_L8.Infrastructure.Interfaces.IPreparation;
+using WebMes_L8.Infrastructure.Interfaces.IProduce;
+using WebMes_L8.Infrastructure.Interfaces.IRecord;
+using WebMes_L8.Infrastructure.Interfaces.ISystem;
+using WebMes_L8.Infrastructure.Interfaces.IWorkOrder;
+using WebMes_L8.Infrastructure.unitOfWork;
 
 namespace WebMes_L8.Application.Services.Service.Manufacture
 {
     public partial class WeldingService : IWeldingService
     {
+        private readonly ILogger<WeldingService> _logger;
+        private readonly IUnitOfWork _unitOfWork;
+        private readonly IPassingStationService _passingStationService;
+        private readonly IContractPackService _contractPackService;
+        private readonly IDfUserRepository _dfUserRepository;
+        private readonly IConfigWorkStationRepository _configWorkStationRepository;
+        private readonly ICfgProcessRepository _cfgProcessRepository;
+        private readonly IDfProcessRepository _dfProcessRepository;
+        private readonly IDfInstanceAttributeRepository _dfInstanceAttributeRepository;
+        private readonly IConfigMarkLabelsRepository _configMarkLabelsRepository;
+        private readonly IConfigWorkstationIdleRepository _configWorkstationIdleRepository;
+        private readonly IMaterialBindingRepository _materialBindingRepository;
+        private readonly IPackMaterialLotRepository _packMaterialLotRepository;
+        private readonly IPalletsDelHisRepository _palletsDelHisRepository;
+        private readonly IPalletsRecyclableRepository _palletsRecyclableRepository;
+        private readonly IReprintRecordRepository _reprintRecordRepository;
+        private readonly IRollbackRecordRepository _rollbackRecordRepository;
+        private readonly ITraceWorkstationVisitRepository _traceWorkstationVisitRepository;
+        private readonly IWksComponentRepository _wksComponentRepository;
+        private readonly IWksWorkwearLogRepository _wksWorkwearLogRepository;
+        private readonly IWorkOrderInfoRepository _workOrderInfoRepository;
+        private readonly IWorkOrderRepository _workOrderRepository;
+
+        public WeldingService(ILogger<WeldingService> logger, IUnitOfWork unitOfWork, IPassingStationService passingStationService,
+            IContractPackService contractPackService, IDfUserRepository dfUserRepository, IConfigWorkStationRepository configWorkStationRepository,
+            ICfgProcessRepository cfgProcessRepository, IDfProcessRepository dfProcessRepository, IDfInstanceAttributeRepository dfInstanceAttributeRepository,
+            IConfigMarkLabelsRepository configMarkLabelsRepository, IConfigWorkstationIdleRepository configWorkstationIdleRepository,
+            IMaterialBindingRepository materialBindingRepository, IPackMaterialLotRepository packMaterialLotRepository,
+            IPalletsDelHisRepository palletsDelHisRepository, IPalletsRecyclableRepository palletsRecyclableRepository,
+            IReprintRecordRepository reprintRecordRepository, IRollbackRecordRepository rollbackRecordRepository,
+            ITraceWorkstationVisitRepository traceWorkstationVisitRepository, IWksComponentRepository wksComponentRepository,
+            IWksWorkwearLogRepository wksWorkwearLogRepository, IWorkOrderInfoRepository workOrderInfoRepository, IWorkOrderRepository workOrderRepository,
+            IAssemblyStatusRepository assemblyStatusRepository, ITraceComponnetLotRepository traceComponnetLotRepository,
+            IWksSerialSecurityCodeLogRepository wksSerialSecurityCodeLogRepository, IPackPalletsRepository packPalletsRepository,
+            IPalletsDetainReleaseRepository palletsDetainReleaseRepository, IAssemblyDetainReleaseRepository assemblyDetainReleaseRepository)
+        {
+            _logger = logger;
+            _unitOfWork = unitOfWork;
+            _passingStationService = passingStationService;
+            _contractPackService = contractPackService;
+            _dfUserRepository = dfUserRepository;
+            _configWorkStationRepository = configWorkStationRepository;
+            _cfgProcessRepository = cfgProcessRepository;
+            _dfProcessRepository = dfProcessRepository;
+            _dfInstanceAttributeRepository = dfInstanceAttributeRepository;
+            _configMarkLabelsRepository = configMarkLabelsRepository;
+            _configWorkstationIdleRepository = configWorkstationIdleRepository;
+            _materialBindingRepository = materialBindingRepository;
+            _packMaterialLotRepository = packMaterialLotRepository;
+            _palletsDelHisRepository = palletsDelHisRepository;
+            _palletsRecyclableRepository = palletsRecyclableRepository;
+            _reprintRecordRepository = reprintRecordRepository;
+            _rollbackRecordRepository = rollbackRecordRepository;
+            _traceWorkstationVisitRepository = traceWorkstationVisitRepository;
+            _wksComponentRepository = wksComponentRepository;
+            _wksWorkwearLogRepository = wksWorkwearLogRepository;
+            _workOrderInfoRepository = workOrderInfoRepository;
+            _workOrderRepository = workOrderRepository;
+            _assemblyStatusRepository = assemblyStatusRepository;
+            _traceComponnetLotRepository = traceComponnetLotRepository;
+            _wksSerialSecurityCodeLogRepository = wksSerialSecurityCodeLogRepository;
+            _packPalletsRepository = packPalletsRepository;
+            _palletsDetainReleaseRepository = palletsDetainReleaseRepository;
+            _assemblyDetainReleaseRepository = assemblyDetainReleaseRepository;
+        }
+
         public string ReprintPallet(ReprintPalletModel model, string user, out ReprintReturnModel returnModel)
         {
             var res = "";
@@ -131,7 +210,7 @@ namespace WebMes_L8.Application.Services.Service.Manufacture
             }
             _logger.LogInformation("4获取值：" + returnModel.PrintText);
 
-            var styleList = GetPrintProductData(model.PalletNbr);
+            var styleList = _contractPackService.GetPrintProductData(model.PalletNbr);
             var pack_pallets = _contractPackService.GetPack_Pallets(model.PalletNbr, "");
             if (Config.Profile == "norvanix")
             {
@@ -219,5 +298,295 @@ namespace WebMes_L8.Application.Services.Service.Manufacture
             // An empty string means success.
             return res;
         }
+
+        /// <summary>
+        /// 补打托盘（返回打印数据，失败时打印内容为空）
+        /// </summary>
+        public ReprintReturnModel ReprintPallet(ReprintPalletModel model, string user)
+        {
+            var msg = ReprintPallet(model, user, out var returnModel);
+            if (!string.IsNullOrEmpty(msg))
+            {
+                _logger.LogInformation("补打托盘【" + model.PalletNbr + "】失败：" + msg);
+            }
+            return returnModel;
+        }
+
+        /// <summary>
+        /// 用户绑定的工站、车间、线别与班次
+        /// </summary>
+        public AutoCompleteModel GetAutoCompleteModel(string user)
+        {
+            var model = new AutoCompleteModel();
+            var userInfo = _dfUserRepository.QuerySingle(it => it.username == user);
+            if (userInfo == null) return model;
+
+            model.StationId = userInfo.wks_id;
+            model.AreaId = userInfo.area_code;
+            model.ShiftTypeId = userInfo.shift_code;
+            model.StationCode = userInfo.station_code;
+            model.StationDes = userInfo.station_desc;
+            model.IsSpecialUser = userInfo.IsSpecialUser;
+            if (!string.IsNullOrEmpty(userInfo.wks_id))
+            {
+                var wks = _configWorkStationRepository.QuerySingle(it => it.wks_id == userInfo.wks_id);
+                if (wks != null)
+                {
+                    model.LineId = wks.line_id;
+                    if (string.IsNullOrEmpty(model.AreaId)) model.AreaId = wks.area_code;
+                    if (string.IsNullOrEmpty(model.StationCode)) model.StationCode = wks.process_code;
+                    if (string.IsNullOrEmpty(model.StationDes)) model.StationDes = wks.wks_desc;
+                }
+            }
+            return model;
+        }
+
+        /// <summary>
+        /// 车间下启用的工站
+        /// </summary>
+        public List<object> GetStationByUser(string areaCode)
+        {
+            return _configWorkStationRepository.QueryList(it => it.area_code == areaCode && it.active_flag == 1)
+                .OrderBy(it => it.wks_id).Cast<object>().ToList();
+        }
+
+        /// <summary>
+        /// 单个条码过焊接站
+        /// </summary>
+        public string PassWeldSingle(WeldModel model, string user, out WeldReturnModel data)
+        {
+            model.LastSerial = model.FirstSerial;
+            return Weld(model, user, out data);
+        }
+
+        /// <summary>
+        /// 单个条码过站：检查工站与流程，登记过站记录并扣减工站绑定的物料
+        /// </summary>
+        private string WeldSingle(WeldModel model, string user, out WeldReturnModel data)
+        {
+            data = new WeldReturnModel { SerialCount = 1 };
+            var check = _passingStationService.WksVisitCheck(model.FirstSerial, model.WksId);
+            if (check == null) return Lang.KH2(130668L, "获取数据异常");
+            if (check.VErrorMsg != null) return check.VErrorMsg;
+            if (check.VWo == null) return Lang.KH2(130107L, "工单号：【{0}】无效，无法过站", "");
+
+            var lotInfo = _passingStationService.PasssStationLot(check.VWo, model.ProcessCode, model.WksId, model.FirstSerial, model.ShiftType, model.OperationInfo, model.ClassTime, user);
+            data.WorkOrder = check.VWo;
+            data.MaterialList = _passingStationService.GetLotList(model.WksId, check.VWo);
+            if (!string.IsNullOrEmpty(lotInfo.ErrMsg)) return lotInfo.ErrMsg;
+
+            // 主料未全部绑定时，返回工单在本站的BOM，等待绑定物料
+            if (lotInfo.WoBomlist != null && lotInfo.WoBomlist.Count > 0)
+            {
+                data.AccessList = lotInfo.WoBomlist;
+                return Lang.KH2(132167L, "工单:【{0}】未维护焊接站点的物料，请先维护物料后再进行过站", check.VWo);
+            }
+
+            data.DirectComplete = true;
+            data.PassTime = DateTime.Now.Lucid();
+            data.TotalWeldNum = _passingStationService.GetPassWorkstationVisit(model.WksId, Convert.ToByte(model.ShiftType), model.ClassTime.IsEmpty() ? DateTime.Today : Convert.ToDateTime(model.ClassTime));
+            return "";
+        }
+
+        /// <summary>
+        /// 按起止条码批量过站，逐个条码过站，遇到失败即停止
+        /// </summary>
+        private string WeldBatch(WeldModel model, string user, out WeldReturnModel data)
+        {
+            data = new WeldReturnModel { WeldNum = 0 };
+            var serials = new List<string> { model.FirstSerial };
+            var first = _assemblyStatusRepository.QuerySingle(it => it.serial_nbr == model.FirstSerial);
+            var last = _assemblyStatusRepository.QuerySingle(it => it.serial_nbr == model.LastSerial);
+            if (first == null || last == null)
+            {
+                return Lang.KH2(130949L, "组件序列号未生码，无法过站");
+            }
+            if (first.prefix != last.prefix || first.suffix != last.suffix)
+            {
+                return Lang.KH2(130695L, "输入的条码异常");
+            }
+            foreach (dynamic item in GetList(first.prefix ?? "", first.suffix ?? "", first.waterCode, last.waterCode))
+            {
+                string serial = item.serial_nbr;
+                if (!serials.Contains(serial)) serials.Add(serial);
+            }
+            if (!serials.Contains(model.LastSerial)) serials.Add(model.LastSerial);
+
+            foreach (var serial in serials)
+            {
+                var single = new WeldModel
+                {
+                    FirstSerial = serial,
+                    LastSerial = serial,
+                    ClassTime = model.ClassTime,
+                    WksId = model.WksId,
+                    ShiftType = model.ShiftType,
+                    ProcessCode = model.ProcessCode,
+                    ClassTypeName = model.ClassTypeName,
+                    OperationInfo = model.OperationInfo
+                };
+                var msg = WeldSingle(single, user, out var one);
+                data.WorkOrder = one.WorkOrder;
+                data.MaterialList = one.MaterialList;
+                data.AccessList = one.AccessList;
+                data.TotalWeldNum = one.TotalWeldNum;
+                if (!string.IsNullOrEmpty(msg))
+                {
+                    data.SerialCount = serials.Count;
+                    return "【" + serial + "】" + msg;
+                }
+                data.WeldNum++;
+                data.PassTime = one.PassTime;
+            }
+            data.SerialCount = serials.Count;
+            data.DirectComplete = true;
+            return "";
+        }
+
+        /// <summary>
+        /// 工站绑定物料批次
+        /// </summary>
+        public string MaterialBinding(BindingModel model, out List<object> materialList)
+        {
+            materialList = new List<object>();
+            if (string.IsNullOrEmpty(model.LotNbr)) return Lang.KH2(132237L, "物料批次号【{0}】不存在", "");
+            if (string.IsNullOrEmpty(model.WksId)) return Lang.KH2(130693L, "无效的机台号");
+
+            var lotNbr = model.LotNbr.Trim().ToUpper();
+            var lotInfo = _passingStationService.GetLotInfo(new LotInfoMode
+            {
+                v_lot_nbr = lotNbr,
+                v_wo = model.WorkOrder,
+                v_wks = model.WksId,
+                process_code = model.ProcessCode,
+                shift_type = model.ShiftType
+            });
+            if (!string.IsNullOrEmpty(lotInfo.ErrMsg)) return lotInfo.ErrMsg;
+
+            dynamic lot = lotInfo.WoBomlist?.FirstOrDefault();
+            _materialBindingRepository.Delete(it => it.LotNbr == lotNbr && it.WorkOrder == model.WorkOrder && it.ProcessCode == model.ProcessCode);
+            _materialBindingRepository.Insert(new MaterialBinding
+            {
+                WorkOrder = model.WorkOrder,
+                LotNbr = lotNbr,
+                PartType = lot?.part_type == null ? null : (string)lot.part_type,
+                ProcessCode = model.ProcessCode
+            });
+
+            materialList = _passingStationService.GetLotList(model.WksId, model.WorkOrder);
+            return "";
+        }
+
+        /// <summary>
+        /// 录入序列号（条码验证站），返回打印数据
+        /// </summary>
+        public string InputSerial(string serialNbr, string line, int repeatTime, out BarCodeCheckModel data)
+        {
+            data = new BarCodeCheckModel();
+            if (string.IsNullOrEmpty(serialNbr)) return "序列号不能为空";
+            var assembly = _assemblyStatusRepository.QuerySingle(it => it.serial_nbr == serialNbr);
+            if (assembly == null) return Lang.KH2(131384L, "条码:【{0}】系统未生码", serialNbr);
+
+            data.ReturnData = assembly;
+            data.Position = line;
+            string code = string.Empty.PadLeft(47, ',');
+            data.PrintText = $"{code},{serialNbr},{repeatTime},1";
+            return "";
+        }
+
+        /// <summary>
+        /// 记录条码在工站的验证结果
+        /// </summary>
+        public string InputSerialyl(string serialNbr, string wksId, string result)
+        {
+            if (string.IsNullOrEmpty(serialNbr)) return "序列号不能为空";
+            if (_assemblyStatusRepository.QuerySingle(it => it.serial_nbr == serialNbr) == null)
+            {
+                return Lang.KH2(131384L, "条码:【{0}】系统未生码", serialNbr);
+            }
+            var log = new wks_SerialSecurityCode_Log
+            {
+                serial_nbr = serialNbr,
+                create_date = DateTime.Now,
+                wks_id = wksId,
+                result = result,
+                valiType = result == "OK" || result == "success" ? "success" : "fail"
+            };
+            return _wksSerialSecurityCodeLogRepository.AddSingleBool(log) ? "" : Lang.KH2(131381L, "条码验证记录插入失败");
+        }
+
+        /// <summary>
+        /// 包边条码检验：包边条码须与组件序列号一致
+        /// </summary>
+        public string BorderCodeCheck(string serialNbr, string borderCode, int repeatTime, string user, out BarCodeCheckModel data)
+        {
+            data = new BarCodeCheckModel();
+            if (string.IsNullOrEmpty(serialNbr)) return "序列号不能为空";
+            if (string.IsNullOrEmpty(borderCode)) return "包边条码不能为空";
+            var assembly = _assemblyStatusRepository.QuerySingle(it => it.serial_nbr == serialNbr);
+            if (assembly == null) return Lang.KH2(131384L, "条码:【{0}】系统未生码", serialNbr);
+
+            var message = borderCode.Trim() == serialNbr.Trim() ? "" : "包边条码【" + borderCode + "】与序列号【" + serialNbr + "】不一致";
+            var log = new wks_SerialSecurityCode_Log
+            {
+                serial_nbr = serialNbr,
+                SecurityCode = borderCode,
+                create_date = DateTime.Now,
+                wks_id = "包边条码验证",
+                Operator = user,
+                Message = message,
+                valiType = message == "" ? "success" : "fail",
+                result = message == "" ? "success" : "fail"
+            };
+            if (!_wksSerialSecurityCodeLogRepository.AddSingleBool(log)) return Lang.KH2(131381L, "条码验证记录插入失败");
+            if (message != "") return message;
+
+            string code = string.Empty.PadLeft(47, ',');
+            data.PrintText = $"{code},{serialNbr},{repeatTime},1";
+            return "";
+        }
+
+        /// <summary>
+        /// 铭牌校验：扫描的铭牌条码须与应贴铭牌一致，功率档须与组件功率档一致
+        /// </summary>
+        public string NameplateCodeCheck(NameplateCheckModel model, out BarCodeCheckModel data)
+        {
+            data = new BarCodeCheckModel();
+            if (string.IsNullOrEmpty(model.SerialNbr)) return "序列号不能为空";
+            if (string.IsNullOrEmpty(model.InputNameplateCode)) return "铭牌条码不能为空";
+            var assembly = _assemblyStatusRepository.QuerySingle(it => it.serial_nbr == model.SerialNbr);
+            if (assembly == null) return Lang.KH2(131384L, "条码:【{0}】系统未生码", model.SerialNbr);
+
+            var message = "";
+            if (model.InputNameplateCode.Trim() != (model.NameplateCode ?? "").Trim())
+            {
+                message = "铭牌【" + model.InputNameplateCode + "】与应贴铭牌【" + model.NameplateCode + "】不一致";
+            }
+            else if (model.PowerGrade != 0 && assembly.power_grade != null && assembly.power_grade != model.PowerGrade)
+            {
+                message = "组件功率档【" + assembly.power_grade + "】与铭牌功率档【" + model.PowerGrade + "】不一致";
+            }
+
+            var log = new wks_SerialSecurityCode_Log
+            {
+                serial_nbr = model.SerialNbr,
+                nameplateCode = model.InputNameplateCode,
+                create_date = DateTime.Now,
+                wks_id = "铭牌验证",
+                Message = message,
+                valiType = message == "" ? "success" : "fail",
+                result = message == "" ? "success" : "fail",
+                nameplate_result = message == "" ? "OK" : "NG",
+                nameplate_messsage = message
+            };
+            if (!_wksSerialSecurityCodeLogRepository.AddSingleBool(log)) return Lang.KH2(131381L, "条码验证记录插入失败");
+            if (message != "") return message;
+
+            data.ReturnData = model;
+            string code = string.Empty.PadLeft(47, ',');
+            data.PrintText = $"{code},{model.SerialNbr},{model.RepeatTime},1";
+            return "";
+        }
+
     }
 }
