@@ -1151,6 +1151,50 @@ WHERE a.serial_nbr = '{EscapeSql(code)}' and a.process_code = cp.process_code";
             return list;
         }
 
+        /// <summary>
+        /// 向虚拟id接口（车间配置的 overlay_composer_url，未配置时取系统变量 overlay-composer-url）获取组件的虚拟id。
+        /// 接口地址含 {barcode} 时以 GET 调用，否则以 POST 提交条码、机台与操作人。
+        /// 成功时返回空，vId 带回虚拟id；失败时返回错误信息。
+        /// </summary>
+        public string FetchIcbData(string wks_id, string serial_nbr, string username, object areaInfo, ref string vId)
+        {
+            var area = areaInfo as df_areas;
+            if (area == null && areaInfo != null) area = (Apewer.Json.From(areaInfo, false, 3, true) as Apewer.Json)?.Object<df_areas>();
+            var url = area?.overlay_composer_url;
+            if (url.IsEmpty()) url = Config.OverlayComposerUrl;
+            if (url.IsEmpty()) return "未配置虚拟id接口";
+
+            string result;
+            if (url.Contains("{barcode}"))
+            {
+                result = GetIcbDataBELTATRO(url, serial_nbr, wks_id);
+            }
+            else
+            {
+                var body = Apewer.Json.NewObject();
+                body.SetProperty("barcode", serial_nbr);
+                body.SetProperty("wks", wks_id);
+                body.SetProperty("user", username);
+                var reply = Apewer.Json.From(PostIcbDataMITEVAN(url, body) ?? "");
+                var data = reply == null ? null : Apewer.Json.From(reply["data"]);
+                if (data == null) return "接口访问失败";
+                if (data["success"] != "true") return data["msg"]?.ToString();
+                result = data["result"]?.ToString();
+            }
+            if (result.IsEmpty()) return "未获取到虚拟id";
+            if (result == "接口访问失败") return result;
+            vId = result;
+            return null;
+        }
+
+        /// <summary>
+        /// 按条码从系统配置的虚拟id接口获取虚拟id（不区分机台）。
+        /// </summary>
+        public string GetIcbData(string serial_nbr, ref string vId)
+        {
+            return FetchIcbData(null, serial_nbr, null, null, ref vId);
+        }
+
         private static string PostIcbDataMITEVAN(string url, Apewer.Json body)
         {
             try
@@ -1572,11 +1616,11 @@ WHERE a.serial_nbr = '{EscapeSql(code)}' and a.process_code = cp.process_code";
 
         public List<object> GetAreaByWks(string icbcode)
         {
-            var sql = @"select b.area_code,b.descriptions,b.showREsponseID,b.weldautoconsume,b.overlaycomposerurl from mes_main.dbo.config_workstation a
+            var sql = @"select b.area_code,b.descriptions,b.show_virtual_id,b.weld_auto_consume,b.overlay_composer_url from mes_main.dbo.config_workstation a
                           LEFT JOIN mes_main.dbo.df_areas b
                           on a.area_code = b.area_code
                           where b.area_code is not null and b.active_flag = 1 and a.icb_ecode='" + EscapeSql(icbcode) + @"'
-                          GROUP BY b.area_code,b.descriptions,b.showREsponseID,b.weldautoconsume,b.overlaycomposerurl";
+                          GROUP BY b.area_code,b.descriptions,b.show_virtual_id,b.weld_auto_consume,b.overlay_composer_url";
 
             return _assemblyStatusRepository.GetAssemblyStatusBySql(sql);
         }

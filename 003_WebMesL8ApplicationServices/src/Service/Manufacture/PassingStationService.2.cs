@@ -517,6 +517,125 @@ namespace WebMes_L8.Application.Services.Service.Manufacture
         }
 
         /// <summary>
+        /// 批量获取物料批次信息（仅返回基本信息）
+        /// </summary>
+        public List<object> GetMaterialLotInfo(List<string> lotNbrs, string workorder)
+        {
+            if (lotNbrs == null || lotNbrs.Count == 0)
+                return new List<object>();
+            return _packMaterialLotRepository.GetMaterialLotByLotNbrs(lotNbrs.Where(s => !string.IsNullOrEmpty(s)).Select(s => s.Trim()).ToList(), workorder);
+        }
+
+        /// <summary>
+        /// 补料：为组件登记过站记录和所用物料批次，未扣料时按单耗扣减批次余量
+        /// </summary>
+        public ReplenishWithMaterialResponse ReplenishWithMaterial(ReplenishWithMaterialRequest model)
+        {
+            var response = new ReplenishWithMaterialResponse { FailList = new List<ReplenishFailItem>() };
+            var serials = model?.Serials ?? new List<string>();
+            var lots = new List<pack_material_lot>();
+            string lotError = null;
+            if (model == null || string.IsNullOrEmpty(model.WorkOrder))
+            {
+                lotError = "工单号不能为空";
+            }
+            else
+            {
+                foreach (var item in model.Materials ?? new List<MaterialLotItem>())
+                {
+                    var lotNbr = item?.lot_nbr?.Trim();
+                    var lot = string.IsNullOrEmpty(lotNbr) ? null : _packMaterialLotRepository.QuerySingle(s => s.lot_nbr == lotNbr && s.workorder == model.WorkOrder);
+                    if (lot == null)
+                    {
+                        lotError = "物料批次【" + lotNbr + "】不属于工单【" + model.WorkOrder + "】";
+                        break;
+                    }
+                    lots.Add(lot);
+                }
+            }
+
+            foreach (var serial in serials)
+            {
+                var message = lotError;
+                if (message == null)
+                {
+                    var assembly = _assemblyStatusRepository.QuerySingle(s => s.serial_nbr == serial);
+                    if (assembly == null) message = "条码【" + serial + "】未生码";
+                    else if (assembly.workorder != model.WorkOrder) message = "条码【" + serial + "】不属于工单【" + model.WorkOrder + "】";
+                }
+                if (message == null)
+                {
+                    message = ReplenishSerial(model, serial, lots);
+                }
+                if (message == null)
+                {
+                    response.SuccessCount++;
+                }
+                else
+                {
+                    response.FailCount++;
+                    response.FailList.Add(new ReplenishFailItem { SerialNo = serial, Message = message });
+                }
+            }
+            return response;
+        }
+
+        private string ReplenishSerial(ReplenishWithMaterialRequest model, string serial, List<pack_material_lot> lots)
+        {
+            var now = DateTime.Now;
+            try
+            {
+                _unitOfWork.BeginTran();
+                var visit = new trace_workstation_visit
+                {
+                    serial_nbr = serial,
+                    schedule_nbr = model.WorkOrder,
+                    wks_id = model.WksId,
+                    wks_visit_date = now,
+                    visit_type = "P",
+                    shift_type = GetCurrentShiftType(now),
+                    Operator = model.Operator,
+                    ProcessCode = model.Process,
+                    ClassTime = model.ClassTime ?? now.Date
+                };
+                var aiid = _traceWorkstationVisitRepository.SaveTraceWorkstationVisit(visit);
+                if (aiid < 1)
+                {
+                    _unitOfWork.RollBackTran();
+                    return "过站数据录入失败";
+                }
+                foreach (var lot in lots)
+                {
+                    dynamic info = _packMaterialLotRepository.GetMaterialLotByLotNbrOnly(lot.lot_nbr, model.WorkOrder);
+                    _traceComponnetLotRepository.AddSingle(new trace_componnet_lot
+                    {
+                        wks_visit_aiid = aiid,
+                        serial_nbr = serial,
+                        wks_id = model.WksId,
+                        wks_visit_date = now,
+                        part_type = info?.part_type == null ? null : (string)info.part_type,
+                        part_nbr = lot.part_nbr,
+                        supplier_code = lot.supplier_code,
+                        lot_nbr = lot.lot_nbr
+                    });
+                    if (model.Deduct == "0")
+                    {
+                        _packMaterialLotRepository.UpdateBySql($@"UPDATE pack_material_lot SET lot_qty_remaining = CASE WHEN lot_qty_remaining - serial_requirement < 0 THEN 0 ELSE lot_qty_remaining - serial_requirement END
+                            WHERE lot_nbr = '{lot.lot_nbr.Replace("'", "''")}' AND workorder = '{model.WorkOrder.Replace("'", "''")}'");
+                    }
+                }
+                _unitOfWork.CommitTran();
+                return null;
+            }
+            catch (Exception ex)
+            {
+                _unitOfWork.RollBackTran();
+                _logger.LogError("补料:" + ex.ToString());
+                return ex.Message;
+            }
+        }
+
+        /// <summary>
         /// 根据当前时间获取班次类型
         /// </summary>
         /// <param name="time">查询时间</param>
