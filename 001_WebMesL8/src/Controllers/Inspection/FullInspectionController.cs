@@ -15,7 +15,6 @@ using Microsoft.Extensions.Logging;
 using System.Collections.Generic;
 using System.Linq;
 using Microsoft.AspNetCore.Hosting;
-using WebMes_L8.Application.Services.IService.IProduce;
 using WebMes_L8.Application.Services.IService.IManufacture;
 using WebMes_L8.Application.Services.IService.IInspection;
 using WebMes_L8.Domain.ViewModel;
@@ -504,7 +503,7 @@ namespace WebMes_L8.Controllers.Inspection
             try
             {
                 string userName = UserName;
-                string result = _fullInspectionService.ReleaseSer(request.serialNber, request.wksId, request.exGrade, userName, request.wksType);
+                string result = _fullInspectionService.ReleaseSer(request.serialNber, request.wksId, request.exGrade, request.elGrade, userName, request.wksType);
                 if (!string.IsNullOrEmpty(result))
                 {
                     _unitOfWork.RollBackTran();

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using WebMes_L8.Domain.ViewModel;
-using WebMes_L8.Infrastructure.Customize.Response;
 using WebMes_L8.Infrastructure.Entity.L8;
 using WebMes_L8.Infrastructure.Entity.Dravafen;
 using WebMes_L8.Infrastructure.Entity.MesMain;
@@ -23,7 +22,7 @@ namespace WebMes_L8.Application.Services.IService.IEL
         /// <summary>
         /// With a sort it returns one FTP setting; without arguments it returns all of them.
         /// </summary>
-        object GetFtpSetting(string sort);
+        dynamic GetFtpSetting(string sort);
         List<object> GetFtpSetting();
         string GetPicUrl(string serialNbr, string sort);
         /// <summary>

@@ -1,16 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using WebMes_L8.Application.Profiles;
 using WebMes_L8.Application.Services.IService;
 using WebMes_L8.Application.Services.IService.IEL;
-using WebMes_L8.Application.Services.IService.IL8;
-using WebMes_L8.Domain.DTO.Base;
-using WebMes_L8.Domain.DTO.EL;
-using WebMes_L8.Domain.DTO.L8;
 using WebMes_L8.Domain.ViewModel;
-using WebMes_L8.Domain.ViewModel.Base;
-using WebMes_L8.Domain.ViewModel.L8;
 using WebMes_L8.Infrastructure.Entity.L8;
 using WebMes_L8.Infrastructure.Interfaces;
 
@@ -105,7 +98,7 @@ namespace WebMes_L8.Application.Services.Service.Base
                     $"\r\n                            left join mes_main.dbo.WoSettingOption b on a.OptionId = b.Id" +
                     $"\r\n                            left join mes_main.dbo.assembly_status c on a.WorkOrder = c.ex_workorder" +
                     $"\r\n                            where c.serial_nbr = '{v_serial_sql}' and a.Type = '{v_packtype_gear}'";
-            var currentGearList = _normalGearRepository.GetBySQL(sql4);
+            List<dynamic> currentGearList = _normalGearRepository.GetBySQL(sql4);
             decimal v_current_value = 0;
             if (currentGearList.Any())
             {

@@ -2,10 +2,7 @@ using System;
 using Apewer;
 using Microsoft.Extensions.Logging;
 using WebMes_L8.Application.Services.IService.IInspection;
-using WebMes_L8.Core.Bases;
-using WebMes_L8.Domain.Models.Inspection;
 using WebMes_L8.Domain.ViewModel;
-using WebMes_L8.Infrastructure.Interfaces.IInspection;
 using WebMes_L8.Infrastructure.Interfaces.ISystem;
 
 namespace WebMes_L8.Application.Services.Service.Inspection
@@ -30,7 +27,7 @@ namespace WebMes_L8.Application.Services.Service.Inspection
 
                 // Every lookup below uses this trimmed, upper-cased serial, not the raw input.
                 var serial_no = serialNbr.Trim().ToUpper();
-                var serial_info = _assemblyStatusRepository.GetQualityInfo(serial_no);
+                dynamic serial_info = _assemblyStatusRepository.GetQualityInfo(serial_no);
 
                 if(serial_info == null)
                 {

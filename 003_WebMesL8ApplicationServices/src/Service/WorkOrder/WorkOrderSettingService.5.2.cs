@@ -8,13 +8,8 @@ using WebMes_L8.Domain.Validator;
 using WebMes_L8.Infrastructure.Interfaces.ISystem;
 using WebMes_L8.Infrastructure.Interfaces.IWorkOrder;
 using WebMes_L8.Infrastructure.Entity.L8;
-using WebMes_L8.Application.IServices;
 using FluentValidation;
-using WebMes_L8.Domain.Model;
-using WebMes_L8.Application.Services.Service.InferiorProduct;
 using WebMes_L8.Infrastructure.Interfaces.IMaterial;
-using IServices.System;
-using WebMes_L8.Infrastructure.ConfigModels;
 using Apewer;
 
 namespace WebMes_L8.Application.Services.Service.WorkOrder
@@ -386,9 +381,9 @@ namespace WebMes_L8.Application.Services.Service.WorkOrder
         /// </summary>
         /// <param name="wo"></param>
         /// <returns></returns>
-        public List<object> GetNamePlatePower(string wo)
+        public List<dynamic> GetNamePlatePower(string wo)
         {
-            List<object> list = new();
+            List<dynamic> list = new();
             try
             {
                 list = _normalGearRepository.GetNormalPlatePowerList(wo);

@@ -4,8 +4,6 @@ using System.Linq;
 using Apewer;
 using Microsoft.AspNetCore.Http;
 using NPOI.SS.Formula.Functions;
-using WebMes_L8.Core.Config;
-using WebMes_L8.Infrastructure.Tools;
 
 namespace WebMes_L8.Application.Utils
 {
@@ -68,7 +66,7 @@ namespace WebMes_L8.Application.Utils
             if (barcode == null)
                 throw new Exception(rule.Source_Desc + Lang.KH2(50626, "值未获取到"));
 
-            if (Apewer.Config.Profile != "seg")
+            if (Config.Profile != "seg")
             {
                 var defaultCount = Convert.ToInt32(rule.CodeSection_Lenght);
 
