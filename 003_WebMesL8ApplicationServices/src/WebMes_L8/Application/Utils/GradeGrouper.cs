@@ -27,19 +27,6 @@ namespace WebMes_L8.Application.Utils
 
         public Json ToJson() => Json.From(_ngd);
 
-        /// <summary>
-        /// 从数据库读取工单的档位定义（NormalGear）与档位选项（WoSettingOption）。
-        /// </summary>
-        public GradeGrouper(Apewer.Source.IDbClient db)
-        {
-            _ngd = Group(db.Query<NormalGear>("select * from NormalGear").Value ?? new NormalGear[0]);
-            _sod = new Dictionary<int, WoSettingOption>();
-            foreach (var option in db.Query<WoSettingOption>("select * from WoSettingOption").Value ?? new WoSettingOption[0])
-            {
-                _sod[option.Id] = option;
-            }
-        }
-
 
         private static Dictionary<string, Dictionary<string, List<NormalGear>>> Group(NormalGear[] normalGears)
         {
