@@ -13,9 +13,9 @@ namespace WebMes_L8.Controllers.Manufacture
     using Microsoft.AspNetCore.Http;
     using Microsoft.AspNetCore.Mvc;
     using Microsoft.Extensions.Logging;
-    using System;
-    using System.Collections.Generic;
-    using System.Linq;
+    using global::System;
+    using global::System.Collections.Generic;
+    using global::System.Linq;
     using WebMes_L8.Application.Services.IService;
     using WebMes_L8.Application.Services.IService.IInspection;
     using WebMes_L8.Application.Services.IService.IManufacture;
@@ -158,7 +158,7 @@ namespace WebMes_L8.Controllers.Manufacture
                 response.TemplateCode = "SERIALNUMBER";
             }
 
-            response.EqpList = new System.Collections.Generic.List<object>();
+            response.EqpList = new global::System.Collections.Generic.List<object>();
             response.EqpList = _passingStationService.GetClearQc(model.SerialNo);
             var recordList = _cleaningService.GetRecordBySerial(model.SerialNo);
             response.RecordList = recordList;

@@ -10,7 +10,7 @@ namespace WebMes_L8.Controllers.Manufacture
     using Microsoft.AspNetCore.Http;
     using Microsoft.AspNetCore.Mvc;
     using Microsoft.Extensions.Logging;
-    using System.Linq;
+    using global::System.Linq;
     using WebMes_L8.Application.Services.IService.IManufacture;
     using WebMes_L8.Domain.Validator;
     using WebMes_L8.Domain.ViewModel;

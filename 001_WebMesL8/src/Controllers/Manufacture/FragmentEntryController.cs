@@ -11,10 +11,10 @@ namespace WebMes_L8.Controllers.Manufacture
     using Microsoft.AspNetCore.Hosting;
     using Microsoft.AspNetCore.Mvc;
     using NPOI.XSSF.UserModel;
-    using System.IO;
+    using global::System.IO;
     using WebMes_L8.Application.Services.IService.IManufacture;
     using WebMes_L8.Domain.ViewModel;
-    using System;
+    using global::System;
     using Microsoft.Extensions.Logging;
 
     /// <summary>

@@ -13,8 +13,8 @@ namespace WebMes_L8.Controllers.Manufacture
     using Microsoft.AspNetCore.Mvc;
     using Microsoft.Extensions.Logging;
     using Newtonsoft.Json;
-    using System;
-    using System.Linq;
+    using global::System;
+    using global::System.Linq;
     using WebMes_L8.Application.Services.IService;
     using WebMes_L8.Application.Services.IService.IInspection;
     using WebMes_L8.Application.Services.IService.IManufacture;

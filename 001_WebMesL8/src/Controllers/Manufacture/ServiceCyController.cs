@@ -25,10 +25,10 @@ public class ServiceCyController : BaseController
             var sql = "EXEC dbo.sp_insertlaminateinfo @v_serial = @serial, @v_scannerid = @scanner";
             // Values travel as SQL parameters, and missing query values become empty strings
             // rather than database nulls.
-            var parameters = new System.Data.IDataParameter[]
+            var parameters = new global::System.Data.IDataParameter[]
             {
-                new System.Data.SqlClient.SqlParameter("@serial", barcode ?? ""),
-                new System.Data.SqlClient.SqlParameter("@scanner", scanner ?? ""),
+                new global::System.Data.SqlClient.SqlParameter("@serial", barcode ?? ""),
+                new global::System.Data.SqlClient.SqlParameter("@scanner", scanner ?? ""),
             };
             var execute= mes.Execute(sql, parameters);
             // A failed execute is rethrown so that it reaches the same text error reply as any

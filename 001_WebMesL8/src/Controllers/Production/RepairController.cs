@@ -35,7 +35,7 @@ namespace WebMes_L8.Controllers.Production
             , IPassingStationService passingStationService
             , IUnitOfWork unitOfWork
             , IELTestDataService eLTestDataService
-            , IComponentProductionReportService componentProductionReportService)
+            , IComponentProductionReportService componentProductionReportService = null)
         {
             _logger = logger;
             _repairService = repairService;
@@ -303,7 +303,7 @@ namespace WebMes_L8.Controllers.Production
                     // the URL path.
                     string visboniStr = picurl.Split('/').Select(x => x.EncodeUrl().Replace("+", "%20")).ToArray().Join("/");
                     visboniStr = Apewer.TextUtility.AssureStarts(visboniStr, "/", true);//组成图片地址
-                    var sss = _ielTestDataService.GetFtpSetting();
+                    List<dynamic> sss = _ielTestDataService.GetFtpSetting();
 
                     // An empty settings table fails the whole request, even after the defect text
                     // has been built.
@@ -388,7 +388,7 @@ namespace WebMes_L8.Controllers.Production
 
                     string visboniStr = picurl.Split('/').Select(x => x.EncodeUrl().Replace("+", "%20")).ToArray().Join("/");
                     visboniStr = Apewer.TextUtility.AssureStarts(visboniStr, "/", true);//组成图片地址
-                    var sss = _ielTestDataService.GetFtpSetting();
+                    List<dynamic> sss = _ielTestDataService.GetFtpSetting();
 
                     if (sss.Count == 0)
                     {

@@ -68,7 +68,7 @@ namespace WebMes_L8.Application.Services.Service.Manufacture
                     if(row == null)
                         continue;
                     var info = new DicingInfoInput();
-                    info.input_date = row.GetCell(0).DateCellValue.Stamp();
+                    info.input_date = row.GetCell(0).DateCellValue.Value.Stamp();
                     info.wks_id = row.GetCell(1).ToString();
                     info.class_type = row.GetCell(2).ToString();
                     info.cell_supplier = row.GetCell(3).ToString();

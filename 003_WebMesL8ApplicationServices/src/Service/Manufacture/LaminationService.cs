@@ -1200,14 +1200,14 @@ WHERE a.serial_nbr = '{EscapeSql(code)}' and a.process_code = cp.process_code";
             try
             {
                 byte[] data = body.ToString().Bytes();
-                var client = (System.Net.HttpWebRequest)System.Net.WebRequest.Create(url);
+                var client = (global::System.Net.HttpWebRequest)global::System.Net.WebRequest.Create(url);
                 client.Timeout = 1000;
                 client.Method = "POST";
                 client.AllowAutoRedirect = true;
                 client.ContentType = "application/json";
                 client.ContentLength = data.Length;
                 client.GetRequestStream().Write(data);
-                var response = (System.Net.HttpWebResponse)client.GetResponse();
+                var response = (global::System.Net.HttpWebResponse)client.GetResponse();
                 var stream = response.GetResponseStream();
                 var responsedata = stream.Read(1024);
                 var errMess = responsedata.Text();
@@ -1217,7 +1217,7 @@ WHERE a.serial_nbr = '{EscapeSql(code)}' and a.process_code = cp.process_code";
             {
                 Apewer.Logger.Write(nameof(LaminationService), nameof(PostIcbDataMITEVAN), eeee.GetType().Name, eeee.Message());
 
-                if (eeee is System.Net.WebException ee)
+                if (eeee is global::System.Net.WebException ee)
                 {
                     try
                     {
@@ -1286,7 +1286,7 @@ WHERE a.serial_nbr = '{EscapeSql(code)}' and a.process_code = cp.process_code";
             catch (Exception eeee)
             {
                 Apewer.Logger.Write(nameof(LaminationService), nameof(GetIcbDataBELTATRO), eeee.GetType().Name, eeee.Message());
-                if (eeee is System.Net.WebException ee)
+                if (eeee is global::System.Net.WebException ee)
                 {
                     try
                     {

@@ -270,7 +270,7 @@ namespace WebMes_L8.Application.Services.Service.Manufacture
                         workorder = item.workorder,
                         Operator = username,
                         machine_name = "托盘转工单删除",
-                        del_time = System.DateTime.Now
+                        del_time = global::System.DateTime.Now
                     };
                     historyList.Add(his);
                     deletelist.Add(pdh);

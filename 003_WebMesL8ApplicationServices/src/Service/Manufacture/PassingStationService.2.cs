@@ -1240,7 +1240,7 @@ where b.active_flag = 1 and a.wks_id = '"+wks+@"'
                             }
 
                         }
-                        catch (System.Exception)
+                        catch (global::System.Exception)
                         {
                             _unitOfWork.RollBackTran();
                         }

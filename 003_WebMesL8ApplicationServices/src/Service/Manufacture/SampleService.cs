@@ -291,11 +291,11 @@ namespace WebMes_L8.Application.Services.Service.Manufacture
                     {
                         // Date columns are read through DateCellValue, so the cell is expected to
                         // hold an Excel date value rather than text.
-                        record.onlinetime = cells[9].DateCellValue.Lucid();
+                        record.onlinetime = cells[9].DateCellValue.Value.Lucid();
                     }
                     if (columns > 10 && cells[10].NotNull())// 解析某行某列的值
                     {
-                        record.endtime = cells[10].DateCellValue.Lucid();
+                        record.endtime = cells[10].DateCellValue.Value.Lucid();
                     }
                     if (columns > 11 && cells[11].NotNull())// 解析某行某列的值
                     {

@@ -16,9 +16,9 @@ namespace WebMes_L8.Application.Services.Service.Manufacture
     using global::WebMes_L8.Infrastructure.unitOfWork;
     using Microsoft.Extensions.Logging;
     using Newtonsoft.Json;
-    using System;
-    using System.Collections.Generic;
-    using System.Linq;
+    using global::System;
+    using global::System.Collections.Generic;
+    using global::System.Linq;
 
     public partial class WeldingService : IWeldingService
     {

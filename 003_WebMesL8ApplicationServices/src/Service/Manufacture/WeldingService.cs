@@ -62,7 +62,7 @@ namespace WebMes_L8.Application.Services.Service.Manufacture
         private readonly IWorkOrderRepository _workOrderRepository;
 
         public WeldingService(ILogger<WeldingService> logger, IUnitOfWork unitOfWork, IPassingStationService passingStationService,
-            IContractPackService contractPackService, IDfUserRepository dfUserRepository, IConfigWorkStationRepository configWorkStationRepository,
+            IDfUserRepository dfUserRepository, IConfigWorkStationRepository configWorkStationRepository,
             ICfgProcessRepository cfgProcessRepository, IDfProcessRepository dfProcessRepository, IDfInstanceAttributeRepository dfInstanceAttributeRepository,
             IConfigMarkLabelsRepository configMarkLabelsRepository, IConfigWorkstationIdleRepository configWorkstationIdleRepository,
             IMaterialBindingRepository materialBindingRepository, IPackMaterialLotRepository packMaterialLotRepository,
@@ -72,7 +72,8 @@ namespace WebMes_L8.Application.Services.Service.Manufacture
             IWksWorkwearLogRepository wksWorkwearLogRepository, IWorkOrderInfoRepository workOrderInfoRepository, IWorkOrderRepository workOrderRepository,
             IAssemblyStatusRepository assemblyStatusRepository, ITraceComponnetLotRepository traceComponnetLotRepository,
             IWksSerialSecurityCodeLogRepository wksSerialSecurityCodeLogRepository, IPackPalletsRepository packPalletsRepository,
-            IPalletsDetainReleaseRepository palletsDetainReleaseRepository, IAssemblyDetainReleaseRepository assemblyDetainReleaseRepository)
+            IPalletsDetainReleaseRepository palletsDetainReleaseRepository, IAssemblyDetainReleaseRepository assemblyDetainReleaseRepository,
+            IContractPackService contractPackService = null)
         {
             _logger = logger;
             _unitOfWork = unitOfWork;
@@ -155,7 +156,7 @@ namespace WebMes_L8.Application.Services.Service.Manufacture
                         object data = _assemblyStatusRepository.ExecSpMarkLabelZx(model.PalletNbr);
                         var result = JsonConvert.SerializeObject(data);
                         //正则解析
-                        System.Text.RegularExpressions.Regex re = new Regex(@"""Column1"":""(\S*)""}]");
+                        global::System.Text.RegularExpressions.Regex re = new Regex(@"""Column1"":""(\S*)""}]");
                         var closingSn = re.Match(result);
                         returnModel.PrintText = closingSn.Groups[1].Value;
                     }
@@ -165,7 +166,7 @@ namespace WebMes_L8.Application.Services.Service.Manufacture
                         object data = _assemblyStatusRepository.ExecSpMarkLabelOem(model.PalletNbr);
                         var result = JsonConvert.SerializeObject(data);
                         //正则解析
-                        System.Text.RegularExpressions.Regex re = new Regex(@"""Column1"":""(\S*)""}]");
+                        global::System.Text.RegularExpressions.Regex re = new Regex(@"""Column1"":""(\S*)""}]");
                         var closingSn = re.Match(result);
                         returnModel.PrintText = closingSn.Groups[1].Value;
                     }
@@ -176,7 +177,7 @@ namespace WebMes_L8.Application.Services.Service.Manufacture
                     object data = _assemblyStatusRepository.ExecSpMarkLabelJy(model.PalletNbr);
                     var result = JsonConvert.SerializeObject(data);
                     //正则解析
-                    System.Text.RegularExpressions.Regex re = new Regex(@"""Column1"":""(\S*)""}]");
+                    global::System.Text.RegularExpressions.Regex re = new Regex(@"""Column1"":""(\S*)""}]");
                     var closingSn = re.Match(result);
                     returnModel.PrintText = closingSn.Groups[1].Value;
                 }

@@ -36,8 +36,8 @@ namespace WebMes_L8.Application.Services.Service.Production
                 "AND process_code = @processCode ORDER BY wks_visit_date DESC";
             var parameters = new IDataParameter[]
             {
-                new System.Data.SqlClient.SqlParameter("@vid", vid ?? ""),
-                new System.Data.SqlClient.SqlParameter("@processCode", processCode ?? "")
+                new global::System.Data.SqlClient.SqlParameter("@vid", vid ?? ""),
+                new global::System.Data.SqlClient.SqlParameter("@processCode", processCode ?? "")
             };
             var reVal = new DhjPic();
             var vid_Url = "";
@@ -78,8 +78,8 @@ namespace WebMes_L8.Application.Services.Service.Production
                                 WHERE virtual_id = @virtualId AND create_date >= @createDate ";
             var parameters1 = new IDataParameter[]
             {
-                new System.Data.SqlClient.SqlParameter("@virtualId", vid_Url),
-                new System.Data.SqlClient.SqlParameter("@createDate", today)
+                new global::System.Data.SqlClient.SqlParameter("@virtualId", vid_Url),
+                new global::System.Data.SqlClient.SqlParameter("@createDate", today)
             };
             using (SqlClient sqlClient = Config.MesMain())
             {
@@ -121,7 +121,7 @@ namespace WebMes_L8.Application.Services.Service.Production
                             visit_time DESC";
             var parameters = new IDataParameter[]
             {
-                new System.Data.SqlClient.SqlParameter("@station", station ?? "")
+                new global::System.Data.SqlClient.SqlParameter("@station", station ?? "")
             };
             using (SqlClient sqlClient = Config.MesLevel2())
             {
@@ -147,7 +147,7 @@ namespace WebMes_L8.Application.Services.Service.Production
             var sql = @"SELECT process_code FROM [dbo].[config_workstation] WHERE wks_id = @station";
             var parameters = new IDataParameter[]
             {
-                new System.Data.SqlClient.SqlParameter("@station", station ?? "")
+                new global::System.Data.SqlClient.SqlParameter("@station", station ?? "")
             };
             using (SqlClient sqlClient = Config.MesMain())
             {
