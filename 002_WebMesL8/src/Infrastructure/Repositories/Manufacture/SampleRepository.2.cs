@@ -45,12 +45,12 @@ namespace WebMes_L8.Infrastructure.Repositories.Manufacture
 
         public string Delete(string key)
         {
-            if (key.IsEmpty()) return Lang("未指定要删除的记录");
+            if (key.IsEmpty()) return Lang.标("未指定要删除的记录");
             key = key.Escape();
             string sql = $"update {Table} set _flag = 2 where _flag = 1 and _key = '{key}'";
             var execute = Execute(sql);
             if (!execute.Success) return execute.Message;
-            if (execute.Rows < 1) return Lang("要删除的记录不存在");
+            if (execute.Rows < 1) return Lang.标("要删除的记录不存在");
             return null;
         }
     }
