@@ -18,12 +18,10 @@ using WebMes_L8.Application.Services.Service;
 using WebMes_L8.Domain.ViewModel;
 using WebMes_L8.Infrastructure;
 using WebMes_L8.Infrastructure.Entity.L8;
-using WebMes_L8.Infrastructure.Entity.L8.SystemModel;
 using WebMes_L8.Infrastructure.Interfaces;
 using WebMes_L8.Infrastructure.Interfaces.ISystem;
 using WebMes_L8.Infrastructure.Interfaces.IWorkOrder;
 using WebMes_L8.Infrastructure.unitOfWork;
-using WebMes_L8.Utility;
 
 namespace WebMes_L8.Controllers
 {

@@ -7,7 +7,6 @@ using Microsoft.Extensions.Logging;
 using WebMes_L8.Application.Services.IService.Pack;
 using WebMes_L8.Application.Services.Service.Pack;
 using WebMes_L8.Configurations;
-using WebMes_L8.Domain.Messages.Query;
 using WebMes_L8.Domain.ViewModel;
 using WebMes_L8.Domain.Validator;
 using System;

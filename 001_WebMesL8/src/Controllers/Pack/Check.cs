@@ -10,7 +10,6 @@ using System.Linq;
 using WebMes_L8.Application.Services;
 using WebMes_L8.Application.Services.Service;
 using WebMes_L8.Controllers;
-using WebMes_L8.Controllers.SMT;
 using WebMes_L8.Infrastructure.Entity.L8;
 using WebMes_L8.Infrastructure.Entity.Dravafen;
 using WebMes_L8.Infrastructure.unitOfWork;

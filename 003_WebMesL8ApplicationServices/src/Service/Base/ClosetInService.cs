@@ -4,7 +4,6 @@ using System.Linq;
 using Apewer;
 using FluentValidation.Results;
 using Microsoft.Extensions.Logging;
-using WebMes_L8.Application.Mapper;
 using WebMes_L8.Application.Services.IService;
 using WebMes_L8.Application.Services.IService.IEL;
 using WebMes_L8.Domain.Enum;

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using WebMes_L8.Application.Services.IService.IEL;
-using WebMes_L8.Core.ConfigOptions.ViewModel;
 using WebMes_L8.Domain.ViewModel;
 using WebMes_L8.Infrastructure.Entity.L8;
 using WebMes_L8.Infrastructure.Interfaces.IPack;

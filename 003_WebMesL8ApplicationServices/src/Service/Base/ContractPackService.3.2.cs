@@ -2,12 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using WebMes_L8.Infrastructure.Entity.L8;
-using WebMes_L8.Infrastructure.Data;
-using WebMes_L8.Infrastructure.Service;
 using WebMes_L8.Application.Services.IService;
 using WebMes_L8.Infrastructure.Interfaces.ISystem;
-using WebMes_L8.Application.Services.Service.ISystem;
-using WebMes_L8.Domain.Dto.Pack;
 using WebMes_L8.Domain.ViewModel;
 using Apewer;
 using Apewer.Source;
@@ -16,19 +12,10 @@ using System.Data;
 using Newtonsoft.Json.Linq;
 using WebMes_L8.Infrastructure.Interfaces.IMaterial;
 using Newtonsoft.Json;
-using static WebMes_L8.Domain.ProType;
 using WebMes_L8.Infrastructure.Interfaces.IWorkOrder;
-using WebMes_L8.Infrastructure.Interfaces.IBaseline;
 using WebMes_L8.Application.Services.IService.IEL;
-using WebMes_L8.Application.Services.IService.IEL.IProduce;
 using WebMes_L8.Infrastructure.Interfaces.IProduce;
 using WebMes_L8.Infrastructure.Entity.Dravafen;
-using WebMes_L8.Infrastructure.Entity.YLab;
-using WebMes_L8.Application.Services.IService.IEL.IBaseline;
-using WebMes_L8.Application.Services.IService.IEL.IQuality;
-using WebMes_L8.Application.Services.IService.IEL.ILab;
-using WebMes_L8.Application.Services.IService.IEL.IIface;
-using WebMes_L8.Domain.Utils;
 
 namespace WebMes_L8.Application.Services.Service.Base
 {

@@ -6,7 +6,6 @@
  * rejects it. The third pass lets the database pick the power band that contains pmax, and the
  * current band linked to that power band, and returns both gears.
  */
-using WebMes_L8.Application.Common;
 using WebMes_L8.Application.Services.IService.IEL;
 using WebMes_L8.Domain.ViewModel;
 using System.Collections.Generic;

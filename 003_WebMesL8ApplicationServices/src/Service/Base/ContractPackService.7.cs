@@ -1,8 +1,8 @@
 namespace WebMes_L8.Application.Services.Service.Base
 {
-    using System;
-    using System.Collections.Generic;
-    using System.Linq;
+    using global::System;
+    using global::System.Collections.Generic;
+    using global::System.Linq;
     using WebMes_L8.Domain.ViewModel;
     using WebMes_L8.Infrastructure.Entity.L8;
     using WebMes_L8.Infrastructure.Interfaces.IMaterial;

@@ -16,7 +16,6 @@ using WebMes_L8.Infrastructure.Interfaces.IWorkOrder;
 using WebMes_L8.Infrastructure.unitOfWork;
 using WebMes_L8.Domain.ViewModel;
 using System.Linq;
-using WebMes_L8.Infrastructure.NewEntity;
 
 namespace WebMes_L8.Application.Services.Service.Pack
 {
@@ -322,6 +321,7 @@ VALUES('{record.Key}',1,{record.Created},{record.Created},N'{SqlText(record.pall
             else
                 return false;
         }
+        public string DoPackPallet(PackPalletModel model, string user, out PackReturnModel data) { throw new NotImplementedException(); } //TEMP
         public pack_pallets DoGradingPack(string[] serialNbr, string WksId, string palletNbr)
         {
             if (serialNbr == null || serialNbr.Length < 1) { throw new ArgumentNullException(nameof(serialNbr)); }
