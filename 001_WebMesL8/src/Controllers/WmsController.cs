@@ -2,7 +2,6 @@ using Microsoft.AspNetCore.Mvc;
 using Newtonsoft.Json;
 using WebMes_L8.Application.Services.IService;
 using WebMes_L8.Domain.ViewModel;
-using WebMes_L8.Infrastructure.pageList;
 using WebMes_L8.Infrastructure.unitOfWork;
 
 namespace WebMes_L8.Controllers
@@ -30,7 +29,7 @@ namespace WebMes_L8.Controllers
             return Call(() =>
             {
                 
-                var list = _wms.GetPackPallets(pallet_nbr);
+                var list = _wms.GetPallet(new[] { pallet_nbr });
                 return list;
             });
             

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using Apewer;
 using Newtonsoft.Json;
 using RestSharp;
@@ -7,61 +8,16 @@ using System.Net.Http;
 using WebMes_L8.Application.Services.IService.IWorkOrder;
 using WebMes_L8.Infrastructure.Entity.L8;
 using Microsoft.AspNetCore.Http;
-using WebMes_L8.Infrastructure.Repository.IRepository.IInformationCollect;
-using WebMes_L8.Infrastructure.Repository.IRepository.IL8System;
-using WebMes_L8.Application.Services.IService.IInformationCollect;
-using WebMes_L8.Infrastructure.Repository.IRepository.IWorkOrder;
-using WebMes_L8.Infrastructure.Repository.IRepository.IWorkOrder.IWorkOrder;
 using AutoMapper;
-using WebMes_L8.Application.Dtos.Dto.L8;
-using WebMes_L8.Application.Dtos.Dto.WorkOrder;
-using WebMes_L8.Application.Services.Util;
-using WebMes_L8.Infrastructure.Def;
-using WebMes_L8.Core.Enums;
-using static WebMes_L8.Core.Enums.CommonEnum;
 using WebMes_L8.Infrastructure;
-using WebMes_L8.Application.Dtos.Dto.System;
 using Microsoft.AspNetCore.Http.Features;
 using System.Collections.Concurrent;
-using WebMes_L8.Infrastructure.Entity.L8.ERPTest;
-using WebMes_L8.Infrastructure.Entity.Excutive;
-using WebMes_L8.Application.Dtos.Dto.Common;
 using System.Diagnostics.Contracts;
 using Newtonsoft.Json.Linq;
 using System.Data.Common;
 using NPOI.SS.Formula.Functions;
-using WebMes_L8.Infrastructure.Entity.L8.Agreement.AutoPackLine;
-using WebMes_L8.Infrastructure.Entity.L8.Print;
-using WebMes_L8.Infrastructure.Entity.Excutive.SOInfo;
-using WebMes_L8.Infrastructure.Entity.L8.License;
-using WebMes_L8.Infrastructure.Entity.L8.Agreement.PepackLine;
-using WebMes_L8.Infrastructure.Entity.L8.Agreement.PdCar;
 using ICSharpCode.SharpZipLib.Zip;
 using NPOI.OpenXmlFormats.Dml;
-using WebMes_L8.Infrastructure.Entity.L8.Agreement.Edge;
-using WebMes_L8.Infrastructure.Entity.L8.Agreement.Rework;
-using WebMes_L8.Infrastructure.Entity.L8.Agreement.Interconnectionle;
-using WebMes_L8.Infrastructure.Entity.PdCar;
-using WebMes_L8.Infrastructure.Entity.InterConnection;
-using WebMes_L8.Infrastructure.Entity.L8.RFiD;
-using WebMes_L8.Infrastructure.Entity.L8.BoardLine;
-using WebMes_L8.Infrastructure.Entity.L8.Package;
-using WebMes_L8.Core.Domain;
-using WebMes_L8.Application.Services.Util.WorkOrderService;
-using WebMes_L8.Core.Util.Xml;
-using WebMes_L8.Core.Util;
-using WebMes_L8.Infrastructure.Entity.Report;
-using Specification = WebMes_L8.Infrastructure.Entity.Report.Specification;
-using WebMes_L8.Infrastructure.Entity.Excutive.QE;
-using WebMes_L8.Infrastructure.Cache.Help;
-using WebMes_L8.Application.Dtos.Dto.WorkOrder.Search;
-using WebMes_L8.Core.Domain.Repositories;
-using WebMes_L8.Infrastructure.Entity.L8.Agreement.PackoffLine;
-using WebMes_L8.Application.Dtos.Dto.Report;
-using WebMes_L8.Infrastructure.Cache;
-using WebMes_L8.Infrastructure.Repository.IRepository.IWorkOrder.Verify;
-using WebMes_L8.Infrastructure.Entity.L8.Verify;
-using WebMes_L8.Application.Dtos.Dto.Workorder.Attachment;
 
 namespace WebMes_L8.Application.Services.Service.WorkOrder
 {
@@ -243,6 +199,15 @@ namespace WebMes_L8.Application.Services.Service.WorkOrder
             // has three grades and one is absent from the reference, two are saved and one message
             // is returned.
             return res.NotEmpty() ? res : null;
+        }
+
+        /// <summary>
+        /// 工单的铭牌参数设置
+        /// </summary>
+        private List<NameplatePowerGradeConfig> GetNamePlatePowerGradeConfig(string workorder)
+        {
+            var sql = "SELECT * FROM [mes_level2_iface].[dbo].[NameplatePowerGradeConfig] WHERE workorder = @workorder";
+            return _woPackConditionRepository.Query<NameplatePowerGradeConfig>(sql, new[] { _woPackConditionRepository.Parameter("@workorder", workorder) }).ToList();
         }
     }
 }
