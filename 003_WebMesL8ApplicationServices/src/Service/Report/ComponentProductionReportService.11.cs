@@ -1,19 +1,8 @@
 using AutoMapper;
 using WebMes_L8.Application.Services.IService.IReport;
-using WebMes_L8.Application.Services.IService.Common;
-using WebMes_L8.Application.ViewModels;
-using WebMes_L8.Application.ViewModels.Mes_Main.Common;
-using WebMes_L8.Application.ViewModels.Mes_Main.ComponentProduction;
-using WebMes_L8.Application.ViewModels.Mes_Main.Norm;
-using WebMes_L8.Application.ViewModels.Mes_Main.Workorder;
-using WebMes_L8.Application.ViewModels.Mes_Main.Package;
 using WebMes_L8.Core;
-using WebMes_L8.Core.Data;
-using WebMes_L8.Core.Helpers;
-using WebMes_L8.Core.Services;
 using System;
 using System.Linq;
-using WebMes_L8.Application.Services.IService.IMes_Main;
 using System.Linq.Expressions;
 
 namespace WebMes_L8.Application.Services.Service.Report

@@ -4,15 +4,9 @@ using System;
 using System.Linq;
 using Newtonsoft.Json;
 using NPOI.SS.UserModel;
-using WebMes_L8.Core.Config;
-using WebMes_L8.Core.Extend;
-using WebMes_L8.Core.Log;
-using WebMes_L8.Core.Util;
-using Transition_Rector.NPOIHelper;
 using ICSharpCode.SharpZipLib.Zip;
 using WebMes_L8.Infrastructure;
 using WebMes_L8.Core;
-using WebMes_L8.Core.Dapper;
 
 namespace WebMes_L8.Application.Services.Service.Report
 {

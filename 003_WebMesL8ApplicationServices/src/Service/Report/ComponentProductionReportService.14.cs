@@ -7,20 +7,13 @@ using OfficeOpenXml.Style;
 using RestSharp;
 using WebMes_L8.Application;
 using WebMes_L8.Application.Services.IService.IReport;
-using WebMes_L8.Application.Services.Service.ServicePublic;
 using WebMes_L8.Core;
-using WebMes_L8.Core.Common;
-using WebMes_L8.Core.DbContext.MES_Main;
-using WebMes_L8.Core.DbContext.MES_Main.Entity;
-using WebMes_L8.Core.DbContext.MES_Main.Entity.ModelBase;
-using WebMes_L8.Core.IService;
 using System.Linq.Expressions;
 using NPOI.HPSF;
 using NPOI.XWPF.UserModel;
 using NPOI.HSSF.UserModel;
 using NPOI.HSSF.Record;
 using System.Security.Cryptography;
-using WebMes_L8.Application.SOAP;
 
 namespace WebMes_L8.Application.Services.Service.Report
 {

@@ -691,16 +691,6 @@ WHERE
         }
 
         /// <summary>
-        /// Single quotes are doubled so the value fits inside a '...' SQL string literal; for
-        /// example, O'Neil becomes O''Neil. Null is returned as null, and it is interpolated as
-        /// nothing.
-        /// </summary>
-        private static string EscapeSqlLiteral(string value)
-        {
-            return value?.Replace("'", "''");
-        }
-
-        /// <summary>
         /// The values are split on commas, and each item is trimmed of spaces and then of
         /// surrounding single quotes before escaping. For example, " 'A' ,B" gives column ='A' or
         /// column ='B'. An empty item, such as from a trailing comma, gives column =''. A null

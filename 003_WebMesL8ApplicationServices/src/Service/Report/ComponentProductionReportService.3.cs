@@ -683,16 +683,5 @@ namespace WebMes_L8.Application.Services.Service.Report
             }
             return strSqls;
         }
-
-        /// <summary>
-        /// Doubles each single quote so the value can sit inside a '...' SQL literal; for example,
-        /// ab'c becomes ab''c, which SQL Server reads back as ab'c. Null is returned as null, and
-        /// C# string concatenation then inserts it as an empty string, so a null elType ends up as
-        /// ''.
-        /// </summary>
-        private static string EscapeSqlLiteral(string value)
-        {
-            return value == null ? null : value.Replace("'", "''");
-        }
     }
 }

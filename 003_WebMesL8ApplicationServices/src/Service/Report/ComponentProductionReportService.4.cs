@@ -14,7 +14,6 @@ using System.Linq;
 using System.Linq.Expressions;
 
 using WebMes_L8.Infrastructure.Interfaces.IWorkOrder;
-using WebMes_L8.Core.WorkOrderPlus;
 using Newtonsoft.Json.Linq;
 using WebMes_L8.Application.Services.IService.IReport;
 using WebMes_L8.Infrastructure.Entity.L8;
@@ -23,15 +22,6 @@ using WebMes_L8.Infrastructure.Entity;
 namespace WebMes_L8.Application.Services.Service.Report {
     public partial class ComponentProductionReportService : IComponentProductionReportService {
         #region ==SQL==
-
-        /// <summary>
-        /// Doubles every single quote so a value can sit inside a '...' SQL literal, e.g. O'K
-        /// becomes O''K; a null input comes back as null. Each value must pass through it exactly
-        /// once before being embedded.
-        /// </summary>
-        private static string EscapeSqlLiteral(string value) {
-            return value?.Replace("'", "''");
-        }
 
         /// <summary>
         /// Turns a comma-separated list into an OR chain of equality tests on column. Each item is
@@ -415,6 +405,14 @@ namespace WebMes_L8.Application.Services.Service.Report {
         /// Returns the assembly control records whose plant_id equals the argument, newest
         /// create_date first. The list is materialized before returning.
         /// </summary>
+        public bool SaveData(List<oem_assembly_control> list)
+        {
+            return _unitOfWork.InTran(() => 
+            {
+                return _oemAssemblyControlRepository.ListAdd(list);
+            });
+        }
+
         public List<oem_assembly_control> DataList(string plant_id) {
             return _oemAssemblyControlRepository.QueryList(s => s.plant_id == plant_id).OrderByDescending(s => s.create_date).ToList();
         }

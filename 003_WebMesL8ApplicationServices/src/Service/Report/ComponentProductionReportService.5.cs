@@ -12,7 +12,6 @@ using System.Linq;
 
 using WebMes_L8.Infrastructure.Entity.L8;
 using WebMes_L8.Infrastructure.Interfaces.IWorkOrder;
-using WebMes_L8.Infrastructure.Repository.L8.WorkOrder;
 using WebMes_L8.Infrastructure.unitOfWork;
 using Microsoft.Extensions.Logging;
 using WebMes_L8.Domain.ViewModel;

@@ -7,7 +7,6 @@ using System.Linq;
 using System.Web;
 using System.Xml.Serialization;
 using WebMes_L8.Application.Services.IService.IReport;
-using WebMes_L8.Core.Common.Helpers;
 using WebMes_L8.Domain.ViewModel;
 using WebMes_L8.Infrastructure.Domain.ViewModel;
 using WebMes_L8.Infrastructure.Entity.L8;
@@ -336,7 +335,7 @@ where a.AreaCode = '{EscapeSqlText(areaCode)}'
                         WHERE InputType IN ('ARate','Fragement','StringBack','StackingBack','OnceRate') AND active_flag = 1
                         GROUP BY WorkOrder ";
 
-            var dataList = _assemblyStatusRepository.GetBySQL(sql).OrderByDescending(x => x.WorkOrder).ToList();
+            var dataList = _assemblyStatusRepository.GetBySQL(sql).OrderByDescending(x => ((dynamic)x).WorkOrder).ToList();
 
             return dataList;
         }
@@ -355,7 +354,7 @@ where a.AreaCode = '{EscapeSqlText(areaCode)}'
                         WHERE InputType IN ('OnDuty','OutDuty') AND active_flag = 1
                         GROUP BY PlanDate,ShiftType ";
 
-            var dataList = _assemblyStatusRepository.GetBySQL(sql).OrderByDescending(x => x.StatisticsDate).ToList();
+            var dataList = _assemblyStatusRepository.GetBySQL(sql).OrderByDescending(x => ((dynamic)x).StatisticsDate).ToList();
 
             return dataList;
         }
@@ -379,7 +378,7 @@ where a.AreaCode = '{EscapeSqlText(areaCode)}'
                         WHERE InputType IN ('SglTgtCsm','SglActCsm','ActCsm','NoLdCsm','PrdDevCsm','PubDevCsm','WkCsm','Gas') AND active_flag = 1
                         GROUP BY PlanDate";
 
-            var dataList = _assemblyStatusRepository.GetBySQL(sql).OrderByDescending(x => x.StatisticsDate).ToList();
+            var dataList = _assemblyStatusRepository.GetBySQL(sql).OrderByDescending(x => ((dynamic)x).StatisticsDate).ToList();
 
             return dataList;
         }

@@ -144,15 +144,6 @@ namespace WebMes_L8.Application.Services.Service.Report
         }
 
         /// <summary>
-        /// Doubles every single quote so the value stays inside a quoted SQL literal, for example
-        /// O'Neil becomes O''Neil. A null value becomes an empty string.
-        /// </summary>
-        private static string EscapeSqlValue(object value)
-        {
-            return (Convert.ToString(value) ?? "").Replace("'", "''");
-        }
-
-        /// <summary>
         /// Formats with the invariant culture and trims the result, then accepts it only if it
         /// parses as a decimal. A null value gives an empty string and fails, as does "1,234"
         /// because thousands separators are not allowed. "12.5" and "1.5e3" pass, and their text is

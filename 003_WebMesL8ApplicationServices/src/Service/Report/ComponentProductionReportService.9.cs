@@ -47,6 +47,21 @@ namespace WebMes_L8.Application.Services.Service.Report
             catch { return false; }
         }
         /// <summary>
+        /// Copies the laminator position of the first returned row onto the record; false when
+        /// there are no rows or the query fails (its table may not exist).
+        /// </summary>
+        private static bool SetLaminate(dynamic record, IAssemblyStatusRepository repo, string sql)
+        {
+            try
+            {
+                List<object> laminate = repo.GetBySQL(sql);
+                if (!laminate.Any()) return false;
+                record.层压位置 = ((dynamic)laminate.First()).Position;
+                return true;
+            }
+            catch { return false; }
+        }
+        /// <summary>
         /// Follows the same first-row pattern for the three pressure test fields, which are copied
         /// under identical names. There is no try/catch, so query or binding errors reach the
         /// caller.

@@ -14,22 +14,18 @@ using System.Linq;
 using AutoMapper;
 using Microsoft.Extensions.Logging;
 using WebMes_L8.Application.Services.IService.IReport;
-using WebMes_L8.Domain.Entity.L8.main;
 using WebMes_L8.Domain.ViewModel;
-using WebMes_L8.Domain.ViewModel.WebApi;
 using WebMes_L8.Domain.Validator;
 using WebMes_L8.Infrastructure.Entity.L8;
-using WebMes_L8.Infrastructure.Enums;
 using WebMes_L8.Infrastructure.Interfaces;
 using WebMes_L8.Infrastructure.Interfaces.IWorkOrder;
 using WebMes_L8.Infrastructure.unitOfWork;
 using WebMes_L8.Application.Services.IService.ISystem;
-using WebMes_L8.Domain.ViewModel.Report;
 using ICSharpCode.SharpZipLib.GZip;
 using WebMes_L8.Infrastructure.Interfaces.ISystem;
 using WebMes_L8.Infrastructure.Interfaces.IProduce;
 using Apewer;
-using WebMes_L8.Domain.Entity.L8.wms_visit_data;
+using One;
 
 namespace WebMes_L8.Application.Services.Service.Report
 {
@@ -232,7 +228,7 @@ namespace WebMes_L8.Application.Services.Service.Report
                 // GetBySQL's result is cast to List<object>, serialized to JSON and read back as
                 // ELData. Columns therefore map by name onto fields such as serial_nbr and
                 // el_path.
-                dataList = ((List<object>)_assemblyStatusRepository.GetBySQL(sql)).Json().Array<ELData>();
+                dataList = Json.From((List<object>)_assemblyStatusRepository.GetBySQL(sql)).Array<ELData>();
             }
 
             // For el_previous, one row per serial is kept: the only row if there is one, otherwise
@@ -308,7 +304,7 @@ namespace WebMes_L8.Application.Services.Service.Report
             ELData[] dataList = new ELData[0];
             if (sql.NotEmpty())
             {
-                dataList = ((List<object>)_assemblyStatusRepository.GetBySQL(sql)).Json().Array<ELData>();
+                dataList = Json.From((List<object>)_assemblyStatusRepository.GetBySQL(sql)).Array<ELData>();
             }
 
             // Same el_previous reduction as in GetELInfor. With several EL types, all rows of a
