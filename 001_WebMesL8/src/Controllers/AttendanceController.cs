@@ -192,14 +192,17 @@ namespace WebMes_L8.Controllers
             });
         }
 
-        /// <summary>
-        /// Attributes attach to the next declaration, so these three also apply to
-        /// SetEmployeeDepartmentKey, which therefore answers on api/attendance/setEmployeeID as
-        /// well as its own route.
-        /// </summary>
+        // 设置员工工号
         [HttpGet]
         [HttpPost]
         [Route("api/attendance/setEmployeeID")]
+        public IActionResult SetEmployeeID(AttendanceKeyValue arg)
+        {
+            return Ok(() =>
+            {
+                _service.SetEmployeeID(arg.Key, arg.Value);
+            });
+        }
 
         // 设置员工部门
         [HttpGet]
@@ -222,7 +225,7 @@ namespace WebMes_L8.Controllers
             var userName = UserName;
             return Ok(() =>
             {
-                _service.SetEmployeeStatus(arg.Key, arg.Value, userName);
+                _service.SetEmployeeStatus(arg.Key, arg.Value.Int32(), userName);
             });
         }
     }

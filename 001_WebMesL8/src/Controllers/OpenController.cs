@@ -5,7 +5,6 @@ using WebMes_L8.Application.Services.IService;
 using WebMes_L8.Domain.ViewModel;
 using WebMes_L8.Infrastructure;
 using WebMes_L8.Infrastructure.Entity.L8;
-using WebMes_L8.Infrastructure.Utility;
 
 namespace WebMes_L8.Controllers
 {

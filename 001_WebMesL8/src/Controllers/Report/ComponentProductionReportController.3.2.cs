@@ -22,7 +22,7 @@ namespace WebMes_L8.Controllers.Report
             {
                 if ((DateTime.Parse(model.endTime) - DateTime.Parse(model.startTime)).Days > 31)
                 {
-                    return Failure(Lang.KH2(130026, "查询量过大，请缩小查询范围到【{0}】天内", Convert.ToString(31)), null);
+                    return Failure(Lang.KH2(130026, "查询量过大，请缩小查询范围到【{0}】天内", Convert.ToString(31)));
                 }
 
                 var inputSerialsValue = _ielTestDataService.GetElSerialMultiple(model.startTime, model.endTime, model.elType);
@@ -34,25 +34,25 @@ namespace WebMes_L8.Controllers.Report
 
             if (!string.IsNullOrEmpty(model.inputSerials) == false && !string.IsNullOrEmpty(model.startTime) == false && !string.IsNullOrEmpty(model.endTime) == false)
             {
-                return Failure(Lang.KH2(80249, "请输入查询条件"), null);
+                return Failure(Lang.KH2(80249, "请输入查询条件"));
             }
 
             var validator = new GetELReportMultipleValidator();
             var result = validator.Validate(model);
             if (!result.IsValid && model.startTime.IsEmpty() && model.endTime.IsEmpty())
             {
-                return Failure(result.Errors[0].ErrorMessage, null);
+                return Failure(result.Errors[0].ErrorMessage);
             }
 
             if(model.inputSerials.Split("\n").Count() > 50000)
             {
-                return Failure(Lang.KH2(130027, "查询量过大，请缩小查询范围到【{0}】组件内", Convert.ToString(50000)), null);
+                return Failure(Lang.KH2(130027, "查询量过大，请缩小查询范围到【{0}】组件内", Convert.ToString(50000)));
             }
 
             var ftpSetting = _ielTestDataService.GetFtpSetting(model.elType[0]);
             if (ftpSetting == null)
             {
-                return Failure(Lang.KH2(130602, "未获取服务器配置数据，请检查FTPSetting表"), null);
+                return Failure(Lang.KH2(130602, "未获取服务器配置数据，请检查FTPSetting表"));
             }
             string pathPrefix = "ftp://" + ftpSetting.Address;
 

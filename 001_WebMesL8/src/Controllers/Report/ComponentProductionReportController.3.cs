@@ -65,7 +65,7 @@ namespace WebMes_L8.Controllers.Report
                 return Success(grades);
             }catch(Exception ex) {
                 _logger.LogError(ex, ex.Message);
-                return Failure(Lang.KH2(130598, "获取异常"), null);
+                return Failure(Lang.KH2(130598, "获取异常"));
             }
         }
 

@@ -16,16 +16,12 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Threading.Tasks;
-using WebMes_L8.Application.Commands.ELCommand;
-using WebMes_L8.Application.Queries.ELQuery;
 using WebMes_L8.Application.Services;
 using WebMes_L8.Application.Services.IService.IEL;
-using WebMes_L8.Application.Services.IService.IProductManagementService;
 using WebMes_L8.Application.Services.IService.IReport;
 using WebMes_L8.Domain.Validator;
 using WebMes_L8.Domain.ViewModel;
 using static WebMes_L8.Application.Services.ExcelExportHelper;
-using static WebMes_L8.Domain.ViewModel.IVDataDetail;
 
 namespace WebMes_L8.Controllers.Report
 {
@@ -77,173 +73,13 @@ namespace WebMes_L8.Controllers.Report
                             //文件路径
                             string filePath = pathx + $"\\download\\{ser2}" + "\\" + nomeStr;
                             string p = pathx + $"\\download\\{ser2}";
-                            if (!System.IO.Directory.Exists(p))
+                            if (!global::System.IO.Directory.Exists(p))
                             {
-                                System.IO.Directory.CreateDirectory(p);
+                                global::System.IO.Directory.CreateDirectory(p);
                             }
                             var dd = dataList.Find(s => s.Sort== i.process_code);
                             var dsda = "ftp://" + dd.Address + href;
                             DownloadFile(filePath, dsda, dd.Address, dd.Account, dd.Password);
-                        }
-                    }
-                }
-                string zipPath = basePath + "EL下载" + "\\" + "ELDown" + DateTime.Now.ToString("yyyyMMddHHmmss") + ".zip";
-                new ZipClass().ZipFileFromDirectory(pathx, zipPath, 3);
-
-                if (Directory.Exists(pathx)) Directory.Delete(pathx, true);
-                MemoryStream ms = new MemoryStream();
-                using (FileStream stream = new FileStream(zipPath, FileMode.Open))
-                {
-                    await stream.CopyToAsync(ms);
-                    ms.Seek(0, SeekOrigin.Begin);
-                    return File(ms, "application/zip");
-                }
-            }
-            catch (Exception)
-            {
-                throw;
-            }
-        }
-        /// <summary>
-        /// 下载图片到本地并压缩 For EL下载DownloadDog使用
-        /// </summary>
-        /// <param name="model"></param>
-        /// <returns></returns>
-        [HttpPost]
-        [Route("api/report/ELReportDownByDownloadDog")]
-        public async Task<IActionResult> GetELInfoDownByDownloadDog(GetELReportModel model)
-        {
-            try
-            {
-                var validationResult = new GetELReportModelValidator().Validate(model);
-                if (!validationResult.IsValid)
-                {
-                    return Failure(validationResult.Errors[0].ErrorMessage);
-                }
-                var allServers = _ielTestDataService.GetFtpSetting();
-                if (allServers.Count == 0)
-                {
-                    return Failure(Lang.KH2(130602L, "未获取服务器配置数据，请检查FTPSetting表"));
-                }
-                string serials = model.inputSerials.Trim().Replace("\r", "");
-                string[] paramArr = serials.Split("\n");
-                string condition = serials.Replace("\n", "','");
-                string basePath = AppDomain.CurrentDomain.BaseDirectory;
-                List<ELData> data = _componentProductionReportService.GetELInfor(model.elType, model.elSource, model.isList, condition, model.barcodeType, model.isDelegate, model.startTime, model.endTime, model.wksid).ToList();
-                string pathx = basePath + "EL下载" + "\\EL_" + DateTime.Now.ToString("yyyyMMddHHmmss");
-                foreach (string ser in paramArr)
-                {
-                    string ser2 = ser;
-                    var item = new List<ELData>();
-                    if (model.barcodeType == "SERIAL") item = data.FindAll((ELData s) => s.serial_nbr == ser2);
-                    if (model.barcodeType == "PALLET") item = data.FindAll((ELData s) => s.pallet_nbr == ser2);
-                    if (model.barcodeType == "CONTAINER") item = data.FindAll((ELData s) => s.container_nbr == ser2);
-                    if (model.barcodeType == "WMSCONTAINER") item = data.FindAll((ELData s) => s.container_nbr == ser2);
-                    if (model.barcodeType == "CHKNBR") item = data;
-                    foreach (ELData i in item)
-                    {
-                        string href = i.el_path;
-                        if (!string.IsNullOrEmpty(href))
-                        {
-                            //nomeStr为下载时的文件名字
-                            string nomeStr = href.Substring(href.LastIndexOf('/')).Replace("/", "");
-                            //文件路径
-                            string filePath = pathx + $"\\download\\{ser2}" + "\\" + nomeStr;
-                            string p = pathx + $"\\download\\{ser2}";
-                            if (!System.IO.Directory.Exists(p))
-                            {
-                                System.IO.Directory.CreateDirectory(p);
-                            }
-                            var ftpServer = allServers.Find(s => s.Sort == i.process_code);
-                            var dsda = "ftp://" + ftpServer.Address + href;
-                            DownloadFile(filePath, dsda, ftpServer.Address, ftpServer.Account, ftpServer.Password);
-                        }
-                    }
-                }
-                string zipPath = basePath + "EL下载" + "\\" + "ELDown" + DateTime.Now.ToString("yyyyMMddHHmmss") + ".zip";
-                new ZipClass().ZipFileFromDirectory(pathx, zipPath, 3);
-
-                if (Directory.Exists(pathx)) Directory.Delete(pathx, true);
-                MemoryStream ms = new MemoryStream();
-                using (FileStream stream = new FileStream(zipPath, FileMode.Open))
-                {
-                    await stream.CopyToAsync(ms);
-                    ms.Seek(0, SeekOrigin.Begin);
-                    return File(ms, "application/zip");
-                }
-            }
-            catch (Exception)
-            {
-                throw;
-            }
-        }
-        /// <summary>
-        /// 下载图片到本地并压缩 For EL下载DownloadDog使用
-        /// </summary>
-        /// <param name="model"></param>
-        /// <returns></returns>
-        [HttpPost]
-        [Route("api/report/ELReportMultipleDownByDownloadDog")]
-        public async Task<IActionResult> GetELInfoMultipleDownByDownloadDog(GetELReportMultipleModel model)
-        {
-            try
-            {
-                var validationResult = new GetELReportMultipleModelValidator().Validate(model);
-                if (!validationResult.IsValid)
-                {
-                    return Failure(validationResult.Errors[0].ErrorMessage);
-                }
-                var allServers = _ielTestDataService.GetFtpSetting();
-                if (allServers.Count == 0)
-                {
-                    return Failure(Lang.KH2(130602L, "未获取服务器配置数据，请检查FTPSetting表"));
-                }
-                string serials = model.inputSerials.Trim().Replace("\r", "");
-                string[] paramArr = serials.Split("\n");
-                string condition = serials.Replace("\n", "','");
-                var elTypes = model.elType == null? new string[] { } : model.elType.Split(",");
-                var elSources = model.elSource == null ? new string[] { } : model.elSource.Split(",");
-                var isLists = model.isList == null ? new string[] { } : model.isList.Split(",");
-                var barcodeTypes = model.barcodeType == null ? new string[] { } : model.barcodeType.Split(",");
-                var isDelegates = model.isDelegate == null ? new string[] { } : model.isDelegate.Split(",");
-                var startTimes = model.startTime == null ? new string[] { } : model.startTime.Split(",");
-                var endTimes = model.endTime == null ? new string[] { } : model.endTime.Split(",");
-                var wksids = model.wksid == null ? new string[] { } : model.wksid.Split(",");
-                string basePath = AppDomain.CurrentDomain.BaseDirectory;
-                List<ELData> data = new List<ELData>();
-                for (int i = 0; i < elTypes.Length; i++)
-                {
-                    var single = _componentProductionReportService.GetELInfor(elTypes[i], elSources[i], isLists[i], condition, barcodeTypes[i], isDelegates[i], startTimes[i], endTimes[i],wksids[i]).ToList();
-                    data = data.Concat(single).ToList();
-                }
-                 
-                string pathx = basePath + "EL下载" + "\\EL_" + DateTime.Now.ToString("yyyyMMddHHmmss");
-                foreach (string ser in paramArr)
-                {
-                    string ser2 = ser;
-                    var item = new List<ELData>();
-                    if (model.barcodeType.Contains("SERIAL")) item = data.FindAll((ELData s) => s.serial_nbr == ser2);
-                    if (model.barcodeType.Contains("PALLET")) item = data.FindAll((ELData s) => s.pallet_nbr == ser2);
-                    if (model.barcodeType.Contains("CONTAINER")) item = data.FindAll((ELData s) => s.container_nbr == ser2);
-                    if (model.barcodeType.Contains("WMSCONTAINER")) item = data.FindAll((ELData s) => s.container_nbr == ser2);
-                    if (model.barcodeType.Contains("CHKNBR")) item = data;
-                    foreach (ELData i in item)
-                    {
-                        string href = i.el_path;
-                        if (!string.IsNullOrEmpty(href))
-                        {
-                            //nomeStr为下载时的文件名字
-                            string nomeStr = href.Substring(href.LastIndexOf('/')).Replace("/", "");
-                            //文件路径
-                            string filePath = pathx + $"\\download\\{ser2}" + "\\" + nomeStr;
-                            string p = pathx + $"\\download\\{ser2}";
-                            if (!System.IO.Directory.Exists(p))
-                            {
-                                System.IO.Directory.CreateDirectory(p);
-                            }
-                            var ftpServer = allServers.Find(s => s.Sort == i.process_code);
-                            var dsda = "ftp://" + ftpServer.Address + href;
-                            DownloadFile(filePath, dsda, ftpServer.Address, ftpServer.Account, ftpServer.Password);
                         }
                     }
                 }

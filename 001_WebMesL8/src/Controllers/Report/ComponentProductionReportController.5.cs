@@ -14,7 +14,6 @@ using System.Data;
 using System.Linq;
 using System.Threading.Tasks;
 using WebMes_L8.Domain;
-using WebMes_L8.Domain.Dto;
 using WebMes_L8.Domain.Validator;
 using WebMes_L8.Domain.ViewModel;
 
@@ -25,12 +24,13 @@ namespace WebMes_L8.Controllers.Report
     /// </summary>
     public partial class ComponentProductionReportController : BaseController
     {
+        [HttpPost("api/report/ELReportDownByDownloadDog")]
         public async Task<IActionResult> ELReportDownByDownloadDog(GetELReportModel model)
         {
             try
             {
                 //接口调用正常接收日志
-                ApiLog.Received("api/report/ELReportDownByDownloadDog", "EL数据下载条件:" + JsonConvert.SerializeObject(model), "1");
+                ApiLog.Received("api/report/ELReportDownByDownloadDog", "EL数据下载条件:" + JsonConvert.SerializeObject(model), "1", "");
                 var validator = new GetELReportModelValidator();
                 var results = validator.Validate(model);
                 // A request with no serials and no time range is rejected before any validator

@@ -5,17 +5,9 @@ using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using WebMes_L8.Application.Contract.Service.Report;
-using WebMes_L8.Application.Service.Report;
 using WebMes_L8.Domain.ViewModel;
-using WebMes_L8.Domain.ViewModel.Search;
-using WebMes_L8.Domain.Entity.Report;
-using WebMes_L8.Infrastructure.Common;
 using WebMes_L8.Domain.Validator;
 using FluentValidation.Results;
-using Application.Service;
-using WebMes_L8.Service.CommonService;
-using static WebMes_L8.Infrastructure.Common.Utils;
 
 namespace WebMes_L8.Controllers.Report
 {

@@ -19,7 +19,6 @@ using OfficeOpenXml;
 using WebMes_L8.Application.Services.IService.IReport;
 using WebMes_L8.Domain.Validator;
 using WebMes_L8.Domain.ViewModel;
-using WebMes_L8.Domain.ViewModel.FragmentViewModel;
 using WebMes_L8.Infrastructure.Entity.L8;
 using WebMes_L8.Infrastructure.unitOfWork;
 
@@ -102,7 +101,7 @@ namespace WebMes_L8.Controllers.Report
                 // The extension comes from the file name in the Content-Disposition header, with
                 // its quotes trimmed and the result lower-cased, so "Data.XLSX" yields ".xlsx" and
                 // is accepted.
-                string extension = System.IO.Path.GetExtension(
+                string extension = global::System.IO.Path.GetExtension(
                     ContentDispositionHeaderValue.Parse(file.ContentDisposition).FileName.Trim('"')
                 ).ToLowerInvariant();
                 if (!(extension == ".xls") && !(extension == ".xlsx"))
@@ -116,7 +115,6 @@ namespace WebMes_L8.Controllers.Report
                 file.CopyTo(stream);
 
                 var package = new ExcelPackage(stream);
-                ExcelPackage.LicenseContext = LicenseContext.Commercial;
                 // Only the first worksheet is read; other sheets in the workbook are ignored.
                 var worksheet = package.Workbook.Worksheets.First();
 

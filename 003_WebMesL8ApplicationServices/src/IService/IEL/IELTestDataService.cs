@@ -23,7 +23,7 @@ namespace WebMes_L8.Application.Services.IService.IEL
         /// With a sort it returns one FTP setting; without arguments it returns all of them.
         /// </summary>
         dynamic GetFtpSetting(string sort);
-        List<object> GetFtpSetting();
+        List<dynamic> GetFtpSetting();
         string GetPicUrl(string serialNbr, string sort);
         /// <summary>
         /// The params overload returns a picture entry for each sort requested; the single-sort
@@ -79,7 +79,7 @@ namespace WebMes_L8.Application.Services.IService.IEL
         /// <summary>
         /// inputserials is one string holding several serials.
         /// </summary>
-        List<object> GetWksCySerial(string inputserials);
+        List<dynamic> GetWksCySerial(string inputserials);
         string SerialCodeCheck(MoreCodeCheck serialCodeCheck);
         string SerialCodeAndNameplatedetectionCheck(SerialCodeAndNameplatedetection serialCodeCheck);
         string ImportDhDefects(DhDectsRequest model);

@@ -52,14 +52,14 @@ namespace WebMes_L8.Application.Services.IService.IReport
         /// <param name="startTime"></param>
         /// <param name="endTime"></param>
         /// <returns></returns>
-        List<object> GetIVInfo(bool isList, string inputSerials, string barcodeType, bool isDelegate, bool isIVMore, string startTime, string endTime, string elType);
+        List<dynamic> GetIVInfo(bool isList, string inputSerials, string barcodeType, bool isDelegate, bool isIVMore, string startTime, string endTime, string elType);
 
 
         /// <summary>
         /// Multi-type form of GetIVInfo, taking an array of EL types and the same matchPrefix
         /// switch as GetELInforMultiple.
         /// </summary>
-        List<object> GetIVInfoMultiple(bool isList, string inputSerials, string barcodeType, bool isDelegate, bool isIVMore, string startTime, string endTime, string[] elType, bool matchPrefix);
+        List<dynamic> GetIVInfoMultiple(bool isList, string inputSerials, string barcodeType, bool isDelegate, bool isIVMore, string startTime, string endTime, string[] elType, bool matchPrefix);
 
         /// <summary>
         /// 获取所有战略客户明细清单
