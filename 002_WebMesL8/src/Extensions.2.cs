@@ -153,13 +153,13 @@ namespace WebMes_L8
         /// 转换为日期和时间值。
         /// </summary>
         /// <param name="stamp">时间戳。</param>
-        /// <param name="utc">参考世界协调时间(UTC)。</param>
-        public static DateTime DateTime(this long stamp, bool utc)
+        /// <param name="isUTC">参考世界协调时间(UTC)。</param>
+        public static DateTime DateTime(this long stamp, bool isUTC)
         {
             var date = global::Extensions.DateTime(stamp);
             // With utc set the stamp is read as UTC and returned in local time; otherwise it is
             // labelled Local without shifting.
-            return utc ? ClockUtility.Clone(date, DateTimeKind.Utc).ToLocalTime() : ClockUtility.Clone(date, DateTimeKind.Local);
+            return isUTC ? ClockUtility.Clone(date, DateTimeKind.Utc).ToLocalTime() : ClockUtility.Clone(date, DateTimeKind.Local);
         }
 
         /// <summary>
