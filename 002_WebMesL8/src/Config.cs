@@ -41,6 +41,11 @@ namespace WebMes_L8
         public static string WmsApiUrl { get => Get("url"); }
 
         /// <summary>
+        /// 获取 Agent 服务的地址。
+        /// </summary>
+        public static string AgentUrl { get => Get("agent-url"); }
+
+        /// <summary>
         /// 焊接完成后 20 秒自动 【消耗物料】。true：自动消耗物料，false：人工手动操作 【消耗物料】。
         /// </summary>
         public static bool WeldAutoConsume { get => Get("weld-auto-consume").Boolean(); }

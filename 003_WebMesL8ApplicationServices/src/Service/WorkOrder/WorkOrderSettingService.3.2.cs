@@ -21,7 +21,7 @@ namespace WebMes_L8.Application.Services.Service.WorkOrder
             {
                 _codeSectionRepository.GetRuleList(codeRule, workOrder, type).ForEach(x =>
                 {
-                    System.Text.StringBuilder stars = new System.Text.StringBuilder();
+                    global::System.Text.StringBuilder stars = new global::System.Text.StringBuilder();
 
                     // Builds one asterisk per unit of length, e.g. a length of 4 gives "****"; a
                     // length of zero or less gives an empty string.
