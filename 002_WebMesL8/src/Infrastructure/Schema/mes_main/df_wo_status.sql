@@ -1,0 +1,4 @@
+CREATE TABLE [dbo].[df_wo_status] (
+    [wo_status] nvarchar(10) NOT NULL PRIMARY KEY,
+    [descriptions] nvarchar(200) NULL
+)
