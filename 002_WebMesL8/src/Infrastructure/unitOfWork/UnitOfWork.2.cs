@@ -10,7 +10,7 @@ namespace WebMes_L8.Infrastructure.unitOfWork
     /// <summary>
     ///  unit of work  实现
     /// </summary>
-    public class UnitOfWork : IUnitOfWork
+    public class UnitOfWork : IUnitOfWork, IDisposable
     {
         private SqlSugarClient _sqlSugarClient;
         private IDbTransaction _transaction;

@@ -193,18 +193,21 @@ namespace WebMes_L8.Application.Services.Service.WorkOrder
                     if (!(_workOrderInfoRepository.GetWorkOrderInfoByWo(workOrder).Any()))
                     {
                         message.Add(Lang.KH2(130306L, "【工单:\u00A0\u00A0 【{0}】】工单不存在，无法删除", workOrder));
+                        _unitOfWork.RollBackTran();
                         continue;
                     }
                     //检查工单签核(签核后的工单要退签后才能删)
                     if (_workOrderRepository.GetWoListByWorkOrder(workOrder).Any())
                     {
                         message.Add(Lang.KH2(130308L, "【工单:\u00A0\u00A0 【{0}】】工单已签核，无法删除", workOrder));
+                        _unitOfWork.RollBackTran();
                         continue;
                     }
                     //检查工单已产码
                     if (_assemblyStatusRepository.GetAssemblyStatusByWorkOrder(workOrder).Any())
                     {
                         message.Add(Lang.KH2(130307L, "【工单:\u00A0\u00A0 【{0}】】工单已生码，无法删除", workOrder));
+                        _unitOfWork.RollBackTran();
                         continue;
                     }
                     //删除正品设定
@@ -291,12 +294,14 @@ namespace WebMes_L8.Application.Services.Service.WorkOrder
                     if (!_workOrderInfoRepository.GetWorkOrderInfoByWo(workOrder).Any())
                     {
                         message.Add(Lang.KH2(130468L, "【工单：【{0}】】工单不存在，无法操作", workOrder));
+                        _unitOfWork.RollBackTran();
                         continue;
                     }
                     //检查工单已产码
                     if (_assemblyStatusRepository.GetAssemblyStatusByWorkOrder(workOrder).Any())
                     {
                         message.Add(Lang.KH2(130470L, "【工单：【{0}】】工单已生码，无法操作", workOrder));
+                        _unitOfWork.RollBackTran();
 
                         continue;
                     }
@@ -304,6 +309,7 @@ namespace WebMes_L8.Application.Services.Service.WorkOrder
                     if (!_workOrderRepository.GetWoListByWorkOrder(workOrder).Any())
                     {
                         message.Add(Lang.KH2(130539L, "【工单：【{0}】】工单已退签，无法退签", workOrder));
+                        _unitOfWork.RollBackTran();
                         continue;
                     }
 
