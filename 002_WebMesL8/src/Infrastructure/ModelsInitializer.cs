@@ -38,6 +38,24 @@ namespace WebMes_L8.Infrastructure
         {
             var models = EnumModels().Where(x => x.Store == store).ToArray();
             var success = 0;
+            // 带 SugarColumn 整数自增列（且至多一个主键）的实体先经 CodeFirst 建表，该列才是表的自增列；Table 特性随后只补充缺少的列。
+            var identityModels = models.Select(x => x.Model)
+                .Where(x => x.GetCustomAttribute<SugarTable>() is SugarTable sugar && sugar.TableDescription == store)
+                .Where(x => x.GetProperties().Count(p => p.GetCustomAttribute<SugarColumn>()?.IsPrimaryKey == true) <= 1)
+                .Where(x => x.GetProperties().Any(p => p.GetCustomAttribute<SugarColumn>()?.IsIdentity == true && (p.PropertyType == typeof(int) || p.PropertyType == typeof(long))))
+                .ToArray();
+            if (identityModels.Length > 0)
+            {
+                var config = new ConnectionConfig() { ConfigId = store, ConnectionString = connStr, DbType = SqlSugar.DbType.SqlServer, IsAutoCloseConnection = true };
+                using (var client = new SqlSugarClient(new List<ConnectionConfig> { config }))
+                {
+                    foreach (var model in identityModels)
+                    {
+                        try { client.CodeFirst.InitTables(model); }
+                        catch (Exception ex) { Logger.Write(nameof(ModelsInitializer), store, model.Name, "Error", ex.Message); }
+                    }
+                }
+            }
             using (var db = new SqlClient(connStr))
             {
                 foreach (var model in models)
