@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.Linq;
 using Apewer;
 using Newtonsoft.Json;
 using RestSharp;
@@ -38,7 +37,7 @@ namespace WebMes_L8.Application.Services.Service.WorkOrder
             string res = string.Empty;
             // Existing configs of the target; a grade found here is updated in place, a grade not
             // found here gets a new row.
-            var configs = GetNamePlatePowerGradeConfig(workorder);
+            var configs = _normalGearRepository.GetNamePlatePowerGradeConfig(workorder);
             // Only grades with both a power and a current grade take part, since matching is
             // always done on that pair.
             var nameCuttentList = GetNamePlatePower(workorder).FindAll(x => x.功率等级 != null && x.电流等级 != null);
@@ -48,7 +47,7 @@ namespace WebMes_L8.Application.Services.Service.WorkOrder
             }
             // The reference must have both config rows and valid grades; either list being empty
             // aborts before anything is written.
-            var referenceConfigs = GetNamePlatePowerGradeConfig(reference);
+            var referenceConfigs = _normalGearRepository.GetNamePlatePowerGradeConfig(reference);
             if (referenceConfigs.Count == 0)
             {
                 throw new Exception(Lang.First2(21329, "参考工单【{0}】未维护铭牌参数设置，无法导入。", reference));
@@ -199,15 +198,6 @@ namespace WebMes_L8.Application.Services.Service.WorkOrder
             // has three grades and one is absent from the reference, two are saved and one message
             // is returned.
             return res.NotEmpty() ? res : null;
-        }
-
-        /// <summary>
-        /// 工单的铭牌参数设置
-        /// </summary>
-        private List<NameplatePowerGradeConfig> GetNamePlatePowerGradeConfig(string workorder)
-        {
-            var sql = "SELECT * FROM [mes_level2_iface].[dbo].[NameplatePowerGradeConfig] WHERE workorder = @workorder";
-            return _woPackConditionRepository.Query<NameplatePowerGradeConfig>(sql, new[] { _woPackConditionRepository.Parameter("@workorder", workorder) }).ToList();
         }
     }
 }
