@@ -1207,13 +1207,15 @@ namespace System.Data.SqlClient
         /// <summary>
         /// An identity column numbers itself only as SQLite's rowid: "[id] int IDENTITY(1,1) NOT NULL PRIMARY KEY"
         /// -> "[id] integer primary key autoincrement", and a table-level PRIMARY KEY naming that column alone is dropped.
+        /// IDENTITY(1,1) on a column of another type (a text key) is dropped: nothing numbers it, its callers give its values.
         /// </summary>
         static string Identity(string sql)
         {
             var column = System.Text.RegularExpressions.Regex.Match(sql,
                 @"(?<name>\[[^\]]+\]|\w+)\s+(big|small|tiny)?int(eger)?\s+identity\s*(\(\s*\d+\s*,\s*\d+\s*\))?(?<rest>[^,()]*)",
                 System.Text.RegularExpressions.RegexOptions.IgnoreCase);
-            if (!column.Success) return sql;
+            if (!column.Success) return System.Text.RegularExpressions.Regex.Replace(sql, @"\s+identity\s*\(\s*\d+\s*,\s*\d+\s*\)", "",
+                System.Text.RegularExpressions.RegexOptions.IgnoreCase);
             var name = column.Groups["name"].Value;
             sql = sql.Substring(0, column.Index) + name + " integer primary key autoincrement" + sql.Substring(column.Index + column.Length);
             var bare = System.Text.RegularExpressions.Regex.Escape(name.Trim('[', ']'));

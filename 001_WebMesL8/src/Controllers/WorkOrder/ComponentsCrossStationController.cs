@@ -123,7 +123,7 @@ namespace WebMes_L8.Controllers.WorkOrder
             {
                 _logger.LogError(e, e.Message + "--" + e.StackTrace);
             }
-            return Failure(130735);
+            return Failure(Lang.KH2(130735, "操作异常"));
         }
 
     }
