@@ -32,6 +32,7 @@
 //   statements that follow. SET NOCOUNT/DATEFIRST/..., PRINT, BEGIN/COMMIT TRAN in a batch are dropped.
 // - ORDER BY name, where name is the output name of a qualified column of that SELECT (select a.x ... order by x),
 //   -> ORDER BY a.x: T-SQL takes the select list's name first, SQLite finds x ambiguous when several tables have it.
+// - a select item that is a bare column (x, a.x) -> x AS [x], so that the result column is named as the query spells it.
 // - CREATE/ALTER TABLE: text columns get COLLATE NOCASE (SQL Server's default collation ignores case).
 // - sysobjects / syscolumns: temporary views over the connection's own catalog (SqlConnection.EnsureSystemViews).
 // Not covered: stored procedures (EXEC), MERGE, temp tables (#t), cursors, WHILE, TRY/CATCH, PIVOT, APPLY,
@@ -287,6 +288,7 @@ namespace System.Data.SqlClient
             Concat(t);
             Plus(t);
             OrderByNames(t);
+            ResultNames(t);
             result.Pieces = Statements(t);
             result.Writes = result.Pieces.Any(p => p.Writes);
             var sb = new StringBuilder();
@@ -1414,6 +1416,42 @@ namespace System.Data.SqlClient
                     int before = Prev(t, k);
                     if (!(IsOp(t, before, ",") || Is(t, before, "by")) || IsOp(t, Next(t, k), ".") || IsOp(t, Next(t, k), "(")) continue;
                     if (qualified.TryGetValue(word, out string column) && outputs[word] == 1) t[k] = new Tok(K.Word, column);
+                }
+            }
+        }
+
+        /// <summary>
+        /// A select item that is a bare column (x, a.x, [a].[x]) gets "AS [x]": SQL Server names the result column as the
+        /// query spells it, SQLite by the column's declared name, and rows read by name (dynamic rows) need the former.
+        /// </summary>
+        static void ResultNames(List<Tok> t)
+        {
+            for (int i = 0; i < t.Count; i++)
+            {
+                if (!Is(t, i, "select")) continue;
+                int start = Next(t, i);
+                if (Is(t, start, "distinct") || Is(t, start, "all")) start = Next(t, start);
+                int depth = 0;
+                for (int k = start; k <= t.Count; k++)
+                {
+                    bool end = k == t.Count || depth == 0 && (IsOp(t, k, ",") || IsOp(t, k, ")") || IsOp(t, k, ";") || Is(t, k, "from")
+                        || Is(t, k, "into") || Is(t, k, "where") || Is(t, k, "union") || Is(t, k, "order") || Is(t, k, "group") || Is(t, k, "limit"));
+                    if (k < t.Count && IsOp(t, k, "(")) depth++;
+                    else if (k < t.Count && IsOp(t, k, ")") && depth > 0) { depth--; continue; }
+                    if (!end) continue;
+                    int last = Prev(t, k);
+                    if (last >= start && IsName(t[last]) && !(t[last].Kind == K.Word && IsKeyword(t[last].Text)))
+                    {
+                        int dot = Prev(t, last);
+                        bool bare = last == start || IsOp(t, dot, ".") && Prev(t, dot) == start && IsName(t[start]);
+                        if (bare)
+                        {
+                            t.InsertRange(last + 1, new[] { new Tok(K.Space, " "), new Tok(K.Word, "as"), new Tok(K.Space, " "), new Tok(K.Bracket, "[" + Bare(t[last]).Replace("]", "]]") + "]") });
+                            k += 4;
+                        }
+                    }
+                    if (k >= t.Count || !IsOp(t, k, ",")) break;
+                    start = Next(t, k);
                 }
             }
         }
