@@ -58,7 +58,7 @@ namespace WebMesL8.Tests
             string option;
             using (var db = Config.MesMain())
             {
-                Exec(db, "insert into WoSettingOption (Type, Value, Description) values ('NormalPowerGear', '≤Pmax<', 'A8')");
+                Exec(db, "insert into WoSettingOption (Type, Value, Description) values ('NormalPowerGear', '≤Pmax<', 'A8 option')");
                 option = Cell(db, "select max(Id) from WoSettingOption");
             }
             var client = _app.Client("tester");
@@ -69,7 +69,7 @@ namespace WebMesL8.Tests
 
             var list = (await client.Call("POST", "/api/woSetting/getSettingList", new { gear.WorkOrder, gear.Type })).Json["data"];
             Assert.Equal("400", (string)list.Single()["Gear"]);
-            Assert.Equal("≤Pmax<", (string)list.Single()["Description"]);
+            Assert.Equal("A8 option", (string)list.Single()["Description"]);
             await client.Call("POST", "/api/woSetting/delSettingList", new { Id = (int)list.Single()["Id"], gear.Type });
             Assert.Empty((await client.Call("POST", "/api/woSetting/getSettingList", new { gear.WorkOrder, gear.Type })).Json["data"]);
         }
