@@ -221,7 +221,7 @@ WHERE 1 = 1 ";
                 return "0";
             }
 
-            return list.Max(x => x.workSeqNbr.Split("-")[1]);
+            return list.Max(x => global::Extensions.Int32(x.workSeqNbr.Split("-")[1])).ToString();
         }
 
         /// <summary>
