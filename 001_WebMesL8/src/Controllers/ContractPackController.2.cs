@@ -205,7 +205,7 @@ namespace WebMes_L8.Controllers
                 var pallet_nbrinfo = _contractPackService.GetPack_Pallets(pallet_nbr.Trim(), request.v_wks);
                 // If the pallet record is not found, palletCount keeps its default and the print
                 // check below compares against that.
-                if (!Extensions.IsNull(pallet_nbrinfo))
+                if (!global::Extensions.IsNull(pallet_nbrinfo))
                 {
                     //托盘总数量
                     modek.palletCount = pallet_nbrinfo.pallet_qty + 1;
@@ -628,27 +628,27 @@ namespace WebMes_L8.Controllers
                         var woAttributeDatas = this._woAttributeDataRepository.GetAttributeDataByWo(serialInfo.workorder);
 
                         //认证信息
-                        if (Extensions.IsNull(woAttributeDatas.Find(x => x.Code == "auth_info")))
+                        if (global::Extensions.IsNull(woAttributeDatas.Find(x => x.Code == "auth_info")))
                         {
                             throw new Exception("工单:" + serialInfo.workorder + "认证信息未维护");
                         }
-                        if (Extensions.IsNull(woAttributeDatas.Find(x => x.Code == "base_area")))
+                        if (global::Extensions.IsNull(woAttributeDatas.Find(x => x.Code == "base_area")))
                         {
                             throw new Exception("工单:" + serialInfo.workorder + "基地未维护");
                         }
-                        if (Extensions.IsNull(woAttributeDatas.Find(x => x.Code == "order_type")))
+                        if (global::Extensions.IsNull(woAttributeDatas.Find(x => x.Code == "order_type")))
                         {
                             throw new Exception("工单:" + serialInfo.workorder + "订单类型未维护");
                         }
-                        if (Extensions.IsNull(woAttributeDatas.Find(x => x.Code == "power_tolerance")))
+                        if (global::Extensions.IsNull(woAttributeDatas.Find(x => x.Code == "power_tolerance")))
                         {
                             throw new Exception("工单:" + serialInfo.workorder + "功率公差未维护");
                         }
-                        if (Extensions.IsNull(woAttributeDatas.Find(x => x.Code == "standard_work_temp")))
+                        if (global::Extensions.IsNull(woAttributeDatas.Find(x => x.Code == "standard_work_temp")))
                         {
                             throw new Exception("工单:" + serialInfo.workorder + "标准工作温度未维护");
                         }
-                        if (Extensions.IsNull(woAttributeDatas.Find(x => x.Code == "voc_isc_tolerance")))
+                        if (global::Extensions.IsNull(woAttributeDatas.Find(x => x.Code == "voc_isc_tolerance")))
                         {
                             throw new Exception("工单:" + serialInfo.workorder + "开路电压和短路电流公差未维护");
                         }
@@ -811,27 +811,27 @@ namespace WebMes_L8.Controllers
                         var woAttributeDatas = this._woAttributeDataRepository.GetAttributeDataByWo(serialInfo.workorder);
 
                         //认证信息
-                        if (Extensions.IsNull(woAttributeDatas.Find(x => x.Code == "auth_info")))
+                        if (global::Extensions.IsNull(woAttributeDatas.Find(x => x.Code == "auth_info")))
                         {
                             throw new Exception("工单:" + serialInfo.workorder + "认证信息未维护");
                         }
-                        if (Extensions.IsNull(woAttributeDatas.Find(x => x.Code == "base_area")))
+                        if (global::Extensions.IsNull(woAttributeDatas.Find(x => x.Code == "base_area")))
                         {
                             throw new Exception("工单:" + serialInfo.workorder + "基地未维护");
                         }
-                        if (Extensions.IsNull(woAttributeDatas.Find(x => x.Code == "order_type")))
+                        if (global::Extensions.IsNull(woAttributeDatas.Find(x => x.Code == "order_type")))
                         {
                             throw new Exception("工单:" + serialInfo.workorder + "订单类型未维护");
                         }
-                        if (Extensions.IsNull(woAttributeDatas.Find(x => x.Code == "power_tolerance")))
+                        if (global::Extensions.IsNull(woAttributeDatas.Find(x => x.Code == "power_tolerance")))
                         {
                             throw new Exception("工单:" + serialInfo.workorder + "功率公差未维护");
                         }
-                        if (Extensions.IsNull(woAttributeDatas.Find(x => x.Code == "standard_work_temp")))
+                        if (global::Extensions.IsNull(woAttributeDatas.Find(x => x.Code == "standard_work_temp")))
                         {
                             throw new Exception("工单:" + serialInfo.workorder + "标准工作温度未维护");
                         }
-                        if (Extensions.IsNull(woAttributeDatas.Find(x => x.Code == "voc_isc_tolerance")))
+                        if (global::Extensions.IsNull(woAttributeDatas.Find(x => x.Code == "voc_isc_tolerance")))
                         {
                             throw new Exception("工单:" + serialInfo.workorder + "开路电压和短路电流公差未维护");
                         }
@@ -1086,7 +1086,7 @@ namespace WebMes_L8.Controllers
                 if (service.PalletRequired(pallet.pallet_nbr))
                 {
                     //记录是否需要修改品名
-                    if (this.Config.Profile == "prironia")
+                    if (Config.Profile == "prironia")
                     {
                         pp_data.changeModuleName = true;
                     }

@@ -1,5 +1,6 @@
 using System;
 using Microsoft.AspNetCore.Mvc;
+using Microsoft.Extensions.Logging;
 using Newtonsoft.Json;
 using WebMes_L8.Application.Services.IService.IEL;
 using WebMes_L8.Domain.ViewModel;

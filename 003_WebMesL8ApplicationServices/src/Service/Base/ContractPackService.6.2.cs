@@ -1,27 +1,10 @@
 using WebMes_L8.Application.Services.IService.IEL;
-using WebMes_L8.Core.Common;
-using WebMes_L8.Core.Configuration;
-using WebMes_L8.Core.Extension;
-using WebMes_L8.Core.Geeker.Core.PageModel;
-using WebMes_L8.Core.Util.Txt;
-using WebMes_L8.Domain.Entity.Base;
-using WebMes_L8.Domain.Entity.Public;
-using WebMes_L8.Domain.Entity.PVCell;
 using WebMes_L8.Domain.Enum;
-using WebMes_L8.Domain.Enum.QMS;
 using WebMes_L8.Domain.ViewModel;
-using WebMes_L8.Domain.ViewModel.Public;
-using WebMes_L8.Domain.ViewModel.QMS;
-using WebMes_L8.Domain.ViewModel.Warehouse;
-using WebMes_L8.Domain.ViewModel.WorkOrder;
-using WebMes_L8.Infrastructure.Interfaces.IBase;
-using WebMes_L8.Infrastructure.Interfaces.IPVCell;
 using WebMes_L8.Infrastructure.Interfaces.IWorkOrder;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using WebMes_L8.Domain.ViewModel.Esop;
-using WebMes_L8.Core.Util.Api.SocketApi;
 using Microsoft.CSharp;
 
 namespace WebMes_L8.Application.Services.Service.Base
@@ -104,5 +87,14 @@ namespace WebMes_L8.Application.Services.Service.Base
             }
             return item;
         }
+
+        #region 核心料号加色
+        public string GetSnCellColor(string sn)
+        {
+            // The repository row carries the colour as cellColor ("无颜色" when none is recorded).
+            dynamic row = _assemblyStatusRepository.GetSnCellColor(sn);
+            return row?.cellColor;
+        }
+        #endregion
     }
 }

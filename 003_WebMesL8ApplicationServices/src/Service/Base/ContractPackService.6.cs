@@ -8,7 +8,13 @@
 using System;
 using System.Linq;
 using WebMes_L8.Application.Services.IService.IEL;
+using WebMes_L8.Core.Utility.AjaxResult;
+using WebMes_L8.Domain.Common;
+using WebMes_L8.Domain.Entity.Base;
 using WebMes_L8.Domain.ViewModel;
+using WebMes_L8.Domain.ViewModel.Base;
+using WebMes_L8.Infrastructure.Data.Base;
+using WebMes_L8.Infrastructure.Enum;
 using WebMes_L8.Infrastructure.Interfaces.IWorkOrder;
 
 namespace WebMes_L8.Application.Services.Service.Base
@@ -86,13 +92,6 @@ namespace WebMes_L8.Application.Services.Service.Base
                 serPropInfo.v_module_size = dr[0].mod_spec_value;
             }
             return serPropInfo;
-        }
-
-        public string GetSnCellColor(string sn)
-        {
-            // The repository row carries the colour as cellColor ("无颜色" when none is recorded).
-            dynamic row = _assemblyStatusRepository.GetSnCellColor(sn);
-            return row?.cellColor;
         }
 
     }

@@ -1,12 +1,10 @@
 using Apewer;
 using Apewer.Source;
-using Extensions;
 using Microsoft.Extensions.Logging;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Web;
-using WebMes_L8.Application.Mapper;
 using WebMes_L8.Application.Services.IService.IEL;
 using WebMes_L8.Domain.ViewModel;
 using WebMes_L8.Infrastructure.Entity.L8;
@@ -111,6 +109,48 @@ namespace WebMes_L8.Application.Services.Service.Base
 
             return l_res.FirstOrDefault();
         }
+
+        #region 替换组件前确组件是否存在、是否已包装
+
+        /// <summary>
+        /// 替换组件前确组件是否存在、是否已包装
+        /// </summary>
+        /// <param name="original_serial_nbr"></param>
+        /// <exception cref="System.Exception"></exception>
+        /// <exception cref="System.ArgumentNullException"></exception>
+        public void CheckReplaceable(string original_serial_nbr)
+        {
+            // An empty or null serial number is rejected before any query runs.
+            if (original_serial_nbr.IsEmpty())
+            {
+                throw new ArgumentNullException(nameof(original_serial_nbr));
+            }
+            string sqlserialNbr = $@" SELECT  a.serial_nbr,pack_seq,a.pallet_nbr, a.packrule_string,b.pallet_status,c.pallet_status_desc
+	                            FROM assembly_status a
+	                        left join dbo.pack_pallets b   on a.pallet_nbr = b.pallet_nbr
+	                        left join dbo.df_pallet_status c  on b.pallet_status = c.pallet_status
+	                    where a.serial_nbr='{SqlText(original_serial_nbr)}'";
+            // Only the first matching row is checked.
+            var dynamicOriginals = _assemblyStatusRepository.GetAssemblyStatusBySql(sqlserialNbr);
+            BaseService<OriginalModel> baseUPServicese = new BaseService<OriginalModel>();
+            var original = baseUPServicese.ConvertDynamicToDto(dynamicOriginals).FirstOrDefault();
+
+            //判断原组件序列号是否存在
+            if (original is null || original.serial_nbr is null) throw new Exception(Lang._("原组件序列号不存在，请检查。"));
+
+            //判断原组件是否已包装
+            if (string.IsNullOrEmpty(original.pallet_status))
+                throw new Exception(Lang._("原组件还未包装，请检查!!!"));
+
+            if (original.pallet_status.Int32() < 1)
+                throw new Exception($"托盘状态为【{original.pallet_status_desc}】，不可替换组件。");
+
+            // Statuses below 1 are rejected under every profile. Under "seg" any status from 1 up
+            // passes, while other profiles accept only the exact string "1".
+            if (Config.Profile != "seg" && original.pallet_status != "1")
+                throw new Exception($"托盘状态为【{original.pallet_status_desc}】，不可替换组件。");
+        }
+        #endregion
 
         /// <summary>
         /// 检查组件能否托盘替换

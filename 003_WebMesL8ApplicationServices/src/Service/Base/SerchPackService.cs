@@ -67,7 +67,7 @@ namespace WebMes_L8.Application.Services.Service.Base
                 string safeLine = Line.Replace("'", "''");
 
                 string sql = $@"SELECT TOP(1000)* FROM [dbo].[PackProtectorSetting] WITH(NOLOCK) WHERE Line = '{safeLine}' ORDER BY Position, Place";
-                var packProtectionSetting = _packProtectorSetting.GetBySQL(sql);
+                List<dynamic> packProtectionSetting = _packProtectorSetting.GetBySQL(sql);
                 if (!packProtectionSetting.Any())
                 {
                     result = "请先设置配置";
@@ -142,7 +142,7 @@ FROM mes_main.dbo.assembly_status a
            AND nc.ManagerData = n.Gear
            AND f.IPM >= nc.Min
            AND f.IPM < nc.Max WHERE a.serial_nbr = '{safeSerialNum}'";
-                var res = _cfgPowerRepository.GetBySQL(sqlConfigPower).FirstOrDefault();
+                dynamic res = _cfgPowerRepository.GetBySQL(sqlConfigPower).FirstOrDefault();
                 if (res == null)
                 {
                     result = "获取功率电流失败";
@@ -194,7 +194,7 @@ FROM mes_main.dbo.assembly_status a
                 }
 
                 string selSql = $@"SELECT * FROM [dbo].[PackCornerProtector] WITH(NOLOCK) WHERE Line = '{safeLine}'";
-                var packList = _packCornerProtectorRepository.GetBySQL(selSql);
+                List<dynamic> packList = _packCornerProtectorRepository.GetBySQL(selSql);
                 var packModels = packList.FindAll(x => x.Position == position).ToList();
                 int place = packModels.Count + 1;
                 var packProtectors = packProtectionSetting.Find(x => x.Position == position && x.Place == place);
@@ -207,7 +207,7 @@ FROM mes_main.dbo.assembly_status a
                 dynamic isPackFlag = packProtectors.IsPack;
                 List<dynamic> list = new List<dynamic>();
                 string selectSql = $@"SELECT Position, MAX(Place) AS Place, MAX(MaxCount) AS MaxCount FROM [dbo].[PackProtectorSetting] WITH(NOLOCK) WHERE Line = '{safeLine}' GROUP BY Position";
-                var dy = _packProtectorSetting.GetBySQL(selectSql);
+                List<dynamic> dy = _packProtectorSetting.GetBySQL(selectSql);
                 dy.ForEach(x =>
                 {
                     int count = x.Position == position ? place : packList.FindAll(y => x.Position == y.Position).ToList().Count;

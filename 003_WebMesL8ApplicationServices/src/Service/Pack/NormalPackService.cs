@@ -321,7 +321,129 @@ VALUES('{record.Key}',1,{record.Created},{record.Created},N'{SqlText(record.pall
             else
                 return false;
         }
-        public string DoPackPallet(PackPalletModel model, string user, out PackReturnModel data) { throw new NotImplementedException(); } //TEMP
+        // 正常包装：检查组件，按工单、功率档与等级找本机台未满的托盘（没有则新建），装入组件并记过站，装满即封托。
+        public string DoPackPallet(PackPalletModel model, string user, out PackReturnModel data)
+        {
+            data = new PackReturnModel();
+            var serial = model.SerialCode;
+            var module = _assemblyStatusRepository.QuerySingle(it => it.serial_nbr == serial);
+            if (module == null)
+                return Lang.KH2(130071L, "序列号：【{0}】，未生码", serial);
+            if (module.serial_status != "G")
+                return Lang.KH2(131602L, "组件序列号【{0}】当前状态为: 【{1}】, 不允许包装！", serial, module.serial_status);
+            if (!string.IsNullOrEmpty(module.pallet_nbr))
+                return Lang.KH2(132465L, "组件序列号【{0}】已包装, 托盘号为:【{1}】", serial, module.pallet_nbr);
+
+            var workorder = string.IsNullOrEmpty(module.ex_workorder) ? module.workorder : module.ex_workorder;
+            var mfg = _workOrderRepository.QuerySingle(it => it.workorder == workorder);
+            if (mfg == null)
+                return Lang.KH2(130184L, "获取工单【{0}】信息失败", workorder);
+
+            if (model.CheckProcess)
+            {
+                var wo = _workOrderInfoRepository.QuerySingle(it => it.workorder == workorder);
+                var group = SqlText(wo?.ProcessGroupId);
+                var sql = $@"SELECT d.process_code FROM config_process d where d.process_group_id = '{group}' and d.process_idx = {module.process_idx + 1}";
+                var next = new BaseService<ConfigProcessMode>().ConvertDynamicToDto(_cfgProcessRepository.GetDataBySql(sql)).FirstOrDefault();
+                if (next == null || string.IsNullOrEmpty(next.process_code))
+                    return Lang.KH2(20899L, "组件序列号【{0}】超出流程配置，请检查!!!", serial);
+                if (next.process_code != model.ProcessCode)
+                    return Lang.KH2(131605L, "组件序列号【{0}】当前站点为: 【{1}】, 请检查!!!", serial, next.process_code);
+            }
+            if (model.CheckJBoxStatus && string.IsNullOrEmpty(module.jbox_status))
+                return Lang.KH2(130229L, "序列号【{0}】接线盒图片数据不存在", serial);
+            if (model.CheckNyResult && string.IsNullOrEmpty(module.ny_result))
+                return Lang.KH2(130230L, "序列号【{0}】耐压数据不存在", serial);
+            if (model.CheckBorder && GetLot("FRAME", serial)?.part_nbr != model.BorderCode)
+                return $"组件【{serial}】的边框与【{model.BorderCode}】不符";
+            if (model.CheckGlasses && GetLot("GLASS", serial)?.part_nbr != model.GlassesCode)
+                return $"组件【{serial}】的玻璃与【{model.GlassesCode}】不符";
+            if (model.IsWoCondition && _woPackConditionRepository.GetWoPackCondition(workorder).Count == 0)
+                return Lang.KH2(20947L, "包装条件未设置，请检查!!!");
+
+            var pmax = _ivRepository.QueryList(it => it.serial_nbr == serial).Select(it => it.pmax).FirstOrDefault(it => it != null);
+            var powerGrade = GetSnPowerGrade(pmax, workorder, model.PackModel);
+            if (string.IsNullOrEmpty(powerGrade))
+                return $"组件【{serial}】功率不在设置范围，当前功率是:【{pmax}】";
+            var rule = "@工单号:" + workorder + "@功率档:" + powerGrade + "@组件等级:" + module.final_grade;
+
+            var pallet = _packPalletsRepository.QueryList(it => it.wks_id == model.WksId && it.pallet_status == 0 && it.packrule_string == rule)
+                .FirstOrDefault(it => it.pallet_qty < model.PackNum);
+            _unitOfWork.InTran(() =>
+            {
+                if (pallet == null)
+                {
+                    short.TryParse(powerGrade, out short grade);
+                    byte.TryParse(model.ShiftType, out byte shift);
+                    pallet = new pack_pallets
+                    {
+                        pallet_nbr = _seqCtrlPalletRepository.GetFgPalletNoNew(model.AreaCode, model.WksId, module.final_grade),
+                        wks_id = model.WksId,
+                        pallet_qty = 0,
+                        pack_date = DateTime.Now,
+                        product_code = mfg.product_code,
+                        workorder = workorder,
+                        workorder_original = module.workorder,
+                        product_code_original = module.product_code,
+                        mark_label = model.TemplateCode,
+                        power_grade = grade,
+                        current_grade = module.current_grade,
+                        final_grade = module.final_grade,
+                        packrule_string = rule,
+                        shift_type = shift,
+                        power_grade_group_id = mfg.power_grade_group_id,
+                        mod_color = mfg.mod_color,
+                        FullNumber = model.PackNum,
+                        Operators = user,
+                    };
+                    if (!_packPalletsRepository.AddSingleBool(pallet))
+                        throw new Exception("包装表插入失败!!");
+                }
+                pallet.pallet_qty += 1;
+                if (pallet.pallet_qty >= model.PackNum)
+                {
+                    pallet.pallet_status = 1;
+                    pallet.end_time = DateTime.Now;
+                }
+                if (!_packPalletsRepository.UpdateSingle(pallet))
+                    throw new Exception(Lang.KH2(131552L, "更新托盘表失败,执行错误sql:【{0}】", pallet.pallet_nbr));
+
+                module.pallet_nbr = pallet.pallet_nbr;
+                module.pack_seq = pallet.pallet_qty;
+                module.pack_date = DateTime.Now;
+                module.packrule_string = rule;
+                module.last_update = DateTime.Now;
+                if (!_assemblyStatusRepository.UpdateSingle(module))
+                    throw new Exception(Lang.KH2(131551L, "更新组件表托盘数据失败,执行错误sql:【{0}】", serial));
+
+                var visit = new trace_workstation_visit
+                {
+                    serial_nbr = serial,
+                    schedule_nbr = workorder,
+                    wks_id = model.WksId,
+                    wks_visit_date = DateTime.Now,
+                    visit_type = "P",
+                    shift_type = pallet.shift_type ?? 0,
+                    Operator = user,
+                    other_user = model.Operators,
+                    ClassTime = _dfShiftTypeRepository.GetClassTime(DateTime.Now, model.ShiftType),
+                    ProcessCode = model.ProcessCode,
+                    ClassTypeName = model.ClassTypeName,
+                };
+                if (!_traceWorkstationVisitRepository.AddSingleBool(visit))
+                    throw new Exception(Lang.KH2(130145L, "组件【{0}】过站记录插入失败", serial));
+            });
+
+            data.PalletInfo = pallet;
+            data.PalletCount = pallet.pallet_qty;
+            data.PalletFullCount = model.PackNum;
+            data.SerialInfo = module;
+            data.WorkOrderInfo = GetWorkOrderInfo(pallet.pallet_nbr);
+            data.MarkLable = model.TemplateCode;
+            data.Msg = pallet.pallet_status == 1 ? $"托盘【{pallet.pallet_nbr}】已满" : "";
+            return "";
+        }
+
         public pack_pallets DoGradingPack(string[] serialNbr, string WksId, string palletNbr)
         {
             if (serialNbr == null || serialNbr.Length < 1) { throw new ArgumentNullException(nameof(serialNbr)); }
@@ -359,7 +481,7 @@ VALUES('{record.Key}',1,{record.Created},{record.Created},N'{SqlText(record.pall
                 if (string.IsNullOrEmpty(workorder)) { throw new Exception($"Invalid work order '{workorder}'"); }
                 var mfg = _workOrderRepository.QueryList(w => w.workorder == workorder).FirstOrDefault();
                 if (mfg == null) throw new Exception("Work order is Exist");
-                var targetQty = mfg.target_qty;
+                int? targetQty = mfg.target_qty;
                 if (!targetQty.HasValue) { targetQty = -1; }
                 var mfgQty = mfg.actual_qty;
                 if (!mfgQty.HasValue) { mfgQty = 0; }
@@ -545,7 +667,7 @@ VALUES('{record.Key}',1,{record.Created},{record.Created},N'{SqlText(record.pall
                 }
 
                 WebMes_L8.Infrastructure.Entity.L8.pack_pallets pack_pallets = null;
-                var custor = _customerRepository.QuerySingle(it => it.customer_code == mfg.customer);
+                var custor = _customerRepository.QuerySingle(it => it.cust_id == mfg.customer);
 
                 if (power != null && packRecord != null)
                 {
@@ -567,10 +689,10 @@ VALUES('{record.Key}',1,{record.Created},{record.Created},N'{SqlText(record.pall
                         {
                             if (pakCord.condition_id != null)
                             {
-                                if ((custor.customer_code == null))
+                                if ((custor.cust_id == null))
                                 {
                                     WebMes_L8.Infrastructure.Entity.L8.pack_condition_file pcf = new WebMes_L8.Infrastructure.Entity.L8.pack_condition_file();
-                                    pcf.Key = System.Guid.NewGuid().ToString();
+                                    pcf.Key = global::System.Guid.NewGuid().ToString();
                                     pcf.condition_id = 0;
                                     pcf.serial_nbr = serial0;
                                     pcf.workorder = workorder;
@@ -603,7 +725,7 @@ VALUES('{record.Key}',1,{record.Created},{record.Created},N'{SqlText(record.pall
                         var countGradeOption = dictGrade[grade];
                         if (countGradeOption > 0)
                         {
-                            string pallet_nbr = _seqCtrlPalletRepository.GetFgPalletNoNew(wksInfo.area, wksInfo.wks_id, grade);
+                            string pallet_nbr = _seqCtrlPalletRepository.GetFgPalletNoNew(wksInfo.area_code, wksInfo.wks_id, grade);
                             if (pallet_nbr.IsEmpty())
                             {
                                 throw new Exception($"Failed to get pallet number by rule");
@@ -621,7 +743,7 @@ VALUES('{record.Key}',1,{record.Created},{record.Created},N'{SqlText(record.pall
                                     {
                                         throw new Exception("StandardGear Is Null");
                                     }
-                                    if (avgAbcPmax < encode.MinPower && avgAbcPmax >= encode.MaxPower)
+                                    if (avgAbcPmax < encode.Min && avgAbcPmax >= encode.Max)
                                     {
                                         finalGrade = encode.Gear;
                                     }
@@ -636,8 +758,8 @@ VALUES('{record.Key}',1,{record.Created},{record.Created},N'{SqlText(record.pall
                                             {
                                                 throw new Exception("FinalGradeData Is Null");
                                             }
-                                            if (avgAbcPmax > finalGradeData.MaxPower &&
-                                                avgAbcPmax < finalGradeData.MinPower)
+                                            if (avgAbcPmax > finalGradeData.Max &&
+                                                avgAbcPmax < finalGradeData.Min)
                                             {
                                                 finalGrade = finalGrade1.approve_by;
                                             }
@@ -721,11 +843,11 @@ VALUES('{record.Key}',1,{record.Created},{record.Created},N'{SqlText(record.pall
                                 pallet_nbr = pallet_nbr,
                                 wks_id = WksId,
                                 site = mfg.site,
-                                area_code = wksInfo.area,
+                                area_code = wksInfo.area_code,
                                 prodline_id = mfg.prodline_id,
                                 workorder = workorder, // pack pallet 的 workorder 可能被改变
                                 wo_qty = Convert.ToInt32(countGradeOption),
-                                pallet_qty = Convert.ToInt32(countGradeOption),
+                                pallet_qty = Convert.ToByte(countGradeOption),
                                 pallet_cel_qty = (short)count,
                                 pack_seq = 1,
                                 operator_code = mfg.operator_id,
@@ -754,7 +876,7 @@ VALUES('{record.Key}',1,{record.Created},{record.Created},N'{SqlText(record.pall
                             #endregion create_pack_pallets
 
                             #region assembly_status
-                            _unitOfWork.DoAtomically(() =>
+                            _unitOfWork.InTran(() =>
                             {
                                 _packPalletsRepository.AddSingle(pack_pallets);
 

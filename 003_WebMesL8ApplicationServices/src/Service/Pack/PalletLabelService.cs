@@ -139,7 +139,7 @@ namespace WebMes_L8.Application.Services.Service.Pack
                         // The group ERP is asked for the material code with a 30000 ms timeout.
                         // The local config_products_joint table acts as a cache of its answers.
                         var groupservice = new One.ApiClient(url);
-                        var result = groupservice.Post(controller: "Open", action: "SegErpInf05", data: new
+                        var result = groupservice.Post(application: "Open", function: "SegErpInf05", data: new
                         {
                             profile = Config.Profile,
                             product_code,

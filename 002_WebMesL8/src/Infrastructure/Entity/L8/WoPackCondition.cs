@@ -12,7 +12,7 @@ namespace WebMes_L8.Infrastructure.Entity.L8
     [Caption("工单包装条件")]
     [Table("WoPackCondition", "mes_main", AllProperties = true)]
     [SugarTable("WoPackCondition", "mes_main")]
-    public class WoPackCondition
+    public partial class WoPackCondition
     {
         /// <summary>
         /// ID

@@ -12,7 +12,7 @@ namespace WebMes_L8.Infrastructure.Entity.L8
     [Caption("组件信息")]
     [Table("assembly_status", "mes_main", AllProperties = true)]
     [SugarTable("assembly_status", "mes_main")]
-    public class assembly_status
+    public partial class assembly_status
     {
         /// <summary>
         /// 条码序列号

@@ -10,7 +10,7 @@ namespace WebMes_L8.Infrastructure.Entity.L8
     [Caption("等级关系")]
     [Table("config_finalgrade", "mes_main", AllProperties = true)]
     [SugarTable("config_finalgrade", "mes_main")]
-    public class config_finalgrade
+    public partial class config_finalgrade
     {
         /// <summary>
         /// 客户

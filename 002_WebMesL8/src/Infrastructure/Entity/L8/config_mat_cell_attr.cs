@@ -7,7 +7,7 @@ namespace WebMes_L8.Infrastructure.Entity.L8
 	[Apewer.Source.Table("config_mat_cell_attr", "mes_main", AllProperties = true)]
 	[SqlSugar.SugarTable("config_mat_cell_attr", "mes_main")]
 	[Apewer.Caption("电池片物料属性")]
-	public class config_mat_cell_attr
+	public partial class config_mat_cell_attr
 	{
 		/// <summary>子批号</summary>
 		[SqlSugar.SugarColumn(IsPrimaryKey = true)]

@@ -9,7 +9,7 @@ namespace WebMes_L8.Infrastructure.Entity.L8
 	[Apewer.Source.Table("config_mat_cell_attr_log", "mes_main", AllProperties = true)]
 	[SqlSugar.SugarTable("config_mat_cell_attr_log", "mes_main")]
 	[Apewer.Caption("电池属性值日志")]
-	public class config_mat_cell_attr_log
+	public partial class config_mat_cell_attr_log
 	{
 		/// <summary>料号</summary>
 		[Apewer.Caption("料号")]

@@ -9,7 +9,7 @@ namespace WebMes_L8.Infrastructure.Entity.L8
 	[Apewer.Source.Table("config_pack_rule", "mes_main", AllProperties = true)]
 	[SqlSugar.SugarTable("config_pack_rule", "mes_main")]
 	[Apewer.Caption("包装规则")]
-	public class config_pack_rule
+	public partial class config_pack_rule
 	{
 		/// <summary>包装线体</summary>
 		[SqlSugar.SugarColumn(IsPrimaryKey = true)]

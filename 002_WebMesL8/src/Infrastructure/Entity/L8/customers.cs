@@ -10,7 +10,7 @@ namespace WebMes_L8.Infrastructure.Entity.L8
     [Caption("厂商")]
     [Table("customers", "mes_level4_iface", AllProperties = true)]
     [SqlSugar.SugarTable("customers", "mes_level4_iface")]
-    public class customers
+    public partial class customers
     {
         /// <summary>
         /// ID

@@ -13,7 +13,7 @@ namespace WebMes_L8.Infrastructure.Entity.L8
     [Source.Table("wo_mfg", "mes_main", AllProperties = true)]
     [Caption("工单")]
     [SqlSugar.SugarTable("wo_mfg", "mes_main")]
-    public class wo_mfg
+    public partial class wo_mfg
     {
         /// <summary>
         /// The work order number is the SqlSugar primary key, so it must be unique and set before

@@ -55,5 +55,10 @@ namespace WebMes_L8.Infrastructure.Interfaces.IMaterial
         List<config_products> CheckCodeRule(string codeRule);
 
         List<config_products> CheckOption(DeleteSourceModel model);
+
+        /// <summary>
+        /// 按产品编码取产品
+        /// </summary>
+        config_products QueryByCodeFamilyCode(string productCode);
     }
 }

@@ -14,5 +14,10 @@ namespace WebMes_L8.Infrastructure.Interfaces.IPreparation
         /// Returns the rows that match any code in the array.
         /// </summary>
         List<config_mat_cell_attr> GetByAttrCode(string[] attrCode);
+
+        /// <summary>
+        /// 写入料箱物料的先进先出余量
+        /// </summary>
+        bool UpdateSingle(long aiid, int fifoNbr);
     }
 }

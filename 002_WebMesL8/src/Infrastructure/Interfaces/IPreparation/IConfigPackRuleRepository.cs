@@ -14,5 +14,10 @@ namespace WebMes_L8.Infrastructure.Interfaces.IPreparation
         /// Lists the pack rules of one workstation.
         /// </summary>
         List<config_pack_rule> GetList(string wksid);
+
+        /// <summary>
+        /// 组件过站工位的包装规则（packrule、组件 final_grade、technology、template）；没有时为 null
+        /// </summary>
+        dynamic[] GetPackRuleObj(string serial);
     }
 }

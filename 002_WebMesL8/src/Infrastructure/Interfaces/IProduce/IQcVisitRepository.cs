@@ -85,5 +85,10 @@ namespace WebMes_L8.Infrastructure.Interfaces.IProduce
         /// <returns></returns>
         String InsertDHVisit(dhqc_visit model);
         #endregion
+
+        /// <summary>
+        /// 记录组件适用的成品包装条件
+        /// </summary>
+        bool DoPackConditionRecord(string conditionId, string serial, string workorder, string customerGroup);
     }
 }

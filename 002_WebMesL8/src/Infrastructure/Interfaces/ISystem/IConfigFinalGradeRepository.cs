@@ -41,5 +41,10 @@ namespace WebMes_L8.Infrastructure.Interfaces.ISystem
         /// Returns the grade choices for one customer.
         /// </summary>
         List<dynamic> GetGradeOption(string customer);
+
+        /// <summary>
+        /// 产品已批准的最终等级
+        /// </summary>
+        config_finalgrade CheckApproveBy(string productCode);
     }
 }

@@ -19,5 +19,10 @@ namespace WebMes_L8.Infrastructure.Interfaces.ISystem
         List<SettingOption> GetFixSettingOptionWo();//获取所有工单固有下拉选项
 
         bool DelWoSettingOption(int id);
+
+        /// <summary>
+        /// 选项类型的值；未设置时 Value 为空
+        /// </summary>
+        WoSettingOption GetValue(string type);
     }
 }

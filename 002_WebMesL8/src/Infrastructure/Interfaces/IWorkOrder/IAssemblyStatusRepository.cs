@@ -320,5 +320,47 @@ namespace WebMes_L8.Infrastructure.Interfaces.IWorkOrder
 
         //保存条码转工单记录
         string InsertSerialTransWoLog(serial_transwo_log log);
+
+        // 分档包装（NormalPackService.DoGradingPack）
+        /// <summary>
+        /// 按序列号取组件
+        /// </summary>
+        List<assembly_status> QueryBlendingList(string[] serials);
+        /// <summary>
+        /// 组件所属工单的客户在等级关系中配置的最终等级
+        /// </summary>
+        string[] QueryConfigGrade(string[] serials);
+        /// <summary>
+        /// 最终等级在 grades 之中（grades 为空时不限）的组件各自的最终等级
+        /// </summary>
+        string[] QueryByGradeType(string[] serials, string[] grades);
+        /// <summary>
+        /// EL 等级与外观等级分别为给定值的组件数，一行，列 cnt
+        /// </summary>
+        List<dynamic> QueryByGrade(string[] serials, string elGrade, string exteriorGrade);
+        /// <summary>
+        /// 托盘料箱（E_BIN）中未消耗的物料，按 aiid 先进先出
+        /// </summary>
+        dynamic[] QueryConfigEBinRecord(string palletNbr, string matTypes, string[] grades);
+        /// <summary>
+        /// 标记料箱物料已消耗
+        /// </summary>
+        bool UpdateSingle1(int used, long aiid);
+        /// <summary>
+        /// 组件生码至今的天数
+        /// </summary>
+        int? GetModuleAge(string serial);
+        /// <summary>
+        /// 组件各次 IV 测试功率的平均值
+        /// </summary>
+        decimal? GetAvgPmax(string serial);
+        /// <summary>
+        /// 写入组件的平均功率与天数
+        /// </summary>
+        bool UpdateSingle2(string serial, decimal? avgPmax, int? moduleAge);
+        /// <summary>
+        /// 记录成品包装条件
+        /// </summary>
+        bool AddFGPmaxRecord(pack_condition_file record);
     }
 }

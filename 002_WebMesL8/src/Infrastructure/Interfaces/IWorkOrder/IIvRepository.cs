@@ -24,5 +24,10 @@ namespace WebMes_L8.Infrastructure.Interfaces.IWorkOrder
         /// <param name="sqlParam"></param>
         /// <returns></returns>
         List<object> GetDataBySql(string sqlParam);
+
+        /// <summary>
+        /// 组件最近一次过站的过站类型
+        /// </summary>
+        string GetLastStatus(string serial);
     }
 }

@@ -160,5 +160,10 @@ namespace WebMes_L8.Infrastructure.Interfaces.IWorkOrder
         /// Nameplate power grade configuration for the work order.
         /// </summary>
         List<NameplatePowerGradeConfig> GetNamePlatePowerGradeConfig(string workOrder);
+
+        /// <summary>
+        /// 功率所在的正常功率档（Min <= pmax < Max）
+        /// </summary>
+        string GetSnPowerGrade(decimal? pmax);
     }
 }

@@ -89,5 +89,15 @@ namespace WebMes_L8.Infrastructure.Interfaces.IWorkOrder
         /// Deletes one assignment by id.
         /// </summary>
         int DeletedistributeWks(int id);
+
+        /// <summary>
+        /// 工单的物料包装条件（PartNeeded 不为空的条件）
+        /// </summary>
+        List<WoPackCondition> GetWoPackCondition(string workOrder, int count);
+
+        /// <summary>
+        /// 工单的成品功率包装条件（power_type 不为空的条件）
+        /// </summary>
+        List<WoPackCondition> GetFGPackCondition(string workOrder);
     }
 }

@@ -189,6 +189,11 @@ WHERE ISNULL(b.Authorized_state, 1) = 1";
         }
 
 
+
+        public config_products QueryByCodeFamilyCode(string productCode)
+        {
+            return Db.Queryable<config_products>().First(it => it.product_code == productCode);
+        }
     }
 
 }

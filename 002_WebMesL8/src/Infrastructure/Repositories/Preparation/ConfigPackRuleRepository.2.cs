@@ -34,5 +34,17 @@ namespace WebMes_L8.Infrastructure.Repositories.Preparation
             var query = Db.Queryable<config_pack_rule>().Where(whereExpress).ToList();
             return query;
         }
+
+        public dynamic[] GetPackRuleObj(string serial)
+        {
+            var module = Db.Queryable<assembly_status>().First(it => it.serial_nbr == serial);
+            if (module == null)
+                return null;
+            var stations = Db.Queryable<trace_workstation_visit>().Where(it => it.serial_nbr == serial).ToList().Select(it => it.wks_id).Distinct().ToList();
+            var rules = Db.Queryable<config_pack_rule>().Where(it => stations.Contains(it.wks_id) && it.packrule != null).ToList();
+            if (rules.Count == 0)
+                return null;
+            return rules.Select(it => (dynamic)new { it.packrule, module.final_grade, it.technology, it.template }).ToArray();
+        }
     }
 }

@@ -329,5 +329,18 @@ where a.serial_nbr = @serial_nbr ";
             return uni;
         }
         #endregion
+
+        public bool DoPackConditionRecord(string conditionId, string serial, string workorder, string customerGroup)
+        {
+            var record = new pack_condition_file
+            {
+                Key = global::System.Guid.NewGuid().ToString(),
+                condition_id = int.Parse(conditionId),
+                serial_nbr = serial,
+                workorder = workorder,
+                customer_group = customerGroup,
+            };
+            return string.IsNullOrEmpty(Insert(record));
+        }
     }
 }

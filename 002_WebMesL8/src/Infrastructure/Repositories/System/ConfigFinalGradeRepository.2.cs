@@ -157,5 +157,10 @@ where 1 = 1";
             }
             return Db.SqlQueryable<object>(sql).AddParameters(new { customer }).ToList();
         }
+
+        public config_finalgrade CheckApproveBy(string productCode)
+        {
+            return Db.Queryable<config_finalgrade>().First(it => it.product_code == productCode && it.approve_by != null);
+        }
     }
 }

@@ -52,5 +52,10 @@ namespace WebMes_L8.Infrastructure.Repositories.System
         }
 
 
+
+        public WoSettingOption GetValue(string type)
+        {
+            return Db.Queryable<WoSettingOption>().First(it => it.Type == type) ?? new WoSettingOption { Type = type, Value = string.Empty };
+        }
     }
 }

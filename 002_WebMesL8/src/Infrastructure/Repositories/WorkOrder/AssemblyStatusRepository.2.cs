@@ -697,5 +697,74 @@ group by a.lot_nbr,a.part_nbr,a.part_type";
                 return e.Message;
             }
         }
+
+        public List<assembly_status> QueryBlendingList(string[] serials)
+        {
+            return Db.Queryable<assembly_status>().Where(it => serials.Contains(it.serial_nbr)).ToList();
+        }
+
+        public string[] QueryConfigGrade(string[] serials)
+        {
+            var workorders = QueryBlendingList(serials).Select(it => it.workorder).Distinct().ToList();
+            var customers = Db.Queryable<wo_mfg>().Where(it => workorders.Contains(it.workorder)).ToList().Select(it => it.customer).Distinct().ToList();
+            return Db.Queryable<config_finalgrade>().Where(it => customers.Contains(it.customer)).ToList()
+                .Select(it => it.final_grade).Where(it => !string.IsNullOrEmpty(it)).Distinct().ToArray();
+        }
+
+        public string[] QueryByGradeType(string[] serials, string[] grades)
+        {
+            return QueryBlendingList(serials).Where(it => grades == null || grades.Length == 0 || grades.Contains(it.final_grade))
+                .Select(it => it.final_grade).ToArray();
+        }
+
+        public List<dynamic> QueryByGrade(string[] serials, string elGrade, string exteriorGrade)
+        {
+            var cnt = QueryBlendingList(serials).Count(it => it.el_grade == elGrade && it.exterior_grade == exteriorGrade);
+            return new List<dynamic> { new { cnt } };
+        }
+
+        public dynamic[] QueryConfigEBinRecord(string palletNbr, string matTypes, string[] grades)
+        {
+            var types = (matTypes ?? string.Empty).Split('\'', ',').Where(it => it.Length > 0).ToList();
+            return Db.Queryable<config_mat_cell_attr>()
+                .Where(it => it.attr_code == "E_BIN" && it.attr_valuecode == palletNbr && types.Contains(it.attr_value)).ToList()
+                .Where(it => (it.ebin_used ?? 0) == 0 && (it.fifo_nbr ?? 0) > 0)
+                .OrderBy(it => it.aiid)
+                .Select(it => (dynamic)new { aiid = it.aiid ?? 0, it.part_nbr, it.lot_nbr, fifo_nbr = it.fifo_nbr ?? 0 })
+                .ToArray();
+        }
+
+        public bool UpdateSingle1(int used, long aiid)
+        {
+            return Db.Ado.ExecuteCommand("update mes_main.dbo.config_mat_cell_attr set ebin_used = @used where aiid = @aiid", new { used, aiid }) > 0;
+        }
+
+        public int? GetModuleAge(string serial)
+        {
+            var module = Db.Queryable<assembly_status>().First(it => it.serial_nbr == serial);
+            if (module == null)
+                return null;
+            return (DateTime.Now - module.create_date).Days;
+        }
+
+        public decimal? GetAvgPmax(string serial)
+        {
+            var sql = "select pmax from mes_level2_iface.dbo.iv where serial_nbr = @serial_nbr";
+            var values = Db.Ado.SqlQuery<iv>(sql, new { serial_nbr = serial ?? string.Empty }).Where(it => it.pmax != null).Select(it => it.pmax.Value).ToList();
+            if (values.Count == 0)
+                return null;
+            return values.Average();
+        }
+
+        public bool UpdateSingle2(string serial, decimal? avgPmax, int? moduleAge)
+        {
+            var sql = "update mes_main.dbo.assembly_status set avg_pmax = @avg_pmax, module_age = @module_age where serial_nbr = @serial_nbr";
+            return Db.Ado.ExecuteCommand(sql, new { avg_pmax = avgPmax, module_age = moduleAge, serial_nbr = serial ?? string.Empty }) > 0;
+        }
+
+        public bool AddFGPmaxRecord(pack_condition_file record)
+        {
+            return string.IsNullOrEmpty(Insert(record));
+        }
     }
 }

@@ -23,5 +23,11 @@ namespace WebMes_L8.Infrastructure.Repositories.WorkOrder
             return Db.SqlQueryable<object>(sqlParam).ToList();
         }
 
+
+        public string GetLastStatus(string serial)
+        {
+            return Db.Queryable<trace_workstation_visit>().Where(it => it.serial_nbr == serial)
+                .OrderBy(it => it.wks_visit_date, SqlSugar.OrderByType.Desc).First()?.visit_type;
+        }
     }
 }

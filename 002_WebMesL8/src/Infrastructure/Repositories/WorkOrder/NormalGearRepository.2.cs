@@ -314,5 +314,13 @@ SELECT top 100000000 a.product_code ,b.family_code,a.workorder as 工单,c.Gear 
                 .AddParameters(new { WorkOrder = workOrder }).ToList();
             return list;
         }
+
+        public string GetSnPowerGrade(decimal? pmax)
+        {
+            if (pmax == null)
+                return null;
+            return Db.Queryable<NormalGear>().Where(it => it.Type == "NormalPowerGear").ToList()
+                .FirstOrDefault(it => it.Min <= pmax && pmax < it.Max)?.Gear;
+        }
     }
 }

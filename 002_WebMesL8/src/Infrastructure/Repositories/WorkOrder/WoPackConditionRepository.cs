@@ -516,5 +516,15 @@ WHERE workorder = @workorder";
             var sql = string.Format("DELETE from mes_main.dbo.DistributeWksByWo WHERE Id = '{0}'" , id );
             return Db.Ado.ExecuteCommand(sql);
         }
+
+        public List<WoPackCondition> GetWoPackCondition(string workOrder, int count)
+        {
+            return Db.Queryable<WoPackCondition>().Where(it => it.WorkOrder == workOrder && it.PartNeeded != null).ToList();
+        }
+
+        public List<WoPackCondition> GetFGPackCondition(string workOrder)
+        {
+            return Db.Queryable<WoPackCondition>().Where(it => it.WorkOrder == workOrder && it.power_type != null).ToList();
+        }
     }
 }
