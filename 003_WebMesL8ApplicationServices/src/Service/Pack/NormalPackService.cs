@@ -534,7 +534,7 @@ VALUES('{record.Key}',1,{record.Created},{record.Created},N'{SqlText(record.pall
                         var packCondition = _woPackConditionRepository.GetWoPackCondition(workorder, serialNbr.Length);
                         if (packCondition != null)
                         {
-                            string lstMatType = "'".Join(packCondition.Select(s => s.PartNeeded)) + "'";
+                            string lstMatType = packCondition.Select(s => s.PartNeeded).Join("'") + "'";
 
                             foreach (var sn in serialNbr)
                             {

@@ -35,7 +35,7 @@ where pallet_nbr = @container
             {
                 var execute = source.Execute(sql, parameters);
                 if (!execute.Success) throw new Exception(execute.Message);
-                if (execute.Rows < 1) throw new Exception(Lang("柜号【{0}】状态更新失败", container));
+                if (execute.Rows < 1) throw new Exception(Lang._("柜号【{0}】状态更新失败", container));
                 return true;
             }
         }
@@ -53,7 +53,7 @@ where container_nbr = @container
             {
                 var execute = source.Execute(sql, parameters);
                 if (!execute.Success) throw new Exception(execute.Message);
-                if (execute.Rows < 1) throw new Exception(Lang("柜号【{0}】状态更新失败", container));
+                if (execute.Rows < 1) throw new Exception(Lang._("柜号【{0}】状态更新失败", container));
                 return true;
             }
         }
