@@ -412,6 +412,7 @@ VALUES('{record.Key}',1,{record.Created},{record.Created},N'{SqlText(record.pall
                 module.pack_seq = pallet.pallet_qty;
                 module.pack_date = DateTime.Now;
                 module.packrule_string = rule;
+                module.power_grade = pallet.power_grade;
                 module.last_update = DateTime.Now;
                 if (!_assemblyStatusRepository.UpdateSingle(module))
                     throw new Exception(Lang.KH2(131551L, "更新组件表托盘数据失败,执行错误sql:【{0}】", serial));
@@ -473,7 +474,9 @@ VALUES('{record.Key}',1,{record.Created},{record.Created},N'{SqlText(record.pall
                 string firPackInspectUsage = _woSettingOptionRepository.GetValue("FIR_PACK_INSPECT").Value.ToUpper();
                 bool firPackInspectUsageEnabled = (firPackInspectUsage == "Y" || firPackInspectUsage == "1" || firPackInspectUsage == "TRUE");
 
-                var workOrderGroup = _assemblyStatusRepository.QueryBlendingList(serialNbr).Select(r => r.workorder).Distinct().ToArray();
+                var blending = _assemblyStatusRepository.QueryBlendingList(serialNbr);
+                blending.ForEach(r => dict[r.serial_nbr] = r);
+                var workOrderGroup = blending.Select(r => r.workorder).Distinct().ToArray();
                 if (workOrderGroup.Length < 1) { throw new Exception("Work order is invalid"); }
                 if (workOrderGroup.Length > 1) { throw new Exception("Work order is not same"); }
 

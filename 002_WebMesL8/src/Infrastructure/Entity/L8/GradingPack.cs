@@ -10,14 +10,13 @@ namespace WebMes_L8.Infrastructure.Entity.L8
 
     public partial class assembly_status
     {
-        [Caption("封前功率")]
-        public decimal? power_original { get; set; }
-        [Caption("电流")]
-        public float? ampere { get; set; }
-        [Caption("Vpm")]
-        public decimal? vpm { get; set; }
-        [Caption("电压")]
-        public decimal? voltage { get; set; }
+        // 组件的 IV 值：随组件从 iv 表读出（AssemblyStatusRepository.QueryBlendingList），不存入 assembly_status，
+        // 所以是字段而非映射的属性（vpm 等列名与 iv 表相同，联表查询中会有歧义）。
+        public decimal? power_original;
+        public float? ampere;
+        public decimal? vpm;
+        public decimal? voltage;
+
         [Caption("平均功率")]
         public decimal? avg_pmax { get; set; }
         [Caption("组件天数")]
@@ -36,8 +35,8 @@ namespace WebMes_L8.Infrastructure.Entity.L8
         public int? wo_qty { get; set; }
         [Caption("电池片数量")]
         public short? pallet_cel_qty { get; set; }
-        [Caption("包装序号")]
-        public int? pack_seq { get; set; }
+        // 不存入 pack_pallets：列名与 assembly_status.pack_seq 相同，联表查询中会有歧义。
+        public int? pack_seq;
         [Caption("操作员")]
         public string operator_code { get; set; }
         [Caption("产品名称")]
@@ -120,8 +119,8 @@ namespace WebMes_L8.Infrastructure.Entity.L8
 
     public partial class config_mat_cell_attr
     {
-        [Caption("ID")]
-        public long? aiid { get; set; }
+        [Caption("料箱记录ID")]
+        public long? ebin_id { get; set; }
         [Caption("先进先出余量")]
         public int? fifo_nbr { get; set; }
         [Caption("已消耗")]
@@ -162,12 +161,6 @@ namespace WebMes_L8.Infrastructure.Entity.L8
     {
         [Caption("客户组")]
         public string customer_group { get; set; }
-    }
-
-    public partial class config_products
-    {
-        [Caption("零件类型")]
-        public string part_type { get; set; }
     }
 
     public partial class config_finalgrade

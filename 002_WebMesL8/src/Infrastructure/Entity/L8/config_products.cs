@@ -11,7 +11,7 @@ namespace WebMes_L8.Infrastructure.Entity.L8
     [Caption("产品")]
     [Table("config_products", "mes_main", AllProperties = true)]
     [SqlSugar.SugarTable("config_products", "mes_main")]
-    public partial class config_products
+    public class config_products
     {
         /// <summary>
         /// 产品代码

@@ -57,8 +57,8 @@ namespace WebMes_L8.Infrastructure.Interfaces.IMaterial
         List<config_products> CheckOption(DeleteSourceModel model);
 
         /// <summary>
-        /// 按产品编码取产品
+        /// 按产品编码取产品：product_code、family_code 与零件类型 part_type（产品的工艺类型值）
         /// </summary>
-        config_products QueryByCodeFamilyCode(string productCode);
+        dynamic QueryByCodeFamilyCode(string productCode);
     }
 }

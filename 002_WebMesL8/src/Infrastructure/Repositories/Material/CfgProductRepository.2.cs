@@ -190,9 +190,10 @@ WHERE ISNULL(b.Authorized_state, 1) = 1";
 
 
 
-        public config_products QueryByCodeFamilyCode(string productCode)
+        public dynamic QueryByCodeFamilyCode(string productCode)
         {
-            return Db.Queryable<config_products>().First(it => it.product_code == productCode);
+            var sql = "select product_code, family_code, process_type_value part_type from mes_main.dbo.config_products where product_code = @product_code";
+            return Db.Ado.SqlQuery<object>(sql, new { product_code = productCode ?? string.Empty }).FirstOrDefault();
         }
     }
 

@@ -37,7 +37,7 @@ namespace WebMes_L8.Infrastructure.Repositories.Preparation
 
         public bool UpdateSingle(long aiid, int fifoNbr)
         {
-            return Db.Ado.ExecuteCommand("update mes_main.dbo.config_mat_cell_attr set fifo_nbr = @fifo_nbr where aiid = @aiid", new { fifo_nbr = fifoNbr, aiid }) > 0;
+            return Db.Ado.ExecuteCommand("update mes_main.dbo.config_mat_cell_attr set fifo_nbr = @fifo_nbr where ebin_id = @aiid", new { fifo_nbr = fifoNbr, aiid }) > 0;
         }
     }
 }

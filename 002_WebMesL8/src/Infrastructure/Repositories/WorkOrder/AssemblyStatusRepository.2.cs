@@ -700,7 +700,18 @@ group by a.lot_nbr,a.part_nbr,a.part_type";
 
         public List<assembly_status> QueryBlendingList(string[] serials)
         {
-            return Db.Queryable<assembly_status>().Where(it => serials.Contains(it.serial_nbr)).ToList();
+            var modules = Db.Queryable<assembly_status>().Where(it => serials.Contains(it.serial_nbr)).ToList();
+            var tests = Db.Queryable<iv>().Where(it => serials.Contains(it.serial_nbr)).ToList();
+            foreach (var module in modules)
+            {
+                // 组件的 IV 值：功率、Ipm、Vpm、Voc
+                var test = tests.FirstOrDefault(it => it.serial_nbr == module.serial_nbr);
+                module.power_original = test?.pmax;
+                module.ampere = (float?)test?.ipm;
+                module.vpm = test?.vpm;
+                module.voltage = test?.voc;
+            }
+            return modules;
         }
 
         public string[] QueryConfigGrade(string[] serials)
@@ -729,14 +740,14 @@ group by a.lot_nbr,a.part_nbr,a.part_type";
             return Db.Queryable<config_mat_cell_attr>()
                 .Where(it => it.attr_code == "E_BIN" && it.attr_valuecode == palletNbr && types.Contains(it.attr_value)).ToList()
                 .Where(it => (it.ebin_used ?? 0) == 0 && (it.fifo_nbr ?? 0) > 0)
-                .OrderBy(it => it.aiid)
-                .Select(it => (dynamic)new { aiid = it.aiid ?? 0, it.part_nbr, it.lot_nbr, fifo_nbr = it.fifo_nbr ?? 0 })
+                .OrderBy(it => it.ebin_id)
+                .Select(it => (dynamic)new { aiid = it.ebin_id ?? 0, it.part_nbr, it.lot_nbr, fifo_nbr = it.fifo_nbr ?? 0 })
                 .ToArray();
         }
 
         public bool UpdateSingle1(int used, long aiid)
         {
-            return Db.Ado.ExecuteCommand("update mes_main.dbo.config_mat_cell_attr set ebin_used = @used where aiid = @aiid", new { used, aiid }) > 0;
+            return Db.Ado.ExecuteCommand("update mes_main.dbo.config_mat_cell_attr set ebin_used = @used where ebin_id = @aiid", new { used, aiid }) > 0;
         }
 
         public int? GetModuleAge(string serial)
