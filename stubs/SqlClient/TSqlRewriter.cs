@@ -9,6 +9,7 @@
 // - SELECT [DISTINCT] TOP n | TOP (n) [PERCENT] [WITH TIES] -> LIMIT n at the end of that SELECT (a compound member
 //   is wrapped in a subquery); UPDATE/DELETE TOP (n) -> rowid IN (SELECT rowid ... LIMIT n).
 // - OFFSET n ROWS FETCH NEXT m ROWS ONLY -> LIMIT m OFFSET n.
+// - INSERT t ... -> INSERT INTO t ...; DELETE t ... -> DELETE FROM t ....
 // - isnull( -> ifnull(; @@identity, scope_identity() -> last_insert_rowid(); @@rowcount -> changes();
 //   current_timestamp -> getdate(); getdate() +/- n -> dateadd('day', +/-n, getdate());
 //   DEFAULT getdate() -> a constant-free SQLite default with the same text format.
@@ -386,6 +387,18 @@ namespace System.Data.SqlClient
                 {
                     case "isnull":
                         if (call) t[i] = new Tok(K.Word, "ifnull");
+                        break;
+                    case "insert":
+                        {
+                            // INSERT t (...) VALUES ... -> INSERT INTO t (...) VALUES ...
+                            int prev = Prev(t, i);
+                            if (next < t.Count && IsName(t[next]) && !Is(t, prev, "of") && !Is(t, prev, "on")
+                                && !(t[next].Kind == K.Word && (_keywords.Contains(t[next].Text) || Is(t, next, "or"))))
+                            {
+                                t.Insert(next, new Tok(K.Word, "into"));
+                                t.Insert(next + 1, new Tok(K.Space, " "));
+                            }
+                        }
                         break;
                     case "delete":
                         {

@@ -959,22 +959,25 @@ namespace WebMes_L8.Controllers
 
                 var errmsg = "";
                 NewPalletNum pallet_nbr_create = new NewPalletNum();
-                // Here packing runs before the pallet is created, while pallet_nbr is still empty.
-                // Returning false ends the transaction without an exception.
+                // The pallet is created first, then the module is packed onto it. Returning false
+                // ends the transaction without an exception.
                 _unitOfWork.InTran(() =>
                {
+                   pallet_nbr_create = _contractPackService.CreatFixPallet(newcreate);
+                   if (!string.IsNullOrEmpty(pallet_nbr_create.ErrorMsg) || string.IsNullOrEmpty(pallet_nbr_create.palletNum))
+                   {
+                       errmsg = pallet_nbr_create.ErrorMsg;
+                       return false;
+                   }
+                   pallet_nbr = pallet_nbr_create.palletNum;
+                   // A new pallet reports PackCloseNum as its full count.
+                   number = request.PackCloseNum;
+
                    var packcurd = _contractPackService.CURD_PackPallets(request.serial_nbr, pallet_nbr, rules, number, request.container_nbr, request.v_shift_type, request.v_wks, request.ClassTypeName, userName, packinfo.data?.workorder, request.OperatorInfo);
 
                    if (!string.IsNullOrEmpty(packcurd))
                    {
                        errmsg = packcurd;
-                       return false;
-                   }
-
-                   pallet_nbr_create = _contractPackService.CreatFixPallet(newcreate);
-                   if (!string.IsNullOrEmpty(pallet_nbr_create.ErrorMsg) || string.IsNullOrEmpty(pallet_nbr_create.palletNum))
-                   {
-                       errmsg = pallet_nbr_create.ErrorMsg;
                        return false;
                    }
                    return true;
@@ -985,10 +988,6 @@ namespace WebMes_L8.Controllers
                 {
                     return this.Failure(errmsg);
                 }
-
-                pallet_nbr = pallet_nbr_create.palletNum;
-                // A new pallet reports PackCloseNum as its full count.
-                number = request.PackCloseNum;
 
                 //只打印一片的情况
                 if (request.PackCloseNum == 1)
