@@ -31,8 +31,8 @@ namespace WebMesL8.Tests
             Assert.True(result.Success, result.Message);
         }
 
-        /// <summary>A user with one role that opens one menu, stored as the program's own tables hold them.</summary>
-        static void MakeUser(string name, string password, string menuPath)
+        /// <summary>A user with one role (id) that opens one menu (id), stored as the program's own tables hold them.</summary>
+        static void MakeUser(string name, string password, string menuPath, int id)
         {
             string hash;
             using (var sha = SHA256.Create())
@@ -40,10 +40,9 @@ namespace WebMesL8.Tests
             using (var db = Config.MesAuth())
             {
                 Exec(db, "insert into df_user (username, nickname, pwd, IsActive, IsSpecialUser, type) values (@u, @n, @p, 1, 0, 0)", ("@u", name), ("@n", name + "-nick"), ("@p", hash));
-                Exec(db, "insert into Menu (Name, Path, ManagerId, Status, lang_id) values (@n, @p, 0, 1, 0)", ("@n", name), ("@p", menuPath));
-                var menuId = db.Query("select Id from Menu where Path = @p", new IDataParameter[] { new SqlParameter("@p", menuPath) }).Int32(0, "Id");
-                Exec(db, "insert into config_userrole (userrole_id, username) values (@r, @u)", ("@r", menuId), ("@u", name));
-                Exec(db, "insert into RoleMenu (RoleId, MenuId) values (@r, @m)", ("@r", menuId), ("@m", menuId));
+                Exec(db, "insert into Menu (Id, Name, Path, ManagerId, Status, lang_id) values (@i, @n, @p, 0, 1, 0)", ("@i", id), ("@n", name), ("@p", menuPath));
+                Exec(db, "insert into config_userrole (userrole_id, username) values (@i, @u)", ("@i", id), ("@u", name));
+                Exec(db, "insert into RoleMenu (RoleId, MenuId) values (@i, @i)", ("@i", id));
             }
         }
 
@@ -56,7 +55,7 @@ namespace WebMesL8.Tests
         [Fact]
         public async Task LoginChecksThePasswordAndAnswersWithTokenAndMenus()
         {
-            MakeUser("login-tester", "secret", "/access/login");
+            MakeUser("login-tester", "secret", "/access/login", 9001);
             var ok = await _app.Client().Call("POST", "/api/login", new { UserName = "login-tester", PassWord = "secret" });
             Assert.Equal(1, (int)ok.Json["status"]);
             Assert.Equal("login-tester-nick", (string)ok.Json["data"]["nickname"]);
@@ -80,7 +79,7 @@ namespace WebMesL8.Tests
         public async Task DormevexLoginTradesTheSsoCodeForTheMesUser()
         {
             _sso.Value.ToString();
-            MakeUser("sso-tester", "secret", "/access/sso");
+            MakeUser("sso-tester", "secret", "/access/sso", 9002);
             var sso = new HttpClient { BaseAddress = new Uri(Config.Get("dormevex-sso")) };
             var form = new FormUrlEncodedContent(new Dictionary<string, string> { { "username", "sso-tester" } });
             var code = (string)JObject.Parse(await (await sso.PostAsync("/oauth2/authorize", form)).Content.ReadAsStringAsync())["code"];
