@@ -20,6 +20,13 @@ using Xunit;
 
 namespace WebMesL8.Tests
 {
+    /// <summary>The other systems' stand-ins, started once per test run at the addresses the settings name.</summary>
+    public static class StandIns
+    {
+        public static readonly Lazy<object> GroupApi = new Lazy<object>(() => GroupApiStub.Start(Config.GroupApiUrl));
+        public static readonly Lazy<object> DormevexSso = new Lazy<object>(() => DormevexSsoStub.Start(Config.Get("dormevex-sso")));
+    }
+
     /// <summary>Access: login, program, models, language, licence, files, images and the test routes.</summary>
     public class AccessTests
     {
@@ -73,21 +80,25 @@ namespace WebMesL8.Tests
             Assert.Contains("密码不能为空", (string)empty.Json["msg"]);
         }
 
-        static readonly Lazy<object> _sso = new Lazy<object>(() => DormevexSsoStub.Start(Config.Get("dormevex-sso")));
-
         [Fact]
-        public async Task DormevexLoginTradesTheSsoCodeForTheMesUser()
+        public async Task SingleSignOnTradesTheGroupTicketOrTheDormevexCodeForTheMesUser()
         {
-            _sso.Value.ToString();
+            StandIns.GroupApi.Value.ToString();
+            StandIns.DormevexSso.Value.ToString();
             MakeUser("sso-tester", "secret", "/access/sso", 9002);
+
+            var group = new HttpClient { BaseAddress = new Uri(Config.GroupApiUrl) };
+            var issued = await group.PostAsync("/Account/IssueTicket", new StringContent("{\"data\":{\"username\":\"sso-tester\"}}"));
+            var ticket = (string)JObject.Parse(await issued.Content.ReadAsStringAsync())["data"]["ticket"];
+            var byTicket = await _app.Client().Call("POST", "/api/login", new { GroupSsoTicket = ticket });
+            Assert.Equal("sso-tester", (string)byTicket.Json["data"]["username"]);
+            Assert.Equal("单点登录失败：ticket is invalid.", (string)(await _app.Client().Call("POST", "/api/login", new { GroupSsoTicket = "forged" })).Json["msg"]);
+
             var sso = new HttpClient { BaseAddress = new Uri(Config.Get("dormevex-sso")) };
             var form = new FormUrlEncodedContent(new Dictionary<string, string> { { "username", "sso-tester" } });
             var code = (string)JObject.Parse(await (await sso.PostAsync("/oauth2/authorize", form)).Content.ReadAsStringAsync())["code"];
-
-            var ok = await _app.Client().Call("GET", "/api/login/dormevex-login?code=" + code);
-            Assert.Equal(1, (int)ok.Json["status"]);
-            Assert.Equal("sso-tester", (string)ok.Json["data"]["username"]);
-
+            var byCode = await _app.Client().Call("GET", "/api/login/dormevex-login?code=" + code);
+            Assert.Equal("sso-tester", (string)byCode.Json["data"]["username"]);
             // A code is good once.
             var again = await _app.Client().Call("GET", "/api/login/dormevex-login?code=" + code);
             Assert.Equal("使用 code 获取 token 失败，token 为空。", (string)again.Json["msg"]);
