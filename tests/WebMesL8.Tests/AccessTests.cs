@@ -25,6 +25,7 @@ namespace WebMesL8.Tests
     {
         public static readonly Lazy<object> GroupApi = new Lazy<object>(() => GroupApiStub.Start(Config.GroupApiUrl));
         public static readonly Lazy<object> DormevexSso = new Lazy<object>(() => DormevexSsoStub.Start(Config.Get("dormevex-sso")));
+        public static readonly Lazy<object> LicensePortal = new Lazy<object>(() => LicensePortalStub.Start(Config.Get("license-portal-url")));
     }
 
     /// <summary>Access: login, program, models, language, licence, files, images and the test routes.</summary>
@@ -250,7 +251,11 @@ namespace WebMesL8.Tests
             using (var db = Config.MesMain())
                 Assert.Equal(0, db.Query("select count(*) n from config_license_cert where _flag = 1").Int32(0, "n"));
 
-            Assert.Equal(0, (int)(await client.Call("GET", "/api/License/Enroll?remark=test")).Json["status"]);
+            // The licence portal refuses to enrol this machine.
+            StandIns.LicensePortal.Value.ToString();
+            var enroll = await client.Call("GET", "/api/License/Enroll?remark=test");
+            Assert.Equal(0, (int)enroll.Json["status"]);
+            Assert.Equal("<Exception> The licence portal refuses this request.", (string)enroll.Json["msg"]);
         }
     }
 }
