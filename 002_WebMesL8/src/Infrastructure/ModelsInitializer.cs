@@ -37,7 +37,19 @@ namespace WebMes_L8.Infrastructure
         public static void Initialize(string store, string connStr, Logger logger)
         {
             var models = EnumModels().Where(x => x.Store == store).ToArray();
-            var success = 0;
+            var sugarModels = typeof(ModelsInitializer).Assembly.GetTypes()
+                .Where(x => x.IsClass && !x.IsAbstract && !x.IsGenericTypeDefinition)
+                .Where(x => x.GetCustomAttribute<SugarTable>() is SugarTable sugar && sugar.TableDescription == store)
+                .ToArray();
+            // 自增列只能在建表时定下：SugarColumn 标了数值型 IsIdentity（且至多一个主键）的实体先经 CodeFirst 建表，Table 特性再补列；
+            // Record 的实体也先经 CodeFirst 建表，其 Key 列由 SqlSugar 写入，Table 特性的 _key 列随后补为可空列。
+            var sugarFirst = sugarModels.Where(x =>
+            {
+                if (typeof(Record).IsAssignableFrom(x)) return true;
+                var columns = x.GetProperties().Select(p => new { p.PropertyType, Sugar = p.GetCustomAttribute<SugarColumn>() }).Where(c => c.Sugar != null).ToArray();
+                return columns.Count(c => c.Sugar.IsPrimaryKey) <= 1 && columns.Any(c => c.Sugar.IsIdentity && c.PropertyType != typeof(string));
+            }).ToArray();
+            var success = InitializeSugar(store, connStr, sugarFirst);
             using (var db = new SqlClient(connStr))
             {
                 foreach (var model in models)
@@ -49,10 +61,17 @@ namespace WebMes_L8.Infrastructure
                 InitializeSchema(db, store);
             }
 
-            var sugarModels = typeof(ModelsInitializer).Assembly.GetTypes()
-                .Where(x => x.IsClass && !x.IsAbstract && !x.IsGenericTypeDefinition)
-                .Where(x => x.GetCustomAttribute<SugarTable>() is SugarTable sugar && sugar.TableDescription == store)
-                .ToArray();
+            success += InitializeSugar(store, connStr, sugarModels.Except(sugarFirst).ToArray());
+
+            Logger.Write(nameof(ModelsInitializer), nameof(Initialize), store, $"Success = {success}", $"Total = {models.Length + sugarModels.Length}");
+        }
+
+        /// <summary>
+        /// SugarTable 特性的实体经 SqlSugar 的 CodeFirst 建表（已存在的表只补列），返回成功的个数。
+        /// </summary>
+        private static int InitializeSugar(string store, string connStr, Type[] sugarModels)
+        {
+            var success = 0;
             if (sugarModels.Length > 0)
             {
                 var config = new ConnectionConfig() { ConfigId = store, ConnectionString = connStr, DbType = SqlSugar.DbType.SqlServer, IsAutoCloseConnection = true };
@@ -72,8 +91,7 @@ namespace WebMes_L8.Infrastructure
                     }
                 }
             }
-
-            Logger.Write(nameof(ModelsInitializer), nameof(Initialize), store, $"Success = {success}", $"Total = {models.Length + sugarModels.Length}");
+            return success;
         }
 
         /// <summary>

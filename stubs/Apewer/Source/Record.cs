@@ -40,6 +40,12 @@ namespace Apewer.Source
     public abstract class Record : IRecord
     {
 
+        /// <summary>A new record has a new key (callers insert records, also through SqlSugar, without setting one).</summary>
+        protected Record()
+        {
+            ResetKey();
+        }
+
         /// <summary>Primary key, stored in the column _key unless the property is mapped otherwise.</summary>
         public virtual string Key { get; set; }
 

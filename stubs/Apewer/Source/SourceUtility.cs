@@ -90,11 +90,15 @@ namespace Apewer.Source
                     if (!byField.ContainsKey(column.Field)) byField.Add(column.Field, column.Property);
                 }
             }
+            // A property read from its mapped column (Key from _key) is not read again from a column of its own name.
             var setters = new PropertyInfo[table.Columns.Count];
             for (int c = 0; c < setters.Length; c++)
             {
-                var name = table.Columns[c].ColumnName;
-                if (byField.TryGetValue(name, out PropertyInfo property) || byName.TryGetValue(name, out property)) setters[c] = property;
+                if (byField.TryGetValue(table.Columns[c].ColumnName, out PropertyInfo property)) setters[c] = property;
+            }
+            for (int c = 0; c < setters.Length; c++)
+            {
+                if (setters[c] == null && byName.TryGetValue(table.Columns[c].ColumnName, out PropertyInfo property) && Array.IndexOf(setters, property) < 0) setters[c] = property;
             }
             return setters;
         }
