@@ -17,6 +17,8 @@ namespace System.Data.SqlClient
         string _text = "";
         SqlConnection _connection;
         SqlTransaction _transaction;
+        // The connection that runs the statements: this command's, or the one of this thread's open transaction.
+        SqlConnection _runOn;
         readonly SqlParameterCollection _parameters = new SqlParameterCollection();
 
         public SqlCommand() { }
@@ -111,9 +113,16 @@ namespace System.Data.SqlClient
             {
                 throw new InvalidOperationException("T-SQL rewrite failed: " + e.Message + "\nSQL: " + _text, e);
             }
-            foreach (var catalog in rewritten.Catalogs) _connection.EnsureCatalog(catalog);
-            if (rewritten.SystemViews) _connection.EnsureSystemViews();
             transaction = _transaction != null && !_transaction.Completed ? _transaction : _connection.ActiveTransaction;
+            _runOn = _connection;
+            var owner = transaction == null ? _connection.ThreadTransactionOwner : null;
+            if (owner != null)
+            {
+                _runOn = owner;
+                transaction = owner.ActiveTransaction;
+            }
+            foreach (var catalog in rewritten.Catalogs) _runOn.EnsureCatalog(catalog);
+            if (rewritten.SystemViews) _runOn.EnsureSystemViews();
             return rewritten;
         }
 
@@ -131,7 +140,7 @@ namespace System.Data.SqlClient
                     return "(" + piece.Sql + ")";
                 });
             }
-            var command = _connection.SqliteConnection.CreateCommand();
+            var command = _runOn.SqliteConnection.CreateCommand();
             command.CommandText = sql;
             command.CommandTimeout = CommandTimeout;
             if (transaction != null) command.Transaction = transaction.SqliteTransaction;

@@ -88,6 +88,33 @@ namespace System.Data.SqlClient
         /// <summary>The SQLite connection underneath.</summary>
         public SqliteConnection SqliteConnection => _sqlite;
 
+        static readonly System.Collections.Concurrent.ConcurrentDictionary<int, SqlConnection> _threadTransactions = new System.Collections.Concurrent.ConcurrentDictionary<int, SqlConnection>();
+
+        /// <summary>
+        /// The connection on which this thread has a transaction open, where it is another one with the same main
+        /// catalog: SQLite lets one connection write a file at a time, so a statement that the code sends on a
+        /// second connection while its own transaction holds the file (SQL Server would lock only rows) runs on the
+        /// transaction's connection, inside that transaction.
+        /// </summary>
+        internal SqlConnection ThreadTransactionOwner
+        {
+            get
+            {
+                if (!_threadTransactions.TryGetValue(Environment.CurrentManagedThreadId, out SqlConnection owner)) return null;
+                if (owner == this || owner._sqlite == null || owner.ActiveTransaction == null || owner.FileCatalog != FileCatalog) return null;
+                return owner;
+            }
+        }
+
+        /// <summary>Forgets this connection as its thread's transaction connection.</summary>
+        internal void TransactionEnded()
+        {
+            foreach (var entry in _threadTransactions)
+            {
+                if (entry.Value == this) _threadTransactions.TryRemove(entry);
+            }
+        }
+
         internal SqlTransaction ActiveTransaction
         {
             get
@@ -237,6 +264,7 @@ namespace System.Data.SqlClient
             try
             {
                 _transaction = new SqlTransaction(this, _sqlite.BeginTransaction(level, true), isolationLevel, gate);
+                _threadTransactions[Environment.CurrentManagedThreadId] = this;
             }
             catch
             {

@@ -65,6 +65,7 @@ namespace System.Data.SqlClient
 
         void Release()
         {
+            _connection.TransactionEnded();
             _gate?.Dispose();
             _gate = null;
         }
