@@ -116,10 +116,11 @@ namespace System.Data.SqlClient
             transaction = _transaction != null && !_transaction.Completed ? _transaction : _connection.ActiveTransaction;
             _runOn = _connection;
             var owner = transaction == null ? _connection.ThreadTransactionOwner : null;
-            if (owner != null)
+            if (owner != null && (owner.FileCatalog == _connection.FileCatalog || rewritten.Writes))
             {
                 _runOn = owner;
                 transaction = owner.ActiveTransaction;
+                if (owner.FileCatalog != _connection.FileCatalog) rewritten = TSqlRewriter.Rewrite(_text, owner.FileCatalog);
             }
             foreach (var catalog in rewritten.Catalogs) _runOn.EnsureCatalog(catalog);
             if (rewritten.SystemViews) _runOn.EnsureSystemViews();

@@ -91,17 +91,17 @@ namespace System.Data.SqlClient
         static readonly System.Collections.Concurrent.ConcurrentDictionary<int, SqlConnection> _threadTransactions = new System.Collections.Concurrent.ConcurrentDictionary<int, SqlConnection>();
 
         /// <summary>
-        /// The connection on which this thread has a transaction open, where it is another one with the same main
-        /// catalog: SQLite lets one connection write a file at a time, so a statement that the code sends on a
-        /// second connection while its own transaction holds the file (SQL Server would lock only rows) runs on the
-        /// transaction's connection, inside that transaction.
+        /// Another connection on which this thread has a transaction open. SQLite lets one connection write a file
+        /// at a time, so a statement that the code sends on a second connection while its own transaction holds the
+        /// file (SQL Server would lock only rows) runs on the transaction's connection, inside that transaction
+        /// (SqlCommand: every statement where both have the same main catalog, else the writing ones).
         /// </summary>
         internal SqlConnection ThreadTransactionOwner
         {
             get
             {
                 if (!_threadTransactions.TryGetValue(Environment.CurrentManagedThreadId, out SqlConnection owner)) return null;
-                if (owner == this || owner._sqlite == null || owner.ActiveTransaction == null || owner.FileCatalog != FileCatalog) return null;
+                if (owner == this || owner._sqlite == null || owner.ActiveTransaction == null) return null;
                 return owner;
             }
         }
