@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using WebMes_L8.Domain.ViewModel;
-using WebMes_L8.Infrastructure.Customize.Response;
 using WebMes_L8.Infrastructure.Entity.L8;
 using WebMes_L8.Infrastructure.Entity.Dravafen;
 using WebMes_L8.Infrastructure.Entity.MesMain;
@@ -23,8 +22,8 @@ namespace WebMes_L8.Application.Services.IService.IEL
         /// <summary>
         /// With a sort it returns one FTP setting; without arguments it returns all of them.
         /// </summary>
-        object GetFtpSetting(string sort);
-        List<object> GetFtpSetting();
+        dynamic GetFtpSetting(string sort);
+        List<dynamic> GetFtpSetting();
         string GetPicUrl(string serialNbr, string sort);
         /// <summary>
         /// The params overload returns a picture entry for each sort requested; the single-sort
@@ -80,7 +79,7 @@ namespace WebMes_L8.Application.Services.IService.IEL
         /// <summary>
         /// inputserials is one string holding several serials.
         /// </summary>
-        List<object> GetWksCySerial(string inputserials);
+        List<dynamic> GetWksCySerial(string inputserials);
         string SerialCodeCheck(MoreCodeCheck serialCodeCheck);
         string SerialCodeAndNameplatedetectionCheck(SerialCodeAndNameplatedetection serialCodeCheck);
         string ImportDhDefects(DhDectsRequest model);

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Linq.Expressions;
 using System.Threading;
-using WebMes_L8.Application.Helpers;
 using WebMes_L8.Application.Services.IService.IManufacture;
 using WebMes_L8.Application.Services.IService.IMaterial;
 using WebMes_L8.Application.Services.Service.Base;
@@ -20,7 +19,7 @@ using WebMes_L8.Infrastructure.unitOfWork;
 
 namespace WebMes_L8.Application.Services.Service.Manufacture
 {
-    public class LaminationService : ILaminationService
+    public partial class LaminationService : ILaminationService
     {
         private readonly Microsoft.Extensions.Logging.ILogger<LaminationService> _logger;
         private readonly IUnitOfWork _unitOfWork;
@@ -357,7 +356,7 @@ WHERE a.serial_nbr = '{EscapeSql(code)}' and a.process_code = cp.process_code";
         /// </summary>
         /// <param name="SerialNo"></param>
         /// <returns></returns>
-        public List<object> GetWoBom(string SerialNo, string ProcessCode)
+        public List<dynamic> GetWoBom(string SerialNo, string ProcessCode)
         {
             var sql = @"SELECT b.workorder,c.bom_part_nbr,d.descriptions part_desc,
                                   c.is_primary,c.primary_part,c.serial_requirement,c.uom,c.process_code,d.part_type,c.part_type_desc
@@ -475,7 +474,7 @@ WHERE a.serial_nbr = '{EscapeSql(code)}' and a.process_code = cp.process_code";
             }
 
 
-            if (_workOrderRepository.GetUsingMaterial(model.v_wo).FindAll(S => S.process_code == model.process_code && S.part_type == info.v_part_type).Count == 0)
+            if (_workOrderRepository.GetUsingMaterial(model.v_wo).FindAll((dynamic S) => S.process_code == model.process_code && S.part_type == info.v_part_type).Count == 0)
             {
                 response.ErrMsg = Lang.KH2(131327L, "该站点无需绑定此物料，请检查");
                 return response;
@@ -724,7 +723,7 @@ WHERE a.serial_nbr = '{EscapeSql(code)}' and a.process_code = cp.process_code";
                 return response;
             }
 
-            if (_workOrderRepository.GetUsingMaterial(model.v_wo).FindAll(S => S.process_code == model.process_code && S.part_type == info.v_part_type).Count == 0)
+            if (_workOrderRepository.GetUsingMaterial(model.v_wo).FindAll((dynamic S) => S.process_code == model.process_code && S.part_type == info.v_part_type).Count == 0)
             {
                 response.ErrMsg = Lang.KH2(131327L, "该站点无需绑定此物料，请检查");
                 return response;
@@ -826,7 +825,7 @@ WHERE a.serial_nbr = '{EscapeSql(code)}' and a.process_code = cp.process_code";
             }            
 
 
-            if (_workOrderRepository.GetUsingMaterial(model.v_wo).FindAll(S => S.process_code == model.process_code).Count == 0)
+            if (_workOrderRepository.GetUsingMaterial(model.v_wo).FindAll((dynamic S) => S.process_code == model.process_code).Count == 0)
             {
                 response.ErrMsg = "该站点无需绑定此物料，请检查";
                 return response;
@@ -922,7 +921,7 @@ WHERE a.serial_nbr = '{EscapeSql(code)}' and a.process_code = cp.process_code";
                     return response;
                 }
 
-                var sqls = @" SELECT a.lot_nbr,a.lot_qty,'" + EscapeSql(primaryMaterial.v_p_part_nbr) + @"' part_nbr,c.part_type,
+                sqls = @" SELECT a.lot_nbr,a.lot_qty,'" + EscapeSql(primaryMaterial.v_p_part_nbr) + @"' part_nbr,c.part_type,
                                         '" + EscapeSql(primaryMaterial.v_p_part_desc) + @"' part_desc, '" + EscapeSql(primaryMaterial.v_p_supplier_code) + @"' supplier_code,'" + EscapeSql(primaryMaterial.v_p_supplier) + @"'  supplier, a.orig_batch_nbr,
                                        a.workorder,a.schedule_nbr,a.uom,a.lot_qty_remaining,a.serial_requirement,
                                        a.create_date,a.operator,d.descriptions part_type_desc, isnull(a.supplier_lot, '') supplier_lot
@@ -1152,19 +1151,63 @@ WHERE a.serial_nbr = '{EscapeSql(code)}' and a.process_code = cp.process_code";
             return list;
         }
 
+        /// <summary>
+        /// 向虚拟id接口（车间配置的 overlay_composer_url，未配置时取系统变量 overlay-composer-url）获取组件的虚拟id。
+        /// 接口地址含 {barcode} 时以 GET 调用，否则以 POST 提交条码、机台与操作人。
+        /// 成功时返回空，vId 带回虚拟id；失败时返回错误信息。
+        /// </summary>
+        public string FetchIcbData(string wks_id, string serial_nbr, string username, object areaInfo, ref string vId)
+        {
+            var area = areaInfo as df_areas;
+            if (area == null && areaInfo != null) area = (Apewer.Json.From(areaInfo, false, 3, true) as Apewer.Json)?.Object<df_areas>();
+            var url = area?.overlay_composer_url;
+            if (url.IsEmpty()) url = Config.OverlayComposerUrl;
+            if (url.IsEmpty()) return "未配置虚拟id接口";
+
+            string result;
+            if (url.Contains("{barcode}"))
+            {
+                result = GetIcbDataBELTATRO(url, serial_nbr, wks_id);
+            }
+            else
+            {
+                var body = Apewer.Json.NewObject();
+                body.SetProperty("barcode", serial_nbr);
+                body.SetProperty("wks", wks_id);
+                body.SetProperty("user", username);
+                var reply = Apewer.Json.From(PostIcbDataMITEVAN(url, body) ?? "");
+                var data = reply == null ? null : Apewer.Json.From(reply["data"]);
+                if (data == null) return "接口访问失败";
+                if (data["success"] != "true") return data["msg"]?.ToString();
+                result = data["result"]?.ToString();
+            }
+            if (result.IsEmpty()) return "未获取到虚拟id";
+            if (result == "接口访问失败") return result;
+            vId = result;
+            return null;
+        }
+
+        /// <summary>
+        /// 按条码从系统配置的虚拟id接口获取虚拟id（不区分机台）。
+        /// </summary>
+        public string GetIcbData(string serial_nbr, ref string vId)
+        {
+            return FetchIcbData(null, serial_nbr, null, null, ref vId);
+        }
+
         private static string PostIcbDataMITEVAN(string url, Apewer.Json body)
         {
             try
             {
                 byte[] data = body.ToString().Bytes();
-                var client = (System.Net.HttpWebRequest)System.Net.WebRequest.Create(url);
+                var client = (global::System.Net.HttpWebRequest)global::System.Net.WebRequest.Create(url);
                 client.Timeout = 1000;
                 client.Method = "POST";
                 client.AllowAutoRedirect = true;
                 client.ContentType = "application/json";
                 client.ContentLength = data.Length;
                 client.GetRequestStream().Write(data);
-                var response = (System.Net.HttpWebResponse)client.GetResponse();
+                var response = (global::System.Net.HttpWebResponse)client.GetResponse();
                 var stream = response.GetResponseStream();
                 var responsedata = stream.Read(1024);
                 var errMess = responsedata.Text();
@@ -1174,7 +1217,7 @@ WHERE a.serial_nbr = '{EscapeSql(code)}' and a.process_code = cp.process_code";
             {
                 Apewer.Logger.Write(nameof(LaminationService), nameof(PostIcbDataMITEVAN), eeee.GetType().Name, eeee.Message());
 
-                if (eeee is System.Net.WebException ee)
+                if (eeee is global::System.Net.WebException ee)
                 {
                     try
                     {
@@ -1243,7 +1286,7 @@ WHERE a.serial_nbr = '{EscapeSql(code)}' and a.process_code = cp.process_code";
             catch (Exception eeee)
             {
                 Apewer.Logger.Write(nameof(LaminationService), nameof(GetIcbDataBELTATRO), eeee.GetType().Name, eeee.Message());
-                if (eeee is System.Net.WebException ee)
+                if (eeee is global::System.Net.WebException ee)
                 {
                     try
                     {
@@ -1428,7 +1471,7 @@ WHERE a.serial_nbr = '{EscapeSql(code)}' and a.process_code = cp.process_code";
             _unitOfWork.BeginTran();
             try
             {
-                snInfo.process_idx = snInfo.process_idx + 1;
+                snInfo.process_idx = (byte)(snInfo.process_idx + 1);
                 snInfo.process_code = "M15";
                 snInfo.last_update = DateTime.Now;
 
@@ -1573,11 +1616,11 @@ WHERE a.serial_nbr = '{EscapeSql(code)}' and a.process_code = cp.process_code";
 
         public List<object> GetAreaByWks(string icbcode)
         {
-            var sql = @"select b.area_code,b.descriptions,b.showREsponseID,b.weldautoconsume,b.overlaycomposerurl from mes_main.dbo.config_workstation a
+            var sql = @"select b.area_code,b.descriptions,b.show_virtual_id,b.weld_auto_consume,b.overlay_composer_url from mes_main.dbo.config_workstation a
                           LEFT JOIN mes_main.dbo.df_areas b
                           on a.area_code = b.area_code
                           where b.area_code is not null and b.active_flag = 1 and a.icb_ecode='" + EscapeSql(icbcode) + @"'
-                          GROUP BY b.area_code,b.descriptions,b.showREsponseID,b.weldautoconsume,b.overlaycomposerurl";
+                          GROUP BY b.area_code,b.descriptions,b.show_virtual_id,b.weld_auto_consume,b.overlay_composer_url";
 
             return _assemblyStatusRepository.GetAssemblyStatusBySql(sql);
         }

@@ -2,7 +2,6 @@ using AutoMapper;
 using WebMes_L8.Application.Services.IService;
 using WebMes_L8.Infrastructure.Entity.L8;
 using WebMes_L8.Infrastructure.unitOfWork;
-using WebMes_L8.Infrastructure.IRepository;
 using WebMes_L8.Infrastructure.Interfaces;
 using System;
 using System.IO;
@@ -11,8 +10,6 @@ using Apewer;
 using Apewer.Source;
 using WebMes_L8.Application.Services.IService.IManufacture;
 using WebMes_L8.Infrastructure.Interfaces.IManufacture;
-using WebMes_L8.Common;
-using Extensions = WebMes_L8.Common.Extensions;
 using System.Linq;
 using NPOI.XSSF.UserModel;
 using NPOI.SS.UserModel;
@@ -82,7 +79,7 @@ namespace WebMes_L8.Application.Services.Service.Manufacture
             var sheet = foundation.CreateSheet();
             // The column order here is the order ParseTemplate reads by index, so the two must
             // change together.
-            sheet.CreateRow(0).AddCells(
+            sheet.CreateRow(0).AddCells(new object[] {
                 Lang.First2(50563, "标板号"), // 标板号
                 "Pmax",
                 "VOC",
@@ -96,7 +93,7 @@ namespace WebMes_L8.Application.Services.Service.Manufacture
                 Lang.First2(50642, "到期时间(日期输入格式:yyyy/MM/dd hh:mm:ss)"),  // 到期时间
                 Lang.First2(50567, "组件工艺类型"),  //组件工艺类型
                 Lang.First2(50568, "组件版型")  //组件版型
-                );
+                });
             return foundation.ToBytes();
 
         }
@@ -109,7 +106,7 @@ namespace WebMes_L8.Application.Services.Service.Manufacture
             var foundation = new XSSFWorkbook();
             var sheet = foundation.CreateSheet("sheet1");
             // This header row is only a blank template. ParseTemplate does not read this layout.
-            sheet.CreateRow(0).AddCells(
+            sheet.CreateRow(0).AddCells(new object[] {
                 Lang.First2(20254, "组件序列号"),//组件序列号
                 Lang.First2(80254, "测试机台号"), //测试机台号
                 Lang.First2(40533, "VOC"),//VOC
@@ -124,7 +121,7 @@ namespace WebMes_L8.Application.Services.Service.Manufacture
                 Lang.First2(20451, "Envtmp"),
                 Lang.First2(20452, "Tmod"),
                 Lang.First2(20453, "SUN_REF")
-              );
+              });
             return foundation.ToBytes();
 
         }
@@ -294,11 +291,11 @@ namespace WebMes_L8.Application.Services.Service.Manufacture
                     {
                         // Date columns are read through DateCellValue, so the cell is expected to
                         // hold an Excel date value rather than text.
-                        record.onlinetime = cells[9].DateCellValue.Lucid();
+                        record.onlinetime = cells[9].DateCellValue.Value.Lucid();
                     }
                     if (columns > 10 && cells[10].NotNull())// 解析某行某列的值
                     {
-                        record.endtime = cells[10].DateCellValue.Lucid();
+                        record.endtime = cells[10].DateCellValue.Value.Lucid();
                     }
                     if (columns > 11 && cells[11].NotNull())// 解析某行某列的值
                     {

@@ -6,17 +6,15 @@ using System.Linq;
 using WebMes_L8.Application.Services.IService.IManufacture;
 using WebMes_L8.Domain.ViewModel;
 using WebMes_L8.Infrastructure.Entity.L8;
-using WebMes_L8.Infrastructure.Implements;
 using WebMes_L8.Infrastructure.Interfaces;
 using WebMes_L8.Infrastructure.Interfaces.IManufacture;
 using WebMes_L8.Infrastructure.Interfaces.IPack;
-using WebMes_L8.Infrastructure.Interfaces.IPack.IPackDb;
 using WebMes_L8.Infrastructure.Interfaces.IProduce;
 using WebMes_L8.Infrastructure.Interfaces.IWorkOrder;
 
 namespace WebMes_L8.Application.Services.Service.Manufacture
 {
-    public class WeldingService : IWeldingService
+    public partial class WeldingService : IWeldingService
     {
 
         IAssemblyStatusRepository _assemblyStatusRepository;

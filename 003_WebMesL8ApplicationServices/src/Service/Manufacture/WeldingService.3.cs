@@ -5,22 +5,11 @@ using System.Net.NetworkInformation;
 using Apewer;
 using Microsoft.AspNetCore.Http;
 using Microsoft.Extensions.Logging;
-using WebMes_L8.Application.Filters;
-using WebMes_L8.Application.Model.Basic;
-using WebMes_L8.Application.Model.Common;
-using WebMes_L8.Application.Services.Common;
 using WebMes_L8.Application.Services.IService.IManufacture;
 using WebMes_L8.Infrastructure.Entity.L8;
-using WebMes_L8.Infrastructure.Entity.L8.custom;
-using WebMes_L8.Infrastructure.EntityEx.L8;
 using WebMes_L8.Infrastructure.Interfaces;
-using WebMes_L8.Infrastructure.Interfaces.IAssemblyPanel;
-using WebMes_L8.Infrastructure.Interfaces.IBasic;
-using WebMes_L8.Infrastructure.Interfaces.IHeterojunction;
 using WebMes_L8.Infrastructure.Interfaces.IPack;
-using WebMes_L8.Infrastructure.Interfaces.IPart;
 using WebMes_L8.Infrastructure.Interfaces.ISystem;
-using WebMes_L8.Infrastructure.Interfaces.ITopcon;
 using WebMes_L8.Infrastructure.Interfaces.IWorkOrder;
 using WebMes_L8.Infrastructure.unitOfWork;
 
@@ -31,6 +20,22 @@ namespace WebMes_L8.Application.Services.Service.Manufacture
     /// </summary>
     public partial class WeldingService : IWeldingService
     {
+        /// <summary>
+        /// 托盘状态（pack_pallets.pallet_status）
+        /// </summary>
+        private static class PalletStatusEnum
+        {
+            public enum List : byte
+            {
+                None = 0,
+                Pacing = 1,
+                Stocktrans = 2,
+                Stocktransed = 3,
+                Container = 4,
+                Deliver = 5
+            }
+        }
+
         /// <summary>
         /// 托盘号删除
         /// </summary>
