@@ -23,6 +23,7 @@
 //   Any other chain of '+' (column + column, column + @n, ...) -> tsql_add(a, b), a registered function that
 //   concatenates two texts and adds numbers (date + number adds days), as T-SQL does by the operands' types;
 //   left as '+' where '*', '/', '%' or '-' touches the chain.
+// - select items "alias = expression" -> "expression as alias".
 // - batches: statements without ';' are split and joined with ';'. IF [NOT] EXISTS (...) / IF cond with one statement
 //   or BEGIN ... END, and ELSE: each statement of a branch gets the condition folded in (INSERT ... VALUES ->
 //   INSERT ... SELECT ... WHERE cond; UPDATE/DELETE -> WHERE ... AND cond; SELECT -> SELECT * FROM (...) WHERE cond).
@@ -281,6 +282,7 @@ namespace System.Data.SqlClient
             result.SystemViews = t.Any(x => x.Kind == K.Word && (x.Text.Equals("sysobjects", StringComparison.OrdinalIgnoreCase) || x.Text.Equals("syscolumns", StringComparison.OrdinalIgnoreCase)));
             Names(t, ownCatalog, result.Catalogs);
             Simple(t);
+            SelectAliases(t);
             ForXmlPath(t);
             Concat(t);
             Plus(t);
@@ -333,6 +335,59 @@ namespace System.Data.SqlClient
                 else i = j;
             }
             t.RemoveAll(x => x.Kind == K.Space && x.Text.Length == 0);
+        }
+
+        // ---------------------------------------------------------------- select items "alias = expression"
+
+        /// <summary>A select item written "alias = expression" (T-SQL) becomes "expression as alias".</summary>
+        static void SelectAliases(List<Tok> t)
+        {
+            for (int i = 0; i < t.Count; i++)
+            {
+                if (!Is(t, i, "select")) continue;
+                int start = Next(t, i);
+                if (Is(t, start, "distinct") || Is(t, start, "all")) start = Next(t, start);
+                if (Is(t, start, "top"))
+                {
+                    start = Next(t, start);
+                    start = IsOp(t, start, "(") ? Next(t, Close(t, start)) : Next(t, start);
+                    if (Is(t, start, "percent")) start = Next(t, start);
+                    if (Is(t, start, "with") && Is(t, Next(t, start), "ties")) start = Next(t, Next(t, start));
+                }
+                int depth = 0;
+                for (int j = start; j <= t.Count; j++)
+                {
+                    bool end = j == t.Count || depth == 0 && (IsOp(t, j, ")") || IsOp(t, j, ";") || Is(t, j, "from") || Is(t, j, "into")
+                        || Is(t, j, "where") || Is(t, j, "union") || Is(t, j, "except") || Is(t, j, "intersect") || Is(t, j, "order") || Is(t, j, "group"));
+                    if (end || depth == 0 && IsOp(t, j, ","))
+                    {
+                        j = SelectAlias(t, start, j);
+                        if (end) break;
+                        start = Next(t, j);
+                        continue;
+                    }
+                    if (IsOp(t, j, "(")) depth++;
+                    else if (IsOp(t, j, ")")) depth--;
+                }
+            }
+        }
+
+        /// <summary>Rewrites the item from start to end (exclusive) when it is "alias = expression"; returns the new end.</summary>
+        static int SelectAlias(List<Tok> t, int start, int end)
+        {
+            if (start >= end || !IsName(t[start]) || t[start].Kind == K.Word && _keywords.Contains(t[start].Text)) return end;
+            int eq = Next(t, start);
+            if (eq >= end || !IsOp(t, eq, "=")) return end;
+            int expr = Next(t, eq);
+            if (expr >= end) return end;
+            var alias = t[start];
+            t.Insert(end, new Tok(K.Space, " "));
+            t.Insert(end + 1, new Tok(K.Word, "as"));
+            t.Insert(end + 2, new Tok(K.Space, " "));
+            t.Insert(end + 3, alias);
+            t.Insert(end + 4, new Tok(K.Space, " "));
+            t.RemoveRange(start, expr - start);
+            return end + 5 - (expr - start);
         }
 
         // ---------------------------------------------------------------- simple rewrites
@@ -1101,7 +1156,8 @@ namespace System.Data.SqlClient
 
         /// <summary>
         /// UPDATE a SET a.x = e FROM t a [JOIN ...] WHERE w -> UPDATE t AS __u SET x = (SELECT e FROM t a ... WHERE
-        /// a.rowid = __u.rowid AND (w) LIMIT 1) WHERE __u.rowid IN (SELECT a.rowid FROM t a ... WHERE w);
+        /// a.rowid = __u.rowid AND (w) LIMIT 1) WHERE __u.rowid IN (SELECT a.rowid FROM t a ... WHERE w) (also when the target
+        /// is t itself, named by its table: UPDATE t SET ... FROM t a ...);
         /// DELETE a FROM t a [JOIN ...] WHERE w -> DELETE FROM t WHERE rowid IN (SELECT a.rowid FROM t a ... WHERE w).
         /// </summary>
         static List<Tok> JoinedWrite(List<Tok> t, int first, string head)
@@ -1125,7 +1181,7 @@ namespace System.Data.SqlClient
             var alias = Bare(t[NameEndLast(t, target)]);
             int fromEnd = where < 0 ? t.Count : where;
             // The table whose alias (or name) is the target.
-            string table = null, innerAlias = alias;
+            string table = null, innerAlias = alias, byName = null, byNameAlias = null;
             for (int k = Next(t, from); k < fromEnd; k++)
             {
                 if (!IsName(t[k]) || t[k].Kind == K.Word && _keywords.Contains(t[k].Text)) continue;
@@ -1137,7 +1193,10 @@ namespace System.Data.SqlClient
                 if (Is(t, a, "as")) a = Next(t, a);
                 string itsAlias = a < fromEnd && IsName(t[a]) && !(t[a].Kind == K.Word && _keywords.Contains(t[a].Text)) ? Bare(t[a]) : Bare(t[last]);
                 if (string.Equals(itsAlias, alias, StringComparison.OrdinalIgnoreCase)) { table = name; innerAlias = itsAlias; break; }
+                // UPDATE t SET ... FROM t a ...: the target named by its table stands for that table's alias.
+                if (byName == null && string.Equals(Bare(t[last]), alias, StringComparison.OrdinalIgnoreCase)) { byName = name; byNameAlias = itsAlias; }
             }
+            if (table == null && byName != null) { table = byName; innerAlias = byNameAlias; }
             if (table == null) return t;
             var fromText = Join(t, from, fromEnd).Trim();
             var whereText = where < 0 ? "1 = 1" : Join(t, where + 1, t.Count).Trim();
