@@ -35,7 +35,7 @@ namespace WebMes_L8.Controllers.Production
             , IPassingStationService passingStationService
             , IUnitOfWork unitOfWork
             , IELTestDataService eLTestDataService
-            , IComponentProductionReportService componentProductionReportService = null)
+            , IComponentProductionReportService componentProductionReportService)
         {
             _logger = logger;
             _repairService = repairService;
