@@ -6,14 +6,12 @@ using WebMes_L8.Application;
 
 using WebMes_L8.Application.Services.IService.IInspection;
 using WebMes_L8.Application.Services.IService.IManufacture;
-using WebMes_L8.Application.Services.IService.IProduce;
 using WebMes_L8.Application.Services.IService.IWorkOrder;
 using WebMes_L8.Domain.ViewModel;
 using WebMes_L8.Domain.Validator;
 using WebMes_L8.Infrastructure.Entity.L8;
 using WebMes_L8.Infrastructure.Interfaces.IProduce;
 using WebMes_L8.Infrastructure.unitOfWork;
-using static Apewer.Source.SourceReal.Global;
 
 namespace WebMes_L8.Controllers.Inspection
 {

@@ -244,7 +244,7 @@ namespace WebMes_L8.Controllers.Inspection
                         serial_nbr = item.serialNber,
                         wks_id = item.wksId,
                         create_date = DateTime.Now,
-                        defect_type_id = System.Convert.ToInt32(item.defectTypeId),
+                        defect_type_id = global::System.Convert.ToInt32(item.defectTypeId),
                         remark = item.remark,
                         defect_position = item.defectPosition,
                         according_std = "",
@@ -388,7 +388,7 @@ namespace WebMes_L8.Controllers.Inspection
                 defects.serial_nbr = req.serialNber;
                 defects.wks_id = req.wksId;
                 defects.create_date = DateTime.Now;
-                defects.defect_type_id = System.Convert.ToInt32(req.defectTypeId);   //组件不良号
+                defects.defect_type_id = global::System.Convert.ToInt32(req.defectTypeId);   //组件不良号
                 defects.remark = "";   //备注
                 defects.defect_position = "";   //不良位置
                 defects.according_std = "";   //依据标准

@@ -51,7 +51,7 @@ namespace WebMes_L8.Controllers.Inspection
             {
                 _logger.LogError(ex, ex.Message + "--" + ex.StackTrace);
             }
-            return Failure(Lang.KH2(20008, "暂无数据"), null);
+            return Failure(Lang.KH2(20008, "暂无数据"));
         }
 
         /// <summary>
@@ -73,7 +73,7 @@ namespace WebMes_L8.Controllers.Inspection
             {
                 _logger.LogError(ex, ex.Message + "--" + ex.StackTrace);
             }
-            return Failure(Lang.KH2(20008, "暂无数据"), null);
+            return Failure(Lang.KH2(20008, "暂无数据"));
         }
 
         /// <summary>
@@ -95,7 +95,7 @@ namespace WebMes_L8.Controllers.Inspection
             {
                 _logger.LogError(ex, ex.Message + "--" + ex.StackTrace);
             }
-            return Failure(Lang.KH2(20008, "暂无数据"), null);
+            return Failure(Lang.KH2(20008, "暂无数据"));
         }
 
         /// <summary>

@@ -31,13 +31,13 @@ namespace WebMes_L8.Controllers.Inspection
                 var c = func;
                 if (c == null)
                 {
-                    return Failure("系统错误，请联系技术支持部门。", null);
+                    return Failure("系统错误，请联系技术支持部门。");
                 }
                 return new JsonResult(c);
             }
             catch (Exception e)
             {
-                return Failure(e.Message, null);
+                return Failure(e.Message);
             }
         }
 

@@ -93,7 +93,7 @@ namespace WebMes_L8.Application.Services.Service.Base
                     string requestString = "<soap:Envelope xmlns:xsi=\"" + http_data_Type + "\" xmlns:xsd = \"" + http_data_xsd +
                                "\" xmlns:targetNamespace = \"" + http_data_targetNamespace + "\" xmlns:soap = \"" + http_data_soap +
                                "\"> <soap:Body> <GetQCCodeByLotId xmlns = \"" + http_data_targetNamespace +
-                               "\"> <lotId>" + System.Security.SecurityElement.Escape(serialNbr) + "</lotId> <user>203.0.113.11</user> <fab>QUANWEI</fab> </GetQCCodeByLotId> </soap:Body> </soap:Envelope> ";
+                               "\"> <lotId>" + global::System.Security.SecurityElement.Escape(serialNbr) + "</lotId> <user>203.0.113.11</user> <fab>QUANWEI</fab> </GetQCCodeByLotId> </soap:Body> </soap:Envelope> ";
                     HttpClient Client = new HttpClient();
                     Client.Method = HttpMethod.POST;
                     Client.Url = "http://203.0.113.11/PrintService/DataService.asmx?op=GetQCCodeByLotId";
@@ -110,7 +110,7 @@ namespace WebMes_L8.Application.Services.Service.Base
                     }
                     //数据返回
                     string data = Client.ResponseData.Text();
-                    System.Xml.XmlDocument xml = new System.Xml.XmlDocument();
+                    global::System.Xml.XmlDocument xml = new global::System.Xml.XmlDocument();
                     //调用LoadXml方法把字符串读入XML实例
                     xml.LoadXml(data);
                     // InnerText joins every text node in the envelope. The QR string is therefore
@@ -412,7 +412,7 @@ namespace WebMes_L8.Application.Services.Service.Base
                     string requestString = "<soap:Envelope xmlns:xsi=\"" + http_data_Type + "\" xmlns:xsd = \"" + http_data_xsd +
                                    "\" xmlns:targetNamespace = \"" + http_data_targetNamespace + "\" xmlns:soap = \"" + http_data_soap +
                                    "\"> <soap:Body> <GetQCCodeByLotId xmlns = \"" + http_data_targetNamespace +
-                                   "\"> <lotId>" + System.Security.SecurityElement.Escape(serialNbr) + "</lotId> <user>203.0.113.12</user> <fab>YUHUI</fab> </GetQCCodeByLotId> </soap:Body> </soap:Envelope> ";
+                                   "\"> <lotId>" + global::System.Security.SecurityElement.Escape(serialNbr) + "</lotId> <user>203.0.113.12</user> <fab>YUHUI</fab> </GetQCCodeByLotId> </soap:Body> </soap:Envelope> ";
                     HttpClient Client = new HttpClient();
                     Client.Method = HttpMethod.POST;
                     Client.Url = "http://203.0.113.12/PrintService/DataService.asmx?op=GetQCCodeByLotId";
@@ -431,7 +431,7 @@ namespace WebMes_L8.Application.Services.Service.Base
                     //数据返回
                     string data = Client.ResponseData.Text();
                     Logger.Write("GetPrintInfo", "调用客户防伪码接口。", $"耗时 {(DateTime.Now - oldTime).TotalMilliseconds} 毫秒。", "OK", Client.Url, requestString, data);
-                    System.Xml.XmlDocument xml = new System.Xml.XmlDocument();
+                    global::System.Xml.XmlDocument xml = new global::System.Xml.XmlDocument();
                     //调用LoadXml方法把字符串读入XML实例
                     xml.LoadXml(data);
                     string str = xml.InnerText;

@@ -148,7 +148,7 @@ namespace WebMes_L8.Application.Services.Service.Base
         public List<object> GetWksCySerial(string inputserials)
         {
             var serials = string.Join("','", (inputserials ?? string.Empty)
-                .Split(new[] { "','" }, System.StringSplitOptions.None)
+                .Split(new[] { "','" }, global::System.StringSplitOptions.None)
                 .Select(s => s.Replace("'", "''")));
             string sql = $@"select b.serial_nbr,b.wks_visit_date,c.wks_desc from (select max(aiid) as maxid from mes_main.dbo.trace_workstation_visit a left join mes_main.dbo.config_workstation b on a.wks_id = b.wks_id 
                                                     where b.process_code = 'N30' and a.serial_nbr in ('{serials}') group by a.serial_nbr) a

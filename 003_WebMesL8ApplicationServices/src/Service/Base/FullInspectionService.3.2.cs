@@ -121,7 +121,7 @@ namespace WebMes_L8.Application.Services.Service.Base
                     {
                         _showDataMode.picUrl = StorageService.GetImageHttpUrl(process_code,el_path);
                     }
-                    catch (System.Exception ex)
+                    catch (global::System.Exception ex)
                     {
                         _logger.LogError(ex, "GetImageHttpUrl 失败: process_code={0}, el_path={1}", process_code, el_path);
                         _showDataMode.picUrl = "";

@@ -170,7 +170,7 @@ namespace WebMes_L8.Application.Services.Service.Inspection
                     visit_type = "PENDING",
                     Operator = user,
                     wks_id = "QC",
-                    UniqueId = System.Guid.NewGuid().ToString(),
+                    UniqueId = global::System.Guid.NewGuid().ToString(),
                     Mark = "品质管控待返：QualityControl 249"
                 };
                 // The history row is written before the status update, so a failed update rolls
