@@ -189,6 +189,12 @@ WHERE ISNULL(b.Authorized_state, 1) = 1";
         }
 
 
+
+        public dynamic QueryByCodeFamilyCode(string productCode)
+        {
+            var sql = "select product_code, family_code, process_type_value part_type from mes_main.dbo.config_products where product_code = @product_code";
+            return Db.Ado.SqlQuery<object>(sql, new { product_code = productCode ?? string.Empty }).FirstOrDefault();
+        }
     }
 
 }
