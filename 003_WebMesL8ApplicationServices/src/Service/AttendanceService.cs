@@ -1,3 +1,4 @@
+using Apewer;
 using Microsoft.Extensions.Logging;
 using System;
 using System.Collections.Generic;
@@ -40,6 +41,7 @@ namespace WebMes_L8.Application.Services.Service
             if (string.IsNullOrEmpty(name)) throw new Exception("部门名称无效。");
 
             AttendanceDepartment department = new AttendanceDepartment();
+            department.Key = TextUtility.Key();
             department.Name = name;
             // ParentKey goes through SafeKey before it is stored.
             department.ParentKey = parentKey.SafeKey();
@@ -76,7 +78,7 @@ namespace WebMes_L8.Application.Services.Service
             // entries dated the 5th.
             if (now.Hour >= 0 && now.Hour < 8) now = now.AddDays(-1);   // 时间小于 8:00 的，算到前一天。
 
-            return employeeRepo.GetAllList().FindAll(x => x.Date.Contains(now.Lucid()));
+            return employeeRepo.GetAllList().FindAll(x => x.Date.Contains(now.Lucid(true, false)));
         }
 
         // 增加一个员工
@@ -109,11 +111,12 @@ namespace WebMes_L8.Application.Services.Service
             {
                 // The duplicate check is limited to one department, one shift and the roster date,
                 // so the same staff number can appear on other days or in other shifts.
-                List<object> defile = employeeRepo.GetByID(id, departmentCode, shiftType, now.Lucid());       // 每天创建一次份考勤表，所以包含有日期范围。
+                List<object> defile = employeeRepo.GetByID(id, departmentCode, shiftType, now.Lucid(true, false));       // 每天创建一次份考勤表，所以包含有日期范围。
                 if (defile != null && defile.Count > 0) throw new Exception("工号 " + id + " 已被使用。");
             }
 
             AttendanceEmployee employee = new AttendanceEmployee();
+            employee.Key = TextUtility.Key();
             employee.Name = name;
             employee.ID = id;
             // New entries always start with Flag 1 and status 1, whose description is set beside
@@ -121,7 +124,7 @@ namespace WebMes_L8.Application.Services.Service
             employee.Flag = 1;
             // Date holds the roster day followed by the shift time; AllEmployee matches it with
             // Contains on the day part, so this order must be kept.
-            employee.Date = now.Lucid() + " " + _shifts[0].shift_time;
+            employee.Date = now.Lucid(true, false) + " " + _shifts[0].shift_time;
             employee.DepartmentCode = departmentCode;
             employee.DepartmentDesc = _departments[0].Name;
             employee.Status = 1;
