@@ -232,7 +232,7 @@ namespace WebMesL8.Tests
                 foreach (var s in new[] { "BR-1", "BR-2" })
                 {
                     Ins(db, "assembly_status", new { serial_nbr = s, workorder = "WO-BR", serial_status = "G", create_date = Now, last_update = Now });
-                    Ins(db, "trace_componnet_lot", new { aiid = 1231, serial_nbr = s, wks_id = "M10", wks_visit_date = Now, part_type = "CELL", part_nbr = "CP-BR", lot_nbr = "OLD-BR" });
+                    Ins(db, "trace_componnet_lot", new { serial_nbr = s, wks_id = "M10", wks_visit_date = Now, part_type = "CELL", part_nbr = "CP-BR", lot_nbr = "OLD-BR" });
                 }
                 Ins(db, "pack_material_lot", new { lot_nbr = "NEW-BR", part_nbr = "CP-BR", workorder = "WO-BR" });
             }
