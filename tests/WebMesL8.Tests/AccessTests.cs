@@ -234,7 +234,8 @@ namespace WebMesL8.Tests
         [Fact]
         public async Task LicenceRefusesCertificatesOfOtherMachinesOrWithABadSignature()
         {
-            var client = _app.Client("licence-tester");
+            // The licence routes are [Open]: no login token.
+            var client = _app.Client();
             var request = JObject.Parse((string)(await client.Call("GET", "/api/License/GenerateRequest")).Json["data"]["request"]);
             var machine = (string)request["Machine"];
             Assert.Equal(One.MesPortal.License.LicenseUtility.Machine(), machine);

@@ -52,7 +52,7 @@ namespace WebMes_L8.Configurations
         {
             if (NoAuthPaths == null)
             {
-                NoAuthPaths = Config.IgnoreUrls.Distinct().Select(x => x.Lower()).ToArray();
+                NoAuthPaths = Config.IgnoreUrls.Concat(OpenAttribute.Enumerate()).Distinct().Select(x => x.Lower()).ToArray();
             }
 
             var checkUrl = urlPath.Lower();
