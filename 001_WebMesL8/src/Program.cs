@@ -42,8 +42,8 @@ namespace WebMes_L8 {
             // 读取配置。
             Config.Load();
             var p = Config.Profile;
-            // This only queues background work and returns at once. Requests can arrive before the
-            // tables and seed data exist.
+            // The tables are created before this returns; the seed data and the language load are
+            // queued in the background, so requests can arrive before the seed data exists.
             InitDatabase();         // 先于 Web 服务器初始化数据库。
             // 开启系统后台服务。
             ReleaseWorkstation.InBackground();
@@ -57,15 +57,14 @@ namespace WebMes_L8 {
         /// 初始化数据库。
         /// </summary>
         private static void InitDatabase() {
-            // The three background jobs run independently. Within this one the steps are ordered:
-            // all four schemas are created before any seed data is written.
-            RuntimeUtility.InBackground(() => {
-                // 生成初始表。
-                ModelsInitializer.Initialize("mes_auth", Config.MesAuthConnStr, Logger.Default);
-                ModelsInitializer.Initialize("mes_main", Config.MesMainConnStr, Logger.Default);
-                ModelsInitializer.Initialize("mes_level2_iface", Config.MesLevel2ConnStr, Logger.Default);
-                ModelsInitializer.Initialize("mes_level4_iface", Config.MesLevel4ConnStr, Logger.Default);
+            // 生成初始表：先于后台服务和 Web 服务器，它们一启动就读写这些表。
+            ModelsInitializer.Initialize("mes_auth", Config.MesAuthConnStr, Logger.Default);
+            ModelsInitializer.Initialize("mes_main", Config.MesMainConnStr, Logger.Default);
+            ModelsInitializer.Initialize("mes_level2_iface", Config.MesLevel2ConnStr, Logger.Default);
+            ModelsInitializer.Initialize("mes_level4_iface", Config.MesLevel4ConnStr, Logger.Default);
 
+            // The three background jobs run independently.
+            RuntimeUtility.InBackground(() => {
                 // 插入必要数据。
                 ModelsInitializer.InitMenu();
                 // The connection is disposed right after the button permissions are written.
