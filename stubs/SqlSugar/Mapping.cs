@@ -65,7 +65,8 @@ namespace SqlSugar
                     Property = property,
                     Name = property.Name,
                     IsPrimaryKey = column != null && column.IsPrimaryKey,
-                    IsIdentity = column != null && column.IsIdentity,
+                    // Only a whole number can number itself (as on SQL Server); a text key marked identity is written by its callers.
+                    IsIdentity = column != null && column.IsIdentity && Type.GetTypeCode(Nullable.GetUnderlyingType(property.PropertyType) ?? property.PropertyType) is TypeCode.Int16 or TypeCode.Int32 or TypeCode.Int64,
                 });
             }
             return info;

@@ -557,10 +557,16 @@ namespace Apewer.Source
             var parameters = new List<IDataParameter>();
             foreach (var column in structure.Columns)
             {
-                if (column.Incremental) continue;
-                var p = "@p" + parameters.Count.ToString();
-                if (parameters.Count > 0) { names.Append(", "); values.Append(", "); }
+                if (column.Incremental && column == structure.PrimaryKey) continue;
+                if (names.Length > 0) { names.Append(", "); values.Append(", "); }
                 names.Append('[').Append(column.Field).Append(']');
+                if (column.Incremental)
+                {
+                    // SQLite numbers only its row key by itself: another identity column takes the next number here.
+                    values.Append("(select ifnull(max([").Append(column.Field).Append("]), 0) + 1 from ").Append(TableName(structure, table)).Append(')');
+                    continue;
+                }
+                var p = "@p" + parameters.Count.ToString();
                 values.Append(p);
                 parameters.Add(Parameter(p, ColumnValue(column, record, false)));
             }
@@ -576,7 +582,7 @@ namespace Apewer.Source
                     if (!column.Incremental) continue;
                     try
                     {
-                        using (var query = Query("select @@IDENTITY"))
+                        using (var query = Query(column == structure.PrimaryKey ? "select @@IDENTITY" : "select max([" + column.Field + "]) from " + TableName(structure, table)))
                         {
                             var value = query.Success ? query.Value(0, 0) : null;
                             if (value != null) column.Property.SetValue(record, Values.To(value, column.Property.PropertyType));
