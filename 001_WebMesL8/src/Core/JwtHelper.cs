@@ -7,11 +7,13 @@ using WebMes_L8.Domain.ViewModel;
 namespace WebMes_L8.Core
 {
     /// <summary>
-    /// 登录令牌（JWT，HS256）。签名密钥取自系统变量 jwt-secret。
+    /// 登录令牌（JWT，HS256）。签名密钥在进程启动时随机生成，只在内存中，所以程序重启后需重新登录。
     /// </summary>
     public static class JwtHelper
     {
         private const string Header = "{\"alg\":\"HS256\",\"typ\":\"JWT\"}";
+
+        private static readonly byte[] Key = RandomNumberGenerator.GetBytes(32);
 
         /// <summary>
         /// 生成令牌：header.payload.signature，payload 为 JwtModel 的 JSON。
@@ -19,11 +21,8 @@ namespace WebMes_L8.Core
         public static string SetJwtEncode(JwtModel model)
         {
             if (model == null) throw new ArgumentNullException(nameof(model));
-            var key = Config.Get("jwt-secret");
-            if (string.IsNullOrEmpty(key)) throw new Exception("系统变量 jwt-secret 未设置，无法生成登录令牌。");
-
             var content = Base64Url(Encoding.UTF8.GetBytes(Header)) + "." + Base64Url(Encoding.UTF8.GetBytes(JsonConvert.SerializeObject(model)));
-            return content + "." + Base64Url(Sign(key, content));
+            return content + "." + Base64Url(Sign(content));
         }
 
         /// <summary>
@@ -32,15 +31,14 @@ namespace WebMes_L8.Core
         public static bool GetJwtDecode(string token, out JwtModel model)
         {
             model = null;
-            var key = Config.Get("jwt-secret");
-            if (string.IsNullOrEmpty(key) || string.IsNullOrEmpty(token)) return false;
+            if (string.IsNullOrEmpty(token)) return false;
 
             var parts = token.Split('.');
             if (parts.Length != 3) return false;
             try
             {
                 var signature = FromBase64Url(parts[2]);
-                var expected = Sign(key, parts[0] + "." + parts[1]);
+                var expected = Sign(parts[0] + "." + parts[1]);
                 if (!CryptographicOperations.FixedTimeEquals(signature, expected)) return false;
 
                 model = JsonConvert.DeserializeObject<JwtModel>(Encoding.UTF8.GetString(FromBase64Url(parts[1])));
@@ -56,9 +54,9 @@ namespace WebMes_L8.Core
             }
         }
 
-        private static byte[] Sign(string key, string content)
+        private static byte[] Sign(string content)
         {
-            using (var hmac = new HMACSHA256(Encoding.UTF8.GetBytes(key)))
+            using (var hmac = new HMACSHA256(Key))
             {
                 return hmac.ComputeHash(Encoding.UTF8.GetBytes(content));
             }
