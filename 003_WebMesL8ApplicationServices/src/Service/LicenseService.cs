@@ -141,17 +141,16 @@ namespace WebMes_L8.Application.Services.Service
         }
 
         /// <summary>
-        /// Builds a function descriptor by name, valid from today for ten years.
+        /// Looks the function up by name among those that the valid certificates unlock; null when
+        /// no valid certificate unlocks it.
         /// </summary>
         private static One.MesPortal.License.LicenseFunction GetFunction(string functionName)
         {
-            var function = new One.MesPortal.License.LicenseFunction();
-            function.AppName = LicenseService.AppName;
-            function.Profile = Config.Profile;
-            function.FunctionName = functionName;
-            function.ValidFrom = DateTime.Now.Date;
-            function.ValidTo = DateTime.Now.Date.AddYears(10);
-            return function;
+            foreach (var function in LicenseService.ListValidFunction())
+            {
+                if (function.FunctionName == functionName) return function;
+            }
+            return null;
         }
 
         /// <summary>
