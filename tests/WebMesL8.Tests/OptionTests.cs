@@ -1,0 +1,62 @@
+using System.Linq;
+using System.Threading.Tasks;
+using Newtonsoft.Json.Linq;
+using WebMes_L8;
+using Xunit;
+
+namespace WebMesL8.Tests
+{
+    /// <summary>Options: the code lists of the option groups (df_source).</summary>
+    public class OptionTests
+    {
+        private readonly TestApp _app = TestApp.Shared;
+
+        static int Count(string desc)
+        {
+            using (var db = Config.MesMain())
+            using (var query = db.Query("select count(*) n from df_source where source_desc = '" + desc + "'"))
+                return query.Int32(0, "n");
+        }
+
+        static void Group(string name)
+        {
+            using (var db = Config.MesMain())
+                db.Execute("insert into df_source_group (source_group_name, source_group_desc, active_flag) select '" + name + "', '" + name + "', 1 where not exists (select 1 from df_source_group where source_group_name = '" + name + "')");
+        }
+
+        [Fact]
+        public async Task AnOptionAddedToAGroupIsListedUntilItIsDeleted()
+        {
+            Group("op-colors");
+            var client = _app.Client("op-admin");
+            var added = await client.Call("POST", "/api/option/AddOptionReturnId", new { GroupName = "op-colors", GroupDesc = "op-colors", SourceDesc = "op-blue", SourceValue = "OB", Flag = 1 });
+            Assert.Equal(1, (int)added.Json["status"]);
+            var id = int.Parse((string)added.Json["data"]);
+
+            var listed = (JArray)(await client.Call("POST", "/api/option/GetOption", new { GroupName = "op-colors", Flag = 1 })).Json["data"]["list"];
+            var option = Assert.Single(listed, o => (string)o["source_desc"] == "op-blue");
+            Assert.Equal(id, (int)option["source_id"]);
+            Assert.Equal("OB", (string)option["source_value"]);
+            Assert.Contains((JArray)(await client.Call("GET", "/api/option/getOptionByGroup?groupName=op-colors")).Json["data"], o => (string)o["source_desc"] == "op-blue");
+
+            var deleted = await client.Call("POST", "/api/option/DelOption", new { Ids = new[] { id }, IsCheck = 0 });
+            Assert.Equal("", (string)deleted.Json["data"]);
+            Assert.Equal(0, Count("op-blue"));
+        }
+
+        [Fact]
+        public async Task AnOptionNeedsAKnownGroupAndANewValue()
+        {
+            Group("op-colors");
+            var client = _app.Client("op-admin");
+            var unknown = await client.Call("POST", "/api/option/AddOptionReturnId", new { GroupName = "op-nogroup", GroupDesc = "x", SourceDesc = "op-red", SourceValue = "OR", Flag = 1 });
+            Assert.Equal("选项数据源组 op-nogroup 不存在。", (string)unknown.Json["msg"]);
+
+            var option = new { GroupName = "op-colors", GroupDesc = "op-colors", SourceDesc = "op-green", SourceValue = "OG", Flag = 1 };
+            Assert.Equal(1, (int)(await client.Call("POST", "/api/option/AddOptionReturnId", option)).Json["status"]);
+            var again = await client.Call("POST", "/api/option/AddOptionReturnId", option);
+            Assert.Equal("数据已存在，无法新增", (string)again.Json["msg"]);
+            Assert.Equal(1, Count("op-green"));
+        }
+    }
+}

@@ -1,0 +1,86 @@
+using System.Linq;
+using System.Threading.Tasks;
+using Newtonsoft.Json.Linq;
+using WebMes_L8;
+using Xunit;
+
+namespace WebMesL8.Tests
+{
+    /// <summary>System settings: workstations with their attributes, and the network scanners.</summary>
+    public class SystemSettingTests
+    {
+        private readonly TestApp _app = TestApp.Shared;
+
+        static string Attribute(string wks, string name)
+        {
+            using (var db = Config.MesLevel2())
+            using (var query = db.Query("select parm_value_string from config_wks_attribute where wks_id = '" + wks + "' and parm_name = '" + name + "'"))
+                return query.Rows == 0 ? null : query.Text(0, "parm_value_string");
+        }
+
+        [Fact]
+        public async Task AWorkstationIsListedWithItsLineAndGetsTheAttributesOfItsProcess()
+        {
+            using (var db = Config.MesMain())
+            {
+                Assert.True(db.Execute("insert into df_areas (area_code, descriptions) values ('ss-A', 'ss-area')").Success);
+                Assert.True(db.Execute("insert into df_lines (line_id, descriptions, area_code, active_flag) values ('ss-L', 'ss-line', 'ss-A', 1)").Success);
+                Assert.True(db.Execute("insert into df_processes (process_code, descriptions, active_flag) select 'IV', 'IV', 1 where not exists (select 1 from df_processes where process_code = 'IV')").Success);
+            }
+            var client = _app.Client("ss-admin");
+            var added = await client.Call("POST", "/api/sysSetting/addWorkStation", new { WksId = "ss-IV1", WksDesc = "IV tester", ProcessCode = "IV", AreaCode = "ss-A", LineCode = "ss-L" });
+            Assert.Equal(1, (int)added.Json["status"]);
+
+            var listed = (JArray)(await client.Call("POST", "/api/sysSetting/getWorkStationList?areaCode=ss-A&lineId=ss-L&processCode=IV")).Json["data"];
+            var station = Assert.Single(listed);
+            Assert.Equal("ss-IV1", (string)station["wks_id"]);
+            Assert.Equal("ss-line", (string)station["lineCode"]);
+            Assert.Equal("ss-area", (string)station["area_desc"]);
+
+            Assert.Equal("445", Attribute("ss-IV1", "MAXPMAX"));
+            Assert.Null(Attribute("ss-IV1", "WKS_TYPE"));
+            await client.Call("POST", "/api/sysSetting/updateStationAttribute", new { WksId = "ss-IV1", ParmName = "MAXPMAX", ParmValue = "450" });
+            Assert.Equal("450", Attribute("ss-IV1", "MAXPMAX"));
+
+            var el = await client.Call("POST", "/api/sysSetting/addWorkStation", new { WksId = "ss-EL1", WksDesc = "EL", ProcessCode = "MEL", AreaCode = "ss-A", LineCode = "ss-L" });
+            Assert.Equal(1, (int)el.Json["status"]);
+            Assert.Equal("MEL", Attribute("ss-EL1", "WKS_TYPE"));
+        }
+
+        [Fact]
+        public async Task AWorkstationIdIsAddedOnlyOnce()
+        {
+            var client = _app.Client("ss-admin");
+            var model = new { WksId = "ss-twice", WksDesc = "first", ProcessCode = "M10", AreaCode = "ss-B", LineCode = "ss-L" };
+            Assert.Equal(1, (int)(await client.Call("POST", "/api/sysSetting/addWorkStation", model)).Json["status"]);
+            var again = await client.Call("POST", "/api/sysSetting/addWorkStation", new { model.WksId, WksDesc = "second", model.ProcessCode, model.AreaCode, model.LineCode });
+            Assert.Equal("数据已存在", (string)again.Json["msg"]);
+            using (var db = Config.MesMain())
+            using (var query = db.Query("select wks_desc from config_workstation where wks_id = 'ss-twice'"))
+            {
+                Assert.Equal(1, query.Rows);
+                Assert.Equal("first", query.Text(0, "wks_desc"));
+            }
+        }
+
+        [Fact]
+        public async Task ANetScannerIsAddedConfiguredAndReleased()
+        {
+            var client = _app.Client("ss-admin");
+            var key = (string)(await client.Call("GET", "/api/sysSetting/addNetScanner")).Json["data"]["key"];
+            Assert.False(string.IsNullOrEmpty(key));
+
+            var updated = await client.Call("POST", "/api/sysSetting/updateNetScanner", new { Key = key, wks_id = "ss-IV1", address = "127.0.0.1", port = 9004 });
+            Assert.Equal(1, (int)updated.Json["status"]);
+            var stored = (await client.Call("GET", "/api/sysSetting/getNetScanner?key=" + key)).Json["data"];
+            Assert.Equal("127.0.0.1", (string)stored["address"]);
+            Assert.Equal(9004, (int)stored["port"]);
+            Assert.Contains((JArray)(await client.Call("GET", "/api/sysSetting/listNetScanner")).Json["data"], s => (string)s["key"] == key);
+
+            Assert.Equal(1, (int)(await client.Call("GET", "/api/sysSetting/deleteNetScanner?key=" + key)).Json["status"]);
+            Assert.DoesNotContain((JArray)(await client.Call("GET", "/api/sysSetting/listNetScanner")).Json["data"], s => (string)s["key"] == key);
+            Assert.Equal(2, (int)(await client.Call("GET", "/api/sysSetting/getNetScanner?key=" + key)).Json["data"]["flag"]);
+            Assert.Equal("记录不存在", (string)(await client.Call("GET", "/api/sysSetting/getNetScanner?key=ss-unknown")).Json["msg"]);
+        }
+    }
+}
