@@ -131,6 +131,7 @@ namespace System.Data.SqlClient
                     return "(" + piece.Sql + ")";
                 });
             }
+            sql = SkipIdentity(sql, transaction);
             var command = _connection.SqliteConnection.CreateCommand();
             command.CommandText = sql;
             command.CommandTimeout = CommandTimeout;
@@ -146,6 +147,60 @@ namespace System.Data.SqlClient
                 command.Parameters.Add(new SqliteParameter(name, parameter.BindValue()));
             }
             return command;
+        }
+
+        static readonly Regex InsertWithoutColumns = new Regex(@"^\s*insert\s+(?:into\s+)?((?:(\w+)\.)?(\w+))\s+values\s*\(", RegexOptions.IgnoreCase);
+
+        /// <summary>
+        /// INSERT INTO t VALUES (...) without a column list: SQL Server fills every column but the IDENTITY one, so
+        /// where the values are one fewer than the columns and the table has an autoincrement key, the column list
+        /// without that key is written in.
+        /// </summary>
+        string SkipIdentity(string sql, SqlTransaction transaction)
+        {
+            var match = InsertWithoutColumns.Match(sql);
+            if (!match.Success) return sql;
+            int values = 1, depth = 0;
+            for (int i = match.Length; i < sql.Length; i++)
+            {
+                var c = sql[i];
+                if (c == '\'')
+                {
+                    // a '...' text ('' inside it is a quote)
+                    i++;
+                    while (i < sql.Length && !(sql[i] == '\'' && !(i + 1 < sql.Length && sql[i + 1] == '\'')))
+                        i += sql[i] == '\'' ? 2 : 1;
+                    continue;
+                }
+                if (c == '(') depth++;
+                else if (c == ')') { if (depth == 0) break; depth--; }
+                else if (c == ',' && depth == 0) values++;
+            }
+            var schema = match.Groups[2].Success ? match.Groups[2].Value : "main";
+            var table = match.Groups[3].Value;
+            var columns = new List<string>();
+            string key = null;
+            using (var info = _connection.SqliteConnection.CreateCommand())
+            {
+                if (transaction != null) info.Transaction = transaction.SqliteTransaction;
+                info.CommandText = "select sql from " + schema + ".sqlite_master where type = 'table' and name = $t collate nocase";
+                info.Parameters.AddWithValue("$t", table);
+                var ddl = info.ExecuteScalar() as string;
+                if (ddl == null || ddl.IndexOf("autoincrement", StringComparison.OrdinalIgnoreCase) < 0) return sql;
+                info.CommandText = "pragma " + schema + ".table_info([" + table + "])";
+                info.Parameters.Clear();
+                using (var reader = info.ExecuteReader())
+                {
+                    while (reader.Read())
+                    {
+                        columns.Add(reader.GetString(1));
+                        if (Convert.ToInt32(reader.GetValue(5)) == 1) key = reader.GetString(1);
+                    }
+                }
+            }
+            if (key == null || values != columns.Count - 1) return sql;
+            var list = string.Join(", ", columns.Where(x => x != key).Select(x => "[" + x + "]"));
+            return sql.Substring(0, match.Groups[1].Index + match.Groups[1].Length) + " (" + list + ")" + sql.Substring(match.Groups[1].Index + match.Groups[1].Length);
         }
 
         Exception Fail(SqliteException e, SqliteCommand command)

@@ -31,6 +31,8 @@
 // - DECLARE @v type [= x], SET @v = x, SELECT @v = x FROM ...: the variable is replaced by its expression in the
 //   statements that follow. SET NOCOUNT/DATEFIRST/..., PRINT, BEGIN/COMMIT TRAN in a batch are dropped.
 // - CREATE/ALTER TABLE: text columns get COLLATE NOCASE (SQL Server's default collation ignores case).
+// - INSERT INTO t VALUES (...) without a column list skips the IDENTITY column, as SQL Server does (SqlCommand,
+//   which knows the table: the column list without the autoincrement key is written in).
 // - sysobjects / syscolumns: temporary views over the connection's own catalog (SqlConnection.EnsureSystemViews).
 // Not covered: stored procedures (EXEC), MERGE, temp tables (#t), cursors, WHILE, TRY/CATCH, PIVOT, APPLY,
 // UPDATE ... FROM with joins, OUTPUT clauses, case-insensitive text comparison (SQLite compares '=' as binary
@@ -1204,11 +1206,13 @@ namespace System.Data.SqlClient
         /// <summary>
         /// An identity column numbers itself only as SQLite's rowid: "[id] int IDENTITY(1,1) NOT NULL PRIMARY KEY"
         /// -> "[id] integer primary key autoincrement", and a table-level PRIMARY KEY naming that column alone is dropped.
+        /// IDENTITY makes a counter whatever numeric or binary type the column names ("[id] varbinary IDENTITY(1,1)");
+        /// a text type is left as it is.
         /// </summary>
         static string Identity(string sql)
         {
             var column = System.Text.RegularExpressions.Regex.Match(sql,
-                @"(?<name>\[[^\]]+\]|\w+)\s+(big|small|tiny)?int(eger)?\s+identity\s*(\(\s*\d+\s*,\s*\d+\s*\))?(?<rest>[^,()]*)",
+                @"(?<name>\[[^\]]+\]|\b(?!collate\b)\w+)\s+(?!\w*(char|text)\b)\w+(\s*\(\s*\w+\s*(,\s*\d+\s*)?\))?\s+identity\s*(\(\s*\d+\s*,\s*\d+\s*\))?(?<rest>[^,()]*)",
                 System.Text.RegularExpressions.RegexOptions.IgnoreCase);
             if (!column.Success) return sql;
             var name = column.Groups["name"].Value;

@@ -132,7 +132,7 @@ namespace WebMes_L8.Controllers.Report
             var excelModel = _componentProductionReportService.GetIVInfo(model.isList, ss1,
                 model.barcodeType, model.isDelegate, model.isIVMore, model.startTime, model.endTime, model.elType);
             var list = new BaseService<IVData>().ConvertDynamicToDto(excelModel);
-            string headerName = Lang.KH2(20254, "组件序列号") + Lang.KH2(40181, "托盘号") + Lang.KH2(50179, "报检单号") + Lang.KH2(60075, "柜号") + Lang.KH2(90103, "站点") + Lang.KH2(70010, "测试时间") + Lang.KH2(40532, "Pmax") + Lang.KH2(40904, "IPM") + Lang.KH2(40903, "VPM") + Lang.KH2(40902, "ISC") + Lang.KH2(40901, "VOC") + Lang.KH2(40905, "FF") + Lang.KH2(40628, "订单号") + Lang.KH2(50034, "EL等级") + Lang.KH2(50187, "组件等级") + Lang.KH2(70011, "组件温度");
+            string headerName = string.Join(",", Lang.KH2(20254, "组件序列号"), Lang.KH2(40181, "托盘号"), Lang.KH2(50179, "报检单号"), Lang.KH2(60075, "柜号"), Lang.KH2(90103, "站点"), Lang.KH2(70010, "测试时间"), Lang.KH2(40532, "Pmax"), Lang.KH2(40904, "IPM"), Lang.KH2(40903, "VPM"), Lang.KH2(40902, "ISC"), Lang.KH2(40901, "VOC"), Lang.KH2(40905, "FF"), Lang.KH2(40628, "订单号"), Lang.KH2(50034, "EL等级"), Lang.KH2(50187, "组件等级"), Lang.KH2(70011, "组件温度"));
             if (list.Count == 0)
             {
                 return Failure(Lang.KH2(130746, "未查到数据"));

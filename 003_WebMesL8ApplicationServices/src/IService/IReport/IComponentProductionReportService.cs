@@ -156,7 +156,7 @@ namespace WebMes_L8.Application.Services.IService.IReport
         /// <param name="serialnum"></param>
         /// <param name="processcode"></param>
         /// <returns></returns>
-        List<object> QueryImageSql(string serialnum,string processcode);
+        dynamic QueryImageSql(string serialnum,string processcode);
 
 
 

@@ -125,7 +125,7 @@ namespace WebMes_L8.Application.Services.Service.Report
                 // plant_id.
                 if (lstIv.Count > 0)
                 {
-                    strSql = @"update a set a.wks_id=b.plant_id,a.wks_visit_date=@m_now,a.pmax=b.pmax, a.voc=b.voc,a.isc=b.isc,
+                    strSql = @"update a set a.wks_id=b.plant_id,a.wks_visit_date=getdate(),a.pmax=b.pmax, a.voc=b.voc,a.isc=b.isc,
 			                     a.ff=b.ff,a.vpm=b.vpm,a.ipm=b.ipm,a.rs=b.rs,a.rsh=b.rsh,a.eff=b.eff,a.env_temp=b.env_temp,a.surf_temp=b.surf_temp
 		                 from mes_level2_iface.dbo.iv a
 		                 inner join dbo.oem_assembly_2 b on a.serial_nbr=b.serial_nbr
@@ -134,7 +134,7 @@ namespace WebMes_L8.Application.Services.Service.Report
                 else
                 {
                     strSql = @"insert into mes_level2_iface.dbo.iv(serial_nbr,wks_id,wks_visit_date,pmax,voc,isc,ff,vpm,ipm,rs,rsh,eff,env_temp,surf_temp)
-		                  select serial_nbr,plant_id,@m_now,pmax,voc,isc,ff,vpm,ipm,rs,rsh,eff,env_temp,surf_temp
+		                  select serial_nbr,plant_id,getdate(),pmax,voc,isc,ff,vpm,ipm,rs,rsh,eff,env_temp,surf_temp
 		                  from dbo.oem_assembly_2 where uuid='" + sUUID + "'";
                 }
                 // Here and in the later checks, only a negative result is treated as failure, so a

@@ -582,13 +582,13 @@ namespace WebMes_L8.Application.Services.Service.Report
         }
 
         /// <summary>
-        /// Splits on the quote-comma-quote separator, escapes each item and rejoins with the same
-        /// separator. For example, A','B'C yields A','B''C. Null input throws here, and the callers
-        /// check IsNullOrEmpty before calling.
+        /// Splits on the quote-comma-quote separator (callers join with ',' or ', '), escapes each
+        /// item and rejoins with ','. For example, A','B'C yields A','B''C. Null input throws here,
+        /// and the callers check IsNullOrEmpty before calling.
         /// </summary>
         private static string EscapeSqlList(string values)
         {
-            return string.Join("','", values.Split(new[] { "','" }, StringSplitOptions.None).Select(EscapeSqlLiteral));
+            return string.Join("','", System.Text.RegularExpressions.Regex.Split(values, @"'\s*,\s*'").Select(EscapeSqlLiteral));
         }
     }
 }

@@ -8,7 +8,7 @@ namespace WebMes_L8.Application.Services.Service.Report
 
     public partial class ComponentProductionReportService : IService.IReport.IComponentProductionReportService
     {
-        public List<object> QueryImageSql(string serialnum, string processcode)
+        public dynamic QueryImageSql(string serialnum, string processcode)
         {
             string wherestr = string.Empty;
             if (!string.IsNullOrEmpty(serialnum))
