@@ -9,6 +9,7 @@
 // - SELECT [DISTINCT] TOP n | TOP (n) [PERCENT] [WITH TIES] -> LIMIT n at the end of that SELECT (a compound member
 //   is wrapped in a subquery); UPDATE/DELETE TOP (n) -> rowid IN (SELECT rowid ... LIMIT n).
 // - OFFSET n ROWS FETCH NEXT m ROWS ONLY -> LIMIT m OFFSET n.
+// - INSERT t ... -> INSERT INTO t ...; DELETE t ... -> DELETE FROM t ....
 // - isnull( -> ifnull(; @@identity, scope_identity() -> last_insert_rowid(); @@rowcount -> changes();
 //   current_timestamp -> getdate(); getdate() +/- n -> dateadd('day', +/-n, getdate());
 //   DEFAULT getdate() -> a constant-free SQLite default with the same text format.
@@ -23,6 +24,7 @@
 //   Any other chain of '+' (column + column, column + @n, ...) -> tsql_add(a, b), a registered function that
 //   concatenates two texts and adds numbers (date + number adds days), as T-SQL does by the operands' types;
 //   left as '+' where '*', '/', '%' or '-' touches the chain.
+// - select items "alias = expression" -> "expression as alias".
 // - batches: statements without ';' are split and joined with ';'. IF [NOT] EXISTS (...) / IF cond with one statement
 //   or BEGIN ... END, and ELSE: each statement of a branch gets the condition folded in (INSERT ... VALUES ->
 //   INSERT ... SELECT ... WHERE cond; UPDATE/DELETE -> WHERE ... AND cond; SELECT -> SELECT * FROM (...) WHERE cond).
@@ -30,6 +32,8 @@
 //   and the branches name its outcome as __tsql_if_n. SqlCommand runs the statements of a batch one by one.
 // - DECLARE @v type [= x], SET @v = x, SELECT @v = x FROM ...: the variable is replaced by its expression in the
 //   statements that follow. SET NOCOUNT/DATEFIRST/..., PRINT, BEGIN/COMMIT TRAN in a batch are dropped.
+// - ORDER BY name, where name is the output name of a qualified column of that SELECT (select a.x ... order by x),
+//   -> ORDER BY a.x: T-SQL takes the select list's name first, SQLite finds x ambiguous when several tables have it.
 // - CREATE/ALTER TABLE: text columns get COLLATE NOCASE (SQL Server's default collation ignores case).
 // - INSERT INTO t VALUES (...) without a column list skips the IDENTITY column, as SQL Server does (SqlCommand,
 //   which knows the table: the column list without the autoincrement key is written in).
@@ -283,9 +287,11 @@ namespace System.Data.SqlClient
             result.SystemViews = t.Any(x => x.Kind == K.Word && (x.Text.Equals("sysobjects", StringComparison.OrdinalIgnoreCase) || x.Text.Equals("syscolumns", StringComparison.OrdinalIgnoreCase)));
             Names(t, ownCatalog, result.Catalogs);
             Simple(t);
+            SelectAliases(t);
             ForXmlPath(t);
             Concat(t);
             Plus(t);
+            OrderByNames(t);
             result.Pieces = Statements(t);
             result.Writes = result.Pieces.Any(p => p.Writes);
             var sb = new StringBuilder();
@@ -337,6 +343,59 @@ namespace System.Data.SqlClient
             t.RemoveAll(x => x.Kind == K.Space && x.Text.Length == 0);
         }
 
+        // ---------------------------------------------------------------- select items "alias = expression"
+
+        /// <summary>A select item written "alias = expression" (T-SQL) becomes "expression as alias".</summary>
+        static void SelectAliases(List<Tok> t)
+        {
+            for (int i = 0; i < t.Count; i++)
+            {
+                if (!Is(t, i, "select")) continue;
+                int start = Next(t, i);
+                if (Is(t, start, "distinct") || Is(t, start, "all")) start = Next(t, start);
+                if (Is(t, start, "top"))
+                {
+                    start = Next(t, start);
+                    start = IsOp(t, start, "(") ? Next(t, Close(t, start)) : Next(t, start);
+                    if (Is(t, start, "percent")) start = Next(t, start);
+                    if (Is(t, start, "with") && Is(t, Next(t, start), "ties")) start = Next(t, Next(t, start));
+                }
+                int depth = 0;
+                for (int j = start; j <= t.Count; j++)
+                {
+                    bool end = j == t.Count || depth == 0 && (IsOp(t, j, ")") || IsOp(t, j, ";") || Is(t, j, "from") || Is(t, j, "into")
+                        || Is(t, j, "where") || Is(t, j, "union") || Is(t, j, "except") || Is(t, j, "intersect") || Is(t, j, "order") || Is(t, j, "group"));
+                    if (end || depth == 0 && IsOp(t, j, ","))
+                    {
+                        j = SelectAlias(t, start, j);
+                        if (end) break;
+                        start = Next(t, j);
+                        continue;
+                    }
+                    if (IsOp(t, j, "(")) depth++;
+                    else if (IsOp(t, j, ")")) depth--;
+                }
+            }
+        }
+
+        /// <summary>Rewrites the item from start to end (exclusive) when it is "alias = expression"; returns the new end.</summary>
+        static int SelectAlias(List<Tok> t, int start, int end)
+        {
+            if (start >= end || !IsName(t[start]) || t[start].Kind == K.Word && _keywords.Contains(t[start].Text)) return end;
+            int eq = Next(t, start);
+            if (eq >= end || !IsOp(t, eq, "=")) return end;
+            int expr = Next(t, eq);
+            if (expr >= end) return end;
+            var alias = t[start];
+            t.Insert(end, new Tok(K.Space, " "));
+            t.Insert(end + 1, new Tok(K.Word, "as"));
+            t.Insert(end + 2, new Tok(K.Space, " "));
+            t.Insert(end + 3, alias);
+            t.Insert(end + 4, new Tok(K.Space, " "));
+            t.RemoveRange(start, expr - start);
+            return end + 5 - (expr - start);
+        }
+
         // ---------------------------------------------------------------- simple rewrites
 
         static void Simple(List<Tok> t)
@@ -385,6 +444,18 @@ namespace System.Data.SqlClient
                 {
                     case "isnull":
                         if (call) t[i] = new Tok(K.Word, "ifnull");
+                        break;
+                    case "insert":
+                        {
+                            // INSERT t (...) VALUES ... -> INSERT INTO t (...) VALUES ...
+                            int prev = Prev(t, i);
+                            if (next < t.Count && IsName(t[next]) && !Is(t, prev, "of") && !Is(t, prev, "on")
+                                && !(t[next].Kind == K.Word && (_keywords.Contains(t[next].Text) || Is(t, next, "or"))))
+                            {
+                                t.Insert(next, new Tok(K.Word, "into"));
+                                t.Insert(next + 1, new Tok(K.Space, " "));
+                            }
+                        }
                         break;
                     case "delete":
                         {
@@ -1103,7 +1174,8 @@ namespace System.Data.SqlClient
 
         /// <summary>
         /// UPDATE a SET a.x = e FROM t a [JOIN ...] WHERE w -> UPDATE t AS __u SET x = (SELECT e FROM t a ... WHERE
-        /// a.rowid = __u.rowid AND (w) LIMIT 1) WHERE __u.rowid IN (SELECT a.rowid FROM t a ... WHERE w);
+        /// a.rowid = __u.rowid AND (w) LIMIT 1) WHERE __u.rowid IN (SELECT a.rowid FROM t a ... WHERE w) (also when the target
+        /// is t itself, named by its table: UPDATE t SET ... FROM t a ...);
         /// DELETE a FROM t a [JOIN ...] WHERE w -> DELETE FROM t WHERE rowid IN (SELECT a.rowid FROM t a ... WHERE w).
         /// </summary>
         static List<Tok> JoinedWrite(List<Tok> t, int first, string head)
@@ -1127,7 +1199,7 @@ namespace System.Data.SqlClient
             var alias = Bare(t[NameEndLast(t, target)]);
             int fromEnd = where < 0 ? t.Count : where;
             // The table whose alias (or name) is the target.
-            string table = null, innerAlias = alias;
+            string table = null, innerAlias = alias, byName = null, byNameAlias = null;
             for (int k = Next(t, from); k < fromEnd; k++)
             {
                 if (!IsName(t[k]) || t[k].Kind == K.Word && _keywords.Contains(t[k].Text)) continue;
@@ -1139,7 +1211,10 @@ namespace System.Data.SqlClient
                 if (Is(t, a, "as")) a = Next(t, a);
                 string itsAlias = a < fromEnd && IsName(t[a]) && !(t[a].Kind == K.Word && _keywords.Contains(t[a].Text)) ? Bare(t[a]) : Bare(t[last]);
                 if (string.Equals(itsAlias, alias, StringComparison.OrdinalIgnoreCase)) { table = name; innerAlias = itsAlias; break; }
+                // UPDATE t SET ... FROM t a ...: the target named by its table stands for that table's alias.
+                if (byName == null && string.Equals(Bare(t[last]), alias, StringComparison.OrdinalIgnoreCase)) { byName = name; byNameAlias = itsAlias; }
             }
+            if (table == null && byName != null) { table = byName; innerAlias = byNameAlias; }
             if (table == null) return t;
             var fromText = Join(t, from, fromEnd).Trim();
             var whereText = where < 0 ? "1 = 1" : Join(t, where + 1, t.Count).Trim();
@@ -1351,6 +1426,70 @@ namespace System.Data.SqlClient
             if (where < 0) { t.Add(new Tok(K.Word, " where " + sub)); return; }
             t.RemoveRange(where + 1, t.Count - where - 1);
             t.Add(new Tok(K.Word, " " + sub));
+        }
+
+        /// <summary>
+        /// ORDER BY x, where the same SELECT lists a qualified column a.x without an alias and names no other output
+        /// x, -> ORDER BY a.x (T-SQL resolves x to that output column; SQLite finds it ambiguous between tables).
+        /// </summary>
+        static void OrderByNames(List<Tok> t)
+        {
+            for (int i = 0; i < t.Count; i++)
+            {
+                if (!Is(t, i, "order") || !Is(t, Next(t, i), "by")) continue;
+                // The SELECT of this ORDER BY: back at the same level, stopping at a compound or an opening '('.
+                int select = -1, depth = 0;
+                for (int k = Prev(t, i); k >= 0; k--)
+                {
+                    if (IsOp(t, k, ")")) depth++;
+                    else if (IsOp(t, k, "(")) { if (depth == 0) break; depth--; }
+                    else if (depth == 0 && (Is(t, k, "union") || Is(t, k, "except") || Is(t, k, "intersect") || IsOp(t, k, ";"))) break;
+                    else if (depth == 0 && Is(t, k, "select")) { select = k; break; }
+                }
+                if (select < 0 || Is(t, Prev(t, select), "union") || Is(t, Prev(t, select), "all") || Is(t, Prev(t, select), "except") || Is(t, Prev(t, select), "intersect")) continue;
+                // Its select list: the items up to FROM, split at the commas of that level.
+                var qualified = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
+                var outputs = new Dictionary<string, int>(StringComparer.OrdinalIgnoreCase);
+                int start = Next(t, select);
+                if (Is(t, start, "distinct") || Is(t, start, "all")) start = Next(t, start);
+                if (Is(t, start, "top")) start = Next(t, IsOp(t, Next(t, start), "(") ? Close(t, Next(t, start)) : Next(t, start));
+                depth = 0;
+                for (int k = start; k <= i; k++)
+                {
+                    bool endOfItem = k == i || depth == 0 && (IsOp(t, k, ",") || Is(t, k, "from"));
+                    if (IsOp(t, k, "(")) depth++;
+                    else if (IsOp(t, k, ")")) depth--;
+                    if (!endOfItem) continue;
+                    int last = Prev(t, k);
+                    if (last >= start && IsName(t[last]))
+                    {
+                        var name = Bare(t[last]);
+                        outputs[name] = outputs.TryGetValue(name, out int n) ? n + 1 : 1;
+                        int dot = Prev(t, last);
+                        if (IsOp(t, dot, ".") && Prev(t, dot) == start && IsName(t[start])) qualified[name] = Join(t, start, last + 1).Trim();
+                    }
+                    if (Is(t, k, "from")) break;
+                    start = Next(t, k);
+                }
+                // The terms of the ORDER BY that are a bare name.
+                depth = 0;
+                for (int k = Next(t, Next(t, i)); k < t.Count; k++)
+                {
+                    if (IsOp(t, k, "(")) depth++;
+                    else if (IsOp(t, k, ")")) { if (depth == 0) break; depth--; }
+                    else if (depth == 0 && IsOp(t, k, ";")) break;
+                    if (depth != 0 || !IsName(t[k]) || t[k].Kind == K.Quoted) continue;
+                    var word = Bare(t[k]);
+                    if (t[k].Kind == K.Word && (_keywords.Contains(word) || _statementStarts.Contains(word) || word.Equals("for", StringComparison.OrdinalIgnoreCase)))
+                    {
+                        if (Is(t, k, "asc") || Is(t, k, "desc") || Is(t, k, "case") || Is(t, k, "when") || Is(t, k, "then") || Is(t, k, "else") || Is(t, k, "end")) continue;
+                        break;
+                    }
+                    int before = Prev(t, k);
+                    if (!(IsOp(t, before, ",") || Is(t, before, "by")) || IsOp(t, Next(t, k), ".") || IsOp(t, Next(t, k), "(")) continue;
+                    if (qualified.TryGetValue(word, out string column) && outputs[word] == 1) t[k] = new Tok(K.Word, column);
+                }
+            }
         }
 
         static void OffsetFetch(List<Tok> t)
