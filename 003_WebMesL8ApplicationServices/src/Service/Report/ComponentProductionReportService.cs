@@ -588,7 +588,7 @@ namespace WebMes_L8.Application.Services.Service.Report
         /// </summary>
         private static string EscapeSqlList(string values)
         {
-            return string.Join("','", System.Text.RegularExpressions.Regex.Split(values, @"'\s*,\s*'").Select(EscapeSqlLiteral));
+            return string.Join("','", global::System.Text.RegularExpressions.Regex.Split(values, @"'\s*,\s*'").Select(EscapeSqlLiteral));
         }
     }
 }
