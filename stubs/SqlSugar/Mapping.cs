@@ -66,7 +66,7 @@ namespace SqlSugar
                     Name = property.Name,
                     IsPrimaryKey = column != null && column.IsPrimaryKey,
                     // Only a whole number can number itself (as on SQL Server); a text key marked identity is written by its callers.
-                    IsIdentity = column != null && column.IsIdentity && Type.GetTypeCode(Nullable.GetUnderlyingType(property.PropertyType) ?? property.PropertyType) is TypeCode.Int16 or TypeCode.Int32 or TypeCode.Int64,
+                    IsIdentity = column != null && column.IsIdentity && Type.GetTypeCode(Nullable.GetUnderlyingType(property.PropertyType) ?? property.PropertyType) is >= TypeCode.SByte and <= TypeCode.UInt64,
                 });
             }
             return info;

@@ -81,7 +81,7 @@ namespace Apewer.Source
                 var primary = Attribute.IsDefined(property, typeof(PrimaryKeyAttribute), true);
                 // Only a whole number can number itself (as on SQL Server); a text key marked incremental is written by its callers.
                 var incremental = Attribute.IsDefined(property, typeof(IncrementalAttribute), true)
-                    && Type.GetTypeCode(Nullable.GetUnderlyingType(property.PropertyType) ?? property.PropertyType) is TypeCode.Int16 or TypeCode.Int32 or TypeCode.Int64;
+                    && Type.GetTypeCode(Nullable.GetUnderlyingType(property.PropertyType) ?? property.PropertyType) is >= TypeCode.SByte and <= TypeCode.UInt64;
                 var column = declared == null && recordKey
                     ? ColumnAttribute.Bind(new ColumnAttribute(defaultName, ColumnType.NVarChar, 191), property, defaultName, primary, incremental)
                     : ColumnAttribute.Bind(declared, property, defaultName, primary, incremental);
