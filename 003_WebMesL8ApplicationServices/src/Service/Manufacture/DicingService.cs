@@ -43,7 +43,7 @@ namespace WebMes_L8.Application.Services.Service.Manufacture
             var info = _dicingRepository.Get<DicingInfoInput>(model.key);
             if(info == null)
                 return Lang.KH2(130944, "查询不到该记录，可能已被删除");
-            info=_mapper.Map<DicingInfoInput>(model);
+            info=_mapper.Map(model, info);
             return _dicingRepository.Update(info);
         }
 
