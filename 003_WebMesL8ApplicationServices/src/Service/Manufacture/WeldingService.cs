@@ -73,7 +73,7 @@ namespace WebMes_L8.Application.Services.Service.Manufacture
             IAssemblyStatusRepository assemblyStatusRepository, ITraceComponnetLotRepository traceComponnetLotRepository,
             IWksSerialSecurityCodeLogRepository wksSerialSecurityCodeLogRepository, IPackPalletsRepository packPalletsRepository,
             IPalletsDetainReleaseRepository palletsDetainReleaseRepository, IAssemblyDetainReleaseRepository assemblyDetainReleaseRepository,
-            IContractPackService contractPackService = null)
+            IContractPackService contractPackService)
         {
             _logger = logger;
             _unitOfWork = unitOfWork;
