@@ -194,5 +194,29 @@ namespace WebMesL8.Tests
             var noVid = await client.Call("POST", "/api/dh/twodhvisit", new { areacode = "A1", line = "L1", result = "OK" });
             Assert.Equal("未获取到虚拟id", (string)noVid.Json["msg"]);
         }
+        [Fact]
+        public async Task FragmentEntryStoresTheShiftsDefectsWithTheirSums()
+        {
+            var client = _app.Client("recorder");
+            var entry = new { ShiftDate = "2026-04-01", WksId = "T10F", AreaCode = "A1", ShiftType = "1", CellSupplier = "S1", CellSize = "182", CellType = "P", ModSize = "M", CellInput = 1000, PurchaseDefect = 3, MachineDefect = 2, ArtificialDefect = 1, BunchBackDefect = 4, LaminateDefect = 5 };
+            Assert.Equal(1, (int)(await client.Call("POST", "/api/fragmentEntry/put", entry)).Json["status"]);
+            Assert.Equal("6", Cell("select WeldBefore from defect_fragment_import where WksId = 'T10F'"));
+            Assert.Equal("15", Cell("select TotalDefect from defect_fragment_import where WksId = 'T10F'"));
+
+            var none = await client.Call("POST", "/api/fragmentEntry/get", new { StartDate = "2001-01-01", EndDate = "2001-01-02" });
+            Assert.Equal("未查询到数据", (string)none.Json["msg"]);
+        }
+
+        [Fact]
+        public async Task VirtualIdConfigurationIsAnsweredPerStationAndNumbersNeedAKnownStation()
+        {
+            var client = _app.Client("vid-user");
+            var query = await client.Call("POST", "/api/virtualId/query", new { Area = "A1", Line = "L1", WksId = "T10V" });
+            Assert.Equal(1, (int)query.Json["status"]);
+            Assert.Equal("T10V", (string)query.Json["data"]["wkdId"]);
+
+            var number = await client.Call("GET", "/api/virtualId/get?wksId=T10V");
+            Assert.Equal("机台编号T10V在MES中不存在", (string)number.Json["msg"]);
+        }
     }
 }
