@@ -105,20 +105,67 @@ namespace WebMesL8.Tests
             Assert.Equal("使用 code 获取 token 失败，token 为空。", (string)again.Json["msg"]);
         }
 
+        static int Count(string sql)
+        {
+            using (var db = Config.MesAuth()) return db.Query(sql).Int32(0, "n");
+        }
+
         [Fact]
-        public async Task UserRoleAndMenuRoutesAnswerThroughTheirServices()
+        public async Task UserIsAddedGivenRolesCheckedAndDeactivated()
         {
             var client = _app.Client("access-admin");
-            var user = await client.Call("POST", "/api/user/add", new { UserName = "", Password = "x" });
-            Assert.Equal(0, (int)user.Json["status"]);
-            Assert.Contains("用户名不能为空", (string)user.Json["msg"]);
-            var menu = await client.Call("POST", "/api/menu/add", new { Name = "", Path = "/m" });
-            Assert.Contains("菜单名不能为空", (string)menu.Json["msg"]);
+            await client.Call("POST", "/api/role/add", new { Name = "acc-user-role" });
+            var roleId = (int)(await client.Call("GET", "/api/role/select")).Json["data"].Single(r => (string)r["label"] == "acc-user-role")["value"];
+            var user = new { UserName = "acc-user", Password = "pw", Nickname = "用户", AreaCode = "A1", AreaDesc = "一车间" };
+            Assert.Equal("添加成功", (string)(await client.Call("POST", "/api/user/add", user)).Json["msg"]);
+            Assert.Equal("用户已存在", (string)(await client.Call("POST", "/api/user/add", user)).Json["msg"]);
 
-            // RoleService and UserService ship without bodies: they answer with their fixed results.
-            Assert.Equal("添加角色失败", (string)(await client.Call("POST", "/api/role/add", new { Name = "r" })).Json["msg"]);
-            Assert.Empty((JArray)(await client.Call("GET", "/api/role/select")).Json["data"]);
-            Assert.Equal("没有权限", (string)(await client.Call("POST", "/api/user/checkAuthority", new { UserName = "a", Password = "b" })).Json["msg"]);
+            // A user's id is its place among the users ordered by name, as the list shows it.
+            var id = (int)(await client.Call("POST", "/api/user/list", new { UserName = "acc-user" })).Json["data"]["dataList"].Single()["id"];
+            Assert.Equal(1, (int)(await client.Call("POST", "/api/user/updateRole", new { UserId = id, RoleIds = new[] { roleId } })).Json["status"]);
+            var info = (await client.Call("GET", "/api/user/info?id=" + id)).Json["data"];
+            Assert.Equal(new[] { roleId }, info["roleIds"].ToObject<int[]>());
+            Assert.Equal("acc-user", (string)(await client.Call("POST", "/api/user/list", new { UserName = "acc-user-role" })).Json["data"]["dataList"].Single()["username"]);
+
+            Assert.Equal(1, (int)(await client.Call("POST", "/api/user/checkAuthority", new { UserName = "acc-user", Password = "pw" })).Json["status"]);
+            Assert.Equal("密码错误。", (string)(await client.Call("POST", "/api/user/checkAuthority", new { UserName = "acc-user", Password = "x" })).Json["msg"]);
+
+            // Deleting deactivates: the row stays, the user can no longer be found or checked.
+            Assert.Equal(1, (int)(await client.Call("POST", "/api/user/delete?id=" + id)).Json["status"]);
+            Assert.Equal(1, Count("select count(*) n from df_user where username = 'acc-user' and IsActive = 0"));
+            Assert.Equal("用户名不存在。", (string)(await client.Call("POST", "/api/user/checkAuthority", new { UserName = "acc-user", Password = "pw" })).Json["msg"]);
+        }
+
+        [Fact]
+        public async Task RoleHoldsTheMenusLastGivenAndGoesWithThem()
+        {
+            var client = _app.Client("access-admin");
+            Assert.Equal(1, (int)(await client.Call("POST", "/api/role/add", new { Name = "acc-role" })).Json["status"]);
+            Assert.Equal("角色已存在", (string)(await client.Call("POST", "/api/role/add", new { Name = "acc-role" })).Json["msg"]);
+            var id = (int)(await client.Call("GET", "/api/role/select")).Json["data"].Single(r => (string)r["label"] == "acc-role")["value"];
+
+            await client.Call("POST", "/api/role/updateMenu", new { RoleId = id, MenuIds = new[] { 8101, 8102 } });
+            await client.Call("POST", "/api/role/updateMenu", new { RoleId = id, MenuIds = new[] { 8102, 8103 } });
+            Assert.Equal(new[] { 8102, 8103 }, (await client.Call("GET", "/api/role/authMenus?id=" + id)).Json["data"].ToObject<int[]>().OrderBy(x => x));
+
+            Assert.Equal("删除成功", (string)(await client.Call("POST", "/api/role/delete?id=" + id)).Json["msg"]);
+            Assert.Equal(0, Count("select count(*) n from RoleMenu where RoleId = " + id));
+            Assert.DoesNotContain((await client.Call("GET", "/api/role/select")).Json["data"], r => (string)r["label"] == "acc-role");
+        }
+
+        [Fact]
+        public async Task MenuTreeNestsTheMenusUnderTheirParents()
+        {
+            var client = _app.Client("access-admin");
+            await client.Call("POST", "/api/menu/add", new { Name = "acc-parent", Path = "/acc", ManagerId = 0 });
+            var parent = (await client.Call("POST", "/api/menu/tree")).Json["data"].Single(m => (string)m["title"] == "acc-parent");
+            await client.Call("POST", "/api/menu/add", new { Name = "acc-child", Path = "/acc/child", ManagerId = (int)parent["key"] });
+            Assert.Equal("菜单已存在", (string)(await client.Call("POST", "/api/menu/add", new { Name = "other", Path = "/acc/child", ManagerId = 0 })).Json["msg"]);
+
+            var child = (await client.Call("POST", "/api/menu/tree")).Json["data"].Single(m => (string)m["title"] == "acc-parent")["children"].Single();
+            Assert.Equal("acc-child", (string)child["title"]);
+            Assert.Equal("删除成功", (string)(await client.Call("POST", "/api/menu/delete?id=" + (int)child["key"])).Json["msg"]);
+            Assert.Empty((await client.Call("POST", "/api/menu/tree")).Json["data"].Single(m => (string)m["title"] == "acc-parent")["children"]);
         }
 
         [Fact]

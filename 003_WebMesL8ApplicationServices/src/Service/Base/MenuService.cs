@@ -1,6 +1,7 @@
 using AutoMapper;
 using System.Collections.Generic;
 using WebMes_L8.Application.Services.IService.Base;
+using WebMes_L8.Application.Services.IService.IUser;
 using WebMes_L8.Domain.ViewModel;
 using WebMes_L8.Infrastructure.Entity.L8;
 using WebMes_L8.Infrastructure.Interfaces.Auth;
@@ -12,9 +13,11 @@ namespace WebMes_L8.Application.Services.Service.Base
         private IMenuRepository _menuRepository;
         private IRoleMenuRepository _roleMenuRepository;
         private IMapper _mapper;
+        private IUserSettingService _userSettingService;
 
-        public MenuService(IMenuRepository menuRepository, IRoleMenuRepository roleMenuRepository,IMapper mapper)
+        public MenuService(IMenuRepository menuRepository, IRoleMenuRepository roleMenuRepository,IMapper mapper, IUserSettingService userSettingService)
         {
+            _userSettingService = userSettingService;
             _menuRepository = menuRepository;
             _roleMenuRepository = roleMenuRepository;
             _mapper = mapper;
@@ -22,20 +25,19 @@ namespace WebMes_L8.Application.Services.Service.Base
 
         public bool AddMenu(AddMenuModel add,out string err)
         {
-            err = "";
-            
-            return false;
+            err = _userSettingService.AddMenu(add);
+
+            return err == "";
         }
 
         public bool DeleteMenu(int id)
         {
-            
-            return false;
+            return _userSettingService.DeleteMenu(id) == "";
         }
 
         public List<TreeData> GetMenuTree()
         {
-            return new List<TreeData>();
+            return _userSettingService.GetMenuTree();
         }
 
         public List<TreeData> GenerateTree(List<Menu> list,int parentId)

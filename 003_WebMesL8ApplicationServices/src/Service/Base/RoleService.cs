@@ -1,5 +1,7 @@
 using System.Collections.Generic;
+using System.Linq;
 using WebMes_L8.Application.Services.IService.Base;
+using WebMes_L8.Application.Services.IService.IUser;
 using WebMes_L8.Domain.ViewModel;
 using WebMes_L8.Infrastructure.Interfaces.Auth;
 using WebMes_L8.Infrastructure.unitOfWork;
@@ -12,10 +14,12 @@ namespace WebMes_L8.Application.Services.Service.Base
         private IRoleMenuRepository _roleMenuRepository;
         private IUserRoleRepository _userRoleRepository;
         private IUnitOfWork _unitOfWork;
+        private IUserSettingService _userSettingService;
 
         public RoleService(IRoleRepository roleRepository, IUserRoleRepository userRoleRepository
-            , IUnitOfWork unitOfWork, IRoleMenuRepository roleMenuRepository)
+            , IUnitOfWork unitOfWork, IRoleMenuRepository roleMenuRepository, IUserSettingService userSettingService)
         {
+            _userSettingService = userSettingService;
             _roleRepository = roleRepository;
             _roleMenuRepository = roleMenuRepository;
             _userRoleRepository = userRoleRepository;
@@ -24,31 +28,32 @@ namespace WebMes_L8.Application.Services.Service.Base
 
         public bool AddRole(AddRoleModel model, out string err)
         {
-            err = "添加角色失败";
+            err = _userSettingService.AddRole(model.Name);
 
-            return false;
+            return err == "";
         }
 
         public List<SelectItem> GetAllRoles()
         {
-            var list = new List<SelectItem>();
+            var list = _userSettingService.GetRoleList()
+                .Select(x => new SelectItem { Label = x.userrole_name, Value = x.userrole_id.ToString() }).ToList();
 
             return list;
         }
 
         public bool DeleteRole(int id)
         {
-            return false;
+            return _userSettingService.DeleteRole(id) == "";
         }
 
         public bool UpdateRoleMenu(UpdateRoleMenuModel model)
         {
-            return false;
+            return _userSettingService.UpdateRoleMenu(new UpdateRoleBindMenuModel { RoleId = model.RoleId, MenuId = model.MenuIds?.ToArray() }) == "";
         }
 
         public List<int> GetAuthMenus(int id)
         {
-            return new List<int>();
+            return _userSettingService.GetMenuByRole(id);
         }
     }
 }
