@@ -42,9 +42,16 @@ namespace WebMes_L8.Application.Services.Service.Base
         }
 
         /// <summary>
-        /// df_user is keyed by user name: the id of a user here is its place (from 1) among all users ordered by name.
-        /// DeleteUser deactivates, so the places of the others stay.
+        /// df_user is keyed by user name and has no number: the id of a user here is a number derived from its name
+        /// (FNV-1a, 31 bits), so it stays the same whatever users are added or switched off.
         /// </summary>
+        private static int UserId(string username)
+        {
+            uint hash = 2166136261;
+            foreach (var b in global::System.Text.Encoding.UTF8.GetBytes(username ?? "")) hash = (hash ^ b) * 16777619;
+            return (int)(hash & 0x7FFFFFFF);
+        }
+
         private List<df_user> GetAllUsers()
         {
             return _dfUserRepository.QueryList(null).OrderBy(x => x.username, StringComparer.Ordinal).ToList();
@@ -52,8 +59,7 @@ namespace WebMes_L8.Application.Services.Service.Base
 
         private df_user GetActiveUser(int id)
         {
-            var user = GetAllUsers().ElementAtOrDefault(id - 1);
-            return user != null && user.IsActive ? user : null;
+            return GetAllUsers().FirstOrDefault(x => x.IsActive && UserId(x.username) == id);
         }
 
         public bool AddUser(AddUserModel model,out string err)
@@ -67,9 +73,9 @@ namespace WebMes_L8.Application.Services.Service.Base
         {
             var roles = _userSettingService.GetRoleList();
             var userRoles = _userRoleRepository.QueryList(null);
-            var rows = GetAllUsers().Select((user, i) => new
+            var rows = GetAllUsers().Select(user => new
             {
-                id = i + 1,
+                id = UserId(user.username),
                 user,
                 roles = userRoles.Where(r => r.username == user.username)
                     .Select(r => roles.Find(x => x.userrole_id == r.userrole_id)?.userrole_name).Where(x => x != null).ToList()
