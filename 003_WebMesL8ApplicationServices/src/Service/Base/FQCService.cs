@@ -171,6 +171,7 @@ namespace WebMes_L8.Application.Services.Service.Base
                     _unitOfWork.RollBackTran();
                     return "保存失败";
                 }
+                _unitOfWork.CommitTran();
             }
             catch (Exception e)
             {
