@@ -42,8 +42,8 @@ namespace WebMes_L8.Controllers.Inspection
             holdInfo1.wks_id = "QC";//默认都是QC部门
             dynamic dsAdd = _qualityPDAService.holds(module, holdInfo1);
 
-            // Only exactly one saved row counts as success; zero or several rows report fail.
-            if (dsAdd == 1)
+            // The batch updates the module and inserts the hold record: two rows when both were written.
+            if (dsAdd == 2)
             {
                 return new JsonResult(new { message = "success" });
             }

@@ -40,9 +40,9 @@ namespace WebMes_L8.Controllers.Inspection
             // Only the first row is used when several match.
             releaseInfo.finalGrade = data[0].final_grade;
             dynamic op = _qualityPDAService.Release(module, releaseInfo);
-            // Release must report exactly 1 for success; any other value is returned as a plain
-            // fail.
-            if(op == 1) {
+            // The batch writes three rows (status, grades, release record); any other count is returned
+            // as a plain fail.
+            if(op == 3) {
                 return new JsonResult(new { state = "success" });
             } else {
                 return new JsonResult(new { state = "fail" });
