@@ -20,6 +20,14 @@ using Xunit;
 
 namespace WebMesL8.Tests
 {
+    /// <summary>The other systems' stand-ins, started once per test run at the addresses the settings name.</summary>
+    public static class StandIns
+    {
+        public static readonly Lazy<object> GroupApi = new Lazy<object>(() => GroupApiStub.Start(Config.GroupApiUrl));
+        public static readonly Lazy<object> DormevexSso = new Lazy<object>(() => DormevexSsoStub.Start(Config.Get("dormevex-sso")));
+        public static readonly Lazy<object> LicensePortal = new Lazy<object>(() => LicensePortalStub.Start(Config.Get("license-portal-url")));
+    }
+
     /// <summary>Access: login, program, models, language, licence, files, images and the test routes.</summary>
     public class AccessTests
     {
@@ -31,8 +39,8 @@ namespace WebMesL8.Tests
             Assert.True(result.Success, result.Message);
         }
 
-        /// <summary>A user with one role that opens one menu, stored as the program's own tables hold them.</summary>
-        static void MakeUser(string name, string password, string menuPath)
+        /// <summary>A user with one role (id) that opens one menu (id), stored as the program's own tables hold them.</summary>
+        static void MakeUser(string name, string password, string menuPath, int id)
         {
             string hash;
             using (var sha = SHA256.Create())
@@ -40,10 +48,9 @@ namespace WebMesL8.Tests
             using (var db = Config.MesAuth())
             {
                 Exec(db, "insert into df_user (username, nickname, pwd, IsActive, IsSpecialUser, type) values (@u, @n, @p, 1, 0, 0)", ("@u", name), ("@n", name + "-nick"), ("@p", hash));
-                Exec(db, "insert into Menu (Name, Path, ManagerId, Status, lang_id) values (@n, @p, 0, 1, 0)", ("@n", name), ("@p", menuPath));
-                var menuId = db.Query("select Id from Menu where Path = @p", new IDataParameter[] { new SqlParameter("@p", menuPath) }).Int32(0, "Id");
-                Exec(db, "insert into config_userrole (userrole_id, username) values (@r, @u)", ("@r", menuId), ("@u", name));
-                Exec(db, "insert into RoleMenu (RoleId, MenuId) values (@r, @m)", ("@r", menuId), ("@m", menuId));
+                Exec(db, "insert into Menu (Id, Name, Path, ManagerId, Status, lang_id) values (@i, @n, @p, 0, 1, 0)", ("@i", id), ("@n", name), ("@p", menuPath));
+                Exec(db, "insert into config_userrole (userrole_id, username) values (@i, @u)", ("@i", id), ("@u", name));
+                Exec(db, "insert into RoleMenu (RoleId, MenuId) values (@i, @i)", ("@i", id));
             }
         }
 
@@ -56,7 +63,7 @@ namespace WebMesL8.Tests
         [Fact]
         public async Task LoginChecksThePasswordAndAnswersWithTokenAndMenus()
         {
-            MakeUser("login-tester", "secret", "/access/login");
+            MakeUser("login-tester", "secret", "/access/login", 9001);
             var ok = await _app.Client().Call("POST", "/api/login", new { UserName = "login-tester", PassWord = "secret" });
             Assert.Equal(1, (int)ok.Json["status"]);
             Assert.Equal("login-tester-nick", (string)ok.Json["data"]["nickname"]);
@@ -74,21 +81,25 @@ namespace WebMesL8.Tests
             Assert.Contains("密码不能为空", (string)empty.Json["msg"]);
         }
 
-        static readonly Lazy<object> _sso = new Lazy<object>(() => DormevexSsoStub.Start(Config.Get("dormevex-sso")));
-
         [Fact]
-        public async Task DormevexLoginTradesTheSsoCodeForTheMesUser()
+        public async Task SingleSignOnTradesTheGroupTicketOrTheDormevexCodeForTheMesUser()
         {
-            _sso.Value.ToString();
-            MakeUser("sso-tester", "secret", "/access/sso");
+            StandIns.GroupApi.Value.ToString();
+            StandIns.DormevexSso.Value.ToString();
+            MakeUser("sso-tester", "secret", "/access/sso", 9002);
+
+            var group = new HttpClient { BaseAddress = new Uri(Config.GroupApiUrl) };
+            var issued = await group.PostAsync("/Account/IssueTicket", new StringContent("{\"data\":{\"username\":\"sso-tester\"}}"));
+            var ticket = (string)JObject.Parse(await issued.Content.ReadAsStringAsync())["data"]["ticket"];
+            var byTicket = await _app.Client().Call("POST", "/api/login", new { GroupSsoTicket = ticket });
+            Assert.Equal("sso-tester", (string)byTicket.Json["data"]["username"]);
+            Assert.Equal("单点登录失败：ticket is invalid.", (string)(await _app.Client().Call("POST", "/api/login", new { GroupSsoTicket = "forged" })).Json["msg"]);
+
             var sso = new HttpClient { BaseAddress = new Uri(Config.Get("dormevex-sso")) };
             var form = new FormUrlEncodedContent(new Dictionary<string, string> { { "username", "sso-tester" } });
             var code = (string)JObject.Parse(await (await sso.PostAsync("/oauth2/authorize", form)).Content.ReadAsStringAsync())["code"];
-
-            var ok = await _app.Client().Call("GET", "/api/login/dormevex-login?code=" + code);
-            Assert.Equal(1, (int)ok.Json["status"]);
-            Assert.Equal("sso-tester", (string)ok.Json["data"]["username"]);
-
+            var byCode = await _app.Client().Call("GET", "/api/login/dormevex-login?code=" + code);
+            Assert.Equal("sso-tester", (string)byCode.Json["data"]["username"]);
             // A code is good once.
             var again = await _app.Client().Call("GET", "/api/login/dormevex-login?code=" + code);
             Assert.Equal("使用 code 获取 token 失败，token 为空。", (string)again.Json["msg"]);
@@ -240,7 +251,11 @@ namespace WebMesL8.Tests
             using (var db = Config.MesMain())
                 Assert.Equal(0, db.Query("select count(*) n from config_license_cert where _flag = 1").Int32(0, "n"));
 
-            Assert.Equal(0, (int)(await client.Call("GET", "/api/License/Enroll?remark=test")).Json["status"]);
+            // The licence portal refuses to enrol this machine.
+            StandIns.LicensePortal.Value.ToString();
+            var enroll = await client.Call("GET", "/api/License/Enroll?remark=test");
+            Assert.Equal(0, (int)enroll.Json["status"]);
+            Assert.Equal("<Exception> The licence portal refuses this request.", (string)enroll.Json["msg"]);
         }
     }
 }
