@@ -47,28 +47,27 @@ namespace WebMes_L8.Application.Services.Service.Base
             }
             response.serial_nbr = free.serial_nbr;
 
-            var log = new serial_Distribute_log
+            var msg = "";
+            _unitOfWork.InTran(() =>
             {
-                serial_nbr = free.serial_nbr,
-                workorder = request.workorder,
-                request_time = DateTime.Now.Lucid(),
-                wks_id = request.wks_id,
-                api_requset = JsonConvert.SerializeObject(request),
-                api_response = JsonConvert.SerializeObject(response),
-                vid = request.vid,
-                last_barcode = request.last_barcode
-            };
-            var msg = _unitOfWork.InTran(() =>
-            {
-                var err = _iAssemblyStatusRepository.Insert(log);
-                if (!err.IsEmpty()) return err;
+                // serial_nbr is the key but is marked incremental, so the record insert would leave it out.
+                var values = new[]
+                {
+                    _iAssemblyStatusRepository.Parameter("serial_nbr", free.serial_nbr), _iAssemblyStatusRepository.Parameter("workorder", request.workorder),
+                    _iAssemblyStatusRepository.Parameter("request_time", DateTime.Now.Lucid()), _iAssemblyStatusRepository.Parameter("wks_id", request.wks_id),
+                    _iAssemblyStatusRepository.Parameter("api_requset", JsonConvert.SerializeObject(request)), _iAssemblyStatusRepository.Parameter("api_response", JsonConvert.SerializeObject(response)),
+                    _iAssemblyStatusRepository.Parameter("vid", request.vid), _iAssemblyStatusRepository.Parameter("last_barcode", request.last_barcode)
+                };
+                var logged = _iAssemblyStatusRepository.Execute(@"insert into mes_main.dbo.serial_Distribute_log (serial_nbr, workorder, request_time, wks_id, api_requset, api_response, vid, last_barcode)
+                    values (@serial_nbr, @workorder, @request_time, @wks_id, @api_requset, @api_response, @vid, @last_barcode)", values);
+                if (!logged.Success) { msg = logged.Message; return false; }
                 if (!request.vid.IsEmpty())
                 {
                     var up = new[] { _iAssemblyStatusRepository.Parameter("vid", request.vid), _iAssemblyStatusRepository.Parameter("serial_nbr", free.serial_nbr) };
                     var updated = _iAssemblyStatusRepository.Execute("update mes_main.dbo.assembly_status set vid = @vid where serial_nbr = @serial_nbr", up);
-                    if (!updated.Success) return updated.Message;
+                    if (!updated.Success) { msg = updated.Message; return false; }
                 }
-                return "";
+                return true;
             });
             if (!msg.IsEmpty())
             {
