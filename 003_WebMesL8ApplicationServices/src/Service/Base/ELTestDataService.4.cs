@@ -96,7 +96,7 @@ namespace WebMes_L8.Application.Services.Service.Base
                                "\"> <lotId>" + global::System.Security.SecurityElement.Escape(serialNbr) + "</lotId> <user>203.0.113.11</user> <fab>QUANWEI</fab> </GetQCCodeByLotId> </soap:Body> </soap:Envelope> ";
                     HttpClient Client = new HttpClient();
                     Client.Method = HttpMethod.POST;
-                    Client.Url = "http://203.0.113.11/PrintService/DataService.asmx?op=GetQCCodeByLotId";
+                    Client.Url = Config.Get("qrcode-service") + "?op=GetQCCodeByLotId";
                     Client.RequestContentType = "text/xml";
                     Client.RequestData = requestString.Bytes();
                     // Send reports a failure by returning the exception instead of throwing it. A
@@ -415,7 +415,7 @@ namespace WebMes_L8.Application.Services.Service.Base
                                    "\"> <lotId>" + global::System.Security.SecurityElement.Escape(serialNbr) + "</lotId> <user>203.0.113.12</user> <fab>YUHUI</fab> </GetQCCodeByLotId> </soap:Body> </soap:Envelope> ";
                     HttpClient Client = new HttpClient();
                     Client.Method = HttpMethod.POST;
-                    Client.Url = "http://203.0.113.12/PrintService/DataService.asmx?op=GetQCCodeByLotId";
+                    Client.Url = Config.Get("qrcode-service") + "?op=GetQCCodeByLotId";
                     Client.RequestContentType = "text/xml";
                     Client.RequestData = requestString.Bytes();
                     var ex = Client.Send();
