@@ -11,8 +11,9 @@ namespace WebMes_L8.Infrastructure
     public static partial class ModelsInitializer
     {
         /// <summary>
-        /// 按 IV 数据确定组件的功率档和电流档：woColumn 为 assembly_status 中关联 NormalGear.WorkOrder 的列（workorder 或
-        /// ex_workorder），powerType、currentType 为 NormalGear.Type。档位的 WoSettingOption.Value 说明比较的量（ISC 或 IPM，
+        /// 按 IV 数据确定组件的功率档和电流档（与 ContractPackService.GetSerialPowerGrade 相同的档位表）：woColumn 为
+        /// assembly_status 中关联 NormalGear.WorkOrder 的列（workorder 或 ex_workorder），powerType、currentType 为
+        /// NormalGear.Type；电流档只在所属功率档（ManagerData）之下找。档位的 WoSettingOption.Value 说明比较的量（ISC 或 IPM，
         /// 其它为 Pmax）和边界（≤ 含边界，&lt; 或 ＜ 不含；没有写明上界时不含上界）。没有 IV 数据或不在任何档位时对应的档为空。
         /// </summary>
         public static Grear GetPower(string serial, string woColumn = "workorder", string powerType = "NormalPowerGear", string currentType = "NormalCurrentGear")
@@ -30,19 +31,20 @@ namespace WebMes_L8.Infrastructure
                     isc = ToDecimal(iv.Text(0, "isc"));
                     ipm = ToDecimal(iv.Text(0, "ipm"));
                 }
-                grear.power_greade = MatchGear(db, serial, woColumn, powerType, value => pmax);
-                grear.current_greade = MatchGear(db, serial, woColumn, currentType, value => value.ToUpper().Contains("ISC") ? isc : ipm);
+                grear.power_greade = MatchGear(db, serial, woColumn, powerType, null, value => pmax);
+                if (grear.power_greade != "")
+                    grear.current_greade = MatchGear(db, serial, woColumn, currentType, grear.power_greade, value => value.ToUpper().Contains("ISC") ? isc : ipm);
             }
             return grear;
         }
 
-        private static string MatchGear(SqlClient db, string serial, string woColumn, string type, Func<string, decimal?> measure)
+        private static string MatchGear(SqlClient db, string serial, string woColumn, string type, string powerGear, Func<string, decimal?> measure)
         {
             var sql = $@"select n.Gear, n.Min, n.Max, o.Value from mes_main.dbo.NormalGear n
                 left join mes_main.dbo.WoSettingOption o on n.OptionId = o.Id
                 inner join mes_main.dbo.assembly_status a on a.{woColumn} = n.WorkOrder
-                where a.serial_nbr = @serial and n.Type = @type order by n.Min";
-            var ps = new IDataParameter[] { new SqlParameter("@serial", serial ?? ""), new SqlParameter("@type", type ?? "") };
+                where a.serial_nbr = @serial and n.Type = @type" + (powerGear == null ? "" : " and n.ManagerData = @power") + " order by n.Min";
+            var ps = new IDataParameter[] { new SqlParameter("@serial", serial ?? ""), new SqlParameter("@type", type ?? ""), new SqlParameter("@power", powerGear ?? "") };
             using (var gears = db.Query(sql, ps))
             {
                 for (var i = 0; i < gears.Rows; i++)
