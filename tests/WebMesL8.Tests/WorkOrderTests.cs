@@ -52,6 +52,23 @@ namespace WebMesL8.Tests
             Assert.Equal("工单已存在，无法新增", (string)(await AddWorkOrder("A8-CWO", false))["msg"]);
         }
 
+        static readonly System.Lazy<object> _wms = new System.Lazy<object>(() => WmsStub.Start(Config.Get("url")));
+
+        [Fact]
+        public async Task MaterialReturnGoesToTheWmsAndTakesTheQuantityOffTheBatch()
+        {
+            _wms.Value.ToString();
+            using (var db = Config.MesMain())
+                Exec(db, "insert into batches_OriginBatches (workorder, part_nbr, orig_batch_nbr, uom, originIssue_qty, surplus_qty, used_qty) values ('A8-BACK', 'CELL', 'A8-LOT', 'PCS', 150, 100, 50)");
+            string id;
+            using (var db = Config.MesMain()) id = Cell(db, "select id from batches_OriginBatches where orig_batch_nbr = 'A8-LOT'");
+            var back = new { backNum = "A8-BK1", WorkOrder = "A8-BACK", areaCode = "A1", OrigBackList = new[] { new { OrigLot = "A8-LOT", OrigId = id, BackQty = "10", MaterialLot = "M1" } }, ZpBackList = new object[0] };
+            var client = _app.Client("tester");
+            Assert.Equal(1, (int)(await client.Call("POST", "/api/backMaterial/applyBackMaterial", back)).Json["status"]);
+            using (var db = Config.MesMain()) Assert.Equal("90", Cell(db, "select cast(surplus_qty as int) from batches_OriginBatches where orig_batch_nbr = 'A8-LOT'"));
+            Assert.Equal("申请单号:【A8-BK1】已建立！", (string)(await client.Call("POST", "/api/backMaterial/applyBackMaterial", back)).Json["msg"]);
+        }
+
         [Fact]
         public async Task WorkOrderSettingStoresGearsAndRefusesOverlaps()
         {

@@ -2,7 +2,8 @@
 // One.ApiClient: POST <url>/WhOpen/<function> with {"application","function","data"}, answered with
 // {"status":"ok"|"error","message","data"}. It keeps, per profile, the storage-in applications the program sends,
 // the pallets they put in stock (which the return list shows and bring-out takes out), the ERP stock-ins, and the
-// warehouse's own option lists (groups, deal types, departments), and answers every query from what it holds.
+// warehouse's own option lists (groups, deal types, departments), the work order stock-out bills that it issues, the
+// material return applications and the battery boxes bound to batches, and answers every query from what it holds.
 // Start: dotnet run --project stubs/Systems/Wms -- --urls http://127.0.0.1:53302
 using System;
 using System.Collections.Generic;
@@ -22,6 +23,9 @@ public static class WmsStub
         public readonly List<JObject> Applies = new List<JObject>();
         public readonly List<JObject> Stock = new List<JObject>();
         public readonly List<JObject> ErpStockIns = new List<JObject>();
+        public readonly List<JObject> StockOuts = new List<JObject>();
+        public readonly List<JObject> MaterialBacks = new List<JObject>();
+        public readonly Dictionary<string, string> PackageBatches = new Dictionary<string, string>();
     }
 
     static readonly Dictionary<string, Store> Stores = new Dictionary<string, Store>();
@@ -184,6 +188,83 @@ public static class WmsStub
         },
     };
 
+    /// <summary>Work order stock-out bills: the warehouse issues them (WoStockOut), the program lists, confirms and rejects them.</summary>
+    static readonly Dictionary<string, Func<JObject, object>> StockOut = new Dictionary<string, Func<JObject, object>>(StringComparer.OrdinalIgnoreCase)
+    {
+        ["WoStockOut"] = data =>
+        {
+            var store = Of(data);
+            var bill = (JObject)data.DeepClone();
+            bill["Key"] = (string)bill["Key"] ?? Guid.NewGuid().ToString("N");
+            bill["Status"] = 0;
+            foreach (var entry in (bill["RStockOutLog"] as JArray ?? new JArray()).OfType<JObject>()) entry["Id"] = (string)entry["Id"] ?? Guid.NewGuid().ToString("N");
+            lock (store) store.StockOuts.Add(bill);
+            return Ok(new { Key = bill["Key"] });
+        },
+        ["GetStockOutLogMain"] = data =>
+        {
+            var store = Of(data);
+            lock (store) return Ok(new JArray(store.StockOuts.Where(b => (int)b["Status"] == 0)));
+        },
+        ["WoStockOutConfirm"] = data =>
+        {
+            var store = Of(data);
+            lock (store)
+            {
+                var bill = store.StockOuts.FirstOrDefault(b => (string)b["Key"] == (string)data["Key"]);
+                if (bill == null) return Error("出库单不存在");
+                if ((int)bill["Status"] != 0) return Error("出库单已审核");
+                bill["Status"] = 1;
+                return Ok(null);
+            }
+        },
+        ["WoStockOutDetailReject"] = data =>
+        {
+            var store = Of(data);
+            lock (store)
+            {
+                var bill = store.StockOuts.FirstOrDefault(b => (string)b["Key"] == (string)data["Key"]);
+                var entries = bill?["RStockOutLog"] as JArray;
+                var entry = entries?.OfType<JObject>().FirstOrDefault(e => (string)e["Id"] == (string)data["EntryKey"]);
+                if (entry == null) return Error("出库明细不存在");
+                entry.Remove();
+                return Ok(null);
+            }
+        },
+    };
+
+    /// <summary>
+    /// Material returns (WhMaterialBack, a JSON body of its own, the profile in the query): a return application is kept
+    /// once per return number; battery boxes are bound to their batch, and the boxes' batches are answered from the binding.
+    /// </summary>
+    static object MaterialBack(string function, string profile, JObject body, HttpRequest request)
+    {
+        var store = Of(new JObject { ["profile"] = profile });
+        lock (store)
+        {
+            switch (function)
+            {
+                case "ApplyForWarehousing":
+                    if (store.MaterialBacks.Any(b => (string)b["StockReturnNo"] == (string)body["StockReturnNo"])) return new { status = "error", message = "退料单号已存在" };
+                    store.MaterialBacks.Add(body);
+                    return new { status = "ok", message = "" };
+                case "CheckPackages":
+                    var boxes = (body["packages"] as JArray ?? new JArray()).Select(x => (string)x).ToList();
+                    var taken = boxes.Where(x => store.PackageBatches.TryGetValue(x, out var batch) && batch != (string)body["batch_no"]).ToList();
+                    if (taken.Count > 0) return new { status = "error", message = "箱号已绑定其他批次：" + string.Join(",", taken) };
+                    foreach (var x in boxes) store.PackageBatches[x] = (string)body["batch_no"];
+                    return new { status = "ok", message = "" };
+                case "GetPackages":
+                    var asked = ((string)request.Query["packages"] ?? "").Split(',', StringSplitOptions.RemoveEmptyEntries);
+                    var batches = asked.Where(x => store.PackageBatches.ContainsKey(x)).GroupBy(x => store.PackageBatches[x])
+                        .Select(g => new { batch_number = g.Key, material_code = "", number = g.Count().ToString() });
+                    return Ok(batches);
+                default:
+                    return null;
+            }
+        }
+    }
+
     public static WebApplication Start(string url)
     {
         var app = WebApplication.CreateBuilder().Build();
@@ -193,12 +274,17 @@ public static class WmsStub
             // One.ApiClient joins the base and the path with a doubled slash: the empty segments are skipped.
             var parts = context.Request.Path.Value.Split('/', StringSplitOptions.RemoveEmptyEntries);
             object answer;
-            if (parts.Length == 2 && parts[0] == "WhOpen" && WhOpen.TryGetValue(parts[1], out var function))
+            var text = await new StreamReader(context.Request.Body).ReadToEndAsync();
+            JObject body = null;
+            try { body = JObject.Parse(string.IsNullOrEmpty(text) ? "{}" : text); } catch (JsonException) { }
+            if (parts.Length == 2 && parts[0] == "WhOpen" && (WhOpen.TryGetValue(parts[1], out var function) || StockOut.TryGetValue(parts[1], out function)))
             {
-                var text = await new StreamReader(context.Request.Body).ReadToEndAsync();
-                JObject body = null;
-                try { body = JObject.Parse(string.IsNullOrEmpty(text) ? "{}" : text); } catch (JsonException) { }
                 answer = body == null ? Error("请求不是 JSON") : function(body["data"] as JObject ?? new JObject());
+            }
+            else if (parts.Length == 2 && parts[0] == "WhMaterialBack" && body != null
+                && MaterialBack(parts[1], context.Request.Query["profile"], body, context.Request) is object back)
+            {
+                answer = back;
             }
             else
             {
