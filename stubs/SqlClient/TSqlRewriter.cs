@@ -34,6 +34,7 @@
 //   statements that follow. SET NOCOUNT/DATEFIRST/..., PRINT, BEGIN/COMMIT TRAN in a batch are dropped.
 // - ORDER BY name, where name is the output name of a qualified column of that SELECT (select a.x ... order by x),
 //   -> ORDER BY a.x: T-SQL takes the select list's name first, SQLite finds x ambiguous when several tables have it.
+// - CREATE TABLE: an int IDENTITY column -> integer primary key autoincrement; IDENTITY on another type is dropped.
 // - CREATE/ALTER TABLE: text columns get COLLATE NOCASE (SQL Server's default collation ignores case).
 // - sysobjects / syscolumns: temporary views over the connection's own catalog (SqlConnection.EnsureSystemViews).
 // Not covered: stored procedures (EXEC), MERGE, temp tables (#t), cursors, WHILE, TRY/CATCH, PIVOT, APPLY,
@@ -1285,7 +1286,9 @@ namespace System.Data.SqlClient
             var column = System.Text.RegularExpressions.Regex.Match(sql,
                 @"(?<name>\[[^\]]+\]|\w+)\s+(big|small|tiny)?int(eger)?\s+identity\s*(\(\s*\d+\s*,\s*\d+\s*\))?(?<rest>[^,()]*)",
                 System.Text.RegularExpressions.RegexOptions.IgnoreCase);
-            if (!column.Success) return sql;
+            // IDENTITY on a column of another type (a text key) cannot number rows: the column keeps its type and key.
+            if (!column.Success) return System.Text.RegularExpressions.Regex.Replace(sql, @"(?<=\s)identity\s*\(\s*\d+\s*,\s*\d+\s*\)", "",
+                System.Text.RegularExpressions.RegexOptions.IgnoreCase);
             var name = column.Groups["name"].Value;
             sql = sql.Substring(0, column.Index) + name + " integer primary key autoincrement" + sql.Substring(column.Index + column.Length);
             var bare = System.Text.RegularExpressions.Regex.Escape(name.Trim('[', ']'));

@@ -26,7 +26,9 @@ public static class WmsStub
 
     static readonly Dictionary<string, Store> Stores = new Dictionary<string, Store>();
 
-    // The warehouse's own option lists (its master data), served by the option queries.
+    // The warehouse's own master data: the finished-goods warehouse that takes the pallets in, and the option lists
+    // that the option queries serve.
+    const string Warehouse = "成品仓";
     static readonly JArray Groups = JArray.FromObject(new[]
     {
         new { code = "D01", desc = "正常入库", groupCode = "DEAL" },
@@ -86,12 +88,17 @@ public static class WmsStub
                     ["rows"] = rows,
                 });
                 foreach (var r in rows)
-                    store.Stock.Add(new JObject { ["_key"] = Guid.NewGuid().ToString("N"), ["pallet_nbr"] = r["Pallet"], ["qty"] = r["PackNumber"], ["applyKey"] = key });
+                    store.Stock.Add(new JObject
+                    {
+                        ["_key"] = Guid.NewGuid().ToString("N"), ["applyKey"] = key, ["applyId"] = head["ApplyId"], ["warehouse_name"] = Warehouse,
+                        ["pallet_nbr"] = r["Pallet"], ["remark"] = head["Remark"], ["pallet_qty"] = (string)r["PackNumber"],
+                        ["power_grade"] = r["PalletPowerGrade"], ["current_grade"] = r["PalletCurrentGrade"], ["final_grade"] = r["PalletFinalGrade"], ["status"] = 1,
+                    });
                 return Ok(new { applyKey = key });
             }
         },
 
-        // Pallets in stock, as the program's return list reads them: {list:[{_key, container_nbr, qty}], count}.
+        // Pallets in stock (status 1: stocked in), as the program's return list reads them: {list, count}.
         ["ListForMesStockReturn"] = data =>
         {
             var store = Of(data);
@@ -99,7 +106,7 @@ public static class WmsStub
             lock (store)
             {
                 var list = store.Stock.Where(s => string.IsNullOrEmpty(code) || (string)s["pallet_nbr"] == code)
-                    .Select(s => new JObject { ["_key"] = s["_key"], ["container_nbr"] = s["pallet_nbr"], ["qty"] = s["qty"] }).ToList();
+                    .Select(s => { var o = (JObject)s.DeepClone(); o.Remove("applyKey"); return o; }).ToList();
                 return Ok(new { list, count = list.Count });
             }
         },

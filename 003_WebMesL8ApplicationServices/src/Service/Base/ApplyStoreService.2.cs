@@ -398,7 +398,7 @@ namespace WebMes_L8.Application.Services.Service.Base
             {
                 foreach (var row in rows)
                 {
-                    var apply = new tapplystoragein { id = TextUtility.Key(), applyId = model.ApplyId, pallet = row.Pallet, status = 1, createUser = userName, Remark = model.Remark };
+                    var apply = new tapplystoragein { applyId = model.ApplyId, pallet = row.Pallet, status = 1, createUser = userName, Remark = model.Remark };
                     if (!_tapplyStorageinRepository.AddSingleBool(apply))
                     {
                         throw new Exception(Lang.KH2(132507, "数据插入失败"));

@@ -99,10 +99,10 @@ namespace WebMes_L8.Application.Services.Service.Base
 			}
 			else
 			{
-				// The first barcode of a day for this prefix gets serial 0001, and a counter row
-				// starting at 1 is created.
+				// The first barcode of a day for this prefix gets serial 0001, and the counter row
+				// is created holding 2, the next serial.
 				num = prefix + "1".PadLeft(4,'0');
-				string sql = $@"INSERT mes_main.dbo.rule_ApplyId (id,[prefix], [NowWaterCode]) VALUES ('', N'" + EscapeSqlText(prefix) + "',1)";
+				string sql = $@"INSERT mes_main.dbo.rule_ApplyId (id,[prefix], [NowWaterCode]) VALUES ('', N'" + EscapeSqlText(prefix) + "',2)";
 
 				if (_itrawruleapplyidRepository.ExecuteSql(sql) < 1)
 				{
@@ -162,7 +162,7 @@ namespace WebMes_L8.Application.Services.Service.Base
 			{
 				num = prefix + "-" + "01";
 				string sql = $@"INSERT mes_main.dbo.rule_ApplyId (id,[prefix], [NowWaterCode]) VALUES ('{
-					Apewer.TextUtility.Key()}', N'" + prefix + "',1)";
+					Apewer.TextUtility.Key()}', N'" + prefix + "',2)";
 
 				_itrawruleapplyidRepository.ExecuteSql(sql);
 				return num;

@@ -1207,9 +1207,9 @@ namespace WebMes_L8.Application.Services.Service.Preparation
                     }
                 }
 
-                // totalQty is the sum taken from the donors only. Whether the receiver's current
-                // quantity is added to it or replaced by it is decided by the repository's Update.
-                if (!_packMaterialLotRepository.Update(totalQty, model.ToBatch, model.WorkOrder))
+                // totalQty is the sum taken from the donors; Update sets the remaining quantity, so
+                // the receiver's own remaining quantity is added to it.
+                if (!_packMaterialLotRepository.Update(totalQty + (toBatch.lot_qty_remaining ?? 0), model.ToBatch, model.WorkOrder))
                 {
                     _unitOfWork.RollBackTran();
                     return Lang.KH2(132527, "总量更新失败");
