@@ -36,6 +36,8 @@
 //   -> ORDER BY a.x: T-SQL takes the select list's name first, SQLite finds x ambiguous when several tables have it.
 // - CREATE TABLE: an int IDENTITY column -> integer primary key autoincrement; IDENTITY on another type is dropped.
 // - CREATE/ALTER TABLE: text columns get COLLATE NOCASE (SQL Server's default collation ignores case).
+// - INSERT INTO t VALUES (...) without a column list skips the IDENTITY column, as SQL Server does (SqlCommand,
+//   which knows the table: the column list without the autoincrement key is written in).
 // - sysobjects / syscolumns: temporary views over the connection's own catalog (SqlConnection.EnsureSystemViews).
 // Not covered: stored procedures (EXEC), MERGE, temp tables (#t), cursors, WHILE, TRY/CATCH, PIVOT, APPLY,
 // UPDATE ... FROM with joins, OUTPUT clauses, case-insensitive text comparison (SQLite compares '=' as binary
@@ -1280,11 +1282,13 @@ namespace System.Data.SqlClient
         /// <summary>
         /// An identity column numbers itself only as SQLite's rowid: "[id] int IDENTITY(1,1) NOT NULL PRIMARY KEY"
         /// -> "[id] integer primary key autoincrement", and a table-level PRIMARY KEY naming that column alone is dropped.
+        /// IDENTITY makes a counter whatever numeric or binary type the column names ("[id] varbinary IDENTITY(1,1)");
+        /// a text type is left as it is.
         /// </summary>
         static string Identity(string sql)
         {
             var column = System.Text.RegularExpressions.Regex.Match(sql,
-                @"(?<name>\[[^\]]+\]|\w+)\s+(big|small|tiny)?int(eger)?\s+identity\s*(\(\s*\d+\s*,\s*\d+\s*\))?(?<rest>[^,()]*)",
+                @"(?<name>\[[^\]]+\]|\b(?!collate\b)\w+)\s+(?!\w*(char|text)\b)\w+(\s*\(\s*\w+\s*(,\s*\d+\s*)?\))?\s+identity\s*(\(\s*\d+\s*,\s*\d+\s*\))?(?<rest>[^,()]*)",
                 System.Text.RegularExpressions.RegexOptions.IgnoreCase);
             // IDENTITY on a column of another type (a text key) cannot number rows: the column keeps its type and key.
             if (!column.Success) return System.Text.RegularExpressions.Regex.Replace(sql, @"(?<=\s)identity\s*\(\s*\d+\s*,\s*\d+\s*\)", "",
