@@ -48,6 +48,7 @@ namespace WebMesL8.Tests
             var settings = JObject.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "appsettings.json")));
             SysVars = settings["SysVars"].ToObject<Dictionary<string, string>>();
 
+            Apewer.Json.ForceAll = true;
             Config.Load();
             ModelsInitializer.Initialize("mes_auth", Config.MesAuthConnStr, Apewer.Logger.Default);
             ModelsInitializer.Initialize("mes_main", Config.MesMainConnStr, Apewer.Logger.Default);

@@ -48,13 +48,16 @@ public static class WmsStub
 
     static Store Of(JObject data)
     {
-        var profile = (string)data?["profile"] ?? (string)data?["Profile"] ?? "";
+        var profile = (string)P(data, "profile") ?? "";
         lock (Stores)
         {
             if (!Stores.TryGetValue(profile, out var store)) Stores[profile] = store = new Store();
             return store;
         }
     }
+
+    /// <summary>A property of what the program sent, whatever the case of its name.</summary>
+    static JToken P(JToken o, string name) => (o as JObject)?.GetValue(name, StringComparison.OrdinalIgnoreCase);
 
     static object Ok(object data) => new { status = "ok", message = "", data };
     static object Error(string message) => new { status = "error", message, data = (object)null };
@@ -69,30 +72,30 @@ public static class WmsStub
         ["ApplyStorageIn"] = data =>
         {
             var store = Of(data);
-            var head = data["applyMode"] as JObject;
-            var rows = data["palletApplyMode"] as JArray;
-            if (head == null || string.IsNullOrEmpty((string)head["ApplyId"]) || rows == null || rows.Count == 0)
+            var head = P(data, "applyMode") as JObject;
+            var rows = P(data, "palletApplyMode") as JArray;
+            if (head == null || string.IsNullOrEmpty((string)P(head, "ApplyId")) || rows == null || rows.Count == 0)
                 return Error("申请单为空");
             lock (store)
             {
-                var taken = rows.Select(r => (string)r["Pallet"]).Where(p => store.Stock.Any(s => (string)s["pallet_nbr"] == p)).ToList();
+                var taken = rows.Select(r => (string)P(r, "Pallet")).Where(p => store.Stock.Any(s => (string)s["pallet_nbr"] == p)).ToList();
                 if (taken.Count > 0) return Error("托盘已在库：" + string.Join(",", taken));
                 var key = Guid.NewGuid().ToString("N");
                 store.Applies.Add(new JObject
                 {
-                    ["applyKey"] = key, ["applyId"] = head["ApplyId"], ["Areacode"] = head["Areacode"], ["_profile"] = data["profile"],
-                    ["userName"] = head["CreateUser"], ["remark"] = head["Remark"], ["status"] = 0, ["_created"] = Now(), ["_updated"] = Now(),
-                    ["pallect_nbr"] = string.Join(",", rows.Select(r => (string)r["Pallet"])),
+                    ["applyKey"] = key, ["applyId"] = P(head, "ApplyId"), ["Areacode"] = P(head, "Areacode"), ["_profile"] = P(data, "profile"),
+                    ["userName"] = P(head, "CreateUser"), ["remark"] = P(head, "Remark"), ["status"] = 0, ["_created"] = Now(), ["_updated"] = Now(),
+                    ["pallect_nbr"] = string.Join(",", rows.Select(r => (string)P(r, "Pallet"))),
                     ["palletQty"] = rows.Count.ToString(),
-                    ["power_grade"] = rows[0]["PowerGrade"], ["current_grade"] = rows[0]["IGrade"], ["final_grade"] = rows[0]["FinalGrade"],
+                    ["power_grade"] = P(rows[0], "PowerGrade"), ["current_grade"] = P(rows[0], "IGrade"), ["final_grade"] = P(rows[0], "FinalGrade"),
                     ["rows"] = rows,
                 });
                 foreach (var r in rows)
                     store.Stock.Add(new JObject
                     {
-                        ["_key"] = Guid.NewGuid().ToString("N"), ["applyKey"] = key, ["applyId"] = head["ApplyId"], ["warehouse_name"] = Warehouse,
-                        ["pallet_nbr"] = r["Pallet"], ["remark"] = head["Remark"], ["pallet_qty"] = (string)r["PackNumber"],
-                        ["power_grade"] = r["PalletPowerGrade"], ["current_grade"] = r["PalletCurrentGrade"], ["final_grade"] = r["PalletFinalGrade"], ["status"] = 1,
+                        ["_key"] = Guid.NewGuid().ToString("N"), ["applyKey"] = key, ["applyId"] = P(head, "ApplyId"), ["warehouse_name"] = Warehouse,
+                        ["pallet_nbr"] = P(r, "Pallet"), ["remark"] = P(head, "Remark"), ["pallet_qty"] = (string)P(r, "PackNumber"),
+                        ["power_grade"] = P(r, "PalletPowerGrade"), ["current_grade"] = P(r, "PalletCurrentGrade"), ["final_grade"] = P(r, "PalletFinalGrade"), ["status"] = 1,
                     });
                 return Ok(new { applyKey = key });
             }
@@ -102,7 +105,7 @@ public static class WmsStub
         ["ListForMesStockReturn"] = data =>
         {
             var store = Of(data);
-            var code = (string)data["code"] ?? (string)data["pallet_nbr"];
+            var code = (string)P(data, "code") ?? (string)P(data, "pallet_nbr");
             lock (store)
             {
                 var list = store.Stock.Where(s => string.IsNullOrEmpty(code) || (string)s["pallet_nbr"] == code)
@@ -115,7 +118,7 @@ public static class WmsStub
         ["BringOut"] = data =>
         {
             var store = Of(data);
-            var pallet = (string)data["pallet_nbr"];
+            var pallet = (string)P(data, "pallet_nbr");
             lock (store)
             {
                 var item = store.Stock.FirstOrDefault(s => (string)s["pallet_nbr"] == pallet);
@@ -123,7 +126,7 @@ public static class WmsStub
                 store.Stock.Remove(item);
                 var apply = store.Applies.FirstOrDefault(a => (string)a["applyKey"] == (string)item["applyKey"]);
                 if (apply != null) { apply["status"] = 3; apply["_updated"] = Now(); }
-                return Ok(new { pallet_nbr = pallet, port = data["type"] });
+                return Ok(new { pallet_nbr = pallet, port = P(data, "type") });
             }
         },
 
@@ -131,8 +134,8 @@ public static class WmsStub
         ["GetApplyStorageInList"] = data =>
         {
             var store = Of(data);
-            string type = (string)data["type"] ?? (string)data["ApplyType"], applyno = (string)data["applyno"];
-            int page = (int?)data["page"] ?? (int?)data["pageNum"] ?? 1, size = (int?)data["pagesize"] ?? 0;
+            string type = (string)P(data, "type") ?? (string)P(data, "ApplyType"), applyno = (string)P(data, "applyno");
+            int page = (int?)P(data, "page") ?? (int?)P(data, "pageNum") ?? 1, size = (int?)P(data, "pagesize") ?? 0;
             lock (store)
             {
                 var rows = store.Applies.Where(a => (string.IsNullOrEmpty(type) || (string)a["status"] == type)
@@ -150,20 +153,20 @@ public static class WmsStub
             var store = Of(data);
             lock (store)
             {
-                var apply = store.Applies.FirstOrDefault(a => (string)a["applyKey"] == (string)data["applykey"]);
+                var apply = store.Applies.FirstOrDefault(a => (string)a["applyKey"] == (string)P(data, "applykey"));
                 if (apply == null) return Ok(new JArray());
                 return Ok(new JArray(((JArray)apply["rows"]).Select(r => new JObject
                 {
-                    ["userName"] = apply["userName"], ["pallet_nbr"] = r["Pallet"], ["wks_id"] = r["Workstation"],
-                    ["pallet_qty"] = r["PackNumber"], ["power_grade"] = int.TryParse((string)r["PalletPowerGrade"], out var p) ? p : 0,
-                    ["final_grade"] = r["PalletFinalGrade"], ["current_grade"] = r["PalletCurrentGrade"], ["cell_color"] = r["PalletSerialColor"],
+                    ["userName"] = apply["userName"], ["pallet_nbr"] = P(r, "Pallet"), ["wks_id"] = P(r, "Workstation"),
+                    ["pallet_qty"] = P(r, "PackNumber"), ["power_grade"] = int.TryParse((string)P(r, "PalletPowerGrade"), out var p) ? p : 0,
+                    ["final_grade"] = P(r, "PalletFinalGrade"), ["current_grade"] = P(r, "PalletCurrentGrade"), ["cell_color"] = P(r, "PalletSerialColor"),
                 })));
             }
         },
 
         ["GetGroupListByGroup"] = data =>
         {
-            var code = (string)data["groupCode"];
+            var code = (string)P(data, "groupCode");
             return Ok(new { list = Groups.Where(g => string.IsNullOrEmpty(code) || (string)g["groupCode"] == code) });
         },
         ["GetRmOptionList"] = data => Ok(new { dataList = DealTypes, count = DealTypes.Count }),
@@ -173,9 +176,9 @@ public static class WmsStub
         ["ErpStockIn"] = data =>
         {
             var store = Of(data);
-            var pallets = (data["pallets"] as JArray)?.Select(p => (string)p).Where(p => !string.IsNullOrEmpty(p)).ToList() ?? new List<string>();
+            var pallets = (P(data, "pallets") as JArray)?.Select(p => (string)p).Where(p => !string.IsNullOrEmpty(p)).ToList() ?? new List<string>();
             if (pallets.Count == 0) return Error("托盘号为空");
-            if (string.IsNullOrEmpty((string)data["stock"])) return Error("ERP仓库为空");
+            if (string.IsNullOrEmpty((string)P(data, "stock"))) return Error("ERP仓库为空");
             lock (store)
             {
                 var again = pallets.Where(p => store.ErpStockIns.Any(s => (string)s["pallet_nbr"] == p)).ToList();
@@ -183,8 +186,8 @@ public static class WmsStub
                 foreach (var p in pallets)
                     store.ErpStockIns.Add(new JObject
                     {
-                        ["pallet_nbr"] = p, ["stock"] = data["stock"], ["location"] = data["location"], ["salesman"] = data["salesman"],
-                        ["type"] = data["type"], ["lotno"] = data["lotno"], ["userName"] = data["userName"], ["_created"] = Now(),
+                        ["pallet_nbr"] = p, ["stock"] = P(data, "stock"), ["location"] = P(data, "location"), ["salesman"] = P(data, "salesman"),
+                        ["type"] = P(data, "type"), ["lotno"] = P(data, "lotno"), ["userName"] = P(data, "userName"), ["_created"] = Now(),
                     });
                 return Ok(new { list = pallets, count = pallets.Count });
             }
@@ -205,7 +208,7 @@ public static class WmsStub
                 var text = await new StreamReader(context.Request.Body).ReadToEndAsync();
                 JObject body = null;
                 try { body = JObject.Parse(string.IsNullOrEmpty(text) ? "{}" : text); } catch (JsonException) { }
-                answer = body == null ? Error("请求不是 JSON") : function(body["data"] as JObject ?? new JObject());
+                answer = body == null ? Error("请求不是 JSON") : function(P(body, "data") as JObject ?? new JObject());
             }
             else
             {
