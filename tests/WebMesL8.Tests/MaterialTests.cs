@@ -37,7 +37,7 @@ namespace WebMesL8.Tests
         {
             using (var db = Config.MesMain())
             {
-                Exec(db, $"insert into config_products (product_code, crys_type_id, mod_spec_id, cell_qty) select '{product}', 1, 1, 60 where not exists (select 1 from config_products where product_code = '{product}')");
+                Exec(db, $"insert into config_products (product_code, crys_type_id, mod_spec_id, cell_qty) select '{product}', 9001, 9001, 60 where not exists (select 1 from config_products where product_code = '{product}')");
                 Exec(db, "insert into pack_pallets (pallet_nbr, wks_id, pallet_qty, pack_date, product_code, workorder, power_grade, final_grade, current_grade, cell_color, mod_color, pallet_status, detention_status, pallet_station) " +
                     $"values ('{nbr}', 'PK1', 2, '2024-01-01 00:00:00.000', '{product}', 'wo', 400, 'A', 'I1', 'Blue', 'Black', {status}, 0, 0)");
             }
@@ -96,7 +96,7 @@ namespace WebMesL8.Tests
         public async Task AProductWithItsBomCanBeDeletedOnlyBeforeItIsSigned()
         {
             var client = _app.Client("mt-user");
-            var product = new { ProductCode = "ps-pn", Edition = "A", ProductDesc = "Module", FamilyCode = "F1", OperateTime = "2024-01-01", Operator = "mt-user", BusBarType = 1, CryType = 1, ModSpec = 1, CellQty = 60, ProcessType = 1, FeatureCode = 1 };
+            var product = new { ProductCode = "ps-pn", Edition = "A", ProductDesc = "Module", FamilyCode = "F1", OperateTime = "2024-01-01", Operator = "mt-user", BusBarType = 9001, CryType = 9001, ModSpec = 9001, CellQty = 60, ProcessType = 9001, FeatureCode = 9001 };
             Assert.Equal("ps-pn", (string)(await client.Call("POST", "/api/product/addProduct", product)).Json["data"]);
             Assert.Equal("产品已存在", (string)(await client.Call("POST", "/api/product/addProduct", product)).Json["msg"]);
             using (var db = Config.MesLevel4())
