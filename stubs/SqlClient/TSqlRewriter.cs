@@ -35,6 +35,7 @@
 // - ORDER BY name, where name is the output name of a qualified column of that SELECT (select a.x ... order by x),
 //   -> ORDER BY a.x: T-SQL takes the select list's name first, SQLite finds x ambiguous when several tables have it.
 // - a select item that is a bare column (x, a.x) -> x AS [x], so that the result column is named as the query spells it.
+// - CREATE TABLE: an int IDENTITY column -> integer primary key autoincrement; IDENTITY on another type is dropped.
 // - CREATE/ALTER TABLE: text columns get COLLATE NOCASE (SQL Server's default collation ignores case).
 // - INSERT INTO t VALUES (...) without a column list skips the IDENTITY column, as SQL Server does (SqlCommand,
 //   which knows the table: the column list without the autoincrement key is written in).
@@ -1291,7 +1292,8 @@ namespace System.Data.SqlClient
             var column = System.Text.RegularExpressions.Regex.Match(sql,
                 @"(?<name>\[[^\]]+\]|\b(?!collate\b)\w+)\s+(?!\w*(char|text)\b)\w+(\s*\(\s*\w+\s*(,\s*\d+\s*)?\))?\s+identity\s*(\(\s*\d+\s*,\s*\d+\s*\))?(?<rest>[^,()]*)",
                 System.Text.RegularExpressions.RegexOptions.IgnoreCase);
-            if (!column.Success) return System.Text.RegularExpressions.Regex.Replace(sql, @"\s+identity\s*\(\s*\d+\s*,\s*\d+\s*\)", "",
+            // IDENTITY on a column of another type (a text key) cannot number rows: the column keeps its type and key.
+            if (!column.Success) return System.Text.RegularExpressions.Regex.Replace(sql, @"(?<=\s)identity\s*\(\s*\d+\s*,\s*\d+\s*\)", "",
                 System.Text.RegularExpressions.RegexOptions.IgnoreCase);
             var name = column.Groups["name"].Value;
             sql = sql.Substring(0, column.Index) + name + " integer primary key autoincrement" + sql.Substring(column.Index + column.Length);
