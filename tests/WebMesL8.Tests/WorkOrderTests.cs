@@ -52,12 +52,10 @@ namespace WebMesL8.Tests
             Assert.Equal("工单已存在，无法新增", (string)(await AddWorkOrder("A8-CWO", false))["msg"]);
         }
 
-        static readonly System.Lazy<object> _wms = new System.Lazy<object>(() => WmsStub.Start(Config.Get("url")));
-
         [Fact]
         public async Task MaterialReturnGoesToTheWmsAndTakesTheQuantityOffTheBatch()
         {
-            _wms.Value.ToString();
+            WmsStandIn.Start();
             using (var db = Config.MesMain())
                 Exec(db, "insert into batches_OriginBatches (workorder, part_nbr, orig_batch_nbr, uom, originIssue_qty, surplus_qty, used_qty) values ('A8-BACK', 'CELL', 'A8-LOT', 'PCS', 150, 100, 50)");
             string id;
