@@ -414,7 +414,7 @@ namespace WebMes_L8.Application.Services.Service.WorkOrder
                     Apewer.Logger.Write("CallReturnMaterial", "Begin", insertApplyModel.backNum);
                     try
                     {
-                        var httpClient = new One.ApiClient("http://127.0.0.1:8033/") { Headers = new Apewer.StringPairs() };
+                        var httpClient = new One.ApiClient(Config.GroupApiUrl) { Headers = new Apewer.StringPairs() };
                         httpClient.Headers.Add("profile", profile.EncodeUrl());
                         // The ERP call for this group sends only the request number.
                         var httpResponse = httpClient.Post("MES", "CallErpReturnMaterial", new { @return = insertApplyModel.backNum }, null, 30000);
@@ -473,7 +473,7 @@ namespace WebMes_L8.Application.Services.Service.WorkOrder
                     Apewer.Logger.Write("CallReturnMaterial", "Begin", insertApplyModel.backNum);
                     try
                     {
-                        var httpClient = new One.ApiClient("http://127.0.0.1:8033/") { Headers = new Apewer.StringPairs() };
+                        var httpClient = new One.ApiClient(Config.GroupApiUrl) { Headers = new Apewer.StringPairs() };
                         httpClient.Headers.Add("profile", profile.EncodeUrl());
                         // This group also sends a back type, which defaults to "17" when none is
                         // given, and the user name.
@@ -510,7 +510,7 @@ namespace WebMes_L8.Application.Services.Service.WorkOrder
                     Apewer.Logger.Write("CallReturnMaterial", "Begin", insertApplyModel.backNum);
                     try
                     {
-                        var httpClient = new One.ApiClient("http://127.0.0.1:8033/") { Headers = new Apewer.StringPairs() };
+                        var httpClient = new One.ApiClient(Config.GroupApiUrl) { Headers = new Apewer.StringPairs() };
                         httpClient.Headers.Add("profile", profile.EncodeUrl());
                         // This group sends the request number together with the original work
                         // order.
