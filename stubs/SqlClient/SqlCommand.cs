@@ -1,5 +1,10 @@
 // Stand-in for System.Data.SqlClient (SQL Server) on SQLite: the command. This is the one place where T-SQL
 // becomes SQLite SQL (TSqlRewriter) before it runs on the connection's SqliteConnection, statement by statement.
+// Stored procedures: CREATE [OR ALTER] PROCEDURE stores the definition (SqlProcedures); EXEC name args, EXEC (text)
+// and CommandType.StoredProcedure run the stored body as a batch of its own on the same connection and transaction,
+// with the parameters bound, and write the OUTPUT values back to the caller's output parameters. A batch with such a
+// piece runs piece by piece and its rows are read ahead into tables. Each command is its session's request while it
+// runs (SqlSessions: sys.dm_exec_requests, KILL).
 using System;
 using System.Data;
 using System.Data.Common;
@@ -19,6 +24,11 @@ namespace System.Data.SqlClient
         SqlTransaction _transaction;
         // The connection that runs the statements: this command's, or the one of this thread's open transaction.
         SqlConnection _runOn;
+        // The nesting level of procedures (and EXEC (...)); the batch, IF outcomes and transaction of the last run piece by piece.
+        int _depth;
+        TSqlRewriter.Result _rewritten;
+        Dictionary<int, long> _ifs;
+        SqlTransaction _ran;
         readonly SqlParameterCollection _parameters = new SqlParameterCollection();
 
         public SqlCommand() { }
@@ -102,12 +112,12 @@ namespace System.Data.SqlClient
             if (_connection == null) throw new InvalidOperationException("SqlCommand: the Connection property has not been initialized.");
             var sqlite = _connection.SqliteConnection;
             if (sqlite == null || sqlite.State != ConnectionState.Open) throw new InvalidOperationException("SqlCommand requires an open and available Connection. The connection's current state is closed.");
-            if (CommandType == CommandType.StoredProcedure)
-                throw new NotSupportedException("Stored procedures are not available on the SQLite stand-in: " + _text);
+            // A stored procedure's name runs as EXEC name, with the command's parameters as its arguments.
+            var text = CommandType == CommandType.StoredProcedure ? "exec " + _text : _text;
             TSqlRewriter.Result rewritten;
             try
             {
-                rewritten = TSqlRewriter.Rewrite(_text, _connection.FileCatalog);
+                rewritten = TSqlRewriter.Rewrite(text, _connection.FileCatalog);
             }
             catch (Exception e)
             {
@@ -120,7 +130,7 @@ namespace System.Data.SqlClient
             {
                 _runOn = owner;
                 transaction = owner.ActiveTransaction;
-                if (owner.FileCatalog != _connection.FileCatalog) rewritten = TSqlRewriter.Rewrite(_text, owner.FileCatalog);
+                if (owner.FileCatalog != _connection.FileCatalog) rewritten = TSqlRewriter.Rewrite(text, owner.FileCatalog);
             }
             foreach (var catalog in rewritten.Catalogs) _runOn.EnsureCatalog(catalog);
             if (rewritten.SystemViews) _runOn.EnsureSystemViews();
@@ -186,13 +196,215 @@ namespace System.Data.SqlClient
             }
         }
 
+        /// <summary>Registers the command as its session's request (a procedure's body runs in its caller's) and fills
+        /// the session views that it reads.</summary>
+        IDisposable Begin(TSqlRewriter.Result rewritten, SqlTransaction transaction)
+        {
+            var request = _depth == 0 ? SqlSessions.Begin(_connection, _runOn.SqliteConnection, CommandType == CommandType.StoredProcedure ? "EXEC " + _text : _text) : null;
+            try
+            {
+                if (rewritten.SessionViews) SqlSessions.Fill(_runOn.SqliteConnection, transaction?.SqliteTransaction);
+            }
+            catch
+            {
+                request?.Dispose();
+                throw;
+            }
+            return request;
+        }
+
+        /// <summary>The value of an SQLite expression, with this command's parameters and the outcomes of its IFs.</summary>
+        object Scalar(string expression)
+        {
+            using (var command = Piece("select " + expression, _ran, _ifs, _rewritten))
+            {
+                try
+                {
+                    return command.ExecuteScalar();
+                }
+                catch (SqliteException e)
+                {
+                    throw Fail(e, command);
+                }
+            }
+        }
+
+        /// <summary>A command for a batch that this one runs (a procedure's body, EXEC (...)): same connection and transaction.</summary>
+        SqlCommand Nested(string text)
+        {
+            if (_depth >= 32) throw new SqliteException("Maximum stored procedure, function, trigger, or view nesting level exceeded (limit 32).", 1);
+            return new SqlCommand(text, _runOn, _ran) { CommandTimeout = CommandTimeout, _depth = _depth + 1 };
+        }
+
+        /// <summary>Runs a nested batch whole: its rows as tables.</summary>
+        List<DataTable> RunAll(out int affected)
+        {
+            var rewritten = Prepare(out SqlTransaction transaction);
+            using (Begin(rewritten, transaction))
+            using (transaction == null && rewritten.Writes ? WriteGate.Enter() : null)
+            {
+                return RunPieces(rewritten, transaction, out affected);
+            }
+        }
+
+        /// <summary>The SQLite schema of a catalog (main: the connection's own; null: its current one).</summary>
+        string Schema(string catalog)
+        {
+            if (string.IsNullOrEmpty(catalog)) catalog = _connection.Database;
+            catalog = catalog.ToLowerInvariant();
+            if (catalog == "main" || catalog == _runOn.FileCatalog) return "main";
+            _runOn.EnsureCatalog(catalog);
+            return catalog;
+        }
+
+        /// <summary>
+        /// Runs the pieces one by one and reads the rows of each SELECT and of each procedure into tables: the way of a
+        /// batch with EXEC, KILL or CREATE PROCEDURE. affected: the rows that INSERT, UPDATE and DELETE changed (-1: none ran).
+        /// </summary>
+        List<DataTable> RunPieces(TSqlRewriter.Result rewritten, SqlTransaction transaction, out int affected)
+        {
+            _rewritten = rewritten;
+            _ifs = new Dictionary<int, long>();
+            _ran = transaction;
+            var tables = new List<DataTable>();
+            affected = -1;
+            foreach (var piece in rewritten.Pieces)
+            {
+                if (piece.Condition != null && Convert.ToInt64(Scalar("case when " + piece.Condition + " then 1 else 0 end")) == 0) continue;
+                int changed = -1;
+                if (piece.Define != null)
+                    SqlProcedures.Store(_runOn.SqliteConnection, transaction?.SqliteTransaction, Schema(null), piece.Define, piece.Sql, piece.Create, piece.Alter);
+                else if (piece.Kill != null)
+                    SqlSessions.Kill(_connection, Convert.ToInt64(Scalar(piece.Kill)));
+                else if (piece.Dynamic != null)
+                {
+                    using (var nested = Nested(Convert.ToString(Scalar(piece.Dynamic), System.Globalization.CultureInfo.InvariantCulture)))
+                        tables.AddRange(nested.RunAll(out changed));
+                }
+                else if (piece.Call != null)
+                    tables.AddRange(Call(piece.Call, out changed));
+                else if (piece.Rows)
+                {
+                    var command = Piece(piece.Sql, transaction, _ifs, rewritten);
+                    using (command)
+                    {
+                        try
+                        {
+                            using (var reader = new SqlDataReader(command.ExecuteReader(), command, null, null)) tables.AddRange(Tables(reader));
+                        }
+                        catch (SqliteException e)
+                        {
+                            throw Fail(e, command);
+                        }
+                    }
+                }
+                else
+                {
+                    changed = Run(piece, transaction, _ifs, rewritten);
+                    if (!piece.Dml) changed = -1;
+                }
+                if (changed >= 0) affected = Math.Max(affected, 0) + changed;
+            }
+            return tables;
+        }
+
+        /// <summary>
+        /// EXEC of a stored procedure: binds the arguments (by position, then by name; a missing one takes its default)
+        /// as the body's parameters, converted to their declared types, runs the body and writes each OUTPUT value back
+        /// to the caller's output parameter that the argument names.
+        /// </summary>
+        List<DataTable> Call(TSqlRewriter.Call call, out int affected)
+        {
+            var definition = SqlProcedures.Find(_runOn.SqliteConnection, _ran?.SqliteTransaction, Schema(call.Catalog), call.Name);
+            if (definition == null) throw new SqliteException("Could not find stored procedure '" + call.Name + "'.", 1);
+            var procedure = TSqlRewriter.ParseProcedure(definition);
+            var args = call.Args;
+            if (CommandType == CommandType.StoredProcedure)
+            {
+                args = _parameters.Cast<SqlParameter>().Where(p => p.Direction != ParameterDirection.ReturnValue && p.BindName.Length > 0)
+                    .Select(p => new TSqlRewriter.Arg { Name = p.BindName, Expr = p.BindName, Output = p.Direction != ParameterDirection.Input }).ToList();
+            }
+            var bound = new TSqlRewriter.Arg[procedure.Parameters.Count];
+            for (int i = 0; i < args.Count; i++)
+            {
+                var arg = args[i];
+                int index = arg.Name == null ? i : procedure.Parameters.FindIndex(p => p.Name.Equals(arg.Name, StringComparison.OrdinalIgnoreCase));
+                if (index >= procedure.Parameters.Count) throw new SqliteException("Procedure or function " + procedure.Name + " has too many arguments specified.", 1);
+                if (index < 0) throw new SqliteException(arg.Name + " is not a parameter for procedure " + procedure.Name + ".", 1);
+                bound[index] = arg;
+            }
+            using (var nested = Nested(procedure.Body))
+            {
+                for (int i = 0; i < bound.Length; i++)
+                {
+                    var parameter = procedure.Parameters[i];
+                    var expression = bound[i]?.Expr;
+                    if (expression == null)
+                    {
+                        if (parameter.Default == null)
+                            throw new SqliteException("Procedure or function '" + procedure.Name + "' expects parameter '" + parameter.Name + "', which was not supplied.", 1);
+                        expression = TSqlRewriter.Expression(parameter.Default);
+                    }
+                    var value = Scalar("convert('" + parameter.Type.Replace("'", "''") + "', (" + expression + "))");
+                    nested.Parameters.Add(new SqlParameter(parameter.Name, value ?? DBNull.Value));
+                }
+                var tables = nested.RunAll(out affected);
+                for (int i = 0; i < bound.Length; i++)
+                {
+                    var parameter = procedure.Parameters[i];
+                    if (!parameter.Output || bound[i] == null || !bound[i].Output || bound[i].Expr == null) continue;
+                    var target = _parameters.Cast<SqlParameter>().FirstOrDefault(p => p.Direction != ParameterDirection.Input && p.BindName.Equals(bound[i].Expr, StringComparison.OrdinalIgnoreCase));
+                    if (target == null) continue;
+                    var value = nested._rewritten.Variables.TryGetValue(parameter.Name, out string final) ? final : parameter.Name;
+                    target.Value = SqlDataReader.Typed(parameter.Type, nested.Scalar("convert('" + parameter.Type.Replace("'", "''") + "', (" + value + "))"));
+                }
+                return tables;
+            }
+        }
+
+        /// <summary>Reads every result of a reader into a table (a column takes the type of its values).</summary>
+        static List<DataTable> Tables(DbDataReader reader)
+        {
+            var tables = new List<DataTable>();
+            do
+            {
+                if (reader.FieldCount == 0) continue;
+                var types = Enumerable.Range(0, reader.FieldCount).Select(reader.GetFieldType).ToArray();
+                var rows = new List<object[]>();
+                while (reader.Read())
+                {
+                    var values = new object[reader.FieldCount];
+                    reader.GetValues(values);
+                    rows.Add(values);
+                }
+                var table = new DataTable();
+                for (int i = 0; i < types.Length; i++)
+                {
+                    var type = rows.Any(r => !(r[i] is DBNull) && r[i].GetType() != types[i]) ? typeof(object) : types[i];
+                    var name = reader.GetName(i);
+                    for (int n = 1; table.Columns.Contains(name); n++) name = reader.GetName(i) + n;
+                    table.Columns.Add(name, type);
+                }
+                foreach (var row in rows) table.Rows.Add(row);
+                tables.Add(table);
+            }
+            while (reader.NextResult());
+            return tables;
+        }
+
         public override int ExecuteNonQuery()
         {
             var rewritten = Prepare(out SqlTransaction transaction);
             var ifs = new Dictionary<int, long>();
             // Statements run one by one; the rows that INSERT, UPDATE and DELETE change add up (-1 where there are none).
+            using (Begin(rewritten, transaction))
             using (transaction == null && rewritten.Writes ? WriteGate.Enter() : null)
             {
+                if (rewritten.Special)
+                {
+                    RunPieces(rewritten, transaction, out int affected);
+                    return affected;
+                }
                 int total = 0;
                 bool dml = false;
                 foreach (var piece in rewritten.Pieces)
@@ -223,11 +435,22 @@ namespace System.Data.SqlClient
         {
             var rewritten = Prepare(out SqlTransaction transaction);
             var ifs = new Dictionary<int, long>();
+            var request = Begin(rewritten, transaction);
             // A writing batch outside of a transaction holds the write gate until its reader closes.
             var gate = transaction == null && rewritten.Writes ? WriteGate.Enter() : null;
             SqliteCommand command = null;
             try
             {
+                var close = (behavior & CommandBehavior.CloseConnection) != 0 ? _connection : null;
+                if (rewritten.Special)
+                {
+                    // Rows of procedures come from other commands: all is read here, and the reader gives the tables.
+                    var tables = RunPieces(rewritten, transaction, out _);
+                    if (tables.Count == 0) tables.Add(new DataTable());
+                    gate?.Dispose();
+                    request?.Dispose();
+                    return new SqlDataReader(new DataTableReader(tables.ToArray()), null, close, null);
+                }
                 // The statements before the first one that gives rows run on their own; the rest makes the reader.
                 var pieces = rewritten.Pieces;
                 int first = pieces.FindIndex(p => p.Rows);
@@ -244,11 +467,12 @@ namespace System.Data.SqlClient
                 {
                     throw Fail(e, command);
                 }
-                return new SqlDataReader(inner, command, (behavior & CommandBehavior.CloseConnection) != 0 ? _connection : null, gate);
+                return new SqlDataReader(inner, command, close, SqlSessions.Both(gate, request));
             }
             catch
             {
                 gate?.Dispose();
+                request?.Dispose();
                 command?.Dispose();
                 throw;
             }

@@ -88,6 +88,9 @@ namespace System.Data.SqlClient
         /// <summary>The SQLite connection underneath.</summary>
         public SqliteConnection SqliteConnection => _sqlite;
 
+        /// <summary>The session number of the open connection (@@SPID; see SqlSessions).</summary>
+        internal int SessionId { get; private set; }
+
         static readonly System.Collections.Concurrent.ConcurrentDictionary<int, SqlConnection> _threadTransactions = new System.Collections.Concurrent.ConcurrentDictionary<int, SqlConnection>();
 
         /// <summary>
@@ -140,6 +143,9 @@ namespace System.Data.SqlClient
             };
             var sqlite = new SqliteConnection(builder.ToString());
             TSqlFunctions.Register(sqlite);
+            sqlite.CreateFunction("tsql_spid", (object[] a) => (object)(long)SessionId, false);
+            sqlite.CreateFunction("db_name", (object[] a) => a.Length == 0 || a[0] == null || a[0] is DBNull
+                ? _catalog : (object)SqlSessions.DatabaseName(Convert.ToInt64(a[0])) ?? DBNull.Value, false);
             sqlite.Open();
             try
             {
@@ -154,6 +160,7 @@ namespace System.Data.SqlClient
                 throw;
             }
             _sqlite = sqlite;
+            SessionId = SqlSessions.Open();
             OnStateChange(new StateChangeEventArgs(ConnectionState.Closed, ConnectionState.Open));
         }
 
@@ -237,6 +244,7 @@ namespace System.Data.SqlClient
                 try { transaction.Rollback(); } catch { }
             }
             _transaction = null;
+            SqlSessions.Close(SessionId);
             _sqlite.Dispose();
             _sqlite = null;
             _attached.Clear();

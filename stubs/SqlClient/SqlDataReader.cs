@@ -5,6 +5,8 @@
 // uniqueidentifier -> Guid, char/varchar/nchar/nvarchar/text -> string, binary/varbinary/image -> byte[].
 // A column with no declared type (an expression) keeps SQLite's type (long read as int, like count(*) in SQL Server),
 // except text in the stored date format 'yyyy-MM-dd HH:mm:ss.fff', which reads as DateTime.
+// The rows of a batch that runs procedures are read ahead into tables (SqlCommand): the reader then wraps a
+// DataTableReader, whose columns are named by their .NET types.
 using System;
 using System.Collections;
 using System.Data;
@@ -23,8 +25,8 @@ namespace System.Data.SqlClient
 
         static readonly Regex _storedDate = new Regex(@"^\d{4}-\d{2}-\d{2} \d{2}:\d{2}:\d{2}\.\d{3}$", RegexOptions.Compiled);
 
-        readonly SqliteDataReader _inner;
-        readonly SqliteCommand _command;
+        readonly DbDataReader _inner;
+        readonly IDisposable _command;
         readonly SqlConnection _closeConnection;
         IDisposable _gate;
         Kind[] _kinds;
@@ -33,7 +35,7 @@ namespace System.Data.SqlClient
         // before the caller reads (DataTable.Load asks for the types first).
         bool _started, _peeked, _peekResult;
 
-        internal SqlDataReader(SqliteDataReader inner, SqliteCommand command, SqlConnection closeConnection, IDisposable gate)
+        internal SqlDataReader(DbDataReader inner, IDisposable command, SqlConnection closeConnection, IDisposable gate)
         {
             _gate = gate;
             _inner = inner;
@@ -82,7 +84,7 @@ namespace System.Data.SqlClient
             try
             {
                 _inner.Dispose();
-                _command.Dispose();
+                _command?.Dispose();
             }
             finally
             {
@@ -209,8 +211,11 @@ namespace System.Data.SqlClient
                 case "blob": return Kind.Unknown;
                 case "datetime": case "datetime2": case "smalldatetime": case "date": case "datetimeoffset": case "timestamp without time zone": return Kind.DateTime;
                 case "bit": case "bool": case "boolean": return Kind.Boolean;
-                case "tinyint": return Kind.Byte;
-                case "smallint": return Kind.Int16;
+                case "tinyint": case "byte": return Kind.Byte;
+                case "smallint": case "int16": return Kind.Int16;
+                case "single": return Kind.Double;
+                case "byte[]": return Kind.Bytes;
+                case "object": return Kind.Dynamic;
                 case "int": case "mediumint": case "int32": return Kind.Int32;
                 case "bigint": case "int64": case "long": return Kind.Int64;
                 case "decimal": case "numeric": case "money": case "smallmoney": return Kind.Decimal;
@@ -219,6 +224,14 @@ namespace System.Data.SqlClient
                 case "binary": case "varbinary": case "image": case "rowversion": return Kind.Bytes;
                 default: return Kind.String;
             }
+        }
+
+        /// <summary>An SQLite value as a column of that declared type gives it.</summary>
+        internal static object Typed(string declared, object raw)
+        {
+            if (raw == null || raw is DBNull) return DBNull.Value;
+            var kind = FromDeclared(declared ?? "");
+            return kind == Kind.Unknown ? raw : Map(kind, raw);
         }
 
         public override bool IsDBNull(int ordinal) => GetValue(ordinal) is DBNull;

@@ -36,8 +36,14 @@
 //   -> ORDER BY a.x: T-SQL takes the select list's name first, SQLite finds x ambiguous when several tables have it.
 // - CREATE/ALTER TABLE: text columns get COLLATE NOCASE (SQL Server's default collation ignores case).
 // - sysobjects / syscolumns: temporary views over the connection's own catalog (SqlConnection.EnsureSystemViews).
-// Not covered: stored procedures (EXEC), MERGE, temp tables (#t), cursors, WHILE, TRY/CATCH, PIVOT, APPLY,
-// UPDATE ... FROM with joins, OUTPUT clauses, case-insensitive text comparison (SQLite compares '=' as binary
+// - sys.dm_exec_requests, sys.dm_exec_sql_text: temporary tables (SqlSessions.Fill); CROSS/OUTER APPLY
+//   sys.dm_exec_sql_text(h) t -> [LEFT] JOIN temp.dm_exec_sql_text t ON t.sql_handle = (h); @@spid -> tsql_spid().
+// - SET @v = x / SELECT @v = x inside IF: the variable becomes CASE WHEN cond THEN x ELSE (its value before) END.
+// - stored procedures: CREATE [OR ALTER] / ALTER PROCEDURE becomes a piece that SqlCommand stores (SqlProcedures);
+//   EXEC[UTE] [cat.][dbo.]name [@p =] value [OUTPUT], ... and EXEC (expression) and KILL n become pieces that
+//   SqlCommand runs itself (ParseProcedure reads a stored definition: its parameters and its body).
+// Not covered: MERGE, temp tables (#t), cursors, WHILE, TRY/CATCH, PIVOT, other APPLY, RETURN as an early exit
+// (it is dropped), INSERT ... EXEC, OUTPUT clauses, case-insensitive text comparison (SQLite compares '=' as binary
 // unless the column was declared COLLATE NOCASE).
 using System;
 using System.Collections.Generic;
@@ -74,6 +80,54 @@ namespace System.Data.SqlClient
             /// <summary>Above 0: the statement evaluates the condition of that IF (0 or 1), which the later statements
             /// name as __tsql_if_n.</summary>
             public int If;
+            /// <summary>EXEC of a stored procedure.</summary>
+            public Call Call;
+            /// <summary>EXEC (expression): the SQLite expression that gives the batch to run.</summary>
+            public string Dynamic;
+            /// <summary>KILL n: the SQLite expression of the session id.</summary>
+            public string Kill;
+            /// <summary>CREATE [OR ALTER] / ALTER PROCEDURE: the procedure's name (Sql holds the definition as written).</summary>
+            public string Define;
+            /// <summary>CREATE / ALTER of a definition (both: CREATE OR ALTER).</summary>
+            public bool Create, Alter;
+            /// <summary>The IF condition of an EXEC or KILL (null: none), as __tsql_if_n names it.</summary>
+            public string Condition;
+            /// <summary>Whether SqlCommand runs it itself.</summary>
+            public bool Special => Call != null || Dynamic != null || Kill != null || Define != null;
+        }
+
+        /// <summary>EXEC [catalog.]name args: the catalog as the rewritten names give it (main: the connection's own;
+        /// null: not named).</summary>
+        internal sealed class Call
+        {
+            public string Catalog;
+            public string Name;
+            public List<Arg> Args = new List<Arg>();
+        }
+
+        /// <summary>An argument of EXEC: [@name =] SQLite expression (null: DEFAULT) [OUTPUT].</summary>
+        internal sealed class Arg
+        {
+            public string Name;
+            public string Expr;
+            public bool Output;
+        }
+
+        /// <summary>A parameter of a stored procedure: @name type [= default (T-SQL)] [OUTPUT].</summary>
+        internal sealed class Parameter
+        {
+            public string Name;
+            public string Type;
+            public string Default;
+            public bool Output;
+        }
+
+        /// <summary>A stored procedure's definition read: its name, parameters and body (a T-SQL batch).</summary>
+        internal sealed class Procedure
+        {
+            public string Name;
+            public List<Parameter> Parameters = new List<Parameter>();
+            public string Body;
         }
 
         /// <summary>The outcome of a rewrite: the SQLite statements, their text and the catalogs that they name.</summary>
@@ -85,6 +139,12 @@ namespace System.Data.SqlClient
             public bool SystemViews;
             /// <summary>Whether a statement writes (INSERT, UPDATE, DELETE, DDL).</summary>
             public bool Writes;
+            /// <summary>Whether the SQL reads the session views (sys.dm_exec_requests, sys.dm_exec_sql_text).</summary>
+            public bool SessionViews;
+            /// <summary>Whether a piece is one that SqlCommand runs itself (EXEC, KILL, CREATE PROCEDURE).</summary>
+            public bool Special;
+            /// <summary>The expressions of the variables at the end of the batch (a procedure's OUTPUT values).</summary>
+            public Dictionary<string, string> Variables = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
             public HashSet<string> Catalogs = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
         }
 
@@ -282,16 +342,21 @@ namespace System.Data.SqlClient
         {
             var result = new Result();
             var t = Tokenize(sql ?? "");
+            var definition = Definition(t, sql);
+            if (definition != null) return definition;
+            result.SessionViews = t.Any(x => IsName(x) && _sessionViews.Contains(Bare(x)));
             result.SystemViews = t.Any(x => x.Kind == K.Word && (x.Text.Equals("sysobjects", StringComparison.OrdinalIgnoreCase) || x.Text.Equals("syscolumns", StringComparison.OrdinalIgnoreCase)));
             Names(t, ownCatalog, result.Catalogs);
+            Apply(t);
             Simple(t);
             SelectAliases(t);
             ForXmlPath(t);
             Concat(t);
             Plus(t);
             OrderByNames(t);
-            result.Pieces = Statements(t);
+            result.Pieces = Statements(t, result.Variables);
             result.Writes = result.Pieces.Any(p => p.Writes);
+            result.Special = result.Pieces.Any(p => p.Special);
             var sb = new StringBuilder();
             foreach (var piece in result.Pieces)
             {
@@ -330,6 +395,11 @@ namespace System.Data.SqlClient
                     for (int k = i + 2; k < third; k++) t[k] = new Tok(K.Space, "");
                     i = j;
                 }
+                else if (parts.Count == 2 && parts[1] >= 0 && Bare(t[i]).Equals("sys", StringComparison.OrdinalIgnoreCase) && _sessionViews.Contains(Bare(t[parts[1]])))
+                {
+                    t[i] = new Tok(K.Word, "temp");
+                    i = j;
+                }
                 else if (parts.Count >= 2 && parts[1] >= 0 && Bare(t[i]).Equals("dbo", StringComparison.OrdinalIgnoreCase))
                 {
                     t[i] = new Tok(K.Space, "");
@@ -339,6 +409,34 @@ namespace System.Data.SqlClient
                 else i = j;
             }
             t.RemoveAll(x => x.Kind == K.Space && x.Text.Length == 0);
+        }
+
+        /// <summary>The session views that SqlSessions.Fill serves as temporary tables.</summary>
+        static readonly HashSet<string> _sessionViews = new HashSet<string>(StringComparer.OrdinalIgnoreCase) { "dm_exec_requests", "dm_exec_sql_text" };
+
+        /// <summary>CROSS / OUTER APPLY temp.dm_exec_sql_text(h) [AS] t -> [LEFT] JOIN temp.dm_exec_sql_text t ON t.sql_handle = (h).</summary>
+        static void Apply(List<Tok> t)
+        {
+            for (int i = 0; i < t.Count; i++)
+            {
+                if (!(Is(t, i, "cross") || Is(t, i, "outer")) || !Is(t, Next(t, i), "apply")) continue;
+                int name = Next(t, Next(t, i));
+                if (name >= t.Count || !IsName(t[name])) continue;
+                int last = NameEndLast(t, name);
+                int open = Next(t, last);
+                if (!Bare(t[last]).Equals("dm_exec_sql_text", StringComparison.OrdinalIgnoreCase) || !IsOp(t, open, "(")) continue;
+                int close = Close(t, open);
+                if (close >= t.Count) continue;
+                int alias = Next(t, close);
+                if (Is(t, alias, "as")) alias = Next(t, alias);
+                bool named = alias < t.Count && IsName(t[alias]) && !(t[alias].Kind == K.Word && _keywords.Contains(t[alias].Text));
+                var aliasName = named ? t[alias].Text : "dm_exec_sql_text";
+                int end = named ? alias + 1 : close + 1;
+                var join = (Is(t, i, "outer") ? "left join " : "join ") + Join(t, name, last + 1) + " " + aliasName + " on " + aliasName
+                    + ".sql_handle = (" + Join(t, open + 1, close).Trim() + ")";
+                t.RemoveRange(i, end - i);
+                t.Insert(i, new Tok(K.Word, join));
+            }
         }
 
         // ---------------------------------------------------------------- select items "alias = expression"
@@ -404,6 +502,7 @@ namespace System.Data.SqlClient
                 if (tok.Kind == K.Param)
                 {
                     if (tok.Text.Equals("@@identity", StringComparison.OrdinalIgnoreCase)) t[i] = new Tok(K.Word, "last_insert_rowid()");
+                    else if (tok.Text.Equals("@@spid", StringComparison.OrdinalIgnoreCase)) t[i] = new Tok(K.Word, "tsql_spid()");
                     else if (tok.Text.Equals("@@rowcount", StringComparison.OrdinalIgnoreCase)) t[i] = new Tok(K.Word, "changes()");
                     continue;
                 }
@@ -924,9 +1023,8 @@ namespace System.Data.SqlClient
             public int If;
         }
 
-        static List<Piece> Statements(List<Tok> t)
+        static List<Piece> Statements(List<Tok> t, Dictionary<string, string> variables)
         {
-            var variables = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
             int pos = 0;
             var list = new List<Statement>();
             var context = new Context();
@@ -947,7 +1045,7 @@ namespace System.Data.SqlClient
                 for (int i = 0; i < toks.Count && head != "declare"; i++)
                 {
                     if (toks[i].Kind != K.Param || !variables.TryGetValue(toks[i].Text, out string expr)) continue;
-                    if ((head == "set" || head == "select") && IsOp(toks, Next(toks, i), "=")) continue;
+                    if ((head == "set" || head == "select" || head == "exec" || head == "execute") && IsOp(toks, Next(toks, i), "=")) continue;
                     toks[i] = new Tok(K.Word, "(" + expr + ")");
                 }
                 if (head == "declare")
@@ -960,8 +1058,20 @@ namespace System.Data.SqlClient
                     int v = Next(toks, first);
                     if (v < toks.Count && toks[v].Kind == K.Param && IsOp(toks, Next(toks, v), "="))
                     {
+                        var before = new Dictionary<string, string>(variables, StringComparer.OrdinalIgnoreCase);
                         variables[toks[v].Text] = Join(toks, Next(toks, Next(toks, v)), toks.Count).Trim();
+                        Conditional(variables, before, statement.Condition);
                     }
+                    continue;
+                }
+                if (head == "exec" || head == "execute")
+                {
+                    output.Add(Exec(toks, first, statement.Condition));
+                    continue;
+                }
+                if (head == "kill")
+                {
+                    output.Add(new Piece { Sql = Join(toks, 0, toks.Count).Trim(), Kill = Join(toks, Next(toks, first), toks.Count).Trim(), Condition = statement.Condition });
                     continue;
                 }
                 if (head == "print" || head == "return" || (head == "begin" || head == "commit" || head == "rollback") && IsTranWord(toks, Next(toks, first)))
@@ -971,7 +1081,9 @@ namespace System.Data.SqlClient
                     int v = Next(toks, first);
                     if (v < toks.Count && toks[v].Kind == K.Param && IsOp(toks, Next(toks, v), "="))
                     {
+                        var before = new Dictionary<string, string>(variables, StringComparer.OrdinalIgnoreCase);
                         SelectAssign(toks, first, variables);
+                        Conditional(variables, before, statement.Condition);
                         continue;
                     }
                 }
@@ -1114,6 +1226,159 @@ namespace System.Data.SqlClient
         }
 
         static string And(string a, string b) => a == null ? b : "(" + a + ") and (" + b + ")";
+
+        /// <summary>A variable assigned under an IF keeps its value before where the condition does not hold.</summary>
+        static void Conditional(Dictionary<string, string> variables, Dictionary<string, string> before, string condition)
+        {
+            if (condition == null) return;
+            foreach (var name in variables.Keys.ToList())
+            {
+                before.TryGetValue(name, out string old);
+                if (old == variables[name]) continue;
+                variables[name] = "case when " + condition + " then (" + variables[name] + ") else (" + (old ?? "NULL") + ") end";
+            }
+        }
+
+        /// <summary>
+        /// EXEC (expression) -> a Dynamic piece; EXEC [@r =] [cat.]name [@p =] value [OUTPUT], ... -> a Call piece (the
+        /// names are rewritten already: cat is main for the connection's own catalog).
+        /// </summary>
+        static Piece Exec(List<Tok> t, int first, string condition)
+        {
+            var piece = new Piece { Sql = Join(t, 0, t.Count).Trim(), Condition = condition };
+            int i = Next(t, first);
+            if (IsOp(t, i, "("))
+            {
+                piece.Dynamic = Join(t, i + 1, Close(t, i)).Trim();
+                return piece;
+            }
+            if (i < t.Count && t[i].Kind == K.Param && IsOp(t, Next(t, i), "=")) i = Next(t, Next(t, i));
+            if (i >= t.Count || !IsName(t[i])) throw new FormatException("Incorrect syntax near 'exec'.");
+            int last = NameEndLast(t, i);
+            var call = new Call { Name = Bare(t[last]), Catalog = last > i ? Bare(t[i]) : null };
+            int k = Next(t, last);
+            while (k < t.Count)
+            {
+                int end = k, depth = 0;
+                for (; end < t.Count; end++)
+                {
+                    if (IsOp(t, end, "(")) depth++;
+                    else if (IsOp(t, end, ")")) depth--;
+                    else if (depth == 0 && IsOp(t, end, ",")) break;
+                }
+                var arg = new Arg();
+                int a = k;
+                if (t[a].Kind == K.Param && IsOp(t, Next(t, a), "="))
+                {
+                    arg.Name = t[a].Text;
+                    a = Next(t, Next(t, a));
+                }
+                int z = Prev(t, end);
+                if (Is(t, z, "output") || Is(t, z, "out"))
+                {
+                    arg.Output = true;
+                    z = Prev(t, z);
+                }
+                arg.Expr = Join(t, a, z + 1).Trim();
+                if (arg.Expr.Equals("default", StringComparison.OrdinalIgnoreCase)) arg.Expr = null;
+                call.Args.Add(arg);
+                k = Next(t, end);
+            }
+            piece.Call = call;
+            return piece;
+        }
+
+        /// <summary>CREATE [OR ALTER] / ALTER PROC[EDURE] name ...: one piece that keeps the text as written.</summary>
+        static Result Definition(List<Tok> t, string sql)
+        {
+            int i = Next(t, -1);
+            bool create = Is(t, i, "create"), alter = Is(t, i, "alter");
+            if (create && Is(t, Next(t, i), "or") && Is(t, Next(t, Next(t, i)), "alter"))
+            {
+                alter = true;
+                i = Next(t, Next(t, i));
+            }
+            int proc = Next(t, i);
+            if (!(create || alter) || !(Is(t, proc, "proc") || Is(t, proc, "procedure"))) return null;
+            int name = Next(t, proc);
+            if (name >= t.Count || !IsName(t[name])) return null;
+            var piece = new Piece { Sql = (sql ?? "").Trim(), Define = Bare(t[NameEndLast(t, name)]), Create = create, Alter = alter, Writes = true };
+            return new Result { Pieces = new List<Piece> { piece }, Sql = piece.Sql, Writes = true, Special = true };
+        }
+
+        static readonly System.Collections.Concurrent.ConcurrentDictionary<string, Procedure> _procedures = new System.Collections.Concurrent.ConcurrentDictionary<string, Procedure>();
+
+        /// <summary>
+        /// Reads a stored definition: CREATE [OR ALTER] PROC[EDURE] name [(] @p [AS] type [= default] [OUT[PUT]] [READONLY],
+        /// ... [)] [WITH ...] AS body.
+        /// </summary>
+        internal static Procedure ParseProcedure(string definition)
+        {
+            if (_procedures.TryGetValue(definition, out Procedure cached)) return cached;
+            var t = Tokenize(definition);
+            int i = Next(t, -1);
+            if (Is(t, Next(t, i), "or")) i = Next(t, Next(t, i));
+            int name = Next(t, Next(t, i));
+            int last = NameEndLast(t, name);
+            var procedure = new Procedure { Name = Bare(t[last]) };
+            // The body starts after the first AS at depth 0 that follows no parameter name (@p AS type) and no EXECUTE (WITH EXECUTE AS).
+            int depth = 0, body = -1, header = t.Count;
+            for (int k = last + 1; k < t.Count; k++)
+            {
+                if (IsOp(t, k, "(")) depth++;
+                else if (IsOp(t, k, ")")) depth--;
+                else if (depth == 0 && Is(t, k, "with") && header == t.Count) header = k;
+                else if (depth == 0 && Is(t, k, "as"))
+                {
+                    int prev = Prev(t, k);
+                    if (prev >= 0 && (t[prev].Kind == K.Param || Is(t, prev, "execute") || Is(t, prev, "exec"))) continue;
+                    body = k;
+                    break;
+                }
+            }
+            if (body < 0) throw new FormatException("Incorrect syntax in the definition of procedure '" + procedure.Name + "': no AS before its body.");
+            header = Math.Min(header, body);
+            int from = Next(t, last), to = header;
+            if (IsOp(t, from, "(") && Close(t, from) == Prev(t, to)) { to = Prev(t, to); from++; }
+            int start = from;
+            depth = 0;
+            for (int k = from; k <= to; k++)
+            {
+                if (k < to && IsOp(t, k, "(")) depth++;
+                else if (k < to && IsOp(t, k, ")")) depth--;
+                if (k < to && !(depth == 0 && IsOp(t, k, ","))) continue;
+                int p = Next(t, start - 1);
+                if (p < k && t[p].Kind == K.Param)
+                {
+                    var parameter = new Parameter { Name = t[p].Text };
+                    var type = new StringBuilder();
+                    var value = new StringBuilder();
+                    bool afterEquals = false;
+                    for (int m = Next(t, p); m < k; m++)
+                    {
+                        if (!afterEquals && IsOp(t, m, "=")) { afterEquals = true; continue; }
+                        if (Is(t, m, "output") || Is(t, m, "out")) { parameter.Output = true; continue; }
+                        if (Is(t, m, "readonly") || Is(t, m, "varying") || !afterEquals && type.Length == 0 && Is(t, m, "as")) continue;
+                        (afterEquals ? value : type).Append(t[m].Text);
+                    }
+                    parameter.Type = type.ToString().Trim();
+                    parameter.Default = afterEquals ? value.ToString().Trim() : null;
+                    procedure.Parameters.Add(parameter);
+                }
+                start = k + 1;
+            }
+            procedure.Body = Join(t, body + 1, t.Count).Trim();
+            if (_procedures.Count > 256) _procedures.Clear();
+            _procedures[definition] = procedure;
+            return procedure;
+        }
+
+        /// <summary>A T-SQL expression (a procedure parameter's default) as SQLite SQL.</summary>
+        internal static string Expression(string tsql)
+        {
+            var sql = Rewrite("select " + tsql, null).Pieces[0].Sql;
+            return sql.Substring("select".Length).Trim();
+        }
 
         static void Declare(List<Tok> t, int first, Dictionary<string, string> variables)
         {

@@ -16,45 +16,8 @@ namespace WebMes_L8.Controllers
     /// <summary>
     ///   状态查询与控制器。
     /// </summary>
-    [ApiController]
-    public class ProgramController : BaseController
+    public partial class ProgramController : BaseController
     {
-        [HttpGet]
-        [Route("api/program")]
-        public IActionResult Program()
-        {
-            var result = Apewer.Json.NewObject();
-            result.SetProperty("clock", Extensions.Lucid(DateTime.Now, true, true, true, true));
-            result.SetProperty("sysvars", Config.SysVarsJson());
-            return TextResult(result.ToString(true), "text/json");
-        }
-
-        /// <summary>
-        ///   获取数据字典。
-        /// </summary>
-        /// <param name="format"></param>
-        /// <returns></returns>
-        [HttpGet]
-        [Route("api/program/data-dict")]
-        public IActionResult DataDict(string format)
-        {
-            var assemblies = AppDomain.CurrentDomain.GetAssemblies();
-            var namespaces = new[] { "mes_auth", "mes_level2_iface", "mes_level4_iface", "mes_main" };
-            Dictionary dictionary = One.DataDictionary.Service.Generate(assemblies, namespaces);
-            switch (format.Lower())
-            {
-                case "md":
-                case "markdown":
-                    var md = dictionary.ToMarkdown("\r\n");
-                    return TextResult(md, "text/plain; charset=utf-8");
-                case "html":
-                    var html = dictionary.ToHtml(true);
-                    return TextResult(html, "text/html; charset=utf-8");
-                default:
-                    return new Microsoft.AspNetCore.Mvc.JsonResult(dictionary);
-            }
-        }
-
         // GET: api/program/cpu
 
         /// <summary>

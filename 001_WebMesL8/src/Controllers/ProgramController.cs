@@ -8,7 +8,7 @@ using WebMes_L8.Infrastructure.unitOfWork;
 namespace WebMes_L8.Controllers
 {
     [ApiController]
-    public class ProgramController : BaseController // 系统程序
+    public partial class ProgramController : BaseController // 系统程序
     {
         // Route: API
         [HttpGet, Route("api/program")]

@@ -96,6 +96,7 @@ namespace WebMes_L8.Infrastructure
 
         /// <summary>
         /// SQL 读写、却没有实体声明的表：Schema/库名/表名.sql 各含一张表的 CREATE TABLE，表不存在时执行。
+        /// 存储过程：Schema/库名/过程名.sql 含 CREATE OR ALTER PROCEDURE，每次启动都执行。
         /// </summary>
         private static void InitializeSchema(SqlClient db, string store)
         {
@@ -104,12 +105,18 @@ namespace WebMes_L8.Infrastructure
             foreach (var file in System.IO.Directory.GetFiles(folder, "*.sql"))
             {
                 var table = System.IO.Path.GetFileNameWithoutExtension(file);
-                using (var exists = db.Query($"select * from [{store}].[dbo].[{table}] where 1 = 0"))
+                var sql = System.IO.File.ReadAllText(file);
+                var procedure = System.Text.RegularExpressions.Regex.IsMatch(sql, @"^(\s|--[^\n]*|/\*.*?\*/)*(create\s+(or\s+alter\s+)?|alter\s+)proc(edure)?\b",
+                    System.Text.RegularExpressions.RegexOptions.IgnoreCase | System.Text.RegularExpressions.RegexOptions.Singleline);
+                if (!procedure)
                 {
-                    if (exists.Success) continue;
+                    using (var exists = db.Query($"select * from [{store}].[dbo].[{table}] where 1 = 0"))
+                    {
+                        if (exists.Success) continue;
+                    }
                 }
-                var result = db.Execute(System.IO.File.ReadAllText(file));
-                Logger.Write(nameof(ModelsInitializer), store, table, result.Success ? "Created" : result.Message);
+                var result = db.Execute(sql);
+                Logger.Write(nameof(ModelsInitializer), store, table, result.Success ? (procedure ? "Stored" : "Created") : result.Message);
             }
         }
 
