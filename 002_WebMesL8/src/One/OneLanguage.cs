@@ -177,9 +177,8 @@ namespace One
         /// <returns></returns>
         public static string[] SplitCodes(string codes)
         {
-            // Empty pieces are kept, e.g. "en, zh" splits into "en", "", "zh". An empty code later
-            // yields empty text.
-            string[] a = codes.Split(' ', ',', ';', '，').Distinct();
+            // Empty pieces are dropped, e.g. "en, zh" splits into "en", "zh".
+            string[] a = codes.Split(new[] { ' ', ',', ';', '，' }, StringSplitOptions.RemoveEmptyEntries).Distinct();
             Trim(a);
             return a;
         }
