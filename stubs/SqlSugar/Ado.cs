@@ -262,6 +262,8 @@ namespace SqlSugar
                 }
                 bound.Add(Tuple.Create(name, parameter.Value, parameter));
             }
+            // A procedure named without its catalog is the current database's (ChangeDatabase), as on that database's connection.
+            if (storedProcedure && sql.IndexOf('.') < 0) sql = "[" + _client.Catalog + "].[dbo].[" + sql.Trim() + "]";
             _client.CurrentConnectionConfig.AopEvents?.OnLogExecuting?.Invoke(sql, bound.Select(b => new SugarParameter(b.Item1, b.Item2)).ToArray());
             var connection = (SqlConnection)Connection;
             if (connection.State != ConnectionState.Open) connection.Open();

@@ -67,6 +67,9 @@ namespace SqlSugar
 
         public IAdo Ado => _ado;
 
+        /// <summary>The current database (ChangeDatabase).</summary>
+        internal string Catalog => _catalog;
+
         internal AdoProvider AdoProvider => _ado;
 
         /// <summary>The configuration that ChangeDatabase chose last; the first one at the start.</summary>
