@@ -148,9 +148,9 @@ namespace WebMes_L8.Application.Services.Service.Manufacture
             //根据客户不同按照对应的sp拼接外箱条码
             if (Config.Profile != "telnorio")
             {
-                if (siteInstance.attribute_name == "BRILALOR")
+                if (siteInstance.string_value == "BRILALOR")
                 {
-                    if (woInfo.customer == siteInstance.attribute_name && woInfo.OEMcustomer != "JA" && woInfo.OEMcustomer != "JK")
+                    if (woInfo.customer == siteInstance.string_value && woInfo.OEMcustomer != "JA" && woInfo.OEMcustomer != "JK")
                     {
                         //根据托盘号调用存储过程获取外箱标签数据
                         object data = _assemblyStatusRepository.ExecSpMarkLabelZx(model.PalletNbr);
@@ -171,7 +171,7 @@ namespace WebMes_L8.Application.Services.Service.Manufacture
                         returnModel.PrintText = closingSn.Groups[1].Value;
                     }
                 }
-                else if (woInfo.customer == siteInstance.attribute_name)
+                else if (woInfo.customer == siteInstance.string_value)
                 {
                     //根据托盘号调用存储过程获取外箱标签数据
                     object data = _assemblyStatusRepository.ExecSpMarkLabelJy(model.PalletNbr);
