@@ -190,23 +190,8 @@ namespace WebMes_L8.Infrastructure
         /// </summary>
         public static void DefineProcess(SqlClient db)
         {
-            var error = db.Initialize(typeof(df_processes));
-            if (error.NotEmpty())
-            {
-                Logger.Write(nameof(ModelsInitializer), nameof(DefineProcess), error);
-                return;
-            }
-            var existing = Existing(db, "select process_code from df_processes");
-            if (existing == null) return;
-            var added = 0;
-            foreach (var code in ProcessCodes)
-            {
-                if (existing.Contains(code)) continue;
-                error = db.Insert(new df_processes { process_code = code, descriptions = code, active_flag = 1 });
-                if (error.IsEmpty()) added += 1;
-                else Logger.Write(nameof(ModelsInitializer), nameof(DefineProcess), code, error);
-            }
-            Logger.Write(nameof(ModelsInitializer), nameof(DefineProcess), $"Added = {added}");
+            AddMissing(db, nameof(DefineProcess), "select process_code from df_processes", ProcessCodes,
+                code => new df_processes { process_code = code, descriptions = code, active_flag = 1 });
         }
 
         /// <summary>
@@ -219,23 +204,32 @@ namespace WebMes_L8.Infrastructure
         /// </summary>
         public static void DefineSource(SqlClient db)
         {
-            var error = db.Initialize(typeof(df_source_group));
+            AddMissing(db, nameof(DefineSource), "select source_group_name from df_source_group", SourceGroups,
+                name => new df_source_group { source_group_name = name, source_group_desc = name, active_flag = 1 });
+        }
+
+        /// <summary>
+        /// 建表（或补列）后，为 select 读出的代码中没有的每个代码写入 make 生成的记录。
+        /// </summary>
+        private static void AddMissing<T>(SqlClient db, string step, string select, string[] codes, Func<string, T> make)
+        {
+            var error = db.Initialize(typeof(T));
             if (error.NotEmpty())
             {
-                Logger.Write(nameof(ModelsInitializer), nameof(DefineSource), error);
+                Logger.Write(nameof(ModelsInitializer), step, error);
                 return;
             }
-            var existing = Existing(db, "select source_group_name from df_source_group");
+            var existing = Existing(db, select);
             if (existing == null) return;
             var added = 0;
-            foreach (var name in SourceGroups)
+            foreach (var code in codes)
             {
-                if (existing.Contains(name)) continue;
-                error = db.Insert(new df_source_group { source_group_name = name, source_group_desc = name, active_flag = 1 });
+                if (existing.Contains(code)) continue;
+                error = db.Insert(make(code));
                 if (error.IsEmpty()) added += 1;
-                else Logger.Write(nameof(ModelsInitializer), nameof(DefineSource), name, error);
+                else Logger.Write(nameof(ModelsInitializer), step, code, error);
             }
-            Logger.Write(nameof(ModelsInitializer), nameof(DefineSource), $"Added = {added}");
+            Logger.Write(nameof(ModelsInitializer), step, $"Added = {added}");
         }
 
         /// <summary>
