@@ -276,5 +276,23 @@ namespace WebMesL8.Tests
             using (var db = Config.MesMain())
                 Assert.Equal("OB-SL", Scalar(db, "select orig_batch_nbr from pack_material_lot where lot_nbr = 'SL-LOT'"));
         }
+
+        [Fact]
+        public async Task SpellContainerPutsWarehousedPalletsIntoTheNamedContainer()
+        {
+            using (var db = Config.MesMain())
+            {
+                Ins(db, "config_pack_rule", new { wks_id = "PG001", pack_qty = 2, IsWoFrist = 0, check_product = "Y", check_wo = "N", check_power = "N", check_current = "N", check_grade = "N" });
+                foreach (var p in new[] { "SC-P1", "SC-P2" })
+                    Ins(db, "pack_pallets", new { pallet_nbr = p, wks_id = "SC-WKS", pallet_qty = 2, pack_date = Now, product_code = "P-SC", workorder = "WO-SC", power_grade = 450, final_grade = "A", pallet_status = 3 });
+            }
+            var reply = await _app.Client("speller").Call("POST", "/api/containers/SpellContainer", new { PalletList = "SC-P1\nSC-P2", ContainerNbr = "SC-C1", RuleString = "product", ContainerNum = 2 });
+            Assert.True(1 == (int)reply.Json["status"], reply.Text);
+            using (var db = Config.MesMain())
+            {
+                Assert.Equal(1L, Convert.ToInt64(Scalar(db, "select container_status from pack_containers where container_nbr = 'SC-C1'")));
+                Assert.Equal(2L, Convert.ToInt64(Scalar(db, "select count(*) from pack_pallets where pallet_nbr in ('SC-P1', 'SC-P2') and pallet_status = 4")));
+            }
+        }
     }
 }

@@ -218,5 +218,35 @@ namespace WebMesL8.Tests
             var number = await client.Call("GET", "/api/virtualId/get?wksId=T10V");
             Assert.Equal("机台编号T10V在MES中不存在", (string)number.Json["msg"]);
         }
+
+        [Fact]
+        public async Task LaminationGivesTheComposersFailureAsTheIcbMessageNotAsAVirtualId()
+        {
+            _ = OverlayComposer.Value;
+            Line("T10K", 1021);
+            var client = _app.Client("laminator");
+            await client.Call("POST", "/api/weld/materialBinding", new { LotNbr = "T10K-LOT", WorkOrder = "T10K-WO", WksId = "T10K-W", ProcessCode = "M10", ShiftType = 1 });
+            await client.Call("POST", "/api/weld/passWeldSingle", Weld("T10K", "T10K-1"));
+
+            var reply = await client.Call("POST", "/api/lamination/serialEnter", new { SerialNo = "T10K-1", WksId = "T10K-L", ProcessCode = "M15", ShiftType = "1", ClassTime = DateTime.Today.ToString("yyyy-MM-dd"), OperationInfo = "op" });
+            Assert.True(1 == (int)reply.Json["status"], reply.Text);
+            Assert.Equal("条码【T10K-1】没有叠片记录", (string)reply.Json["data"]["icbMsg"]);
+        }
+
+        [Fact]
+        public async Task VirtualIdHandsOutTheNextNumberAfterTheLineWroteTheLastOne()
+        {
+            Exec(Config.MesMain, "insert into config_workstation (wks_id, wks_desc, process_code, active_flag) values ('T10Q', 'vid', 'M10', 1)");
+            Exec(Config.MesMain, "insert into config_virtualId (_key, _flag, wks_id, workorder, start_water_code, end_water_code, status) values ('T10Q-C', 1, 'T10Q', 'T10Q-WO', '1', '2', 1)");
+            foreach (var n in new[] { "1", "2" })
+                Exec(Config.MesMain, "insert into assembly_status (serial_nbr, workorder, serial_status, waterCode, create_date, last_update) values (@p0, 'T10Q-WO', 'G', @p1, @p2, @p2)", "T10Q-" + n, n, DateTime.Now);
+            var client = _app.Client("vid-user");
+
+            var first = await client.Call("GET", "/api/virtualId/get?wksId=T10Q");
+            Assert.Equal("T10Q-1", (string)first.Json["data"]["serialNbr"]);
+            Assert.Equal(1, (int)(await client.Call("GET", "/api/virtualId/lineWriteBack?key=" + (string)first.Json["data"]["key"] + "&result=")).Json["status"]);
+            var second = await client.Call("GET", "/api/virtualId/get?wksId=T10Q");
+            Assert.Equal("T10Q-2", (string)second.Json["data"]["serialNbr"]);
+        }
     }
 }

@@ -1165,9 +1165,10 @@ WHERE a.serial_nbr = '{EscapeSql(code)}' and a.process_code = cp.process_code";
             if (url.IsEmpty()) return "未配置虚拟id接口";
 
             string result;
+            var isVid = true;
             if (url.Contains("{barcode}"))
             {
-                result = GetIcbDataBELTATRO(url, serial_nbr, wks_id);
+                result = GetIcbDataBELTATRO(url, serial_nbr, wks_id, out isVid);
             }
             else
             {
@@ -1182,7 +1183,7 @@ WHERE a.serial_nbr = '{EscapeSql(code)}' and a.process_code = cp.process_code";
                 result = data["result"]?.ToString();
             }
             if (result.IsEmpty()) return "未获取到虚拟id";
-            if (result == "接口访问失败") return result;
+            if (!isVid) return result;
             vId = result;
             return null;
         }
@@ -1234,8 +1235,9 @@ WHERE a.serial_nbr = '{EscapeSql(code)}' and a.process_code = cp.process_code";
             return null;
         }
 
-        private static string GetIcbDataBELTATRO(string url, string serialnbr, string wks_id)
+        private static string GetIcbDataBELTATRO(string url, string serialnbr, string wks_id, out bool isVid)
         {
+            isVid = false;
             try
             {
                 url = url.Replace("{barcode}", serialnbr);
@@ -1256,7 +1258,7 @@ WHERE a.serial_nbr = '{EscapeSql(code)}' and a.process_code = cp.process_code";
                 if (ss["succeeded"].ToString() == "true")
                 {
                     //icb code
-                    if (tt["success"] == "true")
+                    if (isVid = tt["success"] == "true")
                         return tt["result"].ToString();
                     else
                     {
@@ -1268,7 +1270,7 @@ WHERE a.serial_nbr = '{EscapeSql(code)}' and a.process_code = cp.process_code";
                     //虚拟id
                     if (ss["type"].ToString() == "success")
                     {
-                        if (tt["success"] == "true")
+                        if (isVid = tt["success"] == "true")
                             return tt["result"].ToString();
                         else
                         {

@@ -295,7 +295,7 @@ namespace WebMes_L8.Application.Services.Service.Manufacture
                 return result;
             }
             // 获取最新的条码记录 用来查询是否条码生成已经达到最大值
-            string strSql = $"select top 1 * from mes_main.dbo.virtualId_write_detail where _flag = 1 and write_results!=2 and config_key = '{SqlText(config.Key)}' ORDER BY write_stamp DESC ";
+            string strSql = $"select top 1 * from mes_main.dbo.virtualId_write_detail where _flag = 1 and write_results!=3 and config_key = '{SqlText(config.Key)}' ORDER BY write_stamp DESC ";
             var detail = _virtualIdWriteDetailRepository.Query<VirtualIdWriteDetail>(strSql).FirstOrDefault();
             string lastWaterCode = "0";
             if (detail != null && detail.Key.NotEmpty())

@@ -28,7 +28,7 @@ namespace WebMes_L8.Infrastructure.Repositories.Manufacture
             string sql = @"
 update mes_main.dbo.pack_containers
 set pack_qty = pack_qty + 1
-where pallet_nbr = @container
+where container_nbr = @container
 ";
             var parameters = new IDataParameter[] { new SqlParameter("@container", container) };
             using (var source = NewSource())
