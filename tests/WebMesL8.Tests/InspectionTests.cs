@@ -146,5 +146,39 @@ namespace WebMesL8.Tests
             var release = await client.Call("POST", "/api/release/release", new { releaseInfo = new { module = "IN-PDA-1", workorder = "IN-WO", exteriorGrade = "B" } });
             Assert.Equal("组件IN-PDA-1未找到最终等级", (string)release.Json["msg"]);
         }
+
+        [Fact]
+        public async Task FullInspectionExteriorGradeChangeStoresAndLogsTheGrade()
+        {
+            Module("IN-EXG-1");
+            var client = _app.Client("exg-op");
+            var set = await client.Call("POST", "/api/fullInspection/setExteriorGrade", new { serial = "IN-EXG-1", exterior_grade = "B", wks_id = "IN-N55" });
+            Assert.Equal(1, (int)set.Json["status"]);
+            using (var db = Config.MesMain())
+            {
+                Assert.Equal("B", Row(db, "select exterior_grade from assembly_status where serial_nbr = 'IN-EXG-1'", "exterior_grade")[0]);
+                Assert.Equal(new[] { "A", "B", "exg-op" }, Row(db, "select old_ex_grade, new_ex_grade, Operator from log_FQC_UpdateExteriorGrade where serial_nbr = 'IN-EXG-1'", "old_ex_grade", "new_ex_grade", "Operator"));
+            }
+            Assert.Equal("修改外观等级失败", (string)(await client.Call("POST", "/api/fullInspection/setExteriorGrade", new { serial = "IN-EXG-NONE", exterior_grade = "B", wks_id = "IN-N55" })).Json["msg"]);
+        }
+
+        [Fact]
+        public async Task QualityDefectInputStoresTheNewGrades()
+        {
+            Module("IN-DI-1");
+            using (var db = Config.MesMain())
+            {
+                Exec(db, "insert into wo_mfg (workorder, product_code, customer, plan_qty, sn_qty) values ('IN-DI-WO', 'IN-DI-P', 'IN-DI-C', 10, 0)");
+                Exec(db, "update assembly_status set workorder = 'IN-DI-WO' where serial_nbr = 'IN-DI-1'");
+                Exec(db, "insert into df_processes (process_code, descriptions, active_flag) values ('IN-DI', 'IN-DI step', 1)");
+                Exec(db, "insert into config_finalgrade (customer, exterior_grade, el_grade, final_grade) values ('IN-DI-C', 'B', 'C', 'C')");
+            }
+            using (var db = Config.MesLevel2())
+                Exec(db, "insert into el (serial_nbr, wks_id, wks_visit_date, el_grade, process_code, el_path) values ('IN-DI-1', 'IN-HEL', '2026-01-01 09:00:00.000', 'A', 'HEL', '')");
+            var input = new { list = new[] { new { SN = "IN-DI-1", ProcessDesc = "IN-DI step", DefectName = "crack", ElGrade = "C", ExGrade = "B" } } };
+            Assert.Equal("序列号【IN-DI-1】不良数据导入成功", (string)(await _app.Client("di-op").Call("POST", "/api/quality/defectInput", input)).Json["data"][0]);
+            using (var db = Config.MesMain())
+                Assert.Equal(new[] { "B", "C", "C" }, Row(db, "select exterior_grade, el_grade, final_grade from assembly_status where serial_nbr = 'IN-DI-1'", "exterior_grade", "el_grade", "final_grade"));
+        }
     }
 }

@@ -588,7 +588,8 @@ namespace WebMes_L8.Controllers.Inspection
         [Route("api/fullInspection/setExteriorGrade")]
         public IActionResult UpdateSerialExteriorGrade([FromBody] ChangeExteriorGradeMode req)
         {
-            return Success(true);
+            string res = _fullInspectionService.SetExteriorGrade(req.serial, req.exterior_grade, req.wks_id, UserName);
+            return String.IsNullOrEmpty(res) ? Success(true) : Failure(res);
         }
 
         #endregion

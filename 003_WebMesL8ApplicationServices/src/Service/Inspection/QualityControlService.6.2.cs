@@ -217,6 +217,7 @@ namespace WebMes_L8.Application.Services.Service.Inspection
                 lastGradeResult = gradeMatch.final_grade;
             }
 
+            string oldElGrade = sNInfo.el_grade, oldExGrade = sNInfo.exterior_grade;
             sNInfo.final_grade = lastGradeResult;
             if (model.ElGrade.NotEmpty() && model.ElGrade != sNInfo.el_grade)
             {
@@ -249,7 +250,7 @@ namespace WebMes_L8.Application.Services.Service.Inspection
                 }
                 if (model.ElGrade.NotEmpty() || model.ExGrade.NotEmpty())
                 {
-                    if (model.ElGrade != sNInfo.el_grade || model.ExGrade != sNInfo.exterior_grade)
+                    if (model.ElGrade != oldElGrade || model.ExGrade != oldExGrade)
                     {
                         //修改SN等级
                         string updateAssemblyStatus = @"
@@ -363,6 +364,7 @@ namespace WebMes_L8.Application.Services.Service.Inspection
             {
                 return "序列号:" + model.SN + ".无法通过车间线别和站点获取对应机台";
             }
+            string oldElGrade = sNInfo.el_grade, oldExGrade = sNInfo.exterior_grade;
             sNInfo.final_grade = lastGradeResult;
             if (model.ElGrade.NotEmpty() && model.ElGrade != sNInfo.el_grade)
             {
@@ -395,7 +397,7 @@ namespace WebMes_L8.Application.Services.Service.Inspection
                 }
                 if (model.ElGrade.NotEmpty() || model.ExGrade.NotEmpty())
                 {
-                    if (model.ElGrade != sNInfo.el_grade || model.ExGrade != sNInfo.exterior_grade)
+                    if (model.ElGrade != oldElGrade || model.ExGrade != oldExGrade)
                     {
                         //修改SN等级
                         string updateAssemblyStatus = @"
