@@ -82,6 +82,20 @@ namespace WebMesL8.Tests
         }
 
         [Fact]
+        public async Task LoginAnswersTheButtonsOfTheUsersButtonGroups()
+        {
+            MakeUser("btn-tester", "secret", "/access/btn", 9003);
+            var client = _app.Client("access-admin");
+            await client.Call("POST", "/api/userSetting/addButtonGroup?groupName=acc-btn-group");
+            var groupId = (int)(await client.Call("GET", "/api/userSetting/getButtonGroupList")).Json["data"].First(g => (string)g["descriptions"] == "acc-btn-group")["btn_group_id"];
+            await client.Call("POST", "/api/userSetting/addBtnGroupBatch", new { BtnGroupId = groupId, UserName = new[] { "btn-tester" } });
+            await client.Call("POST", "/api/userSetting/updateBtnGroupUser", new { GroupId = groupId.ToString(), BtnName = new[] { "acc-release", "acc-scrap" } });
+
+            var login = await _app.Client().Call("POST", "/api/login", new { UserName = "btn-tester", PassWord = "secret" });
+            Assert.Equal("acc-release,acc-scrap", (string)login.Json["data"]["btnRole"]);
+        }
+
+        [Fact]
         public async Task SingleSignOnTradesTheGroupTicketOrTheDormevexCodeForTheMesUser()
         {
             StandIns.GroupApi.Value.ToString();

@@ -152,6 +152,14 @@ namespace WebMesL8.Tests
         }
 
         [Fact]
+        public async Task AFormulaBindingWithoutAnAgvCodeIsRefused()
+        {
+            var bind = await _app.Client("mt-user").Call("POST", "/api/materialIssue/setMaterialLotBind", new { WorkOrder = "mf-wo", SubBatch = "mf-lot", AGVCode = "" });
+            Assert.Equal(0, (int)bind.Json["status"]);
+            Assert.Equal("AGV编码未获得，不允许绑定！", (string)bind.Json["msg"]);
+        }
+
+        [Fact]
         public async Task ASealedPalletIsAppliedForStorageInTheWmsAndBroughtOutAgain()
         {
             WmsStandIn.Start();

@@ -82,5 +82,17 @@ namespace WebMesL8.Tests
             Assert.Equal(2, (int)(await client.Call("GET", "/api/sysSetting/getNetScanner?key=" + key)).Json["data"]["flag"]);
             Assert.Equal("记录不存在", (string)(await client.Call("GET", "/api/sysSetting/getNetScanner?key=ss-unknown")).Json["msg"]);
         }
+
+        [Fact]
+        public async Task AFinalGradeIsDeleted()
+        {
+            var client = _app.Client("ss-admin");
+            var grade = new { Customer = "ss-cust", ExGrade = "A", ElGrade = "B", FinalGrade = "A" };
+            Assert.Equal(1, (int)(await client.Call("POST", "/api/sysSetting/addFinalGrade", grade)).Json["status"]);
+            Assert.Equal(1, (int)(await client.Call("POST", "/api/sysSetting/deleteFinalGrade", grade)).Json["status"]);
+            using (var db = Config.MesMain())
+            using (var query = db.Query("select count(*) n from config_finalgrade where customer = 'ss-cust'"))
+                Assert.Equal(0, query.Int32(0, "n"));
+        }
     }
 }

@@ -176,6 +176,17 @@ namespace WebMesL8.Tests
         }
 
         [Fact]
+        public async Task DeleteMBomGoesOnPastARefusedMaterial()
+        {
+            using (var db = Config.MesMain())
+                Exec(db, "insert into config_bom_mfg (workorder, product_code, bom_part_nbr, is_primary, serial_requirement) values ('A8-MB', 'P-A8', 'A8-GLASS', 0, 1)");
+            var list = new[] { new { WorkOrder = "A8-MB", ProductCode = "P-A8", BomPartNbr = "A8-NOPE" }, new { WorkOrder = "A8-MB", ProductCode = "P-A8", BomPartNbr = "A8-GLASS" } };
+            var deleted = await _app.Client("tester").Call("POST", "/api/createWorkOrder/deleteMBom", new { MBomList = list });
+            Assert.Equal("【材料编码：A8-NOPE】材料不存在，无法删除", (string)deleted.Json["data"]);
+            using (var db = Config.MesMain()) Assert.Equal("0", Cell(db, "select count(*) from config_bom_mfg where workorder = 'A8-MB'"));
+        }
+
+        [Fact]
         public async Task WorkorderCloseClosesASignedWorkOrder()
         {
             await AddWorkOrder("A8-CLOSE", true);

@@ -569,9 +569,11 @@ namespace WebMes_L8.Controllers.Preparation
         {
             try
             {
-                // The service returns nothing to pass on, so a normal return counts as success,
-                // and only an exception produces Failure.
-                _materialIssueService.SetMaterialLotBind(model);
+                var msg = _materialIssueService.SetMaterialLotBind(model);
+                if (!string.IsNullOrEmpty(msg))
+                {
+                    return Failure(msg);
+                }
                 // Sends back the request model itself rather than a service result, so the client
                 // sees its own submitted values.
                 return Success(model);
@@ -592,7 +594,11 @@ namespace WebMes_L8.Controllers.Preparation
         {
             try
             {
-                _materialIssueService.SetMaterialLotUnBind(model);
+                var msg = _materialIssueService.SetMaterialLotUnBind(model);
+                if (!string.IsNullOrEmpty(msg))
+                {
+                    return Failure(msg);
+                }
                 return Success(model);
             }
             catch (Exception ex)
@@ -651,7 +657,11 @@ namespace WebMes_L8.Controllers.Preparation
             {
                 // The request is a list of formula-binding rows, one per lot; the service applies
                 // the feed order, and the whole list is echoed back on success.
-                _materialIssueService.SetMaterialLotSqNo(request);
+                var msg = _materialIssueService.SetMaterialLotSqNo(request);
+                if (!string.IsNullOrEmpty(msg))
+                {
+                    return Failure(msg);
+                }
                 return Success(request);
             }
             catch (Exception ex)

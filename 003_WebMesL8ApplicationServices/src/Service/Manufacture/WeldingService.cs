@@ -60,6 +60,8 @@ namespace WebMes_L8.Application.Services.Service.Manufacture
         private readonly IWksWorkwearLogRepository _wksWorkwearLogRepository;
         private readonly IWorkOrderInfoRepository _workOrderInfoRepository;
         private readonly IWorkOrderRepository _workOrderRepository;
+        private readonly IButtonGroupUserRepository _buttonGroupUserRepository;
+        private readonly IConfigButtonGroupRepository _configButtonGroupRepository;
 
         public WeldingService(ILogger<WeldingService> logger, IUnitOfWork unitOfWork, IPassingStationService passingStationService,
             IDfUserRepository dfUserRepository, IConfigWorkStationRepository configWorkStationRepository,
@@ -73,7 +75,7 @@ namespace WebMes_L8.Application.Services.Service.Manufacture
             IAssemblyStatusRepository assemblyStatusRepository, ITraceComponnetLotRepository traceComponnetLotRepository,
             IWksSerialSecurityCodeLogRepository wksSerialSecurityCodeLogRepository, IPackPalletsRepository packPalletsRepository,
             IPalletsDetainReleaseRepository palletsDetainReleaseRepository, IAssemblyDetainReleaseRepository assemblyDetainReleaseRepository,
-            IContractPackService contractPackService)
+            IContractPackService contractPackService, IButtonGroupUserRepository buttonGroupUserRepository, IConfigButtonGroupRepository configButtonGroupRepository)
         {
             _logger = logger;
             _unitOfWork = unitOfWork;
@@ -103,6 +105,8 @@ namespace WebMes_L8.Application.Services.Service.Manufacture
             _packPalletsRepository = packPalletsRepository;
             _palletsDetainReleaseRepository = palletsDetainReleaseRepository;
             _assemblyDetainReleaseRepository = assemblyDetainReleaseRepository;
+            _buttonGroupUserRepository = buttonGroupUserRepository;
+            _configButtonGroupRepository = configButtonGroupRepository;
         }
 
         public string ReprintPallet(ReprintPalletModel model, string user, out ReprintReturnModel returnModel)
@@ -328,6 +332,8 @@ namespace WebMes_L8.Application.Services.Service.Manufacture
             model.StationCode = userInfo.station_code;
             model.StationDes = userInfo.station_desc;
             model.IsSpecialUser = userInfo.IsSpecialUser;
+            model.BtnRole = string.Join(",", _buttonGroupUserRepository.GetConfigBtnGroupUserList(user)
+                .SelectMany(it => _configButtonGroupRepository.GetConfigButtonGroupList(it.btn_group_id.ToString())).Select(it => it.btn_name).Distinct());
             if (!string.IsNullOrEmpty(userInfo.wks_id))
             {
                 var wks = _configWorkStationRepository.QuerySingle(it => it.wks_id == userInfo.wks_id);

@@ -657,9 +657,6 @@ namespace WebMes_L8.Application.Services.Service.System
             }
             try
             {
-              // A transaction is opened, but only the not-found branch and the catch roll it back.
-              // The "in use" return and the final delete return without CommitTran or RollBackTran
-              // on this path.
               _unitOfWork.BeginTran();
               var grade = _configFinalGradeRepository.GetCheckUnique(model.Customer,
                             model.ExGrade, model.ElGrade);
@@ -682,11 +679,14 @@ namespace WebMes_L8.Application.Services.Service.System
                   var assemblyStatus = _assemblyStatusRepository.GetAssemblyStatusByWorkOrder(workOrder);
                   if (assemblyStatus.Any())
                   {
+                    _unitOfWork.RollBackTran();
                     return Lang.KH2(132590, "已被使用，无法删除");
                   }
                 }
               }
-              return _configFinalGradeRepository.DeleteFinalGrade(model) ? string.Empty : Lang.KH2(131747, "删除失败");
+              var deleted = _configFinalGradeRepository.DeleteFinalGrade(model);
+              _unitOfWork.CommitTran();
+              return deleted ? string.Empty : Lang.KH2(131747, "删除失败");
             }
             catch (Exception e)
             {

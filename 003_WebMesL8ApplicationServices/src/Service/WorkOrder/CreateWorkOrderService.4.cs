@@ -279,6 +279,7 @@ namespace WebMes_L8.Application.Services.Service.WorkOrder
                     if (!result.IsValid)
                     {
                         resultMsg.Add($"【材料编码：{mBom.BomPartNbr}】" + result.Errors[0].ErrorMessage);
+                        _unitOfWork.RollBackTran();
                         continue;
                     }
 
@@ -293,6 +294,7 @@ namespace WebMes_L8.Application.Services.Service.WorkOrder
                     if (!_cfgBomMfgRepository.GetBomMfgList(uEBomLot).Any())
                     {
                         resultMsg.Add($"【材料编码：{mBom.BomPartNbr}】材料不存在，无法删除");
+                        _unitOfWork.RollBackTran();
                         continue;
                     }
 
