@@ -126,11 +126,18 @@ namespace System.Data.SqlClient
             transaction = _transaction != null && !_transaction.Completed ? _transaction : _connection.ActiveTransaction;
             _runOn = _connection;
             var owner = transaction == null ? _connection.ThreadTransactionOwner : null;
-            if (owner != null && (owner.FileCatalog == _connection.FileCatalog || rewritten.Writes))
+            if (owner != null && (owner.FileCatalog == _connection.FileCatalog || rewritten.Writes
+                || owner.ActiveTransaction.Written.Contains(_connection.FileCatalog) || owner.ActiveTransaction.Written.Overlaps(rewritten.Catalogs)))
             {
                 _runOn = owner;
                 transaction = owner.ActiveTransaction;
                 if (owner.FileCatalog != _connection.FileCatalog) rewritten = TSqlRewriter.Rewrite(text, owner.FileCatalog);
+            }
+            // The catalogs that a transaction writes to: this thread's reads of them on its other connections run in it (above).
+            if (transaction != null && rewritten.Writes)
+            {
+                transaction.Written.Add(_connection.FileCatalog);
+                transaction.Written.UnionWith(rewritten.Catalogs);
             }
             foreach (var catalog in rewritten.Catalogs) _runOn.EnsureCatalog(catalog);
             if (rewritten.SystemViews) _runOn.EnsureSystemViews();
@@ -161,10 +168,13 @@ namespace System.Data.SqlClient
                 if (parameter.Direction == ParameterDirection.ReturnValue) continue;
                 var name = parameter.BindName;
                 if (name.Length < 1) continue;
-                // A parameter that the text does not name is left out, as SQL Server ignores it.
-                if (sql.IndexOf(name, StringComparison.OrdinalIgnoreCase) < 0) continue;
-                if (command.Parameters.Contains(name)) continue;
-                command.Parameters.Add(new SqliteParameter(name, parameter.BindValue()));
+                // A parameter that the text does not name is left out, as SQL Server ignores it; one that it names is
+                // bound under each spelling that the text uses (SQL Server's names ignore case, SQLite's do not).
+                foreach (var spelling in Regex.Matches(sql, Regex.Escape(name) + @"(?![\w#$])", RegexOptions.IgnoreCase).Select(m => m.Value).Distinct())
+                {
+                    if (command.Parameters.Contains(spelling)) continue;
+                    command.Parameters.Add(new SqliteParameter(spelling, parameter.BindValue()));
+                }
             }
             return command;
         }

@@ -97,8 +97,9 @@ namespace System.Data.SqlClient
         /// Another connection on which this thread has a transaction open. SQLite lets one connection write a file
         /// at a time, so a statement that the code sends on a second connection while its own transaction holds the
         /// file (SQL Server would lock only rows) runs on the transaction's connection, inside that transaction
-        /// (SqlCommand: every statement where both have the same main catalog, else the writing ones), and commits or
-        /// rolls back with it. Waiting for the file instead would wait for this very thread.
+        /// (SqlCommand: every statement where both have the same main catalog, else the writing ones and the reads of a
+        /// catalog that the transaction has written to), and commits or rolls back with it. Waiting for the file
+        /// instead would wait for this very thread.
         /// </summary>
         internal SqlConnection ThreadTransactionOwner
         {

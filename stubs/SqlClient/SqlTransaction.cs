@@ -25,6 +25,9 @@ namespace System.Data.SqlClient
 
         internal SqliteTransaction SqliteTransaction => _sqlite;
 
+        /// <summary>The catalogs that the transaction has written to (SqlCommand).</summary>
+        internal readonly System.Collections.Generic.HashSet<string> Written = new System.Collections.Generic.HashSet<string>(StringComparer.OrdinalIgnoreCase);
+
         internal bool Completed => _sqlite == null;
 
         public new SqlConnection Connection => _sqlite == null ? null : _connection;

@@ -3,7 +3,8 @@
 // Registered: getdate, sysdatetime, getutcdate, len, datalength, datediff, dateadd, datepart, datename,
 // year, month, day, convert (the rewriter turns convert(type, x[, style]) and cast(x as type) into
 // convert('type', x[, style])), charindex, left, right, stuff, replicate, space, newid, format, ceiling,
-// isnumeric, str, round with three arguments, fn_find, tsql_add (T-SQL '+' where the operand types decide).
+// isnumeric, str, round with three arguments, fn_find, tsql_add (T-SQL '+' where the operand types decide);
+// the collation tsql_date (a date text compared as a date).
 using System;
 using System.Globalization;
 using System.Text;
@@ -121,6 +122,10 @@ namespace System.Data.SqlClient
             // fn_find(find, text, n): the position of the n-th find in text, 0 where there is none (a function
             // of the project's database).
             connection.CreateFunction("fn_find", (object[] a) => FnFind(a), true);
+            // tsql_date: the collation of a date text that a comparison names (TSqlRewriter): two dates compare as dates
+            // ('2026-12-15' = '2026-12-15 00:00:00.000'), other texts as texts.
+            connection.CreateCollation("tsql_date", (x, y) => TryParseDate(x, out DateTime a) && TryParseDate(y, out DateTime b)
+                ? a.CompareTo(b) : string.Compare(x, y, StringComparison.OrdinalIgnoreCase));
         }
 
         static string Repeat(string text, long count)

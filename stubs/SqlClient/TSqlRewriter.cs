@@ -24,6 +24,8 @@
 //   Any other chain of '+' (column + column, column + @n, ...) -> tsql_add(a, b), a registered function that
 //   concatenates two texts and adds numbers (date + number adds days), as T-SQL does by the operands' types;
 //   left as '+' where '*', '/', '%' or '-' touches the chain.
+// - a date text compared (=, <>, <, >, <=, >=, BETWEEN ... AND ...) -> '...' collate tsql_date, a registered collation
+//   that compares two dates as dates, so that '2026-12-15 00:00:00' matches a datetime stored as '2026-12-15 00:00:00.000'.
 // - select items "alias = expression" -> "expression as alias".
 // - batches: statements without ';' are split and joined with ';'. IF [NOT] EXISTS (...) / IF cond with one statement
 //   or BEGIN ... END, and ELSE: each statement of a branch gets the condition folded in (INSERT ... VALUES ->
@@ -359,6 +361,7 @@ namespace System.Data.SqlClient
             Plus(t);
             OrderByNames(t);
             ResultNames(t);
+            DateTexts(t);
             result.Pieces = Statements(t, result.Variables);
             result.Writes = result.Pieces.Any(p => p.Writes);
             result.Special = result.Pieces.Any(p => p.Special);
@@ -1527,6 +1530,35 @@ namespace System.Data.SqlClient
         {
             while (IsOp(t, i + 1, ".") && i + 2 < t.Count && IsName(t[i + 2])) i += 2;
             return i;
+        }
+
+        static readonly System.Text.RegularExpressions.Regex _dateText = new System.Text.RegularExpressions.Regex(@"^'\d{4}[-/]\d{1,2}[-/]\d{1,2}([ T]\d{1,2}:\d{2}(:\d{2}(\.\d{1,7})?)?)?'$");
+
+        static readonly HashSet<string> _comparisons = new HashSet<string> { "=", "<>", "!=", "<", ">", "<=", ">=", "!<", "!>" };
+
+        /// <summary>
+        /// A date text that is compared (x = '2026-12-15', '2026-12-15' &lt; x, x BETWEEN '...' AND '...') compares as a
+        /// date, as SQL Server compares it with a datetime column: '...' -> '...' collate tsql_date (TSqlFunctions).
+        /// </summary>
+        static void DateTexts(List<Tok> t)
+        {
+            for (int i = 0; i < t.Count; i++)
+            {
+                if (t[i].Kind != K.String || !_dateText.IsMatch(t[i].Text)) continue;
+                int prev = Prev(t, i), next = Next(t, i);
+                bool compared = prev >= 0 && t[prev].Kind == K.Op && _comparisons.Contains(t[prev].Text) || next < t.Count && t[next].Kind == K.Op && _comparisons.Contains(t[next].Text)
+                    || Is(t, prev, "between") || Is(t, prev, "and") && BetweenAnd(t, prev);
+                if (compared) t.Insert(i + 1, new Tok(K.Word, " collate tsql_date"));
+            }
+        }
+
+        /// <summary>Whether the AND at i is the one of x BETWEEN a AND b.</summary>
+        static bool BetweenAnd(List<Tok> t, int i)
+        {
+            int j = Prev(t, i);
+            while (j >= 0 && !(t[j].Kind == K.Word && IsKeyword(t[j].Text)) && !IsOp(t, j, "(") && !IsOp(t, j, ","))
+                j = Prev(t, IsOp(t, j, ")") ? Open(t, j) : j);
+            return Is(t, j, "between");
         }
 
         /// <summary>

@@ -276,5 +276,41 @@ namespace WebMesL8.Tests
             using (var db = Config.MesMain())
                 Assert.Equal("OB-SL", Scalar(db, "select orig_batch_nbr from pack_material_lot where lot_nbr = 'SL-LOT'"));
         }
+
+        /// <summary>Under the partner (foundry) profile, which the test sets for its run: no other test runs alongside.</summary>
+        [Collection("PartnerProfile")]
+        public class PartnerProfile
+        {
+            [Fact]
+            public async Task ConfirmingTwoPalletsGivesThemConsecutiveCertificateNumbers()
+            {
+                var app = TestApp.Shared;
+                using (var db = Config.MesMain())
+                    Exec(db, "update config_system_variable set value = '测试_DRAVAFEN' where name = 'profile'");
+                Config.Load(true);
+                try
+                {
+                    using (var service = new WebMes_L8.Application.Services.Service.DravafenService())
+                    {
+                        service.Initialize();
+                        foreach (var pallet in new[] { "DV-P1", "DV-P2" })
+                            Ins(service.DravafenSource, "dravafen_pallet", new { _key = pallet, _flag = 1, box_id_s = pallet, type_code = "DV", base_area = "X" });
+                    }
+                    var reply = await app.Client("checker").Call("POST", "/api/qrcode/confirmpallet", new { palletNbrs = new[] { "DV-P1", "DV-P2" } });
+                    var prefix = "LRDVX" + DateTime.Now.ToString("yyyyMMdd");
+                    Assert.True(reply.Json["data"] is JArray, reply.Text);
+                    Assert.Equal(new[] { prefix + "0001", prefix + "0002" }, reply.Json["data"].Select(x => (string)x["g_no_s"]).ToArray());
+                }
+                finally
+                {
+                    using (var db = Config.MesMain())
+                        Assert.True(db.Execute("update config_system_variable set value = @p0 where name = 'profile'", new IDataParameter[] { new SqlParameter("@p0", app.SysVars["profile"]) }).Success);
+                    Config.Load(true);
+                }
+            }
+        }
     }
+
+    [CollectionDefinition("PartnerProfile", DisableParallelization = true)]
+    public class PartnerProfileCollection { }
 }

@@ -124,6 +124,16 @@ namespace WebMesL8.Tests
         }
 
         [Fact]
+        public async Task PassNumCountsTheModulesThatPassedTheStationInTheShiftOfThatDay()
+        {
+            var day = new DateTime(2026, 12, 15);
+            foreach (var serial in new[] { "T10N-1", "T10N-2" })
+                Exec(Config.MesMain, "insert into trace_workstation_visit (serial_nbr, wks_id, wks_visit_date, shift_type, ClassTime) values (@p0, 'T10N-W', @p1, 1, @p2)", serial, day.AddHours(9), day);
+            var reply = await _app.Client("passer").Call("POST", "/api/passingStation/getPassNum", new { WksId = "T10N-W", ShiftType = "1", ClassTime = "2026-12-15" });
+            Assert.Equal(2, (int)reply.Json["data"]);
+        }
+
+        [Fact]
         public async Task AutoVisitListsTheActiveWeldLaminationAndFramingStationsInOrder()
         {
             Exec(Config.MesMain, "insert into config_workstation (wks_id, process_code, active_flag) values ('T10A-2', 'M45', 1), ('T10A-1', 'M15', 1), ('T10A-3', 'M10', 0), ('T10A-4', 'N50', 1)");

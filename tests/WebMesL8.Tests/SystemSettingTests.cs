@@ -82,5 +82,20 @@ namespace WebMesL8.Tests
             Assert.Equal(2, (int)(await client.Call("GET", "/api/sysSetting/getNetScanner?key=" + key)).Json["data"]["flag"]);
             Assert.Equal("记录不存在", (string)(await client.Call("GET", "/api/sysSetting/getNetScanner?key=ss-unknown")).Json["msg"]);
         }
+
+        [Fact]
+        public async Task AWorkOrderTimeLimitIsAddedAndListedByItsStationType()
+        {
+            using (var db = Config.MesMain())
+            {
+                Assert.True(db.Execute("insert into wo_mfg (workorder, area_code, product_code, wo_status, plan_qty) values ('ss-QWO', 'ss-Q', 'P1', 'O', 1)").Success);
+                Assert.True(db.Execute("insert into df_processes (process_code, descriptions, active_flag) values ('ssQ', 'ss-q step', 1)").Success);
+            }
+            var client = _app.Client("ss-admin");
+            var added = await client.Call("POST", "/api/sysSetting/addWoController", new { AreaCode = "ss-Q", WksCode = "ssQ", WorkerOrder = "ss-QWO", Relation = ">", Time = 2, Uom = "1", IsOk = "1" });
+            Assert.True(1 == (int)added.Json["status"], added.Text);
+            var listed = (JArray)(await client.Call("POST", "/api/sysSetting/getWoControllerList", new { AreaCode = "ss-Q", WksCode = "ssQ" })).Json["data"];
+            Assert.Equal("ss-QWO", (string)Assert.Single(listed)["workorder"]);
+        }
     }
 }
