@@ -11,7 +11,8 @@ using System.Reflection;
 
 namespace SqlSugar
 {
-    /// <summary>A mapped property: the column has the property's name.</summary>
+    /// <summary>A mapped property: the column has the property's name (an Apewer Record's Key and Flag also have
+    /// a column of Apewer's name).</summary>
     internal class EntityColumn
     {
         public PropertyInfo Property;
@@ -69,6 +70,10 @@ namespace SqlSugar
                     IsIdentity = column != null && column.IsIdentity && Type.GetTypeCode(Nullable.GetUnderlyingType(property.PropertyType) ?? property.PropertyType) is >= TypeCode.SByte and <= TypeCode.UInt64,
                 });
             }
+            // An Apewer Record's Key and Flag are also written to Apewer's columns (_key, _flag), which both ORMs read them from.
+            var record = typeof(Apewer.Source.Record).IsAssignableFrom(type) ? Apewer.Source.TableStructure.Parse(type, false) : null;
+            foreach (var mapped in new[] { record?.Key, record?.Flag })
+                if (mapped != null && info.Column(mapped.Field) == null) info.Columns.Add(new EntityColumn { Property = mapped.Property, Name = mapped.Field });
             return info;
         }
     }
@@ -222,6 +227,12 @@ namespace SqlSugar
             {
                 var p = Property(type, names[i]);
                 if (p != null && p.CanWrite && IsScalar(p.PropertyType)) setters[i] = p;
+            }
+            // A Record's Key and Flag are read from Apewer's columns when the row has them, not from their own names' columns.
+            foreach (var mapped in EntityInfo.Of(type).Columns.Where(c => c.Name != c.Property.Name))
+            {
+                var at = Array.FindIndex(names, n => string.Equals(n, mapped.Name, StringComparison.OrdinalIgnoreCase));
+                if (at >= 0) for (int i = 0; i < setters.Length; i++) setters[i] = i == at ? mapped.Property : setters[i] == mapped.Property ? null : setters[i];
             }
             while (reader.Read())
             {

@@ -208,6 +208,18 @@ namespace WebMesL8.Tests
         }
 
         [Fact]
+        public async Task FragmentEntryOfTheSameShiftAndStationUpdatesTheStoredEntry()
+        {
+            var client = _app.Client("recorder");
+            var entry = new { ShiftDate = "2026-04-02", WksId = "T10FU", AreaCode = "A1", ShiftType = "1", CellSupplier = "S1", CellSize = "182", CellType = "P", ModSize = "M", CellInput = 1000, PurchaseDefect = 3, MachineDefect = 2, ArtificialDefect = 1, BunchBackDefect = 4, LaminateDefect = 5 };
+            Assert.Equal(1, (int)(await client.Call("POST", "/api/fragmentEntry/put", entry)).Json["status"]);
+            var again = await client.Call("POST", "/api/fragmentEntry/put", new { entry.ShiftDate, entry.WksId, entry.AreaCode, entry.ShiftType, entry.CellSupplier, entry.CellSize, entry.CellType, entry.ModSize, CellInput = 900, PurchaseDefect = 1, MachineDefect = 1, ArtificialDefect = 0, BunchBackDefect = 0, LaminateDefect = 0 });
+            Assert.Equal(1, (int)again.Json["status"]);
+            Assert.Equal("1", Cell("select count(*) from defect_fragment_import where WksId = 'T10FU'"));
+            Assert.Equal("2", Cell("select TotalDefect from defect_fragment_import where WksId = 'T10FU'"));
+        }
+
+        [Fact]
         public async Task VirtualIdConfigurationIsAnsweredPerStationAndNumbersNeedAKnownStation()
         {
             var client = _app.Client("vid-user");

@@ -42,7 +42,7 @@ namespace WebMes_L8.Infrastructure
                 .Where(x => x.GetCustomAttribute<SugarTable>() is SugarTable sugar && sugar.TableDescription == store)
                 .ToArray();
             // 自增列只能在建表时定下：SugarColumn 标了数值型 IsIdentity（且至多一个主键）的实体先经 CodeFirst 建表，Table 特性再补列；
-            // Record 的实体也先经 CodeFirst 建表，其 Key 列由 SqlSugar 写入，Table 特性的 _key 列随后补为可空列。
+            // Record 的实体也先经 CodeFirst 建表，SqlSugar 把 Key、Flag 同时写入 Key/Flag 与 _key/_flag 列，这些列都建为可空列。
             var sugarFirst = sugarModels.Where(x =>
             {
                 if (typeof(Record).IsAssignableFrom(x)) return true;
