@@ -232,7 +232,9 @@ namespace SqlSugar
             foreach (var mapped in EntityInfo.Of(type).Columns.Where(c => c.Name != c.Property.Name))
             {
                 var at = Array.FindIndex(names, n => string.Equals(n, mapped.Name, StringComparison.OrdinalIgnoreCase));
-                if (at >= 0) for (int i = 0; i < setters.Length; i++) setters[i] = i == at ? mapped.Property : setters[i] == mapped.Property ? null : setters[i];
+                if (at < 0) continue;
+                for (int i = 0; i < setters.Length; i++) if (setters[i] == mapped.Property) setters[i] = null;
+                setters[at] = mapped.Property;
             }
             while (reader.Read())
             {
