@@ -1548,7 +1548,7 @@ namespace System.Data.SqlClient
                 int prev = Prev(t, i), next = Next(t, i);
                 bool compared = prev >= 0 && t[prev].Kind == K.Op && _comparisons.Contains(t[prev].Text) || next < t.Count && t[next].Kind == K.Op && _comparisons.Contains(t[next].Text)
                     || Is(t, prev, "between") || Is(t, prev, "and") && BetweenAnd(t, prev);
-                if (compared) t.Insert(i + 1, new Tok(K.Word, " collate tsql_date"));
+                if (compared) t.Insert(i + 1, new Tok(K.Word, " collate tsql_date "));
             }
         }
 

@@ -88,6 +88,18 @@ namespace WebMesL8.Tests
         }
 
         [Fact]
+        public async Task ElReportOverADateRangeListsTheElRowsOfThatRange()
+        {
+            Exec(Config.MesMain(), "insert into ftpsetting (Account, Password, Port, Address, Sort) values ('u', 'p', '21', '127.0.0.1:53307', 'QEL')");
+            foreach (var (sn, date) in new[] { ("RQ-SN1", "2026-12-03 10:00:00.000"), ("RQ-SN2", "2026-12-14 10:00:00.000"), ("RQ-SN3", "2026-11-01 10:00:00.000") })
+                Exec(Config.MesLevel2(), "insert into el (serial_nbr, wks_id, wks_visit_date, el_grade, process_code) values (@s, 'QEL01', @d, 'A', 'QEL')", ("@s", sn), ("@d", date));
+
+            var report = await _app.Client("reporter").Call("POST", "/api/report/getELReport", new { elType = "QEL", elSource = "el", isList = false, inputSerials = "", barcodeType = "SERIAL", startTime = "2026-12-01", endTime = "2026-12-15" });
+            Assert.Equal(1, (int)report.Json["status"]);
+            Assert.Equal(new[] { "RQ-SN1", "RQ-SN2" }, report.Json["data"]["eLlist"].Select(x => (string)x["serial_nbr"]).OrderBy(x => x));
+        }
+
+        [Fact]
         public async Task SerialCardAndFragmentRecordsAnswerFromTheStoredData()
         {
             Exec(Config.MesMain(), "insert into assembly_status (serial_nbr, workorder, product_code, process_code, final_grade) values ('RP-CARD', 'RP-WO2', 'RP-M', 'N15', 'A')");
