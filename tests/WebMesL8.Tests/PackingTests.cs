@@ -42,8 +42,8 @@ namespace WebMesL8.Tests
                 Ins(db, "wo_mfg", new { workorder = wo, product_code = product, customer = cust, wo_status = "O", plan_qty = 10, target_qty = 10, warnning_qty = 9, sn_qty = 0, pack_qty = 2, create_date = Now, plan_date = Now, seriallength = 0, power_grade_group_id = id });
                 Ins(db, "WoSettingOption", new { Id = id, Type = "NormalPowerGear", Value = "≤Pmax<" });
                 Ins(db, "WoSettingOption", new { Id = id + 1, Type = "NormalCurrentGear", Value = "≤IPM<" });
-                Ins(db, "NormalGear", new { Id = id, WorkOrder = wo, Gear = "450", Min = 440, Max = 460, OptionId = id, Type = "NormalPowerGear", CreateTime = Now });
-                Ins(db, "NormalGear", new { Id = id + 1, WorkOrder = wo, Gear = "I1", Min = 9, Max = 10, OptionId = id + 1, Type = "NormalCurrentGear", CreateTime = Now, ManagerData = "450" });
+                Ins(db, "NormalGear", new { WorkOrder = wo, Gear = "450", Min = 440, Max = 460, OptionId = id, Type = "NormalPowerGear", CreateTime = Now });
+                Ins(db, "NormalGear", new { WorkOrder = wo, Gear = "I1", Min = 9, Max = 10, OptionId = id + 1, Type = "NormalCurrentGear", CreateTime = Now, ManagerData = "450" });
             }
             using (var db = Config.MesLevel4())
                 Ins(db, "customers", new { cust_id = cust, cust_desc = cust, active_flag = 1 });
