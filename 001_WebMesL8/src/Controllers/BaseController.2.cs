@@ -56,11 +56,11 @@ namespace WebMes_L8.Controllers
         {
             // Proxy headers are checked in a fixed order and the first non-empty one wins, so
             // reordering these lookups changes which address is reported.
-            var z = HttpContext.Request.Headers["ali-cdn-real-ip"].First().ToTrim();
+            var z = HttpContext.Request.Headers["ali-cdn-real-ip"].FirstOrDefault().ToTrim();
             if (z.NotEmpty()) return z;
-            z = HttpContext.Request.Headers["real-ip"].First().ToTrim();
+            z = HttpContext.Request.Headers["real-ip"].FirstOrDefault().ToTrim();
             if (z.NotEmpty()) return z;
-            z = HttpContext.Request.Headers["x-forwarded-for"].First().ToTrim();
+            z = HttpContext.Request.Headers["x-forwarded-for"].FirstOrDefault().ToTrim();
             if (z.NotEmpty())
             {
                 // Both commas and spaces split the list, so "a, b" and "a b" each give "a" as the
@@ -218,7 +218,7 @@ namespace WebMes_L8.Controllers
             if (_jwt == null)
             {
                 // Only the first Authorization value is used, with "Bearer " stripped from it.
-                var auth = HttpContext.Request.Headers["Authorization"].First()?.Replace("Bearer ", "");
+                var auth = HttpContext.Request.Headers["Authorization"].FirstOrDefault()?.Replace("Bearer ", "");
                 if (auth.NotEmpty() && Core.JwtHelper.GetJwtDecode(auth, out JwtModel jm)) _jwt = jm;
             }
             // Both a missing token and one that fails to decode throw, so reading UserName never
