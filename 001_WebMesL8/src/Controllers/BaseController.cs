@@ -85,15 +85,15 @@ namespace WebMes_L8.Controllers
         /// </summary>
         private string GetIP()
         {
-            string ip = HttpContext.Request.Headers["ali-cdn-real-ip"].First().ToTrim();
+            string ip = HttpContext.Request.Headers["ali-cdn-real-ip"].FirstOrDefault().ToTrim();
             if (ip.NotEmpty())
                 return ip;
 
-            string address = HttpContext.Request.Headers["real-ip"].First().ToTrim();
+            string address = HttpContext.Request.Headers["real-ip"].FirstOrDefault().ToTrim();
             if (address.NotEmpty())
                 return address;
 
-            string ips = HttpContext.Request.Headers["x-forwarded-for"].First().ToTrim();
+            string ips = HttpContext.Request.Headers["x-forwarded-for"].FirstOrDefault().ToTrim();
             if (ips.NotEmpty())
             {
                 // Splitting on both commas and spaces turns "A, B" into A, an empty entry and B.
@@ -394,7 +394,7 @@ namespace WebMes_L8.Controllers
             {
                 // Strips the "Bearer " prefix from the Authorization header. The model is stored
                 // only when the token is non-empty and JwtHelper.GetJwtDecode reports success.
-                string bearer = HttpContext.Request.Headers["Authorization"].First()?.Replace("Bearer ", "");
+                string bearer = HttpContext.Request.Headers["Authorization"].FirstOrDefault()?.Replace("Bearer ", "");
                 if (bearer.NotEmpty() &&
                     JwtHelper.GetJwtDecode(bearer, out JwtModel jwt))
                     _jwt = jwt;
