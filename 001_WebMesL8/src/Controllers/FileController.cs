@@ -129,6 +129,12 @@ namespace WebMes_L8.Controllers
                 {
                     return Failure("上传失败");
                 }
+                //文件类型检测
+                var picExten = Path.GetExtension(fullPath).ToLowerInvariant();
+                if (picExten != ".jpg" && picExten != ".jpeg" && picExten != ".png" && picExten != ".gif" && picExten != ".bmp" && picExten != ".webp")
+                {
+                    return Failure("上传文件格式不正确");
+                }
                 string directory = Path.GetDirectoryName(fullPath);
                 if (!string.IsNullOrEmpty(directory) && !Directory.Exists(directory))
                 {
