@@ -220,6 +220,7 @@ namespace WebMes_L8.Controllers.Inspection
         [Route("api/afterLamination/defectsIn")]
         public IActionResult BadDefectsInsert([FromBody] List<BadDefectsMode> req)
         {
+            _unitOfWork.BeginTran();
             try
             {
                 foreach (var item in req)
@@ -228,6 +229,7 @@ namespace WebMes_L8.Controllers.Inspection
                     ValidationResult results = validator.Validate(item);
                     if (!results.IsValid)//判断是否验证成功
                     {
+                        _unitOfWork.RollBackTran();
                         return Failure(results.Errors[0].ErrorMessage, null);//返回第一个错误信息
                     }
                     string empName = UserName;
@@ -258,10 +260,12 @@ namespace WebMes_L8.Controllers.Inspection
                     _afterLaminationService.ClickDefect(dt);
                     #endregion
                 }
+                _unitOfWork.CommitTran();
                 return Success(true);
             }
             catch (Exception ex)
             {
+                _unitOfWork.RollBackTran();
                 return Failure(ex.Message);
             }
         }
@@ -367,6 +371,7 @@ namespace WebMes_L8.Controllers.Inspection
                 return Failure(results.Errors[0].ErrorMessage, null);//返回第一个错误信息
             }
 
+            _unitOfWork.BeginTran();
             try
             {
                 string empName = UserName;
