@@ -378,15 +378,17 @@ namespace WebMes_L8.Controllers.Inspection
             {
                 return Failure(Lang.KH2(130245, "该序列号【{0}】已包装", req[0].serialNber));
             }
+            _unitOfWork.BeginTran();
             try
             {
                 foreach (BadDefectsMode item in req)
                 {
-                    // Each item is validated inside the loop, so items before an invalid one have
-                    // already been written by ClickDefect when the failure returns.
+                    // Each item is validated inside the loop, so an invalid item rolls back the
+                    // rows ClickDefect already wrote for earlier items.
                     var validationResult = new BadDefectsModeValidator().Validate(item);
                     if (!validationResult.IsValid)
                     {
+                        _unitOfWork.RollBackTran();
                         return Failure(validationResult.Errors[0].ErrorMessage);
                     }
                     string userName = UserName;
@@ -421,10 +423,12 @@ namespace WebMes_L8.Controllers.Inspection
                     defect.Mark = "全检记录：FullInspectionController 271";
                     _afterLaminationService.ClickDefect(defect);
                 }
+                _unitOfWork.CommitTran();
                 return Success(true);
             }
             catch (Exception e)
             {
+                _unitOfWork.RollBackTran();
                 return Failure(e.Message);
             }
         }
@@ -436,6 +440,7 @@ namespace WebMes_L8.Controllers.Inspection
         [Route("api/fullInspection/fxdefectsIn")]
         public IActionResult FXBadDefectsInsert([FromBody] List<BadDefectsMode> req)
         {
+            _unitOfWork.BeginTran();
             try
             {
                 // Unlike defectsIn, no validator runs and the packing status is never checked.
@@ -471,10 +476,12 @@ namespace WebMes_L8.Controllers.Inspection
                     defect.color = "purple";
                     _afterLaminationService.ClickDefect(defect);
                 }
+                _unitOfWork.CommitTran();
                 return Success(true);
             }
             catch (Exception e)
             {
+                _unitOfWork.RollBackTran();
                 return Failure(e.Message);
             }
         }
