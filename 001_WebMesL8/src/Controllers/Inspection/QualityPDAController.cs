@@ -21,7 +21,7 @@ namespace WebMes_L8.Controllers.Inspection
     /// 质量管理-PDA模块
     /// </summary>
     [ApiController]
-    public class QualityPDAController : BaseController
+    public partial class QualityPDAController : BaseController
     {
         private readonly ILogger<QualityPDAController> _logger;
         IQualityPDAService _qualityPDAService;
