@@ -195,9 +195,8 @@ namespace WebMes_L8.Controllers.Material
             catch (Exception ex)
             {
                 _logger.LogError(ex, ex.Message + "--" + ex.StackTrace);
-                // The full exception text, stack included, goes back to the caller here, unlike
-                // the generic messages above.
-                return Failure(ex.ToString());
+                // Only the generic localized message goes back to the caller here, as above.
+                return Failure(Lang.KH2(130598L, "获取异常"));
             }
         }
 
@@ -217,7 +216,7 @@ namespace WebMes_L8.Controllers.Material
             catch (Exception ex)
             {
                 _logger.LogError(ex, ex.Message + "--" + ex.StackTrace);
-                return Failure(ex.ToString());
+                return Failure(Lang.KH2(130598L, "获取异常"));
             }
         }
         
