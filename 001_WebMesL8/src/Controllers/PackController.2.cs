@@ -152,14 +152,15 @@ namespace WebMes_L8.Controllers
             _packService.CheckReplaceable(request.serial_original);
             _packService.CheckCanPack(request.serial_new);
 
-            string resultMsg = _packService.UpdateAssemblyPackInfo(request.serial_new, 1);
-            if (!string.IsNullOrEmpty(resultMsg))
-            {
-                return Failure(resultMsg);
-            }
+            string resultMsg = null;
 
             _unitOfWork.InTran(() =>
             {
+                resultMsg = _packService.UpdateAssemblyPackInfo(request.serial_new, 1);
+                if (!string.IsNullOrEmpty(resultMsg))
+                {
+                    return;
+                }
                 string msg = _packService.UpdateAssemblyBasisLot(request.serial_new);
                 if (!string.IsNullOrEmpty(msg))
                 {
@@ -167,6 +168,11 @@ namespace WebMes_L8.Controllers
                 }
                 _packService.ReplaceModuleInPallet(request);
             });
+
+            if (!string.IsNullOrEmpty(resultMsg))
+            {
+                return Failure(resultMsg);
+            }
 
             return Success("Replace success.");
         }
