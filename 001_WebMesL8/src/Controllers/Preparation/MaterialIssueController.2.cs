@@ -632,12 +632,16 @@ namespace WebMes_L8.Controllers.Preparation
                     // lots match, only lots[0] is sent, and the rest wait for later calls.
                     agvCallModel.SubBatchNumber = lotNbrs[0].lot_nbr;
 
-                    // The return value of CallAgv is not checked. Its out message is kept so it
-                    // can be stored with the lot in the next step.
-                    _customService.CallAgv(agvCallModel,out string agvCallMsg);
+                    // When CallAgv returns an error text, it is returned and the lot is left as it
+                    // was. Otherwise its out task id is stored with the lot in the next step.
+                    string agvCallError = _customService.CallAgv(agvCallModel,out string agvCallMsg);
+                    if (!string.IsNullOrEmpty(agvCallError))
+                    {
+                        return Failure(agvCallError);
+                    }
 
                     // Marks the lot that was sent with status 2 and stores the vehicle call
-                    // message. This happens for every call made, whatever the message says.
+                    // message. This happens only for calls that succeeded.
                     _materialIssueService.UpdateMaterialLotAgvStatus(lotNbrs[0].Id, 2, agvCallMsg);
                     return Success();
                 }
