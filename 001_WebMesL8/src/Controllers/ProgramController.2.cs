@@ -24,7 +24,6 @@ namespace WebMes_L8.Controllers
         ///   获取执行中的语句。
         /// </summary>
         /// <returns> SqlWatcher.ExecutingStatement[]。 </returns>
-        [Open]
         [HttpGet]
         [Route("api/program/cpu")]
         public IActionResult Cpu()
@@ -43,7 +42,6 @@ namespace WebMes_L8.Controllers
         /// </summary>
         /// <param name="sid"> 对应 SQL Server 的 session_id。 </param>
         /// <returns></returns>
-        [Open]
         [HttpGet]
         [Route("api/program/kill")]
         public IActionResult Kill(long sid)
