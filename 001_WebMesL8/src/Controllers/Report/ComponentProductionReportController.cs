@@ -37,7 +37,7 @@ namespace WebMes_L8.Controllers.Report
                 ApiLog.Received("api/report/getELReport", JsonConvert.SerializeObject(model), "1", "得到查询组件数量" + inputSerials.Split("\n").Count().ToString());
 
             }
-            if (string.IsNullOrEmpty(model.inputSerials) && string.IsNullOrEmpty(model.startTime) && string.IsNullOrEmpty(model.endTime))
+            if (string.IsNullOrEmpty(model.inputSerials) && (string.IsNullOrEmpty(model.startTime) || string.IsNullOrEmpty(model.endTime)))
             {
                 return Failure(Lang.KH2(80249, "请输入查询条件"));
             }
