@@ -76,8 +76,8 @@ where s.serial_nbr = '{0}'
                 double vpm = query.Double(0, "vpm");
                 double ipm = query.Double(0, "ipm");
                 double ff = query.Double(0, "ff");
-                string module_date = query.DateTime(0, "ModuleDate")?.Value.Lucid(true, true, true, false);
-                string cell_date = query.DateTime(0, "CellDate")?.Value.AddMonths(month).Lucid(true, true, true, false);
+                string module_date = query.DateTime(0, "ModuleDate")?.Lucid(true, true, true, false);
+                string cell_date = query.DateTime(0, "CellDate")?.AddMonths(month).Lucid(true, true, true, false);
                 var result = new
                 {
                     ModuleID = module_id,
