@@ -532,7 +532,7 @@ namespace WebMes_L8.Controllers.System
                 // fails the pattern is mapped to 99999 so it never matches an ordinary site
                 // number, although a site number of 99999 would match all of those rows. A
                 // process_code that is null or empty throws here.
-                var output = workstationList.Where(item => id == (isNumberic.IsMatch(item.process_code.Substring(1)) ? int.Parse(item.process_code.Substring(1)) : 99999));
+                var output = workstationList.Where(item => id == (isNumberic.IsMatch(item.process_code.Substring(1)) && int.TryParse(item.process_code.Substring(1), out int code) ? code : 99999));
                 return Success(output);
             }
             else
