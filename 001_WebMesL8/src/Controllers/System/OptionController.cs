@@ -832,8 +832,8 @@ namespace WebMes_L8.Controllers.System
             try
             {
                 // The pattern accepts an optional minus sign, digits, dots, then up to three
-                // digits. It also matches an empty string or a suffix such as "1.5", and int.Parse
-                // throws on those.
+                // digits. It also matches an empty string or a suffix such as "1.5", and those
+                // fail to parse and map to 99999 below.
                 Regex rg = new Regex(@"^(-?[0-9]*[.]*[0-9]{0,3})$");
                 // The area filter is applied by the service first, and the site-number match is
                 // done in memory on what it returns.
@@ -851,7 +851,7 @@ namespace WebMes_L8.Controllers.System
                     // equals the site number. "P05" gives 5 and matches "S05". A code that fails
                     // the pattern maps to 99999, so it never matches unless the site number is
                     // itself 99999.
-                    var list = result.Where(item => num == (rg.IsMatch(item.process_code.Substring(1)) ? int.Parse(item.process_code.Substring(1)) : 99999));
+                    var list = result.Where(item => num == (item.process_code?.Length > 0 && rg.IsMatch(item.process_code.Substring(1)) && int.TryParse(item.process_code.Substring(1), out var code) ? code : 99999)).ToList();
                     return Success(list);
                 }
             }
