@@ -1193,10 +1193,10 @@ namespace WebMes_L8.Controllers.System
             var item = _systemSettingService.GetNetScanner(key);
             if (!item) return Failure(Lang.KH2(20595L, "记录不存在"));
             // Only these three fields are copied onto the loaded record, and that record is what
-            // the response returns. The service call below receives the request record.
+            // the response returns. The service call below receives the loaded record.
             item.wks_id = record.wks_id; item.address = record.address; item.port = record.port;
             
-            var result = _systemSettingService.UpdateNetScanner(record);
+            var result = _systemSettingService.UpdateNetScanner(item);
             if (!result.IsEmpty())
                 return Failure(result);
             return Success(item);
@@ -1245,11 +1245,11 @@ namespace WebMes_L8.Controllers.System
             var item = _systemSettingService.GetPlcSetting(key);
             if (!item) return Failure(Lang.KH2(20595L, "记录不存在"));
             // These eight connection fields are copied onto the loaded record, which becomes the
-            // response body. The service receives the request record.
+            // response body. The service receives the loaded record.
             item.wks_id = record.wks_id; item.plc_type = record.plc_type; item.plc_ip = record.plc_ip; item.plc_port = record.plc_port;
             item.plc_name = record.plc_name; item.plc_heart = record.plc_heart; item.plc_arrived = record.plc_arrived; item.plc_result = record.plc_result;
             
-            var result = _systemSettingService.UpdatePlcSetting(record);
+            var result = _systemSettingService.UpdatePlcSetting(item);
             if (!result.IsEmpty())
                 return Failure(result);
             return Success(item);
