@@ -2568,7 +2568,7 @@ namespace WebMes_L8.Controllers.System
             recordOld.port = record.port;
 
             // A non-empty result from the service is returned as the failure message.
-            var result = _systemSettingService.UpdateNetScanner(record);
+            var result = _systemSettingService.UpdateNetScanner(recordOld);
             if (!result.IsEmpty())
             {
                 return Failure(result);
@@ -2678,7 +2678,7 @@ namespace WebMes_L8.Controllers.System
             recordOld.plc_heart = record.plc_heart;
             recordOld.plc_arrived = record.plc_arrived;
             recordOld.plc_result = record.plc_result;
-            var result = _systemSettingService.UpdatePlcSetting(record);
+            var result = _systemSettingService.UpdatePlcSetting(recordOld);
             if (!result.IsEmpty())
             {
                 return Failure(result);
