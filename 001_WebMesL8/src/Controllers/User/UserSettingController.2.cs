@@ -858,6 +858,10 @@ namespace WebMes_L8.Controllers.User
         {
             var user = UserName;
             var error = _userSettingService.AddScheduleGroup(areaCode, shiftCode, scheduleTime, user,scheduleEndTime);
+            if (!string.IsNullOrEmpty(error))
+            {
+                return Failure(error);
+            }
             return Success(error);
         }
 
