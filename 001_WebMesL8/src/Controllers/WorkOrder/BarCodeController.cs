@@ -32,7 +32,7 @@ namespace WebMes_L8.Controllers.WorkOrder
             catch (Exception e)
             {
                 _logger.LogError(e, e.Message + "---" + e.StackTrace);
-                return Failure(e.ToString());
+                return Failure("条码解析失败");
             }
         }
 
@@ -53,7 +53,7 @@ namespace WebMes_L8.Controllers.WorkOrder
             catch (Exception e)
             {
                 _logger.LogError(e, e.Message + "---" + e.StackTrace);
-                return Failure(e.ToString());
+                return Failure("未获取到生码信息");
             }
         }
 
