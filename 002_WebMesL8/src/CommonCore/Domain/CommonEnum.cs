@@ -41,7 +41,7 @@ namespace CommonCore.Domain
         /// <summary>
         /// 电话号验证正则
         /// </summary>
-        public const string PhoneRegex = @"^(0\d{2,3}\-)? ([2 - 9]\d{6,7})+(\-\d{1,6})?$";
+        public const string PhoneRegex = @"^(0\d{2,3}\-)?([2-9]\d{6,7})+(\-\d{1,6})?$";
 
         /// <summary>
         /// 权限名
