@@ -656,7 +656,7 @@ namespace WebMes_L8
         {
             string appDomain = AppDomain.CurrentDomain.BaseDirectory;
             string path = StorageUtility.CombinePath(appDomain, "appsettings.json");
-            string json = "{\"MesDatabase\":\"" + database + "\",\"AllowedHosts\":\"*\",\"Logging\":{\"LogLevel\":{\"Default\":\"Information\",\"Microsoft\":\"Warning\",\"Microsoft.Hosting.Lifetime\":\"Information\"}}}";
+            string json = "{\"MesDatabase\":\"" + database.Replace("\\", "\\\\").Replace("\"", "\\\"") + "\",\"AllowedHosts\":\"*\",\"Logging\":{\"LogLevel\":{\"Default\":\"Information\",\"Microsoft\":\"Warning\",\"Microsoft.Hosting.Lifetime\":\"Information\"}}}";
             json = Json.From(json).ToString(true);
             string old = Json.From(StorageUtility.ReadFile(path, true).Text()).ToString(true);
             if (json == old)
