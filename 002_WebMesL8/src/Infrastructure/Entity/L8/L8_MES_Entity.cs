@@ -43,10 +43,10 @@ namespace WebMes_L8.Infrastructure.Entity.L8
  	    /// one current band. Each band keeps its own lower and upper current limit.
  	    /// </summary>
  	    [Caption("功率等级组")]
-		[SugarColumn(IsPrimaryKey = true, IsIdentity = true)]
+		[SugarColumn(IsPrimaryKey = true)]
 		public short power_grade_group_id { get; set; }
  	    [Caption("功率等级")]
-		[SugarColumn(IsPrimaryKey = true, IsIdentity = true)]
+		[SugarColumn(IsPrimaryKey = true)]
 		public short power_grade { get; set; }
  	    [Caption("电流成绩")]
 		[SugarColumn(IsPrimaryKey = true)]
@@ -67,10 +67,10 @@ namespace WebMes_L8.Infrastructure.Entity.L8
  	    /// and upper power limits. config_power_current and pack_pallets use the same two values.
  	    /// </summary>
  	    [Caption("功率等级组")]
-		[SugarColumn(IsPrimaryKey = true, IsIdentity = true)]
+		[SugarColumn(IsPrimaryKey = true)]
 		public short power_grade_group_id { get; set; }
  	    [Caption("功率等级")]
-		[SugarColumn(IsPrimaryKey = true, IsIdentity = true)]
+		[SugarColumn(IsPrimaryKey = true)]
 		public short power_grade { get; set; }
  	    [Caption("功率下限")]
 		public decimal lower_power { get; set; }
