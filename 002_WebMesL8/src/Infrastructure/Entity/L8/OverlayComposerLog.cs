@@ -27,19 +27,19 @@ namespace WebMes_L8.Infrastructure.Entity.L8
         /// <summary>
         /// 创建时间，格式为“1970-01-01 00:00:00.000”
         /// </summary>
-        [Caption("创建时间，格式为“1970-01-01 00:00:00.000”"), Column(ColumnType.Int64, 191)]
+        [Caption("创建时间，格式为“1970-01-01 00:00:00.000”"), Column(ColumnType.Text, 191)]
         public string created_lucid { get; set; }
 
         /// <summary>
         /// 叠层机台号
         /// </summary>
-        [Caption("叠层机台号"), Column(ColumnType.Int64, 191)]
+        [Caption("叠层机台号"), Column(ColumnType.Text, 191)]
         public string wks_id { get; set; }
 
         /// <summary>
         /// 触发 API 调用的组件序列号
         /// </summary>
-        [Caption("触发 API 调用的组件序列号"), Column(ColumnType.Int64, 191)]
+        [Caption("触发 API 调用的组件序列号"), Column(ColumnType.Text, 191)]
         public string serial_nbr { get; set; }
 
         /// <summary>
