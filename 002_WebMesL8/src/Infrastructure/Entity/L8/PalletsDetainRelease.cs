@@ -127,7 +127,7 @@ namespace WebMes_L8.Infrastructure.Entity.L8
         /// 1：托盘扣留（禁止入库申请，删托）
         /// </summary>
         [Caption("托盘操作状态： 1：托盘扣留（禁止入库申请，删托）")]
-        [Column("pallet_status", ColumnType.Number191)]
+        [Column("status", ColumnType.Number191)]
         public long status { get; set; }
 
         /// <summary>
