@@ -24,13 +24,13 @@ namespace WebMes_L8.Infrastructure.Entity.L8
         /// <summary>
         /// 创建时间
         /// </summary>
-        [Caption("创建时间"), Column("_created", ColumnType.Int64, 191)]
+        [Caption("创建时间"), Column("_created", ColumnType.NVarChar, 191)]
         public string Created { get; set; }
 
         /// <summary>
         /// 修改时间
         /// </summary>
-        [Caption("修改时间"), Column("_updated", ColumnType.Int64, 191)]
+        [Caption("修改时间"), Column("_updated", ColumnType.NVarChar, 191)]
         public string Updated { get; set; }
 
         /// <summary>
