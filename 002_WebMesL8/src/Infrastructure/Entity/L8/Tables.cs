@@ -11,7 +11,7 @@ namespace WebMes_L8.Infrastructure.Entity.L8
     /// </summary>
 	[Apewer.Caption(displayName: "包装规则历史")]
     [Apewer.Source.Table(Name = "config_pack_rule_hist", Source = "mes_main", AllProperties = true)]
-    [SqlSugar.SugarTable("config_pack_hist", "mes_main")]
+    [SqlSugar.SugarTable("config_pack_rule_hist", "mes_main")]
     public partial class config_pack_rule_hist
     {
         /// <summary>
