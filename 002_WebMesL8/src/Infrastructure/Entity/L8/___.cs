@@ -151,7 +151,7 @@ namespace WebMes_L8.Infrastructure.Entity.L8
         /// </summary>
         [PrimaryKey]
         [Caption("ID")]
-        [SugarColumn(IsPrimaryKey = true, IsIdentity = true)]
+        [SugarColumn(IsPrimaryKey = true)]
         public string aiid { get; set; }
 
         /// <summary>
