@@ -12,7 +12,7 @@ using WebMes_L8.Infrastructure.Entity.MesMain;
 
 namespace WebMes_L8.Infrastructure.Entity.L8 {
     /// <summary>
-    /// The key is a string yet flagged as identity, so the database cannot generate it; callers
+    /// The key is a string, so the database cannot generate it; callers
     /// supply btn_name.
     /// </summary>
     [Caption("按钮权限")]
@@ -20,7 +20,7 @@ namespace WebMes_L8.Infrastructure.Entity.L8 {
     [SugarTable("button", "mes_auth")]
     public class button {
         [Caption("按钮功能名称")]
-        [SugarColumn(IsPrimaryKey = true, IsIdentity = true)]
+        [SugarColumn(IsPrimaryKey = true)]
         public string btn_name { get; set; }
         [Caption("中文描述")]
         public string descriptions { get; set; }
