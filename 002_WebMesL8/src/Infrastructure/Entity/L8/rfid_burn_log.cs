@@ -12,7 +12,7 @@ namespace WebMes_L8.Infrastructure.Entity.L8
     [Caption("RFID 烧录日志"), Table("rfid_burn_log", "mes_level2_iface", AllProperties = true), SugarTable("rfid_burn_log", "mes_level2_iface")]
     public class rfid_burn_log
     {
-        [Caption("主键id"), SugarColumn(IsPrimaryKey = true, IsIdentity = true), Column("id", ColumnType.Bytes, 191), Incremental, PrimaryKey()]
+        [Caption("主键id"), SugarColumn(IsPrimaryKey = true, IsIdentity = true), Column("id", ColumnType.INTEGER), Incremental, PrimaryKey()]
         public int id { get; set; }
 
         [Caption("车间")]
