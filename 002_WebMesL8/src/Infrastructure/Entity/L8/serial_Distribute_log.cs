@@ -13,12 +13,12 @@ namespace WebMes_L8.Infrastructure.Entity.L8
     {
 
         /// <summary>
-        /// The key is a string barcode but is also flagged as incremental and identity, and neither
+        /// The key is a string barcode, and neither
         /// library can generate a string value, so callers must set serial_nbr before inserting.
         /// </summary>
         [Caption("下发条码", null, null)]
-        [PrimaryKey, Incremental]
-        [SugarColumn(IsPrimaryKey = true, IsIdentity = true)]
+        [PrimaryKey]
+        [SugarColumn(IsPrimaryKey = true)]
         public string serial_nbr { get; set; }
 
         [Caption("工单", null, null)]
