@@ -17,12 +17,12 @@ namespace WebMes_L8.Infrastructure.Entity.L8
     public class wks_Workwear_Log
     {
         /// <summary>
-        /// The key is declared for both libraries, but the Column attribute gives an int field a
-        /// Bytes type, so Apewer's column type does not match the property.
+        /// The key is declared for both libraries, and the Column attribute gives the int field an
+        /// Integer type, so Apewer's column type matches the property.
         /// </summary>
         [Caption("ID", null, null)]
         [SugarColumn(IsPrimaryKey = true, IsIdentity = true)]
-        [Column("id", ColumnType.Bytes, 191)]
+        [Column("id", ColumnType.INTEGER, 191)]
         [PrimaryKey]
         [Incremental]
         public int id { get; set; }
