@@ -18,7 +18,7 @@ namespace WebMes_L8.Infrastructure.Repositories
         {
             // Only value and key are bound as parameters. Table and field are put into the text,
             // so field must be a column name this class passes.
-            var sql = "update " + Table + " set " + field + " = @value where key = @key ";
+            var sql = "update " + Table + " set " + field + " = @value where [key] = @key ";
             // Going through SqlSugarClient directly means no store switch happens here, unlike
             // with Db.
             SqlSugarClient.Ado.ExecuteCommand(sql, new SugarParameter("@value", value), new SugarParameter("@key", key));
@@ -28,13 +28,13 @@ namespace WebMes_L8.Infrastructure.Repositories
         {
             // The int is written quoted; for example, 2 becomes '2', leaving the conversion to SQL
             // Server.
-            var sql = string.Format("update {0} set {1} = '{2}' where key = @key ", Table, field, value);
+            var sql = string.Format("update {0} set {1} = '{2}' where [key] = @key ", Table, field, value);
             SqlSugarClient.Ado.ExecuteCommand(sql, new SugarParameter("@key", key));
         }
 
         void Set<T>(IRepository<T> repo, string table, string field, string key, int value) where T : class, new()
         {
-            var sql = string.Format("update {0} set {1} = {2} where key = '{3}' ", Table, field, value, key);
+            var sql = string.Format("update {0} set {1} = {2} where [key] = '{3}' ", Table, field, value, key);
             repo.ExecuteSql(sql);
         }
         public void Delete(string key)
