@@ -18,7 +18,11 @@ namespace WebMes_L8.Infrastructure.Repositories.Auth
         public List<string> GetPathList(List<int> menuIdList)
         {
             // Example: [3,7] becomes "3,7", giving IN (3,7). An empty list gives IN (), which SQL
-            // Server rejects, so at least one id is required.
+            // Server rejects, so an empty list returns an empty result without querying.
+            if (menuIdList.Count == 0)
+            {
+                return new List<string>();
+            }
             string sMenuIds = string.Join(",", menuIdList);
             string sSql = "SELECT Path FROM mes_auth.dbo.Menu WHERE Id IN (" + sMenuIds + ") and Status=1";
             return Db.Ado.SqlQuery<string>(sSql).ToList();
