@@ -18,8 +18,9 @@ namespace WebMes_L8.Infrastructure.Repositories.Auth
         public List<int> GetRoleMenu(List<int> roleIdList)
         {
             // Example: roles [1,4] give IN (1,4), and a menu granted to both roles comes back once
-            // because of DISTINCT. An empty list produces IN (), so at least one role id is
-            // required.
+            // because of DISTINCT. An empty list returns no menus.
+            if (roleIdList.Count == 0)
+                return new List<int>();
             string sRoleIds = string.Join(",", roleIdList);
             string sSql = "SELECT DISTINCT(MenuId) FROM mes_auth.dbo.RoleMenu WHERE RoleId IN (" + sRoleIds + ")";
             return Db.Ado.SqlQuery<int>(sSql).ToList();
