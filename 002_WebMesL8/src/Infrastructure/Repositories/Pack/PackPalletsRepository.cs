@@ -75,8 +75,8 @@ public object GetAttributeData(string palletNbr)
             // type codes, e.g. 'ABC:xyz' gives 'ABC'. Every join is a LEFT JOIN, so a missing part
             // yields '' through ISNULL.
             var sql = $@"
-            SELECT ISNULL(SUBSTRING(f.attr_valuecode, 1, CHARINDEX(':', f.attr_valuecode) - 1), '') frame_type,
-                   ISNULL(SUBSTRING(e.attr_valuecode, 1, CHARINDEX(':', e.attr_valuecode) - 1), '') jbox_type,
+            SELECT ISNULL(SUBSTRING(f.attr_valuecode, 1, CHARINDEX(':', f.attr_valuecode + ':') - 1), '') frame_type,
+                   ISNULL(SUBSTRING(e.attr_valuecode, 1, CHARINDEX(':', e.attr_valuecode + ':') - 1), '') jbox_type,
                    ISNULL(g.attr_valuecode, '') cell_type
             FROM [mes_main].[dbo].[pack_pallets] a
                 LEFT JOIN [mes_main].[dbo].[assembly_status] c
@@ -86,13 +86,13 @@ public object GetAttributeData(string palletNbr)
                        AND d1.part_type = 'JBOX'
                 LEFT JOIN [mes_main].dbo.config_mat_attr e
                     ON e.part_nbr = d1.part_nbr
-                       AND e.attr_code = 'frame_type'
+                       AND e.attr_code = 'jbox_type'
                 LEFT JOIN [mes_main].[dbo].[trace_componnet_lot] d2
                     ON d2.serial_nbr = c.serial_nbr
                        AND d2.part_type = 'LFRAME'
                 LEFT JOIN [mes_main].dbo.config_mat_attr f
                     ON f.part_nbr = d2.part_nbr
-                       AND f.attr_code = 'jbox_type'
+                       AND f.attr_code = 'frame_type'
                 LEFT JOIN [mes_main].[dbo].[trace_componnet_lot] d3
                     ON d3.serial_nbr = c.serial_nbr
                        AND d3.part_type = 'CELL'
