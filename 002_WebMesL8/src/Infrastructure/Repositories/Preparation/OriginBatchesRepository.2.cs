@@ -384,7 +384,7 @@ namespace WebMes_L8.Infrastructure.Repositories.Preparation
             string query = @"UPDATE a 
             SET a.surplus_qty = (a.surplus_qty - @UpdateQty)
             FROM batches_OriginBatches a 
-            LEFT JOIN pack_material_lot b ON a.orig_batch_nbr = b.orig_batch_nbr 
+            LEFT JOIN pack_material_lot b ON a.orig_batch_nbr = b.orig_batch_nbr AND a.workorder = b.workorder
             WHERE b.lot_nbr = @LotNbr AND b.workorder = @WorkOrder";
             return Db.Ado.ExecuteCommand(query, new
             {
