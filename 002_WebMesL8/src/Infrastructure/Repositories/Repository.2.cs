@@ -136,15 +136,13 @@ namespace WebMes_L8.Infrastructure.Repositories
         public TRecord[] Query<TRecord>(string sql, IEnumerable<IDataParameter> parameters)
         where TRecord : class, new()
         {
-            var query = UseSource(source => source.Query(sql, parameters));
-            return Query<TRecord>(query);
+            return UseSource(source => Query<TRecord>(source.Query(sql, parameters)));
         }
 
         public TRecord[] Query<TRecord>(string sql, IEnumerable<KeyValuePair<string, object>> parameters)
         where TRecord : class, new()
         {
-            var query = UseSource(source => SourceUtility.Query(source, sql, parameters));
-            return Query<TRecord>(query);
+            return UseSource(source => Query<TRecord>(SourceUtility.Query(source, sql, parameters)));
         }
 
         public IExecute Execute(string sql)
