@@ -79,6 +79,22 @@ namespace WebMes_L8.Infrastructure.Repositories
         }
 
         /// <summary>
+        /// Switches the database to TRecord's store when TRecord carries a SugarTable description.
+        /// </summary>
+        private void UseStore<TRecord>()
+        {
+            var store = GetStoreName<TRecord>();
+            if (store.NotEmpty())
+            {
+                var message = _UnitOfWork.Source.Change(store);
+                if (message.NotEmpty())
+                {
+                    throw new SqlException("Change database [" + store + "] failed: " + message);
+                }
+            }
+        }
+
+        /// <summary>
         /// 查询并返回指定名称和数据的参数.
         /// </summary>
         /// <param name="name">参数名.</param>
@@ -154,6 +170,7 @@ namespace WebMes_L8.Infrastructure.Repositories
         /// <param name="throwEx">指示查询出错时引发异常.</param>
         public TRecord[] Query<TRecord>(string sql, bool throwEx = ThrowEx) where TRecord : class, new()
         {
+            UseStore<TRecord>();
             var result = UseSource(source => source.Query<TRecord>(sql));
             // The result converts to bool for success. Value is returned even when that is false.
             if (throwEx && !result)
@@ -172,6 +189,7 @@ namespace WebMes_L8.Infrastructure.Repositories
         /// <param name="throwEx">指示查询出错时引发异常.</param>
         public TRecord[] Query<TRecord>(string sql, IEnumerable<IDataParameter> parameters, bool throwEx = ThrowEx) where TRecord : class, new()
         {
+            UseStore<TRecord>();
             var query = UseSource(source => source.Query(sql, parameters));
             return Query<TRecord>(query, throwEx);
         }
@@ -185,6 +203,7 @@ namespace WebMes_L8.Infrastructure.Repositories
         /// <param name="throwEx">指示查询出错时引发异常.</param>
         public TRecord[] Query<TRecord>(string sql, IEnumerable<KeyValuePair<string, object>> parameters, bool throwEx = ThrowEx) where TRecord : class, new()
         {
+            UseStore<TRecord>();
             var query = UseSource(source => source.Query(sql, parameters));
             return Query<TRecord>(query, throwEx);
         }
@@ -328,6 +347,7 @@ namespace WebMes_L8.Infrastructure.Repositories
         /// <param name="throwEx">指示操作出错时引发异常.</param>
         public TRecord Get<TRecord>(string key, long flag = 0, bool throwEx = ThrowEx) where TRecord : class, IRecord, new()
         {
+            UseStore<TRecord>();
             var result = UseSource(source => source.Record<TRecord>(key, flag));
             if (throwEx && !result)
             {
@@ -425,6 +445,7 @@ namespace WebMes_L8.Infrastructure.Repositories
         public TRecord[] List<TRecord>(long flag = 1L) where TRecord : class, IRecord, new()
         {
             // Unlike the other queries, List always throws SqlException on failure.
+            UseStore<TRecord>();
             var result = UseSource(source => source.Records<TRecord>(flag));
             if (!result)
             {
