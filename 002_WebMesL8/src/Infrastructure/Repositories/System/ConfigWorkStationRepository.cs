@@ -114,7 +114,7 @@ WHERE p.active_flag = 1 and w.active_flag = 1";
 
         public List<config_workstation> GetWorkStationOption()
         {
-            string code = "QEL、HEL、P100、IV、P01、P02、PDA";
+            string[] code = new[] { "QEL", "HEL", "P100", "IV", "P01", "P02", "PDA" };
             return Db.Queryable<config_workstation>().Where(it => it.active_flag == 1 && !code.Contains(it.process_code)).ToList();
         }
         public List<config_workstation> GetWorkStationOptionAll(string station)
@@ -184,7 +184,7 @@ order by b.separator_pos_id ASC";
 
             if (!position.IsEmpty() && !position.IsNull())
             {
-                sqlWhere = @" and c.separator_pos_id = @Position";
+                sqlWhere += @" and c.separator_pos_id = @Position";
             }
 
             string sql = $@"select top 1000000 a.aiid,a.serial_nbr,d.descriptions area_desc,b.line_desc,a.request_time,c.separator_pos_desc,a.rule_string,a.pack_pallet,a.pack_seq,a.error_msg,a.flag from mes_level2_iface.dbo.separator_pack_log a
