@@ -52,11 +52,10 @@ namespace WebMes_L8.Infrastructure.Repositories.System
                 .ToList();
             if (data.Count == 0)
             {
-                // In this fallback the filter is enabled by sgd being non-empty but matches on sv,
-                // so an empty sgd leaves only the group filter.
+                // In this fallback the value filter applies when sv is non-empty.
                 return Db.Queryable<df_source>()
                .WhereIF(!string.IsNullOrEmpty(groupname), it => it.source_group_name.Contains(groupname))
-               .WhereIF(!string.IsNullOrEmpty(sgd), it => it.source_value.Contains(sv))
+               .WhereIF(!string.IsNullOrEmpty(sv), it => it.source_value.Contains(sv))
                .With("WITH(NOLOCK) ")
                .OrderBy(it => it.source_group_name)
                .ToList();
@@ -123,9 +122,8 @@ namespace WebMes_L8.Infrastructure.Repositories.System
                 sql = sql + " WHERE source_value = @source_value";
             }
             var nn = Db.SqlQueryable<df_source>(sql).AddParameters(new { model.source_value }).ToList();
-            // ToList returns a list even when it is empty, so this check passes whenever the query
-            // succeeds.
-            if(nn != null)
+            // ToList returns a list even when it is empty, so the row count decides the result.
+            if(nn.Count > 0)
             {
                 return 1;
             }
