@@ -64,7 +64,7 @@ namespace WebMes_L8.Infrastructure.Repositories.System
             {
                 return Db.Queryable<df_source>()
                 .WhereIF(!string.IsNullOrEmpty(groupname), it => it.source_group_name.Contains(groupname))
-                .WhereIF(!string.IsNullOrEmpty(sgd), it => it.source_value.Contains(sv))
+                .WhereIF(!string.IsNullOrEmpty(sv), it => it.source_value.Contains(sv))
                 .With("WITH(NOLOCK) ")
                 .OrderBy(it => it.source_group_name)
                 .ToList();
