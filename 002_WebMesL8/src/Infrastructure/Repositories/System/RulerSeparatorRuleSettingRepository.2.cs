@@ -174,8 +174,8 @@ WHERE workorder = @WorkOrder
         }
 
         /// <summary>
-        /// Keeps the rules whose stored defect-group ids equal the given ids in the same order and
-        /// count. For example, a stored [3,5] against a given [5,3] does not match, and a rule with
+        /// Keeps the rules whose stored defect-group ids equal the given ids in any order and the
+        /// same count. For example, a stored [3,5] against a given [5,3] matches, and a rule with
         /// no stored groups matches only an empty list.
         /// </summary>
         public List<Ruler_SeparatorRuleSetting> GetRulerSeparatorRuleSettingGroupUnique(
@@ -187,10 +187,10 @@ WHERE workorder = @WorkOrder
             {
                 // This runs one query per rule, and the stored ids come back in whatever order the
                 // database returns them.
-                List<int> zydefect =defectsList.Where(x=>x.setting_id==item.id).Select(y=>y.defect_group_id).ToList();
+                List<int> zydefect =Db.Queryable<Ruler_SeparatorRuleSetting_defect_group>().Where(x=>x.setting_id==item.id).Select(y=>y.defect_group_id).ToList();
 
-                var otherDefect = defects.Select(x => x.defect_group_id);
-                if (zydefect.SequenceEqual(otherDefect))
+                var otherDefect = defects.Select(x => x.defect_group_id).OrderBy(x => x);
+                if (zydefect.OrderBy(x => x).SequenceEqual(otherDefect))
                 {
                     valueList.Add(item);
                 }
