@@ -213,8 +213,8 @@ WHERE workorder = @WorkOrder
 
         /// <summary>
         /// Keeps only the settings whose linked defect group ids equal the candidate ids, and runs
-        /// one query per setting. SequenceEqual compares element by element in order, so stored
-        /// [3,5] and candidate [5,3] do not match. A setting with no links matches only an empty
+        /// one query per setting. Both id lists are sorted before SequenceEqual, so stored
+        /// [3,5] and candidate [5,3] match. A setting with no links matches only an empty
         /// defects list.
         /// </summary>
         public List<Ruler_SeparatorRuleSetting> GetRulerSeparatorRuleSettingGroupUnique(List<Ruler_SeparatorRuleSetting> model, List<config_defect_group> defects)
@@ -226,8 +226,8 @@ WHERE workorder = @WorkOrder
                 // Clone gives each setting a fresh copy of the shared queryable, so its setting_id
                 // condition does not pile onto the conditions of earlier iterations.
                 List<int> table = dbSet.Clone().Where(x => x.setting_id == setting.id).Select(y => y.defect_group_id).ToList();
-                IEnumerable<int> list = defects.Select(x => x.defect_group_id);
-                if (table.SequenceEqual(list))
+                IEnumerable<int> list = defects.Select(x => x.defect_group_id).OrderBy(x => x);
+                if (table.OrderBy(x => x).SequenceEqual(list))
                 {
                     filteredSettings.Add(setting);
                 }
