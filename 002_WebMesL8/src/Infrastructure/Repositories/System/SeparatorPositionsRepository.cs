@@ -39,7 +39,7 @@ namespace WebMes_L8.Infrastructure.Repositories.System
             string[] positionList = query.Select(b=>b.return_value).ToArray();
             separator_lines model= Db.Queryable<separator_lines>().Where(x => x.active_flag == 1 && x.area_code==area && x.line_id==lineId).ToList().FirstOrDefault();
            
-            return new GetDefaultPositionAndList { positionList = positionList, defaultPosition=model.default_position.ToString()};
+            return new GetDefaultPositionAndList { positionList = positionList, defaultPosition=Convert.ToString(model?.default_position) ?? string.Empty};
         }
         /// <summary>
         /// position is an int, so it is written into the SQL text as a number, while area and line
