@@ -102,7 +102,7 @@ namespace WebMes_L8.Infrastructure.Repositories.WorkOrder
                          where  workorder=@workorder 
                                 and final_grade=@final_grade 
                                 and power_grade=@power_grade
-                                and current_grade is null
+                                and (current_grade is null OR current_grade='')
                                 and qc_type=@qc_type  ";
             }
             var i = Db.Ado.ExecuteCommand(str, new
