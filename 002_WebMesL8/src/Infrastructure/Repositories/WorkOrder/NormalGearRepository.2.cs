@@ -289,8 +289,8 @@ SELECT top 100000000 a.product_code ,b.family_code,a.workorder as 工单,c.Gear 
             // left join adds no column, so only the config table's code is used.
             string sqlKey = "SELECT TOP 1 a.nameplate_model_code FROM [mes_level2_iface].[dbo].[NameplatePowerGradeConfig] a \r\nLEFT JOIN mes_main.dbo.config_nameplate_template b ON a.nameplate_model_code = b.system_number WHERE a.workorder = @WorkOrder";
             var listKey = Db.SqlQueryable<dynamic>(sqlKey).AddParameters(new { WorkOrder = workOrder }).ToList();
-            // This throws when the work order has no config row, because the list is then empty.
-            return listKey[0].nameplate_model_code;
+            // This returns an empty string when the work order has no config row, because the list is then empty.
+            return listKey.Count == 0 ? string.Empty : listKey[0].nameplate_model_code;
         }
 
         public List<dynamic> GetWorkOrder(string workOrder)
