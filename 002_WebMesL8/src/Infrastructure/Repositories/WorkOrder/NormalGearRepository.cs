@@ -194,6 +194,7 @@ SELECT top 100000000 a.product_code ,b.family_code,a.workorder as 工单,c.Gear 
             string sql = @"SELECT TOP 1 a.nameplate_model_code FROM [mes_level2_iface].[dbo].[NameplatePowerGradeConfig] a 
 LEFT JOIN mes_main.dbo.config_nameplate_template b ON a.nameplate_model_code = b.system_number WHERE a.workorder = @WorkOrder";
             var data = Db.SqlQueryable<dynamic>(sql).AddParameters(new { WorkOrder = workOrder }).ToList();
+            if (data.Count == 0) return string.Empty;
             return data[0].nameplate_model_code;
         }
         public List<dynamic> GetWorkOrder(string workOrder)
