@@ -160,10 +160,10 @@ namespace WebMes_L8.Infrastructure.Repositories.WorkOrder
                     where = " and year(a.create_date)=year(@dt_createDate) ";
                     break;
                 case "M":
-                    where = " and month(a.create_date)=month(@dt_createDate) ";
+                    where = " and month(a.create_date)=month(@dt_createDate)  and year(a.create_date)=year(@dt_createDate) ";
                     break;
                 case "D":
-                    where = " and DAY(a.create_date)=DAY(@dt_createDate) ";
+                    where = " and DAY(a.create_date)=DAY(@dt_createDate)  and month(a.create_date)=month(@dt_createDate)  and year(a.create_date)=year(@dt_createDate) ";
                     break;
                 case "W":
                     where = " and datepart(wk,a.create_date)=datepart(wk,@dt_createDate)  and year(a.create_date)=year(@dt_createDate) ";
@@ -325,7 +325,7 @@ WHERE a.area_code = @AreaCode
 
             return Db.SqlQueryable<object>(sql)
                 .AddParameters(new { AreaCode = model.AreaCode, WorkOrder = ('%' + model.WorkOrder + '%') })
-                .OrderBy(" a.create_date desc")
+                .OrderBy(" create_date desc")
                 .ToPageList(model.Page, model.PageSize, ref total);
         }
 
