@@ -207,8 +207,8 @@ namespace WebMes_L8.Infrastructure.Repositories.WorkOrder
             string sqlType = "";
             switch (type) { 
                 case "Y":sqlType = " and year(a.create_date)=year(@dt_createDate) ";break;
-                case "M": sqlType = " and month(a.create_date)=month(@dt_createDate) "; break;
-                case "D": sqlType = " and DAY(a.create_date)=DAY(@dt_createDate) ";break;
+                case "M": sqlType = " and month(a.create_date)=month(@dt_createDate)  and year(a.create_date)=year(@dt_createDate) "; break;
+                case "D": sqlType = " and DAY(a.create_date)=DAY(@dt_createDate)  and month(a.create_date)=month(@dt_createDate)  and year(a.create_date)=year(@dt_createDate) ";break;
                 case "W": sqlType = " and datepart(wk,a.create_date)=datepart(wk,@dt_createDate)  and year(a.create_date)=year(@dt_createDate) "; break;
             }
 
@@ -378,7 +378,7 @@ WHERE a.area_code = @AreaCode
                 sql += " AND a.workorder LIKE @WorkOrder";
             }
             var list = Db.SqlQueryable<object>(sql).AddParameters(new { AreaCode = model.AreaCode, WorkOrder = '%' + model.WorkOrder + '%'})
-                .OrderBy(" a.create_date desc").ToPageList(model.Page, model.PageSize, ref total);
+                .OrderBy(" create_date desc").ToPageList(model.Page, model.PageSize, ref total);
             return list;
         }
 
