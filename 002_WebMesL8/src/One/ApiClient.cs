@@ -60,10 +60,9 @@ namespace One
 
             if (_ticket is not null)
             {
-                // The ticket is URL-encoded here and encoded again when the query is built, so it
-                // reaches the server double-encoded. An explicit "ticket" entry in data is kept in
-                // place of the provider's value.
-                var ticket = global::Extensions.EncodeUrl(_ticket());
+                // The ticket is URL-encoded once, when the query is built. An explicit "ticket"
+                // entry in data is kept in place of the provider's value.
+                var ticket = _ticket();
                 if (global::Extensions.NotEmpty(ticket) && global::Extensions.IsEmpty(data["ticket"]))
                     data["ticket"] = ticket;
             }
@@ -207,7 +206,7 @@ namespace One
 
             if (_ticket is not null)
             {
-                var ticket = global::Extensions.EncodeUrl(_ticket());
+                var ticket = _ticket();
                 if (global::Extensions.NotEmpty(ticket) && global::Extensions.IsEmpty(args["ticket"]))
                     args["ticket"] = ticket;
             }
@@ -240,9 +239,9 @@ namespace One
             var sb = new StringBuilder();
             if (global::Extensions.NotEmpty(_api))
             {
-                // AssureEnds guarantees a trailing slash, and one more is appended. The doubled
-                // slash is left between the base and the path.
-                var apiUrl = _api.AssureEnds("/") + "/";
+                // AssureEnds guarantees a trailing slash, so a single slash is left between the
+                // base and the path.
+                var apiUrl = _api.AssureEnds("/");
                 sb.Append(apiUrl);
             }
 

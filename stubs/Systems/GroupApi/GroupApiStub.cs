@@ -21,7 +21,7 @@ public static class GroupApiStub
         var app = WebApplication.CreateBuilder().Build();
         app.Urls.Add(url);
 
-        // One.ApiClient joins the address and the path with a doubled slash, so the path is read segment by segment.
+        // The path is read segment by segment.
         app.Run(async context =>
         {
             var result = await Answer(context.Request);

@@ -281,7 +281,7 @@ public static class WmsStub
         app.Urls.Add(url);
         app.Run(async context =>
         {
-            // One.ApiClient joins the base and the path with a doubled slash: the empty segments are skipped.
+            // The path is read segment by segment: empty segments are skipped.
             var parts = context.Request.Path.Value.Split('/', StringSplitOptions.RemoveEmptyEntries);
             object answer;
             var text = await new StreamReader(context.Request.Body).ReadToEndAsync();
