@@ -94,7 +94,7 @@ namespace One
             List<Tuple<string, Type>> fields = new List<Tuple<string, Type>>();
             // "top 0" fetches only the schema, so the DataTable columns follow the server table's
             // column order.
-            using (var query = source.Query("select top 0 * from " + ts.Table.Name))
+            using (var query = source.Query("select top 0 * from " + (tableName.IsEmpty() ? ts.Table.Name : tableName)))
             {
                 if (!query.Success) throw new SqlException(query, null);
                 for (int i = 0; i < query.Table.Columns.Count; i++)
@@ -124,7 +124,7 @@ namespace One
                 {
                     bulkCopy = new SqlBulkCopy(connection, options, tran);
                     // An explicit tableName overrides the model's table. The schema query above
-                    // still reads the model's table.
+                    // reads the same table.
                     bulkCopy.DestinationTableName = tableName.IsEmpty() ? table.TableName : tableName;
                     // One batch for the whole table. With an empty record set the batch size is 0,
                     // which SqlBulkCopy treats as a single batch.
@@ -329,9 +329,9 @@ namespace One
             try
             {
                 T result = func();
-                // Commit's error string is ignored here, so a failed commit still returns the
-                // result.
-                source.Commit();
+                // A failed commit throws, so no result is returned for unsaved work.
+                var commit = source.Commit();
+                if (commit.NotEmpty()) throw new SqlException("无法提交事务：" + commit, null);
                 return result;
             }
             catch (Exception e)
