@@ -389,7 +389,7 @@ namespace One
             [Apewer.Source.Column("id", ColumnType.BigInt)]
             public long Id { get; set; }
 
-            [Apewer.Source.Column("description", ColumnType.BigInt)]
+            [Apewer.Source.Column("description", ColumnType.NText)]
             public string Description { get; set; }
 
             [Apewer.Source.Column("variables", ColumnType.NText)]
