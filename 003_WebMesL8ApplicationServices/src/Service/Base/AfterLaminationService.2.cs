@@ -70,6 +70,11 @@ namespace WebMes_L8.Application.Services.Service.Base
             _dfProcessRepository = dfProcessRepository;
         }
 
+        private static string SqlText(string value)
+        {
+            return value?.Replace("'", "''");
+        }
+
         /// <summary>
         /// 修改颜色
         /// </summary>
@@ -78,7 +83,7 @@ namespace WebMes_L8.Application.Services.Service.Base
         /// <returns></returns>
         public bool ChangeColor(string serialNo, string color)
         {
-            var sql = $@" update mes_main.dbo.assembly_status set Module_Color = '{color}',last_update='{DateTime.Now.Lucid()}' where serial_nbr = '{serialNo}'";
+            var sql = $@" update mes_main.dbo.assembly_status set Module_Color = '{SqlText(color)}',last_update='{DateTime.Now.Lucid()}' where serial_nbr = '{SqlText(serialNo)}'";
             return _assemblyStatusRepository.ExecuteSql(sql) > 0;
         }
 
@@ -93,7 +98,7 @@ namespace WebMes_L8.Application.Services.Service.Base
                             FROM config_defect_type a
                             left join config_defect_group b
                             on a.defect_group_id = b.defect_group_id
-                            where defect_group_name='{groupName}'  ";
+                            where defect_group_name='{SqlText(groupName)}'  ";
 
             return _configDefectTypeRepository.GetBySQL(sql);
         }
@@ -130,7 +135,7 @@ namespace WebMes_L8.Application.Services.Service.Base
 							 
 							left join dbo.config_process dg on inf.ProcessGroupId=dg.process_group_id and dg.process_idx=a.process_idx
                            left join dbo.df_processes dd on dd.process_code =dg.process_code
-	                       where a.serial_nbr='{v_serial_nbr}'";
+	                       where a.serial_nbr='{SqlText(v_serial_nbr)}'";
             var dr = _assemblyStatusRepository.Query<GetSerialInfo>(sql_condition).FirstOrDefault();
             if (dr == null)
             {
@@ -154,13 +159,13 @@ namespace WebMes_L8.Application.Services.Service.Base
                 {
                     var sql_pass = $@"SELECT b.* from mes_main.dbo.qc_visit a
                 LEFT JOIN mes_main.dbo.config_workstation b ON a.wks_id=b.wks_id 
-                WHERE aiid = (SELECT MAX(aiid)  FROM mes_main.dbo.qc_visit WHERE serial_nbr = '{v_serial_nbr}')";
+                WHERE aiid = (SELECT MAX(aiid)  FROM mes_main.dbo.qc_visit WHERE serial_nbr = '{SqlText(v_serial_nbr)}')";
 
                     if ((_configWorkStationRepository.Query<config_workstation>(sql_pass).FirstOrDefault()).process_code == "N40" && !Config.Profile.Contains("selvetia"))
                     {
                         try
                         {
-                            string release_sql = $@"UPDATE assembly_status SET serial_status = 'G' WHERE serial_nbr = '{v_serial_nbr}'";
+                            string release_sql = $@"UPDATE assembly_status SET serial_status = 'G' WHERE serial_nbr = '{SqlText(v_serial_nbr)}'";
                             if (_assemblyStatusRepository.ExecuteSql(release_sql) < 1)
                             {
                                 return Lang.KH2(21333, "层压后检验组件释放异常");
@@ -205,7 +210,7 @@ namespace WebMes_L8.Application.Services.Service.Base
                             LEFT JOIN mes_main.dbo.New_WorkOrder_info inf on inf.workorder = a.workorder
                             left join dbo.config_process c on inf.ProcessGroupId = c.process_group_id
                             left join dbo.df_processes df on df.process_code = c.process_code
-                            where a.serial_nbr = '{v_serial_nbr}' and c.process_code = '{v_wks_type}'";
+                            where a.serial_nbr = '{SqlText(v_serial_nbr)}' and c.process_code = '{SqlText(v_wks_type)}'";
 
                 var check_pass = _dfProcessRepository.Query<df_processes>(cehck_pass);
                 if (check_pass.Count() > 0)
@@ -283,19 +288,19 @@ namespace WebMes_L8.Application.Services.Service.Base
                     {
                         var process_update = $@" process_idx=( select top 1 c.process_idx   from assembly_status a
                                          left join New_WorkOrder_info b on a.workorder = b.workorder
-                                         left join config_process c on c.process_group_id = b.ProcessGroupId and c.process_code = '{v_wks_type}'
-                                         where serial_nbr = '{v_serial_nbr}'),process_code ='{v_wks_type}'";
+                                         left join config_process c on c.process_group_id = b.ProcessGroupId and c.process_code = '{SqlText(v_wks_type)}'
+                                         where serial_nbr = '{SqlText(v_serial_nbr)}'),process_code ='{SqlText(v_wks_type)}'";
                         if (v_visit_type == "H")
                         {
                             process_update = $@" serial_status = 'H' ";
                         }
-                        upsql = $@"update assembly_status set {process_update} where serial_nbr='{v_serial_nbr}'";
+                        upsql = $@"update assembly_status set {process_update} where serial_nbr='{SqlText(v_serial_nbr)}'";
                     }
                     else
                     {
                         if (v_visit_type == "H")
                         {
-                            upsql = $@"update assembly_status set   serial_status = 'H'  where serial_nbr='{v_serial_nbr}'";
+                            upsql = $@"update assembly_status set   serial_status = 'H'  where serial_nbr='{SqlText(v_serial_nbr)}'";
                         }
                     }
                 }
@@ -327,17 +332,17 @@ namespace WebMes_L8.Application.Services.Service.Base
                     {
                         var process_update = $@" process_idx=( select top 1 c.process_idx   from assembly_status a
                                          left join New_WorkOrder_info b on a.workorder = b.workorder
-                                         left join config_process c on c.process_group_id = b.ProcessGroupId and c.process_code = '{v_wks_type}'
-                                         where serial_nbr = '{v_serial_nbr}'),process_code ='{v_wks_type}'";
+                                         left join config_process c on c.process_group_id = b.ProcessGroupId and c.process_code = '{SqlText(v_wks_type)}'
+                                         where serial_nbr = '{SqlText(v_serial_nbr)}'),process_code ='{SqlText(v_wks_type)}'";
                         if (v_visit_type == "H")
                         {
-                            process_update = $@"serial_status = '{exteriorGrade}' ";
+                            process_update = $@"serial_status = '{SqlText(exteriorGrade)}' ";
                         }
-                        upsql = $@"update assembly_status set {process_update} where serial_nbr='{v_serial_nbr}'";
+                        upsql = $@"update assembly_status set {process_update} where serial_nbr='{SqlText(v_serial_nbr)}'";
                     }
                     else
                     {
-                        upsql = $@"update assembly_status set   serial_status = '{exteriorGrade}'  where serial_nbr='{v_serial_nbr}'";                          
+                        upsql = $@"update assembly_status set   serial_status = '{SqlText(exteriorGrade)}'  where serial_nbr='{SqlText(v_serial_nbr)}'";                          
 
                     }
                 }
@@ -354,19 +359,19 @@ namespace WebMes_L8.Application.Services.Service.Base
                     {
                         var process_update = $@" process_idx=( select top 1 c.process_idx   from assembly_status a
                                          left join New_WorkOrder_info b on a.workorder = b.workorder
-                                         left join config_process c on c.process_group_id = b.ProcessGroupId and c.process_code = '{v_wks_type}'
-                                         where serial_nbr = '{v_serial_nbr}'),process_code ='{v_wks_type}'";
+                                         left join config_process c on c.process_group_id = b.ProcessGroupId and c.process_code = '{SqlText(v_wks_type)}'
+                                         where serial_nbr = '{SqlText(v_serial_nbr)}'),process_code ='{SqlText(v_wks_type)}'";
                         if (v_visit_type == "H")
                         {
                             process_update = $@" serial_status = 'H' ";
                         }
-                        upsql = $@"update assembly_status set {process_update} where serial_nbr='{v_serial_nbr}'";
+                        upsql = $@"update assembly_status set {process_update} where serial_nbr='{SqlText(v_serial_nbr)}'";
                     }
                     else
                     {
                         if (v_visit_type == "H")
                         {
-                            upsql = $@"update assembly_status set   serial_status = 'H'  where serial_nbr='{v_serial_nbr}'";
+                            upsql = $@"update assembly_status set   serial_status = 'H'  where serial_nbr='{SqlText(v_serial_nbr)}'";
                         }
                     }
                 }
@@ -387,8 +392,8 @@ namespace WebMes_L8.Application.Services.Service.Base
                     {
                         process_update = $@" process_idx=( select top 1 c.process_idx   from assembly_status a
                                          left join New_WorkOrder_info b on a.workorder = b.workorder
-                                         left join config_process c on c.process_group_id = b.ProcessGroupId and c.process_code = '{v_wks_type}'
-                                         where serial_nbr = '{v_serial_nbr}'),process_code ='{v_wks_type}'";
+                                         left join config_process c on c.process_group_id = b.ProcessGroupId and c.process_code = '{SqlText(v_wks_type)}'
+                                         where serial_nbr = '{SqlText(v_serial_nbr)}'),process_code ='{SqlText(v_wks_type)}'";
                         if (v_visit_type == "H")
                         {
                             process_update = $@" serial_status = 'H' ";
@@ -398,21 +403,21 @@ namespace WebMes_L8.Application.Services.Service.Base
                     {
                         process_update = $@" process_idx=( select top 1 c.process_idx   from assembly_status a
                                          left join New_WorkOrder_info b on a.workorder = b.workorder
-                                         left join config_process c on c.process_group_id = b.ProcessGroupId and c.process_code = '{v_wks_type}'
-                                         where serial_nbr = '{v_serial_nbr}'),process_code ='{v_wks_type}'";
+                                         left join config_process c on c.process_group_id = b.ProcessGroupId and c.process_code = '{SqlText(v_wks_type)}'
+                                         where serial_nbr = '{SqlText(v_serial_nbr)}'),process_code ='{SqlText(v_wks_type)}'";
                         if (v_visit_type == "H")
                         {
                             process_update += $", serial_status = 'H' ";
                         }
                     }
                    
-                    upsql = $@"update assembly_status set {process_update} where serial_nbr='{v_serial_nbr}'";
+                    upsql = $@"update assembly_status set {process_update} where serial_nbr='{SqlText(v_serial_nbr)}'";
                 }
                 else
                 {
                     if (v_visit_type == "H")
                     {
-                        upsql = $@"update assembly_status set   serial_status = 'H'  where serial_nbr='{v_serial_nbr}'";
+                        upsql = $@"update assembly_status set   serial_status = 'H'  where serial_nbr='{SqlText(v_serial_nbr)}'";
                     }
                 }
             }
@@ -451,7 +456,7 @@ namespace WebMes_L8.Application.Services.Service.Base
         {
             var sql_condition = $@"	SELECT  a.exterior_grade as v_ex_grade ,el_grade as el_grade,workorder as v_workorder
                            FROM dbo.assembly_status a
-	                       where a.serial_nbr='{v_serial_nbr}'";
+	                       where a.serial_nbr='{SqlText(v_serial_nbr)}'";
             var dr = _assemblyStatusRepository.Query<GetSerialInfo>(sql_condition).FirstOrDefault();
             if (dr == null)
             {
@@ -521,7 +526,7 @@ namespace WebMes_L8.Application.Services.Service.Base
 							 
 							left join dbo.config_process dg on inf.ProcessGroupId=dg.process_group_id and dg.process_idx=a.process_idx
                            left join dbo.df_processes dd on dd.process_code =dg.process_code
-	                       where a.serial_nbr='{v_serial_nbr}'";
+	                       where a.serial_nbr='{SqlText(v_serial_nbr)}'";
             var dr = _assemblyStatusRepository.Query<GetSerialInfo>(sql_condition).FirstOrDefault();
             if (dr == null)
             {
@@ -538,7 +543,7 @@ namespace WebMes_L8.Application.Services.Service.Base
                             LEFT JOIN mes_main.dbo.New_WorkOrder_info inf on inf.workorder = a.workorder
                             left join dbo.config_process c on inf.ProcessGroupId = c.process_group_id
                             left join dbo.df_processes df on df.process_code = c.process_code
-                            where a.serial_nbr = '{v_serial_nbr}' and c.process_code = '{v_wks_type}'";
+                            where a.serial_nbr = '{SqlText(v_serial_nbr)}' and c.process_code = '{SqlText(v_wks_type)}'";
 
                 if (_assemblyStatusRepository.GetAssemblyStatusBySql(cehck_pass).Count > 0)
                 {
@@ -594,17 +599,17 @@ namespace WebMes_L8.Application.Services.Service.Base
             {
                 var process_update = $@" process_idx=( select top 1 c.process_idx   from assembly_status a
                                          left join New_WorkOrder_info b on a.workorder = b.workorder
-                                         left join config_process c on c.process_group_id = b.ProcessGroupId and c.process_code = '{v_wks_type}'
-                                         where serial_nbr = '{v_serial_nbr}'),process_code ='{v_wks_type}'";
+                                         left join config_process c on c.process_group_id = b.ProcessGroupId and c.process_code = '{SqlText(v_wks_type)}'
+                                         where serial_nbr = '{SqlText(v_serial_nbr)}'),process_code ='{SqlText(v_wks_type)}'";
                 if (v_visit_type == "R")
                 {
                     process_update += ",serial_status = 'G' ";
                 }
-                upsql = $@"update assembly_status set {process_update} ,exterior_grade='{exteriorGrade}',final_grade = '{lastExGrade}' where serial_nbr='{v_serial_nbr}'";
+                upsql = $@"update assembly_status set {process_update} ,exterior_grade='{SqlText(exteriorGrade)}',final_grade = '{SqlText(lastExGrade)}' where serial_nbr='{SqlText(v_serial_nbr)}'";
             }
             else
             {
-                upsql = $@"update assembly_status set   serial_status = '{v_visit_type}' ,exterior_grade='{exteriorGrade}',final_grade = '{lastExGrade}'  where serial_nbr='{v_serial_nbr}'";
+                upsql = $@"update assembly_status set   serial_status = '{SqlText(v_visit_type)}' ,exterior_grade='{SqlText(exteriorGrade)}',final_grade = '{SqlText(lastExGrade)}'  where serial_nbr='{SqlText(v_serial_nbr)}'";
             }
 
 
@@ -658,17 +663,17 @@ namespace WebMes_L8.Application.Services.Service.Base
                           left join mes_main.dbo.trace_componnet_lot lot  on a.serial_nbr = lot.serial_nbr and lot.part_type = 'CELL'
 			              left join mes_level4_iface.dbo.master_supplier supplier on lot.supplier_code = supplier.supplier_code
                           left join mes_main.dbo.config_mat_cell_attr uop on lot.lot_nbr = uop.lot_nbr and uop.attr_code = 'cell_uop'
-			              left join mes_main.dbo.config_mat_cell_attr eff on lot.lot_nbr = uop.lot_nbr and uop.attr_code = 'cell_eff'
-			              left join mes_main.dbo.config_mat_cell_attr color on lot.lot_nbr = uop.lot_nbr and uop.attr_code = 'cell_color'
+			              left join mes_main.dbo.config_mat_cell_attr eff on lot.lot_nbr = eff.lot_nbr and eff.attr_code = 'cell_eff'
+			              left join mes_main.dbo.config_mat_cell_attr color on lot.lot_nbr = color.lot_nbr and color.attr_code = 'cell_color'
                           left join df_processes j on a.process_code = j.process_code
-                          where a.serial_nbr='{v_serial_nbr}'
+                          where a.serial_nbr='{SqlText(v_serial_nbr)}'
                           order by aiid desc
                      ) A
                      LEFT JOIN
                      (
                           select top 1 process_code mend_status
                           from mes_main.dbo.defects 
-                          where serial_nbr='{v_serial_nbr}' 
+                          where serial_nbr='{SqlText(v_serial_nbr)}' 
                           order by create_date desc 
                      )B  ON 1=1
               ";
@@ -716,19 +721,19 @@ namespace WebMes_L8.Application.Services.Service.Base
                           left join mes_main.dbo.config_mat_cell_attr uop
 			              on lot.lot_nbr = uop.lot_nbr and uop.attr_code = 'cell_uop'
 			              left join mes_main.dbo.config_mat_cell_attr eff
-			              on lot.lot_nbr = uop.lot_nbr and uop.attr_code = 'cell_eff'
+			              on lot.lot_nbr = eff.lot_nbr and eff.attr_code = 'cell_eff'
 			              left join mes_main.dbo.config_mat_cell_attr color
-			              on lot.lot_nbr = uop.lot_nbr and uop.attr_code = 'cell_color'
+			              on lot.lot_nbr = color.lot_nbr and color.attr_code = 'cell_color'
                           left join df_processes j
                           on a.process_code = j.process_code
-                          where a.serial_nbr='{v_serial_nbr}'
+                          where a.serial_nbr='{SqlText(v_serial_nbr)}'
                           order by aiid desc
                      ) A
                      LEFT JOIN
                      (
                           select top 1 process_code mend_status
                           from mes_main.dbo.defects 
-                          where serial_nbr='{v_serial_nbr}' 
+                          where serial_nbr='{SqlText(v_serial_nbr)}' 
                           order by create_date desc 
                      )B  ON 1=1
               ";
@@ -748,7 +753,7 @@ namespace WebMes_L8.Application.Services.Service.Base
                on a.wks_id=b.wks_id
               left join mes_main.dbo.config_workstation f on a.wks_id =f.wks_id
               left join mes_main.dbo.df_processes g on f.process_code=g.process_code
-               where serial_nbr='{v_serial_nbr}' order by aiid ";
+               where serial_nbr='{SqlText(v_serial_nbr)}' order by aiid ";
             return _assemblyStatusRepository.GetBySQL(sql);
         }
 
@@ -776,7 +781,7 @@ namespace WebMes_L8.Application.Services.Service.Base
             on b.defect_group_id=c.defect_group_id
             left join config_workstation e
 	            on a.wks_id=e.wks_id
-            where a.serial_nbr='{v_serial_nbr}' order by a.create_date desc";
+            where a.serial_nbr='{SqlText(v_serial_nbr)}' order by a.create_date desc";
             return _assemblyStatusRepository.GetBySQL(sql);
         }
 
@@ -792,7 +797,7 @@ namespace WebMes_L8.Application.Services.Service.Base
                   from qc_visit a
                   left join mes_auth.dbo.df_user b on a.operator = b.username
                   left join df_wks_visit_type c on a.visit_type=c.visit_type	
-                  where a.serial_nbr = '{v_serial_nbr}' ";
+                  where a.serial_nbr = '{SqlText(v_serial_nbr)}' ";
             return _assemblyStatusRepository.GetBySQL(sql);
         }
 
@@ -822,7 +827,7 @@ namespace WebMes_L8.Application.Services.Service.Base
 				         left join dbo.New_WorkOrder_info b on a.workorder=b.workorder
 				         left JOIN dbo.df_serial_status d on a.serial_status=d.serial_status
 				         left join dbo.config_process c on b.ProcessGroupId=c.process_group_id and c.process_idx=a.process_idx+1
-				         where a.serial_nbr='" + v_serial_nbr + "'";
+				         where a.serial_nbr='" + SqlText(v_serial_nbr) + "'";
             var lst = _assemblyStatusRepository.GetAssemblyStatusBySql(sql_condition);
             var dr = new BaseService<SeriaLInfoMode>().ConvertDynamicToDto(lst).FirstOrDefault();
             if (dr == null)
@@ -862,19 +867,19 @@ namespace WebMes_L8.Application.Services.Service.Base
 
             if (dr.v_serial_status == "R")
             {
-                sql = "UPDATE assembly_status SET " + upseria_status + "final_grade = '" + ExteriorGradefinal_grade + "',exterior_grade = '" + v_ex_grade + "'";
+                sql = "UPDATE assembly_status SET " + upseria_status + "final_grade = '" + SqlText(ExteriorGradefinal_grade) + "',exterior_grade = '" + SqlText(v_ex_grade) + "'";
                 if (!String.IsNullOrEmpty(v_ex_grade))
                 {
                     string proces = $@"UPDATE assembly_status  SET process_idx= c.process_idx, process_code=c.process_code
 	                                     from assembly_status a
                                       left join New_WorkOrder_info b on a.workorder = b.workorder
-                                      left join config_process c on c.process_group_id = b.ProcessGroupId and c.process_code ='{v_wks_type}' 
-                                      where serial_nbr = '{v_serial_nbr}' and c.process_idx is not NULL";
+                                      left join config_process c on c.process_group_id = b.ProcessGroupId and c.process_code ='{SqlText(v_wks_type)}' 
+                                      where serial_nbr = '{SqlText(v_serial_nbr)}' and c.process_idx is not NULL";
 
                     _assemblyStatusRepository.ExecuteSql(proces);
                 }
            
-                sql = sql + " WHERE serial_nbr='" + v_serial_nbr + "'";
+                sql = sql + " WHERE serial_nbr='" + SqlText(v_serial_nbr) + "'";
 
 
             }
@@ -886,28 +891,28 @@ namespace WebMes_L8.Application.Services.Service.Base
                 var sql_workflow = $@"SELECT  COUNT(1) v_has_inspection_process
 			                FROM dbo.assembly_status a
 			                left join dbo.New_WorkOrder_info b on a.workorder=b.workorder
-			                left join dbo.config_process c on b.ProcessGroupId=c.process_group_id and c.process_code='{v_wks_type}' WHERE a.serial_nbr='{v_serial_nbr}'";
+			                left join dbo.config_process c on b.ProcessGroupId=c.process_group_id and c.process_code='{SqlText(v_wks_type)}' WHERE a.serial_nbr='{SqlText(v_serial_nbr)}'";
 
                 var workflow_lst = _assemblyStatusRepository.GetAssemblyStatusBySql(sql_workflow);
                 var dr_workflow = new BaseService<GetInspectionProcess>().ConvertDynamicToDto(workflow_lst).FirstOrDefault();
-                sql = "	update assembly_status set " + upseria_status + " final_grade = '" + ExteriorGradefinal_grade + "',exterior_grade ='" + v_ex_grade + "'";
+                sql = "	update assembly_status set " + upseria_status + " final_grade = '" + SqlText(ExteriorGradefinal_grade) + "',exterior_grade ='" + SqlText(v_ex_grade) + "'";
 
-                sql = sql + " where serial_nbr='" + v_serial_nbr + "'";
+                sql = sql + " where serial_nbr='" + SqlText(v_serial_nbr) + "'";
 
 
 
                 if (dr_workflow.v_has_inspection_process == 1 && dr.v_nxt_process_code == v_wks_type)
                 {
-                    sql = "	update assembly_status set " + upseria_status + " final_grade = '" + ExteriorGradefinal_grade + "',exterior_grade = '" + v_ex_grade + "'" +
-                                    "\r\n\t\t\t\t\t\t\t\t\twhere serial_nbr='" + v_serial_nbr + "'";
+                    sql = "	update assembly_status set " + upseria_status + " final_grade = '" + SqlText(ExteriorGradefinal_grade) + "',exterior_grade = '" + SqlText(v_ex_grade) + "'" +
+                                    "\r\n\t\t\t\t\t\t\t\t\twhere serial_nbr='" + SqlText(v_serial_nbr) + "'";
 
 
 
                     string proces = $@"UPDATE assembly_status  SET process_idx= c.process_idx, process_code=c.process_code
 	                                     from assembly_status a
                                       left join New_WorkOrder_info b on a.workorder = b.workorder
-                                      left join config_process c on c.process_group_id = b.ProcessGroupId and c.process_code ='{v_wks_type}' 
-                                      where serial_nbr = '{v_serial_nbr}' and c.process_idx is not NULL";
+                                      left join config_process c on c.process_group_id = b.ProcessGroupId and c.process_code ='{SqlText(v_wks_type)}' 
+                                      where serial_nbr = '{SqlText(v_serial_nbr)}' and c.process_idx is not NULL";
 
                     _assemblyStatusRepository.ExecuteSql(proces);
 
@@ -967,7 +972,7 @@ namespace WebMes_L8.Application.Services.Service.Base
                 return "新增扣留记录失败！！";
             }
 
-            var sql = $@"UPDATE assembly_status SET serial_status='H' WHERE serial_nbr='{v_serial_nbr}'";
+            var sql = $@"UPDATE assembly_status SET serial_status='H' WHERE serial_nbr='{SqlText(v_serial_nbr)}'";
             if (_assemblyStatusRepository.ExecuteSql(sql) < 1)
             {
                 return "修改生码信息失败！！";
@@ -983,7 +988,7 @@ namespace WebMes_L8.Application.Services.Service.Base
         /// <returns></returns>
         public bool SerialExists(string serialNo)
         {
-            var sql = $@" select serial_nbr from assembly_status where serial_nbr = '{serialNo}'";
+            var sql = $@" select serial_nbr from assembly_status where serial_nbr = '{SqlText(serialNo)}'";
             return _assemblyStatusRepository.GetAssemblyStatusBySql(sql).Count > 0;
         }
 
@@ -994,7 +999,7 @@ namespace WebMes_L8.Application.Services.Service.Base
         /// <returns></returns>
         public bool SerialIsPAllet(string serialNo)
         {
-            var sql = $@" select serial_nbr from assembly_status where serial_nbr = '{serialNo}'and (pallet_nbr is not null and pallet_nbr != '')";
+            var sql = $@" select serial_nbr from assembly_status where serial_nbr = '{SqlText(serialNo)}'and (pallet_nbr is not null and pallet_nbr != '')";
             return _assemblyStatusRepository.GetAssemblyStatusBySql(sql).Count > 0;
         }
 
@@ -1011,7 +1016,7 @@ namespace WebMes_L8.Application.Services.Service.Base
             }
             else
             {
-                var sql = $@"select top 1 * FROM mes_level2_iface.dbo.laminate where LotNumber = '{serial_nbr}'";
+                var sql = $@"select top 1 * FROM mes_level2_iface.dbo.laminate where LotNumber = '{SqlText(serial_nbr)}'";
                 try
                 {
                     List<dynamic> data = _assemblyStatusRepository.GetBySQL(sql);
@@ -1026,7 +1031,7 @@ namespace WebMes_L8.Application.Services.Service.Base
                 }
                 catch (Exception ex)
                 {
-                    sql = $@"select top(1) * FROM [EAPinformation].[dbo].[LaminatorData] where LotNumber = '{serial_nbr}'";
+                    sql = $@"select top(1) * FROM [EAPinformation].[dbo].[LaminatorData] where LotNumber = '{SqlText(serial_nbr)}'";
                     try
                     {
                         List<dynamic> data = _assemblyStatusRepository.GetBySQL(sql);
@@ -1071,7 +1076,7 @@ namespace WebMes_L8.Application.Services.Service.Base
 							 
 							left join dbo.config_process dg on inf.ProcessGroupId=dg.process_group_id and dg.process_idx=a.process_idx
                            left join dbo.df_processes dd on dd.process_code =dg.process_code
-	                       where a.serial_nbr='{v_serial_nbr}'";
+	                       where a.serial_nbr='{SqlText(v_serial_nbr)}'";
             var dr = _assemblyStatusRepository.Query<GetSerialInfo>(sql_condition).FirstOrDefault();
             if (dr == null)
             {
@@ -1099,7 +1104,7 @@ namespace WebMes_L8.Application.Services.Service.Base
                             LEFT JOIN mes_main.dbo.New_WorkOrder_info inf on inf.workorder = a.workorder
                             left join dbo.config_process c on inf.ProcessGroupId = c.process_group_id
                             left join dbo.df_processes df on df.process_code = c.process_code
-                            where a.serial_nbr = '{v_serial_nbr}' and c.process_code = '{v_wks_type}'";
+                            where a.serial_nbr = '{SqlText(v_serial_nbr)}' and c.process_code = '{SqlText(v_wks_type)}'";
 
                 if (_assemblyStatusRepository.GetAssemblyStatusBySql(cehck_pass).Count > 0)
                 {
@@ -1203,19 +1208,19 @@ namespace WebMes_L8.Application.Services.Service.Base
                 var process_update = "";
                 process_update = $@" process_idx=( select top 1 c.process_idx   from assembly_status a
                                          left join New_WorkOrder_info b on a.workorder = b.workorder
-                                         left join config_process c on c.process_group_id = b.ProcessGroupId and c.process_code = '{v_wks_type}'
-                                         where serial_nbr = '{v_serial_nbr}'),process_code ='{v_wks_type}'";
+                                         left join config_process c on c.process_group_id = b.ProcessGroupId and c.process_code = '{SqlText(v_wks_type)}'
+                                         where serial_nbr = '{SqlText(v_serial_nbr)}'),process_code ='{SqlText(v_wks_type)}'";
                 if (v_visit_type == "H" && result == "2")
                 {
                     process_update += ", serial_status = 'H' ";
                 }
-                upsql = $@"update assembly_status set {process_update} where serial_nbr='{v_serial_nbr}'";
+                upsql = $@"update assembly_status set {process_update} where serial_nbr='{SqlText(v_serial_nbr)}'";
             }
             else
             {
                 if (v_visit_type == "H" && result == "2")
                 {
-                    upsql = $@"update assembly_status set  serial_status = 'H'  where serial_nbr='{v_serial_nbr}'";
+                    upsql = $@"update assembly_status set  serial_status = 'H'  where serial_nbr='{SqlText(v_serial_nbr)}'";
                 }
             }
 
@@ -1336,7 +1341,7 @@ ORDER BY a.create_date desc) tt ORDER BY tt.create_date ;";
 							 
 							left join dbo.config_process dg on inf.ProcessGroupId=dg.process_group_id and dg.process_idx=a.process_idx
                            left join dbo.df_processes dd on dd.process_code =dg.process_code
-	                       where a.serial_nbr='{v_serial_nbr}'";
+	                       where a.serial_nbr='{SqlText(v_serial_nbr)}'";
             var dr = _assemblyStatusRepository.Query<GetSerialInfo>(sql_condition).FirstOrDefault();
             if (dr == null)
             {
@@ -1364,7 +1369,7 @@ ORDER BY a.create_date desc) tt ORDER BY tt.create_date ;";
                             LEFT JOIN mes_main.dbo.New_WorkOrder_info inf on inf.workorder = a.workorder
                             left join dbo.config_process c on inf.ProcessGroupId = c.process_group_id
                             left join dbo.df_processes df on df.process_code = c.process_code
-                            where a.serial_nbr = '{v_serial_nbr}' and c.process_code = '{v_wks_type}'";
+                            where a.serial_nbr = '{SqlText(v_serial_nbr)}' and c.process_code = '{SqlText(v_wks_type)}'";
 
                 if (_assemblyStatusRepository.GetAssemblyStatusBySql(cehck_pass).Count > 0)
                 {
@@ -1492,8 +1497,8 @@ ORDER BY a.create_date desc) tt ORDER BY tt.create_date ;";
 
                 process_update = $@" process_idx=( select top 1 c.process_idx   from assembly_status a
                                          left join New_WorkOrder_info b on a.workorder = b.workorder
-                                         left join config_process c on c.process_group_id = b.ProcessGroupId and c.process_code = '{v_wks_type}'
-                                         where serial_nbr = '{v_serial_nbr}'),process_code ='{v_wks_type}'";
+                                         left join config_process c on c.process_group_id = b.ProcessGroupId and c.process_code = '{SqlText(v_wks_type)}'
+                                         where serial_nbr = '{SqlText(v_serial_nbr)}'),process_code ='{SqlText(v_wks_type)}'";
                 if (v_visit_type == "H" && result == "2")
                 {
                     process_update += ", serial_status = 'H' ";
@@ -1503,17 +1508,17 @@ ORDER BY a.create_date desc) tt ORDER BY tt.create_date ;";
                 {
                     process_update += ",serial_status = 'G',ex_grade='A' ";
                 }
-                upsql = $@"update assembly_status set {process_update} where serial_nbr='{v_serial_nbr}'";
+                upsql = $@"update assembly_status set {process_update} where serial_nbr='{SqlText(v_serial_nbr)}'";
             }
             else
             {
                 if (v_visit_type == "H" && result == "2")
                 {
-                    upsql = $@"update assembly_status set  serial_status = 'H'  where serial_nbr='{v_serial_nbr}'";
+                    upsql = $@"update assembly_status set  serial_status = 'H'  where serial_nbr='{SqlText(v_serial_nbr)}'";
                 }
                 if (Config.Profile == "旭合100" && dr.v_serial_status == "H" && result == "1" && v_visit_type == "H")
                 {
-                    upsql = $@"update assembly_status set  serial_status = 'G',ex_grade = 'A'  where serial_nbr='{v_serial_nbr}'";
+                    upsql = $@"update assembly_status set  serial_status = 'G',ex_grade = 'A'  where serial_nbr='{SqlText(v_serial_nbr)}'";
                 }
             }
 
@@ -1546,7 +1551,7 @@ ORDER BY a.create_date desc) tt ORDER BY tt.create_date ;";
                     }
                     if (Config.Profile == "seg")
                     {
-                        var up_grade_sql = @"update assembly_status set exterior_grade = 'B' where serial_nbr = '" + v_serial_nbr + "' and exterior_grade = 'A'";
+                        var up_grade_sql = @"update assembly_status set exterior_grade = 'B' where serial_nbr = '" + SqlText(v_serial_nbr) + "' and exterior_grade = 'A'";
                         _assemblyStatusRepository.ExecuteSql(up_grade_sql);
                     }
                 }
