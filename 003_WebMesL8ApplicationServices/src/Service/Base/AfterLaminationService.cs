@@ -131,8 +131,8 @@ namespace WebMes_L8.Application.Services.Service.Base
                           left join mes_main.dbo.trace_componnet_lot lot  on a.serial_nbr = lot.serial_nbr and lot.part_type = 'CELL'
 						              left join mes_level4_iface.dbo.master_supplier supplier on lot.supplier_code = supplier.supplier_code
                           left join mes_main.dbo.config_mat_cell_attr uop on lot.lot_nbr = uop.lot_nbr and uop.attr_code = 'cell_uop'
-						              left join mes_main.dbo.config_mat_cell_attr eff on lot.lot_nbr = uop.lot_nbr and uop.attr_code = 'cell_eff'
-						              left join mes_main.dbo.config_mat_cell_attr color on lot.lot_nbr = uop.lot_nbr and uop.attr_code = 'cell_color'
+						              left join mes_main.dbo.config_mat_cell_attr eff on lot.lot_nbr = eff.lot_nbr and eff.attr_code = 'cell_eff'
+						              left join mes_main.dbo.config_mat_cell_attr color on lot.lot_nbr = color.lot_nbr and color.attr_code = 'cell_color'
                           left join df_processes j on a.process_code = j.process_code
                           where a.serial_nbr='{SqlValue(v_serial_nbr)}'
                           order by aiid desc
@@ -188,9 +188,9 @@ namespace WebMes_L8.Application.Services.Service.Base
                           left join mes_main.dbo.config_mat_cell_attr uop
 						  on lot.lot_nbr = uop.lot_nbr and uop.attr_code = 'cell_uop'
 						  left join mes_main.dbo.config_mat_cell_attr eff
-						  on lot.lot_nbr = uop.lot_nbr and uop.attr_code = 'cell_eff'
+						  on lot.lot_nbr = eff.lot_nbr and eff.attr_code = 'cell_eff'
 						  left join mes_main.dbo.config_mat_cell_attr color
-						  on lot.lot_nbr = uop.lot_nbr and uop.attr_code = 'cell_color'
+						  on lot.lot_nbr = color.lot_nbr and color.attr_code = 'cell_color'
                           left join df_processes j
                           on a.process_code = j.process_code
                           where a.serial_nbr='{SqlValue(v_serial_nbr)}'
@@ -423,7 +423,7 @@ namespace WebMes_L8.Application.Services.Service.Base
 
         public bool SerialIsPAllet(string serialNo)
         {
-            string sql = $"select serial_nbr from assembly_status where serial_nbr = '{SqlValue(serialNo)}'and (pallet_nbr is not null or pallet_nbr != '')";
+            string sql = $"select serial_nbr from assembly_status where serial_nbr = '{SqlValue(serialNo)}'and (pallet_nbr is not null and pallet_nbr != '')";
             return _assemblyStatusRepository.GetAssemblyStatusBySql(sql).Count() > 0;
         }
 
