@@ -115,7 +115,7 @@ namespace WebMes_L8.Application.Services.Service.Base
                             if (!string.IsNullOrEmpty(ConditionInfo.FinalGrade.ToString()))
                             {
                                 //是否混等级
-                                if (gradeData.Select(x => x.final_grade).Distinct().Length > 1)
+                                if (gradeData.Select(x => x.final_grade).Distinct().Count() > 1)
                                 {
                                     Result.Message = Lang.KH2(1, "托盘号【{0}】存在混等级情况", new string[] { inputData });
                                 }
@@ -190,10 +190,10 @@ namespace WebMes_L8.Application.Services.Service.Base
                                 str = prefix + "-" + NowWaterCode;
                                 Logger.Write("SearchApplyStorageIn", "生成申请单号【" + str + "】", "托盘号【" + inputData + "】", "NowWaterCode【" + NowWaterCode + "】");
                                 //更新单号
-                                string sqlnow = string.Format("UPDATE mes_main.dbo.rule_ApplyId SET NowWaterCode = {0}  WHERE prefix = '{1}'", (Convert.ToInt32(NowWaterCode) + 1), prefix);
+                                string sqlnow = string.Format("UPDATE mes_main.dbo.rule_ApplyId SET NowWaterCode = {0}  WHERE prefix = '{1}' AND NowWaterCode = @now", (Convert.ToInt32(NowWaterCode) + 1), prefix);
                                 // If no row was updated, stop before any row is added, so an
                                 // applyId is never handed out without the counter moving.
-                                if (_itrawruleapplyidRepository.ExecuteSql(sqlnow) < 1)
+                                if (_itrawruleapplyidRepository.Execute(sqlnow, new[] { _itrawruleapplyidRepository.Parameter("@now", Convert.ToInt32(NowWaterCode)) }).Rows < 1)
                                 {
                                     Result.Message = Lang.KH2(130378, "更新申请入库编号规则数据失败。【{0}】", new string[] { JsonConvert.SerializeObject(prefix) });
                                     _unitOfWork.RollBackTran();
@@ -207,8 +207,8 @@ namespace WebMes_L8.Application.Services.Service.Base
                                 str = prefix + "-01";
                                 Logger.Write("SearchApplyStorageIn", "生成申请单号【" + str + "】", "托盘号【" + inputData + "】", "无前缀");
                                 //增加单号
-                                string inLog = "INSERT mes_main.dbo.rule_ApplyId (id,[prefix], [NowWaterCode]) VALUES ('" + TextUtility.Key() + "', N'" + prefix + "',2)";
-                                if (_itrawruleapplyidRepository.ExecuteSql(inLog) < 1)
+                                string inLog = "INSERT mes_main.dbo.rule_ApplyId (id,[prefix], [NowWaterCode]) SELECT '" + TextUtility.Key() + "', N'" + prefix + "',2 WHERE NOT EXISTS (SELECT 1 FROM mes_main.dbo.rule_ApplyId WITH (UPDLOCK, HOLDLOCK) WHERE prefix = @prefix)";
+                                if (_itrawruleapplyidRepository.Execute(inLog, new[] { _itrawruleapplyidRepository.Parameter("@prefix", prefix) }).Rows < 1)
                                 {
                                     Result.Message = Lang.KH2(130524, "inLog插入申请入库编号规则数据失败。【{0}】", new string[] { JsonConvert.SerializeObject(prefix) });
                                     _unitOfWork.RollBackTran();
