@@ -56,6 +56,7 @@ namespace WebMes_L8.Application.Services.Service.Base
         private readonly IAssemblyStatusRepository _assemblyStatusRepository;
         private readonly IWorkOrderRepository _workOrderRepository;
         private readonly IWoAttributeDataRepository _woAttributeDataRepository;
+        private static readonly object _counterLock = new object();
 
         /// <summary>
         /// The newest rule for the workstation is the row with the highest id. Returns null when
@@ -149,6 +150,8 @@ namespace WebMes_L8.Application.Services.Service.Base
             // The prefix is the caller's code followed by yyMMdd, so numbering restarts every day
             // and separately for each code.
             string prefix = pro + now.ToString("yy") + (now.ToString("MM")) + (now.ToString("dd"));
+            lock (_counterLock)
+            {
             var query = _itrawruleapplyidRepository.QueryList(s => s.prefix == prefix);
             // One counter row per prefix; the first row found is the one read and updated.
             if (query.Count > 0)
@@ -182,11 +185,12 @@ namespace WebMes_L8.Application.Services.Service.Base
                 // The first barcode of the day for this prefix ends in "0001", and the counter row
                 // is created with 1.
                 barcode = prefix + "1".PadLeft(4, '0');
-                var sqlup = "INSERT mes_main.dbo.rule_ApplyId (id,[prefix], [NowWaterCode]) VALUES ('', N'" + SqlText(prefix) + "',1)";
+                var sqlup = "INSERT mes_main.dbo.rule_ApplyId (id,[prefix], [NowWaterCode]) VALUES ('" + Apewer.TextUtility.Key() + "', N'" + SqlText(prefix) + "',1)";
                 if (_itrawruleapplyidRepository.ExecuteSql(sqlup) < 1)
                 {
                     return null;
                 }
+            }
             }
             return barcode;
         }
@@ -205,6 +209,8 @@ namespace WebMes_L8.Application.Services.Service.Base
             // The prefix is yyMMdd only, so every caller shares one counter per day. The prefix is
             // made only of digits, so it is put into the SQL without escaping.
             string prefix = DateTime.Now.ToString("yy") + (DateTime.Now.ToString("MM")) + (DateTime.Now.ToString("dd"));
+            lock (_counterLock)
+            {
             var query = _itrawruleapplyidRepository.QueryList(s => s.prefix == prefix);
             if (query.Count > 0)
             {
@@ -235,6 +241,7 @@ namespace WebMes_L8.Application.Services.Service.Base
                 var sqlup = "INSERT mes_main.dbo.rule_ApplyId (id,[prefix], [NowWaterCode]) VALUES ('" + Apewer.TextUtility.Key() + "', N'" + prefix + "',1)";
                 _itrawruleapplyidRepository.ExecuteSql(sqlup);
                 return barcode;
+            }
             }
         }
 
