@@ -299,7 +299,7 @@ namespace WebMes_L8.Application.Services.Service.Base
             containerRecord.pack_date=DateTime.Now;
             // Seals (status 1) when the count reaches the container's closed_num. For example,
             // closed_num 20 and pack_qty 19 become 20, and the container is sealed.
-            if (containerRecord.pack_qty >= containerRecord.closed_num
+            if ((containerRecord.closed_num > 0 && containerRecord.pack_qty >= containerRecord.closed_num)
                 || (containerRecord.closed_num == 0 && containerRecord.pack_qty >= closedNum))
             {
                 containerRecord.container_status = 1;//修改状态
@@ -545,6 +545,7 @@ namespace WebMes_L8.Application.Services.Service.Base
                 _unitOfWork.RollBackTran();
                 return false;
             }
+            _unitOfWork.RollBackTran();
             return false;
         }
 
@@ -634,6 +635,8 @@ namespace WebMes_L8.Application.Services.Service.Base
             catch (Exception ex)
             {
                 _unitOfWork.RollBackTran();
+                Logger.Write("RemoveContainers", ex.Message);
+                return ex.Message;
             }
 
 
