@@ -286,7 +286,7 @@ namespace WebMes_L8.Application.Services.Service.Base
           
             pack_Containers.pack_qty +=1;
             pack_Containers.pack_date = DateTime.Now;
-            if (pack_Containers.pack_qty>=pack_Containers.closed_num||(pack_Containers.closed_num == 0 && pack_Containers.pack_qty >= closedNum))
+            if ((pack_Containers.closed_num > 0 && pack_Containers.pack_qty>=pack_Containers.closed_num)||(pack_Containers.closed_num == 0 && pack_Containers.pack_qty >= closedNum))
             {
                 pack_Containers.container_status = 1;
             }
@@ -521,6 +521,7 @@ namespace WebMes_L8.Application.Services.Service.Base
                     _unitOfWork.CommitTran();
                     return true;
                 }
+                _unitOfWork.RollBackTran();
                 
             }
             catch (Exception ) 
@@ -635,10 +636,11 @@ namespace WebMes_L8.Application.Services.Service.Base
                 _unitOfWork.CommitTran();
 
             }
-            catch (Exception)
+            catch (Exception ex)
             {
                 _unitOfWork.RollBackTran();
-
+                _logger.LogError(ex, ex.Message + "--" + ex.StackTrace);
+                return ex.Message;
 
             }
             return "";
