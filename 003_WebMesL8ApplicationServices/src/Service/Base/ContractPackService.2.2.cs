@@ -48,6 +48,11 @@ namespace WebMes_L8.Application.Services.Service.Base
             var serialList =
                 new BaseService<SerialInfoMode>().ConvertDynamicToDto(assemblyInfo);
             var infodt = serialList.FirstOrDefault();
+            if (infodt == null)
+            {
+                d.ErrorMsg = $"序列号【{v_serial}】组件信息不存在";
+                return d;
+            }
             
             var strSql2 = $@"
             select
@@ -58,6 +63,7 @@ namespace WebMes_L8.Application.Services.Service.Base
                 max(v_cell_type) as v_cell_type,
                 max(v_cell_plate) as v_cell_plate,
                 max(v_cell_grade) as v_cell_grade,
+                max(v_cell_supplier) as v_cell_supplier,
     
                 max(v_glass_supplier) as v_glass_supplier,
                 max(v_glass_thickness) as v_glass_thickness,
@@ -69,11 +75,12 @@ namespace WebMes_L8.Application.Services.Service.Base
                 select
                     case when part_type = 'CELL' then part_nbr end as cell_part_nbr,
                     case when part_type = 'CELL' then lot_nbr end as cell_lot_nbr,
-                    case when part_type = 'CELL' and attr_code = 'cell_color' then attr_value end as v_cell_color,
-                    case when part_type = 'CELL' and attr_code = 'cell_size' then attr_value end as v_cell_size,
-                    case when part_type = 'CELL' and attr_code = 'cell_type' then attr_value end as v_cell_type,
-                    case when part_type = 'CELL' and attr_code = 'cell_screenprintingplate' then attr_value end as v_cell_plate,
-                    case when part_type = 'CELL' and attr_code = 'cell_grade' then attr_value end as v_cell_grade,
+                    case when part_type = 'CELL' and cell_code = 'cell_color' then cell_value end as v_cell_color,
+                    case when part_type = 'CELL' and cell_code = 'cell_size' then cell_value end as v_cell_size,
+                    case when part_type = 'CELL' and cell_code = 'cell_type' then cell_value end as v_cell_type,
+                    case when part_type = 'CELL' and cell_code = 'cell_screenprintingplate' then cell_value end as v_cell_plate,
+                    case when part_type = 'CELL' and cell_code = 'cell_grade' then cell_value end as v_cell_grade,
+                    case when part_type = 'CELL' then supplier_code end as v_cell_supplier,
 
                     case when part_type = 'GLASS' then supplier_code end as v_glass_supplier,
                     case when part_type = 'GLASS' and attr_code = 'glass_thickness' then attr_value end as v_glass_thickness,
@@ -95,7 +102,7 @@ namespace WebMes_L8.Application.Services.Service.Base
                         where a.serial_nbr = '{EscapeSql(v_serial)}'
                     ) c
                     left join config_mat_attr a on a.part_type = c.part_type and a.part_nbr = c.part_nbr
-                    left join config_mat_cell_attr ca on ca.part_nbr = 'CELL' and ca.part_nbr = c.part_nbr and ca.lot_nbr = c.lot_nbr
+                    left join config_mat_cell_attr ca on c.part_type = 'CELL' and ca.part_nbr = c.part_nbr and ca.lot_nbr = c.lot_nbr
                 ) x
             ) x";
             var componnetinfo = _assemblyStatusRepository.GetAssemblyStatusBySql(strSql2);
@@ -107,6 +114,7 @@ namespace WebMes_L8.Application.Services.Service.Base
             infodt.v_cell_type = componnetinfodt.v_cell_type;
             infodt.v_cell_plate = componnetinfodt.v_cell_plate;
             infodt.v_cell_grade = componnetinfodt.v_cell_grade;
+            infodt.v_cell_supplier = componnetinfodt.v_cell_supplier;
 
             infodt.v_glass_supplier = componnetinfodt.v_glass_supplier;
             infodt.v_glass_thickness = componnetinfodt.v_glass_thickness;
@@ -149,6 +157,18 @@ namespace WebMes_L8.Application.Services.Service.Base
                     d.ErrorMsg = Lang.KH2(130230L, "序列号【{0}】耐压数据不存在", new string[] { v_serial });
                     return d;
                 }
+                rule.check_product = checkRule.check_product;
+                rule.check_color = checkRule.check_color;
+                rule.check_jbox_wirelength = checkRule.check_jbox_wirelength;
+                rule.check_power = checkRule.check_power;
+                rule.check_current = checkRule.check_current;
+                rule.check_grade = checkRule.check_grade;
+                rule.check_so = checkRule.check_so;
+                rule.check_cell_color = checkRule.check_cell_color;
+                rule.check_wo = checkRule.check_wo;
+                rule.check_glass_supplier = checkRule.check_glass_supplier;
+                rule.check_frame_thickness = checkRule.check_frame_thickness;
+                rule.check_glass_thickness = checkRule.check_glass_thickness;
             }
 
             if (pallet_flag == "N")
@@ -195,11 +215,11 @@ namespace WebMes_L8.Application.Services.Service.Base
                             d.ErrorMsg = Lang.KH2(1L, "序列号【{0}】耐压数据不存在", new string[] { v_serial });
                             return d;
                         }
-                        if (dt.ny_result != "PASS" && dt.ny_result != "合格")
-                        {
-                            d.ErrorMsg = Lang.KH2(1L, "序列号【{0}】耐压数据不合格", new string[] { v_serial });
-                            return d;
-                        }
+                    }
+                    if (dt.ny_result != "PASS" && dt.ny_result != "合格")
+                    {
+                        d.ErrorMsg = Lang.KH2(1L, "序列号【{0}】耐压数据不合格", new string[] { v_serial });
+                        return d;
                     }
                 }
                 if (rule.check_sm.Equals("Y"))
