@@ -58,6 +58,11 @@ namespace WebMes_L8.Application.Services.Service.Base
             List<object> objsbase = _assemblyStatusRepository.GetAssemblyStatusBySql(sql);
             List<SerialInfoMode> listbase = new BaseService<SerialInfoMode>().ConvertDynamicToDto(objsbase);
             var infodt = listbase.FirstOrDefault();
+            if (infodt == null)
+            {
+                result.ErrorMsg = Lang.KH2(1, "序列号【{0}】组件信息不存在", v_serial);
+                return result;
+            }
 
             #region 电池信息查询
             string sql1 = $@"
@@ -69,6 +74,7 @@ namespace WebMes_L8.Application.Services.Service.Base
                 max(v_cell_type) as v_cell_type,
                 max(v_cell_plate) as v_cell_plate,
                 max(v_cell_grade) as v_cell_grade,
+                max(v_cell_supplier) as v_cell_supplier,
     
                 max(v_glass_supplier) as v_glass_supplier,
                 max(v_glass_thickness) as v_glass_thickness,
@@ -80,11 +86,12 @@ namespace WebMes_L8.Application.Services.Service.Base
                 select
                     case when part_type = 'CELL' then part_nbr end as cell_part_nbr,
                     case when part_type = 'CELL' then lot_nbr end as cell_lot_nbr,
-                    case when part_type = 'CELL' and attr_code = 'cell_color' then attr_value end as v_cell_color,
-                    case when part_type = 'CELL' and attr_code = 'cell_size' then attr_value end as v_cell_size,
-                    case when part_type = 'CELL' and attr_code = 'cell_type' then attr_value end as v_cell_type,
-                    case when part_type = 'CELL' and attr_code = 'cell_screenprintingplate' then attr_value end as v_cell_plate,
-                    case when part_type = 'CELL' and attr_code = 'cell_grade' then attr_value end as v_cell_grade,
+                    case when part_type = 'CELL' and cell_code = 'cell_color' then cell_value end as v_cell_color,
+                    case when part_type = 'CELL' and cell_code = 'cell_size' then cell_value end as v_cell_size,
+                    case when part_type = 'CELL' and cell_code = 'cell_type' then cell_value end as v_cell_type,
+                    case when part_type = 'CELL' and cell_code = 'cell_screenprintingplate' then cell_value end as v_cell_plate,
+                    case when part_type = 'CELL' and cell_code = 'cell_grade' then cell_value end as v_cell_grade,
+                    case when part_type = 'CELL' then supplier_code end as v_cell_supplier,
 
                     case when part_type = 'GLASS' then supplier_code end as v_glass_supplier,
                     case when part_type = 'GLASS' and attr_code = 'glass_thickness' then attr_value end as v_glass_thickness,
@@ -106,7 +113,7 @@ namespace WebMes_L8.Application.Services.Service.Base
                         where a.serial_nbr = '{SqlText(v_serial)}'
                     ) c
                     left join config_mat_attr a on a.part_type = c.part_type and a.part_nbr = c.part_nbr
-                    left join config_mat_cell_attr ca on ca.part_nbr = 'CELL' and ca.part_nbr = c.part_nbr and ca.lot_nbr = c.lot_nbr
+                    left join config_mat_cell_attr ca on c.part_type = 'CELL' and ca.part_nbr = c.part_nbr and ca.lot_nbr = c.lot_nbr
                 ) x
             ) x"; //获取电池信息
             List<object> objscell = _assemblyStatusRepository.GetAssemblyStatusBySql(sql1);
@@ -119,6 +126,7 @@ namespace WebMes_L8.Application.Services.Service.Base
             infodt.v_cell_type = infodtcell.v_cell_type;
             infodt.v_cell_plate = infodtcell.v_cell_plate;
             infodt.v_cell_grade = infodtcell.v_cell_grade;
+            infodt.v_cell_supplier = infodtcell.v_cell_supplier;
             infodt.v_glass_supplier = infodtcell.v_glass_supplier;
             infodt.v_glass_thickness = infodtcell.v_glass_thickness;
             infodt.v_bk_supplier = infodtcell.v_bk_supplier;
@@ -165,6 +173,18 @@ namespace WebMes_L8.Application.Services.Service.Base
                     result.ErrorMsg = Lang.KH2(130230, "序列号【{0}】耐压数据不存在", v_serial);
                     return result;
                 }
+                packrule.check_product = rule.check_product;
+                packrule.check_color = rule.check_color;
+                packrule.check_jbox_wirelength = rule.check_jbox_wirelength;
+                packrule.check_power = rule.check_power;
+                packrule.check_current = rule.check_current;
+                packrule.check_grade = rule.check_grade;
+                packrule.check_so = rule.check_so;
+                packrule.check_cell_color = rule.check_cell_color;
+                packrule.check_wo = rule.check_wo;
+                packrule.check_glass_supplier = rule.check_glass_supplier;
+                packrule.check_frame_thickness = rule.check_frame_thickness;
+                packrule.check_glass_thickness = rule.check_glass_thickness;
             }
             if (pallet_flag == ("N"))
             {
@@ -209,6 +229,11 @@ namespace WebMes_L8.Application.Services.Service.Base
                             result.ErrorMsg = Lang.KH2(1, "序列号【{0}】耐压数据不合格", v_serial);
                             return result;
                         }
+                    }
+                    if (pvm.ny_result != "PASS" && pvm.ny_result != "合格")
+                    {
+                        result.ErrorMsg = Lang.KH2(1, "序列号【{0}】耐压数据不合格", v_serial);
+                        return result;
                     }
                 }
                 if (packrule.check_sm.Equals("Y")) //三码验证
