@@ -112,13 +112,11 @@ namespace WebMes_L8.Application.Services.Service.Base
                                           + "VALUES (GETDATE(), '包装混包记录', N'', N'组件号(" + EscapeSql(serialNo) + ")混包进托盘号("
                                           + EscapeSql(data3.pallet_nbr) + "),混包配置(" + EscapeSql(gradestr) + ")');";
                                         int ret = _packPalletsRepository.ExecuteSql(sql5);
-                                        // A match only writes a log row, and the loop breaks on
-                                        // the inner list only. The method still returns "" after
-                                        // this, so callers get no pallet number from the mixed
-                                        // path.
+                                        // A match writes a log row and returns the found pallet
+                                        // number to the caller.
                                         if (ret >= 1)
                                         {
-                                            break;
+                                            return data3.pallet_nbr;
                                         }
                                     }
                                 }
