@@ -88,7 +88,7 @@ namespace WebMes_L8.Application.Services.Service.Base
                                     var addrows = _packPalletsRepository.ExecuteSql(sql1);
                                     if (addrows >= 1)
                                     {
-                                        break;
+                                        return plate.pallet_nbr;
                                     }
                                 }
                             }
