@@ -366,6 +366,7 @@ namespace WebMes_L8.Application.Services.Service.Base
                 if (_assemblyStatusRepository.QueryList(s => s.pallet_nbr == pallet_nbr).Count == 1)
                 {
                     error = Lang.KH2(20952, "无法移除托盘中最后一块组件，请尝试删除此托盘重新入托");
+                    _unitOfWork.RollBackTran();
                     return false;
                 }
 
