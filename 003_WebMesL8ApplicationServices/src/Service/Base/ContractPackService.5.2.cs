@@ -56,7 +56,7 @@ namespace WebMes_L8.Application.Services.Service.Base
                 case "≤ISC<=":
                 case "＜ISC<=":
                 case "<=ISC<=":
-                case "<ISC<<=":
+                case "<ISC<=":
                         sql3 = $@"select isc v_current, surf_temp v_surf_temp, pmax v_pmax from mes_level2_iface.dbo.iv where serial_nbr='{safeSerial}'";
                         break;
                 default:
@@ -176,7 +176,7 @@ namespace WebMes_L8.Application.Services.Service.Base
                             case "<ISC≤":
                             case "＜ISC≤":
                             case "＜ISC<=":
-                            case "<ISC<<=":
+                            case "<ISC<=":
                                 if ((serialValue > item.Max || serialValue < item.Min || serialValue == item.Min))
                                 {
                                     count++;
@@ -205,7 +205,7 @@ namespace WebMes_L8.Application.Services.Service.Base
             string currentLiteral = decimal.Parse(iv_info.v_current, NumberStyles.Float, CultureInfo.InvariantCulture).ToString(CultureInfo.InvariantCulture);
             string t = @"select j.Gear v_power_grade, k.Gear v_current_grade,a.el_grade v_el_grade, f.pmax v_pmax, a.ex_workorder v_pack_workorder from assembly_status a
 		                            	left join mes_level2_iface.dbo.iv f on f.serial_nbr=a.serial_nbr
-		                            	left join wo_mfg h on h.workorder=a.workorder
+		                            	left join wo_mfg h on h.workorder=a.ex_workorder
 										left join [mes_main].[dbo].[NormalGear] j on h.workorder = j.WorkOrder  and j.Type = 'NormalPowerGear' and f.pmax>=j.Min and f.pmax<j.Max
 										left join [mes_main].[dbo].[NormalGear] k on h.workorder = k.WorkOrder  and k.Type = 'NormalCurrentGear'
 		                            		and k.ManagerData=j.Gear
