@@ -67,7 +67,7 @@ namespace WebMes_L8.Application.Services.Service.Base
                 case "<=ISC<=":
                 case "<ISC≤":
                 case "＜ISC≤":
-                case "<ISC<<=":
+                case "<ISC<=":
                 case "＜ISC<=":
                 case "<ISC<":
                 case "＜ISC＜":
@@ -206,7 +206,7 @@ namespace WebMes_L8.Application.Services.Service.Base
 								break;
 							case "<ISC≤":
 							case "＜ISC≤":
-							case "<ISC<<=":
+							case "<ISC<=":
 							case "＜ISC<=":
 								if (serialIv.v_current != null)
 								{
@@ -271,11 +271,10 @@ namespace WebMes_L8.Application.Services.Service.Base
             string currentValue = decimal.Parse(serialIv.v_current, NumberStyles.Float, CultureInfo.InvariantCulture).ToString(CultureInfo.InvariantCulture);
             // The power band j must hold pmax in [Min, Max). The current band k must belong to j's
             // gear through ManagerData and hold the current in [Min, Max), whatever the token was
-            // above. This query joins wo_mfg on a.workorder, while the earlier ones use
-            // ex_workorder.
+            // above. This query joins wo_mfg on a.ex_workorder, as the earlier ones do.
             string sql2 = $@"select j.Gear v_power_grade, k.Gear v_current_grade,a.el_grade v_el_grade, f.pmax v_pmax, a.ex_workorder v_pack_workorder from assembly_status a
 		                            	left join mes_level2_iface.dbo.iv f on f.serial_nbr=a.serial_nbr
-		                            	left join wo_mfg h on h.workorder=a.workorder
+		                            	left join wo_mfg h on h.workorder=a.ex_workorder
 										left join [mes_main].[dbo].[NormalGear] j on h.workorder = j.WorkOrder  and j.Type = 'NormalPowerGear' and f.pmax>=j.Min and f.pmax<j.Max
 										left join [mes_main].[dbo].[NormalGear] k on h.workorder = k.WorkOrder  and k.Type = 'NormalCurrentGear'
 		                            		and k.ManagerData=j.Gear
