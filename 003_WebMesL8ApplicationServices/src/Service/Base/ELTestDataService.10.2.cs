@@ -47,7 +47,7 @@ namespace WebMes_L8.Application.Services.Service.Base
             }
             response.final_grade = iassemblyStatus.final_grade;
             var sql1 = @"select b.* from mes_main.dbo.assembly_status a
-                         left join mes_main.dbo.config_products b
+                         inner join mes_main.dbo.config_products b
                          on a.product_code = b.product_code
                          where a.serial_nbr = '"+ EscapeSqlLiteral(request.serial_nbr) + "'";
             var productStatus= _iAssemblyStatusRepository.Query<config_products>(sql1)?.FirstOrDefault();
@@ -104,6 +104,7 @@ namespace WebMes_L8.Application.Services.Service.Base
                 return response;
             }
             response.nx_parameter = Ny_data;
+            response.result = true;
            
             return response;
 
@@ -168,14 +169,14 @@ where b.active_flag = 1 and a.wks_id = '" + EscapeSqlLiteral(wks) + "'\r\n";
             string yestDate = ((DateTime.Now).AddDays(-1).Lucid(true, false, false));
             string startlucidTime = ""; string endlucidTime = "";
             //获取当前时间属于白班 则开始时间取今天+指定时间 结束时间取今天+指定时间
-            if ((TimeSpan.Parse(currentTime) >= TimeSpan.Parse(Day.shift_time)) && (TimeSpan.Parse(currentTime) < TimeSpan.Parse(Day.end_time)))
+            if (Day != null && (TimeSpan.Parse(currentTime) >= TimeSpan.Parse(Day.shift_time)) && (TimeSpan.Parse(currentTime) < TimeSpan.Parse(Day.end_time)))
             {
                 startlucidTime = currentDate + " " + Day.shift_time;
                 endlucidTime = currentDate + " " + Day.end_time;
 
             }
             //获取当前时间属于夜班
-            if ((TimeSpan.Parse(currentTime) >= TimeSpan.Parse(NightWork.shift_time)) || (TimeSpan.Parse(currentTime) < TimeSpan.Parse(NightWork.end_time)))
+            if (NightWork != null && ((TimeSpan.Parse(currentTime) >= TimeSpan.Parse(NightWork.shift_time)) || (TimeSpan.Parse(currentTime) < TimeSpan.Parse(NightWork.end_time))))
             {
                 //当前时间在00：00之后且早于夜班结束时间 则开始日期为昨天+指定开始时间  结束日期为 当前
                 if (TimeSpan.Parse(currentTime) >= TimeSpan.Parse("00:00") && TimeSpan.Parse(currentTime) < TimeSpan.Parse(NightWork.end_time))
