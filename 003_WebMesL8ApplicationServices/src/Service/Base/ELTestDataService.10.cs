@@ -64,8 +64,8 @@ namespace WebMes_L8.Application.Services.Service.Base
                 wks_id = serialCodeCheck.wks_id ?? "",
                 create_date = DateTime.Now,
                 Operator = "mesadmin",
-                second_serial_nbr = serialCodeCheck.serialNbrs[1]?.serialNbr ?? "",
-                third_serial_nbr = serialCodeCheck.serialNbrs[2]?.serialNbr ?? "",
+                second_serial_nbr = serialCodeCheck.serialNbrs.ElementAtOrDefault(1)?.serialNbr ?? "",
+                third_serial_nbr = serialCodeCheck.serialNbrs.ElementAtOrDefault(2)?.serialNbr ?? "",
                 result = serialCodeCheck.result ?? "",
                 morecode_message = serialCodeCheck.defectInfo ?? "",
             };
@@ -307,8 +307,8 @@ namespace WebMes_L8.Application.Services.Service.Base
                 wks_id = moreCodeCheck.wks_id ?? "",
                 create_date = DateTime.Now,
                 Operator = "mesadmin",
-                second_serial_nbr = moreCodeCheck.serialNbrs[1]?.serialNbr ?? "",
-                third_serial_nbr = moreCodeCheck.serialNbrs[2]?.serialNbr ?? "",
+                second_serial_nbr = moreCodeCheck.serialNbrs?.ElementAtOrDefault(1)?.serialNbr ?? "",
+                third_serial_nbr = moreCodeCheck.serialNbrs?.ElementAtOrDefault(2)?.serialNbr ?? "",
                 result = moreCodeCheck.result ?? "",
                 morecode_message = moreCodeCheck.defectInfo ?? "",
                 nameplate_wks_id = nameplatedetection.wks_id ?? "",
@@ -417,7 +417,7 @@ namespace WebMes_L8.Application.Services.Service.Base
 
 
             var select_configproducts = @"select b.* from mes_main.dbo.assembly_status a
-                         left join mes_main.dbo.config_products b
+                         inner join mes_main.dbo.config_products b
                          on a.product_code = b.product_code
                          where a.serial_nbr = '" + EscapeSqlLiteral(request.serial_nbr) + "'";
             var configproducts = _iAssemblyStatusRepository
