@@ -57,7 +57,7 @@ namespace WebMes_L8.Application.Services.Service.Base
             string wk_visitdate = "";
             // Day shift: the start is inclusive and the end exclusive, matching the half-open
             // range in the SQL.
-            if (TimeSpan.Parse(date_time) >= TimeSpan.Parse(shift_time.shift_time) && TimeSpan.Parse(date_time) < TimeSpan.Parse(shift_time.end_time))
+            if (shift_time != null && TimeSpan.Parse(date_time) >= TimeSpan.Parse(shift_time.shift_time) && TimeSpan.Parse(date_time) < TimeSpan.Parse(shift_time.end_time))
             {
                 wks_visitdate = visit_date + " " + shift_time.shift_time;
                 wk_visitdate = visit_date + " " + shift_time.end_time;
@@ -65,7 +65,7 @@ namespace WebMes_L8.Application.Services.Service.Base
             // The night shift crosses midnight, so a time belongs to it when it is after the shift
             // start or before the shift end. This check runs after the day-shift check, so the
             // night shift wins if both match.
-            if (TimeSpan.Parse(date_time) >= TimeSpan.Parse(endshift_types.shift_time) || TimeSpan.Parse(date_time) < TimeSpan.Parse(endshift_types.end_time))
+            if (endshift_types != null && (TimeSpan.Parse(date_time) >= TimeSpan.Parse(endshift_types.shift_time) || TimeSpan.Parse(date_time) < TimeSpan.Parse(endshift_types.end_time)))
             {
                 // Example with a night shift of 20:00–08:00: at 02:30 the window runs from
                 // yesterday 20:00 to today 08:00, and at 21:00 it runs from today 20:00 to
