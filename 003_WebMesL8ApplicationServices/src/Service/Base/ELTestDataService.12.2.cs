@@ -304,10 +304,10 @@ namespace WebMes_L8.Application.Services.Service.Base
                 if (specialTempInfo)
                 {
                     var positionList = JsonConvert.DeserializeObject<List<Position>>((NYSetting as Ruler_SeparatorRuleSetting).filmposition.ToString());
-                    // separator_id is the first configured position for which the rule's film list
-                    // contains the slot's return_value. If no position qualifies, FirstOrDefault
+                    // separator_id is the slot's own position when the rule's film list contains
+                    // the slot's return_value. If no position qualifies, FirstOrDefault
                     // returns null and the conversion throws.
-                    separator_id = Convert.ToInt64(positionSeperatorList.Where(s => positionList.Where(s => s.position == co.return_value).Any()).FirstOrDefault().separator_pos_id);
+                    separator_id = Convert.ToInt64(positionSeperatorList.Where(s => s == co && positionList.Where(p => p.position == s.return_value).Any()).FirstOrDefault().separator_pos_id);
                     return positionList;
                 }
                 else
@@ -340,7 +340,7 @@ namespace WebMes_L8.Application.Services.Service.Base
         (r.Nameplate_detection == detectionCheckList.nameplate_result || r.Nameplate_detection == "其它" || r.Nameplate_detection.IsEmpty()) &&
         (r.Energy_detection == detectionCheckList.energy_result || r.Energy_detection == "其它" || r.Energy_detection.IsEmpty()) &&
         (r.Color_detection == detectionCheckList.color_result || r.Color_detection == "其它" || r.Color_detection.IsEmpty()) &&
-        (r.ny_result == yd_data.result || r.ny_result == "其它" || r.ny_result.IsEmpty()) 
+        (r.ny_result == yd_data?.result || r.ny_result == "其它" || r.ny_result.IsEmpty()) 
                 )||
          (r.type_id == (int)SeparatorType.Temp_Gear && r.Temp_Gear == tempGrade)
         ).OrderByDescending(r => r.id).FirstOrDefault();
@@ -394,9 +394,9 @@ namespace WebMes_L8.Application.Services.Service.Base
             var poscode2 = ln_posList2.ToString().Split(",");
 
             // separator_id is resolved from the last token of the raw filmposition text. The
-            // surrounding quotes and bracket stay on the token, so it must equal separator_pos_id
-            // exactly as written.
-            var co2 = positionSeperatorList.Where(s => s.separator_pos_id == poscode2.LastOrDefault()).FirstOrDefault();
+            // surrounding quotes and bracket are trimmed from the token before it is compared
+            // with separator_pos_id.
+            var co2 = positionSeperatorList.Where(s => s.separator_pos_id == poscode2.LastOrDefault().Trim('[', ']', '"', ' ')).FirstOrDefault();
             var positionList2 = JsonConvert.DeserializeObject<List<Position>>(result.filmposition.ToString());
             separator_id = Convert.ToInt64(positionSeperatorList.Where(s => positionList2.Where(s => s.position == co2.return_value).Any()).FirstOrDefault().separator_pos_id);
 
@@ -1121,7 +1121,7 @@ namespace WebMes_L8.Application.Services.Service.Base
                 if (specialTempInfo)
                 {
                     var positionList = JsonConvert.DeserializeObject<List<Position>>(NYSetting.filmposition.ToString());
-                    separator_id = Convert.ToInt64(positionSeperatorList.Where(s => positionList.Where(s => s.position == co.return_value).Any()).FirstOrDefault().separator_pos_id);
+                    separator_id = Convert.ToInt64(positionSeperatorList.Where(s => s == co && positionList.Where(p => p.position == s.return_value).Any()).FirstOrDefault().separator_pos_id);
                     return (positionList, "");
                 }
                 else
@@ -1149,7 +1149,7 @@ namespace WebMes_L8.Application.Services.Service.Base
         (r.Nameplate_detection == detectionCheckList.nameplate_result || r.Nameplate_detection == "其它" || r.Nameplate_detection.IsEmpty()) &&
         (r.Energy_detection == detectionCheckList.energy_result || r.Energy_detection == "其它" || r.Energy_detection.IsEmpty()) &&
         (r.Color_detection == detectionCheckList.color_result || r.Color_detection == "其它" || r.Color_detection.IsEmpty()) &&
-        (r.ny_result == yd_data.result || r.ny_result == "其它" || r.ny_result.IsEmpty())
+        (r.ny_result == yd_data?.result || r.ny_result == "其它" || r.ny_result.IsEmpty())
                 )||
          (r.type_id == (int)SeparatorType.Temp_Gear && r.Temp_Gear == tempGrade)
         ).OrderByDescending(r => r.id).FirstOrDefault();
@@ -1195,7 +1195,7 @@ namespace WebMes_L8.Application.Services.Service.Base
             object ln_posList2 = result.filmposition.ToString();
             var poscode2 = ln_posList2.ToString().Split(",");
 
-            var co2 = positionSeperatorList.Where(s => s.separator_pos_id == poscode2.LastOrDefault()).FirstOrDefault();
+            var co2 = positionSeperatorList.Where(s => s.separator_pos_id == poscode2.LastOrDefault().Trim('[', ']', '"', ' ')).FirstOrDefault();
             var positionList2 = JsonConvert.DeserializeObject<List<Position>>(result.filmposition.ToString());
             separator_id = Convert.ToInt64(positionSeperatorList.Where(s => positionList2.Where(s => s.position == co2.return_value).Any()).FirstOrDefault().separator_pos_id);
 
