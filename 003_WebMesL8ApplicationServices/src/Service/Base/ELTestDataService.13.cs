@@ -36,10 +36,11 @@ namespace WebMes_L8.Application.Services.Service.Base
             {
               
                 // Code settings are always looked up under the fixed category "巡检".
+                int firstNew = returnData.Count;
                 returnData.AddRange(this.GetIELTestDataRepository().GetRuler_SeparatorRuleSetting(item.customerrule_column, serial,"巡检"));
                 if(returnData.Count> 0)
                 {
-                    foreach(var s in returnData)
+                    foreach(var s in returnData.Skip(firstNew))
                     {
                         s.Repeat_separation_times = item.Repeat_separation_times.ToString();
                     }
@@ -50,10 +51,11 @@ namespace WebMes_L8.Application.Services.Service.Base
             foreach (var item in GetSeperateor_Category_list)
             {
                 // Each category setting is looked up under its own defect category.
+                int firstNew = returnData.Count;
                 returnData.AddRange(this.GetIELTestDataRepository().GetRuler_SeparatorRuleSetting(item.customerrule_column, serial, item.DefectCategory));
                 if (returnData.Count > 0)
                 {
-                    foreach (var s in returnData)
+                    foreach (var s in returnData.Skip(firstNew))
                     {
                         s.Repeat_separation_times = item.Repeat_separation_times.ToString();
                     }
@@ -64,10 +66,11 @@ namespace WebMes_L8.Application.Services.Service.Base
             foreach (var item in GetSeperateor_Flawdb_list)
             {
                 // Function settings are always looked up under the fixed category "功能".
+                int firstNew = returnData.Count;
                 returnData.AddRange(this.GetIELTestDataRepository().GetRuler_SeparatorRuleSetting(item.customerrule_column, serial, "功能"));
                 if (returnData.Count > 0)
                 {
-                    foreach (var s in returnData)
+                    foreach (var s in returnData.Skip(firstNew))
                     {
                         s.Repeat_separation_times = item.Repeat_separation_times.ToString();
                     }
