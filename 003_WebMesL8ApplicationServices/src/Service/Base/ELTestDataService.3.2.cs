@@ -154,7 +154,8 @@ namespace WebMes_L8.Application.Services.Service.Base
                 return request;
             }
 
-            // result is not set on success, so it keeps whatever value the caller sent in.
+            // result is set to true on success.
+            request.result = true;
             request.msg = Lang.KH2(130742L, "【{0}】: 返修成功", request.serial_nbr);
             return request;
         }
