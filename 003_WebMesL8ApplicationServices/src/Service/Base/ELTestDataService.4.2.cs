@@ -286,7 +286,7 @@ namespace WebMes_L8.Application.Services.Service.Base
                 // The defect rows and the visit row are written in one transaction, so a failed
                 // insert of either rolls back both. The visit row is written only when at least
                 // one defect was parsed.
-                _unitOfWork.InTran(() =>
+                var saved = _unitOfWork.InTran(() =>
                 {
                     if (ellist.Count > 0)
                     {
@@ -303,6 +303,10 @@ namespace WebMes_L8.Application.Services.Service.Base
 
                     return true;
                 });
+                if (!saved)
+                {
+                    return "保存失败";
+                }
             }
             catch (Exception ex)
             {
@@ -321,7 +325,7 @@ namespace WebMes_L8.Application.Services.Service.Base
             // The requested position is kept only when the caller's profile matches this
             // installation's profile and the area matches the line's area. Every other case routes
             // to position "10".
-            if (profile1 == profile && areacode == Ser_lineNo.area_code)
+            if (profile1 == profile && areacode == Ser_lineNo?.area_code)
             {
                 return pos;
             }
