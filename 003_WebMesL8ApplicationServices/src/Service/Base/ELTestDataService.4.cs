@@ -458,10 +458,10 @@ namespace WebMes_L8.Application.Services.Service.Base
                     var contents = _securityCodeItemRepository.GetSecurityCodeInfo(material.Value);
                     if (contents.Count() > 0)
                     { 
-                        // The pool must still hold at least one unbound item, even when this
+                        // The pool must still hold at least one unbound item, unless this
                         // serial is already bound. Otherwise the exhausted-pool error below is
                         // returned.
-                        if (contents.Where(x => x.serial_nbr == "" || x.serial_nbr == null)
+                        if (contents.Where(x => x.serial_nbr == "" || x.serial_nbr == null || x.serial_nbr == serialNbr)
                                     .Count() > 0)
                         {
                             security_code_item security_Code_Item = new security_code_item();
