@@ -157,7 +157,7 @@ namespace WebMes_L8.Application.Services.Service.Base
             // the line's area. Every other case returns "10".
             if(currentProfile == profile)
             {
-                if (areacode == areacodeInfo.area_code)
+                if (areacodeInfo != null && areacode == areacodeInfo.area_code)
                 {
                     return pos;
                 }
