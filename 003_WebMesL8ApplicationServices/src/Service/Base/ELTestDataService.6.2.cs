@@ -92,12 +92,12 @@ namespace WebMes_L8.Application.Services.Service.Base
 
             // Under the sylerex profile the junction-box image is never required, whatever the
             // customer flag says.
-            if (Config.Profile != "sylerex" && wocustomer.jbox_control_flag == 1 && string.IsNullOrEmpty(info.v_jbox_status))
+            if (Config.Profile != "sylerex" && wocustomer?.jbox_control_flag == 1 && string.IsNullOrEmpty(info.v_jbox_status))
             {
                 return "没有上传接线盒图片!!!";
             }
 
-            if (wocustomer.ny_control_flag == 1 && string.IsNullOrEmpty(info.v_ny_result))
+            if (wocustomer?.ny_control_flag == 1 && string.IsNullOrEmpty(info.v_ny_result))
             {
                 return "没有上传耐压数据!!!";
             }
@@ -312,18 +312,16 @@ namespace WebMes_L8.Application.Services.Service.Base
                             {
                                 return "未获取到卡控信息最大值，最小值";
                             }
-                            // The measured value is rounded to 4 places but the limits to whole
-                            // numbers. With Min 0.7 the limit rounds to 1, so a value of 0.95
-                            // fails.
-                            if (Math.Round(listSoeInfo.v_values, 4) < Math.Round(item.Min.Value))
+                            // The measured value and the limits are both rounded to 4 places.
+                            if (Math.Round(listSoeInfo.v_values, 4) < Math.Round(item.Min.Value, 4))
                             {
                                 return item.Gear + ":当前值为:'" + Math.Round(listSoeInfo.v_values, 4).ToString() + "'低于设置的最小值:" +
-                                    Math.Round(item.Min.Value).ToString();
+                                    Math.Round(item.Min.Value, 4).ToString();
                             }
-                            else if (Math.Round(listSoeInfo.v_values, 4) > Math.Round(item.Max.Value))
+                            else if (Math.Round(listSoeInfo.v_values, 4) > Math.Round(item.Max.Value, 4))
                             {
                                 return item.Gear + ":当前值为:'" + Math.Round(listSoeInfo.v_values, 4).ToString() + "'大于设置的最大值:" +
-                                    Math.Round(item.Max.Value).ToString();
+                                    Math.Round(item.Max.Value, 4).ToString();
                             }
                         }
                     }
