@@ -161,7 +161,7 @@ where b.return_value is not null and a.active_flag = '1' and b.line_id = '{SqlTe
                 var sql = $" select * from mes_level2_iface.dbo.separator_pack_log where (pack_pallet is null or pack_pallet='' ) and line_id='{SqlText(line)}' and return_value ='{SqlText(model.sep_pos)}' ";
                 var alllist = _separatorPacklogRepository.Query<separator_pack_log>(sql);
                 var list = fullPosition.Find(s => s.position == model.sep_pos);
-                // If the open count is neither zero nor the slot's quantity, no row is written.
+                // If the open count is neither zero nor the slot's quantity, the number comes from the database count.
                 if (alllist.Count() == 0)
                 {
                     log.pack_seq = 1;
@@ -169,6 +169,11 @@ where b.return_value is not null and a.active_flag = '1' and b.line_id = '{SqlTe
                 }
                 else if (alllist.Count() == list?.quantity)
                 {
+                    _separatorPacklogRepository.Addlog(log);
+                }
+                else
+                {
+                    log.pack_seq = alllist.Count() + 1;
                     _separatorPacklogRepository.Addlog(log);
                 }
             }
