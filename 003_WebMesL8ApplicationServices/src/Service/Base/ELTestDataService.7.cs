@@ -62,11 +62,11 @@ namespace WebMes_L8.Application.Services.Service.Base
 
             //判断客户控制接线盒图片和耐压数据
             customers customerinfo = _customersRepository.QueryList(s => s.cust_id == info.v_customer).FirstOrDefault();
-            if (Config.Profile != "sylerex" && customerinfo.jbox_control_flag == 1 && string.IsNullOrEmpty(info.v_jbox_status))
+            if (Config.Profile != "sylerex" && customerinfo?.jbox_control_flag == 1 && string.IsNullOrEmpty(info.v_jbox_status))
             {
                 return "没有上传接线盒图片!!!";
             }
-            if (customerinfo.ny_control_flag == 1 && string.IsNullOrEmpty(info.v_ny_result))//判断客户是否控制耐压
+            if (customerinfo?.ny_control_flag == 1 && string.IsNullOrEmpty(info.v_ny_result))//判断客户是否控制耐压
             {
                 return "没有上传耐压数据!!!";
             }
@@ -214,13 +214,13 @@ namespace WebMes_L8.Application.Services.Service.Base
                             {
                                 return "未获取到卡控信息最大值，最小值";
                             }
-                            if (Math.Round(info5.v_values, 4) < Math.Round(Convert.ToDecimal(barrier.Min)))
+                            if (Math.Round(info5.v_values, 4) < Math.Round(Convert.ToDecimal(barrier.Min), 4))
                             {
-                                return barrier.Gear + ":当前值为:'" + Math.Round(info5.v_values, 4).ToString() + "'" + "低于设置的最小值:" + Math.Round(Convert.ToDecimal(barrier.Min)).ToString();
+                                return barrier.Gear + ":当前值为:'" + Math.Round(info5.v_values, 4).ToString() + "'" + "低于设置的最小值:" + Math.Round(Convert.ToDecimal(barrier.Min), 4).ToString();
                             }
-                            if (Math.Round(info5.v_values, 4) > Math.Round(Convert.ToDecimal(barrier.Max)))
+                            if (Math.Round(info5.v_values, 4) > Math.Round(Convert.ToDecimal(barrier.Max), 4))
                             {
-                                return barrier.Gear + ":当前值为:'" + Math.Round(info5.v_values, 4).ToString() + "'" + "大于设置的最大值:" + Math.Round(Convert.ToDecimal(barrier.Max)).ToString();
+                                return barrier.Gear + ":当前值为:'" + Math.Round(info5.v_values, 4).ToString() + "'" + "大于设置的最大值:" + Math.Round(Convert.ToDecimal(barrier.Max), 4).ToString();
                             }
                         }
                     }
