@@ -94,13 +94,13 @@ namespace WebMes_L8.Application.Services.Service.Base
             // result to NG and stores the message, so every request leaves a trace.
             wks_SerialSecurityCode_Log log = new wks_SerialSecurityCode_Log()
             {
-                serial_nbr = serialCodeCheck.serialNbrs[0]?.serialNbr ?? "",
+                serial_nbr = serialCodeCheck.serialNbrs?.ElementAtOrDefault(0)?.serialNbr ?? "",
                 SecurityCode = serialCodeCheck.SecurityCode ?? "",
                 wks_id = serialCodeCheck.wks_id ?? "",
                 create_date = DateTime.Now,
                 Operator = "mesadmin",
-                second_serial_nbr = serialCodeCheck.serialNbrs[1]?.serialNbr ?? "",
-                third_serial_nbr = serialCodeCheck.serialNbrs[2]?.serialNbr ?? "",
+                second_serial_nbr = serialCodeCheck.serialNbrs?.ElementAtOrDefault(1)?.serialNbr ?? "",
+                third_serial_nbr = serialCodeCheck.serialNbrs?.ElementAtOrDefault(2)?.serialNbr ?? "",
                 result = serialCodeCheck.result ?? "",
                 morecode_message = serialCodeCheck.defectInfo ?? "",
 
@@ -446,8 +446,8 @@ namespace WebMes_L8.Application.Services.Service.Base
                 wks_id = moreCodeCheck.wks_id ?? "",
                 create_date = DateTime.Now,
                 Operator = "mesadmin",
-                second_serial_nbr = moreCodeCheck.serialNbrs[1]?.serialNbr ?? "",
-                third_serial_nbr = moreCodeCheck.serialNbrs[2]?.serialNbr ?? "",
+                second_serial_nbr = moreCodeCheck.serialNbrs?.ElementAtOrDefault(1)?.serialNbr ?? "",
+                third_serial_nbr = moreCodeCheck.serialNbrs?.ElementAtOrDefault(2)?.serialNbr ?? "",
                 result = moreCodeCheck.result ?? "",
                 morecode_message = moreCodeCheck.defectInfo ?? "",
                 nameplate_wks_id = Nameplatedetection.wks_id ?? "",
