@@ -147,6 +147,7 @@ namespace WebMes_L8.Application.Services.Service.Base
                     _unitOfWork.RollBackTran();
                     return "保存失败";
                 }
+                _unitOfWork.CommitTran();
             }
             catch (Exception)
             {
@@ -202,7 +203,7 @@ namespace WebMes_L8.Application.Services.Service.Base
                           on c.process_code = d.process_code
                           left join [mes_main].[dbo].[df_serial_status] e
                           on e.serial_status = c.serial_status
-                          LEFT JOIN mes_main.dbo.defects f ON f.serial_nbr = c.serial_nbr
+                          LEFT JOIN (SELECT serial_nbr, remark, ROW_NUMBER() OVER (PARTITION BY serial_nbr ORDER BY aiid DESC) as rn FROM mes_main.dbo.defects) f ON f.serial_nbr = c.serial_nbr AND f.rn = 1
                           where c.pallet_nbr is null and a.lot_nbr = '" + BatchNo?.Replace("'", "''") + "'";
             var listData = _configDefectGroupRepository.GetBySQL(sql);
 
