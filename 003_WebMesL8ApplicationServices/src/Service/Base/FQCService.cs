@@ -236,9 +236,8 @@ namespace WebMes_L8.Application.Services.Service.Base
         /// <summary>
         /// Lists the modules traced to one material lot. A module's status row is joined only when
         /// its work order matches the work order of the packed lot. The WHERE test on c.pallet_nbr
-        /// also drops lot rows that have no matching status row. The LEFT JOIN to defects returns
-        /// one row for each defect of a module, so a module with several defects appears several
-        /// times.
+        /// also drops lot rows that have no matching status row. Only the latest defect of a module
+        /// is joined, so each module appears once.
         /// </summary>
         public List<object> getSerialListByBatchNo(string BatchNo)
         {
@@ -252,7 +251,7 @@ namespace WebMes_L8.Application.Services.Service.Base
                           on c.process_code = d.process_code
                           left join [mes_main].[dbo].[df_serial_status] e
                           on e.serial_status = c.serial_status
-                          LEFT JOIN mes_main.dbo.defects f ON f.serial_nbr = c.serial_nbr
+                          LEFT JOIN (SELECT serial_nbr, remark, ROW_NUMBER() OVER (PARTITION BY serial_nbr ORDER BY aiid DESC) as rn FROM mes_main.dbo.defects) f ON f.serial_nbr = c.serial_nbr AND f.rn = 1
                           where c.pallet_nbr is null and a.lot_nbr = '" + BatchNo?.Replace("'", "''") + @"'";
 
             return _configDefectGroupRepository.GetBySQL(sql);
