@@ -134,7 +134,7 @@ namespace WebMes_L8.Application.Services.Service.Base
             //老化时间
 
             DateTime lifetestBeginTime = new DateTime();
-            if (List[0]?.wks_visit_date != null)
+            if (List.Count > 0 && List[0]?.wks_visit_date != null)
             {
                 lifetestBeginTime = (DateTime)List[0]?.wks_visit_date;
             }
