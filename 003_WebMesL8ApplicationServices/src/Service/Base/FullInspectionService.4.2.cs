@@ -313,13 +313,12 @@ namespace WebMes_L8.Application.Services.Service.Base
         /// <returns></returns>
         public List<object> GetSerialExteriorGrade(string serial)
         {
-            // Because of the left joins and isnull, a known serial whose customer has no
-            // configured grades still returns one row with ''. The full list below is therefore
-            // only used when the serial itself is not found.
+            // Rows without a configured grade are filtered out, so the full list below is used
+            // when the serial is not found or its customer has no configured grades.
             var sql = @"  select isnull(C.exterior_grade,'') as exterior_grade from mes_main.dbo.assembly_status a
                             left join mes_main.dbo.wo_mfg b  on a.workorder = b.workorder
                             left join mes_main.dbo.config_finalgrade c on c.customer = b.customer
-                            where a.serial_nbr = '" + SqlEscape(serial) + @"' GROUP BY c.exterior_grade";
+                            where a.serial_nbr = '" + SqlEscape(serial) + @"' and c.exterior_grade is not null GROUP BY c.exterior_grade";
             var result = _workOrderRepository.GetDataBysql(sql);
             if (result.Count == 0)
             {
@@ -337,11 +336,11 @@ namespace WebMes_L8.Application.Services.Service.Base
         public List<object> GetSerialELGrade(string serial)
         {
             // This follows the same rule as the exterior grade query: the fallback list is used
-            // only when no assembly_status row matches.
+            // when the serial is not found or its customer has no configured grades.
             var sql = @"  select isnull(C.el_grade,'') as el_grade from mes_main.dbo.assembly_status a
                             left join mes_main.dbo.wo_mfg b  on a.workorder = b.workorder
                             left join mes_main.dbo.config_finalgrade c on c.customer = b.customer
-                            where a.serial_nbr = '" + SqlEscape(serial) + @"' GROUP BY c.el_grade";
+                            where a.serial_nbr = '" + SqlEscape(serial) + @"' and c.el_grade is not null GROUP BY c.el_grade";
             var result = _workOrderRepository.GetDataBysql(sql);
             if (result.Count == 0)
             {
