@@ -290,7 +290,7 @@ namespace WebMes_L8.Application.Services.Service.Base
                 string processId = workOrderInfoModel.ProcessGroupId;
 
                 var n50 = _cfgProcessRepository.QuerySingle(x => x.process_group_id.ToString() == processId && x.process_code == "N50");
-                if (n50.process_idx == null)
+                if (n50 == null || n50.process_idx == null)
                 {
                     return Lang.KH2(130860L, "组件流程获取失败，返工失败");
                 }
