@@ -132,7 +132,7 @@ public partial class FullInspectionService : IFullInspectionService
         {
             string traceWorkstation = $@"SELECT top 1  DATEDIFF(minute, a.wks_visit_date,GETDATE()) v_time_span
 			                            FROM trace_workstation_visit a
-			                            left join config_workstation b on a.wks_id=b.wks_id and b.process_code='{SqlText(processData.v_last_wks_type)}'
+			                            inner join config_workstation b on a.wks_id=b.wks_id and b.process_code='{SqlText(processData.v_last_wks_type)}'
 			                            WHERE a.serial_nbr='{SqlText(serialNo)}'  ORDER by aiid DESC";
             var traceWorkstationRes = _traceWorkstationVisitRepository.GetDataBySql(traceWorkstation);
             var traceWorkstationData = new BaseService<TimeMode>().ConvertDynamicToDto(traceWorkstationRes).FirstOrDefault();
@@ -172,7 +172,7 @@ public partial class FullInspectionService : IFullInspectionService
                     left join mes_main.dbo.df_source b on a.Module_Color = b.source_value and b.source_group_name = 'MOD_COLOR'
                     where a.serial_nbr = '{SqlText(serial)}'";
         var dt = _traceWorkstationVisitRepository.GetDataBySql(sql);
-        return  new BaseService<ColorData>().ConvertDynamicToDto(dt).FirstOrDefault().source_desc;
+        return  new BaseService<ColorData>().ConvertDynamicToDto(dt).FirstOrDefault()?.source_desc ?? "未找到颜色";
     }
     /// <summary>
     /// 检查耐压测试
