@@ -132,7 +132,7 @@ namespace WebMes_L8.Application.Services.Service.Base
             {
                 string sql3 = $@"SELECT top 1  DATEDIFF(minute, a.wks_visit_date,GETDATE()) v_time_span
 			                            FROM trace_workstation_visit a
-			                            left join config_workstation b on a.wks_id=b.wks_id and b.process_code='{configMode.v_last_wks_type?.Replace("'", "''")}'
+			                            inner join config_workstation b on a.wks_id=b.wks_id and b.process_code='{configMode.v_last_wks_type?.Replace("'", "''")}'
 			                            WHERE a.serial_nbr='{serialNo?.Replace("'", "''")}'  ORDER by aiid DESC";
                 var dataTimeV = _traceWorkstationVisitRepository.GetDataBySql(sql3);
                 TimeMode timeMode = new BaseService<TimeMode>().ConvertDynamicToDto(dataTimeV).FirstOrDefault();
@@ -165,7 +165,7 @@ namespace WebMes_L8.Application.Services.Service.Base
                     where a.serial_nbr = '{serial?.Replace("'", "''")}'";
             var data = _traceWorkstationVisitRepository.GetDataBySql(sql);
             var result = new BaseService<ColorData>().ConvertDynamicToDto(data).FirstOrDefault();
-            return result.source_desc;
+            return result?.source_desc ?? "未找到颜色";
         }
 
         #endregion
