@@ -274,7 +274,7 @@ namespace WebMes_L8.Application.Services.Service.Base
                 case "≤ISC<=":
                 case "＜ISC<=":
                 case "<=ISC<=":
-                case "<ISC<<=":
+                case "<ISC<=":
                     l_final_sql = $@"select isc v_current, surf_temp v_surf_temp, pmax v_pmax from mes_level2_iface.dbo.iv where serial_nbr='{SqlText(v_serial_new)}'";
                     break;
                 default:
@@ -300,7 +300,7 @@ namespace WebMes_L8.Application.Services.Service.Base
                     $@"SELECT t2.final_grade v_final_grade
 				                FROM assembly_status t1
 				                INNER JOIN dbo.wo_mfg t3 on t1.ex_workorder=t3.workorder
-				                LEFT JOIN dbo.config_finalgrade t2 ON ( t2.customer=t3.customer and t1.exterior_grade = t2.exterior_grade and t1.el_grade = t2.el_grade)
+				                INNER JOIN dbo.config_finalgrade t2 ON ( t2.customer=t3.customer and t1.exterior_grade = t2.exterior_grade and t1.el_grade = t2.el_grade)
 				                WHERE t1.serial_nbr='{SqlText(v_serial_new)}'";
                 var l_data4 = _assemblyStatusRepository.GetAssemblyStatusBySql(l_sql4);
                 var l_mode4 = new BaseService<FinalGradeMode>().ConvertDynamicToDto(l_data4).FirstOrDefault();
@@ -332,7 +332,7 @@ namespace WebMes_L8.Application.Services.Service.Base
                         // record instead.
                         if (l_order.Count == 0)
                         {
-                            power_group_grade_id = _workOrderRepository.GetWoListByWorkOrder(l_ass.workorder)
+                            power_group_grade_id = _workOrderRepository.GetWoListByWorkOrder(l_ass.ex_workorder)
                                 .FirstOrDefault()?.power_grade_group_id;
                         }
                         else
