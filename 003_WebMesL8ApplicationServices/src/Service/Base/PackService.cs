@@ -272,7 +272,7 @@ namespace WebMes_L8.Application.Services.Service.Base
                 case "<=ISC<=":
                 case "<ISC≤":
                 case "＜ISC≤":
-                case "<ISC<<=":
+                case "<ISC<=":
                 case "＜ISC<=":
                 case "<ISC<":
                 case "＜ISC＜":
@@ -295,12 +295,10 @@ namespace WebMes_L8.Application.Services.Service.Base
             if (!string.IsNullOrEmpty(serial.el_grade))
             {
                 #region 测试工步配置的客户
-                // Because of the LEFT JOIN, a module with no matching config_finalgrade row still
-                // returns a row. final_grade is then null, and the update below writes null.
                 string finalgrade = $@"SELECT t2.final_grade v_final_grade
 				                FROM assembly_status t1
 				                INNER JOIN dbo.wo_mfg t3 on t1.ex_workorder=t3.workorder
-				                LEFT JOIN dbo.config_finalgrade t2 ON ( t2.customer=t3.customer and t1.exterior_grade = t2.exterior_grade and t1.el_grade = t2.el_grade)
+				                INNER JOIN dbo.config_finalgrade t2 ON ( t2.customer=t3.customer and t1.exterior_grade = t2.exterior_grade and t1.el_grade = t2.el_grade)
 				                WHERE t1.serial_nbr='{SqlValue(v_serial_new)}'";
                 var frallgrade = _assemblyStatusRepository.GetAssemblyStatusBySql(finalgrade);
                 BaseService<FinalGradeMode> baseUPServicesa = new BaseService<FinalGradeMode>();
@@ -326,7 +324,7 @@ namespace WebMes_L8.Application.Services.Service.Base
                         // power_grade_group_id is used.
                         if (resulttest.Count == 0)
                         {
-                            int? power_group_id = _workOrderRepository.GetWoListByWorkOrder(serial.workorder).FirstOrDefault().power_grade_group_id;
+                            int? power_group_id = _workOrderRepository.GetWoListByWorkOrder(serial.ex_workorder).FirstOrDefault()?.power_grade_group_id;
                             powergradegroup = power_group_id;
                         }
                         else
