@@ -48,6 +48,7 @@ namespace WebMes_L8.Application.Services.Service.Base
         public string SetBarcodeInfo(string SerialNum,string Line)
         {
             string result = string.Empty;
+            bool inTran = false;
             try
             {
                 #region 参数验证
@@ -220,6 +221,7 @@ FROM mes_main.dbo.assembly_status a
                 });
 
                 _unitOfWork.BeginTran();
+                inTran = true;
 
                 PackCornerProtector packCorner = new PackCornerProtector
                 {
@@ -239,7 +241,7 @@ FROM mes_main.dbo.assembly_status a
                 if (place == maxCount)
                 {
                     string delSql = string.Format("DELETE FROM [dbo].PackCornerProtector where Line ='{0}' and Position ='{1}'", safeLine, position);
-                    if (_packCornerProtectorRepository.ExecuteSql(delSql) <= 1)
+                    if (_packCornerProtectorRepository.ExecuteSql(delSql) <= 0)
                     {
                         _unitOfWork.RollBackTran();
                         result = "数据满额删除失败，语句：" + delSql;
@@ -248,6 +250,7 @@ FROM mes_main.dbo.assembly_status a
                 }
 
                 _unitOfWork.CommitTran();
+                inTran = false;
 
                 if (isPackFlag == 1)
                 {
@@ -260,6 +263,10 @@ FROM mes_main.dbo.assembly_status a
             }
             catch (Exception ex)
             {
+                if (inTran)
+                {
+                    _unitOfWork.RollBackTran();
+                }
                 _logger.LogDebug(ex, "Service: GetPackSettingList");
                 result = "数据异常：" + ex?.ToString();
             }
