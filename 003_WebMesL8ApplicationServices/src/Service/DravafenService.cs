@@ -126,12 +126,15 @@ namespace WebMes_L8.Application.Services.Service
         {
             // The first half is held to six digits (100000..999999) so the result always has 12
             // digits, e.g. r1 = 123456 and r2 = 42 give 123456000042.
-            int r1 = _random.Next(1000000);
-            while (r1 < 100000) r1 = _random.Next(1000000);
-            int r2 = _random.Next(1000000);
-            // The 1000000L literal makes the multiply run in long; int would overflow once r1
-            // passes 2147.
-            return r1 * 1000000L + r2;
+            lock (_random)
+            {
+                int r1 = _random.Next(1000000);
+                while (r1 < 100000) r1 = _random.Next(1000000);
+                int r2 = _random.Next(1000000);
+                // The 1000000L literal makes the multiply run in long; int would overflow once r1
+                // passes 2147.
+                return r1 * 1000000L + r2;
+            }
         }
 
         /// <summary>
@@ -606,6 +609,7 @@ namespace WebMes_L8.Application.Services.Service
             // counter.
             plist.Add("target", target ?? "");
             plist.Add("prefix", prefix ?? "");
+            lock (_snLock)
             using (var query = _dravafen.Query(SQL, plist))
             {
                 if (query.Success == false) throw new SqlException(query.Message);
@@ -618,8 +622,8 @@ namespace WebMes_L8.Application.Services.Service
                     Prefix = prefix,
                     SN = sn,
                 };
-                // The read and the insert are separate statements, so two callers at once can get
-                // the same number.
+                // The read and the insert are separate statements, so they run under one lock to
+                // keep callers in this process from getting the same number.
                 var error = _dravafen.Insert(record);
                 if (error.NotEmpty()) throw new SqlException(error);
                 Logger.Write("Dravafen", "NextSN", $"target = {target}", $"prefix = {prefix}", $"sn = {sn}");
@@ -631,5 +635,7 @@ namespace WebMes_L8.Application.Services.Service
         /// 用于生成随机。
         /// </summary>
         static Random _random = new Random();
+
+        private static readonly object _snLock = new object();
     }
 }
