@@ -357,6 +357,7 @@ namespace WebMes_L8.Application.Services.Service
                 // The work order number must be new; any existing info row returns this message.
                 if (workOrderInfo.Any())
                 {
+                    _unitOfWork.RollBackTran();
                     return Lang.KH2(130310, "工单已存在，无法新增");
                 }
 
@@ -487,6 +488,7 @@ namespace WebMes_L8.Application.Services.Service
                     if (!workOrderInfo.Any())
                     {
                         error.Add(Lang.KH2(130467, "【工单：【{0}】】工单不存在，无法删除",wo));
+                        _unitOfWork.RollBackTran();
                         continue;
                     }
                     // Any row returned by GetWoListByWorkOrder blocks deletion of this work order.
@@ -494,6 +496,7 @@ namespace WebMes_L8.Application.Services.Service
                     if (wmdata.Any())
                     {
                         error.Add(Lang.KH2(130471, "【工单：【{0}】】工单已签核，无法删除",wo));
+                        _unitOfWork.RollBackTran();
                         continue;
                     }
                     // Existing assembly statuses also block deletion. All three checks run before
@@ -503,6 +506,7 @@ namespace WebMes_L8.Application.Services.Service
                     if (assemblyStatuses.Any())
                     {
                         error.Add(Lang.KH2(130469, "【工单：【{0}】】工单已生码，无法删除",wo));
+                        _unitOfWork.RollBackTran();
                         continue;
                     }
                     // Gear settings are deleted one at a time by their Id.
