@@ -37,7 +37,7 @@ namespace WebMes_L8.Application.Services.Service.Inspection
                 returnModel.SerialInfo = serial_info;
                 returnModel.SerialInfo.serialStatus = string.Format("{0},{1}", serial_info.serial_status, serial_info.serial_status_desc);
 
-                returnModel.SerialInfo.cell_qty = String.IsNullOrEmpty(returnModel.SerialInfo.cell_qty.ToString()) ? "60" : returnModel.SerialInfo.cell_qty.ToString();
+                returnModel.SerialInfo.cell_qty = String.IsNullOrEmpty(returnModel.SerialInfo.cell_qty?.ToString()) ? "60" : returnModel.SerialInfo.cell_qty.ToString();
                 // The row limit is checked before the cell grid is built, so an oversized layout
                 // never reaches GetCellPic.
                 if((int)serial_info.CellRow > 26)
