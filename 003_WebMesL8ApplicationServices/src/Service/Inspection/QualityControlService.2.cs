@@ -50,9 +50,9 @@ namespace WebMes_L8.Application.Services.Service.Inspection
                 returnModel.SerialInfo = serialInfo;
                 // Joins code and description with a comma, code first, into one display value.
                 returnModel.SerialInfo.serialStatus = $"{serialInfo.serial_status},{serialInfo.serial_status_desc}";
-                // cell_qty is rewritten from its string form, falling back to "60" when that
-                // string is empty.
-                returnModel.SerialInfo.cell_qty = string.IsNullOrEmpty(returnModel.SerialInfo.cell_qty.ToString()) ? "60" : returnModel.SerialInfo.cell_qty.ToString();
+                // cell_qty is rewritten from its string form, falling back to "60" when it is
+                // missing or its string is empty.
+                returnModel.SerialInfo.cell_qty = string.IsNullOrEmpty(returnModel.SerialInfo.cell_qty?.ToString()) ? "60" : returnModel.SerialInfo.cell_qty.ToString();
 
                 returnModel.QcList = _qcVisitRepository.GetZFListForQuality(serialCode);
             }
