@@ -363,13 +363,13 @@ namespace WebMes_L8.Application.Services.Service.Inspection
             var asData = _assemblyStatusRepository.QuerySingle(it => it.serial_nbr == serialCode);
             if (asData == null)
                 return "组件（" + serialCode + "）不存在";
-            // Statuses "G", "S" and "PENDING" are rejected, so only modules in other states, such
+            // Statuses "G", "S" and "P" are rejected, so only modules in other states, such
             // as a hold, reach the release logic.
             if (asData.serial_status == "G")
                 return "组件（" + serialCode + "）状态正常，无法释放";
             if (asData.serial_status == "S")
                 return "组件（" + serialCode + "）状态是报废，无法释放";
-            if (asData.serial_status == "PENDING")
+            if (asData.serial_status == "P")
                 return "组件（" + serialCode + "）状态是待返，无法释放";
             if (!string.IsNullOrEmpty(asData.pallet_nbr))
                 return "组件（" + serialCode + "）已包装，无法释放";
@@ -391,7 +391,7 @@ namespace WebMes_L8.Application.Services.Service.Inspection
             //判断是否存在EL分级修改
             var el = _eLRepository.QueryList(x => x.serial_nbr == serialCode && x.process_code == "HEL");
             // An EL grade change is allowed only when HEL test rows exist for the serial.
-            if (el == null && !string.IsNullOrEmpty(model.ElGrade))
+            if ((el == null || el.Count == 0) && !string.IsNullOrEmpty(model.ElGrade))
                 return "组件（" + serialCode + "）未测试后EL，无法修改EL等级";
 
             //查询工单
