@@ -254,6 +254,7 @@ namespace WebMes_L8.Application.Services.Service.Inspection
                 if (!_qcVisitRepository.AddSingleBool(qcData))
                 {
                     msg = Lang.KH2(130896L, "qc新增异常，请联系管理员");
+                    return;
                 }
                 // "G" is the state a module returns to after rework. DoRestore sets the same
                 // state.
