@@ -58,7 +58,7 @@ namespace WebMes_L8.Application.Services.Service.Inspection
                 return "组件（" + serialCode + "）不存在";
             }
 
-            // Only held-type states can be released; G, S and PENDING are turned away by the
+            // Only held-type states can be released; G, S and P (pending) are turned away by the
             // checks below, and so is a module that already has a pallet.
             if (asData.serial_status == "G")
             {
@@ -70,7 +70,7 @@ namespace WebMes_L8.Application.Services.Service.Inspection
                 return "组件（" + serialCode + "）状态是报废，无法释放";
             }
 
-            if (asData.serial_status == "PENDING")
+            if (asData.serial_status == "P")
             {
                 return "组件（" + serialCode + "）状态是待返，无法释放";
             }
@@ -95,10 +95,10 @@ namespace WebMes_L8.Application.Services.Service.Inspection
                 }
             }
 
-            // QueryList is taken to return a list, so only a null result blocks an EL grade
-            // change; an empty list does not.
+            // QueryList is taken to return a list, so a null result or an empty list blocks an EL
+            // grade change.
             var h_el = _eLRepository.QueryList(x => x.serial_nbr == serialCode && x.process_code == "HEL");
-            if (h_el == null && !String.IsNullOrEmpty(model.ElGrade))
+            if ((h_el == null || !h_el.Any()) && !String.IsNullOrEmpty(model.ElGrade))
             {
                 return "组件（" + serialCode + "）未测试后EL，无法修改EL等级";
             }
