@@ -151,6 +151,7 @@ namespace WebMes_L8.Application.Services.Service.Inspection
             }
 
             //数据设置
+            bool gradeChanged = (model.ElGrade != sNInfo.el_grade) || (model.ExGrade != sNInfo.exterior_grade);
             sNInfo.final_grade = finalGradeValue;
             if (model.ElGrade.NotEmpty() && model.ElGrade != sNInfo.el_grade)
             {
@@ -191,7 +192,7 @@ namespace WebMes_L8.Application.Services.Service.Inspection
                     // The update writes all three grades taken from sNInfo, so final_grade is
                     // stored together with the grade fields. The update counts as failed if fewer
                     // than one row is affected.
-                    if ((model.ElGrade != sNInfo.el_grade) || (model.ExGrade != sNInfo.exterior_grade))
+                    if (gradeChanged)
                     {
                         string updateSql = $@"
                         update mes_main.dbo.assembly_status
