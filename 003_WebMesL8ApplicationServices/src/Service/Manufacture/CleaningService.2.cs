@@ -640,6 +640,10 @@ namespace WebMes_L8.Application.Services.Service.Manufacture
                     var lot_p = _packMaterialLotRepository.GetDataBySql(sql_lot_p);
                     List<lotGetMode> lot_p_List = new BaseService<lotGetMode>().ConvertDynamicToDto(lot_p);
                     lotGetMode entity_p = lot_p_List.FirstOrDefault();
+                    if (entity_p == null)
+                    {
+                        continue;
+                    }
 
                     string sql_lot = @" SELECT a.lot_nbr,a.lot_qty,'" + SqlText(entity_p.v_p_part_nbr) + "' part_nbr,c.part_type,"+
                                         "'" + SqlText(entity_p.v_p_part_desc) + "' part_desc, "+
