@@ -418,7 +418,7 @@ namespace WebMes_L8.Application.Services.Service.Manufacture
                                     where a.serial_nbr = '" + EscapeLiteral(SerialNo) + "'";
             var aa = _assemblyStatusRepository.GetAssemblyStatusBySql(sql);
             var vaule = new BaseService<ColorData>().ConvertDynamicToDto(aa).FirstOrDefault();
-            return vaule.source_desc;
+            return vaule?.source_desc ?? "未找到颜色";
         }
 
         /// <summary>
@@ -531,9 +531,14 @@ namespace WebMes_L8.Application.Services.Service.Manufacture
                 {
                     foreach (var item in new BaseService<LotNoEnough>().ConvertDynamicToDto(notEnoughList))
                     {
+                        var newMaterial = resultInfo_auto.FindAll(s => s.part_type == item.part_type && s.workorder == item.workorder && s.wks_id == wks_id).OrderByDescending(x => x.created).FirstOrDefault();
+                        if (newMaterial == null)
+                        {
+                            response.ErrMsg = Lang.KH2(20902, "材料不足,请补充材料,子批:【{0}】", item.lot_nbr);
+                            return response;
+                        }
                         if (_wksComponentRepository.Delete(x => x.lot_nbr == item.lot_nbr && x.part_type == item.part_type && x.wks_id == wks_id && x.workorder == item.workorder))
                         {
-                            var newMaterial = resultInfo_auto.FindAll(s => s.part_type == item.part_type && s.workorder == item.workorder && s.wks_id == wks_id).OrderByDescending(x => x.created).FirstOrDefault();
                             var component = new wks_component();
                             component.wks_id = wks_id;
                             component.workorder = v_wo;
