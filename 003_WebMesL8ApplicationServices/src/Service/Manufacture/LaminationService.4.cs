@@ -194,6 +194,11 @@ namespace WebMes_L8.Application.Services.Service.Manufacture
                         {
                             var v_components = newcom.FindAll(s => s.part_type == item.part_type && s.workorder == item.workorder &&
                                                              s.wks_id == wks_id).OrderByDescending(x => x.created).FirstOrDefault();
+                            if (v_components == null)
+                            {
+                                result.ErrMsg = Lang.KH2(20902, "材料不足,请补充材料,子批:【{0}】", item.lot_nbr);
+                                return result;
+                            }
                             var trace_component = new wks_component();
                             trace_component.wks_id = wks_id;
                             trace_component.workorder = v_wo;
