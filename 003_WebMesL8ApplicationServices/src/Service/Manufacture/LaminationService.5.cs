@@ -181,9 +181,10 @@ namespace WebMes_L8.Application.Services.Service.Manufacture
                                       left join config_bom_mfg b on a.part_nbr=b.bom_part_nbr and a.workorder=b.workorder
                                       where a.workorder='{SqlText(workorder)}' and a.lot_nbr='{SqlText(x)}')";
                     var v_p_data = _packMaterialLotRepository.GetDataBySql(v_p_sql);
-                    // Unlike GetLotListOld, this path does not check for an empty result. If no
-                    // primary part matches, v_p is null and reading its members throws.
+                    // As in GetLotListOld, when no primary part matches, the lot is skipped and
+                    // nothing about it is returned.
                     var v_p = new BaseService<lotGetMode>().ConvertDynamicToDto(v_p_data).FirstOrDefault();
+                    if (v_p == null) continue;
 
                     // This query also filters on the work order, which the Supervision query in
                     // GetLotListOld does not.
@@ -429,14 +430,26 @@ namespace WebMes_L8.Application.Services.Service.Manufacture
             }
 
             // The M15 step is looked up in the order's process group, comparing the group id as a
-            // string. If the group has no M15 step, p is null and the comparison below throws.
+            // string.
             var p = _cfgProcessRepository.QuerySingle(x => x.process_group_id.ToString() == woInfo.ProcessGroupId && x.process_code == "M15");
+            if (p == null)
+            {
+                msg = "工单号:" + snInfo.workorder + "工艺路线未配置叠层站点，无法过站";
+                Log(message, "工单号:" + snInfo.workorder + "工艺路线未配置叠层站点，无法过站", "错误");
+                return false;
+            }
             // The module must stand right before M15. For example, process_idx 3 passes only if
             // M15 is step 4. On a mismatch, the expected next step is looked up so the log can
-            // name it. If that step is missing, processNext is null and the lookup throws.
+            // name it.
             if (snInfo.process_idx + 1 != p.process_idx)
             {
                 var processNext =  _cfgProcessRepository.QuerySingle(x => x.process_group_id.ToString() == woInfo.ProcessGroupId && x.process_idx == snInfo.process_idx + 1);
+                if (processNext == null)
+                {
+                    msg = "组件:" + Sn + "当前站点不在叠层，过站失败";
+                    Log(message, "组件:" + Sn + "当前站点不在[叠层]，未找到下一站点配置", "错误");
+                    return false;
+                }
                 var processCurr = _dfProcessRepository.QuerySingle(x => x.process_code == processNext.process_code);
                 if (processCurr == null)
                 {
