@@ -124,9 +124,7 @@ namespace WebMes_L8.Application.Services.Service.Manufacture
 
                 #region 判断当前站点是否已配置物料
                 var queryMaterialConfig = _cfgBomMfgRepository.QueryList(x => x.workorder == snInfo.workorder && x.process_code == "M10");
-                // QueryList may return an empty list rather than null; an empty list skips the
-                // loop below and only the visit and route update happen.
-                if (queryMaterialConfig == null)
+                if (queryMaterialConfig == null || queryMaterialConfig.Count == 0)
                 {
                     return Lang.KH2(132167, "工单:【{0}】未维护焊接站点的物料，请先维护物料后再进行过站", snInfo.workorder);
                 }
@@ -235,6 +233,12 @@ UPDATE pack_material_lot
 SET lot_qty_remaining=lot_qty_remaining-serial_requirement
 WHERE lot_nbr IN ('{string.Join("','", lotNbrs.Select(s => s?.Replace("'", "''")))}') 
 AND workorder='{snInfo.workorder?.Replace("'", "''")}' ";
+                string restoreSql = $@"	
+UPDATE pack_material_lot 
+SET lot_qty_remaining=lot_qty_remaining+serial_requirement
+WHERE lot_nbr IN ({string.Join(",", lotNbrs.Select((s, i) => "@lot" + i))}) 
+AND workorder=@wo ";
+                var restoreParams = lotNbrs.Select((s, i) => _traceComponnetLotRepository.Parameter("@lot" + i, s)).Append(_traceComponnetLotRepository.Parameter("@wo", snInfo.workorder)).ToList();
 
                 #region 录入数据
                 // Visit type P and system operator mark an automatic pass record.
@@ -251,6 +255,7 @@ AND workorder='{snInfo.workorder?.Replace("'", "''")}' ";
                 };
                 string result = string.Empty;
                 int trace_aiid = 0;
+                bool consumed = false;
                 try
                 {
                     // The visit id must exist before lot rows are written, since each lot row
@@ -272,6 +277,7 @@ AND workorder='{snInfo.workorder?.Replace("'", "''")}' ";
 
                     //扣料
                     _traceComponnetLotRepository.ExecuteSql(consumeSql);
+                    consumed = true;
 
                     // Advances the serial to the welding step index; failure aborts and removes
                     // the visit row.
@@ -283,11 +289,16 @@ AND workorder='{snInfo.workorder?.Replace("'", "''")}' ";
                 }
                 catch
                 {
-                    // Only the visit row is removed on failure; component lot rows and an executed
-                    // quantity deduction are not reversed here, and the exception is rethrown to
+                    // On failure the visit row and its component lot rows are removed and an
+                    // executed quantity deduction is reversed; the exception is rethrown to
                     // the caller.
+                    if (consumed)
+                        _traceComponnetLotRepository.Execute(restoreSql, restoreParams);
                     if (trace_aiid > 0)
+                    {
+                        _traceComponnetLotRepository.Delete(x => x.wks_visit_aiid == trace_aiid);
                         _traceWorkstationVisitRepository.Delete(x => x.aiid == trace_aiid);
+                    }
                     throw;
                 }
                 #endregion
