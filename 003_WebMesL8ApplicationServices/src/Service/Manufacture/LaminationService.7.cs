@@ -165,16 +165,17 @@ namespace WebMes_L8.Application.Services.Service.Manufacture
                     if (as2.Count() > 0 && !as3.IsDefault())
                     {
                         // Each small lot is folded into the one lot with the most remaining
-                        // quantity, and that lot is zeroed. The target's new total comes from the
-                        // in-memory value read before the loop, which this loop never updates.
+                        // quantity, and that lot is zeroed. The target's new total is added to its
+                        // stored quantity in SQL, so each merge builds on the previous one.
                         // With target 10 and small lots of 3 and 4, the first merge writes 13 and
-                        // the second writes 14.
+                        // the second writes 17.
                         foreach (var lot1 in as2)
                         {
+                            if (lot1.lot_nbr == as3.lot_nbr) continue;
                             var sql1 = $@"UPDATE mes_main.dbo.pack_material_lot  
                                             SET lot_qty_remaining = CASE 
                                                 WHEN lot_nbr = '{EscapeSqlLiteral(lot1.lot_nbr)}' THEN 0
-                                                WHEN lot_nbr = '{EscapeSqlLiteral(as3.lot_nbr)}' THEN {(as3.lot_qty_remaining + lot1.lot_qty_remaining)}
+                                                WHEN lot_nbr = '{EscapeSqlLiteral(as3.lot_nbr)}' THEN lot_qty_remaining + {lot1.lot_qty_remaining}
                                                 ELSE lot_qty_remaining
                                             END
                                             WHERE lot_nbr in ( '{EscapeSqlLiteral(lot1.lot_nbr)}', '{EscapeSqlLiteral(as3.lot_nbr)}') AND workorder = '{EscapeSqlLiteral(snInfo.workorder)}'";
