@@ -135,7 +135,7 @@ namespace WebMes_L8.Application.Services.Service.Manufacture
 
                 #region 判断叠层站点是否包含当前组件料
                 var boms = _cfgBomMfgRepository.QueryList(x => x.workorder == snInfo.workorder && x.process_code == "M15");
-                if (boms == null)
+                if (boms == null || !boms.Any())
                 {
                     return Lang.KH2(1, "工单:【{0}】未维护叠层站点的物料，请先维护物料后再进行过站", snInfo.workorder);
                 }
