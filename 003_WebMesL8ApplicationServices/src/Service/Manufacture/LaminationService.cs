@@ -249,7 +249,7 @@ namespace WebMes_L8.Application.Services.Service.Manufacture
                 {
                     sSql = @"SELECT top 1  DATEDIFF(minute, a.wks_visit_date,GETDATE()) v_time_span
 			                            FROM trace_workstation_visit a
-			                            left join config_workstation b on a.wks_id=b.wks_id and b.process_code='" + EscapeSql(processData.v_last_wks_type) + @"'
+			                            inner join config_workstation b on a.wks_id=b.wks_id and b.process_code='" + EscapeSql(processData.v_last_wks_type) + @"'
 			                            WHERE a.serial_nbr='" + EscapeSql(serialNo) + @"'  ORDER by aiid DESC";
 
                     var timeSpanList = _traceWorkstationVisitRepository.GetDataBySql(sSql);
@@ -1103,6 +1103,11 @@ WHERE a.serial_nbr = '{EscapeSql(code)}' and a.process_code = cp.process_code";
 
                     var primaryMaterial = new BaseService<lotGetMode>().ConvertDynamicToDto(primaryMaterialData).FirstOrDefault();
 
+                    if (primaryMaterial == null)
+                    {
+                        continue;
+                    }
+
                     var sqls = @" SELECT a.lot_nbr,a.lot_qty,'" + EscapeSql(primaryMaterial.v_p_part_nbr) + @"' part_nbr,c.part_type,
                                         '" + EscapeSql(primaryMaterial.v_p_part_desc) + @"' part_desc, '" + EscapeSql(primaryMaterial.v_p_supplier_code) + @"' supplier_code,'" + EscapeSql(primaryMaterial.v_p_supplier) + @"'  supplier, a.orig_batch_nbr,
                                        a.workorder,a.schedule_nbr,a.uom,a.lot_qty_remaining,a.serial_requirement,
@@ -1359,10 +1364,21 @@ WHERE a.serial_nbr = '{EscapeSql(code)}' and a.process_code = cp.process_code";
                 return false;
             }
             var process = _cfgProcessRepository.QuerySingle(x => x.process_group_id.ToString() == woInfo.ProcessGroupId && x.process_code == "M15");
+            if (process == null)
+            {
+                msg = "工单号:" + snInfo.workorder + "工艺路线未配置叠层站点，无法过站";
+                Log(log, "工单号:" + snInfo.workorder + "工艺路线未配置叠层站点，无法过站", "错误");
+                return false;
+            }
             if (snInfo.process_idx + 1 != process.process_idx)
             {
                 msg = "组件:" + Sn + "当前站点不在叠层，过站失败";
                 var processNext = _cfgProcessRepository.QuerySingle(x => x.process_group_id.ToString() == woInfo.ProcessGroupId && x.process_idx == snInfo.process_idx + 1);
+                if (processNext == null)
+                {
+                    Log(log, "组件:" + Sn + "当前站点不在[叠层]，未找到下一站点配置", "错误");
+                    return false;
+                }
                 var processInfo = _dfProcessRepository.QuerySingle(x => x.process_code == processNext.process_code);
                 if (processInfo == null)
                 {
@@ -1383,7 +1399,7 @@ WHERE a.serial_nbr = '{EscapeSql(code)}' and a.process_code = cp.process_code";
             }
             //检查MBOM表:如果没有维护物料记录,无法过站,提示
             var mbom = _cfgBomMfgRepository.QueryList(x => x.workorder == snInfo.workorder && x.process_code == "M15");
-            if (mbom == null)
+            if (mbom == null || mbom.Count == 0)
             {
                 msg = "工单:" + snInfo.workorder + "未维护叠层站点的物料，请先维护物料后再进行过站";
                 Log(log, "工单:" + snInfo.workorder + "未维护叠层站点的物料，请先维护物料后再进行过站", "错误");
