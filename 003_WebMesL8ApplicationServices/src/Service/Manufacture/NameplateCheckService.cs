@@ -126,7 +126,7 @@ namespace WebMes_L8.Application.Services.Service.Manufacture
                     {
                         IRow item = LabelForm.GetRow(row);
                         if (item == null) continue;
-                        var cells = item.Cells;
+                        var cells = Enumerable.Range(0, Math.Max(0, (int)item.LastCellNum)).Select(i => item.GetCell(i)).ToList();
                         int count = cells.Count;
                         if (count < 1) continue;
 
@@ -181,7 +181,7 @@ namespace WebMes_L8.Application.Services.Service.Manufacture
                     {
                         IRow item = NxParameter.GetRow(row);
                         if (item == null) continue;
-                        var cells = item.Cells;
+                        var cells = Enumerable.Range(0, Math.Max(0, (int)item.LastCellNum)).Select(i => item.GetCell(i)).ToList();
                         int count = cells.Count;
                         if (count < 1) continue;
 
