@@ -379,6 +379,10 @@ namespace WebMes_L8.Application.Services.Service.Manufacture
             }
             
             var outWorkOrder = _workOrderRepository.QueryList(x => x.workorder == model.WorkOrderImport).FirstOrDefault();
+            if (outWorkOrder == null)
+            {
+                return "输入工单号不存在，请重新选择工单号";
+            }
             var serialInfo = _assemblyStatusRepository.QueryList(x => x.workorder == model.WorkOrderOutput && string.IsNullOrEmpty(x.pallet_nbr) &&  x.serial_status == "G");
             if (serialInfo.Count == 0)
             {
