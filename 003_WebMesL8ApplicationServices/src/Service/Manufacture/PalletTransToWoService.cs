@@ -448,6 +448,10 @@ namespace WebMes_L8.Application.Services.Service.Manufacture
             }
 
             var targetWo = _workOrderRepository.QueryList(x => x.workorder == model.WorkOrderImport).FirstOrDefault();
+            if (targetWo == null)
+            {
+                return Lang.KH2(131266L, "目标工单号不存在，请重新选择目标工单号");
+            }
 
             // Only serials with no pallet number (null or empty) and status G qualify, so packed
             // serials stay on the source order.
