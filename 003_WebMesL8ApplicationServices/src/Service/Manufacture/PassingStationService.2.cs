@@ -123,7 +123,7 @@ namespace WebMes_L8.Application.Services.Service.Manufacture
 	                    left join New_WorkOrder_info d on d.workorder = a.workorder
 	                    left join config_products f on f.product_code=d.product_code
 	                    left join mes_level4_iface.dbo.customers e on d.customer=e.cust_id
-	                    where a.serial_nbr='" + serialNo + "'";
+	                    where a.serial_nbr='" + SqlText(serialNo) + "'";
             var woData = _assemblyStatusRepository.GetAssemblyStatusBySql(getWoCheckDataSql);
             var woCheckModel = new BaseService<CkeckDateMode>().ConvertDynamicToDto(woData).FirstOrDefault();
             if (woCheckModel != null)
@@ -191,11 +191,11 @@ namespace WebMes_L8.Application.Services.Service.Manufacture
                         else
                         {
                             //当前站点
-                            var nowProcessSql = @" SELECT  process_idx v_now_current_process_idx  FROM mes_main.dbo.assembly_status	 WHERE serial_nbr = '" + serialNo + "'";
+                            var nowProcessSql = @" SELECT  process_idx process_idx  FROM mes_main.dbo.assembly_status	 WHERE serial_nbr = '" + serialNo + "'";
                             var nowProcessdata = _assemblyStatusRepository.GetAssemblyStatusBySql(nowProcessSql);
                             var nowProcessModel = new BaseService<ProcessMode>().ConvertDynamicToDto(nowProcessdata).FirstOrDefault();
 
-                            var checkProcessSql = @"SELECT  c.process_idx v_check_current_process_idx
+                            var checkProcessSql = @"SELECT  c.process_idx process_idx
 						                                 FROM mes_main.dbo.assembly_status a
 						                                 LEFT JOIN mes_main.dbo.config_products b ON a.product_code = b.product_code
 						                                 LEFT JOIN mes_main.dbo.config_process c ON b.process_group_id = c.process_group_id
@@ -217,12 +217,12 @@ namespace WebMes_L8.Application.Services.Service.Manufacture
                 {
                     if (currentModel.v_visited_wks_type == "N30" || currentModel.v_visited_wks_type == "N05")     //层压、电池自动站
                     {
-                        var getProcessIdx = @"SELECT COUNT(1) v_has_inspection_process
+                        var getProcessIdx = @"SELECT COUNT(c.process_idx) v_has_inspection_process
 						FROM dbo.assembly_status a
 						left join dbo.config_products b on a.product_code=b.product_code
 						left join dbo.config_process c on b.process_group_id=c.process_group_id and c.process_code='" + currentModel.v_visited_wks_type + @"' WHERE a.serial_nbr='" + serialNo + @"'";
 
-                        if (_assemblyStatusRepository.GetAssemblyStatusBySql(getProcessIdx).Count != 0)
+                        if (new BaseService<GetInspectionProcess>().ConvertDynamicToDto(_assemblyStatusRepository.GetAssemblyStatusBySql(getProcessIdx)).FirstOrDefault()?.v_has_inspection_process > 0)
                         {
 
                             model.VErrorMsg = "此组件当前站点为: '" + currentModel.v_next_wks_type_desc + "', 请检查!!!";
@@ -234,7 +234,7 @@ namespace WebMes_L8.Application.Services.Service.Manufacture
 
             if (currentModel != null)
             {
-                var getTimeCnstrntSql = @"select ISNULL(a.constraint_type,b.constraint_type) v_constraint_type, ISNULL(a.constraint_time,b.constraint_time) v_constraint_time
+                var getTimeCnstrntSql = @"select ISNULL(a.constraint_type,b.constraint_type) v_constraint_type, ISNULL(a.constraint_time,b.constraint_time) v_constraint_time,ISNULL(a.time_last,b.time_last) v_time_last
 	                                from dbo.assembly_status c
 	                                left join cfg_time_cnstrnt_by_wo a on a.workorder='" + woCheckModel.v_wo + "' and a.wks_type='" + currentModel.v_last_wks_type + @"' and a.active_flag='Y'
 	                                left join cfg_time_cnstrnt_by_wkstype b on b.area_code='" + woCheckModel.v_area_code + "' and b.wks_type='" + currentModel.v_last_wks_type + @"' and b.active_flag='Y'
@@ -247,7 +247,7 @@ namespace WebMes_L8.Application.Services.Service.Manufacture
                     //QTime检查
                     var getVisitTimeSql = @"SELECT top 1  DATEDIFF(minute, a.wks_visit_date,GETDATE()) v_time_span
 			                            FROM trace_workstation_visit a
-			                            left join config_workstation b on a.wks_id=b.wks_id and b.process_code='" + currentModel.v_last_wks_type + @"'
+			                            inner join config_workstation b on a.wks_id=b.wks_id and b.process_code='" + currentModel.v_last_wks_type + @"'
 			                            WHERE a.serial_nbr='" + serialNo + @"'  ORDER by aiid DESC";
                     var timeSql = _traceWorkstationVisitRepository.GetDataBySql(getVisitTimeSql);
                     var tmModel = new BaseService<TimeMode>().ConvertDynamicToDto(timeSql).FirstOrDefault();
@@ -354,7 +354,7 @@ namespace WebMes_L8.Application.Services.Service.Manufacture
 					              serial_requirement v_serial_requirement
                    FROM dbo.pack_material_lot a
                    left join mes_level4_iface.dbo.master_part b on a.part_nbr=b.bom_part_nbr
-                    WHERE a.lot_nbr='" + model.v_lot_nbr + "'";
+                    WHERE a.lot_nbr='" + SqlText(model.v_lot_nbr) + "'";
             var data=_packMaterialLotRepository.GetDataBySql(sql);
             var InfoModel= new BaseService<LotInfo>().ConvertDynamicToDto(data);
             var info = InfoModel.FirstOrDefault();
@@ -398,7 +398,7 @@ namespace WebMes_L8.Application.Services.Service.Manufacture
                         if (configTmp != null && configTmp.int_value != null)
                         {
                             var Sqltmp = @"SELECT   DATEDIFF(minute, b.create_date,GETDATE()) v_time_span FROM dbo.pack_material_lot b
-			                                  WHERE b.lot_nbr='" + model.v_lot_nbr + @"'";
+			                                  WHERE b.lot_nbr='" + SqlText(model.v_lot_nbr) + @"'";
                             var tmResult = _packMaterialLotRepository.GetDataBySql(Sqltmp);
                             var tmModel = new BaseService<TimeMode>().ConvertDynamicToDto(tmResult).FirstOrDefault();
                             if(tmModel != null)
@@ -460,11 +460,11 @@ namespace WebMes_L8.Application.Services.Service.Manufacture
                                     and c.part_type=(SELECT c.part_type
                                     FROM pack_material_lot a
                                     left join mes_level4_iface.dbo.master_part c  on a.part_nbr=c.bom_part_nbr
-                                    where a.lot_nbr='" + model.v_lot_nbr + @"')  and a.part_nbr=(
+                                    where a.lot_nbr='" + SqlText(model.v_lot_nbr) + @"')  and a.part_nbr=(
                                       select b.primary_part
                                       from pack_material_lot a
                                       left join config_bom_mfg b on a.part_nbr=b.bom_part_nbr and a.workorder=b.workorder
-                                      where a.workorder='" + model.v_wo + "' and a.lot_nbr='" + model.v_lot_nbr + "')";
+                                      where a.workorder='" + model.v_wo + "' and a.lot_nbr='" + SqlText(model.v_lot_nbr) + "')";
                 var data1=_packMaterialLotRepository.GetDataBySql(sql1);
                 var partInfoModel = new BaseService<lotGetMode>().ConvertDynamicToDto(data1);
                 var partInfo = partInfoModel.FirstOrDefault();
@@ -482,7 +482,7 @@ namespace WebMes_L8.Application.Services.Service.Manufacture
                                        left join mes_level4_iface.dbo.master_supplier b  on a.supplier_code = b.supplier_code
                                        left join mes_level4_iface.dbo.master_part c  on a.part_nbr = c.bom_part_nbr
                                        left join mes_level4_iface.dbo.df_part_type d on c.part_type = d.part_type
-                                       where a.lot_nbr = '" + model.v_lot_nbr + "'";
+                                       where a.lot_nbr = '" + SqlText(model.v_lot_nbr) + "'";
                 var data2 = _packMaterialLotRepository.GetDataBySql(sql2);
 
                 response.WoBomlist = data2;
@@ -496,7 +496,7 @@ namespace WebMes_L8.Application.Services.Service.Manufacture
                                              left join mes_level4_iface.dbo.master_supplier b  on a.supplier_code=b.supplier_code
                                              left join mes_level4_iface.dbo.master_part c  on a.part_nbr=c.bom_part_nbr
                                              left join mes_level4_iface.dbo.df_part_type d on c.part_type=d.part_type
-                                             where a.lot_nbr= '" + model.v_lot_nbr + "'";
+                                             where a.lot_nbr= '" + SqlText(model.v_lot_nbr) + "'";
             var data3 = _packMaterialLotRepository.GetDataBySql(sql3);
 
             response.WoBomlist = data3;
@@ -688,7 +688,7 @@ namespace WebMes_L8.Application.Services.Service.Manufacture
                                     where a.serial_nbr = '" + SerialNo + "'";
             var data = _assemblyStatusRepository.GetAssemblyStatusBySql(sql);
             var result = new BaseService<ColorData>().ConvertDynamicToDto(data).FirstOrDefault();
-            return result.source_desc;
+            return result?.source_desc ?? "未找到颜色";
         }
 
         /// <summary>
@@ -838,7 +838,7 @@ namespace WebMes_L8.Application.Services.Service.Manufacture
                         var insertSql = @"insert into [trace_componnet_eqppara]
                                               (wks_visit_aiid,serial_nbr,wks_id,wks_visit_date,
 			                                    ParaName,StandardValues,CurrentValues)
-                                              SELECT  '" + insetId + @"' [wks_visit_aiid]
+                                              SELECT  '" + visitAiid + @"' [wks_visit_aiid]
                                                     ,'" + SerialNo + @"'   serial_nbr
                                                     ,[EqpID] 
                                                     ,'" + DateTime.Now.ToString() + @"'  [wks_visit_date]
@@ -1240,9 +1240,12 @@ where b.active_flag = 1 and a.wks_id = '"+wks+@"'
                             }
 
                         }
-                        catch (global::System.Exception)
+                        catch (global::System.Exception ex)
                         {
+                            _logger.LogError("补过站:" + ex.ToString());
                             _unitOfWork.RollBackTran();
+                            message = message + serial_nbr + "补过站失败";
+                            return message;
                         }
                         _unitOfWork.CommitTran();
                     }
@@ -1343,6 +1346,11 @@ where b.active_flag = 1 and a.wks_id = '"+wks+@"'
             var Sql1 = string.Format(@"UPDATE mes_main.dbo.assembly_status SET process_idx = {0}, process_code = '{1}'
                         WHERE serial_nbr = '{2}'", process_idx, process_code, serial_nbr);
             return _assemblyStatusRepository.ExecuteSql(Sql1) > 0;
+        }
+
+        private static string SqlText(string value)
+        {
+            return value?.Replace("'", "''");
         }
     }
 }
