@@ -160,12 +160,12 @@ namespace WebMes_L8.Application.Services.Service.Manufacture
                     {
                         if (_traceWorkstationLaminateAutoRepository.GetCheckDataBySer(serialNo).aiid > 0)
                         {
-                            string checksql = $@" SELECT  process_idx v_now_current_process_idx  FROM mes_main.dbo.assembly_status	 WHERE serial_nbr = '{SqlText(serialNo)}'";
+                            string checksql = $@" SELECT  process_idx process_idx  FROM mes_main.dbo.assembly_status	 WHERE serial_nbr = '{SqlText(serialNo)}'";
                             List<dynamic> assChecklist = _assemblyStatusRepository.GetAssemblyStatusBySql(checksql);
                             ProcessMode assCheck = new BaseService<ProcessMode>().ConvertDynamicToDto(assChecklist).FirstOrDefault();
 
 
-                            string checksql2 = @$"SELECT  c.process_idx v_check_current_process_idx
+                            string checksql2 = @$"SELECT  c.process_idx process_idx
 								 FROM mes_main.dbo.assembly_status a
 								 LEFT JOIN mes_main.dbo.config_products b ON a.product_code = b.product_code
 								 LEFT JOIN mes_main.dbo.config_process c ON b.process_group_id = c.process_group_id
@@ -191,12 +191,12 @@ namespace WebMes_L8.Application.Services.Service.Manufacture
                 {
                     if (config.v_visited_wks_type == "N30" || config.v_visited_wks_type == "N05") 
                     {
-                        string hasTestSql = $@"SELECT COUNT(1) v_has_inspection_process
+                        string hasTestSql = $@"SELECT COUNT(c.process_idx) v_has_inspection_process
 						FROM dbo.assembly_status a
 						left join dbo.config_products b on a.product_code=b.product_code
 						left join dbo.config_process c on b.process_group_id=c.process_group_id and c.process_code='{SqlText(config.v_visited_wks_type)}' WHERE a.serial_nbr='{SqlText(serialNo)}'";
                         List<dynamic> hasTestList = _assemblyStatusRepository.GetAssemblyStatusBySql(hasTestSql);
-                        if (hasTestList.Count != 0)
+                        if (Convert.ToInt32(hasTestList.FirstOrDefault()?.v_has_inspection_process ?? 0) != 0)
                         {
                             response.VErrorMsg = $"此组件当前站点为: '{config.v_next_wks_type_desc}', 请检查!!!";
                             return response;
@@ -207,7 +207,7 @@ namespace WebMes_L8.Application.Services.Service.Manufacture
             //QTime 
             if (config != null)
             {
-                string qtimeSql = $@"select ISNULL(a.constraint_type,b.constraint_type) v_constraint_type, ISNULL(a.constraint_time,b.constraint_time) v_constraint_time
+                string qtimeSql = $@"select ISNULL(a.constraint_type,b.constraint_type) v_constraint_type, ISNULL(a.constraint_time,b.constraint_time) v_constraint_time,ISNULL(a.time_last,b.time_last) v_time_last
 	                                from dbo.assembly_status c
 	                                left join cfg_time_cnstrnt_by_wo a on a.workorder='{SqlText(checkDate.v_wo)}' and a.wks_type='{SqlText(config.v_last_wks_type)}' and a.active_flag='Y'
 	                                left join cfg_time_cnstrnt_by_wkstype b on b.area_code='{SqlText(checkDate.v_area_code)}' and b.wks_type='{SqlText(config.v_last_wks_type)}' and b.active_flag='Y'
@@ -220,7 +220,7 @@ namespace WebMes_L8.Application.Services.Service.Manufacture
                     {
                         string timeSql = $@"SELECT top 1  DATEDIFF(minute, a.wks_visit_date,GETDATE()) v_time_span
 			                            FROM trace_workstation_visit a
-			                            left join config_workstation b on a.wks_id=b.wks_id and b.process_code='{SqlText(config.v_last_wks_type)}'
+			                            inner join config_workstation b on a.wks_id=b.wks_id and b.process_code='{SqlText(config.v_last_wks_type)}'
 			                            WHERE a.serial_nbr='{SqlText(serialNo)}'  ORDER by aiid DESC";
                         List<dynamic> timelist = _traceWorkstationVisitRepository.GetDataBySql(timeSql);
                         TimeMode timeMode = new BaseService<TimeMode>().ConvertDynamicToDto(timelist).FirstOrDefault();
@@ -383,6 +383,7 @@ namespace WebMes_L8.Application.Services.Service.Manufacture
             comp.part_nbr = info.v_part_nbr;
             comp.lot_nbr = model.v_lot_nbr;
             comp.lot_status = 1;
+            _wksComponentRepository.AddSingleBool(comp);
 
             if (wo_Mfg == null)
             {
@@ -460,7 +461,7 @@ namespace WebMes_L8.Application.Services.Service.Manufacture
                                     where a.serial_nbr = '{SqlText(SerialNo)}'";
             List<dynamic> list = _assemblyStatusRepository.GetAssemblyStatusBySql(sql);
             ColorData colorData = new BaseService<ColorData>().ConvertDynamicToDto(list).FirstOrDefault();
-            return colorData.source_desc;
+            return colorData?.source_desc ?? "未找到颜色";
         }
 
         public LotInfoResponse PasssStationLot(string v_wo, string process_code, string wks_id, string SerialNo,
@@ -591,7 +592,7 @@ namespace WebMes_L8.Application.Services.Service.Manufacture
                         string instrun = $@"insert into [trace_componnet_eqppara]
                                               (wks_visit_aiid,serial_nbr,wks_id,wks_visit_date,
 			                                    ParaName,StandardValues,CurrentValues)
-                                              SELECT  '" + id.ToString() + "' [wks_visit_aiid]" + @"
+                                              SELECT  '" + acode.ToString() + "' [wks_visit_aiid]" + @"
                                                     ,'" + SqlText(SerialNo) + @"'   serial_nbr
                                                     ,[EqpID] 
                                                     ,'" + DateTime.Now.ToString() + @"'  [wks_visit_date]
@@ -947,9 +948,12 @@ where b.active_flag = 1 and a.wks_id = '{SqlText(wks)}'
                                 break;
                         }
                     }
-                    catch (Exception)
+                    catch (Exception ex)
                     {
+                        _logger.LogError("补过站:" + ex.ToString());
                         _unitOfWork.RollBackTran();
+                        msg += serial_nbr + "补过站失败";
+                        return msg;
                     }
                     _unitOfWork.CommitTran();
                 }
