@@ -202,6 +202,7 @@ namespace WebMes_L8.Application.Services.Service.Manufacture
             // When the next routing step is not this station's process, the module is treated as
             // coming through the automatic laminate path. That path allows one laminate-auto
             // record per serial number.
+            trace_workstation_laminate_auto model = null;
             if (processDataResponse.v_next_wks_type != processDataResponse.v_visited_wks_type)
             {
                 var visitData = _traceWorkstationLaminateAutoRepository.GetCheckDataBySer(serialNo);
@@ -216,7 +217,7 @@ namespace WebMes_L8.Application.Services.Service.Manufacture
                 {
                     // shift_type must be a numeric string in byte range (0–255). Convert.ToByte
                     // throws otherwise, and the exception leaves this method.
-                    var model = new trace_workstation_laminate_auto
+                    model = new trace_workstation_laminate_auto
                     {
                         wks_visit_date = DateTime.Now,
                         serial_nbr = serialNo,
@@ -227,20 +228,11 @@ namespace WebMes_L8.Application.Services.Service.Manufacture
                         Operator = oper,
                         visit_type = "P"
                     };
-                    var result = _traceWorkstationLaminateAutoRepository.AddSingleBool(model);
-                    if (!result)
-                    {
-                        response.VErrorMsg = Lang.KH2(20910L, "组件序列号【{0}】录入层压过站失败!!!", new string[] { serialNo });
-                        return response;
-                    }
-                    // Tells the caller a laminate-auto visit was written, so PasssStationLot skips
-                    // moving process_idx for this pass.
-                    outProcess = true;
                 }
             }
             // Queue-time limits for the last step are looked up per work order first, then per
             // area and workstation type. ISNULL picks the work-order value whenever one is active.
-            sql = $@"select ISNULL(a.constraint_type,b.constraint_type) v_constraint_type, ISNULL(a.constraint_time,b.constraint_time) v_constraint_time
+            sql = $@"select ISNULL(a.constraint_type,b.constraint_type) v_constraint_type, ISNULL(a.constraint_time,b.constraint_time) v_constraint_time,ISNULL(a.time_last,b.time_last) v_time_last
 	                                from dbo.assembly_status c
 	                                left join cfg_time_cnstrnt_by_wo a on a.workorder='{SqlText(Response.v_wo)}' and a.wks_type='{SqlText(processDataResponse.v_last_wks_type)}' and a.active_flag='Y'
 	                                left join cfg_time_cnstrnt_by_wkstype b on b.area_code='{SqlText(Response.v_area_code)}' and b.wks_type='{SqlText(processDataResponse.v_last_wks_type)}' and b.active_flag='Y'
@@ -254,12 +246,11 @@ namespace WebMes_L8.Application.Services.Service.Manufacture
                 // Without them the module passes with no Q-time check.
                 if (Constraint.v_constraint_time != null && Constraint.v_constraint_type != null)
                 {
-                    // Minutes since the module's newest visit row. The left join on
-                    // config_workstation does not filter rows, so the span comes from the latest
-                    // visit at any station.
+                    // Minutes since the module's newest visit at a station of the constrained
+                    // previous step.
                     var sqlpass = $@"SELECT top 1  DATEDIFF(minute, a.wks_visit_date,GETDATE()) v_time_span
 			                            FROM trace_workstation_visit a
-			                            left join config_workstation b on a.wks_id=b.wks_id and b.process_code='{SqlText(processDataResponse.v_last_wks_type)}'
+			                            inner join config_workstation b on a.wks_id=b.wks_id and b.process_code='{SqlText(processDataResponse.v_last_wks_type)}'
 			                            WHERE a.serial_nbr='{SqlText(serialNo)}'  ORDER by aiid DESC";
                     var timedata = _traceWorkstationVisitRepository.GetDataBySql(sqlpass);
 
@@ -321,6 +312,19 @@ namespace WebMes_L8.Application.Services.Service.Manufacture
                     }
                 }
 
+            }
+            // The laminate-auto visit is written only once every check above has passed.
+            if (model != null)
+            {
+                var result = _traceWorkstationLaminateAutoRepository.AddSingleBool(model);
+                if (!result)
+                {
+                    response.VErrorMsg = Lang.KH2(20910L, "组件序列号【{0}】录入层压过站失败!!!", new string[] { serialNo });
+                    return response;
+                }
+                // Tells the caller a laminate-auto visit was written, so PasssStationLot skips
+                // moving process_idx for this pass.
+                outProcess = true;
             }
             return response;
         }
@@ -562,7 +566,7 @@ namespace WebMes_L8.Application.Services.Service.Manufacture
 
             var mapdata = map.FirstOrDefault();  
 
-            return mapdata.source_desc;
+            return mapdata == null ? "未找到颜色" : mapdata.source_desc;
         }
 
         /// <summary>
@@ -654,6 +658,8 @@ namespace WebMes_L8.Application.Services.Service.Manufacture
             {
                 _unitOfWork.RollBackTran();
                 this._logger.LogError("组件过站:" + ex.ToString());
+                response.ErrMsg = Lang.KH2(20901L, "过站数据录入失败", Array.Empty<string>());
+                return response;
             }
             _unitOfWork.CommitTran();
             return response;
@@ -707,6 +713,10 @@ namespace WebMes_L8.Application.Services.Service.Manufacture
                     var map = new BaseService<lotGetMode>().ConvertDynamicToDto(data);
 
                     var mapdata = map.FirstOrDefault();
+                    if (mapdata == null)
+                    {
+                        continue;
+                    }
 
                     string sql = $@" SELECT a.lot_nbr,a.lot_qty,'" + SqlText(mapdata.v_p_part_nbr) + "' part_nbr,c.part_type,\r\n                                        '" + SqlText(mapdata.v_p_part_desc) + "' part_desc, '" + SqlText(mapdata.v_p_supplier_code) + "' supplier_code,'" + SqlText(mapdata.v_p_supplier) + "'  supplier, a.orig_batch_nbr,\r\n                                       a.workorder,a.schedule_nbr,a.uom,a.lot_qty_remaining,a.serial_requirement,\r\n                                       a.create_date,a.operator,d.descriptions part_type_desc, isnull(a.supplier_lot, '') supplier_lot\r\n                                         FROM pack_material_lot a\r\n                                       inner join mes_level4_iface.dbo.master_supplier b  on a.supplier_code = b.supplier_code\r\n                                       inner join mes_level4_iface.dbo.master_part c  on a.part_nbr = c.bom_part_nbr\r\n                                       inner join mes_level4_iface.dbo.df_part_type d on c.part_type = d.part_type\r\n                                       where a.lot_nbr = '{SqlText(lot)}'";
                     var datasql = _packMaterialLotRepository.GetDataBySql(sql);
