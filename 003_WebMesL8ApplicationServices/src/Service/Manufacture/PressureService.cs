@@ -167,6 +167,7 @@ namespace WebMes_L8.Application.Services.Service.Manufacture
 
             response.nextProcess = nextProcess.v_next_wks_type;
 
+            trace_workstation_laminate_auto traceWorkstationLaminateAuto = null;
             if (nextProcess.v_next_wks_type != nextProcess.v_visited_wks_type)
             {
                 trace_workstation_laminate_auto checkData = _traceWorkstationLaminateAutoRepository.GetCheckDataBySer(serialNo);
@@ -181,7 +182,7 @@ namespace WebMes_L8.Application.Services.Service.Manufacture
                 }
 
                 //层压过站
-                trace_workstation_laminate_auto traceWorkstationLaminateAuto = new trace_workstation_laminate_auto();
+                traceWorkstationLaminateAuto = new trace_workstation_laminate_auto();
                 traceWorkstationLaminateAuto.wks_visit_date = DateTime.Now;
                 traceWorkstationLaminateAuto.serial_nbr = serialNo;
                 traceWorkstationLaminateAuto.schedule_nbr = item.v_wo;
@@ -190,21 +191,9 @@ namespace WebMes_L8.Application.Services.Service.Manufacture
                 traceWorkstationLaminateAuto.wks_id = wksId;
                 traceWorkstationLaminateAuto.Operator = oper;
                 traceWorkstationLaminateAuto.visit_type = "P";
-                if (_traceWorkstationLaminateAutoRepository.AddSingleBool(traceWorkstationLaminateAuto))
-                {
-                    outProcess = true;
-                }
-                else
-                {
-                    response.VErrorMsg = Lang.KH2(20910L, "组件序列号【{0}】录入层压过站失败!!!", new string[]
-                    {
-                        serialNo
-                    });
-                    return response;
-                }
             }
 
-            string sql3 = $@"select ISNULL(a.constraint_type,b.constraint_type) v_constraint_type, ISNULL(a.constraint_time,b.constraint_time) v_constraint_time
+            string sql3 = $@"select ISNULL(a.constraint_type,b.constraint_type) v_constraint_type, ISNULL(a.constraint_time,b.constraint_time) v_constraint_time,ISNULL(a.time_last,b.time_last) v_time_last
 	                                from dbo.assembly_status c
 	                                left join cfg_time_cnstrnt_by_wo a on a.workorder='{SqlText(item.v_wo)}' and a.wks_type='{SqlText(nextProcess.v_last_wks_type)}' and a.active_flag='Y'
 	                                left join cfg_time_cnstrnt_by_wkstype b on b.area_code='{SqlText(item.v_area_code)}' and b.wks_type='{SqlText(nextProcess.v_last_wks_type)}' and b.active_flag='Y'
@@ -218,7 +207,7 @@ namespace WebMes_L8.Application.Services.Service.Manufacture
 
                 string sql4 = $@"SELECT top 1  DATEDIFF(minute, a.wks_visit_date,GETDATE()) v_time_span
 			                            FROM trace_workstation_visit a
-			                            left join config_workstation b on a.wks_id=b.wks_id and b.process_code='{SqlText(nextProcess.v_last_wks_type)}'
+			                            inner join config_workstation b on a.wks_id=b.wks_id and b.process_code='{SqlText(nextProcess.v_last_wks_type)}'
 			                            WHERE a.serial_nbr='{SqlText(serialNo)}'  ORDER by aiid DESC";
                 var res3 = _traceWorkstationVisitRepository.GetDataBySql(sql4);
                 var time = new BaseService<TimeMode>().ConvertDynamicToDto(res3).FirstOrDefault();
@@ -262,6 +251,22 @@ namespace WebMes_L8.Application.Services.Service.Manufacture
                     return response;
                 }
 
+            }
+            // 层压过站记录在所有检查通过后才写入
+            if (traceWorkstationLaminateAuto != null)
+            {
+                if (_traceWorkstationLaminateAutoRepository.AddSingleBool(traceWorkstationLaminateAuto))
+                {
+                    outProcess = true;
+                }
+                else
+                {
+                    response.VErrorMsg = Lang.KH2(20910L, "组件序列号【{0}】录入层压过站失败!!!", new string[]
+                    {
+                        serialNo
+                    });
+                    return response;
+                }
             }
 
             return response;
@@ -530,6 +535,8 @@ namespace WebMes_L8.Application.Services.Service.Manufacture
             {
                 _unitOfWork.RollBackTran();
                 _logger.LogError("组件过站:" + ex.ToString(), Array.Empty<object>());
+                response.ErrMsg = Lang.KH2(20901L, "过站数据录入失败",  Array.Empty<string>());
+                return response;
             }
             _unitOfWork.CommitTran();
 
@@ -572,6 +579,10 @@ namespace WebMes_L8.Application.Services.Service.Manufacture
                                       where a.workorder='{SqlText(workorder)}' and a.lot_nbr='{SqlText(lotNbr)}')";
                     var wlRes = _packMaterialLotRepository.GetDataBySql(wlSql);
                     var wlInfo = new BaseService<lotGetMode>().ConvertDynamicToDto(wlRes).FirstOrDefault();
+                    if (wlInfo == null)
+                    {
+                        continue;
+                    }
                     string wlGetSql = $@" SELECT a.lot_nbr,a.lot_qty,'{SqlText(wlInfo.v_p_part_nbr)}' part_nbr,c.part_type,
                                         '{SqlText(wlInfo.v_p_part_desc)}' part_desc, '{SqlText(wlInfo.v_p_supplier_code)}' supplier_code,'{SqlText(wlInfo.v_p_supplier)}'  supplier, a.orig_batch_nbr,
                                        a.workorder,a.schedule_nbr,a.uom,a.lot_qty_remaining,a.serial_requirement,
