@@ -242,7 +242,7 @@ namespace WebMes_L8.Application.Services.Service.Manufacture
                     {
                         continue;
                     }
-                    var cells = row.Cells;
+                    var cells = Enumerable.Range(0, Math.Max((int)row.LastCellNum, 0)).Select(c => row.GetCell(c)).ToList();
                     var columns = cells.Count;
                     if (columns < 1)
                     {
