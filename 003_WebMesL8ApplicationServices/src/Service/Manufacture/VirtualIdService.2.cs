@@ -112,7 +112,7 @@ namespace WebMes_L8.Application.Services.Service.Manufacture
             {
                 foreach (var config in configs)
                 {
-                    if (config.WorkOrder != model.WorkOrder)
+                    if (config.WorkOrder == model.WorkOrder)
                     {
                         if (Convert.ToUInt64(startNbr.waterCode) >= Convert.ToUInt64(config.StartWaterCode) && Convert.ToUInt64(startNbr.waterCode) <= Convert.ToUInt64(config.EndWaterCode))
                         {
@@ -273,6 +273,7 @@ namespace WebMes_L8.Application.Services.Service.Manufacture
                 config.EndNumber = endNbr.serial_nbr;
                 config.EndWaterCode = endNbr.waterCode;
                 config.Status = 1;
+                DisableOtherConfig(config.WksId, config.WorkOrder);
                 return _virtualIdRepository.Update(config);
             }
 
@@ -371,19 +372,19 @@ namespace WebMes_L8.Application.Services.Service.Manufacture
             }
             
             // 找最后一次写入的水号；
-            var sql = "select top 1 * from mes_main.dbo.virtualId_write_detail where _flag = 1 and write_results!=2 and config_key = '" + EscapeSql(config.Key) + "' ORDER BY write_stamp DESC ";
+            var sql = "select top 1 * from mes_main.dbo.virtualId_write_detail where _flag = 1 and write_results!=3 and config_key = '" + EscapeSql(config.Key) + "' ORDER BY write_stamp DESC ";
             var last = _virtualIdWriteDetailRepository.Query<VirtualIdWriteDetail>(sql).FirstOrDefault();
-            // With no earlier row the search starts from water code "0", so the first code after
-            // zero in the work order is handed out.
-            var waterCode = "0";
+            // With no earlier row the search starts just below the config's start water code, so
+            // the config's start code is handed out first.
+            var waterCode = (Convert.ToInt64(config.StartWaterCode) - 1).ToString();
             if (last != null && last.Key.NotEmpty())
             {
                 waterCode = last.WaterCode;
             }
             
-            // Generation stops only when the last issued water code equals the config's end water
-            // code exactly. Both sides are compared as Int64, so leading zeros do not matter.
-            if (Convert.ToInt64(waterCode) == Convert.ToInt64(config.EndWaterCode))
+            // Generation stops once the last issued water code reaches the config's end water
+            // code. Both sides are compared as Int64, so leading zeros do not matter.
+            if (Convert.ToInt64(waterCode) >= Convert.ToInt64(config.EndWaterCode))
             {
                 result.msg = "机台编号" + wksId + "生码已经结束";
                 detail.WriteResults = 3;
