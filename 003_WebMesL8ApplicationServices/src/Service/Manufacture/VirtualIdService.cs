@@ -99,7 +99,7 @@ namespace WebMes_L8.Application.Services.Service.Manufacture
             {
                 foreach (var work in allConfig)
                 {
-                    if (work.WorkOrder == model.WorkOrder) continue;
+                    if (work.WorkOrder != model.WorkOrder) continue;
                     // Bounds are inclusive: a start water code of 100 falls inside a range of
                     // 100..200.
                     if (Convert.ToUInt64(startNbr.waterCode) >= Convert.ToUInt64(work.StartWaterCode) && Convert.ToUInt64(startNbr.waterCode) <= Convert.ToUInt64(work.EndWaterCode))
@@ -223,6 +223,7 @@ namespace WebMes_L8.Application.Services.Service.Manufacture
                 config.StartWaterCode = startNbr.waterCode;
                 config.EndNumber = endNbr.serial_nbr;
                 config.EndWaterCode = endNbr.waterCode;
+                DisableOtherConfig(config.WksId, config.WorkOrder);
                 config.Status = 1;
                 return _virtualIdRepository.Update(config);
             }
@@ -300,9 +301,11 @@ namespace WebMes_L8.Application.Services.Service.Manufacture
             string lastWaterCode = "0";
             if (detail != null && detail.Key.NotEmpty())
                 lastWaterCode = detail.WaterCode;
-            // Once the last written water code equals the range end, the range is used up. With no
-            // earlier record the value is 0, so the lookup starts from 0.
-            if (Convert.ToInt64(lastWaterCode) == Convert.ToInt64(config.EndWaterCode))
+            else
+                lastWaterCode = (Convert.ToInt64(config.StartWaterCode) - 1).ToString();
+            // Once the last written water code reaches the range end, the range is used up. With no
+            // earlier record the lookup starts just before the config's start water code.
+            if (Convert.ToInt64(lastWaterCode) >= Convert.ToInt64(config.EndWaterCode))
             {
                 result.msg = $"机台编号{wksId}生码已经结束";
                 data.WriteResults = 3; data.Msg = result.msg;
