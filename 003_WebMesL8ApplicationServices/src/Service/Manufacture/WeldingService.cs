@@ -225,7 +225,7 @@ namespace WebMes_L8.Application.Services.Service.Manufacture
                 // Builds one CSV-style quoted field with inner quotes doubled and quantity left
                 // unquoted. For part_no P1, pallet PL1 and quantity 10 it yields
                 // "{""part_no"":""P1"",""lot_batch_no"":""PL1"",""wdr"":""*"",""quantity"":10}".
-                string wdr = @"""{""""part_no"""":""""" + part_no + @""""""",""""lot_batch_no"""":""""" + lot_batch_no + @""""""",""""wdr"""":""""*"""""",""""quantity"""":"+ quantity + @"}""";
+                string wdr = @"""{""""part_no"""":""""" + part_no + @""""",""""lot_batch_no"""":""""" + lot_batch_no + @""""",""""wdr"""":""""*"""",""""quantity"""":"+ quantity + @"}""";
                 // Norvanix layout is an empty first field, then the wdr field, then the style
                 // list, then the label text. The Replace pass turns each ",,," into "," and strips
                 // every "OK-".
