@@ -1,6 +1,7 @@
 using Apewer;
 using FluentValidation;
 using Microsoft.Extensions.Logging;
+using NPOI.SS.Util;
 using NPOI.XSSF.UserModel;
 using System;
 using System.Collections.Generic;
@@ -60,6 +61,18 @@ namespace WebMes_L8.Application.Services.Service.Material
             return new string((value ?? string.Empty).Where(ch => char.IsLetterOrDigit(ch) || ch == '_').ToArray());
         }
 
+        private static string SheetName(XSSFWorkbook workbook, string name)
+        {
+            string baseName = WorkbookUtil.CreateSafeSheetName(name);
+            string result = baseName;
+            for (int k = 2; workbook.GetSheetIndex(result) >= 0; k++)
+            {
+                string suffix = "(" + k + ")";
+                result = baseName.Substring(0, Math.Min(baseName.Length, 31 - suffix.Length)) + suffix;
+            }
+            return result;
+        }
+
         public List<df_part_type> GetMaterialTree()
         {
             return _partTypeRepository.GetAll();
@@ -105,9 +118,9 @@ namespace WebMes_L8.Application.Services.Service.Material
             //赋值到 excel 中
             for (int i = 0; i < materialTypes.Count; i++)
             {
-                // One sheet per material type, named by its description. Duplicate or empty
-                // descriptions are passed straight to CreateSheet.
-                var sheet = workbook.CreateSheet(materialTypes[i].descriptions);
+                // One sheet per material type, named by its description. Empty or invalid
+                // descriptions are made safe, and duplicates get a numeric suffix.
+                var sheet = workbook.CreateSheet(SheetName(workbook, materialTypes[i].descriptions));
                 sheet.CreateRow(0).AddCells(new object[] { "物料编码", "属性代码", "属性值", "属性值代码" });
 
                 string partType = materialTypes[i].part_type;
