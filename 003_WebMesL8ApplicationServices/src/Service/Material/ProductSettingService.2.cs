@@ -382,7 +382,8 @@ namespace WebMes_L8.Application.Services.Service.Material
                         uom = item.uom,
                         part_type = item.part_type,
                         part_type_desc = item.part_type_desc,
-                        lost_ratio = item.lost_ratio
+                        lost_ratio = item.lost_ratio,
+                        gluetype = item.gluetype
                     };
                     if (_cfgBomRepository.InsertBom(ebom) <= 0)
                     {
@@ -533,11 +534,9 @@ namespace WebMes_L8.Application.Services.Service.Material
                     {
                         _unitOfWork.RollBackTran();
                         retMessage.Add(Lang.KH2(130512,"【产品：【{0}】】已绑定工单：【{1}】，无法删除该产品",partNum,workList[0].workorder));
-                        // Returning here ends the whole batch, not just this product: products
-                        // later in the list are not processed, while deletions already committed
-                        // for earlier ones stay in place, and the reply holds only the messages
-                        // gathered so far.
-                        return string.Join(",",retMessage);
+                        // Only this product is skipped; products later in the list are still
+                        // processed and reported.
+                        continue;
                     }
 
                     var productList = _cfgProductRepository.GetProductList(partNum);
