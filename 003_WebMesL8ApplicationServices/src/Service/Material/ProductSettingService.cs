@@ -467,6 +467,7 @@ namespace WebMes_L8.Application.Services.Service.Material
                         part_type = product1.part_type,
                         part_type_desc = product1.part_type_desc,
                         lost_ratio = product1.lost_ratio,
+                        gluetype = product1.gluetype,
                     };
                     if (_cfgBomRepository.InsertBom(productBom)<=0)
                     {
@@ -628,13 +629,11 @@ namespace WebMes_L8.Application.Services.Service.Material
                     //【1】查询是否已被工单绑定
                     if (workOrder.Count != 0)
                     {
-                        // A work-order binding ends the whole batch, not just this product. For
-                        // example, with A, B and C where B is bound, A is already deleted and
-                        // committed, C is never tried, and the result holds the messages gathered
-                        // so far.
+                        // Only this product is skipped; products later in the list are still
+                        // processed and reported.
                         _unitOfWork.RollBackTran();
                         strListJson.Add(Lang.KH2(130512, "【产品：【{0}】】已绑定工单：【{1}】，无法删除该产品", d, workOrder[0].workorder));
-                        return string.Join(",", strListJson);
+                        continue;
                     }
                     //【2】判断选中产品是否已存在，不存在 直接返回
                     var productlist = _cfgProductRepository.GetProductList(d);
