@@ -390,7 +390,9 @@ namespace WebMes_L8.Application.Services.Service.Preparation
                 var workorder = _workOrderRepository.QuerySingle(x => x.workorder == model.WorkOrder);
                 if(workorder!=null && (workorder.plan_qty - isDoneCount) < model.BarCodeList.Count)
                 {
+                    _unitOfWork.RollBackTran();
                     strResult =  "生码数量小于工单剩余数量，请检查生码数量";
+                    return strResult;
                 }
 
                 DateTime DateTimeNow = DateTime.Now;
@@ -501,6 +503,7 @@ namespace WebMes_L8.Application.Services.Service.Preparation
                 var workorder = _workOrderRepository.QuerySingle(x => x.workorder == model.WorkOrder);
                 if (workorder != null && workorder.plan_qty - isDoneCount < model.BarCodeList.Count)
                 {
+                    _unitOfWork.RollBackTran();
                     strResult = "生码数量大于工单剩余数量，请检查生码数量";
                     return strResult;
                 }
@@ -784,7 +787,7 @@ namespace WebMes_L8.Application.Services.Service.Preparation
                         {
                             _packMaterialLotRepository.ExecuteSql(lot_nbr);
                         }
-                        if (result != req.info.Count())
+                        if (result != req.info.Count(x => x.part_type != null))
                         {
                             _logger.LogError("条码补站", "条码补站trace_componnet_lot插入数据不符,(" + result.ToString() + "/" + req.info.Count().ToString() + "),参数:" + sql);
                             _unitOfWork.RollBackTran();
@@ -840,7 +843,7 @@ namespace WebMes_L8.Application.Services.Service.Preparation
                               + EscapeSql(firstSerial) + "','" + EscapeSql(secondSerial) + "')";
             var result = _assemblyStatusRepository.GetAssemblyStatusBySql(sql);
 
-            if (result[0].Serial_status == "G" && result[1].Serial_status == "G")
+            if (result.Count >= 2 && result[0].Serial_status == "G" && result[1].Serial_status == "G")
                 return true;
             else
                 return false;
