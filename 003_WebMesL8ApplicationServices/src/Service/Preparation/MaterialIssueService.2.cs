@@ -416,20 +416,21 @@ namespace WebMes_L8.Application.Services.Service.Preparation
 
                 if (!flag)
                     return Lang.KH2(131903, "更新失败");
+
+                //同步物料批次信息
+                var origBatchInfo = _originBatchesRepository.QueryList(x => x.orig_batch_nbr == model.OrigBatchNbr && x.workorder == model.WorkOrder).First();
+                _customService.SyncBatchInfo(new BatchSyncModel
+                {
+                    MatCode = origBatchInfo.part_nbr,
+                    BatchNumber = model.OrigBatchNbr,
+                    Count = model.Number
+                });
             }
             catch (Exception ex)
             {
                 _logger.LogError(ex, $"{ex.Message }--{ex.StackTrace}");
                 result = Lang.KH2(130666, "执行异常");
             }
-            //同步物料批次信息
-            var origBatchInfo = _originBatchesRepository.QueryList(x => x.orig_batch_nbr == model.OrigBatchNbr && x.workorder == model.WorkOrder).First();
-            _customService.SyncBatchInfo(new BatchSyncModel
-            {
-                MatCode = origBatchInfo.part_nbr,
-                BatchNumber = model.OrigBatchNbr,
-                Count = model.Number
-            });
             return result;
         }
 
@@ -1783,6 +1784,7 @@ namespace WebMes_L8.Application.Services.Service.Preparation
                 var batchInfo = _packMaterialLotRepository.GetLotNumberList(model.WorkOrder, model.Batch);
                 if (batchInfo.Count == 0)
                 {
+                    _unitOfWork.RollBackTran();
                     return Lang.KH2(41049, "工单【{0}】、批次【{1}】不存在明细信息", model.WorkOrder, model.Batch);
                 }
                 //  批次号，只能在一个线体内
@@ -1797,12 +1799,18 @@ namespace WebMes_L8.Application.Services.Service.Preparation
                 using (var mesMain = Config.MesMain())
                 {
                     var result2 = mesMain.Execute(sql);
-                    if (!result2.Success) return result2.Message;
+                    if (!result2.Success)
+                    {
+                        _unitOfWork.RollBackTran();
+                        return result2.Message;
+                    }
                     if (result2.Rows < 1)
                     {
+                        _unitOfWork.RollBackTran();
                         return Lang.KH2(41050, "工单【{0}】、批号【{0}】。解绑失败", model.WorkOrder, model.Batch);
                     }
                 }
+                _unitOfWork.CommitTran();
             }
             catch (Exception ex)
             {
