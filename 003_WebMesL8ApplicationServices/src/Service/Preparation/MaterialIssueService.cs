@@ -397,16 +397,15 @@ namespace WebMes_L8.Application.Services.Service.Preparation
                 {
                     return Lang.KH2(131903, "更新失败");
                 }
-
+                //同步母批信息
+                var modelData = _originBatchesRepository.QueryList(it => it.orig_batch_nbr == model.OrigBatchNbr && it.workorder == model.WorkOrder).First();
+                _customService.SyncBatchInfo(new BatchSyncModel() { MatCode = modelData.part_nbr, BatchNumber = model.OrigBatchNbr, Count = model.Number });
             }
             catch (Exception ex)
             {
                 _logger.LogError(ex, ex.Message + "--" + ex.StackTrace);
                 result = Lang.KH2(130666, "执行异常");
             }
-            //同步母批信息
-            var modelData = _originBatchesRepository.QueryList(it => it.orig_batch_nbr == model.OrigBatchNbr && it.workorder == model.WorkOrder).First();
-            _customService.SyncBatchInfo(new BatchSyncModel() { MatCode = modelData.part_nbr, BatchNumber = model.OrigBatchNbr, Count = model.Number });
             return result;
         }
 
@@ -795,6 +794,10 @@ namespace WebMes_L8.Application.Services.Service.Preparation
             {
             foreach (var item in model.AttrList)
                 {
+                    if (packmaterialLotnbr.Find(s => s.lot_nbr == item.LotNbr).IsNull())
+                    {
+                        return "子批" + item.LotNbr + "不存在,请先分批再导入属性";
+                    }
                     if (item.PartType == "CELL")
                     {
                         config_mat_cell_attr updateEntity = new config_mat_cell_attr()
@@ -1334,10 +1337,12 @@ namespace WebMes_L8.Application.Services.Service.Preparation
                 string sql = $"UPDATE [dbo].[batches_OriginBatches]  set surplus_qty = surplus_qty+{data.lot_qty_remaining}  where orig_batch_nbr  = '{SqlText(data.orig_batch_nbr)} ' and workorder ='{SqlText(data.workorder)}' and part_nbr = '{SqlText(data.part_nbr)}'";
                 if (_originBatchesRepository.ExecuteSql(sql) < 1)
                 {
+                    _unitOfWork.RollBackTran();
                     return Lang.KH2(130255, "子批【{0}】向母批返还剩余数量失败", lotNbr);
                 }
                 if (!_packMaterialLotRepository.Delete(it => it.lot_nbr == lotNbr && it.workorder == workorder))
                 {
+                    _unitOfWork.RollBackTran();
                     return Lang.KH2(130249, "【子批【{0}】】删除失败", lotNbr);
                 }
                 // The return value is not checked because a sub-batch may have no cell attribute
@@ -1356,6 +1361,7 @@ namespace WebMes_L8.Application.Services.Service.Preparation
                 };
                 if (!_rollbackRecordRepository.AddSingleBool(record))
                 {
+                    _unitOfWork.RollBackTran();
                     return Lang.KH2(130250, "【子批【{0}】】删除日志记录失败", lotNbr);
                 }
                 _unitOfWork.CommitTran();
@@ -1400,7 +1406,7 @@ namespace WebMes_L8.Application.Services.Service.Preparation
                 _unitOfWork.BeginTran();
 
                 //获取当前启用的上料机台
-                string[] processCodes = model.BomList.Select(x => x.process_code).Distinct();
+                string[] processCodes = model.BomList.Select(x => x.process_code).Distinct().ToArray();
                 //获取需要的工站信息
                 var wksList = _configWorkStationRepository.GetWksList(model.AreaCode, model.LineId, processCodes);
                 // These statement texts collect the top-up updates across all BOM lines so they
