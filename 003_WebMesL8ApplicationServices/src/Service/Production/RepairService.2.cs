@@ -455,6 +455,8 @@ order by x.wks_visit_date desc) y ";
 
             string msg = string.Empty;
 
+            try
+            {
             _unitOfWork.InTran(() =>
             {
 
@@ -473,7 +475,7 @@ order by x.wks_visit_date desc) y ";
                     if (_packMaterialLotRepository.ExecuteSql(strsql1) < 1)
                     {
                         msg = Lang.Get(20906, "物料扣减失败");
-                        return;
+                        throw new Exception(msg);
                     }
                 }
 
@@ -483,17 +485,21 @@ order by x.wks_visit_date desc) y ";
                 if (_idefectsRepository.ExecuteSql(strsql) < 1)
                 {
                     msg = Lang.Get(130737, "未找到不良表扣留信息");
-                    return;
+                    throw new Exception(msg);
                 }
 
 
                 if (_qcVisitRepository.InsertQCVisistFX(qclist) < 1)
                 {
                     msg = Lang.Get(20907, "新增已返记录失败");
-                    return;
+                    throw new Exception(msg);
                 }
 
             });
+            }
+            catch (Exception) when (msg.Length > 0)
+            {
+            }
 
 
 
@@ -517,6 +523,8 @@ order by x.wks_visit_date desc) y ";
 
             string msg = string.Empty;
 
+            try
+            {
             _unitOfWork.InTran(() =>
             {
                 //不良表扣留状态变更
@@ -525,15 +533,21 @@ order by x.wks_visit_date desc) y ";
                 if (_idefectsRepository.ExecuteSql(strsql) < 1)
                 {
                     msg = Lang.Get(130737, "未找到不良表扣留信息");
+                    throw new Exception(msg);
                 }
 
 
                 if (_qcVisitRepository.InsertQCVisistFX(qclist) < 1)
                 {
                     msg = Lang.Get(20907, "新增已返记录失败");
+                    throw new Exception(msg);
                 }
 
             });
+            }
+            catch (Exception) when (msg.Length > 0)
+            {
+            }
 
 
 
