@@ -48,7 +48,7 @@ VALUES (N'"+EscapeSql(item.组件序列号)+"', N'"+EscapeSql(item.测试机台�
             foreach (var item in model.list)
             {
                 var strSql = @"INSERT INTO [mes_main].[dbo].[ComponentVerdict] ([serial_nbr],[module_type],[problem],[slice_position],[grade],[responsible_team],[judge],[create_date],[remarks],[review_results],[summary]) 
-VALUES ('"+EscapeSql(item.序列号)+"', '"+EscapeSql(item.规格)+"','"+EscapeSql(item.问题)+"', '"+EscapeSql(item.片位)+"', '"+EscapeSql(item.等级)+"', '"+EscapeSql(item.责任班组)+"', '"+EscapeSql(item.判定人)+"', '"+EscapeSql(item.时间)+"', '"+EscapeSql(item.备注)+"', '"+EscapeSql(item.评审结果)+"', '"+EscapeSql(item.小结)+"')";
+VALUES (N'"+EscapeSql(item.序列号)+"', N'"+EscapeSql(item.规格)+"',N'"+EscapeSql(item.问题)+"', N'"+EscapeSql(item.片位)+"', N'"+EscapeSql(item.等级)+"', N'"+EscapeSql(item.责任班组)+"', N'"+EscapeSql(item.判定人)+"', N'"+EscapeSql(item.时间)+"', N'"+EscapeSql(item.备注)+"', N'"+EscapeSql(item.评审结果)+"', N'"+EscapeSql(item.小结)+"')";
                 var res = _elHistControlRepository.Execute(strSql);
                 if (!res.Success)
                 {
