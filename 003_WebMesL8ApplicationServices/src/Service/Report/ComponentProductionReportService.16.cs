@@ -474,17 +474,17 @@ namespace WebMes_L8.Application.Services.Service.Report
             }
             if (!string.IsNullOrEmpty(inputSerials))
             {
-                serialwhere = "and a.serial_nbr in('" + inputSerials + "')";
-                assemblywhere = "and a.serial_nbr in('" + inputSerials + "')";
+                serialwhere = "and a.serial_nbr in('" + SqlTextList(inputSerials) + "')";
+                assemblywhere = "and a.serial_nbr in('" + SqlTextList(inputSerials) + "')";
             }
 
             if (!string.IsNullOrEmpty(startTime) && !string.IsNullOrEmpty(endTime))
             {
-                serialwhere = serialwhere + " and a.wks_visit_date >='" + startTime + "' and a.wks_visit_date < '" + endTime + "'";
+                serialwhere = serialwhere + " and a.wks_visit_date >='" + SqlText(startTime) + "' and a.wks_visit_date < '" + SqlText(endTime) + "'";
             }
             if (!string.IsNullOrEmpty(wksId))
             {
-                serialwhere = serialwhere + "and a.wks_id = '" + wksId + "'";
+                serialwhere = serialwhere + "and a.wks_id = '" + SqlText(wksId) + "'";
 
             }
             if (isDelegate)
@@ -494,7 +494,7 @@ namespace WebMes_L8.Application.Services.Service.Report
                                         	SELECT b.serial_nbr,a.wks_id,a.wks_visit_date,a.el_grade,a.process_code,a.el_path,b.pallet_nbr,'' container_nbr,
                                         	ROW_NUMBER() OVER(PARTITION BY a.serial_nbr ORDER BY a.wks_visit_date desc) rownums
                                         	FROM mes_main.dbo.oem_assemblies b 
-                                        	left join mes_level2_iface.dbo.el a on a.serial_nbr=b.serial_nbr and a.process_code='" + elType + @"'
+                                        	left join mes_level2_iface.dbo.el a on a.serial_nbr=b.serial_nbr and a.process_code='" + SqlText(elType) + @"'
                                         	left join mes_main.dbo.oem_pallets c on b.pallet_nbr=c.pallet_nbr where  1=1  " + serialwhere + "  )A WHERE A.rownums=1";
             }
             else
@@ -505,7 +505,7 @@ namespace WebMes_L8.Application.Services.Service.Report
                             FROM( select a.*, d.pallet_nbr,d.container_nbr from ( select a.* from ( SELECT a.serial_nbr,a.wks_id,a.wks_visit_date,
                             a.el_grade,a.process_code,a.el_path,ROW_NUMBER() OVER(PARTITION BY a.serial_nbr ORDER BY a.wks_visit_date desc) rownums
 			                FROM mes_level2_iface.dbo.el a 
-			                where 1=1 " + serialwhere + @" and a.process_code = '" + elType + @"') a WHERE a.rownums=1 ) a LEFT JOIN ( select a.serial_nbr, b.pallet_nbr, b.container_nbr from mes_main.dbo.assembly_status a left join mes_main.dbo.pack_pallets b on a.pallet_nbr = b.pallet_nbr where 1=1 " + assemblywhere + @")d  ON d.serial_nbr = a.serial_nbr )A";
+			                where 1=1 " + serialwhere + @" and a.process_code = '" + SqlText(elType) + @"') a WHERE a.rownums=1 ) a LEFT JOIN ( select a.serial_nbr, b.pallet_nbr, b.container_nbr from mes_main.dbo.assembly_status a left join mes_main.dbo.pack_pallets b on a.pallet_nbr = b.pallet_nbr where 1=1 " + assemblywhere + @")d  ON d.serial_nbr = a.serial_nbr )A";
                 }
                 else if (elSource.ToLower() == "el" && elType == "BZHEL")
                 {
@@ -516,7 +516,7 @@ namespace WebMes_L8.Application.Services.Service.Report
 	                                      FROM mes_level2_iface.dbo.el_hist a
 	                                      left join  mes_main.dbo.assembly_status b  on a.serial_nbr=b.serial_nbr	                   
 	                                      left join  mes_main.dbo.pack_pallets c  on b.pallet_nbr=c.pallet_nbr
-	                                      where 1=1  " + serialwhere + @"  and a.process_code='" + elType + @"'
+	                                      where 1=1  " + serialwhere + @"  and a.process_code='" + SqlText(elType) + @"'
                                       )A
                                       WHERE A.rownums=1";
                     elType = "HEL";
@@ -531,7 +531,7 @@ namespace WebMes_L8.Application.Services.Service.Report
                                     	FROM  mes_level2_iface.dbo.el_hist a 
                                     	left join mes_main.dbo.assembly_status b  on a.serial_nbr=b.serial_nbr
                                     	left join mes_main.dbo.pack_pallets c on b.pallet_nbr=c.pallet_nbr
-                                    	where  1=1  " + serialwhere + @"  and a.process_code='" + elType + @"'  )A";
+                                    	where  1=1  " + serialwhere + @"  and a.process_code='" + SqlText(elType) + @"'  )A";
                 }
             }
 
@@ -559,21 +559,21 @@ namespace WebMes_L8.Application.Services.Service.Report
             }
             if (!string.IsNullOrEmpty(inputSerials))
             {
-                serialwhere = "and a.serial_nbr in('" + inputSerials + "')";
-                assemblywhere = "and a.serial_nbr in('" + inputSerials + "')";
+                serialwhere = "and a.serial_nbr in('" + SqlTextList(inputSerials) + "')";
+                assemblywhere = "and a.serial_nbr in('" + SqlTextList(inputSerials) + "')";
             }
 
             if (!string.IsNullOrEmpty(startTime) && !string.IsNullOrEmpty(endTime))
             {
-                serialwhere = serialwhere + " and a.wks_visit_date >='" + startTime + "' and a.wks_visit_date < '" + endTime + "'";
+                serialwhere = serialwhere + " and a.wks_visit_date >='" + SqlText(startTime) + "' and a.wks_visit_date < '" + SqlText(endTime) + "'";
             }
             if (!string.IsNullOrEmpty(wksId))
             {
-                serialwhere = serialwhere + "and a.wks_id = '" + wksId + "'";
+                serialwhere = serialwhere + "and a.wks_id = '" + SqlText(wksId) + "'";
 
             }
 
-            var elTypes = string.Join("','", elType);
+            var elTypes = string.Join("','", elType.Select(SqlText));
             if (isDelegate)
             {
                 query = @"SELECT serial_nbr,wks_id,wks_visit_date,el_grade,process_code,el_path,pallet_nbr,container_nbr
@@ -610,6 +610,16 @@ namespace WebMes_L8.Application.Services.Service.Report
             }
 
             return query;
+        }
+
+        private static string SqlText(string value)
+        {
+            return value == null ? null : value.Replace("'", "''");
+        }
+
+        private static string SqlTextList(string value)
+        {
+            return value == null ? null : string.Join("','", global::System.Text.RegularExpressions.Regex.Split(value, @"'\s*,\s*'").Select(SqlText));
         }
     }
 }
