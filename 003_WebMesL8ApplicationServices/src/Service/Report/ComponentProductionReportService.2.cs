@@ -76,7 +76,7 @@ namespace WebMes_L8.Application.Services.Service.Report
                 productionSql = @$"SELECT serial_nbr,wks_id,wks_visit_date,el_grade,process_code,el_path,pallet_nbr,container_nbr,workorder
                                         FROM(
                                         	SELECT b.serial_nbr,a.wks_id,a.wks_visit_date,a.el_grade,a.process_code,a.el_path,b.pallet_nbr,'' container_nbr,b.workorder,
-                                        	ROW_NUMBER() OVER(PARTITION BY a.serial_nbr ORDER BY a.wks_visit_date desc) rownums
+                                        	ROW_NUMBER() OVER(PARTITION BY b.serial_nbr ORDER BY a.wks_visit_date desc) rownums
                                         	FROM mes_main.dbo.oem_assemblies b 
                                         	left join mes_level2_iface.dbo.el a on a.serial_nbr=b.serial_nbr and a.process_code='{EscapeSqlLiteral(elType)}'
                                         	left join mes_main.dbo.oem_pallets c on b.pallet_nbr=c.pallet_nbr where  1=1  {filterWhere}  )A WHERE A.rownums=1";
@@ -157,7 +157,7 @@ namespace WebMes_L8.Application.Services.Service.Report
                 productionSql = @$"SELECT serial_nbr,wks_id,wks_visit_date,el_grade,process_code,el_path,pallet_nbr,container_nbr,workorder
                                         FROM(
                                         	SELECT b.serial_nbr,a.wks_id,a.wks_visit_date,a.el_grade,a.process_code,a.el_path,b.pallet_nbr,'' container_nbr,b.workorder,
-                                        	ROW_NUMBER() OVER(PARTITION BY a.serial_nbr ORDER BY a.wks_visit_date desc) rownums
+                                        	ROW_NUMBER() OVER(PARTITION BY b.serial_nbr ORDER BY a.wks_visit_date desc) rownums
                                         	FROM mes_main.dbo.oem_assemblies b 
                                         	left join mes_level2_iface.dbo.el a on a.serial_nbr=b.serial_nbr and a.process_code in ('{elTypeparam}')
                                         	left join mes_main.dbo.oem_pallets c on b.pallet_nbr=c.pallet_nbr where  1=1  {filterWhere}  )A WHERE A.rownums=1";
