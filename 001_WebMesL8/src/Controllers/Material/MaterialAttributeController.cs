@@ -206,7 +206,7 @@ namespace WebMes_L8.Controllers.Material
             catch (Exception e)
             {
                 _logger.LogError(e, $"{e.Message}--{e.StackTrace}");
-                return Failure($"{e}");
+                return Failure(Lang.KH2(130598L, "获取异常"));
             }
         }
         /// <summary>
@@ -225,7 +225,7 @@ namespace WebMes_L8.Controllers.Material
             catch (Exception e)
             {
                 _logger.LogError(e, $"{e.Message}--{e.StackTrace}");
-                return Failure($"{e}");
+                return Failure(Lang.KH2(130598L, "获取异常"));
             }
         }
 
