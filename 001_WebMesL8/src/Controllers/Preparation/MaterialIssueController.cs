@@ -736,12 +736,14 @@ namespace WebMes_L8.Controllers.Preparation
                     // The lot number of the chosen lot is the only lot data sent to the cart;
                     // WksId and AgvCode are copied from the query unchanged.
                     agvCallModel.SubBatchNumber = result[0].lot_nbr;                   
-                    // Only the msg output is used; any return value of CallAgv is discarded, and
-                    // this call must come first because the next line stores msg.
-                    _customService.CallAgv(agvCallModel, out var msg);
-                    // Sets the lot's cart status to 2 and stores the dispatch message whatever the
-                    // dispatch reported, and the action then returns Success even if msg describes
-                    // a problem.
+                    // An error text returned by CallAgv is sent back and the lot is left as it was;
+                    // otherwise the msg output is stored with the lot on the next line.
+                    var error = _customService.CallAgv(agvCallModel, out var msg);
+                    if (!string.IsNullOrEmpty(error))
+                    {
+                        return Failure(error);
+                    }
+                    // Sets the lot's cart status to 2 and stores the dispatch message.
                     _materialIssueService.UpdateMaterialLotAgvStatus(result[0].Id, 2, msg);//叫料中
                     return Success();
                 }
