@@ -42,7 +42,7 @@ namespace WebMes_L8.Controllers.Report
                 model.inputSerials = serial;
                 ApiLog.Received("api/report/getELReport", JsonConvert.SerializeObject(model), source: "1", sSql: "得到查询组件数量" + serial.Split("\n").Count().ToString());
             }
-            if (string.IsNullOrEmpty(model.inputSerials) && string.IsNullOrEmpty(model.startTime) && string.IsNullOrEmpty(model.endTime))
+            if (string.IsNullOrEmpty(model.inputSerials) && (string.IsNullOrEmpty(model.startTime) || string.IsNullOrEmpty(model.endTime)))
             {
                 return Failure(Lang.KH2(80249L, "请输入查询条件"));
             }
