@@ -129,6 +129,23 @@ namespace WebMesL8.Tests
         }
 
         [Fact]
+        public async Task FullInspectionDefectsAreStoredOnlyWhenEveryModuleOfTheListIsHeld()
+        {
+            Module("IN-FD-1");
+            Module("IN-FD-2");
+            var client = _app.Client("fi-op");
+            Assert.Equal(1, (int)(await client.Call("POST", "/api/quality/doHold?serialNbr=IN-FD-1")).Json["status"]);
+            var held = new { serialNber = "IN-FD-1", wksId = "IN-N55", defectTypeId = "9101", defectPosition = "A1,A2", remark = "" };
+            var unheld = new { serialNber = "IN-FD-2", wksId = "IN-N55", defectTypeId = "9101", defectPosition = "A1", remark = "" };
+            Assert.Equal("【序列号（IN-FD-2）】没有在 qc_visit中没有扣留记录", (string)(await client.Call("POST", "/api/fullInspection/defectsIn", new[] { held, unheld })).Json["msg"]);
+            using (var db = Config.MesMain())
+                Assert.Null(Row(db, "select serial_nbr from defects where serial_nbr = 'IN-FD-1'", "serial_nbr"));
+            Assert.Equal(1, (int)(await client.Call("POST", "/api/fullInspection/defectsIn", new[] { held })).Json["status"]);
+            using (var db = Config.MesMain())
+                Assert.Equal(new[] { "N60", "2" }, Row(db, "select process_code, defect_cell_qty from defects where serial_nbr = 'IN-FD-1'", "process_code", "defect_cell_qty"));
+        }
+
+        [Fact]
         public async Task PdaHoldAnswersSuccessAndStoresTheHold()
         {
             Module("IN-PDA-1");

@@ -28,7 +28,7 @@ namespace WebMesL8.Tests
             for (var i = 0; i < 100 && statement == null; i++)
             {
                 await Task.Delay(100);
-                var cpu = await _app.Client().Call("GET", "/api/program/cpu");
+                var cpu = await _app.Client("tester").Call("GET", "/api/program/cpu");
                 Assert.Equal(HttpStatusCode.OK, cpu.Status);
                 statement = cpu.Json["data"]["array"].Children<JObject>()
                     .FirstOrDefault(x => ((string)x.GetValue("text", StringComparison.OrdinalIgnoreCase)) == sql);
@@ -37,7 +37,8 @@ namespace WebMesL8.Tests
             Assert.Equal("mes_main", (string)statement.GetValue("database", StringComparison.OrdinalIgnoreCase));
             var sid = (long)statement.GetValue("sessionId", StringComparison.OrdinalIgnoreCase);
 
-            var kill = await _app.Client().Call("GET", "/api/program/kill?sid=" + sid);
+            Assert.Equal(HttpStatusCode.Unauthorized, (await _app.Client().Call("GET", "/api/program/kill?sid=" + sid)).Status);
+            var kill = await _app.Client("tester").Call("GET", "/api/program/kill?sid=" + sid);
             Assert.Equal(1, (int)kill.Json["status"]);
             Assert.Same(running, await Task.WhenAny(running, Task.Delay(10000)));
             Assert.Contains("interrupted", await running);

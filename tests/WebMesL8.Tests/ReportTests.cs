@@ -85,6 +85,8 @@ namespace WebMesL8.Tests
 
             var empty = await client.Call("POST", "/api/report/getELReport", new { elType = "HEL", barcodeType = "SERIAL" });
             Assert.Equal("请输入查询条件", (string)empty.Json["msg"]);
+            var startOnly = await client.Call("POST", "/api/report/getELReport", new { elType = "HEL", barcodeType = "SERIAL", startTime = "2026-12-01" });
+            Assert.Equal("请输入查询条件", (string)startOnly.Json["msg"]);
         }
 
         [Fact]
