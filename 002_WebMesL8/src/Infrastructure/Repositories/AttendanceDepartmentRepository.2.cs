@@ -20,7 +20,7 @@ namespace WebMes_L8.Infrastructure.Repositories
         {
             // The field name is joined into the SQL text, so only the fixed column names passed in
             // from this class belong here.
-            var sql = "update " + Table + " set " + field + " = @value where key = @key ";
+            var sql = "update " + Table + " set " + field + " = @value where [key] = @key ";
             SqlSugarClient.Ado.ExecuteCommand(sql,
                 new SqlSugar.SugarParameter("@value", value ?? ""),
                 new SqlSugar.SugarParameter("@key", key ?? ""));
@@ -30,7 +30,7 @@ namespace WebMes_L8.Infrastructure.Repositories
         /// </summary>
         private void Set(string field, string key, int value)
         {
-            var sql = $"update {Table} set {field} = '{value}' where key = @key ";
+            var sql = $"update {Table} set {field} = '{value}' where [key] = @key ";
             SqlSugarClient.Ado.ExecuteCommand(sql, new SqlSugar.SugarParameter("@key", key ?? ""));
         }
 
@@ -40,7 +40,7 @@ namespace WebMes_L8.Infrastructure.Repositories
         /// </summary>
         private void Set<T>(IRepository<T> repo,string table, string field, string key, int value) where T : class, new()
         {
-            var sql = $"update {Table} set {field} = {value} where key = '{key?.Replace("'", "''")}' ";
+            var sql = $"update {Table} set {field} = {value} where [key] = '{key?.Replace("'", "''")}' ";
             repo.ExecuteSql(sql);
         }
 
