@@ -18,7 +18,7 @@ namespace WebMes_L8.Infrastructure.Repositories
 
         private void Set(string field, string key, string value)
         {
-            var sql = "update " + Table + " set " + field + " = @value where key = @key ";
+            var sql = "update " + Table + " set " + field + " = @value where [key] = @key ";
             SqlSugarClient.Ado.ExecuteCommand(sql,
                 new SqlSugar.SugarParameter("@value", value ?? ""),
                 new SqlSugar.SugarParameter("@key", key ?? ""));
