@@ -17,7 +17,7 @@ namespace WebMes_L8.Infrastructure.Repositories
         }
         void Set(string field, string key, string value)
         {
-            var sql = "update " + Table + " set " + field + " = @value where key = @key ";
+            var sql = "update " + Table + " set " + field + " = @value where [key] = @key ";
             SqlSugarClient.Ado.ExecuteCommand(sql, new SugarParameter("@value", value), new SugarParameter("@key", key));
         }
 
