@@ -395,7 +395,7 @@ namespace WebMes_L8.Infrastructure.Repositories.Preparation
             string sqlParam = @"UPDATE a 
             SET a.surplus_qty = (a.surplus_qty - @updateQty)
             FROM batches_OriginBatches a 
-            LEFT JOIN pack_material_lot b ON a.orig_batch_nbr = b.orig_batch_nbr 
+            LEFT JOIN pack_material_lot b ON a.orig_batch_nbr = b.orig_batch_nbr AND a.workorder = b.workorder
             WHERE b.lot_nbr = @lotNbr AND b.workorder = @workorder";
             return Db.Ado.ExecuteCommand(sqlParam, new { updateQty = model.updateQty, lotNbr = model.lotNbr, workorder = model.workorder }) > 0;
         }
