@@ -152,6 +152,23 @@ namespace WebMesL8.Tests
         }
 
         [Fact]
+        public async Task AddingToASubLotTakesOnlyFromTheMotherBatchOfItsWorkOrder()
+        {
+            using (var db = Config.MesMain())
+            {
+                Exec(db, "insert into batches_OriginBatches (workorder, part_nbr, orig_batch_nbr, uom, originIssue_qty, surplus_qty, used_qty) values ('ub-wo1', 'ub-p', 'ub-ob', 'PCS', 100, 100, 0), ('ub-wo2', 'ub-p', 'ub-ob', 'PCS', 100, 100, 0)");
+                Exec(db, "insert into pack_material_lot (lot_nbr, workorder, part_nbr, orig_batch_nbr, lot_qty, lot_qty_remaining) values ('ub-lot', 'ub-wo1', 'ub-p', 'ub-ob', 10, 10)");
+            }
+            var added = await _app.Client("mt-user").Call("POST", "/api/materialIssue/UpdateBatchLotQty", new { workorder = "ub-wo1", lotNbr = "ub-lot", updateQty = "10" });
+            Assert.True(1 == (int)added.Json["status"], added.Text);
+            using (var db = Config.MesMain())
+            {
+                Assert.Equal("90", Scalar(db, "select cast(surplus_qty as int) from batches_OriginBatches where workorder = 'ub-wo1'"));
+                Assert.Equal("100", Scalar(db, "select cast(surplus_qty as int) from batches_OriginBatches where workorder = 'ub-wo2'"));
+            }
+        }
+
+        [Fact]
         public async Task AFormulaBindingWithoutAnAgvCodeIsRefused()
         {
             var bind = await _app.Client("mt-user").Call("POST", "/api/materialIssue/setMaterialLotBind", new { WorkOrder = "mf-wo", SubBatch = "mf-lot", AGVCode = "" });

@@ -58,5 +58,15 @@ namespace WebMesL8.Tests
             Assert.Equal("数据已存在，无法新增", (string)again.Json["msg"]);
             Assert.Equal(1, Count("op-green"));
         }
+
+        [Fact]
+        public async Task TheWorkstationOptionsLeaveOutOnlyTheListedProcesses()
+        {
+            using (var db = Config.MesMain())
+                Assert.True(db.Execute("insert into config_workstation (wks_id, wks_desc, process_code, active_flag) values ('op-EL1', 'EL', 'EL', 1), ('op-QEL1', 'QEL', 'QEL', 1)").Success);
+            var options = (JArray)(await _app.Client("op-admin").Call("GET", "/api/option/getWorkStationOption")).Json["data"];
+            Assert.Contains(options, o => (string)o["wks_id"] == "op-EL1");
+            Assert.DoesNotContain(options, o => (string)o["wks_id"] == "op-QEL1");
+        }
     }
 }
