@@ -105,7 +105,7 @@ namespace WebMes_L8.Application.Services.Service.Base
                 case "<=ISC<=":
                 case "<ISC≤":
                 case "＜ISC≤":
-                case "<ISC<<=":
+                case "<ISC<=":
                 case "＜ISC<=":
                 case "<ISC<":
                 case "＜ISC＜":
@@ -237,7 +237,7 @@ namespace WebMes_L8.Application.Services.Service.Base
                         // Range (Min, Max]. Min is rejected and Max is accepted.
                         case "<ISC≤":
                         case "＜ISC≤":
-                        case "<ISC<<=":
+                        case "<ISC<=":
                         case "＜ISC<=":
                             if (v_current_flag.v_current != null
                                && (Convert.ToDecimal(v_current_flag.v_current) > item.Max ||
