@@ -108,7 +108,7 @@ namespace WebMes_L8.Application.Services.Service.Base
                 case "≤ISC<=":
                 case "＜ISC<=":
                 case "<=ISC<=":
-                case "<ISC<<=":
+                case "<ISC<=":
                     text = "select isc v_current, surf_temp v_surf_temp, pmax v_pmax from mes_level2_iface.dbo.iv where serial_nbr='" + serialSql + "'";
                     break;
                 default:
@@ -257,7 +257,7 @@ namespace WebMes_L8.Application.Services.Service.Base
                         case "<ISC≤":
                         case "＜ISC≤":
                         case "＜ISC<=":
-                        case "<ISC<<=":
+                        case "<ISC<=":
                             if (serial_iv.v_current != null)
                             {
                                 // Range (Min, Max]. The value equal to Min fails and the value
