@@ -257,7 +257,7 @@ namespace WebMes_L8.Application.Services.Service.Base
                            mes_main.dbo.assembly_status a
                            left join mes_main.dbo.WoAttributeData b
                            on a.workorder = b.WorkOrder
-                           left join mes_main.dbo.WoAttributeOption c
+                           inner join mes_main.dbo.WoAttributeOption c
                            on c.Id = b.AttributeId and c.Code = 'marklabel_id'
                            left join mes_main.dbo.config_marklabels d
                            on d.marklabel_id = b.Code
