@@ -11,6 +11,8 @@ namespace WebMes_L8.Application.Services.Service.Base
 {
 	public partial class ApplyStoreService : IApplyStoreService
 	{
+		private static readonly object _counterLock = new object();
+
 		#region WMS接口
 		/// <summary>
 		/// Queries the primary profile and then the second one, if it is configured. Rows are
@@ -72,6 +74,8 @@ namespace WebMes_L8.Application.Services.Service.Base
 			string num = string.Empty;
 			DateTime nows = DateTime.Now;
 			string prefix = pro + nows.ToString("yy") + nows.ToString("MM") + nows.ToString("dd");
+			lock (_counterLock)
+			{
 			var list = _itrawruleapplyidRepository.QueryList(s=>s.prefix==prefix);
 			if (list.Count>0)
 			{
@@ -102,13 +106,14 @@ namespace WebMes_L8.Application.Services.Service.Base
 				// The first barcode of a day for this prefix gets serial 0001, and the counter row
 				// is created holding 2, the next serial.
 				num = prefix + "1".PadLeft(4,'0');
-				string sql = $@"INSERT mes_main.dbo.rule_ApplyId (id,[prefix], [NowWaterCode]) VALUES ('', N'" + EscapeSqlText(prefix) + "',2)";
+				string sql = $@"INSERT mes_main.dbo.rule_ApplyId (id,[prefix], [NowWaterCode]) VALUES ('" + Apewer.TextUtility.Key() + "', N'" + EscapeSqlText(prefix) + "',2)";
 
 				if (_itrawruleapplyidRepository.ExecuteSql(sql) < 1)
 				{
 					return null;
 				}
 
+			}
 			}
 			return num;
 		}
@@ -138,6 +143,8 @@ namespace WebMes_L8.Application.Services.Service.Base
 			// The prefix is the date alone. GetBarcode uses the same rule_ApplyId table with pro
 			// in front, so the two share a counter row only when pro is empty.
 			string prefix = DateTime.Now.ToString("yy") + DateTime.Now.ToString("MM") + DateTime.Now.ToString("dd");
+			lock (_counterLock)
+			{
 			List<trawruleapplyid> trule_ApplyIds = _itrawruleapplyidRepository.QueryList(s => s.prefix == prefix);
 			if (trule_ApplyIds.Count > 0)
 			{
@@ -166,6 +173,7 @@ namespace WebMes_L8.Application.Services.Service.Base
 
 				_itrawruleapplyidRepository.ExecuteSql(sql);
 				return num;
+			}
 			}
 		}
 
