@@ -92,6 +92,20 @@ namespace WebMesL8.Tests
         }
 
         [Fact]
+        public async Task BatchListShowsEachModuleOnceWithItsLatestDefect()
+        {
+            Module("IN-BAT-1");
+            using (var db = Config.MesMain())
+            {
+                Exec(db, "insert into pack_material_lot (lot_nbr, workorder) values ('IN-LOT', 'IN-WO')");
+                Exec(db, "insert into trace_componnet_lot (serial_nbr, part_type, part_nbr, lot_nbr) values ('IN-BAT-1', 'CELL', 'IN-PN', 'IN-LOT')");
+                Exec(db, "insert into defects (serial_nbr, create_date, remark) values ('IN-BAT-1', '2026-01-01 09:00:00.000', 'first'), ('IN-BAT-1', '2026-01-01 10:00:00.000', 'second')");
+            }
+            var list = await _app.Client("fqc-op").Call("POST", "/api/batchHold/getSerialListByBatchNo?BatchNo=IN-LOT");
+            Assert.Equal(new[] { "IN-BAT-1|second" }, list.Json["data"].Select(x => (string)x["serial_nbr"] + "|" + (string)x["remark"]));
+        }
+
+        [Fact]
         public async Task AfterLaminationPassMovesTheModuleToItsStep()
         {
             Module("IN-AL-1");

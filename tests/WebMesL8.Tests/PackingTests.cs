@@ -184,6 +184,28 @@ namespace WebMesL8.Tests
         }
 
         [Fact]
+        public async Task ContractPackRefusesAModuleWhoseGradesHaveNoFinalGrade()
+        {
+            WorkOrder("WO-CF", "C-CF", "P-CF", 1231);
+            using (var db = Config.MesMain())
+            {
+                Ins(db, "New_WorkOrder_info", new { workorder = "WO-CF", ProcessGroupId = "1231", plan_qty = 10, target_qty = 10, warnning_qty = 9, FinalOperatingTime = Now });
+                Ins(db, "config_process", new { process_group_id = 1231, process_code = "PK13", process_idx = 4 });
+                Ins(db, "df_processes", new { process_code = "PK13", descriptions = "Pack 13" });
+                Ins(db, "config_power_group", new { power_grade_group_id = 1231, descriptions = "CF", current_var = "IPM" });
+                Ins(db, "config_products", new { product_code = "P-CF", family_code = "F-CF", process_group_id = 1231, create_date = Now, last_update = Now });
+            }
+            Module("CF-1", "WO-CF", "P-CF", 451);
+            var client = _app.Client("packer");
+            Assert.Equal(1, (int)(await client.Call("POST", "/api/config/packrule", new { wks_id = "CF-WKS", check_wo = "Y", check_power = "Y", pack_qty = 2 })).Json["status"]);
+
+            var pack = await FixedPack(client, "CF-1", "CF-WKS");
+            Assert.Equal("组件【CF-1】找不到等级关系，请检查配置!!", (string)pack.Json["msg"]);
+            using (var db = Config.MesMain())
+                Assert.Equal("A", Scalar(db, "select final_grade from assembly_status where serial_nbr = 'CF-1'"));
+        }
+
+        [Fact]
         public async Task ClosetInTakesWarehousedPalletsIntoOneContainer()
         {
             using (var db = Config.MesMain())

@@ -138,6 +138,19 @@ namespace WebMesL8.Tests
         }
 
         [Fact]
+        public async Task WrappingTheLastPlaceOfAOneModulePositionEmptiesIt()
+        {
+            Modules("PJO", "PJO-CUST", ("1", "B"));
+            Exec(Config.MesLevel2, "insert into separator_lines (line_id, area_code, active_flag, default_position) values ('PJO-L', 'PJO', 1, '1')");
+            Exec(Config.MesMain, "insert into PackProtectorSetting (Id, MaxCount, Position, Place, IsPack, Line) values (3301, 1, 1, 1, 1, 'PJO-L')");
+            var client = _app.Client();
+
+            var wrap = await client.Call("POST", "/mes/machine/wrapping", new { SerialNum = "PJO-1", Line = "PJO-L" });
+            Assert.True((bool)wrap.Json["data"], wrap.Text);
+            Assert.Null(Cell(Config.MesMain, "select SerialNum from PackCornerProtector where Line = 'PJO-L'"));
+        }
+
+        [Fact]
         public async Task CornerInfoPlacesTheModuleAtItsSeparatorPosition()
         {
             Modules("PJC", "PJC-CUST", ("1", "A"));
