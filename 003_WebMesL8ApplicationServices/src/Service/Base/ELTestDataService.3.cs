@@ -108,6 +108,7 @@ namespace WebMes_L8.Application.Services.Service.Base
                 return request;
             }
 
+            request.result = true;
             request.msg = Lang.KH2(130742L, "【{0}】: 返修成功", request.serial_nbr);
 
             #endregion
