@@ -65,8 +65,8 @@ namespace WebMes_L8.Application.Services.Service.Base
                 var sxc = fullPosition.Find(s => s.position == model.sep_pos);
 
                 // With graded packaging, a pile with no unpacked logs always restarts at seq 1.
-                // Otherwise the log is added only when the unpacked count equals the pile's
-                // quantity, so in any other case nothing is written and true is still returned.
+                // Otherwise, when the unpacked count differs from the pile's quantity, the
+                // sequence follows the unpacked count.
                 if (datalogs.Count() == 0)
                 {
                     log.pack_seq = 1;
@@ -76,6 +76,11 @@ namespace WebMes_L8.Application.Services.Service.Base
                 {
                     if (datalogs.Count() == sxc?.quantity)
                     {
+                        _separatorPacklogRepository.Addlog(log);
+                    }
+                    else
+                    {
+                        log.pack_seq = datalogs.Count() + 1;
                         _separatorPacklogRepository.Addlog(log);
                     }
                 }
