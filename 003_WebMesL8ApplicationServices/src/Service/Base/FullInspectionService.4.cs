@@ -269,13 +269,12 @@ namespace WebMes_L8.Application.Services.Service.Base
         /// <returns></returns>
         public List<object> GetSerialExteriorGrade(string serial)
         {
-            // The LEFT joins keep one row per serial even when the customer has no configured
-            // grades, and that row gives ''. So Count is 0 only when the serial itself is not
-            // found.
+            // Rows without a configured grade are filtered out, so Count is 0 when the serial is
+            // not found or its customer has no configured grades.
             string sql = @"  select isnull(C.exterior_grade,'') as exterior_grade from mes_main.dbo.assembly_status a
                             left join mes_main.dbo.wo_mfg b  on a.workorder = b.workorder
                             left join mes_main.dbo.config_finalgrade c on c.customer = b.customer
-                            where a.serial_nbr = '" + SqlLiteral(serial) + "' GROUP BY c.exterior_grade";
+                            where a.serial_nbr = '" + SqlLiteral(serial) + "' and c.exterior_grade is not null GROUP BY c.exterior_grade";
             var result = _workOrderRepository.GetDataBysql(sql);
             if (result.Count == 0)
             {
