@@ -45,7 +45,7 @@ namespace WebMes_L8.Application.Services.Service.Inspection
             if (scc.date_code == timeStr)
             {
                 currentCheckNbr = scc.seq_nbr + 1;
-                if (_qcVisitRepository.ExecuteSql("UPDATE dbo.seq_ctrl_checknbr SET seq_nbr = " + (scc.seq_nbr + 1).ToString() + @" where area_code = '1'") < 1)
+                if (_qcVisitRepository.Execute("UPDATE dbo.seq_ctrl_checknbr SET seq_nbr = " + (scc.seq_nbr + 1).ToString() + @" where area_code = '1' and seq_nbr = @seq_nbr and date_code = @date_code", new[] { _qcVisitRepository.Parameter("seq_nbr", scc.seq_nbr), _qcVisitRepository.Parameter("date_code", timeStr) }).Rows < 1)
                 {
                     throw new Exception(Lang.KH2(131183L, "更新流水号失败"));
                 }
@@ -53,7 +53,7 @@ namespace WebMes_L8.Application.Services.Service.Inspection
             else
             {
                 currentCheckNbr = 1;
-                if (_qcVisitRepository.ExecuteSql(@"UPDATE dbo.seq_ctrl_checknbr SET seq_nbr =1,date_code = '" + timeStr + @"'  where area_code = '1'") < 1)
+                if (_qcVisitRepository.Execute(@"UPDATE dbo.seq_ctrl_checknbr SET seq_nbr =1,date_code = '" + timeStr + @"'  where area_code = '1' and isnull(date_code,'') <> @date_code", new[] { _qcVisitRepository.Parameter("date_code", timeStr) }).Rows < 1)
                 {
                     throw new Exception(Lang.KH2(131183L, "更新流水号失败"));
                 }
