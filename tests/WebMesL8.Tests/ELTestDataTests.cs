@@ -34,6 +34,25 @@ namespace WebMesL8.Tests
         }
 
         [Fact]
+        public async Task NameplateCheckNamesAModuleWhoseProductIsMissing()
+        {
+            Module("EL-NP-1");
+            var reply = await _app.Client().Call("POST", "/api/mes/getNameplateCheck", new { serial_nbr = "EL-NP-1" });
+            Assert.False((bool)reply.Json["data"]["result"]);
+            Assert.Equal("条码【EL-NP-1】的产品信息不存在", (string)reply.Json["data"]["errmsg"]);
+        }
+
+        [Fact]
+        public async Task SerialCodeCheckLogsARequestWithOneSerial()
+        {
+            Module("EL-3C-1");
+            var reply = await _app.Client().Call("POST", "/api/mes/serialCodeCheck", new { wks_id = "IN-N20", result = "OK", serialNbrs = new[] { new { serialNbr = "EL-3C-1" } } });
+            Assert.Equal(1, (int)reply.Json["status"]);
+            using (var db = Config.MesMain())
+                Assert.Equal(new[] { "IN-N20", "", "", "OK" }, Row(db, "select wks_id, second_serial_nbr, third_serial_nbr, result from wks_SerialSecurityCode_Log where serial_nbr = 'EL-3C-1'", "wks_id", "second_serial_nbr", "third_serial_nbr", "result"));
+        }
+
+        [Fact]
         public async Task SorterGivesTheBinsOfTheMatchingRules()
         {
             Module("EL-SORT-1");

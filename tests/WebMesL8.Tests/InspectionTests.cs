@@ -72,6 +72,19 @@ namespace WebMesL8.Tests
         }
 
         [Fact]
+        public async Task QualityReleaseRefusesAPendingModule()
+        {
+            Module("IN-PEND-1");
+            var client = _app.Client("qc-lead");
+            Assert.Equal(1, (int)(await client.Call("POST", "/api/quality/doHold?serialNbr=IN-PEND-1")).Json["status"]);
+            Assert.Equal(1, (int)(await client.Call("POST", "/api/quality/doPending?serialNbr=IN-PEND-1")).Json["status"]);
+            var release = await client.Call("POST", "/api/quality/doRelease", new { SerialNbr = "IN-PEND-1", ExteriorGrade = "B" });
+            Assert.Equal("组件（IN-PEND-1）状态是待返，无法释放", (string)release.Json["msg"]);
+            using (var db = Config.MesMain())
+                Assert.Equal("P", Row(db, "select serial_status from assembly_status where serial_nbr = 'IN-PEND-1'", "serial_status")[0]);
+        }
+
+        [Fact]
         public async Task FqcHoldRecordsTheDefectUnderTheHold()
         {
             Module("IN-FQC-1");
