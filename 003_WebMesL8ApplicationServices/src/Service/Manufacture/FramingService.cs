@@ -476,9 +476,9 @@ namespace WebMes_L8.Application.Services.Service.Manufacture
                                     where a.serial_nbr = '{EscapeSql(SerialNo)}'";
 
             List<dynamic> list= _assemblyStatusRepository.GetAssemblyStatusBySql(sql);
-            // The serial must exist in assembly_status. A missing colour mapping still gives a
-            // row, with the text '未找到颜色', because of isnull.
-            return new BaseService<ColorData>().ConvertDynamicToDto(list).FirstOrDefault().source_desc;
+            // A missing colour mapping gives a row with the text '未找到颜色', because of isnull;
+            // an unknown serial gives no row and the same text.
+            return new BaseService<ColorData>().ConvertDynamicToDto(list).FirstOrDefault()?.source_desc ?? "未找到颜色";
         }
 
         /// <summary>
