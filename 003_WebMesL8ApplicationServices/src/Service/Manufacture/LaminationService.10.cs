@@ -229,7 +229,7 @@ namespace WebMes_L8.Application.Services.Service.Manufacture
             {
                 var sql3 = $@"SELECT top 1  DATEDIFF(minute, a.wks_visit_date,GETDATE()) v_time_span
 			                            FROM trace_workstation_visit a
-			                            left join config_workstation b on a.wks_id=b.wks_id and b.process_code='{EscapeSql(mod1.v_last_wks_type)}'
+			                            inner join config_workstation b on a.wks_id=b.wks_id and b.process_code='{EscapeSql(mod1.v_last_wks_type)}'
 			                            WHERE a.serial_nbr='{EscapeSql(serialNo)}'  ORDER by aiid DESC";
                 var qRet2 = _traceWorkstationVisitRepository.GetDataBySql(sql3);
                 var mod3 = new BaseService<TimeMode>().ConvertDynamicToDto(qRet2).FirstOrDefault();
