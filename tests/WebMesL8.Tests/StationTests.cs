@@ -124,6 +124,23 @@ namespace WebMesL8.Tests
         }
 
         [Fact]
+        public async Task PassingStationHoldsAModuleThatWaitedLongerThanTheMaximumQueueTime()
+        {
+            Line("T10M", 1031);
+            var client = _app.Client("passer");
+            await client.Call("POST", "/api/weld/materialBinding", new { LotNbr = "T10M-LOT", WorkOrder = "T10M-WO", WksId = "T10M-W", ProcessCode = "M10", ShiftType = 1 });
+            var weld = await client.Call("POST", "/api/passingStation/serialEnter", new { SerialNo = "T10M-1", WksId = "T10M-W", ProcessCode = "M10", ShiftType = "1", ClassTime = DateTime.Today.ToString("yyyy-MM-dd"), OperationInfo = "op" });
+            Assert.True(1 == (int)weld.Json["status"], weld.Text);
+            Exec(Config.MesMain, "update trace_workstation_visit set wks_visit_date = @p0 where serial_nbr = 'T10M-1'", DateTime.Now.AddHours(-2).ToString("yyyy-MM-dd HH:mm:ss.fff"));
+            Exec(Config.MesMain, "insert into cfg_time_cnstrnt_by_wkstype (area_code, wks_type, constraint_type, constraint_time, time_last, active_flag) values ('T10M', 'M10', 'Q', 0, 60, 'Y')");
+
+            var late = await client.Call("POST", "/api/passingStation/serialEnter", new { SerialNo = "T10M-1", WksId = "T10M-L", ProcessCode = "M15", ShiftType = "1", ClassTime = DateTime.Today.ToString("yyyy-MM-dd"), OperationInfo = "op" });
+            Assert.Equal(0, (int)late.Json["status"]);
+            Assert.Contains("QTime超过最长过站时间", (string)late.Json["msg"]);
+            Assert.Equal("H", Cell("select serial_status from assembly_status where serial_nbr = 'T10M-1'"));
+        }
+
+        [Fact]
         public async Task PassNumCountsTheModulesThatPassedTheStationInTheShiftOfThatDay()
         {
             var day = new DateTime(2026, 12, 15);
@@ -253,6 +270,23 @@ namespace WebMesL8.Tests
             var reply = await client.Call("POST", "/api/lamination/serialEnter", new { SerialNo = "T10K-1", WksId = "T10K-L", ProcessCode = "M15", ShiftType = "1", ClassTime = DateTime.Today.ToString("yyyy-MM-dd"), OperationInfo = "op" });
             Assert.True(1 == (int)reply.Json["status"], reply.Text);
             Assert.Equal("条码【T10K-1】没有叠片记录", (string)reply.Json["data"]["icbMsg"]);
+        }
+
+        [Fact]
+        public async Task VirtualIdRangesOfAnOrderMayNotOverlapAndAStationStartsAtItsRangesFirstNumber()
+        {
+            Exec(Config.MesMain, "insert into config_workstation (wks_id, wks_desc, process_code, active_flag) values ('T10O-A', 'vid', 'M10', 1), ('T10O-B', 'vid', 'M10', 1)");
+            foreach (var n in new[] { "1", "2", "3", "4" })
+                Exec(Config.MesMain, "insert into assembly_status (serial_nbr, workorder, serial_status, waterCode, create_date, last_update) values (@p0, 'T10O-WO', 'G', @p1, @p2, @p2)", "T10O-" + n, n, DateTime.Now);
+            var client = _app.Client("vid-user");
+
+            Assert.Equal(1, (int)(await client.Call("POST", "/api/virtualId/add", new { WorkOrder = "T10O-WO", StartNumber = "T10O-1", EndNumber = "T10O-2", WkdId = "T10O-A" })).Json["status"]);
+            var overlap = await client.Call("POST", "/api/virtualId/add", new { WorkOrder = "T10O-WO", StartNumber = "T10O-2", EndNumber = "T10O-4", WkdId = "T10O-B" });
+            Assert.Equal("起始条码已在被使用区间，区间：【T10O-1】~【T10O-2】", (string)overlap.Json["msg"]);
+            Assert.Equal(1, (int)(await client.Call("POST", "/api/virtualId/add", new { WorkOrder = "T10O-WO", StartNumber = "T10O-3", EndNumber = "T10O-4", WkdId = "T10O-B" })).Json["status"]);
+
+            var first = await client.Call("GET", "/api/virtualId/get?wksId=T10O-B");
+            Assert.Equal("T10O-3", (string)first.Json["data"]["serialNbr"]);
         }
 
         [Fact]
