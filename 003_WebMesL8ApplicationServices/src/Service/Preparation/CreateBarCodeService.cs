@@ -475,7 +475,9 @@ namespace WebMes_L8.Application.Services.Service.Preparation
                 {
                     if (wo.plan_qty - woCount < model.BarCodeList.Count)
                     {
+                        _unitOfWork.RollBackTran();
                         returnStr = "生码数量小于工单剩余数量，请检查生码数量";
+                        return returnStr;
                     }
                 }
                 #endregion
@@ -600,7 +602,9 @@ namespace WebMes_L8.Application.Services.Service.Preparation
                 {
                     if ((wo.plan_qty - woCount) < model.BarCodeList.Count)
                     {
+                        _unitOfWork.RollBackTran();
                         returnStr = "生码数量小于工单剩余数量，请检查生码数量";
+                        return returnStr;
                     }
                 }
                 #endregion
@@ -889,7 +893,7 @@ namespace WebMes_L8.Application.Services.Service.Preparation
                             {
                                 _packMaterialLotRepository.ExecuteSql(deduct_sql);
                             }
-                            if (info_num != req.info.Count)
+                            if (info_num != req.info.Count(x => x.part_type != null))
                             {
                                 _logger.LogError("条码补站", "条码补站trace_componnet_lot插入数据不符,(" + info_num.ToString() + "/" + req.info.Count.ToString() + "),参数:" + sql);
                                 _unitOfWork.RollBackTran();
@@ -945,7 +949,7 @@ namespace WebMes_L8.Application.Services.Service.Preparation
         {
             var sqlStr = "SELECT Serial_status FROM mes_main.dbo.assembly_status WHERE serial_nbr IN ('" + EscapeSql(firstSerial) + "','" + EscapeSql(secondSerial) + "')";
             var res = _assemblyStatusRepository.GetAssemblyStatusBySql(sqlStr);
-            return ((dynamic)res[0]).Serial_status == "G" && ((dynamic)res[1]).Serial_status == "G";
+            return res.Count >= 2 && ((dynamic)res[0]).Serial_status == "G" && ((dynamic)res[1]).Serial_status == "G";
         }
 
         public List<TransMoonTransWoRequest> GetWoCanTransInfo(string workOrder)
