@@ -93,6 +93,17 @@ namespace WebMesL8.Tests
         }
 
         [Fact]
+        public async Task MaterialTypesWithOneDescriptionAreExportedOnSheetsOfTheirOwn()
+        {
+            using (var db = Config.MesLevel4())
+                Exec(db, "insert into df_part_attr (part_type, descriptions, attr_code, attr_name, active_flag) values ('mx-t1', 'mx-film', 'c1', 'n1', 1), ('mx-t2', 'mx-film', 'c1', 'n1', 1)");
+            var export = await _app.Client("mt-user").GetAsync("/api/material/download");
+            Assert.Equal(System.Net.HttpStatusCode.OK, export.StatusCode);
+            using (var package = new OfficeOpenXml.ExcelPackage(await export.Content.ReadAsStreamAsync()))
+                Assert.Equal(new[] { "mx-film", "mx-film(2)" }, package.Workbook.Worksheets.Select(w => w.Name).Where(n => n.StartsWith("mx-")).OrderBy(n => n));
+        }
+
+        [Fact]
         public async Task AProductWithItsBomCanBeDeletedOnlyBeforeItIsSigned()
         {
             var client = _app.Client("mt-user");
@@ -106,6 +117,22 @@ namespace WebMesL8.Tests
 
             await client.Call("POST", "/api/product/signProduct", new { ProductCode = new[] { "ps-pn" }, Operator = "mt-user", State = 1 });
             Assert.Equal("【产品：【ps-pn】】已签核的产品无法删除", (string)(await client.Call("POST", "/api/product/deleteProduct", new { ProductCode = new[] { "ps-pn" }, Operator = "mt-user" })).Json["data"]);
+        }
+
+        [Fact]
+        public async Task ABatchDeleteSkipsAProductBoundToAWorkOrderAndDeletesTheRest()
+        {
+            var client = _app.Client("mt-user");
+            foreach (var code in new[] { "pd-bound", "pd-free" })
+                await client.Call("POST", "/api/product/addProduct", new { ProductCode = code, Edition = "A", ProductDesc = "Module", FamilyCode = "F1", OperateTime = "2024-01-01", Operator = "mt-user", BusBarType = 9001, CryType = 9001, ModSpec = 9001, CellQty = 60, ProcessType = 9001, FeatureCode = 9001 });
+            using (var db = Config.MesMain())
+                Exec(db, "insert into New_WorkOrder_info (workorder, product_code) values ('pd-wo', 'pd-bound')");
+            await client.Call("POST", "/api/product/deleteProduct", new { ProductCode = new[] { "pd-bound", "pd-free" }, Operator = "mt-user" });
+            using (var db = Config.MesMain())
+            {
+                Assert.Equal("1", Scalar(db, "select count(*) from config_products where product_code = 'pd-bound'"));
+                Assert.Equal("0", Scalar(db, "select count(*) from config_products where product_code = 'pd-free'"));
+            }
         }
 
         [Fact]
@@ -125,6 +152,19 @@ namespace WebMesL8.Tests
             await client.Call("POST", "/api/createBarCode/DisableSN", new { workorder = "cb-wo", serials = new[] { "cb-sn1" } });
             var printed = (JArray)(await client.Call("POST", "/api/createBarCode/GetAllSNPrintInfo", new { areacode = "A1", workorder = "cb-wo", beginsn = "cb-sn1", endsn = "cb-sn9" })).Json["data"];
             Assert.Equal(new[] { "已下发", "未下发" }, printed.OrderBy(p => (string)p["serial_nbr"]).Select(p => (string)p["status"]));
+        }
+
+        [Fact]
+        public async Task BarCodesBeyondWhatTheWorkOrderHasLeftAreRefusedAndNotKept()
+        {
+            var client = _app.Client("mt-user");
+            await client.Call("POST", "/api/customers/addoredit", new { cust_id = "cq-c", cust_desc = "Customer", active_flag = 1, ex_grade_id = 1, ex_grade_value = "A" });
+            using (var db = Config.MesMain())
+                Exec(db, "insert into wo_mfg (workorder, product_code, customer, plan_qty, sn_qty) values ('cq-wo', 'cq-pn', 'cq-c', 1, 0)");
+            var model = new { WorkOrder = "cq-wo", ProductCode = "cq-pn", CreateType = 3, BarCodeList = new[] { "cq-sn1", "cq-sn2" }, MarkLabelName = "L1", RepeatTime = 1 };
+            Assert.Equal("生码数量小于工单剩余数量，请检查生码数量", (string)(await client.Call("POST", "/api/createBarCode/createBarCode", model)).Json["msg"]);
+            using (var db = Config.MesMain())
+                Assert.Equal("0", Scalar(db, "select count(*) from assembly_status where workorder = 'cq-wo'"));
         }
 
         [Fact]
