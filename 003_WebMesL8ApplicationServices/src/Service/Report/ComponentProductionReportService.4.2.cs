@@ -187,8 +187,8 @@ namespace WebMes_L8.Application.Services.Service.Report
                 }
                 else
                 {
-                    var plantIDFilter = inputPallet.Replace(",", "' or c.workorder ='");
-                    plantIDFilter = @"and ( c.workorder ='" + plantIDFilter + "')";
+                    var plantIDFilter = inputPallet.Replace(",", "' or a.workorder ='");
+                    plantIDFilter = @"and ( a.workorder ='" + plantIDFilter + "')";
 
                     sql = @"select c.pallet_nbr,c.container_nbr,c.check_nbr,a.serial_nbr,a.plant_id wks_id,a.create_date wks_visit_date,a.pmax,a.voc,a.isc,
                                 a.ff,a.vpm,a.ipm,a.env_temp,a.surf_temp,a.el_grade,a.final_grade,'' sale_order
@@ -224,8 +224,8 @@ namespace WebMes_L8.Application.Services.Service.Report
                 {
                     if (barcodeType == "SERIAL")
                     {
-                        var plantIDFilter = inputPallet.Replace(",", "' or c.pallet_nbr ='");
-                        plantIDFilter = "and ( c.pallet_nbr ='" + plantIDFilter + "')";
+                        var plantIDFilter = inputPallet.Replace(",", "' or a.serial_nbr ='");
+                        plantIDFilter = "and ( a.serial_nbr ='" + plantIDFilter + "')";
 
                         sql = @"select top(1000000) a.pallet_nbr,a.power_grade,a.current_grade,c.container_nbr,c.check_nbr,a.serial_nbr,b.wks_id,b.wks_visit_date,pmax,voc,isc,
                                 ff,vpm,ipm,env_temp,surf_temp,a.el_grade,a.final_grade,d.sale_order
@@ -320,7 +320,7 @@ namespace WebMes_L8.Application.Services.Service.Report
                              left join dbo.wo_mfg d  on a.workorder=d.workorder
                              left join mes_level2_iface.dbo.iv b on a.serial_nbr=b.serial_nbr
                              left join [WH].[dbo].[tcontainerpallet] c  on a.pallet_nbr=c.palletno
-                              where c.containerno='" + inputPallet + "'order by c.pallet_nbr, b.wks_visit_date asc ";
+                              where c.containerno='" + inputPallet + "'order by c.palletno, b.wks_visit_date asc ";
                     if (isIVMore)
                     {
                         sql = @"
@@ -330,7 +330,7 @@ namespace WebMes_L8.Application.Services.Service.Report
                              left join dbo.wo_mfg d  on a.workorder=d.workorder
                              left join mes_level2_iface.dbo.iv_hist b on a.serial_nbr=b.serial_nbr
                              left join [WH].[dbo].[tcontainerpallet] c on a.pallet_nbr=c.palletno
-                             where c.containerno='" + inputPallet + "'order by c.pallet_nbr, b.wks_visit_date asc ";
+                             where c.containerno='" + inputPallet + "'order by c.palletno, b.wks_visit_date asc ";
                     }
                 }
 
