@@ -213,9 +213,7 @@ namespace WebMes_L8.Application.Services.Service.Report {
                                 left join dbo.oem_pallets c on a.pallet_nbr=c.pallet_nbr
                                 where a.workorder = '{inputPallet}'";
                 } else {
-                    // The list filter reads workorder from oem_pallets (c), whereas the
-                    // single-value delegate query filters on oem_assembly_2 (a).
-                    string secondCondition = $"and ( {BuildOrCondition("c.workorder", inputPallet)})";
+                    string secondCondition = $"and ( {BuildOrCondition("a.workorder", inputPallet)})";
 
                     strSQL = $@"select c.pallet_nbr,c.container_nbr,c.check_nbr,a.serial_nbr,a.plant_id wks_id,a.create_date wks_visit_date,a.pmax,a.voc,a.isc,
                                 a.ff,a.vpm,a.ipm,a.env_temp,a.surf_temp,a.el_grade,a.final_grade,'' sale_order
@@ -251,7 +249,7 @@ namespace WebMes_L8.Application.Services.Service.Report {
                     // case-sensitive strings "SERIAL" and "PALLET" each build their own OR
                     // condition. Any other value, including null, leaves strSQL empty.
                     if (barcodeType == "SERIAL") {
-                        string secondCondition = $"and ( {BuildOrCondition("c.pallet_nbr", inputPallet)})";
+                        string secondCondition = $"and ( {BuildOrCondition("a.serial_nbr", inputPallet)})";
                         strSQL = $@"select top(1000000) a.pallet_nbr,a.power_grade,a.current_grade,c.container_nbr,c.check_nbr,a.serial_nbr,b.wks_id,b.wks_visit_date,pmax,voc,isc,
                                 ff,vpm,ipm,env_temp,surf_temp,a.el_grade,a.final_grade,d.sale_order
                                 from dbo.assembly_status a
@@ -344,7 +342,7 @@ namespace WebMes_L8.Application.Services.Service.Report {
                              left join dbo.wo_mfg d  on a.workorder=d.workorder
                              left join mes_level2_iface.dbo.iv b on a.serial_nbr=b.serial_nbr
                              left join [WH].[dbo].[tcontainerpallet] c  on a.pallet_nbr=c.palletno
-                              where c.containerno='{inputPallet}'order by c.pallet_nbr, b.wks_visit_date asc ";
+                              where c.containerno='{inputPallet}'order by c.palletno, b.wks_visit_date asc ";
                 if (isIVMore) {
                     strSQL = $@"
                              select top(1000000) a.pallet_nbr,a.power_grade,a.current_grade,c.containerno container_nbr,'' check_nbr,a.serial_nbr,b.wks_id,b.wks_visit_date,pmax,voc,isc,
@@ -353,7 +351,7 @@ namespace WebMes_L8.Application.Services.Service.Report {
                              left join dbo.wo_mfg d  on a.workorder=d.workorder
                              left join mes_level2_iface.dbo.iv_hist b on a.serial_nbr=b.serial_nbr
                              left join [WH].[dbo].[tcontainerpallet] c on a.pallet_nbr=c.palletno
-                             where c.containerno='{inputPallet}'order by c.pallet_nbr, b.wks_visit_date asc ";
+                             where c.containerno='{inputPallet}'order by c.palletno, b.wks_visit_date asc ";
                 }
             }
             return strSQL;
