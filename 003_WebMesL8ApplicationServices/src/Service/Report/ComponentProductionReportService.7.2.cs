@@ -297,7 +297,7 @@ where a.AreaCode = '" + EscapeSqlValue(areaCode) + @"'
         public string AddOrEditDailyProductionPlanData(DailyProductionPlanModel model)
         {
             DateTime now = DateTime.Now;
-            string sql = @"SELECT * FROM [mes_main].[dbo].[daily_production_qty] WHERE PlanDate = '" + EscapeSqlValue(model.PlanDate) + "' AND InputType = 'Investment' AND ShiftType = '" + EscapeSqlValue(model.Shift) + "'";
+            string sql = @"SELECT * FROM [mes_main].[dbo].[daily_production_qty] WHERE PlanDate = '" + EscapeSqlValue(model.PlanDate) + "' AND InputType = 'Investment' AND ShiftType = '" + EscapeSqlValue(model.Shift) + "' AND active_flag = 1";
             string addSql = string.Format(@"INSERT INTO mes_main.dbo.daily_production_qty (PlanDate,WorkOrder,PowerGrade,PlanQty,ShiftType,InputType,CreateTime,active_flag) 
                         VALUES ('{0}','{1}','{2}','{3}','{4}','Investment','{5}',1)", EscapeSqlValue(model.PlanDate), EscapeSqlValue(model.WorkOrder), EscapeSqlValue(model.PowerGrade), EscapeSqlValue(model.PlanQty), EscapeSqlValue(model.Shift), now);
             var retObj = _assemblyStatusRepository.GetBySQL(sql);
@@ -323,7 +323,7 @@ where a.AreaCode = '" + EscapeSqlValue(areaCode) + @"'
         public string AddOrEditDailyPackingPlanData(DailyPackingPlanModel model)
         {
             DateTime now = DateTime.Now;
-            string sql = @"SELECT * FROM [mes_main].[dbo].[daily_production_qty] WHERE PlanDate = '" + EscapeSqlValue(model.PlanDate) + "' AND InputType = 'Packing' AND ShiftType = '" + EscapeSqlValue(model.Shift) + "'";
+            string sql = @"SELECT * FROM [mes_main].[dbo].[daily_production_qty] WHERE PlanDate = '" + EscapeSqlValue(model.PlanDate) + "' AND InputType = 'Packing' AND ShiftType = '" + EscapeSqlValue(model.Shift) + "' AND active_flag = 1";
             string addSql = string.Format(@"INSERT INTO mes_main.dbo.daily_production_qty (PlanDate,PlanQty,ShiftType,InputType,CreateTime,active_flag) 
                         VALUES ('{0}','{1}','{2}','Packing','{3}',1)", EscapeSqlValue(model.PlanDate), EscapeSqlValue(model.PlanQty), EscapeSqlValue(model.Shift), now);
             var retObj = _assemblyStatusRepository.GetBySQL(sql);
