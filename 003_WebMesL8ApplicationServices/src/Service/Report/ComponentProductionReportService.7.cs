@@ -392,7 +392,7 @@ where a.AreaCode = '{EscapeSqlText(areaCode)}'
         {
             DateTime insertTime = DateTime.Now;
 
-            string verifySql = $"SELECT * FROM [mes_main].[dbo].[daily_production_qty] WHERE PlanDate = '{EscapeSqlText(model.PlanDate)}' AND InputType = 'Investment' AND ShiftType = '{EscapeSqlText(model.Shift)}'";
+            string verifySql = $"SELECT * FROM [mes_main].[dbo].[daily_production_qty] WHERE PlanDate = '{EscapeSqlText(model.PlanDate)}' AND InputType = 'Investment' AND ShiftType = '{EscapeSqlText(model.Shift)}' AND active_flag = 1";
 
             string insertSql = string.Format(@"INSERT INTO mes_main.dbo.daily_production_qty (PlanDate,WorkOrder,PowerGrade,PlanQty,ShiftType,InputType,CreateTime,active_flag) 
                         VALUES ('{0}','{1}','{2}','{3}','{4}','Investment','{5}',1)", EscapeSqlText(model.PlanDate), EscapeSqlText(model.WorkOrder), EscapeSqlText(model.PowerGrade), EscapeSqlText(model.PlanQty), EscapeSqlText(model.Shift), insertTime);
@@ -431,7 +431,7 @@ where a.AreaCode = '{EscapeSqlText(areaCode)}'
         {
             DateTime insertTime = DateTime.Now;
 
-            string verifySql = $"SELECT * FROM [mes_main].[dbo].[daily_production_qty] WHERE PlanDate = '{EscapeSqlText(model.PlanDate)}' AND InputType = 'Packing' AND ShiftType = '{EscapeSqlText(model.Shift)}'";
+            string verifySql = $"SELECT * FROM [mes_main].[dbo].[daily_production_qty] WHERE PlanDate = '{EscapeSqlText(model.PlanDate)}' AND InputType = 'Packing' AND ShiftType = '{EscapeSqlText(model.Shift)}' AND active_flag = 1";
 
             string insertSql = string.Format(@"INSERT INTO mes_main.dbo.daily_production_qty (PlanDate,PlanQty,ShiftType,InputType,CreateTime,active_flag) 
                         VALUES ('{0}','{1}','{2}','Packing','{3}',1)", EscapeSqlText(model.PlanDate), EscapeSqlText(model.PlanQty), EscapeSqlText(model.Shift), insertTime);
