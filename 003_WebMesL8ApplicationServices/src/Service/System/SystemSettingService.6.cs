@@ -222,6 +222,7 @@ namespace WebMes_L8.Application.Services.Service.System
 					if (_rulerSeparatorRuleSettingRepository.AddData(setting) <= 0)
 					{
                         list3.Add(Lang.KH2(130419L, "【位置：【{0}】】数据新增失败", new string[] { item.SeparatorPositions }));
+						continue;
 					}
 					// Looks the rule up again to get its generated id. LastOrDefault assumes the
 					// newest matching row comes last in the repository's result.
@@ -232,22 +233,36 @@ namespace WebMes_L8.Application.Services.Service.System
 
 						//拿到主键ID 开启事务 添加不良档位
 						_unitOfWork.BeginTran();
-						foreach (config_defect_group item3 in list4)
+						bool rolledBack = false;
+						try
 						{
-							Ruler_SeparatorRuleSetting_defect_group model2 = new Ruler_SeparatorRuleSetting_defect_group
+							foreach (config_defect_group item3 in list4)
 							{
-								setting_id = id,
-								defect_group_id = item3.defect_group_id,
-								defect_group_name = item3.defect_group_name
-							};
-							if (_rulerSeparatorRuleSettingRepository.InsertRuler_SeparatorRuleSetting_defect_group(model2) < 1)
-							{
-								list3.Add(Lang.KH2(21122L, "【位置：【{0}】】不良类型数据绑定未找到档位", new string[] { item.SeparatorPositions }));
-								//没有查找到档位 异常
-								_unitOfWork.RollBackTran();
+								Ruler_SeparatorRuleSetting_defect_group model2 = new Ruler_SeparatorRuleSetting_defect_group
+								{
+									setting_id = id,
+									defect_group_id = item3.defect_group_id,
+									defect_group_name = item3.defect_group_name
+								};
+								if (_rulerSeparatorRuleSettingRepository.InsertRuler_SeparatorRuleSetting_defect_group(model2) < 1)
+								{
+									list3.Add(Lang.KH2(21122L, "【位置：【{0}】】不良类型数据绑定未找到档位", new string[] { item.SeparatorPositions }));
+									//没有查找到档位 异常
+									_unitOfWork.RollBackTran();
+									rolledBack = true;
+									break;
+								}
 							}
 						}
-						_unitOfWork.CommitTran();
+						catch
+						{
+							_unitOfWork.RollBackTran();
+							throw;
+						}
+						if (!rolledBack)
+						{
+							_unitOfWork.CommitTran();
+						}
 					}
 					else
 					{
@@ -260,29 +275,43 @@ namespace WebMes_L8.Application.Services.Service.System
 						int id2 = rulerSeparatorRuleSettingUnique2.LastOrDefault().id;
 						//拿到主键ID 开启事务 添加El不良档位
 						_unitOfWork.BeginTran();
-						foreach (dynamic item4 in list5)
+						bool rolledBack2 = false;
+						try
 						{
-							Ruler_SeparatorRuleSetting_defect_group model3 = new Ruler_SeparatorRuleSetting_defect_group
+							foreach (dynamic item4 in list5)
 							{
-								setting_id = id2,
-								defect_type_id = item4.defect_type_id,
-								defect_type_name = item4.defect_type_name
-							};
-							if (_rulerSeparatorRuleSettingRepository.InsertRuler_SeparatorRuleSetting_defect_group(model3) < 1)
-							{
-                                list3.Add(Lang.KH2(21122L, "【位置：【{0}】】EL不良类型数据绑定未找到档位", new string[] { item.SeparatorPositions }));
-								//没有查找到档位 异常
-								_unitOfWork.RollBackTran();
+								Ruler_SeparatorRuleSetting_defect_group model3 = new Ruler_SeparatorRuleSetting_defect_group
+								{
+									setting_id = id2,
+									defect_type_id = item4.defect_type_id,
+									defect_type_name = item4.defect_type_name
+								};
+								if (_rulerSeparatorRuleSettingRepository.InsertRuler_SeparatorRuleSetting_defect_group(model3) < 1)
+								{
+                                    list3.Add(Lang.KH2(21122L, "【位置：【{0}】】EL不良类型数据绑定未找到档位", new string[] { item.SeparatorPositions }));
+									//没有查找到档位 异常
+									_unitOfWork.RollBackTran();
+									rolledBack2 = true;
+									break;
+								}
 							}
 						}
-						_unitOfWork.CommitTran();
+						catch
+						{
+							_unitOfWork.RollBackTran();
+							throw;
+						}
+						if (!rolledBack2)
+						{
+							_unitOfWork.CommitTran();
+						}
 					}
 					else
 					{
 						list3.Add(Lang.KH2(21122L, "【位置：【{0}】】不良类型数据绑定未找到档位", new string[] { item.SeparatorPositions }));
 					}
-					// The log row is written even when the insert or the bindings reported errors,
-					// so the log can hold rules that were never fully stored.
+					// The log row is written even when the bindings reported errors, so the log can
+					// hold rules whose bindings were never fully stored.
 					if (_rulerSeparatorRuleSettingRepository.AddLog(log) <= 0)
 					{
 						list3.Add("【位置：" + item.SeparatorPositions + "】日志数据新增失败");
