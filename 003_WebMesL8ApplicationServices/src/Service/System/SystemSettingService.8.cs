@@ -172,8 +172,8 @@ namespace WebMes_L8.Application.Services.Service.System
         {
             try
             {
-                // Only a false return is reported as a failure. An exception is logged and still
-                // returns an empty string, which callers read as success.
+                // A false return or an exception is reported as a failure. An exception is also
+                // logged.
                 if (!_configWorkStationRepository.DeleteSeparatorPositionSerial(id))
                 {
                     return "删除失败";
@@ -182,6 +182,7 @@ namespace WebMes_L8.Application.Services.Service.System
             catch (Exception ex)
             {
                 _logger.LogError(ex, $"{ex.Message}--{ex.StackTrace}");
+                return "删除失败";
             }
             return "";
         }
@@ -195,8 +196,7 @@ namespace WebMes_L8.Application.Services.Service.System
         {
             try
             {
-                // An exception here also ends in an empty string, the same value as a successful
-                // update.
+                // An exception here is logged and reported as a failed update.
                 if (!_configWorkStationRepository.UpdateSeparatorPosition(separator_position_id, full_qty))
                 {
                     return "更新失败";
@@ -205,6 +205,7 @@ namespace WebMes_L8.Application.Services.Service.System
             catch (Exception ex)
             {
                 _logger.LogError(ex, $"{ex.Message}--{ex.StackTrace}");
+                return "更新失败";
             }
             return "";
         }
