@@ -1273,12 +1273,19 @@ namespace WebMes_L8.Application.Services.Service.System
                         var isUsage = _assemblyStatusRepository.GetAssemblyStatusByWorkOrder(workorder);
                         if (isUsage.Any())
                         {
+                            _unitOfWork.RollBackTran();
                             return Lang.KH2(132590L, "已被使用，无法删除");
                         }
                     }
                 }
                 // Reached only when none of the customer's work orders has assembly records.
-                return _configFinalGradeRepository.DeleteFinalGrade(model) ? "" : Lang.KH2(131747L, "删除失败");
+                if (!_configFinalGradeRepository.DeleteFinalGrade(model))
+                {
+                    _unitOfWork.RollBackTran();
+                    return Lang.KH2(131747L, "删除失败");
+                }
+                _unitOfWork.CommitTran();
+                return "";
             }
             catch (Exception ex)
             {
@@ -2810,6 +2817,7 @@ INSERT INTO mes_main.[dbo].[config_laminat_dividing_line]([workorder], [areacode
             List<string> returnList = new List<string>();
             foreach (var item in itemList)
             {
+                bool inTran = false;
                 try
                 {
                     // Names of the defect groups the item should be linked to; they are matched to
@@ -2824,7 +2832,10 @@ INSERT INTO mes_main.[dbo].[config_laminat_dividing_line]([workorder], [areacode
                         foreach (var defect in items)
                         {
                             config_defect_group checkDefect = DefectGroup.Where(x => x.defect_group_name == defect).FirstOrDefault();
-                            groupFlag.Add(checkDefect);
+                            if (checkDefect != null)
+                            {
+                                groupFlag.Add(checkDefect);
+                            }
                         }
                     }
                  
@@ -2907,11 +2918,12 @@ INSERT INTO mes_main.[dbo].[config_laminat_dividing_line]([workorder], [areacode
                             Lang.KH2(130418L, "【位置：【{0}】】已存在，无法新增", item.SeparatorPositions));
                         continue;
                     }
-                    // An insert failure is recorded, but the code still tries to locate the rule
-                    // and write the log.
+                    // An insert failure is recorded and the item is skipped, so no links or log
+                    // are attached to another rule with the same fields.
                     if (_rulerSeparatorRuleSettingRepository.AddData(updateData) <= 0)
                     {
                         returnList.Add(Lang.KH2(130419L, "【位置：【{0}】】数据新增失败", item.SeparatorPositions));
+                        continue;
                     }
                     // Re-queried to obtain the id of the newly inserted rule for the defect-group
                     // links.
@@ -2921,6 +2933,7 @@ INSERT INTO mes_main.[dbo].[config_laminat_dividing_line]([workorder], [areacode
                         // The defect-group link inserts for this item are grouped in one
                         // transaction.
                         _unitOfWork.BeginTran();
+                        inTran = true;
                         //批量绑定
                         foreach (var info in groupFlag)
                         {
@@ -2934,16 +2947,22 @@ INSERT INTO mes_main.[dbo].[config_laminat_dividing_line]([workorder], [areacode
                             {
                                 returnList.Add(Lang.KH2(21122L, "【位置：【{0}】】不良类型数据绑定未找到档位", item.SeparatorPositions));
                                 _unitOfWork.RollBackTran();
+                                inTran = false;
+                                break;
                             }
                         }
-                        _unitOfWork.CommitTran();
+                        if (inTran)
+                        {
+                            _unitOfWork.CommitTran();
+                        }
+                        inTran = false;
                     }
                     else
                     {
                         returnList.Add(Lang.KH2(21122L, "【位置：【{0}】】不良类型数据绑定未找到档位", item.SeparatorPositions));
                     }
-                    // A log row is written for every item that was not skipped as a duplicate,
-                    // whether or not its links were saved.
+                    // A log row is written for every item that was stored, whether or not its
+                    // links were saved.
                     if (_rulerSeparatorRuleSettingRepository.AddLog(insertLog) <= 0)
                     {
                         returnList.Add("【位置：" + item.SeparatorPositions + "】日志数据新增失败");
@@ -2952,6 +2971,10 @@ INSERT INTO mes_main.[dbo].[config_laminat_dividing_line]([workorder], [areacode
                 catch (Exception ex)
                 {
                     _logger.LogError(ex, ex.Message + "--" + ex.StackTrace);
+                    if (inTran)
+                    {
+                        _unitOfWork.RollBackTran();
+                    }
                     returnList.Add(Lang.KH2(130420L, "【位置：【{0}】】数据新增异常", item.SeparatorPositions));
                 }
             }
@@ -3701,8 +3724,9 @@ INSERT INTO mes_main.[dbo].[config_laminat_dividing_line]([workorder], [areacode
             }
             catch (Exception ex)
             {
-                // An exception is only logged; the method then returns the empty success string.
+                // An exception is logged and reported as a failed delete.
                 _logger.LogError(ex, ex.Message + "--" + ex.StackTrace);
+                return "删除失败";
             }
             return "";
         }
@@ -3721,8 +3745,9 @@ INSERT INTO mes_main.[dbo].[config_laminat_dividing_line]([workorder], [areacode
             }
             catch (Exception ex)
             {
-                // An exception is only logged; the method then returns the empty success string.
+                // An exception is logged and reported as a failed update.
                 _logger.LogError(ex, ex.Message + "--" + ex.StackTrace);
+                return "更新失败";
             }
             return "";
         }
