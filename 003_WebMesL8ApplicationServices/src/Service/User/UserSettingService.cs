@@ -1913,8 +1913,8 @@ namespace WebMes_L8.Application.Services.Service.User
                 {
                     var data = itm.Split(new string[] { "----" }, StringSplitOptions.RemoveEmptyEntries);
 
-                    var childMenu = data[0].ToString();
-                    var parentMenu = dfMenuList.Find(s => s.child_menu == data[0].ToString())?.parent_menu;
+                    var childMenu = data[data.Length - 1].ToString();
+                    var parentMenu = dfMenuList.Find(s => s.parent_menu == data[0] && s.child_menu == childMenu)?.parent_menu;
                     var temp = new config_menurole
                     {
                         menurole_id = (short)groupId,
