@@ -477,11 +477,11 @@ and a.serial_nbr between '{SqlEscape(request.StartBarCode)}' and '{SqlEscape(req
 
 
             var AssemblyreturnLogList = new List<assembly_returnlog>();
-            var trace_workstation_visit_list = new List<trace_workstation_visit>();
-            var trace_componnet_lot_list = new List<trace_componnet_lot>();
 
             foreach (var serial in assemblyStatuses)
             {
+                var trace_workstation_visit_list = new List<trace_workstation_visit>();
+                var trace_componnet_lot_list = new List<trace_componnet_lot>();
                 var trace_workstation_visit = trace_workstation_visits.Where(x => x.serial_nbr == serial.serial_nbr);
                 var trace_componnet_lot = trace_componnet_lots.Where(x => x.serial_nbr == serial.serial_nbr);
                 if (trace_workstation_visit.Count() > 0)
@@ -503,7 +503,7 @@ and a.serial_nbr between '{SqlEscape(request.StartBarCode)}' and '{SqlEscape(req
                 {
                     serial_nbr = serial.serial_nbr,
                     workorder = serial.workorder,
-                    create_date = default,
+                    create_date = DateTime.Now,
                     process_idx = serial.process_idx,
                     process_code = serial.process_code,
                     workstation_visit = JsonConvert.SerializeObject(trace_workstation_visit_list),
@@ -513,8 +513,8 @@ and a.serial_nbr between '{SqlEscape(request.StartBarCode)}' and '{SqlEscape(req
                 AssemblyreturnLogList.Add(returnLog);
             }
 
-            var sql1 = "delete from trace_workstation_visit where serial_nbr in ('" + barCodeList + "')";
-            var sql2 = "delete from trace_componnet_lot where serial_nbr in ('" + barCodeList + "')";
+            var sql1 = "delete from trace_workstation_visit where serial_nbr in ('" + barCodeList + "') and serial_nbr in (select serial_nbr from assembly_status where serial_status='G')";
+            var sql2 = "delete from trace_componnet_lot where serial_nbr in ('" + barCodeList + "') and serial_nbr in (select serial_nbr from assembly_status where serial_status='G')";
 
             try
             {
