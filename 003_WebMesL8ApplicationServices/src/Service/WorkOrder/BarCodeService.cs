@@ -390,10 +390,10 @@ and a.serial_nbr between '" + EscapeSql(request.StartBarCode) + @"' and '" + Esc
             var lots = _assemblyStatusRepository.Query<trace_componnet_lot>("select * from trace_componnet_lot where serial_nbr in ('" + barCodeList + "')").ToList();
             var sqlupdateStatus = "update  assembly_status set process_idx='1',process_code='P01',last_update=SYSDATETIME() where serial_nbr in ('" + barCodeList + "') and serial_status='G'";
             var returnlogs = new List<assembly_returnlog>();
-            var visitss = new List<trace_workstation_visit>();
-            var lotss = new List<trace_componnet_lot>();
             foreach (var serial in assemblyStatus)
             {
+                var visitss = new List<trace_workstation_visit>();
+                var lotss = new List<trace_componnet_lot>();
                 var visit = visits.Where(x => x.serial_nbr == serial.serial_nbr);
                 if (visit.Count() > 0)
                 {
@@ -413,7 +413,7 @@ and a.serial_nbr between '" + EscapeSql(request.StartBarCode) + @"' and '" + Esc
                 var returnlog = new assembly_returnlog();
                 returnlog.serial_nbr= serial.serial_nbr;
                 returnlog.workorder = serial.workorder;
-                returnlog.create_date = new DateTime();
+                returnlog.create_date = DateTime.Now;
                 returnlog.process_idx = serial.process_idx;
                 returnlog.process_code = serial.process_code;
                 returnlog.workstation_visit = JsonConvert.SerializeObject(visitss);
@@ -423,8 +423,8 @@ and a.serial_nbr between '" + EscapeSql(request.StartBarCode) + @"' and '" + Esc
 
             }
 
-            var sqlupdateVisit = "delete from trace_workstation_visit where serial_nbr in ('" + barCodeList + "')";
-            var sqlupdateLot = "delete from trace_componnet_lot where serial_nbr in ('" + barCodeList + "')";
+            var sqlupdateVisit = "delete from trace_workstation_visit where serial_nbr in ('" + barCodeList + "') and serial_nbr in (select serial_nbr from assembly_status where serial_status='G')";
+            var sqlupdateLot = "delete from trace_componnet_lot where serial_nbr in ('" + barCodeList + "') and serial_nbr in (select serial_nbr from assembly_status where serial_status='G')";
             try
             {
                 _unitOfWork.BeginTran();
