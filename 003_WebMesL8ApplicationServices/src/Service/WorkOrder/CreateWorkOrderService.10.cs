@@ -164,8 +164,7 @@ namespace WebMes_L8.Application.Services.Service.WorkOrder
 
                         // woCodeRuleList was read before the delete, so container_complete is
                         // carried over from the old Container row into the rebuilt one. When no
-                        // old Container row exists, ces is null and reading ces.container_complete
-                        // throws, which lands in the catch and rolls back.
+                        // old Container row exists, container_complete starts at 0.
                         ruleCreateNewWorkOrder = new rule_Create_NewWorkorder
                         {
                             workorder = model.WorkOrder,
@@ -173,7 +172,7 @@ namespace WebMes_L8.Application.Services.Service.WorkOrder
                             SourceGroup_Desc = data.CodeSection_Decs,
                             Source_Code = data.source_value,
                             Source_Desc = data.source_desc,
-                            container_complete = ces.container_complete,
+                            container_complete = ((object)ces).IsNull() ? 0 : ces.container_complete,
                             Attribute = attribute
                         };
                     }
