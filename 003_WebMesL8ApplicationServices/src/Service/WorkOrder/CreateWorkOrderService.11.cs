@@ -111,8 +111,8 @@ namespace WebMes_L8.Application.Services.Service.WorkOrder
             {
                 var client = new ApiClient(url);
                 // The profile and URL are read outside the lambda. A non-ok status with an empty
-                // Message returns true, so the transaction commits and the caller gets an empty
-                // string, the same as success.
+                // Message is replaced with a fixed text and returns false, so the caller never
+                // gets an empty string on failure.
                 var response = client.Post("WhOpen", "WoStockOutConfirm", new { Profile = profile, Key = key });
                 if (response.Status != "ok")
                 {
@@ -121,7 +121,8 @@ namespace WebMes_L8.Application.Services.Service.WorkOrder
                         msg = response.Message;
                         return false;
                     }
-                    return true;
+                    msg = "调用 WMS 审核失败，WMS 未返回具体的错误信息。";
+                    return false;
                 }
                 else
                 {
@@ -349,9 +350,9 @@ namespace WebMes_L8.Application.Services.Service.WorkOrder
                     _unitOfWork.RollBackTran();
                     return Lang.KH2(131747, "删除失败");//"删除失败";
                 }
-                var optionList = _woAttributeOptionRepository.GetAttributeOptionList(ids);
-                // The ids here are attribute-data ids, but they are passed as attribute ids to the
-                // option lookup. The nameplate code is cleared only when one of the options found
+                var optionList = _woAttributeOptionRepository.GetAttributeOptionList(find.Select(s => s.AttributeId).ToList());
+                // The attribute ids of the deleted data rows are passed to the option lookup. The
+                // nameplate code is cleared only when one of the options found
                 // is named 铭牌代码.
                 var option = optionList?.Find(s => s.Name == "铭牌代码");
                 if (option != null)
