@@ -40,6 +40,7 @@ namespace WebMes_L8.Application.Services.Service.WorkOrder
                 var list = _workOrderInfoRepository.GetWorkOrderInfoByWo(model.WorkOrder);//查看该工单是否存在
                 if (!list.Any())
                 {
+                    _unitOfWork.RollBackTran();
                     return Lang.KH2(130489L, "工单不存在，无法修改");
                 }
                 var workorderinfo = list.FirstOrDefault();
@@ -49,6 +50,7 @@ namespace WebMes_L8.Application.Services.Service.WorkOrder
                     var list1 = _orderDataRepository.GetOrderDataForCheck(model.SaleOrder);
                     if (!list1.Any())
                     {
+                        _unitOfWork.RollBackTran();
                         return Lang.KH2(131873L, "订单不存在，无法修改");
                     }
                     var orderdata = list1.FirstOrDefault();
@@ -56,6 +58,7 @@ namespace WebMes_L8.Application.Services.Service.WorkOrder
                     // Otherwise its total would bound a different product's quantity.
                     if (orderdata.ProductCode != workorderinfo.product_code)
                     {
+                        _unitOfWork.RollBackTran();
                         return Lang.KH2(21222L, "所选订单和工单不是一个产品");
                     }
                     // The planned quantity may not exceed the sales order total. With a total of
