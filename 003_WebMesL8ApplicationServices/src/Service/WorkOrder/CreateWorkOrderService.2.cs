@@ -44,6 +44,7 @@ namespace WebMes_L8.Application.Services.Service.WorkOrder
                 var workOrder = _workOrderInfoRepository.GetWorkOrderInfoByWo(model.WorkOrder);
                 if (workOrder.Any())
                 {
+                    _unitOfWork.RollBackTran();
                     return Lang.KH2(130310, "工单已存在，无法新增");
                 }
 
@@ -239,6 +240,7 @@ namespace WebMes_L8.Application.Services.Service.WorkOrder
                         nameplate.product_code);
                     if (productGradeConfig.Count>0)
                     {
+                        _unitOfWork.RollBackTran();
                         return Lang.KH2(131870, "铭牌参数复制失败,存在重复数据");
                     }
 
