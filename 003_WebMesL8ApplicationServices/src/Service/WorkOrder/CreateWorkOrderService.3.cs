@@ -43,6 +43,7 @@ namespace WebMes_L8.Application.Services.Service.WorkOrder
                 var list = _workOrderInfoRepository.GetWorkOrderInfoByWo(model.WorkOrder);
                 if (!list.Any())
                 {
+                    _unitOfWork.RollBackTran();
                     return Lang.KH2(130489L, "工单不存在，无法修改");
                 }
 
@@ -55,6 +56,7 @@ namespace WebMes_L8.Application.Services.Service.WorkOrder
                     var order = _orderDataRepository.GetOrderDataForCheck(model.SaleOrder);
                     if (!order.Any())
                     {
+                        _unitOfWork.RollBackTran();
                         return Lang.KH2(131873L, "订单不存在，无法修改");
                     }
 
@@ -63,6 +65,7 @@ namespace WebMes_L8.Application.Services.Service.WorkOrder
                     // sales order must belong to the product already on record.
                     if (ord.ProductCode != info.product_code)
                     {
+                        _unitOfWork.RollBackTran();
                         return Lang.KH2(21222L, "所选订单和工单不是一个产品");
                     }
 
@@ -212,6 +215,7 @@ namespace WebMes_L8.Application.Services.Service.WorkOrder
                     if (!_workOrderInfoRepository.GetWorkOrderInfoByWo(workOrder).Any())
                     {
                         reason.Add(Lang.KH2(130306L, "【工单:\u00A0\u00A0 【{0}】】工单不存在，无法删除", workOrder));
+                        _unitOfWork.RollBackTran();
                         continue;
                     }
 
@@ -219,6 +223,7 @@ namespace WebMes_L8.Application.Services.Service.WorkOrder
                     if (_workOrderRepository.GetWoListByWorkOrder(workOrder).Any())
                     {
                         reason.Add(Lang.KH2(130308L, "【工单:\u00A0\u00A0 【{0}】】工单已签核，无法删除", workOrder));
+                        _unitOfWork.RollBackTran();
                         continue;
                     }
 
@@ -226,6 +231,7 @@ namespace WebMes_L8.Application.Services.Service.WorkOrder
                     if (_assemblyStatusRepository.GetAssemblyStatusByWorkOrder(workOrder).Any())
                     {
                         reason.Add(Lang.KH2(130307L, "【工单:\u00A0\u00A0 【{0}】】工单已生码，无法删除", workOrder));
+                        _unitOfWork.RollBackTran();
                         continue;
                     }
 
@@ -317,6 +323,7 @@ namespace WebMes_L8.Application.Services.Service.WorkOrder
                     if (!_workOrderInfoRepository.GetWorkOrderInfoByWo(workOrder).Any())
                     {
                         reason.Add(Lang.KH2(130468L, "【工单：【{0}】】工单不存在，无法操作", workOrder));
+                        _unitOfWork.RollBackTran();
                         continue;
                     }
 
@@ -324,6 +331,7 @@ namespace WebMes_L8.Application.Services.Service.WorkOrder
                     if (_assemblyStatusRepository.GetAssemblyStatusByWorkOrder(workOrder).Any())
                     {
                         reason.Add(Lang.KH2(130470L, "【工单：【{0}】】工单已生码，无法操作", workOrder));
+                        _unitOfWork.RollBackTran();
                         continue;
                     }
 
@@ -331,6 +339,7 @@ namespace WebMes_L8.Application.Services.Service.WorkOrder
                     if (!_workOrderRepository.GetWoListByWorkOrder(workOrder).Any())
                     {
                         reason.Add(Lang.KH2(130539L, "【工单：【{0}】】工单已退签，无法退签", workOrder));
+                        _unitOfWork.RollBackTran();
                         continue;
                     }
 
