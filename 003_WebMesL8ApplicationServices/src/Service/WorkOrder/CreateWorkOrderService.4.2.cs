@@ -34,8 +34,8 @@ namespace WebMes_L8.Application.Services.Service.WorkOrder
             var mBomList = _cfgBomMfgRepository.GetBomMfgByWo(model.WorkOrder); //原始Bom
             var bomList = model.BomList.ToList();    //新的Bom
 
-            // An empty submitted list clears every stored row for the work order. Unlike the
-            // deletion loop below, this branch does not check station bindings.
+            // An empty submitted list clears every stored row for the work order. Like the
+            // deletion loop below, this branch keeps parts still bound to a station.
             if (!bomList.Any())  //新Bom数据为空 原先数据全部删除
             {
                 List<string> errorList = new List<string>();
@@ -54,6 +54,13 @@ namespace WebMes_L8.Application.Services.Service.WorkOrder
                         if (!bomExist)  //如果不存在，返回错误
                         {
                             errorList.Add(Lang.KH("【材料编码：【{0}】】材料不存在，无法删除", mBom.bom_part_nbr));
+                            _unitOfWork.RollBackTran();
+                            continue;
+                        }
+
+                        if (_cfgBomMfgRepository.GetWks_Components(mBom.workorder, mBom.bom_part_nbr).Any())
+                        {
+                            errorList.Add("材料:【" + mBom.bom_part_nbr + "】已绑定过站机台，请先解除绑定");
                             _unitOfWork.RollBackTran();
                             continue;
                         }
