@@ -51,6 +51,13 @@ namespace WebMes_L8.Application.Services.Service.WorkOrder
                             _unitOfWork.RollBackTran();
                             continue;
                         }
+                        //已绑定过站的不可删除
+                        if (_cfgBomMfgRepository.GetWks_Components(mBom.workorder, mBom.bom_part_nbr).Any())
+                        {
+                            errList.Add("材料:【" + mBom.bom_part_nbr + "】已绑定过站机台，请先解除绑定");
+                            _unitOfWork.RollBackTran();
+                            continue;
+                        }
                         var deleteResult = _cfgBomMfgRepository.DeleteBomMfg(mBom.workorder, mBom.bom_part_nbr);
                         if (!deleteResult)
                         {
@@ -229,23 +236,26 @@ namespace WebMes_L8.Application.Services.Service.WorkOrder
                         "where lot_nbr = '{2}' and workorder = '{3}' ;", Back, Back, item.LotNbr?.Replace("'", "''"), workorder?.Replace("'", "''"));
                 ZPBackSqls.Append(packBacksql);
             }
-            var result2 = "delete MaterialBack where backNum = '" + backNum?.Replace("'", "''") + "'";
-            _cfgBomMfgRepository.ExecuteSql(result2);
-
-            var result3 = "delete BatchMaterialBack where backNum = '" + backNum?.Replace("'", "''") + "'";
-            _cfgBomMfgRepository.ExecuteSql(result3);
-
-            var result4 = "delete ZPMaterialBack where backNum = '" + backNum?.Replace("'", "''") + "'";
-            _cfgBomMfgRepository.ExecuteSql(result4);
-
-            if (!string.IsNullOrEmpty(BatchBackSqls.ToString()))
+            _unitOfWork.InTran(() =>
             {
-                var result = _cfgBomMfgRepository.ExecuteSql(BatchBackSqls.ToString());
-            }
-            if (!string.IsNullOrEmpty(ZPBackSqls.ToString()))
-            {
-                var result = _cfgBomMfgRepository.ExecuteSql(ZPBackSqls.ToString());
-            }
+                var result2 = "delete MaterialBack where backNum = '" + backNum?.Replace("'", "''") + "'";
+                _cfgBomMfgRepository.ExecuteSql(result2);
+
+                var result3 = "delete BatchMaterialBack where backNum = '" + backNum?.Replace("'", "''") + "'";
+                _cfgBomMfgRepository.ExecuteSql(result3);
+
+                var result4 = "delete ZPMaterialBack where backNum = '" + backNum?.Replace("'", "''") + "'";
+                _cfgBomMfgRepository.ExecuteSql(result4);
+
+                if (!string.IsNullOrEmpty(BatchBackSqls.ToString()))
+                {
+                    var result = _cfgBomMfgRepository.ExecuteSql(BatchBackSqls.ToString());
+                }
+                if (!string.IsNullOrEmpty(ZPBackSqls.ToString()))
+                {
+                    var result = _cfgBomMfgRepository.ExecuteSql(ZPBackSqls.ToString());
+                }
+            });
 
         }
 
