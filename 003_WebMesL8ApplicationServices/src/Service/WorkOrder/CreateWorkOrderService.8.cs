@@ -225,7 +225,7 @@ namespace WebMes_L8.Application.Services.Service.WorkOrder
                 }
 
                 //4、删除铭牌时，WorkOrders表 铭牌代码字段更新
-                var attributeOption = _woAttributeOptionRepository.GetAttributeOptionList(idList);
+                var attributeOption = _woAttributeOptionRepository.GetAttributeOptionList(attributeDataList.Select(s => (int)s.AttributeId).ToList());
                 if (attributeOption != null)
                 {
                     // Nameplate_Code is cleared when any loaded option is named nameplate code. If
