@@ -185,6 +185,7 @@ namespace WebMes_L8.Application.Services.Service.WorkOrder
                 var checks = _normalGearRepository.GetNormalGearById(model.Id);
                 if (!checks.Any())
                 {
+                    _unitOfWork.RollBackTran();
                     return Lang.KH2(131928L, "此配置不存在，无法删除");
                 }
                 // The row is read before it is deleted because its WorkOrder and Gear are needed
