@@ -220,6 +220,7 @@ namespace WebMes_L8.Application.Services.Service.WorkOrder
                 List<NormalGear> normalGearById = _normalGearRepository.GetNormalGearById(model.Id);
                 if(!normalGearById.Any())
                 {
+                    _unitOfWork.RollBackTran();
                     return Lang.KH2(131928L, "此配置不存在，无法删除");
                 }
                 NormalGear normalGear = normalGearById.FirstOrDefault();
