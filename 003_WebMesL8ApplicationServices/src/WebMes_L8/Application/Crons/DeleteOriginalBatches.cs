@@ -32,7 +32,11 @@ namespace WebMes_L8.Application.Crons
             {
                 while (true)
                 {
-                    Run();
+                    try
+                    {
+                        Run();
+                    }
+                    catch { }
                     // Repeats about once per second, so a batch saved without a workorder is
                     // removed within roughly a second.
                     RuntimeUtility.Sleep(1000);
