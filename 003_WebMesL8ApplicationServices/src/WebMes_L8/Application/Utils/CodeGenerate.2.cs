@@ -136,7 +136,7 @@ namespace WebMes_L8.Application.Utils
                         }
                         str = StrConcat(ruleCode);
                         break;
-                    case "Produc1tion_line":
+                    case "Production_line":
                         if (Config.Profile.Contains("bila"))
                         {
                             str = productionLine;
