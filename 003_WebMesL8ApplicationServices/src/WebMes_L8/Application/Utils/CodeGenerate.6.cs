@@ -50,7 +50,7 @@ namespace WebMes_L8.Application.Utils
             }
             foreach (KeyValuePair<string, object> dicItem in (IDictionary<string, object>)listItem)
             {
-                infoData = dicItem.Value?.ToString();
+                infoData = dicItem.Value?.ToString() ?? "";
             }
             infoData = infoData.PadLeft(Convert.ToInt32(rule.CodeSection_Lenght), '0');
             infoData = infoData.Substring(0, Convert.ToInt32(rule.CodeSection_Lenght));
