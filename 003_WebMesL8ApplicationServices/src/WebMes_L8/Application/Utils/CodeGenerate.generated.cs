@@ -136,7 +136,7 @@ namespace WebMes_L8.Application.Utils
                         else result = StrConcat(rule);
                         break;
                     
-                    case "Produc1tion_line":
+                    case "Production_line":
                         if (Config.Profile.Contains("bila"))
                         {
                             result = productionLine;
