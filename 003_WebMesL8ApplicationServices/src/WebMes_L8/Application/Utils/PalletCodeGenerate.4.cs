@@ -30,7 +30,7 @@ namespace WebMes_L8.Application.Utils
                 sql = (string)rule.Sqlstring;
             }
 
-            if (rule.sqlstring == null)
+            if (sql == null)
                 throw new Exception(Lang.KH2(50626, "自定义sql条件存在问题") + rule.Source_Desc);
 
             string strsql = sql;
