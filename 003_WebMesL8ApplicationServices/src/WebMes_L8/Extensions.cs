@@ -25,8 +25,8 @@ namespace WebMes_L8
         {
             if (sheet == null) throw new ArgumentNullException("sheet");
             // Each call appends exactly one row after the last existing one. On a sheet with no
-            // rows NPOI reports LastRowNum as 0, so the first appended row gets index 1.
-            var row = sheet.CreateRow(sheet.LastRowNum + 1);
+            // rows NPOI reports LastRowNum as 0, so the first appended row is placed at index 0.
+            var row = sheet.CreateRow(sheet.PhysicalNumberOfRows == 0 ? 0 : sheet.LastRowNum + 1);
             return row.AddCells(items, style);
         }
 
