@@ -426,7 +426,7 @@ namespace WebMes_L8.Application.Services.Service.Report
                 sql = @$"SELECT b.serial_nbr,a.wks_id,a.wks_visit_date,a.el_grade,a.process_code,a.el_path,b.pallet_nbr,c.container_nbr
                               FROM assembly_status b 
                               left join mes_level2_iface.dbo.el_hist a on a.serial_nbr=b.serial_nbr and a.process_code='{EscapeSqlLiteral(elType)}'
-                              left join pack_pallets c  on b.pallet_nbr=c.pallet_nbr where 1=1 {condition}";
+                              left join pack_pallets c  on b.pallet_nbr=c.pallet_nbr where 1=1 {condition} order by a.wks_visit_date";
             }
             return sql;
         }
@@ -522,7 +522,7 @@ WHERE
                 sql = @$"SELECT b.serial_nbr,a.wks_id,a.wks_visit_date,a.el_grade,a.process_code,a.el_path,b.pallet_nbr,c.container_nbr
                               FROM assembly_status b 
                               left join mes_level2_iface.dbo.el_hist a on a.serial_nbr=b.serial_nbr and a.process_code in ('{elTypeImplode}')
-                              left join pack_pallets c  on b.pallet_nbr=c.pallet_nbr where 1=1 {condition}";
+                              left join pack_pallets c  on b.pallet_nbr=c.pallet_nbr where 1=1 {condition} order by a.wks_visit_date";
             }
             return sql;
         }
