@@ -531,7 +531,8 @@ namespace WebMes_L8.Application.Services.Service.Report
                                     	FROM  mes_level2_iface.dbo.el_hist a 
                                     	left join mes_main.dbo.assembly_status b  on a.serial_nbr=b.serial_nbr
                                     	left join mes_main.dbo.pack_pallets c on b.pallet_nbr=c.pallet_nbr
-                                    	where  1=1  " + serialwhere + @"  and a.process_code='" + SqlText(elType) + @"'  )A";
+                                    	where  1=1  " + serialwhere + @"  and a.process_code='" + SqlText(elType) + @"'  )A
+                                    ORDER BY A.serial_nbr, A.wks_visit_date";
                 }
             }
 
@@ -605,7 +606,8 @@ namespace WebMes_L8.Application.Services.Service.Report
                                     	FROM  mes_level2_iface.dbo.el_hist a 
                                     	left join mes_main.dbo.assembly_status b  on a.serial_nbr=b.serial_nbr
                                     	left join mes_main.dbo.pack_pallets c on b.pallet_nbr=c.pallet_nbr
-                                    	where  1=1  " + serialwhere + @"  and a.process_code in ('" + elTypes + @"')  )A";
+                                    	where  1=1  " + serialwhere + @"  and a.process_code in ('" + elTypes + @"')  )A
+                                    ORDER BY A.serial_nbr, A.wks_visit_date";
                 }
             }
 
