@@ -393,7 +393,7 @@ namespace WebMes_L8.Application.Services.Service.Report
                     productionSql = @$"SELECT b.serial_nbr,a.wks_id,a.wks_visit_date,a.el_grade,a.process_code,a.el_path,b.pallet_nbr,c.container_nbr
                               FROM assembly_status b 
                               left join mes_level2_iface.dbo.el_hist a on a.serial_nbr=b.serial_nbr and a.process_code='{EscapeSqlLiteral(elType)}'
-                              left join pack_pallets c  on b.pallet_nbr=c.pallet_nbr where 1=1 {filterWhere}";
+                              left join pack_pallets c  on b.pallet_nbr=c.pallet_nbr where 1=1 {filterWhere} order by a.wks_visit_date";
                 }
             }
             return productionSql;
@@ -476,7 +476,7 @@ WHERE
                     productionSql = @$"SELECT b.serial_nbr,a.wks_id,a.wks_visit_date,a.el_grade,a.process_code,a.el_path,b.pallet_nbr,c.container_nbr
                               FROM assembly_status b 
                               left join mes_level2_iface.dbo.el_hist a on a.serial_nbr=b.serial_nbr and a.process_code in ('{elTypeparam}')
-                              left join pack_pallets c  on b.pallet_nbr=c.pallet_nbr where 1=1 {filterWhere}";
+                              left join pack_pallets c  on b.pallet_nbr=c.pallet_nbr where 1=1 {filterWhere} order by a.wks_visit_date";
                 }
             }
             return productionSql;
