@@ -86,7 +86,7 @@ namespace WebMes_L8.Application.Services.Service.Report
         /// <summary>
         /// 返回照片
         /// </summary>
-        public List<object> QueryImageSql(string serialnum, string processcode)
+        public dynamic QueryImageSql(string serialnum, string processcode)
         {
             string aSql = string.Empty;
 
