@@ -102,6 +102,36 @@ namespace WebMesL8.Tests
         }
 
         [Fact]
+        public async Task ElReportFromThePreviousSourceGivesTheTestBeforeTheLastOne()
+        {
+            Exec(Config.MesMain(), "insert into ftpsetting (Account, Password, Port, Address, Sort) values ('u', 'p', '21', '127.0.0.1:53307', 'RAEL')");
+            Exec(Config.MesMain(), "insert into assembly_status (serial_nbr, workorder, product_code, process_code) values ('RA-SN1', 'RA-WO', 'RP-M', 'N60')");
+            // Stored out of date order: the test before the last one (12-04) is the one of 12-03.
+            foreach (var day in new[] { "2026-12-04", "2026-12-03", "2026-12-01", "2026-12-02" })
+                Exec(Config.MesLevel2(), "insert into el_hist (serial_nbr, wks_id, wks_visit_date, el_grade, process_code, el_path) values ('RA-SN1', 'RAEL01', @d, 'A', 'RAEL', @p)", ("@d", day + " 10:00:00.000"), ("@p", "/el/" + day + ".jpg"));
+
+            foreach (var isList in new[] { true, false })
+            {
+                var report = await _app.Client("reporter").Call("POST", "/api/report/getELReport", new { elType = "RAEL", elSource = "el_previous", isList, inputSerials = "RA-SN1", barcodeType = "SERIAL" });
+                Assert.Equal("/el/2026-12-03.jpg", (string)report.Json["data"]["eLlist"].Single()["el_path"]);
+            }
+        }
+
+        [Fact]
+        public async Task DailyPlansAreSavedOverADeactivatedRowOfTheSameDateAndShift()
+        {
+            Exec(Config.MesMain(), "insert into daily_production_qty (PlanDate, WorkOrder, PlanQty, ShiftType, InputType, CreateTime, active_flag) values ('2031-01-05', 'RA-WO0', '10', 'RA-S', 'Investment', '2026-12-01 00:00:00.000', 0), ('2031-01-05', null, '10', 'RA-S', 'Packing', '2026-12-01 00:00:00.000', 0)");
+            var client = _app.Client("reporter");
+            Assert.Equal(1, (int)(await client.Call("POST", "/api/fragment/AddOrEditDailyProductionPlanData", new[] { new { PlanDate = "2031-01-05", WorkOrder = "RA-WO1", PowerGrade = "400", PlanQty = "20", Shift = "RA-S" } })).Json["status"]);
+            Assert.Equal(1, (int)(await client.Call("POST", "/api/fragment/AddOrEditDailyPackingPlanData", new[] { new { PlanDate = "2031-01-05", PlanQty = "30", Shift = "RA-S" } })).Json["status"]);
+
+            var plan = (await client.Call("GET", "/api/fragment/getDailyProductionPlanData?MonthBegin=2031-01-05&MonthEnd=2031-01-05&Shift=RA-S")).Json["data"].Single();
+            Assert.Equal("RA-WO1", (string)plan["WorkOrder"]);
+            Assert.Equal(20, (int)plan["PlanQty"]);
+            Assert.Equal(30, (int)(await client.Call("GET", "/api/fragment/getDailyPackingPlanData?MonthBegin=2031-01-05&MonthEnd=2031-01-05&Shift=RA-S")).Json["data"].Single()["PlanQty"]);
+        }
+
+        [Fact]
         public async Task SerialCardAndFragmentRecordsAnswerFromTheStoredData()
         {
             Exec(Config.MesMain(), "insert into assembly_status (serial_nbr, workorder, product_code, process_code, final_grade) values ('RP-CARD', 'RP-WO2', 'RP-M', 'N15', 'A')");
