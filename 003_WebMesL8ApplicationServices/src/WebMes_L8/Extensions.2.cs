@@ -23,8 +23,9 @@ namespace WebMes_L8
                 throw new ArgumentNullException(nameof(sheet));
             }
 
-            // The new row index is one past LastRowNum, so existing rows are never overwritten.
-            return sheet.CreateRow(sheet.LastRowNum + 1).AddCells(items, style);
+            // The new row index is one past LastRowNum, so existing rows are never overwritten. On
+            // a sheet with no rows LastRowNum is also 0, so there the first row gets index 0.
+            return sheet.CreateRow(sheet.PhysicalNumberOfRows == 0 ? 0 : sheet.LastRowNum + 1).AddCells(items, style);
         }
 
         /// <summary>
