@@ -96,6 +96,19 @@ namespace WebMesL8.Tests
         }
 
         [Fact]
+        public async Task ARuleWithAnUnknownDefectGroupLeavesTheNextRulesOfTheBatchStored()
+        {
+            var client = _app.Client("ss-admin");
+            object Rule(string position, string power, params string[] groups) => new { WorkOrder = "ss-RWO", SerialStatus = "OK", ElGrade = "A", ExteriorGrade = "A", FinalGrade = "A", ModuleColor = "C1", PowerGrade = power, CurrentGrade = "I1", WorkAreas = "ss-RA", SeparatorLines = "ss-RL", SeparatorPositions = position, BatteryColor = "B", TempGear = "T", MoreCodeCheck = "0", Nameplatedetection = "0", Energydetection = "0", Colordetection = "0", NyResult = "OK", DefectGroup = groups, ElDefectType = new int[0] };
+            var batch = new { workOrder = "ss-RWO", areaCode = "ss-RA", lineId = "ss-RL", Data = new[] { Rule("1", "P1", "ss-no-group"), Rule("2", "P2") } };
+            var reply = await client.Call("POST", "/api/sysSetting/addSeparatorRuleSettingMultiple", batch);
+            Assert.Equal("【位置：【1】】数据新增异常", (string)reply.Json["data"]);
+            using (var db = Config.MesLevel2())
+            using (var query = db.Query("select count(*) n from Ruler_SeparatorRuleSetting where workorder = 'ss-RWO' and Separator_positions = '2'"))
+                Assert.Equal(1, query.Int32(0, "n"));
+        }
+
+        [Fact]
         public async Task AWorkOrderTimeLimitIsAddedAndListedByItsStationType()
         {
             using (var db = Config.MesMain())

@@ -57,6 +57,29 @@ namespace WebMesL8.Tests
         }
 
         [Fact]
+        public async Task ASubmenuPickedFromTheClientMenuTreeIsBoundAsThatSubmenu()
+        {
+            var client = _app.Client("us-admin");
+            using (var db = Config.MesAuth())
+            {
+                Assert.True(db.Execute("insert into df_menu (parent_menu, child_menu, child_menu_desc, active_flag, has_child) values ('us-P', 'us-P', 'us parent', 1, 1)").Success);
+                Assert.True(db.Execute("insert into df_menu (parent_menu, child_menu, child_menu_desc, active_flag, has_child) values ('us-P', 'us-C', 'us child', 1, 0)").Success);
+            }
+            await client.Call("POST", "/api/userSetting/addMenuGroup?menuGroupName=us-menus");
+            int groupId;
+            using (var db = Config.MesAuth())
+            using (var query = db.Query("select menurole_id from df_menurole where rolename = 'us-menus'"))
+                groupId = query.Int32(0, "menurole_id");
+            var tree = (await client.Call("GET", "/api/userSetting/getClientMenuTree")).Json["data"];
+            var key = (string)tree.First(m => (string)m["title"] == "us parent")["children"].Single()["key"];
+
+            Assert.Equal(1, (int)(await client.Call("POST", "/api/userSetting/updateClientMenu?groupId=" + groupId, new[] { key })).Json["status"]);
+            var bound = Assert.Single((JArray)(await client.Call("GET", "/api/userSetting/getClientMenuByGroupName?groupId=" + groupId)).Json["data"]);
+            Assert.Equal("us-P", (string)bound["parent_menu"]);
+            Assert.Equal("us-C", (string)bound["child_menu"]);
+        }
+
+        [Fact]
         public async Task ATeamGetsItsMembersByShiftProcessAndLine()
         {
             var client = _app.Client("us-lead");
