@@ -120,6 +120,50 @@ namespace WebMesL8.Tests
         }
 
         [Fact]
+        public async Task SerialReturnLogsEachSerialsOwnTraceAndLeavesScrappedOnes()
+        {
+            using (var db = Config.MesMain())
+            {
+                Exec(db, "insert into assembly_status (serial_nbr, workorder, process_code, process_idx, serial_status) values ('C8-SR1', 'C8-RET', 'M15', 3, 'G'), ('C8-SR2', 'C8-RET', 'M15', 3, 'G'), ('C8-SR3', 'C8-RET', 'M15', 3, 'S')");
+                Exec(db, "insert into trace_workstation_visit (serial_nbr, wks_id, visit_type, shift_type) values ('C8-SR1', 'C8-W1', 'P', 1), ('C8-SR2', 'C8-W2', 'P', 1), ('C8-SR3', 'C8-W3', 'P', 1)");
+            }
+            var back = await _app.Client("tester").Call("POST", "/api/barcode/serialnbrreturn", new { BarCodes = "C8-SR1,C8-SR2,C8-SR3", UserId = "tester" });
+            Assert.Equal(1, (int)back.Json["status"]);
+            using (var db = Config.MesMain())
+            {
+                Assert.Equal("P01", Cell(db, "select process_code from assembly_status where serial_nbr = 'C8-SR2'"));
+                Assert.DoesNotContain("C8-W1", Cell(db, "select workstation_visit from assembly_returnlog where serial_nbr = 'C8-SR2'"));
+                Assert.DoesNotContain("C8-W2", Cell(db, "select workstation_visit from assembly_returnlog where serial_nbr = 'C8-SR1'"));
+                Assert.True(System.DateTime.Parse(Cell(db, "select create_date from assembly_returnlog where serial_nbr = 'C8-SR1'")) > System.DateTime.Now.AddDays(-1));
+                Assert.Equal("C8-W3", Cell(db, "select wks_id from trace_workstation_visit where serial_nbr = 'C8-SR3'"));
+            }
+        }
+
+        [Fact]
+        public async Task DeletingTheNameplateAttributeClearsTheWorkOrdersNameplateCode()
+        {
+            string option;
+            using (var db = Config.MesMain())
+            {
+                Exec(db, "insert into WoAttributeOption (Name, Code) values ('C8 colour', 'C8-COL')");
+                Exec(db, "insert into WoAttributeOption (Name, Code) values ('铭牌代码', 'C8-NPC')");
+                option = Cell(db, "select max(Id) from WoAttributeOption where Code = 'C8-NPC'");
+                Exec(db, "insert into wo_mfg (workorder, product_code, customer, plan_qty, sn_qty) values ('C8-NPWO', 'C8-P', 'C8-C', 10, 0)");
+            }
+            var client = _app.Client("tester");
+            var data = new { AttributeId = int.Parse(option), WorkOrder = "C8-NPWO", Code = "NP-7", Description = "nameplate 7", UserName = "tester" };
+            Assert.Equal(1, (int)(await client.Call("POST", "/api/createWorkOrder/addWoAttributeData", data)).Json["status"]);
+            string id;
+            using (var db = Config.MesMain())
+            {
+                Assert.Equal("NP-7", Cell(db, "select Nameplate_Code from wo_mfg where workorder = 'C8-NPWO'"));
+                id = Cell(db, "select Id from WoAttributeData where WorkOrder = 'C8-NPWO'");
+            }
+            Assert.Equal(1, (int)(await client.Call("POST", "/api/createWorkOrder/deleteWoAttributeData", new { WorkOrder = "C8-NPWO", Ids = new[] { int.Parse(id) } })).Json["status"]);
+            using (var db = Config.MesMain()) Assert.Equal("", Cell(db, "select Nameplate_Code from wo_mfg where workorder = 'C8-NPWO'"));
+        }
+
+        [Fact]
         public async Task ComponentReplenishPassesTheSerialThroughTheSourcesStation()
         {
             await AddWorkOrder("A8-REP", false);
