@@ -444,17 +444,20 @@ namespace WebMes_L8.Application.Services.Service.WorkOrder
                             }
                             // The header and both detail tables are cleared for this request
                             // number, which lets the same number be submitted again.
-                            _cfgBomMfgRepository.ExecuteSql("delete MaterialBack where backNum = '" + EscapeSql(model.backNum) + "'");
-                            _cfgBomMfgRepository.ExecuteSql("delete BatchMaterialBack where backNum = '" + EscapeSql(model.backNum) + "'");
-                            _cfgBomMfgRepository.ExecuteSql("delete ZPMaterialBack where backNum = '" + EscapeSql(model.backNum) + "'");
-                            if (!string.IsNullOrEmpty(batchRollback.ToString()))
+                            _unitOfWork.InTran(() =>
                             {
-                                _cfgBomMfgRepository.ExecuteSql(batchRollback.ToString());
-                            }
-                            if (!string.IsNullOrEmpty(lotRollback.ToString()))
-                            {
-                                _cfgBomMfgRepository.ExecuteSql(lotRollback.ToString());
-                            }
+                                _cfgBomMfgRepository.ExecuteSql("delete MaterialBack where backNum = '" + EscapeSql(model.backNum) + "'");
+                                _cfgBomMfgRepository.ExecuteSql("delete BatchMaterialBack where backNum = '" + EscapeSql(model.backNum) + "'");
+                                _cfgBomMfgRepository.ExecuteSql("delete ZPMaterialBack where backNum = '" + EscapeSql(model.backNum) + "'");
+                                if (!string.IsNullOrEmpty(batchRollback.ToString()))
+                                {
+                                    _cfgBomMfgRepository.ExecuteSql(batchRollback.ToString());
+                                }
+                                if (!string.IsNullOrEmpty(lotRollback.ToString()))
+                                {
+                                    _cfgBomMfgRepository.ExecuteSql(lotRollback.ToString());
+                                }
+                            });
                             return message;
                         }
                         // Status 2 marks the request as accepted by the ERP. Here the affected-row
