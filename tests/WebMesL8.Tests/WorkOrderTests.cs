@@ -243,5 +243,30 @@ namespace WebMesL8.Tests
             var unknown = await client.Call("POST", "/api/workorderClose/getWorkorderInfo", new { WorkOrder = "A8-NONE" });
             Assert.Equal("工单号【A8-NONE】不存在", (string)unknown.Json["msg"]);
         }
+
+        [Fact]
+        public async Task PackRuleWithAContainerSectionIsSavedTheFirstTime()
+        {
+            await AddWorkOrder("A8D-PACK", false);
+            using (var db = Config.MesMain())
+                Exec(db, "insert into rule_CodeSectionConfig (CodingRule_Code, CodeSection_Code, CodeSection_Decs, CodeSection_Seq) values ('A8D-RULE', 'Container', 'per box', 1)");
+            var saved = await _app.Client("tester").Call("POST", "/api/createWorkOrder/updatePalletCodeRule", new { WorkOrder = "A8D-PACK", CodeRule = "A8D-RULE" });
+            Assert.Equal(1, (int)saved.Json["status"]);
+            using (var db = Config.MesMain())
+                Assert.Equal("0", Cell(db, "select container_complete from rule_Create_NewWorkorder where workorder = 'A8D-PACK' and SourceGroup_Code = 'Container'"));
+        }
+
+        [Fact]
+        public async Task SaveMBomWithAnEmptyListKeepsAPartBoundToAStation()
+        {
+            using (var db = Config.MesMain())
+            {
+                Exec(db, "insert into config_bom_mfg (workorder, product_code, bom_part_nbr, is_primary, serial_requirement) values ('A8D-MB', 'P-A8', 'A8D-CELL', 0, 1)");
+                Exec(db, "insert into wks_component (wks_id, workorder, part_type, part_nbr, lot_nbr, lot_status) values ('A8D-W', 'A8D-MB', 'CELL', 'A8D-CELL', 'A8D-LOT', 1)");
+            }
+            var saved = await _app.Client("tester").Call("POST", "/api/createWorkOrder/saveMBom", new { WorkOrder = "A8D-MB", BomList = new object[0] });
+            Assert.Equal("材料:【A8D-CELL】已绑定过站机台，请先解除绑定", (string)saved.Json["data"]);
+            using (var db = Config.MesMain()) Assert.Equal("1", Cell(db, "select count(*) from config_bom_mfg where workorder = 'A8D-MB'"));
+        }
     }
 }
