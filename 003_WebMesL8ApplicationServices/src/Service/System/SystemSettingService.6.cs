@@ -233,36 +233,23 @@ namespace WebMes_L8.Application.Services.Service.System
 
 						//拿到主键ID 开启事务 添加不良档位
 						_unitOfWork.BeginTran();
-						bool rolledBack = false;
-						try
+						foreach (config_defect_group item3 in list4)
 						{
-							foreach (config_defect_group item3 in list4)
+							Ruler_SeparatorRuleSetting_defect_group model2 = new Ruler_SeparatorRuleSetting_defect_group
 							{
-								Ruler_SeparatorRuleSetting_defect_group model2 = new Ruler_SeparatorRuleSetting_defect_group
-								{
-									setting_id = id,
-									defect_group_id = item3.defect_group_id,
-									defect_group_name = item3.defect_group_name
-								};
-								if (_rulerSeparatorRuleSettingRepository.InsertRuler_SeparatorRuleSetting_defect_group(model2) < 1)
-								{
-									list3.Add(Lang.KH2(21122L, "【位置：【{0}】】不良类型数据绑定未找到档位", new string[] { item.SeparatorPositions }));
-									//没有查找到档位 异常
-									_unitOfWork.RollBackTran();
-									rolledBack = true;
-									break;
-								}
+								setting_id = id,
+								defect_group_id = item3.defect_group_id,
+								defect_group_name = item3.defect_group_name
+							};
+							if (_rulerSeparatorRuleSettingRepository.InsertRuler_SeparatorRuleSetting_defect_group(model2) < 1)
+							{
+								list3.Add(Lang.KH2(21122L, "【位置：【{0}】】不良类型数据绑定未找到档位", new string[] { item.SeparatorPositions }));
+								//没有查找到档位 异常
+								_unitOfWork.RollBackTran();
+								break;
 							}
 						}
-						catch
-						{
-							_unitOfWork.RollBackTran();
-							throw;
-						}
-						if (!rolledBack)
-						{
-							_unitOfWork.CommitTran();
-						}
+						_unitOfWork.CommitTran();
 					}
 					else
 					{
@@ -275,36 +262,23 @@ namespace WebMes_L8.Application.Services.Service.System
 						int id2 = rulerSeparatorRuleSettingUnique2.LastOrDefault().id;
 						//拿到主键ID 开启事务 添加El不良档位
 						_unitOfWork.BeginTran();
-						bool rolledBack2 = false;
-						try
+						foreach (dynamic item4 in list5)
 						{
-							foreach (dynamic item4 in list5)
+							Ruler_SeparatorRuleSetting_defect_group model3 = new Ruler_SeparatorRuleSetting_defect_group
 							{
-								Ruler_SeparatorRuleSetting_defect_group model3 = new Ruler_SeparatorRuleSetting_defect_group
-								{
-									setting_id = id2,
-									defect_type_id = item4.defect_type_id,
-									defect_type_name = item4.defect_type_name
-								};
-								if (_rulerSeparatorRuleSettingRepository.InsertRuler_SeparatorRuleSetting_defect_group(model3) < 1)
-								{
-                                    list3.Add(Lang.KH2(21122L, "【位置：【{0}】】EL不良类型数据绑定未找到档位", new string[] { item.SeparatorPositions }));
-									//没有查找到档位 异常
-									_unitOfWork.RollBackTran();
-									rolledBack2 = true;
-									break;
-								}
+								setting_id = id2,
+								defect_type_id = item4.defect_type_id,
+								defect_type_name = item4.defect_type_name
+							};
+							if (_rulerSeparatorRuleSettingRepository.InsertRuler_SeparatorRuleSetting_defect_group(model3) < 1)
+							{
+                                list3.Add(Lang.KH2(21122L, "【位置：【{0}】】EL不良类型数据绑定未找到档位", new string[] { item.SeparatorPositions }));
+								//没有查找到档位 异常
+								_unitOfWork.RollBackTran();
+								break;
 							}
 						}
-						catch
-						{
-							_unitOfWork.RollBackTran();
-							throw;
-						}
-						if (!rolledBack2)
-						{
-							_unitOfWork.CommitTran();
-						}
+						_unitOfWork.CommitTran();
 					}
 					else
 					{
@@ -320,6 +294,7 @@ namespace WebMes_L8.Application.Services.Service.System
 				catch (Exception ex)
 				{
 					_logger.LogError(ex, ex.Message + "--" + ex.StackTrace);
+					_unitOfWork.RollBackTran();
                     list3.Add(Lang.KH2(130420L, "【位置：【{0}】】数据新增异常", new string[]{item.SeparatorPositions}));
 				}
 			}

@@ -2817,7 +2817,6 @@ INSERT INTO mes_main.[dbo].[config_laminat_dividing_line]([workorder], [areacode
             List<string> returnList = new List<string>();
             foreach (var item in itemList)
             {
-                bool inTran = false;
                 try
                 {
                     // Names of the defect groups the item should be linked to; they are matched to
@@ -2933,7 +2932,6 @@ INSERT INTO mes_main.[dbo].[config_laminat_dividing_line]([workorder], [areacode
                         // The defect-group link inserts for this item are grouped in one
                         // transaction.
                         _unitOfWork.BeginTran();
-                        inTran = true;
                         //批量绑定
                         foreach (var info in groupFlag)
                         {
@@ -2947,15 +2945,10 @@ INSERT INTO mes_main.[dbo].[config_laminat_dividing_line]([workorder], [areacode
                             {
                                 returnList.Add(Lang.KH2(21122L, "【位置：【{0}】】不良类型数据绑定未找到档位", item.SeparatorPositions));
                                 _unitOfWork.RollBackTran();
-                                inTran = false;
                                 break;
                             }
                         }
-                        if (inTran)
-                        {
-                            _unitOfWork.CommitTran();
-                        }
-                        inTran = false;
+                        _unitOfWork.CommitTran();
                     }
                     else
                     {
@@ -2971,10 +2964,7 @@ INSERT INTO mes_main.[dbo].[config_laminat_dividing_line]([workorder], [areacode
                 catch (Exception ex)
                 {
                     _logger.LogError(ex, ex.Message + "--" + ex.StackTrace);
-                    if (inTran)
-                    {
-                        _unitOfWork.RollBackTran();
-                    }
+                    _unitOfWork.RollBackTran();
                     returnList.Add(Lang.KH2(130420L, "【位置：【{0}】】数据新增异常", item.SeparatorPositions));
                 }
             }
