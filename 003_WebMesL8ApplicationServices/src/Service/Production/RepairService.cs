@@ -1,142 +1,85 @@
-using Apewer;
-using AutoMapper;
-using FluentValidation.Results;
+using Newtonsoft.Json;
+using NPOI.Util;
 using System;
-using System.Collections.Generic;
-using System.Data;
-using System.Linq;
-using System.Transactions;
-using WebMes_L8.Application.Services.IService;
 using WebMes_L8.Application.Services.IService.IProduction;
 using WebMes_L8.Application.Services.Service.Base;
-using WebMes_L8.Core.Repertory;
-using WebMes_L8.Domain.Common;
-using WebMes_L8.Domain.dto;
-using WebMes_L8.Domain.entityDto;
 using WebMes_L8.Domain.ViewModel;
 using WebMes_L8.Infrastructure.Entity.L8;
-using WebMes_L8.Infrastructure.Interfaces;
-using WebMes_L8.Infrastructure.Interfaces.IPreparation;
-using WebMes_L8.Infrastructure.Interfaces.IProduce;
-using WebMes_L8.Infrastructure.Interfaces.ISystem;
-using WebMes_L8.Infrastructure.Interfaces.IWorkOrder;
 using WebMes_L8.Infrastructure.unitOfWork;
 
+using System.Collections.Generic;
+using System.Linq;
+using ICSharpCode.SharpZipLib.Tar;
+using Apewer.Internals;
+using WebMes_L8.Infrastructure.Interfaces.ISystem;
+using WebMes_L8.Infrastructure.Interfaces.IPreparation;
+using Apewer;
+using WebMes_L8.Infrastructure.Interfaces.IWorkOrder;
+using WebMes_L8.Infrastructure.Interfaces.IProduce;
+using NPOI.SS.Formula.Functions;
+using Org.BouncyCastle.Utilities;
 
-using Microsoft.Extensions.Logging;
-using WebMes_L8.Infrastructure.entity;
 
 namespace WebMes_L8.Application.Services.Service.Production
 {
-    public class RepairService: IRepairService
+    public class RepairService : IRepairService
     {
-        /// <summary>
-        /// 日志
-        /// </summary>
-        private readonly ILogger<RepairService> _logger;
-        private readonly IUnitOfWork _unitOfWork;
-        /// <summary>
-        /// 缺陷组
-        /// </summary>
-        private readonly IConfigDefectGroupRepository _configDefectGroupRepository;
-        /// <summary>
-        /// 缺陷类型
-        /// </summary>
-        private readonly IConfigDefectTypeRepository _configDefectTypeRepository;
-        /// <summary>
-        /// 物料管理记录
-        /// </summary>
-        private readonly IPackMaterialLotRepository _packMaterialLotRepository;
-        /// <summary>
-        /// 换片表
-        /// </summary>
-        private readonly IDefectsLotRepository _defectsLotRepository;
-        /// <summary>
-        /// 工位访问关系
-        /// </summary>
-        private readonly ITraceWorkstationVisitRepository _traceWorkstationVisitRepository;
-        /// <summary>
-        /// 产品品质信息
-        /// </summary>
-        private readonly IQcVisitRepository _qcVisitRepository;
-        /// <summary>
-        /// 不良记录
-        /// </summary>
-        private readonly IDefectRepository _idefectsRepository;
-        /// <summary>
-        /// 组件信息
-        /// </summary>
-        private readonly IAssemblyStatusRepository _assemblyStatusRepository;
-        private readonly IConfigWorkStationRepository _configWorkStationRepository;
-        /// <summary>
-        /// 不良记录
-        /// </summary>
-        private readonly IDefectRepository _defectRepository;
-        private readonly IELRepository _eLRepository;
-
-        public RepairService(ILogger<RepairService> logger,
-            IUnitOfWork unitOfWork,
-            IConfigDefectGroupRepository configDefectGroupRepository,
-            IConfigDefectTypeRepository configDefectTypeRepository,
-            IPackMaterialLotRepository packMaterialLotRepository,
-            IDefectsLotRepository defectsLotRepository,
-            ITraceWorkstationVisitRepository traceWorkstationVisitRepository,
-            IQcVisitRepository qcVisitRepository,
-            IDefectRepository idefectsRepository,
-            IAssemblyStatusRepository assemblyStatusRepository,
-            IConfigWorkStationRepository configWorkStationRepository,
-            IDefectRepository defectRepository,
-            IELRepository eLRepository)
+       private readonly Microsoft.Extensions.Logging.ILogger<RepairService> _logger;
+       private readonly IUnitOfWork _unitOfWork;
+       private readonly IConfigDefectGroupRepository _configDefectGroupRepository;
+       private readonly IConfigDefectTypeRepository _configDefectTypeRepository;
+       private readonly IPackMaterialLotRepository _packMaterialLotRepository;
+       private readonly IDefectsLotRepository _defectsLotRepository;
+       private readonly ITraceWorkstationVisitRepository _traceWorkstationVisitRepository;
+       private readonly IQcVisitRepository _qcVisitRepository;
+       private readonly IDefectRepository _idefectsRepository;
+       private readonly IAssemblyStatusRepository _assemblyStatusRepository;
+       private readonly IConfigWorkStationRepository _configWorkStationRepository;
+       private readonly IDefectRepository _defectRepository;
+       private readonly IELRepository _eLRepository;
+       public RepairService(Microsoft.Extensions.Logging.ILogger<RepairService> logger, IUnitOfWork unitOfWork, IConfigDefectGroupRepository configDefectGroupRepository, IConfigDefectTypeRepository configDefectTypeRepository, IPackMaterialLotRepository packMaterialLotRepository, IDefectsLotRepository defectsLotRepository, ITraceWorkstationVisitRepository traceWorkstationVisitRepository, IQcVisitRepository qcVisitRepository, IDefectRepository idefectsRepository, IAssemblyStatusRepository assemblyStatusRepository, IConfigWorkStationRepository configWorkStationRepository, IDefectRepository defectRepository, IELRepository eLRepository)
         {
-            _logger = logger;
-            _unitOfWork = unitOfWork;
-            _configDefectGroupRepository = configDefectGroupRepository;
-            _configDefectTypeRepository = configDefectTypeRepository;
-            _packMaterialLotRepository = packMaterialLotRepository;
-            _defectsLotRepository = defectsLotRepository;
-            _traceWorkstationVisitRepository = traceWorkstationVisitRepository;
-            _qcVisitRepository = qcVisitRepository;
+            this._logger = logger;
+            this._unitOfWork = unitOfWork;
+            this._configDefectGroupRepository = configDefectGroupRepository;
+            this._configDefectTypeRepository = configDefectTypeRepository;
+            this._packMaterialLotRepository = packMaterialLotRepository;
+            this._defectsLotRepository = defectsLotRepository;
+            this._traceWorkstationVisitRepository = traceWorkstationVisitRepository;
+            this._qcVisitRepository = qcVisitRepository;
             _idefectsRepository = idefectsRepository;
-            _assemblyStatusRepository = assemblyStatusRepository;
-            _configWorkStationRepository = configWorkStationRepository;
-            _defectRepository = defectRepository;
-            _eLRepository = eLRepository;
+            this._assemblyStatusRepository = assemblyStatusRepository;
+            this._configWorkStationRepository = configWorkStationRepository;
+            this._defectRepository = defectRepository;
+            this._eLRepository = eLRepository;
         }
-
-        private static string EscapeSql(string value)
-        {
-            return value == null ? null : value.Replace("'", "''");
-        }
-
-        /// <summary>
-        /// 查询可能产生的不良类型List
-        /// </summary>
-        /// <param name="des"></param>
-        /// <returns></returns>
         public List<config_defect_group> GetDefectGroupList(string des)
         {
-            List<config_defect_group> list = _configDefectGroupRepository.QueryList(s=>s.active_flag==1 && s.defect_group_desc==des);
-            return list;
+         
+
+            var data = _configDefectGroupRepository.QueryList(s=>s.active_flag == 1 && s.defect_group_desc == des);
+            return data;
         }
 
         public List<object> GetDefectTypeList(string groupId)
         {
-            string sql = @"SELECT a.defect_type_id,a.defect_type_name,a.defect_type_desc,a.defect_group_id,b.defect_group_name,a.active_flag 
+            string strSql = @"SELECT a.defect_type_id,a.defect_type_name,a.defect_type_desc,a.defect_group_id,b.defect_group_name,a.active_flag 
                             FROM config_defect_type a
                             inner join config_defect_group b on a.defect_group_id = b.defect_group_id";
 
             if (!string.IsNullOrEmpty(groupId))
             {
-                sql += " where b.defect_group_id ='" + EscapeSql(groupId) + "' ";
+                strSql = strSql + @" where b.defect_group_id ='" + EscapeSql(groupId) + "' ";
             }
-
-            return  _configDefectTypeRepository.GetBySQL(sql);
+             
+            var data = _configDefectTypeRepository.GetBySQL(strSql);
+            return data;
         }
 
-        #region 换片_新标准
         public LotNbrModel GetLotNbr(string lotNbr)
         {
-            string sql = @"select distinct a.[Orig_Batch_Nbr] ,case when a.[lot_nbr]='" + EscapeSql(lotNbr) + $@"' then a.[lot_nbr] else '*' end  [lot_nbr]
+          
+            string strSql = @"select distinct a.[Orig_Batch_Nbr] ,case when a.[lot_nbr]='" + EscapeSql(lotNbr) + @"' then a.[lot_nbr] else '*' end  [lot_nbr]
                                  ,case when dbo.fn_find('_',c.descriptions,6)>0 then 
                                  substring(c.descriptions,dbo.fn_find('_',c.descriptions,1)+1,dbo.fn_find('_',c.descriptions,2)-dbo.fn_find('_',c.descriptions,1)-1) 
                                  else '' end  cellsupplier
@@ -145,14 +88,18 @@ namespace WebMes_L8.Application.Services.Service.Production
                                  else '' end  cellpower
                         from pack_material_lot a
                         left join mes_level4_iface.dbo.master_part c on c.bom_part_nbr=a.part_nbr
-                        where  (a.lot_nbr='{EscapeSql(lotNbr)}' or a.[Orig_Batch_Nbr]='{EscapeSql(lotNbr)}') and c.part_type='CELL'";
-            var list = _packMaterialLotRepository.GetBySQL(sql);
-            return new BaseService<LotNbrModel>().ConvertDynamicGetFirst(list);
+                        where  (a.lot_nbr='" + EscapeSql(lotNbr) + @"' or a.[Orig_Batch_Nbr]='"+ EscapeSql(lotNbr) + @"') and c.part_type='CELL'";
+            var data = _packMaterialLotRepository.GetBySQL(strSql);
+
+            var resultData = new BaseService<LotNbrModel>().ConvertDynamicGetFirst(data);
+            return resultData;
         }
+
+       
 
         public List<object> GetLotInfo(string OrigignalBatch)
         {
-            string sql = @"select  a.[Original_Batch_Nbr]
+            string strSql = @"select  a.[Original_Batch_Nbr]
                                    ,isnull(a.cell_supplier,'') cell_supplier
                                    ,isnull(a.cell_power,'') cell_power
                                    ,isnull(d.defect_type_name,'') defect_type_name 
@@ -161,68 +108,76 @@ namespace WebMes_L8.Application.Services.Service.Production
                        left join mes_main.dbo.pack_material_lot b on a.lot_nbr=b.lot_nbr
                        left join mes_level4_iface.dbo.master_part c on c.bom_part_nbr=b.part_nbr
                        left join config_defect_type d on a.defect_type_id=d.defect_type_id
-                       where  a.Original_Batch_Nbr='" + EscapeSql(OrigignalBatch) + $@"'
+                       where  a.Original_Batch_Nbr='" + EscapeSql(OrigignalBatch) + @"'
                        group by   a.[Original_Batch_Nbr] ,a.cell_supplier ,a.cell_power ,defect_type_name";
+            var data = _defectsLotRepository.GetBySQL(strSql);
 
-            return _defectsLotRepository.GetBySQL(sql);
+            return data;
         }
-        #endregion
 
-        #region 新增返工
         public List<object> GetPassInfo(string serialNbr)
         {
-            string sql = @"select top 9999999 w.wks_id,w.wks_desc,p.process_code,
+
+
+            string strSql = @"select top 9999999 w.wks_id,w.wks_desc,p.process_code,
                                   p.descriptions process_code_desc,
                                   d.area_code,d.descriptions area_code_desc,
                                   w.line_id,w.active_flag,w.work_cell_id,x.aiid,x.serial_nbr, p.descriptions wks_type ,x.wks_visit_date,x.operator,x.visit_type
 from (
     select *
     from trace_workstation_visit
-    where serial_nbr='" + EscapeSql(serialNbr) + $@"' 
+    where serial_nbr='" + EscapeSql(serialNbr) + @"' 
 ) x
 left join config_workstation w on x.wks_id = w.wks_id
 left join df_processes p on p.process_code = w.process_code
 left join df_areas d on w.area_code = d.area_code
 order by x.wks_visit_date desc";
-            return _traceWorkstationVisitRepository.GetBySQL(sql);
+            var data = _traceWorkstationVisitRepository.GetBySQL(strSql);
+
+            return data;
         }
-        #endregion
+
 
         public string GetTypeInfo(string serialNbr)
         {
-            string sql = @"select top(1) y.visit_type from
+
+
+            string strSql = @"select top(1) y.visit_type from
 (select top 999 x.wks_visit_date,x.visit_type
 from (
     select *
     from trace_workstation_visit
-    where serial_nbr='" + EscapeSql(serialNbr) + $@"' 
+    where serial_nbr='" + EscapeSql(serialNbr) + @"' 
 ) x
 left join config_workstation w on x.wks_id = w.wks_id
 left join df_processes p on p.process_code = w.process_code
 inner join df_areas d on w.area_code = d.area_code
 order by x.wks_visit_date desc) y ";
-            using (IQuery query = _traceWorkstationVisitRepository.Query(sql)) { return query.Text(); }
+            using(var reader = _traceWorkstationVisitRepository.Query(strSql))
+            {
+                return reader.Text(0, 0);
+            }
+            
+
+            
 
         }
 
+        //查询中转信息
         public object BadWorkstation(string serialNbr)
         {
-            string sql = @" SELECT top 1 a.aiid,a.serial_nbr,a.wks_id,g.descriptions wks_type,b.wks_desc,a.wks_visit_date,a.operator
+            string strSql = @" SELECT top 1 a.aiid,a.serial_nbr,a.wks_id,g.descriptions wks_type,b.wks_desc,a.wks_visit_date,a.operator
                            FROM mes_main.dbo.trace_workstation_visit a
                            inner join mes_main.dbo.config_workstation b on a.wks_id=b.wks_id 
                            inner join mes_main.dbo.df_processes g on b.process_code=g.process_code
                             where serial_nbr='" + EscapeSql(serialNbr) + "' order by aiid desc";
-            return _traceWorkstationVisitRepository.GetBySQL(sql).FirstOrDefault();
+            return ((List<object>)_traceWorkstationVisitRepository.GetBySQL(strSql)).FirstOrDefault();
+
         }
 
-        /// <summary>
-        /// 获取组件物料信息
-        /// </summary>
-        /// <param name="serialNbr"></param>
-        /// <returns></returns>
         public List<object> GetComponentLot(string serialNbr)
         {
-            string sql = $@"SELECT top 1000 a.serial_nbr,a.wks_id,g.descriptions wks_type,a.wks_visit_date,
+            string strSql = @"SELECT top 1000 a.serial_nbr,a.wks_id,g.descriptions wks_type,a.wks_visit_date,
                                     isnull(a.lot_nbr,'') lot_nbr,
                                     isnull(b.part_nbr,'') part_nbr,
                                     isnull(b.supplier_code,'') supplier_code,
@@ -238,27 +193,25 @@ order by x.wks_visit_date desc) y ";
                            left join mes_level4_iface.dbo.master_part c on c.bom_part_nbr=b.part_nbr
                            left join mes_level4_iface.dbo.master_supplier d on d.supplier_code=b.supplier_code
                            left join mes_level4_iface.dbo.df_part_type e on e.part_type=c.part_type
-                           where serial_nbr='{EscapeSql(serialNbr)}' and a.part_type not in ('HuLian','HuiLiu','Solder') order by a.wks_visit_date";
-            return _traceWorkstationVisitRepository.GetBySQL(sql);
+                           where serial_nbr='" + EscapeSql(serialNbr) + @"' and a.part_type not in ('HuLian','HuiLiu','Solder') order by a.wks_visit_date";
+            var data = _traceWorkstationVisitRepository.GetBySQL(strSql);
+            return data;
         }
+
         public List<object> GetQCvisit(string serialNbr)
         {
-            string sql = @"select a.serial_nbr,a.schedule_nbr,a.serial_status,a.create_date,a.visit_type,a.operator,b.nickname,c.visit_type_desc,a.wks_id,a.exterior_grade
+            string strSql = @"select a.serial_nbr,a.schedule_nbr,a.serial_status,a.create_date,a.visit_type,a.operator,b.nickname,c.visit_type_desc,a.wks_id,a.exterior_grade
                             from qc_visit a
                             left join mes_auth.dbo.df_user b on a.operator = b.username
                             left join df_wks_visit_type c on a.visit_type=c.visit_type	
-                            where a.serial_nbr = '" + EscapeSql(serialNbr) + $@"'";
-            return _qcVisitRepository.GetBySQL(sql);
+                            where a.serial_nbr = '" + EscapeSql(serialNbr) + @"'";
+            var data = _qcVisitRepository.GetBySQL(strSql);
+            return data;
         }
 
-        /// <summary>
-        /// 获取不良信息
-        /// </summary>
-        /// <param name="serialNbr"></param>
-        /// <returns></returns>
         public List<object> GetBEDefects(string serialNbr)
         {
-            string sql = $@"SELECT top 10000 a.aiid,a.serial_nbr,a.wks_id,a.create_date,a.defect_type_id,a.color,
+            string strSql = @"SELECT top 10000 a.aiid,a.serial_nbr,a.wks_id,a.create_date,a.defect_type_id,a.color,
                                   b.defect_type_desc as defect_type_name,b.defect_group_id,c.defect_group_name, c.defect_group_desc,
                                   a.remark,a.defect_position,a.according_std,a.operator,
                                   ISNULL(b.need_ChangeCell_flag,1) need_ChangeCell_flag,
@@ -272,17 +225,14 @@ order by x.wks_visit_date desc) y ";
                            left join config_defect_type b  on a.defect_type_id=b.defect_type_id
                            left join config_defect_group c on b.defect_group_id=c.defect_group_id
                            left join config_workstation e  on a.wks_id=e.wks_id
-                           where a.serial_nbr='{EscapeSql(serialNbr)}' order by a.create_date desc";
-            return _idefectsRepository.GetBySQL(sql);
+                           where a.serial_nbr='" + EscapeSql(serialNbr) + @"' order by a.create_date desc";
+            var data = _idefectsRepository.GetBySQL(strSql);
+            return data;
         }
-        /// <summary>
-        /// 获取电池片不良信息
-        /// </summary>
-        /// <param name="num"></param>
-        /// <returns></returns>
+
         public List<RepairDefectInfos> GetRepairDefects(string num)
         {
-            string sql = $@"SELECT top 10000 a.aiid,a.serial_nbr,a.wks_id,a.create_date,a.defect_type_id,a.color,
+            string strSql = @"SELECT top 10000 a.aiid,a.serial_nbr,a.wks_id,a.create_date,a.defect_type_id,a.color,
                                   b.defect_type_desc as defect_type_name,b.defect_group_id,c.defect_group_name, c.defect_group_desc,
                                   a.remark,a.defect_position,a.according_std,a.operator,
                                   ISNULL(b.need_ChangeCell_flag,1) need_ChangeCell_flag,
@@ -296,19 +246,15 @@ order by x.wks_visit_date desc) y ";
                            left join config_defect_type b  on a.defect_type_id=b.defect_type_id
                            left join config_defect_group c on b.defect_group_id=c.defect_group_id
                            left join config_workstation e  on a.wks_id=e.wks_id
-                           where a.serial_nbr='{EscapeSql(num)}' and a.process_code in ('MENDING','MEL') order by a.create_date desc";
-            var list = _idefectsRepository.Query<RepairDefectInfos>(sql).ToList();
-            return list;
+                           where a.serial_nbr='" + EscapeSql(num) + "' and a.process_code in ('MENDING','MEL') order by a.create_date desc";
+            var data = _idefectsRepository.Query<RepairDefectInfos>(strSql).ToList();
+
+            return data;
         }
 
-        /// <summary>
-        /// 获取串焊焊接外观不良
-        /// </summary>
-        /// <param name="num"></param>
-        /// <returns></returns>
         public List<RepairDefectInfos> GetCYHJDefects(string num)
         {
-            string sql = $@"SELECT top 10000 a.aiid,a.serial_nbr,a.wks_id,a.create_date,a.defect_type_id,a.color,
+            string strSql = @"SELECT top 10000 a.aiid,a.serial_nbr,a.wks_id,a.create_date,a.defect_type_id,a.color,
                                   b.defect_type_desc as defect_type_name,b.defect_group_id,c.defect_group_name, c.defect_group_desc,
                                   a.remark,a.defect_position,a.according_std,a.operator,
                                   ISNULL(b.need_ChangeCell_flag,1) need_ChangeCell_flag,
@@ -322,81 +268,71 @@ order by x.wks_visit_date desc) y ";
                            left join config_defect_type b  on a.defect_type_id=b.defect_type_id
                            left join config_defect_group c on b.defect_group_id=c.defect_group_id
                            left join config_workstation e  on a.wks_id=e.wks_id
-                           where a.serial_nbr='{EscapeSql(num)}' and a.process_code = 'N40' order by a.create_date desc";
-            var list = _idefectsRepository.Query<RepairDefectInfos>(sql).ToList();
-            return list;
-        }
-        /// <summary>
-        /// 获取正面串焊巡检不良
-        /// </summary>
-        /// <param name="num"></param>
-        /// <returns></returns>
-        public List<RepairDefectInfos> getZWGBadInfo(string num)
-        {
-            string sql = $@"SELECT top 10000 a.aiid,a.serial_nbr,a.wks_id,a.create_date,a.defect_type_id,a.color,
-                                  b.defect_type_desc as defect_type_name,b.defect_group_id,c.defect_group_name, c.defect_group_desc,
-                                  a.remark,a.defect_position,a.according_std,a.operator,
-                                  ISNULL(b.need_ChangeCell_flag,1) need_ChangeCell_flag,
-                                  case 
-                                  when a.process_code_desc <> '' then a.process_code_desc
-                                  else e.wks_desc 
-                                  end wks_desc
-                                  ,a.process_code
-                                  ,a.defect_cell_qty
-                           FROM defects a
-                           left join config_defect_type b  on a.defect_type_id=b.defect_type_id
-                           left join config_defect_group c on b.defect_group_id=c.defect_group_id
-                           left join config_workstation e  on a.wks_id=e.wks_id
-                           where a.serial_nbr='{EscapeSql(num)}' and a.process_code = 'CYHLCHECKZUPLOAD' order by a.create_date desc";
-            var list = _idefectsRepository.Query<RepairDefectInfos>(sql).ToList();
-            return list;
-        }
-        /// <summary>
-        /// 获取反面太焊巡检不良
-        /// </summary>
-        /// <param name="num"></param>
-        /// <returns></returns>
-        public List<RepairDefectInfos> getFWGBadInfo(string num)
-        {
-            string sql = $@"SELECT top 10000 a.aiid,a.serial_nbr,a.wks_id,a.create_date,a.defect_type_id,a.color,
-                                  b.defect_type_desc as defect_type_name,b.defect_group_id,c.defect_group_name, c.defect_group_desc,
-                                  a.remark,a.defect_position,a.according_std,a.operator,
-                                  ISNULL(b.need_ChangeCell_flag,1) need_ChangeCell_flag,
-                                  case 
-                                  when a.process_code_desc <> '' then a.process_code_desc
-                                  else e.wks_desc 
-                                  end wks_desc
-                                  ,a.process_code
-                                  ,a.defect_cell_qty
-                           FROM defects a
-                           left join config_defect_type b  on a.defect_type_id=b.defect_type_id
-                           left join config_defect_group c on b.defect_group_id=c.defect_group_id
-                           left join config_workstation e  on a.wks_id=e.wks_id
-                           where a.serial_nbr='{EscapeSql(num)}' and a.process_code = 'CYHLCHECKFUPLOAD' order by a.create_date desc";
-            var list = _idefectsRepository.Query<RepairDefectInfos>(sql).ToList();
-            return list;
+                           where a.serial_nbr='" + EscapeSql(num) + "' and a.process_code = 'N40' order by a.create_date desc";
+            var data = _idefectsRepository.Query<RepairDefectInfos>(strSql).ToList();
+
+            return data;
         }
 
-        /// <summary>
-        /// 获取不良信息EL专用
-        /// </summary>
-        /// <param name="serialNbr"></param>
-        /// <returns></returns>
+        public List<RepairDefectInfos> getZWGBadInfo(string num)
+        {
+            string strSql = @"SELECT top 10000 a.aiid,a.serial_nbr,a.wks_id,a.create_date,a.defect_type_id,a.color,
+                                  b.defect_type_desc as defect_type_name,b.defect_group_id,c.defect_group_name, c.defect_group_desc,
+                                  a.remark,a.defect_position,a.according_std,a.operator,
+                                  ISNULL(b.need_ChangeCell_flag,1) need_ChangeCell_flag,
+                                  case 
+                                  when a.process_code_desc <> '' then a.process_code_desc
+                                  else e.wks_desc 
+                                  end wks_desc
+                                  ,a.process_code
+                                  ,a.defect_cell_qty
+                           FROM defects a
+                           left join config_defect_type b  on a.defect_type_id=b.defect_type_id
+                           left join config_defect_group c on b.defect_group_id=c.defect_group_id
+                           left join config_workstation e  on a.wks_id=e.wks_id
+                           where a.serial_nbr='" + EscapeSql(num) + "' and a.process_code = 'CYHLCHECKZUPLOAD' order by a.create_date desc";
+            var data = _idefectsRepository.Query<RepairDefectInfos>(strSql).ToList();
+
+            return data;
+        }
+
+        public List<RepairDefectInfos> getFWGBadInfo(string num)
+        {
+            string strSql = @"SELECT top 10000 a.aiid,a.serial_nbr,a.wks_id,a.create_date,a.defect_type_id,a.color,
+                                  b.defect_type_desc as defect_type_name,b.defect_group_id,c.defect_group_name, c.defect_group_desc,
+                                  a.remark,a.defect_position,a.according_std,a.operator,
+                                  ISNULL(b.need_ChangeCell_flag,1) need_ChangeCell_flag,
+                                  case 
+                                  when a.process_code_desc <> '' then a.process_code_desc
+                                  else e.wks_desc 
+                                  end wks_desc
+                                  ,a.process_code
+                                  ,a.defect_cell_qty
+                           FROM defects a
+                           left join config_defect_type b  on a.defect_type_id=b.defect_type_id
+                           left join config_defect_group c on b.defect_group_id=c.defect_group_id
+                           left join config_workstation e  on a.wks_id=e.wks_id
+                           where a.serial_nbr='" + EscapeSql(num) + "' and a.process_code = 'CYHLCHECKFUPLOAD' order by a.create_date desc";
+            var data = _idefectsRepository.Query<RepairDefectInfos>(strSql).ToList();
+
+            return data;
+        }
+
         public List<ELBadInfo> GetBEDefectsEL(string serialNbr)
         {
-            string sql = $@"SELECT top 10000 
+            string strSql = @"SELECT top 10000 
                                   b.defect_type_desc as defect_type_name,
                                   a.defect_position
                            FROM defects a
                            left join config_defect_type b  on a.defect_type_id=b.defect_type_id
-                           where a.serial_nbr='{EscapeSql(serialNbr)}' and a.process_code = 'MENDING'";
-            var list = _idefectsRepository.Query<ELBadInfo>(sql).ToList();
-            return list;
+                           where a.serial_nbr='" + EscapeSql(serialNbr) + @"' and a.process_code = 'MENDING'";
+            var data = _idefectsRepository.Query<ELBadInfo>(strSql).ToList();
+            return data;
         }
-        
+
         public List<object> GetBEDefectsLX(string serialNbr)
         {
-            string sql = $@"SELECT top 10000 a.aiid,a.serial_nbr,a.wks_id,a.create_date,a.defect_type_id,
+            string strSql = @"SELECT top 10000 a.aiid,a.serial_nbr,a.wks_id,a.create_date,a.defect_type_id,
                                   b.defect_type_desc as defect_type_name,b.defect_group_id,c.defect_group_name, c.defect_group_desc,
                                   a.remark,a.defect_position,a.according_std,a.operator,
                                   ISNULL(b.need_ChangeCell_flag,1) need_ChangeCell_flag,
@@ -410,29 +346,25 @@ order by x.wks_visit_date desc) y ";
                            left join config_defect_type b  on a.defect_type_id=b.defect_type_id
                            left join config_defect_group c on b.defect_group_id=c.defect_group_id and a.process_code = 'MENDING'
                            left join config_workstation e  on a.wks_id=e.wks_id
-                           where a.serial_nbr='{EscapeSql(serialNbr)}' order by a.create_date desc";
-            return _idefectsRepository.GetBySQL(sql);
+                           where a.serial_nbr='" + EscapeSql(serialNbr) + @"' order by a.create_date desc";
+            var data = _idefectsRepository.GetBySQL(strSql);
+            return data;
         }
 
-        /// <summary>
-        /// 获取组件物料信息
-        /// </summary>
-        /// <param name="serialNbr"></param>
-        /// <returns></returns>
         public List<SerialLotInfo> GetBomList(string serialNbr)
         {
-            string sql = $@" select distinct lot.lot_nbr , lot.supplier_code cell_supplier,att.attr_value cell_power from mes_main.dbo.trace_componnet_lot lot
+            string strSql = @" select distinct lot.lot_nbr , lot.supplier_code cell_supplier,att.attr_value cell_power from mes_main.dbo.trace_componnet_lot lot
 						 left join mes_main.dbo.config_mat_cell_attr att on lot.lot_nbr=att.lot_nbr and  att.attr_code= 'cell_uop'
 						 left join mes_level4_iface.dbo.df_part_attr partatt on partatt.part_type='CELL' and partatt.active_flag=1 and partatt.attr_name='单片功率'
-						 where lot.part_type='CELL' and  lot.[serial_nbr]='{EscapeSql(serialNbr)}'";
-            var list = _assemblyStatusRepository.GetAssemblyStatusBySql(sql);
-            var res = new BaseService<SerialLotInfo>().ConvertDynamicToDto(list);
-            return res;
+						 where lot.part_type='CELL' and  lot.[serial_nbr]='" + EscapeSql(serialNbr) + @"'";
+            var data = _assemblyStatusRepository.GetAssemblyStatusBySql(strSql);
+            var resultData = new BaseService<SerialLotInfo>().ConvertDynamicToDto(data);
+            return resultData;
         }
-        
+
         public object GetCellStation(string serialNbr)
         {
-            string sql = $@"select top 1 f.cell_qty ,isnull(e.[CellColumn],f.cell_qty/6) CellColumn ,isnull(e.[CellRow],'6') CellRow
+            string strSql = @"select top 1 f.cell_qty ,isnull(e.[CellColumn],f.cell_qty/6) CellColumn ,isnull(e.[CellRow],'6') CellRow
                    ,isnull(supplier.descriptions,'') supplier_code,isnull(uop.attr_value,'') cell_uop
 				   ,isnull(eff.attr_value,'') cell_eff,isnull(color.attr_value,'') cell_color
                    FROM mes_main.dbo.assembly_status a
@@ -445,142 +377,280 @@ order by x.wks_visit_date desc) y ";
                    LEFT JOIN mes_main.dbo.config_mat_cell_attr uop ON lot.lot_nbr = uop.lot_nbr AND uop.attr_code = 'cell_uop'
                    LEFT JOIN mes_main.dbo.config_mat_cell_attr eff ON lot.lot_nbr = eff.lot_nbr AND eff.attr_code = 'cell_eff'
                    LEFT JOIN mes_main.dbo.config_mat_cell_attr color ON lot.lot_nbr = color.lot_nbr AND color.attr_code = 'cell_color'
-                   where a.serial_nbr='{EscapeSql(serialNbr)}'";
-            var list = _assemblyStatusRepository.GetAssemblyStatusBySql(sql);
-            if (list == null) { return null; }
-            var res = list.FirstOrDefault();
-            return res;
+                   where a.serial_nbr='" + EscapeSql(serialNbr) + @"'";
+            var data = _assemblyStatusRepository.GetAssemblyStatusBySql(strSql);
+            if (data == null) return null;
+            return data.FirstOrDefault();
+
+           
         }
 
         public string GetELPicUrl(string serialNbr, string imagetype)
         {
-            string sql = $@"SELECT TOP 5 el_path FROM mes_level2_iface.[dbo].[el] WHERE serial_nbr = '{EscapeSql(serialNbr)}' AND process_code = '{EscapeSql(imagetype)}' ORDER BY wks_visit_date DESC";
-            var res = _eLRepository.GetDataBySQL(sql).FirstOrDefault();
-            return res?.el_path;
+            var strSql = "SELECT TOP 5 el_path FROM mes_level2_iface.[dbo].[el] WHERE serial_nbr = '" + EscapeSql(serialNbr) + "' AND process_code = '" + EscapeSql(imagetype) + "' ORDER BY wks_visit_date DESC";
+            var data = _eLRepository.GetDataBySQL(strSql).FirstOrDefault()?.el_path;
+            return data;
         }
-        public string GetLotInfo(string lotNbr, int nbr , string serial_nbr)
+
+        public string GetLotInfo(string lotNbr, int nbr,string serial_nbr)
         {
-            string sql = $@"SELECT a.[lot_nbr] ,a.[lot_qty_remaining] ,b.[descriptions],att.attr_value cell_power,a.supplier_code cell_supplier FROM [mes_main].[dbo].[pack_material_lot] a
+            string strSql = @"SELECT a.[lot_nbr] ,a.[lot_qty_remaining] ,b.[descriptions],att.attr_value cell_power,a.supplier_code cell_supplier FROM [mes_main].[dbo].[pack_material_lot] a
                            left join [mes_level4_iface].[dbo].[master_part] b on a.[part_nbr]=b.[bom_part_nbr] 
 						   left join mes_main.dbo.config_mat_cell_attr att on a.lot_nbr=att.lot_nbr and  att.attr_code= 'cell_uop'
-                           where a.[lot_nbr]='{EscapeSql(lotNbr)}'";
-            var list = _packMaterialLotRepository.GetBySQL(sql);
-            var res = new BaseService<SerialLotInfo>().ConvertDynamicGetFirst(list);
-            if (res?.lot_nbr == null)
+                           where a.[lot_nbr]='" + EscapeSql(lotNbr) + "'";
+            var data = _packMaterialLotRepository.GetBySQL(strSql);
+
+            var info = new BaseService<SerialLotInfo>().ConvertDynamicGetFirst(data);//电芯信息获取
+
+            //验证如果没有拿到则提示
+            if (info == null || info.lot_nbr == null)
+                return Lang.Get(131678, "输入的批号不存在，请确认！");
+
+            //验证入参数量与批次剩余数量大小，如果批次小于出现提示
+            if (info.lot_qty_remaining < nbr)
+                return Lang.Get(131679, "此批次剩余数量为【{0}】需换片数量为【{1}】,批次剩余数量不足！", info.lot_qty_remaining.ToString(), nbr.ToString());
+
+            List<SerialLotInfo> bom = GetBomList(serial_nbr);
+
+            bool iscup = false;
+            bool ispower = false;
+
+            foreach (SerialLotInfo b in bom)
             {
-                return Lang._("输入的批号不存在，请确认！");
+                if (info.cell_supplier == b.cell_supplier)
+                    iscup = true;
+
+                if (info.cell_power == b.cell_power)
+                    ispower = true;
             }
-            if (res.lot_qty_remaining < nbr)
-            {
-                return Lang._("此批次剩余数量为【{0}】需换片数量为【{1}】,批次剩余数量不足！", res.lot_qty_remaining.ToString(), nbr.ToString());
-            }
-            var bomlist = GetBomList(serial_nbr);
-            bool cellSupplier = false;
-            bool cellPower = false;
-            foreach (var item in bomlist)
-            {
-                if (res.cell_supplier == item.cell_supplier) { cellSupplier = true; }
-                if (res.cell_power == item.cell_power) { cellPower = true; }
-            }
-            if (!cellSupplier) { return Lang._("此批次电池厂家为【{0}】与BOM中电池厂家不匹配！", res.cell_supplier); }
-            if (!cellPower) { return Lang._("此批次电池功率为【{0}】与BOM中功率不匹配！", res.cell_power); }
+
+            if (!iscup)
+                return Lang.Get(131680, "此批次电池厂家为【{0}】与BOM中电池厂家不匹配！", info.cell_supplier);
+
+            if (!ispower)
+                return Lang.Get(131681, "此批次电池功率为【{0}】与BOM中功率不匹配！", info.cell_power);
+
+
 
             return "";
         }
 
-
-        /// <summary>
-        /// 获取返修不良序列信息
-        /// </summary>
-        /// <param name="SerialNbr"></param>
-        /// <returns></returns>
-        public List<object> getMendingDefectsUniq(string SerialNbr)
+        public string ChangeRepair(string VCelllot, string VOperator, string SerialNbr, List<qc_visit> qclist)
         {
-            string sql = @" select * from mes_main.dbo.defects where serial_nbr='" + EscapeSql(SerialNbr) + "' and process_code='MENDING'";
-            return _idefectsRepository.GetBySQL(sql);
+            string sql = @"insert into mes_main.dbo.cellchangelog(Defects_aiid,serial_nbr,wks_id,defect_type_id,remark,defect_cell_qty,org_celllot,new_celllot,change_cell_qty,create_date,operator,serial_status)
+                                 SELECT   a.[aiid] defects_aiid,a.[serial_nbr],a.[wks_id],a.[defect_type_id],[remark] ,a.[defect_cell_qty],lot.[lot_nbr] [org_celllot]
+                                        ,'" + EscapeSql(VCelllot) + @"' [new_celllot],[defect_cell_qty] [change_cell_qty],getdate() [create_date],'" + EscapeSql(VOperator) + @"' [operator] ,'MEND' [serial_status]
+                                 FROM [mes_main].[dbo].[defects] a
+                                 left join  [mes_main].[dbo].[trace_componnet_lot] lot on  lot.serial_nbr=a.serial_nbr and lot.[part_type]='CELL'
+                                 left join mes_main.dbo.config_defect_type c on a.defect_type_id = c.defect_type_id
+                                   where a.serial_nbr='" + EscapeSql(SerialNbr) + @"' and a.process_code='MENDING'  and a.[defect_cell_qty]>0 and c.need_ChangeCell_flag = '0'";
+
+            string strSqlCountNbr = @"SELECT  sum(defect_cell_qty) i_cell_qty  FROM [mes_main].[dbo].[defects] a
+                                  left join mes_main.dbo.config_defect_type c on a.defect_type_id = c.defect_type_id
+                                where a.serial_nbr='" + EscapeSql(SerialNbr) + @"'  and a.process_code='MENDING' and a.[defect_cell_qty]>0  and c.need_ChangeCell_flag = '0'";
+
+            var data = _idefectsRepository.GetBySQL(strSqlCountNbr);
+
+            var count = new BaseService<GetSumCount>().ConvertDynamicGetFirst(data);
+
+            string msg = string.Empty;
+
+            try
+            {
+            _unitOfWork.InTran(() =>
+            {
+
+                //新增电芯更换记录
+                if (_idefectsRepository.ExecuteSql(sql) < 1)
+                {
+                    msg = Lang.Get(20905, "替换记录添加失败！请检查不良是否需要换片");
+                    return;
+                }
+
+                //扣减片数
+                if (count != null && count.i_cell_qty is int && count.i_cell_qty > 0)
+                {
+                    string strsql1 = @" update [pack_material_lot] set [lot_qty_remaining]=[lot_qty_remaining]-" + count.i_cell_qty+ @" where [lot_nbr]='" + EscapeSql(VCelllot) + "'";
+
+                    if (_packMaterialLotRepository.ExecuteSql(strsql1) < 1)
+                    {
+                        msg = Lang.Get(20906, "物料扣减失败");
+                        throw new Exception(msg);
+                    }
+                }
+
+                //不良表扣留状态变更
+                string strsql = @" update [defects] set process_code='MENDED' where serial_nbr='" + EscapeSql(SerialNbr) + @"' and process_code='MENDING'";
+
+                if (_idefectsRepository.ExecuteSql(strsql) < 1)
+                {
+                    msg = Lang.Get(130737, "未找到不良表扣留信息");
+                    throw new Exception(msg);
+                }
+
+
+                if (_qcVisitRepository.InsertQCVisistFX(qclist) < 1)
+                {
+                    msg = Lang.Get(20907, "新增已返记录失败");
+                    throw new Exception(msg);
+                }
+
+            });
+            }
+            catch (Exception) when (msg.Length > 0)
+            {
+            }
+
+
+
+            return msg;
+
+
         }
 
-        /// <summary>
-        /// 保存返修不良信息
-        /// </summary>
-        /// <param name="model"></param>
-        /// <returns></returns>
-        public string RepairInfoInput(RepairInfoRequset model)
+        public List<object> getMendingDefectsUniq(string SerialNbr)
         {
-            var getModel = _assemblyStatusRepository.QuerySingle(x => x.serial_nbr == model.SerialNbr);
-            if (getModel == null)
+            string strSql = @" select * from mes_main.dbo.defects where serial_nbr='" + EscapeSql(SerialNbr) + @"' and process_code='MENDING'";
+
+            var data = _idefectsRepository.GetBySQL(strSql);
+            return data;
+
+        }
+
+        public string ChangeDefects(string SerialNbr, List<qc_visit> qclist)
+        {
+            
+
+            string msg = string.Empty;
+
+            try
             {
-                return Lang._("序列号：【{0}】不存在，请检查是否生码", model.SerialNbr);
+            _unitOfWork.InTran(() =>
+            {
+                //不良表扣留状态变更
+                string strsql = @" update [defects] set process_code='MENDED' where serial_nbr='" + EscapeSql(SerialNbr) + @"' and process_code='MENDING'";
+
+                if (_idefectsRepository.ExecuteSql(strsql) < 1)
+                {
+                    msg = Lang.Get(130737, "未找到不良表扣留信息");
+                    throw new Exception(msg);
+                }
+
+
+                if (_qcVisitRepository.InsertQCVisistFX(qclist) < 1)
+                {
+                    msg = Lang.Get(20907, "新增已返记录失败");
+                    throw new Exception(msg);
+                }
+
+            });
             }
-            var workStation = _configWorkStationRepository.QuerySingle(x => x.wks_id == model.WksId);
-            if (workStation == null)
+            catch (Exception) when (msg.Length > 0)
             {
-                return Lang._("机台号：【{0}】不存在，请检查机台是否异常", Convert.ToString(model.WksId));
-            }
-            List<defects> melDefects = new List<defects>();
-            if (model.RepairType == 2)
-            {
-                melDefects = _defectRepository.QueryList(a => a.serial_nbr == model.SerialNbr && a.process_code == "MEL");
             }
 
-            List<qc_visit> qclist = new List<qc_visit>();
-            List<defects> df = new List<defects>();
-            var now = DateTime.Now;
+
+
+            return msg;
+        }
+
+        public string RepairInfoInput(RepairInfoRequset model)
+        {
+            var material = _assemblyStatusRepository.QuerySingle(x => x.serial_nbr == model.SerialNbr);
+            if (material == null)
+            {
+                return Lang.Get(131682, "序列号：【{0}】不存在，请检查是否生码", model.SerialNbr);
+            }
+
+            var macranum = _configWorkStationRepository.QuerySingle(x => x.wks_id == model.WksId);
+            if (macranum == null)
+            {
+                return Lang.Get(131683, "机台号：【{0}】不存在，请检查机台是否异常", Convert.ToString(model.WksId));
+            }
+
+            List<defects> defResult = new List<defects>();
+
+            // 叠修时，查询已有的叠修不良
+            if (model.RepairType == 2)
+            {
+                defResult = _defectRepository.QueryList(a => a.serial_nbr == model.SerialNbr && a.process_code == "MEL");
+            }
+
+            List<qc_visit> qcList = new List<qc_visit>();
+            List<defects> defList = new List<defects>();
+            DateTime dataTime = DateTime.Now;
+
+
             foreach (var data in model.DefectData)
             {
-                string UniqueId = string.Empty;
+                string sn = string.Empty;
+
                 if (model.RepairType == 2)
                 {
-                    var def = melDefects.Where(a => a.defect_type_id == data.DefectTypeId).FirstOrDefault();
-                    UniqueId = def == null ? "" : def.UniqueId;
+                    var defItem = defResult.Where(a => a.defect_type_id == data.DefectTypeId).FirstOrDefault();
+                    if (defItem == null)
+                        sn = "";
+                    else
+                        sn = defItem.UniqueId;
                 }
-                var qc = new qc_visit
+
+                var qCMode = new qc_visit()
                 {
                     serial_nbr = model.SerialNbr,
-                    schedule_nbr = getModel.workorder,
-                    serial_status = getModel.serial_status,
-                    create_date = now,
-                    visit_type = model.RepairType == 1 ? "MS" : "M",
-                    wks_id = model.WksId,
-                    Operator = model.UserName,
-                    MendingOperator = model.Repairor,
+                    schedule_nbr = material.workorder,//工单信息
+                    serial_status = material.serial_status,//序列码状态
+                    create_date = dataTime,
+                    visit_type = model.RepairType == 1 ? "MS" : "M",//01串叠修 02叠修
+                    wks_id = model.WksId,//返修机台
+                    Operator = model.UserName,//返修站点
+                    MendingOperator = model.Repairor, //返修人
                     changeNumber = Convert.ToInt32(data.DefectNumber),
-                    UniqueId = UniqueId.IsEmpty() ? Guid.NewGuid().ToString() : UniqueId
+                    UniqueId = sn.IsEmpty() ? Guid.NewGuid().ToString() : sn,
                 };
-                qclist.Add(qc);
-                if (model.RepairType == 1 || UniqueId.IsEmpty())
+
+                qcList.Add(qCMode);
+                if (model.RepairType == 1 || sn.IsEmpty())
                 {
-                    var defect = new defects
+                    var defItem = new defects()
                     {
                         serial_nbr = model.SerialNbr,
-                        create_date = now,
+                        create_date = dataTime,
                         defect_type_id = Convert.ToInt32(data.DefectTypeId),
                         wks_id = model.WksId,
                         remark = model.RepairType == 1 ? "串返" : "叠返",
                         Operator = model.UserName,
-                        process_code = model.RepairType == 1 ? "R13" : "MEL",
+                        process_code = model.RepairType == 1 ? ProcessCodeEnum.R13.ToString() : ProcessCodeEnum.MEL.ToString(),
                         defect_cell_qty = Convert.ToInt32(data.DefectNumber),
                         process_code_desc = model.RepairType == 1 ? "串返修" : "中EL",
-                        UniqueId = qc.UniqueId
+                        UniqueId = qCMode.UniqueId,
                     };
-                    df.Add(defect);
+
+                    defList.Add(defItem);
                 }
+
             }
 
             _unitOfWork.BeginTran();
+
             try
             {
-                if (!_qcVisitRepository.AddList(qclist))
+
+                if (!_qcVisitRepository.AddList(qcList))
                 {
-                    throw new Exception(Lang._("序列号：【{0}】品管记录写入失败", model.SerialNbr));
+                    throw new Exception(Lang.Get(130051, "序列号：【{0}】品管记录写入失败", model.SerialNbr));
                 }
-                if (df.Count() > 0 && !_defectRepository.AddList(df))
+
+                if (defList.Count() > 0)
                 {
-                    throw new Exception(Lang._("序列号：【{0}】不良记录写入失败", model.SerialNbr));
+                    if (!_defectRepository.AddList(defList))
+                    {
+                        throw new Exception(Lang.Get(130063, "序列号：【{0}】不良记录写入失败", model.SerialNbr));
+                    }
                 }
 
                 _unitOfWork.CommitTran();
                 return "";
+
             }
             catch (Exception ex)
             {
@@ -590,27 +660,60 @@ order by x.wks_visit_date desc) y ";
             }
         }
 
-        /// <summary>
-        /// 获取迭瓦品管记录
-        /// </summary>
-        /// <param name="vid"></param>
-        /// <returns></returns>
         public List<dhqc_visit> GetDhQcVisit(string vid)
         {
-            string sql = $@"select top 1 * from mes_main.dbo.dhqc_visit
-            where vid = '{EscapeSql(vid)}' order by create_date desc";
-            return _idefectsRepository.Query<dhqc_visit>(sql).ToList();
+            string strSql = @"select top 1 * from mes_main.dbo.dhqc_visit
+            where vid = '" + EscapeSql(vid) + "' order by create_date desc";
+
+            var data = _idefectsRepository.Query<dhqc_visit>(strSql).ToList();
+            return data;
         }
-        /// <summary>
-        /// 获取迭瓦不良
-        /// </summary>
-        /// <param name="vid"></param>
-        /// <returns></returns>
+
         public List<dh_defects> GetDhDefects(string vid)
         {
-            string sql = $@"select * from mes_main.dbo.dh_defects 
-            where virtual_id = '{EscapeSql(vid)}'";
-            return _idefectsRepository.Query<dh_defects>(sql).ToList();
+            string strSql = @"select * from mes_main.dbo.dh_defects 
+            where virtual_id = '" + EscapeSql(vid) + "'";
+
+            var data = _idefectsRepository.Query<dh_defects>(strSql).ToList();
+            return data;
+        }
+
+        public List<dhqc_visit> GetDhQcVisitInfo(string serial_nbr)
+        {
+            string strSql = @"select top 1 * from mes_main.dbo.dhqc_visit
+            where serial_nbr = '" + EscapeSql(serial_nbr) + "' order by create_date desc";
+
+            var data = _idefectsRepository.Query<dhqc_visit>(strSql).ToList();
+            return data;
+        }
+
+        public List<dh_defects> GetDhDefectsInfo(string serial_nbr)
+        {
+            string strSql = @"select * from mes_main.dbo.dh_defects 
+            where serial_nbr = '" + EscapeSql(serial_nbr) + "'";
+
+            var data = _idefectsRepository.Query<dh_defects>(strSql).ToList();
+            return data;
+        }
+        /// <summary>
+        /// 查询叠焊机机台
+        /// </summary>
+        /// <param name="serialNbr"></param>
+        /// <returns></returns>
+        public string GetWeldMachine(string serialNbr)
+        {
+            string strSql = @"SELECT TOP 1 b.wks_desc
+                            FROM mes_main.dbo.trace_workstation_visit a
+                            LEFT JOIN mes_main.dbo.config_workstation b ON a.wks_id = b.wks_id
+                            WHERE a.serial_nbr = '" + EscapeSql(serialNbr) + @"' AND b.process_code = 'M10'
+                            ORDER BY a.aiid DESC";
+            List<dynamic> data = _assemblyStatusRepository.GetAssemblyStatusBySql(strSql);
+           return data?.FirstOrDefault()?.wks_desc ?? "";
+        }
+
+        private static string EscapeSql(string value)
+        {
+            return value?.Replace("'", "''");
         }
     }
 }
