@@ -1,27 +1,29 @@
-using FluentValidation;
-using Microsoft.Extensions.Logging;
-using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
+using System.Data;
 using System.Linq;
+using System.Linq.Expressions;
 using System.Text;
-using Infrastructure = WebMes_L8.Infrastructure.Entity.L8;
+using Apewer;
+using Apewer.Source;
+using One;
+using Microsoft.Extensions.Logging;
+using Newtonsoft.Json;
+using NPOI.HSSF.UserModel;
+using NPOI.SS.UserModel;
+using NPOI.XSSF.UserModel;
+using WebMes_L8.Application.Services.IService.Custom;
 using WebMes_L8.Application.Services.IService.IPreparation;
 using WebMes_L8.Domain.Validator;
 using WebMes_L8.Domain.ViewModel;
-using WebMes_L8.Domain.ViewModel.General;
-using WebMes_L8.Infrastructure;
 using WebMes_L8.Infrastructure.Entity.L8;
 using WebMes_L8.Infrastructure.Interfaces.IManufacture;
+using WebMes_L8.Infrastructure.Interfaces.IMaterial;
 using WebMes_L8.Infrastructure.Interfaces.IPreparation;
 using WebMes_L8.Infrastructure.Interfaces.IRecord;
 using WebMes_L8.Infrastructure.Interfaces.ISystem;
 using WebMes_L8.Infrastructure.Interfaces.IWorkOrder;
 using WebMes_L8.Infrastructure.unitOfWork;
-using Apewer;
-using Apewer.Source;
-using WebMes_L8.Infrastructure.Interfaces.IMaterial;
-using WebMes_L8.Application.Services.IService.Custom;
 
 namespace WebMes_L8.Application.Services.Service.Preparation
 {
@@ -29,7 +31,9 @@ namespace WebMes_L8.Application.Services.Service.Preparation
     {
         private readonly ILogger<MaterialIssueService> _logger;
         private readonly IUnitOfWork _unitOfWork;
+
         private readonly IWorkOrderRepository _workOrderRepository;
+
         private readonly IConfigWorkStationRepository _configWorkStationRepository;
         private readonly IOriginBatchesRepository _originBatchesRepository;
         private readonly IDfPartAttrRepository _dfPartAttrRepository;
@@ -47,9 +51,12 @@ namespace WebMes_L8.Application.Services.Service.Preparation
         private readonly IWksComponentRepository _wksComponentRepository;
         private readonly IWorkOrderInfoRepository _workOrderInfoRepository;
         private readonly ICustomService _customService;
-        public MaterialIssueService(ILogger<MaterialIssueService> logger,
+
+        public MaterialIssueService(
+            ILogger<MaterialIssueService> logger,
             IUnitOfWork unitOfWork,
             IWorkOrderRepository workOrderRepository,
+
             IConfigWorkStationRepository configWorkStationRepository,
             IOriginBatchesRepository originBatchesRepository,
             IDfPartAttrRepository dfPartAttrRepository,
@@ -66,7 +73,8 @@ namespace WebMes_L8.Application.Services.Service.Preparation
             IWksComponentRepository wksComponentRepository,
             IRollbackRecordRepository rollbackRecordRepository,
             IWorkOrderInfoRepository workOrderInfoRepository,
-            ICustomService customService)
+            ICustomService customService
+        )
         {
             _logger = logger;
             _unitOfWork = unitOfWork;
@@ -90,217 +98,210 @@ namespace WebMes_L8.Application.Services.Service.Preparation
             _workOrderInfoRepository = workOrderInfoRepository;
         }
 
-        #region 工单 & 上料工站
-        /// <summary>
-        /// 获取上料工单分页列表
-        /// </summary>
-        /// <param name="model"></param>
-        /// <returns></returns>
         public PageItem<object> GetWoPage(GetWoForIssueModel model)
         {
-            // The repository fills count with the total number of matching rows. Page and PageSize
-            // are returned exactly as requested.
-            var count = 0;
-            var data = _workOrderRepository.GetWoForIssue(model, ref count);
+            var rowcount = 0;
+            // rowcount is filled by the repository with the total number of matching rows, which
+            // becomes Total for paging.
+            var list = _workOrderRepository.GetWoForIssue(model, ref rowcount);
             return new PageItem<object>()
             {
-                DataList = data,
+                DataList = list,
                 Page = model.Page,
                 PageSize = model.PageSize,
-                Total = count
+                Total = rowcount
             };
         }
 
+        /// <summary>
+        /// 领料页面的工站
+        /// </summary>
+        /// <returns></returns>
         public List<object> GetWorkStationOption()
         {
-            // Differs from GetWorkStationOptionDc only in the code passed, P02 here and M15 there.
+            // The station options use process code "P02" here and "M15" for the unload page below.
             return _configWorkStationRepository.GetWorkStation("P02");
         }
 
         public List<ProcessModel> GetWorkStationList(string areaCode, string lineId)
         {
-            return _configWorkStationRepository.GetWorkStationList(areaCode, lineId);
+            return _configWorkStationRepository.GetWorkStationList(areaCode,  lineId);
+        }
+        public List<LotNbrModel> GetCallPackMaterialLot(string areaCode, string wksId ,string lineId,string agvCode, string workOrder) {
+            return _configWorkStationRepository.GetCallPackMaterialLot(areaCode,wksId, lineId, agvCode, workOrder);
         }
 
-        public List<LotNbrModel> GetCallPackMaterialLot(string areaCode, string wksId, string lineId, string agvCode, string workOrder)
+        public int UpdateMaterialLotAgvStatus(int id, int status,string taskId)
         {
-            return _configWorkStationRepository.GetCallPackMaterialLot(areaCode, wksId, lineId, agvCode, workOrder);
+            return _configWorkStationRepository.UpdateMaterialLotAgvStatus(id,status, taskId);
         }
 
-        public int UpdateMaterialLotAgvStatus(int id, int status, string taskId)
-        {
-            return _configWorkStationRepository.UpdateMaterialLotAgvStatus(id, status, taskId);
-        }
-
+        /// <summary>
+        /// 下料页面的工站
+        /// </summary>
+        /// <returns></returns>
         public List<object> GetWorkStationOptionDc()
         {
             return _configWorkStationRepository.GetWorkStation("M15");
         }
-        #endregion
 
-        #region 母批
         /// <summary>
-        /// 获取母批分页列表
+        /// 母批列表
         /// </summary>
         /// <param name="model"></param>
         /// <returns></returns>
         public PageItem<object> GetOriginPage(GetOriginModel model)
         {
-            var count = 0;
-            var data = _originBatchesRepository.GetOriginByWo(model, ref count);
+            var rowcount = 0;
+            var list = _originBatchesRepository.GetOriginByWo(model, ref rowcount);
             return new PageItem<object>()
             {
-                DataList = data,
+                DataList = list,
                 Page = model.Page,
                 PageSize = model.PageSize,
-                Total = count
+                Total = rowcount
             };
         }
-        #endregion
-
-        #region 属性
 
         /// <summary>
-        /// 获取上料属性分页列表
+        /// 物料 子批 属性配置
         /// </summary>
         /// <param name="model"></param>
         /// <returns></returns>
         public PageItem<object> GetIssueAttrPage(GetIssueAttrModel model)
         {
-            var count = 0;
-            var data = _dfPartAttrRepository.GetIssueAttr(model, ref count);
+            var rowcount = 0;
+            var list = _dfPartAttrRepository.GetIssueAttr(model, ref rowcount);
             return new PageItem<object>()
             {
-                DataList = data,
+                DataList = list,
                 Page = model.Page,
                 PageSize = model.PageSize,
-                Total = count
-            };
-        }
-
-        public PageItem<object> GetChildPage(GetChildModel model)
-        {
-            var count = 0;
-            var data = _originBatchesRepository.GetChild(model, ref count);
-            return new PageItem<object>()
-            {
-                DataList = data,
-                Page = model.Page,
-                PageSize = model.PageSize,
-                Total = count
-            };
-        }
-
-        public PageItem<object> GetMaterialFormulaList(MaterialFormulaModel model)
-        {
-            var count = 0;
-            var data = _originBatchesRepository.GetMaterialFormulaList(model, ref count);
-            return new PageItem<object>()
-            {
-                DataList = data,
-                Page = model.Page,
-                PageSize = model.PageSize,
-                Total = count
+                Total = rowcount
             };
         }
 
         /// <summary>
-        /// The checks run in order and only the first failure is reported. An empty string means
-        /// the binding was passed on.
+        /// 子批列表
         /// </summary>
-        public string SetMaterialLotBind(MaterialFormulaModel model)
+        /// <param name="model"></param>
+        /// <returns></returns>
+        public PageItem<object> GetChildPage(GetChildModel model)
         {
+            var rowcount = 0;
+            var list = _originBatchesRepository.GetChild(model, ref rowcount);
+            return new PageItem<object>()
+            {
+                DataList = list,
+                Page = model.Page,
+                PageSize = model.PageSize,
+                Total = rowcount
+            };
+        }
+
+        /// <summary>
+        /// 物料配方
+        /// </summary>
+        /// <param name="model"></param>
+        /// <returns></returns>
+        public PageItem<object> GetMaterialFormulaList(WebMes_L8.Domain.ViewModel.MaterialFormulaModel model)
+        {
+            var rowCount = 0;
+            var list = _originBatchesRepository.GetMaterialFormulaList(model, ref rowCount);
+            return new PageItem<object>()
+            {
+                DataList = list,
+                Page = model.Page,
+                PageSize = model.PageSize,
+                Total = rowCount
+            };
+        }
+
+        public string SetMaterialLotBind(WebMes_L8.Domain.ViewModel.MaterialFormulaModel model)
+        {
+            // Binding needs a workorder, a sub-lot and an AGV code. An empty string from these
+            // methods means success.
             if (model.WorkOrder.IsEmpty())
-            {
                 return "工单号未获得，不允许绑定！";
-            }
             if (model.SubBatch.IsEmpty())
-            {
                 return "子批号未获得，不允许绑定！";
-            }
             if (model.AGVCode.IsEmpty())
-            {
                 return "AGV编码未获得，不允许绑定！";
-            }
-            //绑定
             _originBatchesRepository.SetMaterialLotBind(model);
             return "";
         }
 
-        /// <summary>
-        /// Unlike binding, unbinding does not need an AGV code.
-        /// </summary>
-        public string SetMaterialLotUnBind(MaterialFormulaModel model)
+        public string SetMaterialLotUnBind(WebMes_L8.Domain.ViewModel.MaterialFormulaModel model)
         {
             if (model.WorkOrder.IsEmpty())
-            {
                 return "工单号未获得，不允许解绑！";
-            }
             if (model.SubBatch.IsEmpty())
-            {
                 return "子批号未获得，不允许解绑！";
-            }
-            //解绑
             _originBatchesRepository.SetMaterialLotUnBind(model);
             return "";
         }
 
-        public string SetMaterialLotSqNo(List<MaterialFormulaModel> modelList)
+        public string SetMaterialLotSqNo(List<WebMes_L8.Domain.ViewModel.MaterialFormulaModel> modelList)
         {
             // A null or empty list is refused before the repository is called.
             if (modelList == null || modelList.Count == 0)
-            {
                 return "未传入调整顺序数据！";
-            }
-            //调整顺序
+
             _originBatchesRepository.SetMaterialLotSqNo(modelList);
             return "";
         }
 
-        /// <summary>
-        /// No validation is done here, and the result is always an empty string.
-        /// </summary>
-        public string SetWorkOrderStatus(MaterialFormulaModel model)
+        public string SetWorkOrderStatus(WebMes_L8.Domain.ViewModel.MaterialFormulaModel model)
         {
-            //工单状态修改
             _originBatchesRepository.SetWorkOrderStatus(model);
             return "";
         }
 
+
+        /// <summary>
+        /// 工单列表
+        /// </summary>
+        /// <returns></returns>
         public List<object> GetWorkOrderOptions()
         {
             return _originBatchesRepository.GetWorkOrderOptions();
         }
+
         public List<object> GetWorkOrderList(string areaCode, string lineId)
         {
             return _originBatchesRepository.GetWorkOrderList(areaCode, lineId);
         }
 
         /// <summary>
-        /// 获取子批的分页列表
+        /// 子批 属性列表
         /// </summary>
         /// <param name="model"></param>
         /// <returns></returns>
         public PageItem<object> GetChildAttrPage(GetChildAttrModel model)
         {
-            var count = 0;
-            var data = _dfPartAttrRepository.GetChildAttr(model, ref count);
+            var rowcount = 0;
+            var list = _dfPartAttrRepository.GetChildAttr(model, ref rowcount);
             return new PageItem<object>()
             {
-                DataList = data,
+                DataList = list,
                 Page = model.Page,
                 PageSize = model.PageSize,
-                Total = count
+                Total = rowcount
             };
         }
-        #endregion
 
-        #region 母批子批
 
+        /// <summary>
+        /// 物料编码下拉列表
+        /// </summary>
+        /// <param name="workOrder"></param>
+        /// <returns></returns>
         public List<object> GetBomPartNbrOption(string workOrder)
         {
             return _masterPartRepository.GetBomPartNbr(workOrder);
         }
+
+
         public List<df_part_type> GetPartTypeOption()
         {
             return _partTypeRepository.GetOptionForIssue();
@@ -312,32 +313,37 @@ namespace WebMes_L8.Application.Services.Service.Preparation
         }
 
         /// <summary>
-        /// Creates a parent batch by hand. A batch number may repeat across work orders but not
-        /// within one. Returns an empty string on success or a message otherwise.
+        /// 新建母批
         /// </summary>
+        /// <param name="model"></param>
+        /// <param name="user"></param>
+        /// <returns></returns>
         public string CreateOrigin(CreateOriginModel model, string user)
         {
             var result = "";
-            #region 数据验证
-
-            // Only the first validation error is reported.
             var validator = new CreateOriginModelValidator();
-            var validationResult = validator.Validate(model);
-            if (!validationResult.IsValid)
+            var validateResult = validator.Validate(model);
+
+            if (!validateResult.IsValid)
             {
-                return validationResult.Errors[0].ErrorMessage;
+                return validateResult.Errors[0].ErrorMessage;
             }
-            #endregion
+
             try
             {
-                if (_originBatchesRepository.QueryList(it => it.orig_batch_nbr == model.OrigBatchNbr && it.workorder == model.WorkOrder).Any())
+                // A parent batch number is unique per workorder, so the same number may exist
+                // under another workorder.
+                var checkExist = _originBatchesRepository.QueryList(it =>
+                    it.orig_batch_nbr == model.OrigBatchNbr && it.workorder == model.WorkOrder
+                );
+                if (checkExist.Any())
                 {
                     return Lang.KH2(132505, "此工单母批号已存在，无法创建");
                 }
-                // A new parent starts fully unallocated. Example: Number 500 gives issue 500,
-                // surplus 500, used 0 and damage 0. "USER" sets hand-entered parents apart from
-                // those that AutoFeeding creates.
-                var insertEntity = new batches_OriginBatches()
+
+                // A new parent starts with its whole quantity as surplus and nothing used or
+                // damaged. ERP_Flag "USER" marks it as created by hand here.
+                var insertOrigin = new batches_OriginBatches()
                 {
                     workorder = model.WorkOrder,
                     part_nbr = model.PartNbr,
@@ -346,109 +352,122 @@ namespace WebMes_L8.Application.Services.Service.Preparation
                     uom = model.Uom,
                     originIssue_qty = model.Number,
                     surplus_qty = model.Number,
-                    used_qty = 0,
-                    damage_qty = 0,
+                    used_qty = decimal.Zero,
+                    damage_qty = decimal.Zero,
                     ERP_Flag = "USER",
                     remark = model.Remark,
                     @operator = user,
                     CreateDate = DateTime.Now,
                     gluetype = model.GlueType,
-                    supplier_code = model.SupplierCode
+                    supplier_code = model.SupplierCode,
+                    base_lot_num = model.BaseLotNum
                 };
-                if (!_originBatchesRepository.Insert(insertEntity))
-                {
+
+                if (!_originBatchesRepository.Insert(insertOrigin))
                     return Lang.KH2(132507, "数据插入失败");
-                }
-                //同步母批信息
-                _customService.SyncBatchInfo(new BatchSyncModel() { MatCode = model.PartNbr, BatchNumber = model.OrigBatchNbr, Count = model.Number });
+
+                // The batch is synced only after the insert succeeds. An exception from the sync
+                // is caught below and reported as an execution error, even though the row is
+                // already inserted.
+                _customService.SyncBatchInfo(new BatchSyncModel
+                {
+                    MatCode = model.PartNbr,
+                    BatchNumber = model.OrigBatchNbr,
+                    Count = model.Number
+                });
+
             }
             catch (Exception ex)
             {
-                _logger.LogError(ex, ex.Message + "--" + ex.StackTrace);
+                _logger.LogError(ex, $"{ex.Message }--{ex.StackTrace}");
                 result = Lang.KH2(130666, "执行异常");
             }
 
             return result;
         }
 
-        #region 更新母批单子批数量
+        /// <summary>
+        /// 更新母批数量
+        /// </summary>
+        /// <param name="model"></param>
+        /// <returns></returns>
         public string UpdateOriginNumber(UpdateOriginModel model)
         {
             var result = "";
-            #region 数据验证
-
             var validator = new UpdateOriginModelValidator();
-            var validationResult = validator.Validate(model);
-            if (!validationResult.IsValid)
+            var validateResult = validator.Validate(model);
+
+            if (!validateResult.IsValid)
             {
-                return validationResult.Errors[0].ErrorMessage;
+                return validateResult.Errors[0].ErrorMessage;
             }
-            #endregion
+
             try
             {
-                var temp = _originBatchesRepository.UpdateNumber(model);
-                // UpdateLotNumber runs only when AutoTraceMode is on and UpdateNumber succeeded.
-                // The non-short-circuit & still reads both values.
-                if (Config.AutoTraceMode & temp)
+                var flag = _originBatchesRepository.UpdateNumber(model);
+                // In auto-trace mode, a successful parent update also updates the related lot
+                // quantities. If the parent update fails, the lots are left alone.
+                if (Config.AutoTraceMode)
                 {
-                    _originBatchesRepository.UpdateLotNumber(model);
+                    if (flag)
+                        _originBatchesRepository.UpdateLotNumber(model);
                 }
-                if (!temp)
-                {
+
+
+                if (!flag)
                     return Lang.KH2(131903, "更新失败");
-                }
-                //同步母批信息
-                var modelData = _originBatchesRepository.QueryList(it => it.orig_batch_nbr == model.OrigBatchNbr && it.workorder == model.WorkOrder).First();
-                _customService.SyncBatchInfo(new BatchSyncModel() { MatCode = modelData.part_nbr, BatchNumber = model.OrigBatchNbr, Count = model.Number });
+
+                //同步物料批次信息
+                var origBatchInfo = _originBatchesRepository.QueryList(x => x.orig_batch_nbr == model.OrigBatchNbr && x.workorder == model.WorkOrder).First();
+                _customService.SyncBatchInfo(new BatchSyncModel
+                {
+                    MatCode = origBatchInfo.part_nbr,
+                    BatchNumber = model.OrigBatchNbr,
+                    Count = model.Number
+                });
             }
             catch (Exception ex)
             {
-                _logger.LogError(ex, ex.Message + "--" + ex.StackTrace);
+                _logger.LogError(ex, $"{ex.Message }--{ex.StackTrace}");
                 result = Lang.KH2(130666, "执行异常");
             }
             return result;
         }
 
         /// <summary>
-        /// Adds quantity to an existing sub-batch and takes it from the parent batch. All three
-        /// steps share one transaction, and each failure rolls back before returning.
+        /// 更新子批数量
         /// </summary>
+        /// <param name="model"></param>
+        /// <returns></returns>
         public string UpdateBatchLotQty(UpdateBatchLotQty model)
         {
-            string result = "";
+            var result = "";
             if (model.workorder.IsEmpty())
-            {
                 return Lang.KH2(132508, "工单不能为空");
-            }
             if (model.lotNbr.IsEmpty())
-            {
                 return Lang.KH2(132508, "子批不能为空");
-            }
-            // The quantity only has to parse as a double. A null value fails because
-            // null?.ToString() is null.
-            if (!double.TryParse(model.updateQty?.ToString(),out var dd))
-            {
+            // The quantity only has to parse as a number here. The range is enforced by
+            // CheckRemainingQty against the parent's remaining amount.
+            if (!double.TryParse(model.updateQty?.ToString(), out _))
                 return Lang.KH2(132508, "数量格式不正确");
-            }
-
-            _unitOfWork.BeginTran();//开启事务
+            _unitOfWork.BeginTran();
             try
             {
-                //先更新母批剩余量
+                // The order is check, then parent update, then sub-lot update, all in one
+                // transaction. A failure at any step rolls back the steps already done.
                 if (!_originBatchesRepository.CheckRemainingQty(model))
                 {
                     result = Lang.KH2(21294, "子批加量不能超过母批剩余数量");
                     _unitOfWork.RollBackTran();
                     return result;
                 }
-                // The parent is updated before the sub-batch. Both must succeed or both are rolled
-                // back.
                 if (!_originBatchesRepository.UpdateOrgBatchQty(model))
                 {
                     result = Lang.KH2(21241, "子批加量失败");
                     _unitOfWork.RollBackTran();
                     return result;
                 }
+
                 if (!_originBatchesRepository.UpdateBatchQty(model))
                 {
                     result = Lang.KH2(21241, "子批加量失败");
@@ -456,22 +475,24 @@ namespace WebMes_L8.Application.Services.Service.Preparation
                     return result;
                 }
                 _unitOfWork.CommitTran();
+
             }
             catch (Exception ex)
             {
                 _logger.LogError(ex, $"子批加量失败：{ex.Message}--{ex.StackTrace}");
                 result = ex.Message;
                 _unitOfWork.RollBackTran();
+                return result;
             }
+
             return result;
         }
-        #endregion
-        #endregion
-        #region 属性管理
+
         /// <summary>
-        /// Saves changed material attributes, each with a log row holding the old and new values,
-        /// in one transaction. Returns an empty string on success.
+        /// 保存物料/子批属性
         /// </summary>
+        /// <param name="model"></param>
+        /// <returns></returns>
         public string SaveAttr(SaveAttrModel model, string user)
         {
             var result = "";
@@ -481,79 +502,78 @@ namespace WebMes_L8.Application.Services.Service.Preparation
             }
             try
             {
-
                 _unitOfWork.BeginTran();
                 foreach (var attr in model.AttrList)
                 {
-                    //属性没有变化信息则不更新
-                    if (attr.OldAttrValue == attr.NewAttrValue && attr.OldAttrValueCode == attr.NewAttrValueCode)
+                    // Rows whose value and value code are both unchanged are skipped entirely,
+                    // with no log and no write.
+                    if (attr.OldAttrValue != attr.NewAttrValue || attr.OldAttrValueCode != attr.NewAttrValueCode)
                     {
-                        continue;
-                    }
-                    //插入日志
-                    var insertLog = new config_mat_attr_log()
-                    {
-                        part_nbr = attr.PartNbr,
-                        part_type = attr.PartType,
-                        lot_nbr = attr.LotNbr,
-                        attr_code = attr.AttrCode,
-                        attr_value = attr.OldAttrValue,
-                        attr_valuecode = attr.OldAttrValueCode,
-                        attr_value_new = attr.NewAttrValue,
-                        attr_valuecode_new = attr.NewAttrValueCode,
-                        userid = user,
-                        inserttime = DateTime.Now
-                    };
-                    if (!_configMatAttrLogRepository.Insert(insertLog))
-                    {
-                        _unitOfWork.RollBackTran();
-                        result = Lang.KH2(132514, "日志插入失败。【{0}】", JsonConvert.SerializeObject(insertLog));
-                        break;
-                    }
-
-                    // Existence is checked on material and attribute code only, without part type.
-                    // The row is updated if found and inserted otherwise.
-                    if (_configMatAttrRepository.QueryList(it => it.part_nbr == attr.PartNbr && it.attr_code == attr.AttrCode).Any())
-                    {
-                        var updateEntity = new config_mat_attr()
+                        var attrLog = new config_mat_attr_log()
                         {
                             part_nbr = attr.PartNbr,
-                            attr_code = attr.AttrCode,
                             part_type = attr.PartType,
-                            attr_value = attr.NewAttrValue,
-                            attr_valuecode = attr.NewAttrValueCode
+                            lot_nbr = attr.LotNbr,
+                            attr_code = attr.AttrCode,
+                            attr_value = attr.OldAttrValue,
+                            attr_valuecode = attr.OldAttrValueCode,
+                            attr_value_new = attr.NewAttrValue,
+                            attr_valuecode_new = attr.NewAttrValueCode,
+                            userid = user,
+                            inserttime = DateTime.Now
                         };
-                        if (!_configMatAttrRepository.update(updateEntity))
+                        // The change log is written before the attribute itself, inside the
+                        // transaction. A failed write returns with the serialized log row after
+                        // rolling back everything from earlier rows in the list.
+                        if (!_configMatAttrLogRepository.Insert(attrLog))
                         {
                             _unitOfWork.RollBackTran();
-                            result = Lang.KH2(132515, "数据更新失败。【{0}】", JsonConvert.SerializeObject(updateEntity));
-                            break;
+                            return Lang.KH2(132514, "日志插入失败。【{0}】", JsonConvert.SerializeObject(attrLog));
                         }
-                    }
-                    else
-                    {
-                        var insertEntity = new config_mat_attr()
+
+                        // Material attributes are keyed by part number and attribute code, not by
+                        // lot. A change made from any lot applies to the whole material.
+                        if (_configMatAttrRepository.QueryList(it => it.part_nbr == attr.PartNbr && it.attr_code == attr.AttrCode).Any())
                         {
-                            part_nbr = attr.PartNbr,
-                            part_type = attr.PartType,
-                            attr_code = attr.AttrCode,
-                            attr_value = attr.NewAttrValue,
-                            attr_valuecode = attr.NewAttrValueCode
-                        };
-                        if (!_configMatAttrRepository.Insert(insertEntity))
+                            var exec = new config_mat_attr()
+                            {
+                                part_nbr = attr.PartNbr,
+                                attr_code = attr.AttrCode,
+                                part_type = attr.PartType,
+                                attr_value = attr.NewAttrValue,
+                                attr_valuecode = attr.NewAttrValueCode
+                            };
+                            if (!_configMatAttrRepository.update(exec))
+                            {
+                                _unitOfWork.RollBackTran();
+                                return Lang.KH2(132515, "数据更新失败。【{0}】", JsonConvert.SerializeObject(exec));
+                            }
+                        }
+                        else
                         {
-                            _unitOfWork.RollBackTran();
-                            result = Lang.KH2(130397, "数据新增失败【{0}】", JsonConvert.SerializeObject(insertEntity));
-                            break;
+                            var exec = new config_mat_attr()
+                            {
+                                part_nbr = attr.PartNbr,
+                                part_type = attr.PartType,
+                                attr_code = attr.AttrCode,
+                                attr_value = attr.NewAttrValue,
+                                attr_valuecode = attr.NewAttrValueCode
+                            };
+                            if (!_configMatAttrRepository.Insert(exec))
+                            {
+                                _unitOfWork.RollBackTran();
+                                return Lang.KH2(130397, "数据新增失败【{0}】", JsonConvert.SerializeObject(exec));
+                            }
                         }
                     }
                 }
+
                 _unitOfWork.CommitTran();
             }
             catch (Exception ex)
             {
                 _unitOfWork.RollBackTran();
-                _logger.LogError(ex, ex.Message + "--" + ex.StackTrace);
+                _logger.LogError(ex, $"{ex.Message }--{ex.StackTrace}");
                 result = Lang.KH2(130666, "执行异常");
             }
 
@@ -561,9 +581,10 @@ namespace WebMes_L8.Application.Services.Service.Preparation
         }
 
         /// <summary>
-        /// Like SaveAttr, except that CELL attributes are kept per sub-batch in the cell tables and
-        /// all other types are kept per material.
+        /// 保存子批属性
         /// </summary>
+        /// <param name="model"></param>
+        /// <returns></returns>
         public string SaveChildAttr(SaveAttrModel model, string user)
         {
             var result = "";
@@ -573,234 +594,182 @@ namespace WebMes_L8.Application.Services.Service.Preparation
             }
             try
             {
-
                 _unitOfWork.BeginTran();
                 foreach (var attr in model.AttrList)
                 {
-                    //属性没有变化信息则不更新
-                    if (attr.OldAttrValue == attr.NewAttrValue && attr.OldAttrValueCode == attr.NewAttrValueCode)
+                    if (attr.OldAttrValue != attr.NewAttrValue || attr.OldAttrValueCode != attr.NewAttrValueCode)
                     {
-                        continue;
-                    }
+                        //电池属性和材料属性区分 表也不一样 电池关联子批号 材料耗材关联物料编码
+                        if (attr.PartType == "CELL")
+                        {
+                            var attrLog = new config_mat_cell_attr_log()
+                            {
+                                part_nbr = attr.PartNbr,
+                                attr_code = attr.AttrCode,
+                                lot_nbr = attr.LotNbr,
+                                attr_value = attr.OldAttrValue,
+                                attr_valuecode = attr.OldAttrValueCode,
+                                attr_value_new = attr.NewAttrValue,
+                                attr_valuecode_new = attr.NewAttrValueCode,
+                                userid = user,
+                                inserttime = DateTime.Now
+                            };
+                            if (!_configMatCellAttrLogRepository.Insert(attrLog))
+                            {
+                                _unitOfWork.RollBackTran();
+                                return Lang.KH2(130532, "电池日志插入失败。【{0}】", JsonConvert.SerializeObject(attrLog));
+                            }
 
-                    // CELL rows are keyed by lot number. For other types the lot number only
-                    // reaches the log.
-                    if (attr.PartType == "CELL")
-                    {
-                        //插入日志
-                        var cellAttrLog = new config_mat_cell_attr_log()
-                        {
-                            part_nbr = attr.PartNbr,
-                            attr_code = attr.AttrCode,
-                            lot_nbr = attr.LotNbr,
-                            attr_value = attr.OldAttrValue,
-                            attr_valuecode = attr.OldAttrValueCode,
-                            attr_value_new = attr.NewAttrValue,
-                            attr_valuecode_new = attr.NewAttrValueCode,
-                            userid = user,
-                            inserttime = DateTime.Now
-                        };
-                        if (!_configMatCellAttrLogRepository.Insert(cellAttrLog))
-                        {
-                            _unitOfWork.RollBackTran();
-                            result = Lang.KH2(130532, "电池日志插入失败。【{0}】", JsonConvert.SerializeObject(cellAttrLog));
-                            break;
-                        }
-                        // The cell row is matched on lot number and attribute code, regardless of
-                        // material.
-                        if (_configMatCellAttrRepository.QueryList(it => it.lot_nbr == attr.LotNbr && it.attr_code == attr.AttrCode).Any())
-                        {
-                            //子批号是唯一的
-                            var updatecEntity = new config_mat_cell_attr()
+                            if (_configMatCellAttrRepository.QueryList(it => it.lot_nbr == attr.LotNbr && it.attr_code == attr.AttrCode).Any())
                             {
-                                lot_nbr = attr.LotNbr,
-                                part_nbr = attr.PartNbr,
-                                attr_code = attr.AttrCode,
-                                attr_value = attr.NewAttrValue,
-                                attr_valuecode = attr.NewAttrValueCode
-                            };
-                            if (!_configMatCellAttrRepository.UpdateSingle(updatecEntity))
+                                var exec = new config_mat_cell_attr()
+                                {
+                                    lot_nbr = attr.LotNbr,
+                                    part_nbr = attr.PartNbr,
+                                    attr_code = attr.AttrCode,
+                                    attr_value = attr.NewAttrValue,
+                                    attr_valuecode = attr.NewAttrValueCode
+                                };
+                                if (!_configMatCellAttrRepository.UpdateSingle(exec))
+                                {
+                                    _unitOfWork.RollBackTran();
+                                    return Lang.KH2(131652, "电池数据更新失败【{0}】", JsonConvert.SerializeObject(exec));
+                                }
+                            }
+                            else
                             {
-                                _unitOfWork.RollBackTran();
-                                result = Lang.KH2(131652, "电池数据更新失败【{0}】", JsonConvert.SerializeObject(updatecEntity));
-                                break;
+                                var exec = new config_mat_cell_attr()
+                                {
+                                    part_nbr = attr.PartNbr,
+                                    lot_nbr = attr.LotNbr,
+                                    attr_code = attr.AttrCode,
+                                    attr_value = attr.NewAttrValue,
+                                    attr_valuecode = attr.NewAttrValueCode
+                                };
+                                if (!_configMatCellAttrRepository.Insert(exec))
+                                {
+                                    _unitOfWork.RollBackTran();
+                                    return Lang.KH2(131653, "电池数据新增失败【{0}】", JsonConvert.SerializeObject(exec));
+                                }
                             }
                         }
                         else
                         {
-                            var insertcEntity = new config_mat_cell_attr()
+                            var attrLog = new config_mat_attr_log()
                             {
                                 part_nbr = attr.PartNbr,
+                                part_type = attr.PartType,
                                 lot_nbr = attr.LotNbr,
                                 attr_code = attr.AttrCode,
-                                attr_value = attr.NewAttrValue,
-                                attr_valuecode = attr.NewAttrValueCode
+                                attr_value = attr.OldAttrValue,
+                                attr_valuecode = attr.OldAttrValueCode,
+                                attr_value_new = attr.NewAttrValue,
+                                attr_valuecode_new = attr.NewAttrValueCode,
+                                userid = user,
+                                inserttime = DateTime.Now
                             };
-                            if (!_configMatCellAttrRepository.Insert(insertcEntity))
+                            if (!_configMatAttrLogRepository.Insert(attrLog))
                             {
                                 _unitOfWork.RollBackTran();
-                                result = Lang.KH2(131653, "电池数据新增失败【{0}】", JsonConvert.SerializeObject(insertcEntity));
-                                break;
+                                return Lang.KH2(131647, "日志插入失败【{0}】", JsonConvert.SerializeObject(attrLog));
                             }
-                        }
-                    }
-                    else
-                    {
-                        //插入日志
-                        var insertLog = new config_mat_attr_log()
-                        {
-                            part_nbr = attr.PartNbr,
-                            part_type = attr.PartType,
-                            lot_nbr = attr.LotNbr,
-                            attr_code = attr.AttrCode,
-                            attr_value = attr.OldAttrValue,
-                            attr_valuecode = attr.OldAttrValueCode,
-                            attr_value_new = attr.NewAttrValue,
-                            attr_valuecode_new = attr.NewAttrValueCode,
-                            userid = user,
-                            inserttime = DateTime.Now
-                        };
-                        if (!_configMatAttrLogRepository.Insert(insertLog))
-                        {
-                            _unitOfWork.RollBackTran();
-                            result = Lang.KH2(131647, "日志插入失败【{0}】", JsonConvert.SerializeObject(insertLog));
-                            break;
-                        }
-                        if (_configMatAttrRepository.QueryList(it => it.part_nbr == attr.PartNbr && it.attr_code == attr.AttrCode).Any())
-                        {
-                            var updateEntity = new config_mat_attr()
+
+                            if (_configMatAttrRepository.QueryList(it => it.part_nbr == attr.PartNbr && it.attr_code == attr.AttrCode).Any())
                             {
-                                part_nbr = attr.PartNbr,
-                                attr_code = attr.AttrCode,
-                                part_type = attr.PartType,
-                                attr_value = attr.NewAttrValue,
-                                attr_valuecode = attr.NewAttrValueCode
-                            };
-                            if (!_configMatAttrRepository.UpdateSingle(updateEntity))
-                            {
-                                _unitOfWork.RollBackTran();
-                                result = Lang.KH2(131648, "数据更新失败【{0}】", JsonConvert.SerializeObject(updateEntity));
-                                break;
+                                var exec = new config_mat_attr()
+                                {
+                                    part_nbr = attr.PartNbr,
+                                    attr_code = attr.AttrCode,
+                                    part_type = attr.PartType,
+                                    attr_value = attr.NewAttrValue,
+                                    attr_valuecode = attr.NewAttrValueCode
+                                };
+                                if (!_configMatAttrRepository.UpdateSingle(exec))
+                                {
+                                    _unitOfWork.RollBackTran();
+                                    return Lang.KH2(131648, "数据更新失败【{0}】", JsonConvert.SerializeObject(exec));
+                                }
                             }
-                        }
-                        else
-                        {
-                            var insertEntity = new config_mat_attr()
+                            else
                             {
-                                part_nbr = attr.PartNbr,
-                                part_type = attr.PartType,
-                                attr_code = attr.AttrCode,
-                                attr_value = attr.NewAttrValue,
-                                attr_valuecode = attr.NewAttrValueCode
-                            };
-                            if (!_configMatAttrRepository.Insert(insertEntity))
-                            {
-                                _unitOfWork.RollBackTran();
-                                result = Lang.KH2(131649, "数据新增失败【{0}】", JsonConvert.SerializeObject(insertEntity));
-                                break;
+                                var exec = new config_mat_attr()
+                                {
+                                    part_nbr = attr.PartNbr,
+                                    part_type = attr.PartType,
+                                    attr_code = attr.AttrCode,
+                                    attr_value = attr.NewAttrValue,
+                                    attr_valuecode = attr.NewAttrValueCode
+                                };
+                                if (!_configMatAttrRepository.Insert(exec))
+                                {
+                                    _unitOfWork.RollBackTran();
+                                    return Lang.KH2(131649, "数据新增失败【{0}】", JsonConvert.SerializeObject(exec));
+                                }
                             }
                         }
                     }
                 }
+
                 _unitOfWork.CommitTran();
             }
             catch (Exception ex)
             {
                 _unitOfWork.RollBackTran();
-                _logger.LogError(ex, ex.Message + "--" + ex.StackTrace);
+                _logger.LogError(ex, $"{ex.Message }--{ex.StackTrace}");
                 result = Lang.KH2(130666, "执行异常");
             }
 
             return result;
         }
 
-        /// <summary>
-        /// Bulk import of sub-batch attributes. Only CELL rows are imported and other part types
-        /// are left out. Every lot must already exist as a sub-batch. An existing lot and attribute
-        /// pair is deleted and written again, not updated.
-        /// </summary>
         public string ImportChildAttr(SaveAttrModel model, string user)
         {
-            var result = "";
-            StringBuilder deleteSqlStr = new StringBuilder();
+            string result = "";
+            StringBuilder sqldelete = new StringBuilder();
             if (!model.AttrList.Any())
             {
                 return Lang.KH2(132506, "没有任何参数");
             }
-            var attrloglist = new List<config_mat_cell_attr_log>();
-            var attrlist = new List<config_mat_cell_attr>();
-            // Builds the body of an IN list. For lots A and B'1 the result is A','B''1, which the
-            // surrounding quotes turn into ('A','B''1').
-            var lotbrarr = string.Join("','", model.AttrList.Select(s => SqlText(s.LotNbr)));
-            var strlotnbr = $@"select distinct lot_nbr from mes_main.dbo.pack_material_lot where lot_nbr in ('{lotbrarr}')";
-            var  getcurrentcellattrSql = $"select * from mes_main.dbo.config_mat_cell_attr where lot_nbr in ('{lotbrarr}')";
-			
-			var currentattrlotlist = _configMatCellAttrRepository.Query<config_mat_cell_attr>(getcurrentcellattrSql).ToList();
-			var packmaterialLotnbr = _configMatCellAttrRepository.Query<pack_material_lot>(strlotnbr).ToList();
-            // If none of the imported lots exists, the whole import is refused.
-            if (packmaterialLotnbr.Count == 0)
+
+            List<config_mat_cell_attr_log> cellattrloglist = new List<config_mat_cell_attr_log>();
+            List<config_mat_cell_attr> cellattrlist = new List<config_mat_cell_attr>();
+            // Lot numbers are escaped and joined into an IN list, so an input of A and B becomes
+            // ('A','B'). Duplicate lot numbers in the input simply repeat in the list.
+            var lot = string.Join("','", model.AttrList.Select(s => SqlValue(s.LotNbr)));
+            string lotsql = $"select distinct lot_nbr from mes_main.dbo.pack_material_lot where lot_nbr in ('{lot}')";
+            string cellattr = $"select * from mes_main.dbo.config_mat_cell_attr where lot_nbr in ('{lot}')";
+            var cellattrDbList = _configMatCellAttrRepository.Query<config_mat_cell_attr>(cellattr).ToList();
+            var lotDbList = _configMatCellAttrRepository.Query<pack_material_lot>(lotsql).ToList();
+            //如果数据不存在返回错误
+            if (lotDbList.Count == 0)
             {
                 return "子批不存在,请先分批再导入属性";
-            };
-            if (currentattrlotlist.Count != 0)
-                {
-                    foreach (var item in model.AttrList)
-                    {
-                        if (packmaterialLotnbr.Count != 0)
-                        {
-                            // A single unknown lot returns before any write, because all deletes
-                            // and inserts only happen after the loops.
-                            if (packmaterialLotnbr.Find(s => s.lot_nbr == item.LotNbr).IsNull())
-                            {
-                                return "子批" + item.LotNbr + "不存在,请先分批再导入属性";
-                            }
-                        }
-
-                        if (item.PartType == "CELL")
-                        {
-                            var deleteattr = currentattrlotlist.Where(x => x.lot_nbr == item.LotNbr && x.attr_code == item.AttrCode).FirstOrDefault();
-                            if (deleteattr != null)
-                            {
-                                // This deletes every row for the lot and attribute code, not only
-                                // the row found in memory, so the reinsert leaves exactly one row.
-                                deleteSqlStr.Append($"delete config_mat_cell_attr where lot_nbr = '{SqlText(deleteattr.lot_nbr)}' and attr_code = '{SqlText(deleteattr.attr_code)}';");
-                            }
-                            config_mat_cell_attr updateEntitytmp = new config_mat_cell_attr()
-                            {
-                                part_nbr = item.PartNbr,
-                                lot_nbr = item.LotNbr,
-                                attr_code = item.AttrCode,
-                                attr_value = item.NewAttrValue,
-                                attr_valuecode = item.NewAttrValueCode
-                            };
-                            config_mat_cell_attr_log cellAttrLog = new config_mat_cell_attr_log()
-                            {
-                                part_nbr = item.PartNbr,
-                                attr_code = item.AttrCode,
-                                lot_nbr = item.LotNbr,
-                                attr_value = item.OldAttrValue,
-                                attr_valuecode = item.OldAttrValueCode,
-                                attr_value_new = item.NewAttrValue,
-                                attr_valuecode_new = item.NewAttrValueCode,
-                                userid = user,
-                                inserttime = DateTime.Now
-                            };
-                            attrloglist.Add(cellAttrLog);
-                            attrlist.Add(updateEntitytmp);
-                        }
-                    }
             }
-        else
+
+            // When no stored attributes match any given lot, nothing needs deleting, so every CELL
+            // row is inserted directly. Rows that are not CELL are dropped in both branches.
+            if (cellattrDbList.Count != 0)
             {
-            foreach (var item in model.AttrList)
+                foreach (var item in model.AttrList)
                 {
-                    if (packmaterialLotnbr.Find(s => s.lot_nbr == item.LotNbr).IsNull())
+                    if (lotDbList.Count != 0 && lotDbList.Find(s => s.lot_nbr == item.LotNbr).IsNull())
                     {
                         return "子批" + item.LotNbr + "不存在,请先分批再导入属性";
                     }
+
+                    //电池属性和材料属性区分 表也不一样 电池关联子批号 材料耗材关联物料编码
                     if (item.PartType == "CELL")
                     {
-                        config_mat_cell_attr updateEntity = new config_mat_cell_attr()
+                        // Existing rows for the same lot and attribute code are deleted and then
+                        // re-inserted, rather than updated, so the later BulkCopy cannot create a
+                        // duplicate pair.
+                        var cellattrdel = cellattrDbList.FindAll(x => x.lot_nbr == item.LotNbr && x.attr_code == item.AttrCode).FirstOrDefault();
+                        if (cellattrdel != null)
+                        {
+                            sqldelete.Append($"delete config_mat_cell_attr where lot_nbr = '{SqlValue(cellattrdel.lot_nbr)}' and attr_code = '{SqlValue(cellattrdel.attr_code)}';");
+                        }
+
+                        var inserattr = new config_mat_cell_attr()
                         {
                             part_nbr = item.PartNbr,
                             lot_nbr = item.LotNbr,
@@ -808,7 +777,7 @@ namespace WebMes_L8.Application.Services.Service.Preparation
                             attr_value = item.NewAttrValue,
                             attr_valuecode = item.NewAttrValueCode
                         };
-                        config_mat_cell_attr_log cellAttrLog = new config_mat_cell_attr_log()
+                        var attrLog = new config_mat_cell_attr_log()
                         {
                             part_nbr = item.PartNbr,
                             attr_code = item.AttrCode,
@@ -820,68 +789,103 @@ namespace WebMes_L8.Application.Services.Service.Preparation
                             userid = user,
                             inserttime = DateTime.Now
                         };
-                        attrloglist.Add(cellAttrLog);
-                        attrlist.Add(updateEntity);
+                        cellattrloglist.Add(attrLog);
+                        cellattrlist.Add(inserattr);
                     }
                 }
             }
-            // Runs on its own MesMain connection rather than through the unit of work. The deletes
-            // run before the bulk copies so the fresh rows are not removed.
-            using (var mesMainSql = Config.MesMain())
+            else
             {
-                var sqldeleteText = deleteSqlStr.ToString();
-                One.Extensions.InTran(mesMainSql, () =>
+                foreach (var item in model.AttrList)
+                {
+                    //电池属性和材料属性区分 表也不一样 电池关联子批号 材料耗材关联物料编码
+                    if (item.PartType == "CELL")
+                    {
+                        var insertattr = new config_mat_cell_attr()
+                        {
+                            part_nbr = item.PartNbr,
+                            lot_nbr = item.LotNbr,
+                            attr_code = item.AttrCode,
+                            attr_value = item.NewAttrValue,
+                            attr_valuecode = item.NewAttrValueCode
+                        };
+                        var attrLog = new config_mat_cell_attr_log()
+                        {
+                            part_nbr = item.PartNbr,
+                            attr_code = item.AttrCode,
+                            lot_nbr = item.LotNbr,
+                            attr_value = item.OldAttrValue,
+                            attr_valuecode = item.OldAttrValueCode,
+                            attr_value_new = item.NewAttrValue,
+                            attr_valuecode_new = item.NewAttrValueCode,
+                            userid = user,
+                            inserttime = DateTime.Now
+                        };
+                        cellattrloglist.Add(attrLog);
+                        cellattrlist.Add(insertattr);
+                    }
+                }
+            }
+
+            using (var mesMain = Config.MesMain())
+            {
+                var sqldeleteText = sqldelete.ToString();
+                // The deletes run before the bulk inserts, inside one transaction. Replaced rows
+                // never coexist with their new versions, and a failure in either bulk copy
+                // restores the deleted rows.
+                mesMain.InTran(() =>
                 {
                     if (sqldeleteText.NotEmpty())
                     {
-                        mesMainSql.Execute(sqldeleteText);
+                        mesMain.Execute(sqldeleteText);
                     }
-                
-                    One.Extensions.BulkCopy(mesMainSql, attrloglist);
-                    One.Extensions.BulkCopy(mesMainSql, attrlist);
+
+                    mesMain.BulkCopy<config_mat_cell_attr_log>(cellattrloglist);
+                    mesMain.BulkCopy<config_mat_cell_attr>(cellattrlist);
                 });
             }
+
             _logger.LogInformation("导入成功");
             return result;
         }
 
-        /// <summary>
-        /// Bulk import of material-level attributes. Rows with an unknown material, or an attribute
-        /// code not defined for the material's part type, are skipped and their messages are added
-        /// to the result. Valid rows are still saved, so a non-empty result does not mean nothing
-        /// was written.
-        /// </summary>
         public string ImportMaterialAttr(SaveMaterialAttrModel model, string user)
         {
-            var result = "";
-            StringBuilder deleteSqlStr = new StringBuilder();
+            string result = "";
+            StringBuilder sqldelete = new StringBuilder();
             if (!model.AttrList.Any())
             {
                 return Lang.KH2(132506, "没有任何参数");
             }
-            var insertattrlist = new List<config_mat_attr>();
-            var attrloglist = new List<config_mat_attr_log>();
-            var partarr = string.Join("','", model.AttrList.Select(s => SqlText(s.PartNbr)));
-            // Only active attribute definitions allow a code to be imported.
-            string strsql2 = $"SELECT * FROM [mes_level4_iface].[dbo].[df_part_attr] WHERE active_flag = '1'";
-            // The whole config_mat_attr table is loaded once and checked in memory for each row.
-            string strsql3 = $"SELECT * FROM [mes_main].[dbo].[config_mat_attr]";
-            string strsql4 = $"select distinct * from mes_level4_iface.dbo.master_part where bom_part_nbr in ('{partarr}') and (part_type !='MODULE'or part_type !='BOMID')";
-            var dfpaartattr = _dfPartAttrRepository.Query<df_part_attr>(strsql2).ToArray();
-            var configmatattrlist = _configMatAttrLogRepository.Query<config_mat_attr>(strsql3).ToArray();
-            var partsingleall = _dfPartAttrRepository.Query<master_part>(strsql4).ToArray();
-            if (partsingleall != null)
+
+            List<config_mat_attr> insertattrlist = new List<config_mat_attr>();
+            List<config_mat_attr_log> attrloglist = new List<config_mat_attr_log>();
+            // Part numbers are escaped and joined into an IN list for the master_part lookup.
+            var dparts = string.Join("','", model.AttrList.Select(s => SqlValue(s.PartNbr)));
+            string part_attr_sql = "SELECT * FROM [mes_level4_iface].[dbo].[df_part_attr] WHERE active_flag = '1'";
+            string config_attr_sql = "SELECT * FROM [mes_main].[dbo].[config_mat_attr]";
+            // The part_type condition uses "or" across two inequalities, so it is true for every
+            // row and does not narrow the result.
+            string partmasterSql = $"select distinct * from mes_level4_iface.dbo.master_part where bom_part_nbr in ('{dparts}') and (part_type !='MODULE'or part_type !='BOMID')";
+            //查询所有属性
+            var partattrList = _dfPartAttrRepository.Query<df_part_attr>(part_attr_sql);
+            //查询导入属性
+            var configattrList = _configMatAttrLogRepository.Query<config_mat_attr>(config_attr_sql);
+            //查询导入零件
+            var partlist = _dfPartAttrRepository.Query<master_part>(partmasterSql);
+            // Query results are checked against null only. An empty part list still proceeds, and
+            // every row is then reported as an unknown part.
+            if (partlist != null)
             {
                 foreach (var item in model.AttrList)
                 {
-                    var partsingale = partsingleall.Where(x => x.bom_part_nbr == item.PartNbr).FirstOrDefault();
+                    var partsingale = partlist.Where(x => x.bom_part_nbr == item.PartNbr).FirstOrDefault();
                     if (partsingale != null)
                     {
-                        // The attribute code must be defined for the part type of the material's
-                        // master record, not the part type in the import row.
-                        if (dfpaartattr.Where(x => x.part_type == partsingale.part_type && x.attr_code == item.AttrCode).ToList().Count > 0)
+                        //零件类型对应属性
+                        if (partattrList.Where(x => x.part_type == partsingale.part_type && x.attr_code == item.AttrCode).ToList().Count > 0)
                         {
-                            config_mat_attr updateEntitytmp = new config_mat_attr()
+                            var inserattr = new config_mat_attr()
                             {
                                 part_nbr = partsingale.bom_part_nbr,
                                 part_type = partsingale.part_type,
@@ -889,23 +893,20 @@ namespace WebMes_L8.Application.Services.Service.Preparation
                                 attr_value = item.AttrValue,
                                 attr_valuecode = item.AttrValueCode
                             };
-                            // An existing row is matched on material, part type and code and
-                            // deleted before the new row is inserted. Both branches insert the
-                            // same entity.
-                            if (configmatattrlist.Where(x => x.part_nbr == partsingale.bom_part_nbr && x.attr_code == item.AttrCode&& x.part_type== partsingale.part_type).ToList().Count > 0)
+                            //匹配的导入属性
+                            if (configattrList.Where(x => x.part_nbr == partsingale.bom_part_nbr && x.attr_code == item.AttrCode && x.part_type == partsingale.part_type).ToList().Count > 0)
                             {
-
-                                deleteSqlStr.Append($"delete config_mat_attr where part_nbr = '{SqlText(item.PartNbr)}' and part_type='{SqlText(partsingale.part_type)}' and attr_code = '{SqlText(item.AttrCode)}';");
-                                insertattrlist.Add(updateEntitytmp);
+                                sqldelete.Append($"delete config_mat_attr where part_nbr = '{SqlValue(item.PartNbr)}' and part_type='{SqlValue(partsingale.part_type)}' and attr_code = '{SqlValue(item.AttrCode)}';");
+                                insertattrlist.Add(inserattr);
                             }
                             else
                             {
-                                insertattrlist.Add(updateEntitytmp);
+                                insertattrlist.Add(inserattr);
                             }
-                            // The import has no previous value, so both the old and new log fields
-                            // hold the imported value. lot_nbr is empty because these attributes
-                            // belong to the material, not to a sub-batch.
-                            config_mat_attr_log insertLog = new config_mat_attr_log()
+
+                            // Imports have no previous value, so the old and new value fields both
+                            // hold the imported value and lot_nbr is empty.
+                            var attrLog = new config_mat_attr_log()
                             {
                                 part_nbr = partsingale.bom_part_nbr,
                                 part_type = partsingale.part_type,
@@ -918,104 +919,141 @@ namespace WebMes_L8.Application.Services.Service.Preparation
                                 inserttime = DateTime.Now,
                                 lot_nbr = ""
                             };
-                            attrloglist.Add(insertLog);
+                            attrloglist.Add(attrLog);
                         }
                         else
                         {
-                            result = result + "物料编码:【" + item.PartNbr + "】的物料属性代码:【" + item.AttrCode + "】不存在,请去物料属性管理页面维护;";
+                            result = result + $"物料编码:【{item.PartNbr}】的物料属性代码:【{item.AttrCode}】不存在,请去物料属性管理页面维护;";
                         }
                     }
                     else
                     {
-                        result = result + "物料编码:【" + item.PartNbr + "】不存在请先添加物料;";
+                        result = result + $"物料编码:【{item.PartNbr}】不存在请先添加物料;";
                     }
                 }
-                using (var mesMainSql = Config.MesMain())
+                // The deletes run before the bulk inserts in one transaction, for the same reason
+                // as in the cell-attribute import.
+                using (var mesMain = Config.MesMain())
                 {
-                    var sqldeleteText = deleteSqlStr.ToString();
-                    One.Extensions.InTran(mesMainSql, () =>
+                    var sqldeleteText = sqldelete.ToString();
+                    mesMain.InTran(() =>
                     {
                         if (sqldeleteText.NotEmpty())
                         {
-                            _logger.LogInformation("物料属性删除sql:" + sqldeleteText);
-                            mesMainSql.Execute(sqldeleteText);
+                            _logger.LogInformation($"物料属性删除sql:{sqldeleteText}");
+                            mesMain.Execute(sqldeleteText);
                         }
-                        One.Extensions.BulkCopy(mesMainSql, insertattrlist);
-                        One.Extensions.BulkCopy(mesMainSql, attrloglist);
+
+                        mesMain.BulkCopy<config_mat_attr>(insertattrlist);
+                        mesMain.BulkCopy<config_mat_attr_log>(attrloglist);
                     });
                 }
+
                 _logger.LogInformation("导入成功");
                 return result;
             }
             else
             {
                 return "导入物料编码都不存在请检查导入数据";
-            }           
-
+            }
         }
 
+        /// <summary>
+        /// 获取供应商列表
+        /// </summary>
+        /// <returns></returns>
         public List<object> GetAllSupplier()
         {
             return _masterSupplierRepository.GetAllSupplierList();
         }
+
         /// <summary>
-        /// 分批
+        /// All items share one transaction. If any item fails validation, is a duplicate, or would
+        /// overdraw its parent, the whole array is rolled back. A null array throws, while an empty
+        /// array commits nothing.
+        /// </summary>
+        public void Partial(PartialModel[] items, string user)
+        {
+            if (items == null)
+            {
+                throw new ArgumentNullException(nameof(items));
+            }
+            // The items run in order within the same transaction, so a later item sees the surplus
+            // already reduced by earlier items in the same call.
+            _unitOfWork.InTran(() =>
+            {
+                foreach (var item in items)
+                {
+                    AddPartial(item, user);
+                }
+            });
+        }
+        /// <summary>
+        /// 子批分批
         /// </summary>
         /// <param name="item"></param>
         /// <param name="user"></param>
+        /// <returns></returns>
+        public void Partial(PartialModel item, string user)
+        {
+            _unitOfWork.InTran(() =>
+            {
+                AddPartial(item, user);
+            });
+        }
+        /// <summary>
+        /// 子批分批方法
+        /// </summary>
+        /// <param name="item"></param>
+        /// <param name="user"></param>
+        /// <exception cref="ArgumentNullException"></exception>
+        /// <exception cref="Exception"></exception>
         private void AddPartial(PartialModel item, string user)
         {
             if (item == null)
             {
                 throw new ArgumentNullException(nameof(item));
             }
-
             var validator = new PartialModelValidator();
-            var validationResult = validator.Validate(item);
-            if (!validationResult.IsValid)
-            {
-                throw new Exception(validationResult.Errors[0].ErrorMessage);
-            }
-            // The number is upper-cased before the duplicate check so that the check and the
-            // insert use the same form, for example ab12 becoming AB12.
-            item.LotNbr = item.LotNbr.ToUpper();
-            #region 分批前检查
+            var validateResult = validator.Validate(item);
 
-
-            // 检查子批是否存在
-            if (_packMaterialLotRepository.QueryList(it => it.lot_nbr == item.LotNbr).Any())
+            if (!validateResult.IsValid)
             {
-                throw new Exception(Lang.KH2(132517, "子批号【" + item.LotNbr + "】已存在，无法新增。"));
+                throw new Exception(validateResult.Errors[0].ErrorMessage);
             }
-
-            // 检查母批是否存在
-            var origBatch = _originBatchesRepository.QuerySingle(x => x.workorder == item.WorkOrder && x.orig_batch_nbr == item.ErpPartLot);
-            if (origBatch == null)
+            // The lot number is upper-cased before the duplicate check and the insert. This makes
+            // lot numbers differing only in case collide instead of being created twice.
+            item.LotNbr = item.LotNbr.ToUpper();   //转换大写
+            //检查信息是否重复
+            var checkLotExist = _packMaterialLotRepository.QueryList(it => it.lot_nbr == item.LotNbr);
+            if (checkLotExist.Any())
             {
-                throw new Exception("母批【" + item.ErpPartLot + "】不存在。");
+                throw new Exception(Lang.KH2(132517, $"子批号【{item.LotNbr}】已存在，无法新增。"));
             }
-
-            // 检查母批剩余数量是否足够
-            if (origBatch.surplus_qty < 0)
+            //检查信息是否存在
+            var batchInfo = _originBatchesRepository.QuerySingle(x => x.workorder == item.WorkOrder && x.orig_batch_nbr == item.ErpPartLot);
+            if (batchInfo == null)
             {
-                throw new Exception("母批【" + item.ErpPartLot + "】余量不足，无法分批。");
+                throw new Exception($"母批【{item.ErpPartLot}】不存在。");
             }
-            if (origBatch.surplus_qty < item.LotQty)
+            //检查库存是否足够
+            if (batchInfo.surplus_qty < decimal.Zero)
             {
-                throw new Exception("母批【" + item.ErpPartLot + "】余量不足，无法分批。");
+                throw new Exception($"母批【{item.ErpPartLot}】余量不足，无法分批。");
             }
-            #endregion
-            // 同步属性
-            var attrList = _configMatAttrRepository.QueryList(s => s.part_nbr == item.BomPartNbr && s.part_type == "CELL");
-            // Attributes are split into per-sub-batch cell rows and material-level rows by part
-            // type.
-            var attrCellList = new List<config_mat_cell_attr>();
-            var attrNoCellList = new List<config_mat_attr>();
-            foreach (var attr in attrList)
+            if (batchInfo.surplus_qty < item.LotQty)
+            {
+                throw new Exception($"母批【{item.ErpPartLot}】余量不足，无法分批。");
+            }
+            //查询属性表并复制给子批
+            var checkAttr = _configMatAttrRepository.QueryList(s => s.part_nbr == item.BomPartNbr && s.part_type == "CELL");
+            List<config_mat_cell_attr> insertCellAttr = new List<config_mat_cell_attr>();
+            List<config_mat_attr> insertAttr = new List<config_mat_attr>();
+            foreach (var attr in checkAttr)
             {
                 if (attr.part_type == "CELL")
                 {
-                    attrCellList.Add(new config_mat_cell_attr()
+                    insertCellAttr.Add(new config_mat_cell_attr()
                     {
                         lot_nbr = item.LotNbr,
                         part_nbr = attr.part_nbr,
@@ -1026,7 +1064,7 @@ namespace WebMes_L8.Application.Services.Service.Preparation
                 }
                 else
                 {
-                    attrNoCellList.Add(new config_mat_attr()
+                    insertAttr.Add(new config_mat_attr()
                     {
                         part_nbr = attr.part_nbr,
                         attr_code = attr.attr_code,
@@ -1034,25 +1072,26 @@ namespace WebMes_L8.Application.Services.Service.Preparation
                         attr_valuecode = attr.attr_valuecode
                     });
                 }
+
             }
-            if (attrCellList.Count > 0)
+            // The attributes are written before the sub-lot row exists. Callers run this inside
+            // InTran, so a later failure also removes these attribute rows.
+            if (insertCellAttr.Count > 0)
             {
-                if (!_configMatCellAttrRepository.AddList(attrCellList))
+                if (!_configMatCellAttrRepository.AddList(insertCellAttr))
                 {
-                    throw new Exception(Lang.KH2(132518, "子批【" + item.LotNbr + "】属性同步失败。"));
+                    throw new Exception(Lang.KH2(132518, $"子批【{item.LotNbr}】属性同步失败。"));
                 }
             }
-
-            if (attrNoCellList.Count > 0)
+            if (insertAttr.Count > 0)
             {
-                if (!_configMatAttrRepository.AddList(attrNoCellList))
+                if (!_configMatAttrRepository.AddList(insertAttr))
                 {
-                    throw new Exception(Lang.KH2(132518, "子批【" + item.LotNbr + "】属性同步失败。"));
+                    throw new Exception(Lang.KH2(132518, $"子批【{item.LotNbr}】属性同步失败。"));
                 }
             }
-
-            // 插入子批
-            var packMaterialLot = new pack_material_lot()
+            //创建子批
+            var insertItem = new pack_material_lot
             {
                 lot_nbr = item.LotNbr,
                 lot_qty = item.LotQty,
@@ -1069,22 +1108,21 @@ namespace WebMes_L8.Application.Services.Service.Preparation
                 serial_requirement = item.SerialRequirement,
                 @operator = user,
                 mark = item.LotMark,
-                gluetype = item.GlueType
+                gluetype = item.GlueType // 胶水型号 
             };
-            if (!_packMaterialLotRepository.Insert(packMaterialLot))
+            if (!_packMaterialLotRepository.Insert(insertItem))
             {
-                throw new Exception(Lang.KH2(132519, "子批【" + item.LotNbr + "】插入失败。"));
+                throw new Exception(Lang.KH2(132519, $"子批【{item.LotNbr}】插入失败。"));
             }
-
-            // 更新母批
+            //母批剩余
             if (!_originBatchesRepository.UpdateNumber(item.ErpPartLot, item.LotQty, item.WorkOrder, item.BomPartNbr))
             {
-                throw new Exception(Lang.KH2(132520, "更新母批【" + item.ErpPartLot + "】失败。"));
+                throw new Exception(Lang.KH2(132520, $"更新母批【{item.ErpPartLot}】失败。"));
             }
         }
 
         /// <summary>
-        /// 合批
+        /// 子批合并
         /// </summary>
         /// <param name="model"></param>
         /// <param name="user"></param>
@@ -1092,138 +1130,149 @@ namespace WebMes_L8.Application.Services.Service.Preparation
         public string Union(UnionModel model, string user)
         {
             var result = "";
-            #region 数据校验
-            // The validator runs first. An empty source list is refused before the transaction
-            // opens.
             var validator = new UnionModelValidator();
-            var validationResult = validator.Validate(model);
-            if (!validationResult.IsValid)
+            var validateResult = validator.Validate(model);
+
+            if (!validateResult.IsValid)
             {
-                return validationResult.Errors[0].ErrorMessage;
+                return validateResult.Errors[0].ErrorMessage;
             }
+
             if (!model.FromBatchList.Any())
             {
                 return Lang.KH2(132521, "没有选提供数量的批次号");
             }
-            #endregion
+
             try
             {
                 _unitOfWork.BeginTran();
-
-                var packMaterialLotToBatch = _packMaterialLotRepository.QuerySingle(it => it.lot_nbr == model.ToBatch && it.workorder == model.WorkOrder);
-                if (packMaterialLotToBatch == null)
+                var toBatch = _packMaterialLotRepository.QuerySingle(it =>
+                    it.lot_nbr == model.ToBatch && it.workorder == model.WorkOrder
+                );
+                if (toBatch == null)
                 {
                     _unitOfWork.RollBackTran();
                     return Lang.KH2(20836, "子批【{0}】不存在", model.ToBatch);
                 }
 
-                decimal batchQty = 0;
-                foreach (var item in model.FromBatchList)
+                decimal totalQty = 0;
+                foreach (string fromBatch in model.FromBatchList)
                 {
-                    var packMaterialLot = _packMaterialLotRepository.QuerySingle(it => it.lot_nbr == item && it.workorder == model.WorkOrder);
-                    if (packMaterialLot == null)
+                    var fromBatchInfo = _packMaterialLotRepository.QuerySingle(it =>
+                        it.lot_nbr == fromBatch && it.workorder == model.WorkOrder
+                    );
+                    if (fromBatchInfo == null)
                     {
                         _unitOfWork.RollBackTran();
-                        return Lang.KH2(20836, "子批【{0}】不存在", item);
+                        return Lang.KH2(20836, "子批【{0}】不存在", fromBatch);
                     }
 
-                    if (packMaterialLotToBatch.part_nbr != packMaterialLot.part_nbr)
+                    // Merging is only allowed between sub-lots with the same part number, because
+                    // the receiver's quantity must stay one material. Every donor is checked
+                    // against the receiver.
+                    if (toBatch.part_nbr != fromBatchInfo.part_nbr)
                     {
                         _unitOfWork.RollBackTran();
-                        return Lang.KH2(132524, "提供数量的子批【{0}】与接受数量的子批【{1}】物料编号不同。【{2}】-【{3}】", item, model.ToBatch, packMaterialLot.part_nbr, packMaterialLotToBatch.part_nbr);
+                        return Lang.KH2(132524, "提供数量的子批【{0}】与接受数量的子批【{1}】物料编号不同。【{2}】-【{3}】"
+                            , fromBatch, model.ToBatch, fromBatchInfo.part_nbr, toBatch.part_nbr);
                     }
 
-                    // The log is written before the source is zeroed, so it records the quantity
-                    // that was moved.
-                    var log = new MergeLot_Log
+                    //日志
+                    var logInfo = new MergeLot_Log()
                     {
                         Username = user,
                         Create_Date = DateTime.Now,
-                        Main_Batch = item,
+                        Main_Batch = fromBatch,
                         Passive_Batch = model.ToBatch,
-                        Lot_Qty = packMaterialLot.lot_qty_remaining.ToString(),
+                        Lot_Qty = fromBatchInfo.lot_qty_remaining.ToString(),
                         WorkOrder = model.WorkOrder
                     };
-                    if (!_mergeLotLogRepository.Insert(log))
+                    if (!_mergeLotLogRepository.Insert(logInfo))
                     {
                         _unitOfWork.RollBackTran();
-                        return Lang.KH2(132525, "插入日志失败。【{0}】", JsonConvert.SerializeObject(log));
+                        return Lang.KH2(132525, "插入日志失败。【{0}】", JsonConvert.SerializeObject(logInfo));
                     }
-                    // A null remaining quantity counts as zero. Example: sources with 30 and 20
-                    // remaining give batchQty 50, which is passed to Update for the target.
-                    batchQty += packMaterialLot.lot_qty_remaining.HasValue ? packMaterialLot.lot_qty_remaining.Value : 0;
-                    packMaterialLot.lot_qty_remaining = 0;
-                    // Each source's remaining quantity is set to 0 inside the loop. A later
-                    // failure rolls back these changes together with the earlier ones.
-                    if (!_packMaterialLotRepository.UpdateOrLot(0, packMaterialLot.lot_nbr, model.WorkOrder))
+
+                    // A null remaining quantity counts as zero. Each donor's full remaining amount
+                    // is added to the receiver's total, and the donor is then set to zero. For
+                    // example, donors with 20 and null plus a receiver give totalQty 20.
+                    totalQty += fromBatchInfo.lot_qty_remaining.HasValue ? fromBatchInfo.lot_qty_remaining.Value : 0;
+
+                    fromBatchInfo.lot_qty_remaining = 0;
+                    // The donor is zeroed before the receiver is updated. If a later step fails,
+                    // the rollback restores every donor already zeroed in this loop.
+                    if (!_packMaterialLotRepository.UpdateOrLot(decimal.Zero, fromBatchInfo.lot_nbr, model.WorkOrder))
                     {
                         _unitOfWork.RollBackTran();
-                        return Lang.KH2(132526, "合并批次数量修改失败。【{0}】", JsonConvert.SerializeObject(packMaterialLot));
+                        return Lang.KH2(132526, "合并批次数量修改失败。【{0}】", JsonConvert.SerializeObject(fromBatchInfo));
                     }
                 }
 
-                if (!_packMaterialLotRepository.Update(batchQty, model.ToBatch, model.WorkOrder))
+                // totalQty is the sum taken from the donors; Update sets the remaining quantity, so
+                // the receiver's own remaining quantity is added to it.
+                if (!_packMaterialLotRepository.Update(totalQty + (toBatch.lot_qty_remaining ?? 0), model.ToBatch, model.WorkOrder))
                 {
                     _unitOfWork.RollBackTran();
                     return Lang.KH2(132527, "总量更新失败");
                 }
+
                 _unitOfWork.CommitTran();
             }
             catch (Exception ex)
             {
                 _unitOfWork.RollBackTran();
-                _logger.LogError(ex, ex.Message + "--" + ex.StackTrace);
+                _logger.LogError(ex, $"{ex.Message }--{ex.StackTrace}");
                 result = Lang.KH2(130666, "执行异常");
             }
 
             return result;
         }
-        #endregion
-
-        #region 损坏、隐藏、删除、绑定
 
         /// <summary>
-        /// 根据子批号获取物料数据
+        /// 通过子批号获取子批信息   
         /// </summary>
-        /// <param name="lotNbr"></param>
-        public object GetMaterialLotByLotNbr(string lotNbr,string workorder)
+        /// <returns></returns>
+        public object GetMaterialLotByLotNbr(string lotNbr, string workorder)
         {
+            // Either key being null or empty returns null instead of querying, because a sub-lot
+            // is identified by both.
             if (string.IsNullOrEmpty(lotNbr))
             {
                 return null;
-            }
+            } 
             if (string.IsNullOrEmpty(workorder))
             {
                 return null;
             }
-            return _packMaterialLotRepository.GetMaterialLotByLotNbr(lotNbr, workorder);
+            return _packMaterialLotRepository.GetMaterialLotByLotNbr(lotNbr,workorder);
         }
-
         /// <summary>
-        /// 根据子批号损坏
+        /// 子批损坏
         /// </summary>
         /// <param name="lotNbr"></param>
         /// <param name="user"></param>
+        /// <returns></returns>
         public string DestroyByLotNbr(string lotNbr, string user,string workorder)
         {
-            string result = "";
+            var result = "";
+
             if (string.IsNullOrEmpty(lotNbr))
             {
                 return Lang.KH2(132528, "请选择需要损坏的子批号");
             }
+
             try
             {
                 _unitOfWork.BeginTran();
-
-                // A binding row for this lot and work order blocks damage.
-                if (_wksComponentRepository.QuerySingle(s => s.lot_nbr == lotNbr && s.workorder == workorder) != null) {
-                    return Lang.KH2(130251, "【子批【{0}】】已绑定不能损坏", lotNbr); 
+                //如果绑定机台 则提示
+                if (_wksComponentRepository.QuerySingle(s => s.lot_nbr == lotNbr && s.workorder == workorder) != null)
+                {
+                    _unitOfWork.RollBackTran();
+                    return Lang.KH2(130251, "【子批【{0}】】已绑定不能损坏", lotNbr);
                 }
 
-                // The row is read before DestroyByLotNbr changes it. Both the damage amount and
-                // the rollback record therefore use the values as they were before.
-                var data = _packMaterialLotRepository.QuerySingle(it => it.lot_nbr == lotNbr && it.workorder == workorder);
-                if (data == null)
+                var massLot = _packMaterialLotRepository.QuerySingle(it => it.lot_nbr == lotNbr && it.workorder == workorder);
+                if (massLot == null)
                 {
                     _unitOfWork.RollBackTran();
                     return Lang.KH2(132529, "【子批【{0}】】数据不存在", lotNbr);
@@ -1232,28 +1281,38 @@ namespace WebMes_L8.Application.Services.Service.Preparation
                 {
                     _unitOfWork.RollBackTran();
                     return Lang.KH2(130252, "【子批【{0}】】损坏失败", lotNbr);
+
                 }
-                // Example: 40 remaining on a parent with damage_qty 5 gives 45. No affected row
-                // means the parent is missing, and everything is rolled back.
-                string sql = $"update [dbo].[batches_OriginBatches]  SET damage_qty=damage_qty+{data.lot_qty_remaining}  WHERE workorder = '{SqlText(data.workorder)}' and orig_batch_nbr = '{SqlText(data.orig_batch_nbr)}'";
-                if (_originBatchesRepository.ExecuteSql(sql) < 1)
+                // The damaged quantity added to the parent batch is the sub-lot's remaining
+                // quantity, not its original quantity. What was already used stays counted as
+                // used, and only the leftover moves into damage_qty. For example, a sub-lot with
+                // lot_qty 100 and lot_qty_remaining 30 adds 30 to damage_qty. The workorder and
+                // batch number are escaped with SqlValue because they are spliced into the SQL
+                // text.
+                string updateSQL = string.Format("update [dbo].[batches_OriginBatches]  SET damage_qty=damage_qty+{0}  WHERE workorder = '{1}' and orig_batch_nbr = '{2}'", massLot.lot_qty_remaining, SqlValue(massLot.workorder), SqlValue(massLot.orig_batch_nbr));
+                var updateRow = _originBatchesRepository.ExecuteSql(updateSQL);
+
+                // The parent update runs after the sub-lot is marked damaged but inside the same
+                // transaction. If no parent row matches, the damage mark is rolled back too, so a
+                // sub-lot is never damaged without its parent being charged.
+                if (updateRow < 1)
                 {
                     _unitOfWork.RollBackTran();
                     return Lang.KH2(130252, "【子批【{0}】】损坏失败", lotNbr);
                 }
 
-                // OperateParam keeps the full row as JSON so the change can be traced and undone.
-                var record = new RollbackRecord
+                //添加损坏日志
+                var insertIntoLog = _rollbackRecordRepository.AddSingleBool(new RollbackRecord()
                 {
                     ProcessId = "",
                     OperateMethod = "api/materialIssue/destroyByLotNbr",
                     OperateUser = user,
                     CreateTime = DateTime.Now,
                     OperateTable = "pack_material_lot",
-                    OperateParam = Newtonsoft.Json.JsonConvert.SerializeObject(data),
+                    OperateParam = JsonConvert.SerializeObject(massLot),
                     OperateCount = 1
-                };
-                if (!_rollbackRecordRepository.AddSingleBool(record))
+                });
+                if (!insertIntoLog)
                 {
                     _unitOfWork.RollBackTran();
                     return Lang.KH2(132532, "【子批【{0}】】损坏日志记录失败", lotNbr);
@@ -1263,114 +1322,117 @@ namespace WebMes_L8.Application.Services.Service.Preparation
             catch (Exception ex)
             {
                 _unitOfWork.RollBackTran();
-                _logger.LogError(ex, ex.Message + "--" + ex.StackTrace);
+                _logger.LogError(ex, $"{ex.Message }--{ex.StackTrace}");
                 result = Lang.KH2(130666, "执行异常");
             }
+
             return result;
         }
-        #region 隐藏母批子批
-
         /// <summary>
-        /// Hiding only sets is_show to 1 and runs outside any transaction. No affected row means
-        /// the sub-batch was not found under that work order.
-        /// </summary>
-        public string HideLotNbr(string lotNbr, string user, string workorder)
-        {
-            string result = "";
-            if (string.IsNullOrEmpty(lotNbr))
-            {
-                return Lang.KH2(132539, "请选择需要隐藏的子批号");
-            }
-            string strsql = $"update pack_material_lot set is_show = 1  where lot_nbr='{SqlText(lotNbr)}' and workorder='{SqlText(workorder)}'";
-            if (_packMaterialLotRepository.ExecuteSql(strsql) < 1)
-            {
-                return Lang.KH2(130256, "【子批【{0}】】隐藏失败", lotNbr);
-            };
-            return result;
-
-        }
-
-        #endregion
-
-        /// <summary>
-        /// 根据子批号删除物料数据
+        /// 子批删除
         /// </summary>
         /// <param name="lotNbr"></param>
         /// <param name="user"></param>
-        public string DeleteLotNbr(string lotNbr, string user,string workorder)
+        /// <returns></returns>
+        public void DeleteLotNbr(string lotNbr, string user, string workorder)
         {
-            string result = "";
+
             if (string.IsNullOrEmpty(lotNbr))
             {
-                return Lang.KH2(132528, "请选择需要损坏的子批号");
+                string msg = Lang.KH2(132533, "请选择需要删除的子批号");
+                throw new ArgumentNullException(nameof(lotNbr), msg);
             }
-            try
-            {
-                _unitOfWork.BeginTran();
 
-                // A station binding row for this lot and work order blocks deletion.
+            // Every step runs inside one InTran block and any failure is raised as an exception.
+            // That means the surplus refund, the row delete and the log either all persist or none
+            // do.
+            _unitOfWork.InTran(() =>
+            {
+                //如果绑定机台 则提示
                 if (_wksComponentRepository.QuerySingle(s => s.lot_nbr == lotNbr && s.workorder == workorder) != null)
                 {
-                    return Lang.KH2(130251, "子批【{0}】已绑定机台，不能删除。", lotNbr);
+                    throw new Exception(Lang.KH2(130251, "子批【{0}】已绑定机台，不能删除。", lotNbr));
                 }
-                // Bindings created by AutoFeeding live in wks_component_auto, so both binding
-                // tables are checked.
-                var auotMaterialCount= $@"select count(*) as [count] from wks_component_auto where workorder = '{SqlText(workorder)}' and lot_nbr = '{SqlText(lotNbr)}'";
-                dynamic countObj = _wksComponentRepository.GetBySQL(auotMaterialCount).First();
-                if (countObj.count > 0) 
+                //查下是否有关联绑定环节  有的话不能删除
+                string sql = $"select count(*) as [count] from wks_component_auto where workorder = '{SqlValue(workorder)}' and lot_nbr = '{SqlValue(lotNbr)}'";
+                var result = _wksComponentRepository.GetBySQL(sql);
+                if (((dynamic)result.First()).count > 0)
                 {
-                    return Lang.KH2(130251, "子批【{0}】已绑定机台，不能删除。", lotNbr);
+                    throw new Exception(Lang.KH2(130251, "子批【{0}】已绑定机台，不能删除。", lotNbr));
+
                 }
-                var data = _packMaterialLotRepository.QuerySingle(it => it.lot_nbr == lotNbr && it.workorder == workorder);
-                if (data == null)
+                var massLot = _packMaterialLotRepository.QuerySingle(it => it.lot_nbr == lotNbr && it.workorder == workorder);
+                if (massLot == null)
                 {
-                    return Lang.KH2(130254, "子批【{0}】数据不存在", lotNbr);
+                    throw new Exception(Lang.KH2(130254, "子批【{0}】数据不存在", lotNbr));
                 }
-                // Any consumption blocks deletion. Example: qty 100 with 100 remaining can be
-                // deleted, while 99 remaining cannot.
-                if (data.lot_qty_remaining < data.lot_qty) {
-                    return Lang.KH2(132717, "子批【{0}】已经使用，不能删除。", lotNbr);
+                //子批已使用不能删
+                if (massLot.lot_qty_remaining < massLot.lot_qty)
+                {
+                    throw new Exception(Lang.KH2(132717, "子批【{0}】已经使用，不能删除。", lotNbr));
                 }
 
-                // Example: deleting an unused sub-batch of 100 from a parent with surplus 300
-                // leaves the parent at 400.
-                string sql = $"UPDATE [dbo].[batches_OriginBatches]  set surplus_qty = surplus_qty+{data.lot_qty_remaining}  where orig_batch_nbr  = '{SqlText(data.orig_batch_nbr)} ' and workorder ='{SqlText(data.workorder)}' and part_nbr = '{SqlText(data.part_nbr)}'";
-                if (_originBatchesRepository.ExecuteSql(sql) < 1)
+                // Only the remaining quantity goes back to the parent's surplus_qty. The check
+                // above ensures that remaining equals lot_qty, so the whole sub-lot amount is
+                // returned. For example, a 50-unit untouched sub-lot raises surplus_qty by 50. The
+                // match includes part_nbr as well as batch and workorder.
+                var sql2 = $"UPDATE [dbo].[batches_OriginBatches]  set surplus_qty = surplus_qty+{massLot.lot_qty_remaining}  where orig_batch_nbr  = '{SqlValue(massLot.orig_batch_nbr)}' and workorder ='{SqlValue(massLot.workorder)}' and part_nbr = '{SqlValue(massLot.part_nbr)}'";
+                var updateRow = _originBatchesRepository.ExecuteSql(sql2);
+
+                if (updateRow < 1)
                 {
-                    _unitOfWork.RollBackTran();
-                    return Lang.KH2(130255, "子批【{0}】向母批返还剩余数量失败", lotNbr);
+                    throw new Exception(Lang.KH2(130255, "子批【{0}】向母批返还剩余数量失败", lotNbr));
                 }
+
                 if (!_packMaterialLotRepository.Delete(it => it.lot_nbr == lotNbr && it.workorder == workorder))
                 {
-                    _unitOfWork.RollBackTran();
-                    return Lang.KH2(130249, "【子批【{0}】】删除失败", lotNbr);
+                    throw new Exception(Lang.KH2(130249, "【子批【{0}】】删除失败", lotNbr));
                 }
-                // The return value is not checked because a sub-batch may have no cell attribute
-                // rows.
+
+                // Cell attributes are keyed by lot number only, without workorder, so this removes
+                // every cell attribute row for that lot number. The boolean result is not checked,
+                // because a lot may have no attributes at all.
                 _configMatCellAttrRepository.Delete(it => it.lot_nbr == lotNbr);
 
-                var record = new RollbackRecord
+                //添加删除日志
+                var insertIntoLog = _rollbackRecordRepository.AddSingleBool(new RollbackRecord()
                 {
                     ProcessId = "",
                     OperateMethod = "api/materialIssue/deleteLotNbr",
                     OperateUser = user,
                     CreateTime = DateTime.Now,
                     OperateTable = "pack_material_lot",
-                    OperateParam = JsonConvert.SerializeObject(data),
+                    OperateParam = JsonConvert.SerializeObject(massLot),
                     OperateCount = 1
-                };
-                if (!_rollbackRecordRepository.AddSingleBool(record))
+                });
+                if (!insertIntoLog)
                 {
-                    _unitOfWork.RollBackTran();
-                    return Lang.KH2(130250, "【子批【{0}】】删除日志记录失败", lotNbr);
+                    throw new Exception(Lang.KH2(130250, "【子批【{0}】】删除日志记录失败", lotNbr));
                 }
-                _unitOfWork.CommitTran();
-            }
-            catch (Exception ex)
+            });
+        }
+
+        /// <summary>
+        /// 子批隐藏
+        /// </summary>
+        /// <param name="lotNbr"></param>
+        /// <param name="user"></param>
+        /// <returns></returns>
+        public string HideLotNbr(string lotNbr, string user, string workorder)
+        {
+            var result = "";
+
+            if (string.IsNullOrEmpty(lotNbr))
             {
-                _unitOfWork.RollBackTran();
-                _logger.LogError(ex, ex.Message + "--" + ex.StackTrace);
-                result = Lang.KH2(130666, "执行异常");
+                return Lang.KH2(132539, "请选择需要隐藏的子批号");
+            }
+
+            //隐藏子批号
+            string sql = $@"update pack_material_lot set is_show = 1  where lot_nbr='{SqlValue(lotNbr)}' and workorder='{SqlValue(workorder)}'";
+            int affectedRows = _packMaterialLotRepository.ExecuteSql(sql);
+            if (affectedRows < 1)
+            {
+                return Lang.KH2(130256, "【子批【{0}】】隐藏失败", lotNbr);
             }
             return result;
         }
@@ -1406,7 +1468,7 @@ namespace WebMes_L8.Application.Services.Service.Preparation
                 _unitOfWork.BeginTran();
 
                 //获取当前启用的上料机台
-                string[] processCodes = model.BomList.Select(x => x.process_code).Distinct().ToArray();
+                string[] processCodes = model.BomList.Select(x => x.process_code).Distinct();
                 //获取需要的工站信息
                 var wksList = _configWorkStationRepository.GetWksList(model.AreaCode, model.LineId, processCodes);
                 // These statement texts collect the top-up updates across all BOM lines so they
@@ -1439,8 +1501,8 @@ namespace WebMes_L8.Application.Services.Service.Preparation
                         // the loop.
                         originsql += $@"UPDATE [mes_main].[dbo].[batches_OriginBatches]
                         SET originIssue_qty = originIssue_qty + {item.number},used_qty = used_qty  + {item.number}
-                        WHERE orig_batch_nbr = '{SqlText(originSingle.orig_batch_nbr)}'
-                        AND workorder = '{SqlText(item.workorder)}'";
+                        WHERE orig_batch_nbr = '{SqlValue(originSingle.orig_batch_nbr)}'
+                        AND workorder = '{SqlValue(item.workorder)}'";
 
                         // The newest sub-batch of the chosen parent is topped up in place. A new
                         // sub-batch is built only when the parent has none.
@@ -1450,8 +1512,8 @@ namespace WebMes_L8.Application.Services.Service.Preparation
                             var insertLotSingle = insertLotList.Last();
                             packsql += $@"UPDATE [mes_main].[dbo].[pack_material_lot]
                             SET lot_qty = lot_qty + {item.number},lot_qty_remaining = lot_qty_remaining  + {item.number}
-                            WHERE lot_nbr = '{SqlText(insertLotSingle.lot_nbr)}' and orig_batch_nbr = '{SqlText(originSingle.orig_batch_nbr)}'
-                            AND workorder = '{SqlText(item.workorder)}'";
+                            WHERE lot_nbr = '{SqlValue(insertLotSingle.lot_nbr)}' and orig_batch_nbr = '{SqlValue(originSingle.orig_batch_nbr)}'
+                            AND workorder = '{SqlValue(item.workorder)}'";
                         }
                         else
                         {
@@ -1706,17 +1768,124 @@ namespace WebMes_L8.Application.Services.Service.Preparation
             }
             return result;
         }
-        #endregion
 
-        /// <summary>
-        /// Doubles single quotes so a value can sit inside a quoted SQL literal without closing it,
-        /// for example O'B becoming O''B. A null input gives null, which string interpolation
-        /// writes as an empty string.
-        /// </summary>
-        private static string SqlText(string value)
+        //  历史领料数据中 未回库的做逆操作
+        public string ReturnMaterial(AutoFeedingModel model, string user)
         {
-            return value?.Replace("'", "''");
+            var result = "";
+            if (model.WorkOrder.IsEmpty()) return Lang.KH2(20808, "工单号不能为空");
+            if (model.AreaCode.IsEmpty()) return Lang.KH2(20515, "车间编码不能为空");
+            if (model.LineId.IsEmpty()) return Lang.KH2(21234, "线别不能为空");
+            if (model.Batch.IsEmpty()) return Lang.KH2(41048, "批次号不能为空");
+            try
+            {
+                _unitOfWork.BeginTran();
+                // An empty detail list returns before any SQL runs.
+                var batchInfo = _packMaterialLotRepository.GetLotNumberList(model.WorkOrder, model.Batch);
+                if (batchInfo.Count == 0)
+                {
+                    _unitOfWork.RollBackTran();
+                    return Lang.KH2(41049, "工单【{0}】、批次【{1}】不存在明细信息", model.WorkOrder, model.Batch);
+                }
+                //  批次号，只能在一个线体内
+                string sql = $@"
+                        delete a
+                        from mes_main.dbo.wks_component_auto a
+                        left join mes_main.dbo.config_workstation b on a.wks_id = b.wks_id
+                        where b.area_code = '{SqlValue(model.AreaCode)}' and b.line_id = '{SqlValue(model.LineId)}' and a.lot_nbr in ('{batchInfo.Select(x => SqlValue(x.lot_nbr)).Join("','")}') and a.workorder = '{SqlValue(model.WorkOrder)}'";
+
+                // The delete uses its own MesMain connection, separate from the unit of work
+                // started above. Zero deleted rows counts as a failure.
+                using (var mesMain = Config.MesMain())
+                {
+                    var result2 = mesMain.Execute(sql);
+                    if (!result2.Success)
+                    {
+                        _unitOfWork.RollBackTran();
+                        return result2.Message;
+                    }
+                    if (result2.Rows < 1)
+                    {
+                        _unitOfWork.RollBackTran();
+                        return Lang.KH2(41050, "工单【{0}】、批号【{0}】。解绑失败", model.WorkOrder, model.Batch);
+                    }
+                }
+                _unitOfWork.CommitTran();
+            }
+            catch (Exception ex)
+            {
+                _unitOfWork.RollBackTran();
+                _logger.LogError(ex, $"{ex.Message }--{ex.StackTrace}");
+                result = Lang.KH2(130666, "执行异常");
+            }
+
+            return result;
         }
 
+        /// <summary>
+        /// 上料: the forward of ReturnMaterial. The sub-batches of the work order's batch are bound (wks_component_auto)
+        /// to the line's stations of the processes that BomList names, as AutoFeeding binds the sub-batches it creates.
+        /// Returns an empty string on success, else the message.
+        /// </summary>
+        public string LoadingMaterial(AutoFeedingModel model, string user)
+        {
+            if (model.WorkOrder.IsEmpty()) return Lang.KH2(20808, "工单号不能为空");
+            if (model.AreaCode.IsEmpty()) return Lang.KH2(20515, "车间编码不能为空");
+            if (model.LineId.IsEmpty()) return Lang.KH2(21234, "线别不能为空");
+            if (model.Batch.IsEmpty()) return Lang.KH2(41048, "批次号不能为空");
+            if (model.BomList == null || !model.BomList.Any()) return Lang.KH2(21232, "请至少选择一条上料物料");
+            var batchInfo = _packMaterialLotRepository.GetLotNumberList(model.WorkOrder, model.Batch);
+            if (batchInfo.Count == 0)
+            {
+                return Lang.KH2(41049, "工单【{0}】、批次【{1}】不存在明细信息", model.WorkOrder, model.Batch);
+            }
+            var wksList = _configWorkStationRepository.GetWksList(model.AreaCode, model.LineId, model.BomList.Select(x => x.process_code).Distinct().ToArray());
+            foreach (var item in model.BomList)
+            {
+                if (!wksList.Any(x => x.process_code == item.process_code))
+                {
+                    return Lang.KH2(132507, "站点{0}没有机台号，请检查！", item.process_code);
+                }
+            }
+            return _unitOfWork.InTran(() =>
+            {
+                foreach (var item in model.BomList)
+                {
+                    foreach (var wks in wksList.Where(x => x.process_code == item.process_code))
+                    {
+                        foreach (var lot in batchInfo)
+                        {
+                            var result2 = _workOrderInfoRepository.InsertWksComponent(new wks_component_auto()
+                            {
+                                _key = Apewer.TextUtility.Key(),
+                                _flag = 1L,
+                                wks_id = wks.wks_id,
+                                workorder = lot.workorder,
+                                lot_nbr = lot.lot_nbr,
+                                part_type = item.part_type,
+                                part_nbr = lot.part_nbr,
+                                created = DateTime.Now.Stamp(true),
+                                created_lucid = DateTime.Now.Lucid(true, true, true, true)
+                            });
+                            if (result2.NotEmpty())
+                            {
+                                throw new Exception(Lang.KH2(132514, "日志插入失败。【{0}】", result2));
+                            }
+                        }
+                    }
+                }
+                return "";
+            });
+        }
+
+        /// <summary>
+        /// SQL 字符串字面量转义
+        /// </summary>
+        private static string SqlValue(string value)
+        {
+            // Single quotes are doubled so a value can sit inside a quoted SQL string literal. A
+            // null input returns null.
+            return value?.Replace("'", "''");
+        }
     }
 }
