@@ -1,41 +1,61 @@
-/*
- * Carries planning-system requests into the execution database and reports each outcome as a
- * string: an empty string means success, and any other text is the reason for a refusal or
- * failure. AddProduct and AddMasterPart check the incoming material model, refuse duplicates, and
- * insert master part, authorization, product and product-log rows. AddWorkOrder checks the sales
- * order and its remaining quantity, then writes a work order and a matching log row.
- * DeleteWorkOrder removes each requested work order, with its gear and pack settings, when nothing
- * downstream refers to it yet. The write paths open a transaction on the shared unit of work with
- * BeginTran and end it with CommitTran or RollBackTran, and every caught exception is logged with
- * its message and stack trace.
- */
+using Microsoft.Extensions.Logging;
+using WebMes_L8.Application.Services.IService;
+using WebMes_L8.Infrastructure.Interfaces.IMaterial;
+using WebMes_L8.Infrastructure.Interfaces.ISystem;
+using WebMes_L8.Infrastructure.Interfaces.IWorkOrder;
+using WebMes_L8.Infrastructure.unitOfWork;
+using WebMes_L8.Infrastructure.Entity.L8;
+using WebMes_L8.Domain.ViewModel;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Newtonsoft.Json;
-using WebMes_L8.Application.Services.IService;
-using WebMes_L8.Infrastructure.Entity.L8;
-using WebMes_L8.Infrastructure.Interfaces.IWorkOrder;
-using WebMes_L8.Infrastructure.unitOfWork;
-using Microsoft.Extensions.Logging;
-using WebMes_L8.Domain.ViewModel;
-using WebMes_L8.Infrastructure.Interfaces.IMaterial;
-using WebMes_L8.Infrastructure.Interfaces.ISystem;
 
 namespace WebMes_L8.Application.Services.Service
 {
     /// <summary>
-    /// Keeps no state beyond the injected dependencies, so each call works only from its argument
-    /// and the database.
+    /// Receives planning-system data: adds products and materials, and creates or deletes work
+    /// orders. Each method returns an empty string on success, otherwise a message saying why it
+    /// stopped.
     /// </summary>
     public class ERPToMESService : IERPToMESService
     {
+        public ERPToMESService(ILogger<ERPToMESService> logger, IUnitOfWork unitOfWork,
+            IWorkOrderInfoRepository workOrderInfoRepository, IWorkOrderLogRepository workOrderLogRepository,
+            IOrderDataRepository orderDataRepository, IWorkOrderRepository workOrderRepository,
+            IAssemblyStatusRepository assemblyStatusRepository, INormalGearRepository normalGearRepository,
+            ICfgBomMfgRepository cfgBomMfgRepository, ICfgBomRepository cfgBomRepository,
+            IWoPackConditionRepository woPackConditionRepository, IDfSourceRepository dfSourceRepository,
+            IWoRuleBandRepository woRuleBandRepository, IRuleCreateNewWorkOrderRepository ruleCreateNewWorkOrderRepository,
+            IWoAttributeOptionRepository woAttributeOptionRepository, ICfgProductRepository cfgProductRepository,
+            ICfgProductLogRepository cfgProductLogRepository, IMasterPartRepository masterPartRepository,
+            IProductAuthorizedStateRepository productAuthorizedStateRepository, IPartTypeRepository partTypeRepository,
+            ICodeSectionRepository codeSectionRepository, IWoAttributeDataRepository woAttributeDataRepository)
+        {
+            _logger = logger;
+            _unitOfWork = unitOfWork;
+            _workOrderInfoRepository = workOrderInfoRepository;
+            _workOrderLogRepository = workOrderLogRepository;
+            _orderDataRepository = orderDataRepository;
+            _workOrderRepository = workOrderRepository;
+            _assemblyStatusRepository = assemblyStatusRepository;
+            _normalGearRepository = normalGearRepository;
+            _cfgBomMfgRepository = cfgBomMfgRepository;
+            _cfgBomRepository = cfgBomRepository;
+            _woPackConditionRepository = woPackConditionRepository;
+            _dfSourceRepository = dfSourceRepository;
+            _woRuleBandRepository = woRuleBandRepository;
+            _ruleCreateNewWorkOrderRepository = ruleCreateNewWorkOrderRepository;
+            _codeSectionRepository = codeSectionRepository;
+            _woAttributeOptionRepository = woAttributeOptionRepository;
+            _woAttributeDataRepository = woAttributeDataRepository;
+            _cfgProductRepository = cfgProductRepository;
+            _cfgProductLogRepository = cfgProductLogRepository;
+            _masterPartRepository = masterPartRepository;
+            _productAuthorizedStateRepository = productAuthorizedStateRepository;
+            _partTypeRepository = partTypeRepository;
+
+        }
         private readonly ILogger<ERPToMESService> _logger;
-        /// <summary>
-        /// The write methods wrap their repository inserts and deletes in BeginTran, then
-        /// CommitTran or RollBackTran, on this unit of work; DeleteWorkOrder opens one transaction
-        /// per work order.
-        /// </summary>
         private readonly IUnitOfWork _unitOfWork;
         private readonly IWorkOrderInfoRepository _workOrderInfoRepository;
         private readonly IWorkOrderLogRepository _workOrderLogRepository;
@@ -59,112 +79,52 @@ namespace WebMes_L8.Application.Services.Service
         private readonly IProductAuthorizedStateRepository _productAuthorizedStateRepository;
 
         /// <summary>
-        /// Stores each injected dependency in its field as given and calls nothing, so construction
-        /// has no side effects.
-        /// </summary>
-        public ERPToMESService(ILogger<ERPToMESService> logger
-            , IUnitOfWork unitOfWork
-            , IWorkOrderInfoRepository workOrderInfoRepository
-            , IWorkOrderLogRepository workOrderLogRepository
-            , IOrderDataRepository orderDataRepository
-            , IWorkOrderRepository workOrderRepository
-            , IAssemblyStatusRepository assemblyStatusRepository
-            , INormalGearRepository normalGearRepository
-            , ICfgBomMfgRepository cfgBomMfgRepository
-            , ICfgBomRepository cfgBomRepository
-            , IWoPackConditionRepository woPackConditionRepository
-            , IDfSourceRepository dfSourceRepository
-            , IWoRuleBandRepository woRuleBandRepository
-            , IRuleCreateNewWorkOrderRepository ruleCreateNewWorkOrderRepository
-            , IWoAttributeOptionRepository woAttributeOptionRepository
-            , ICfgProductRepository cfgProductRepository
-            , ICfgProductLogRepository cfgProductLogRepository
-            , IMasterPartRepository masterPartRepository
-            , IProductAuthorizedStateRepository productAuthorizedStateRepository
-            , IPartTypeRepository partTypeRepository
-            , ICodeSectionRepository codeSectionRepository
-            , IWoAttributeDataRepository woAttributeDataRepository)
-        {
-            _logger = logger;
-            _unitOfWork = unitOfWork;
-
-            _workOrderInfoRepository = workOrderInfoRepository;
-            _workOrderLogRepository = workOrderLogRepository;
-            _orderDataRepository = orderDataRepository;
-            _workOrderRepository = workOrderRepository;
-            _assemblyStatusRepository = assemblyStatusRepository;
-            _normalGearRepository = normalGearRepository;
-            _cfgBomMfgRepository = cfgBomMfgRepository;
-            _cfgBomRepository = cfgBomRepository;
-            _woPackConditionRepository = woPackConditionRepository;
-            _dfSourceRepository = dfSourceRepository;
-            _woRuleBandRepository = woRuleBandRepository;
-            _ruleCreateNewWorkOrderRepository = ruleCreateNewWorkOrderRepository;
-            _codeSectionRepository = codeSectionRepository;
-            _woAttributeOptionRepository = woAttributeOptionRepository;
-            _woAttributeDataRepository = woAttributeDataRepository;
-            _cfgProductRepository = cfgProductRepository;
-            _cfgProductLogRepository = cfgProductLogRepository;
-            _masterPartRepository = masterPartRepository;
-            _productAuthorizedStateRepository = productAuthorizedStateRepository;
-            _partTypeRepository = partTypeRepository;
-        }
-
-        /// <summary>
-        /// 添加产品
+        /// 产品型号新增接口
         /// </summary>
         /// <param name="model"></param>
         /// <returns></returns>
         public string AddProduct(ERP_MaterialAddModel model)
         {
-            // ret stays empty unless the catch block sets it, so reaching the end without an
-            // exception reports success.
-            string ret = "";
-            // Both code and description are required; a null or empty value in either returns
-            // before any database call.
+            // Stays empty on success, so the caller gets an empty string back only when every
+            // insert committed or no insert was needed.
+            string msg = "";
             if (string.IsNullOrEmpty(model.MaterialCode) || string.IsNullOrEmpty(model.MaterialDesc))
             {
                 return "参数异常";
             }
-
             try
             {
-                //查询产品是否已存在
-                var productList = _cfgProductRepository.GetProductList(model.MaterialCode);
-
-                if (productList.Any())
+                // An existing product code ends the call before anything is written, so sending
+                // the same product twice inserts nothing.
+                var configProducts = _cfgProductRepository.GetProductList(model.MaterialCode);
+                if (configProducts.Any())
                 {
                     return "产品已存在";
                 }
-
-                //添加物料信息
-                var masterPartList = _masterPartRepository.GetPartListByPartNumProduct(model.MaterialCode);
-
-                if (!masterPartList.Any())
+                // The master part is inserted outside the transaction opened below, so it remains
+                // even if a later product insert is rolled back.
+                var masterParts = _masterPartRepository.GetPartListByPartNumProduct(model.MaterialCode);
+                if (!masterParts.Any())
                 {
-                    // Part type is fixed to MODULE and active_flag to 1 here, while AddMasterPart
-                    // takes the type from the model and sets active_flag to 0.
-                    var masterPart = new master_part()
+                    //零部件类型中不存在的新增
+                    master_part masterPart = new master_part()
                     {
                         bom_part_nbr = model.MaterialCode,
                         part_type = "MODULE",
                         descriptions = model.MaterialDesc,
                         active_flag = 1,
-                        CreateTime = DateTime.Now,
+                        CreateTime = DateTime.Now
                     };
-
-                    // An insert count of zero or less counts as failure. This insert runs before
-                    // BeginTran, so it is not part of the transaction that covers the three
-                    // inserts below.
-                    if (_masterPartRepository.Insert(masterPart) <= 0)
+                    // A product's own part is stored as type MODULE and active (flag 1), unlike
+                    // parts added through AddMasterPart, which start with flag 0.
+                    int master = _masterPartRepository.Insert(masterPart);
+                    if (master <= 0)
                     {
                         return "产品类型信息插入异常";
                     }
                 }
-
-
-                //添加授权信息
-                var pas = new New_ProductAuthorizedState()
+                //产品授权
+                New_ProductAuthorizedState q = new New_ProductAuthorizedState()
                 {
                     product_code = model.MaterialCode,
                     family_code = "",
@@ -173,9 +133,7 @@ namespace WebMes_L8.Application.Services.Service
                     product_desc = model.MaterialDesc,
                     family_desc = ""
                 };
-                // The log row repeats the product defaults (zero ids, N/A weight and fg code, user
-                // mesadmin) and records the add action in PerformActions.
-                var cfgLog = new config_products_log()
+                config_products_log logs = new config_products_log()
                 {
                     product_code = model.MaterialCode,
                     family_code = "",
@@ -192,12 +150,9 @@ namespace WebMes_L8.Application.Services.Service
                     last_update_user = "mesadmin",
                     process_type = 0,
                     feature_code = 0,
-
-                    PerformActions = "添加",
+                    PerformActions="添加"
                 };
-                // The product is registered with zero ids and empty description and value text for
-                // every attribute, and with an empty family code, as in the authorization row.
-                var cfgProduct = new config_products()
+                config_products product = new config_products()
                 {
                     product_code = model.MaterialCode,
                     busbar_type_desc = "",
@@ -227,176 +182,156 @@ namespace WebMes_L8.Application.Services.Service
                     cell_color_id = 0,
                     cell_color_desc = "N/A",
                     cell_color_value = "N/A",
-                    process_group_id = 0,
+                    process_group_id = 0
                 };
-                // One transaction covers the authorization, product and log inserts; if any of
-                // them fails, all are rolled back and that step's message is returned, so either
-                // all three rows exist or none do.
+                // The authorization state, product and product log commit together; a failure in
+                // any of them rolls back all three.
                 _unitOfWork.BeginTran();
-
-                if (_productAuthorizedStateRepository.Insert(pas) <= 0)
+                if (_productAuthorizedStateRepository.Insert(q) <= 0)
                 {
                     _unitOfWork.RollBackTran();
                     return "产品状态插入异常";
                 }
-                if(_cfgProductRepository.Insert(cfgProduct) <= 0)
+                if (_cfgProductRepository.Insert(product) <= 0)
                 {
                     _unitOfWork.RollBackTran();
                     return "产品插入异常";
                 }
-                if (_cfgProductLogRepository.Insert(cfgLog) <= 0)
+                if (_cfgProductLogRepository.Insert(logs) <= 0)
                 {
                     _unitOfWork.RollBackTran();
                     return "产品日志插入异常";
                 }
-                // After the commit ret is still empty, which tells the caller the product was
-                // added.
                 _unitOfWork.CommitTran();
             }
-            catch (Exception ex)
+            catch (Exception e)
             {
-                _logger.LogError(ex, ex.Message + "--" + ex.StackTrace);
-                // Unlike AddMasterPart, the caller gets the raw exception message back, not a
-                // fixed text.
-                ret = ex.Message;
+                _logger.LogError(e, e.Message + "--" + e.StackTrace);
+                msg = e.Message;
+                // Rollback also runs when the exception came before BeginTran, for example from
+                // the existence checks.
                 _unitOfWork.RollBackTran();
             }
-
-            return ret;
+            return msg;
         }
-
         /// <summary>
-        /// A null or empty code returns every product; otherwise only rows whose product_code
-        /// matches exactly, which may be an empty list.
+        /// 产品查询接口
         /// </summary>
+        /// <param name="code"></param>
+        /// <returns></returns>
         public List<config_products> GetProduct(string code)
         {
+            // A null or empty code returns every product instead of filtering.
             if (!string.IsNullOrEmpty(code))
             {
                 return _cfgProductRepository.QueryList(s => s.product_code == code);
             }
             return _cfgProductRepository.GetAllList();
         }
-
         /// <summary>
-        /// 添加物料信息
+        /// 材料接口
         /// </summary>
-        /// <param name="model"></param>
+        /// <returns></returns>
         public string AddMasterPart(ERP_MaterialAddModel model)
         {
-            string ret = "";
-            // Type, description and code are all required; a missing one returns before any
-            // lookup.
-            if (string.IsNullOrEmpty(model.MaterialType) || string.IsNullOrEmpty(model.MaterialDesc) ||
-               string.IsNullOrEmpty(model.MaterialCode))
+            string msg = "";
+            if (string.IsNullOrEmpty(model.MaterialType) || string.IsNullOrEmpty(model.MaterialDesc) || string.IsNullOrEmpty(model.MaterialCode))
             {
                 return "参数错误";
             }
-
             try
             {
-                // The material type must already exist as a part type; a null result means it is
-                // unknown, and nothing is written.
-                var ms = _partTypeRepository.GetSingleData(model.MaterialType);
-                if (ms == null)
+                // The material type must already exist as a part type; no new type is created
+                // here.
+                var GetSingleData = _partTypeRepository.GetSingleData(model.MaterialType);
+                if (GetSingleData == null)
                 {
                     return "物料类别不存在，无法执行该操作";
                 }
-                // An existing row with the same material code blocks the insert, so codes stay
-                // unique through this path.
-                var data = _masterPartRepository.GetDataList(model.MaterialCode);
-
-                if (data.Any())
+                var getpatype = _masterPartRepository.GetDataList(model.MaterialCode);
+                if (getpatype.Any())
                 {
                     return "材料编码已存在，无法执行该操作";
                 }
-
-                // New materials start with active_flag 0. Only this single insert is made, so no
-                // transaction is opened.
-                var con = new master_part()
+                // Materials are stored with active flag 0 and are not wrapped in a transaction,
+                // since this is a single insert.
+                master_part masterPart = new master_part()
                 {
                     bom_part_nbr = model.MaterialCode,
                     part_type = model.MaterialType,
                     descriptions = model.MaterialDesc,
                     active_flag = 0,
-                    CreateTime = DateTime.Now
+                    CreateTime = DateTime.Now,
                 };
-
-                if (_masterPartRepository.Insert(con)<=0)
+                int result = _masterPartRepository.Insert(masterPart);
+                if (result <= 0)
                 {
                     return "新增失败";
                 }
             }
-            catch (Exception ex)
+            catch (Exception e)
             {
-                _logger.LogError(ex, ex.Message + "--" + ex.StackTrace);
-                // The caller sees a fixed text instead of the exception message, and there is
-                // nothing to roll back because no transaction was started.
-                ret = "执行异常";
+                _logger.LogError(e, e.Message + "--" + e.StackTrace);
+                // The exception text is logged but not returned, so the caller only sees a generic
+                // message.
+                msg = "执行异常";
             }
-            return ret;
+            return msg;
         }
-
-
         /// <summary>
-        /// 创建工单
+        /// 工单列表新增
         /// </summary>
         /// <param name="model"></param>
         /// <returns></returns>
         public string AddWorkOrder(AddWorkOrderModel model)
         {
-            string ret = "";
+            string msg = "";
             try
             {
-                // The transaction opens before the duplicate check, so every read and write below
-                // runs inside it.
+                // The transaction opens before the duplicate check, so every early return must
+                // roll it back first.
                 _unitOfWork.BeginTran();
-                var workOrderInfo =
-                    _workOrderInfoRepository.GetWorkOrderInfoByWo(model.WorkOrder);
-
-                // The work order number must be new; any existing info row returns this message.
-                if (workOrderInfo.Any())
+                var infoByWorkOrder = _workOrderInfoRepository.GetWorkOrderInfoByWo(model.WorkOrder);
+                if (infoByWorkOrder.Any())
                 {
                     _unitOfWork.RollBackTran();
-                    return Lang.KH2(130310, "工单已存在，无法新增");
+                    return Lang.KH2(130310L, "工单已存在，无法新增");
                 }
 
-                // When SaleOrder is the empty string, the lookup and quantity check are skipped,
-                // and product_code below takes the ProductCode of this freshly built OrderData.
-                var firstOrDefault = new OrderData();
-                // Only the exact empty string skips the sales order check; a null SaleOrder still
-                // goes to GetOrderDataForCheck.
+                OrderData orderData = new OrderData();
+                // Only a non-empty sale order is checked; with an empty one, orderData stays a new
+                // OrderData, so the product code comes from its default value.
                 if (model.SaleOrder != "")
                 {
-                    var orderData =
-                        _orderDataRepository.GetOrderDataForCheck(model.SaleOrder);
+                    var orderDataList = _orderDataRepository.GetOrderDataForCheck(model.SaleOrder);
 
-                    if (!orderData.Any())
+                    if (!orderDataList.Any())
                     {
                         _unitOfWork.RollBackTran();
-                        return Lang.KH2(130302, "订单不存在，无法新增");
+                        return Lang.KH2(130302L, "订单不存在，无法新增");
                     }
 
-                    // The first matching order row supplies both the product code and the TotalNum
-                    // cap.
-                    firstOrDefault = orderData.FirstOrDefault();
-
-                    //验证是否超量
-                    if (_workOrderInfoRepository.GetTotalCountBySaleOrder(model.SaleOrder) + model.PlanQty > firstOrDefault.TotalNum)
+                    // The first matching order record supplies the product code and the total
+                    // allowed quantity.
+                    orderData = orderDataList.FirstOrDefault();
+                    // The new plan quantity plus what existing work orders for this sale order
+                    // already plan must not exceed the order total. For example, 80 already
+                    // planned plus 30 new against a total of 100 is refused, while 20 new is
+                    // allowed.
+                    if (_workOrderInfoRepository.GetTotalCountBySaleOrder(model.SaleOrder) + model.PlanQty > orderData.TotalNum)
                     {
                         _unitOfWork.RollBackTran();
-                        return Lang.KH2(130301, "数量超过订单总数，无法新增");
+                        return Lang.KH2(130301L, "数量超过订单总数，无法新增");
                     }
+
                 }
-
-                // Plan, target and warning quantity all start at PlanQty. create_date is a
-                // formatted string while FinalOperatingTime is a DateTime, and the order starts
-                // unauthorized.
-                var workOrderModel = new New_WorkOrder_info()
+                // Plan, target and warning quantities all start at the plan quantity, and the work
+                // order starts unauthorized.
+                New_WorkOrder_info workOrderInfo = new New_WorkOrder_info()
                 {
                     workorder = model.WorkOrder,
                     area_code = model.AreaCode,
-                    product_code = firstOrDefault.ProductCode,
+                    product_code = orderData.ProductCode,
                     workorder_type = model.WorkOrderType,
                     sale_order = model.SaleOrder,
                     OEMcustomer = "",
@@ -406,22 +341,21 @@ namespace WebMes_L8.Application.Services.Service
                     create_date = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss"),
                     create_user = "mesadmin",
                     FinalOperatingTime = DateTime.Now,
-                    Authorized_state = false,
+                    Authorized_state=false
                 };
-
-                // An insert count of zero or less rolls back and returns the failure message.
-                if (_workOrderInfoRepository.AddWorkOrderInfo(workOrderModel) <= 0)
+                int workorderInfo = _workOrderInfoRepository.AddWorkOrderInfo(workOrderInfo);
+                if (workorderInfo <= 0)
                 {
                     _unitOfWork.RollBackTran();
-                    return Lang.KH2(130311,  "工单新增失败");
+                    return Lang.KH2(130311L, "工单新增失败");
                 }
-                // The log row copies the same values as the info row, so the history entry matches
-                // the order as created.
-                var workOrderLog = new New_WorkOrder_Log
+                // A log row copies the new work order; if it cannot be written, the work order
+                // insert is rolled back too.
+                New_WorkOrder_Log info = new New_WorkOrder_Log()
                 {
                     workorder = model.WorkOrder,
                     area_code = model.AreaCode,
-                    product_code = firstOrDefault.ProductCode,
+                    product_code = orderData.ProductCode,
                     workorder_type = model.WorkOrderType,
                     sale_order = model.SaleOrder,
                     OEMcustomer = "",
@@ -432,148 +366,128 @@ namespace WebMes_L8.Application.Services.Service
                     create_user = "mesadmin",
                     FinalOperatingTime = DateTime.Now
                 };
-                if (_workOrderLogRepository.AddWorkOrderLog(workOrderLog) <= 0)
+                int orderLog = _workOrderLogRepository.AddWorkOrderLog(info);
+                if (orderLog <= 0)
                 {
                     _unitOfWork.RollBackTran();
-                    return Lang.KH2(130823,"新增日志失败");
+                    return Lang.KH2(130823L, "新增日志失败");
                 }
-
-                // Both rows are committed together, and ret stays empty to signal success.
                 _unitOfWork.CommitTran();
-
-
             }
-            catch (Exception ex)
+            catch (Exception e)
             {
-                _logger.LogError(ex, ex.Message + "--" + ex.StackTrace);
-                // Rolls back whatever part of the info and log inserts had run, then returns a
-                // fixed message instead of the exception text.
+                _logger.LogError(e, e.Message + "--" + e.StackTrace);
                 _unitOfWork.RollBackTran();
-                ret = Lang.KH2(130666, "执行异常");
+                msg = Lang.KH2(130666L, "执行异常");
             }
-
-            return ret;
+            return msg;
         }
-
         /// <summary>
-        /// 删除工单
+        /// 删除工单列表
         /// </summary>
         /// <param name="model"></param>
         /// <returns></returns>
         public string DeleteWorkOrder(DeleteWorkOrderModel model)
         {
-            // The selection is read into a list once; an empty selection returns before any
-            // transaction is opened.
-            var workOrders = model.WorkOrder.ToList();
-            if (!workOrders.Any())
-            {
-                return Lang.KH2(131054, "至少选则一个工单");
-            }
+            // Each work order runs in its own transaction, so one failure does not undo the others
+            // already deleted.
+            List<string> workOrder = model.WorkOrder.ToList();
 
-            // Collects one message per work order that could not be deleted; the others are
-            // deleted and add nothing.
-            var error = new List<string>();
-            // Each work order gets its own transaction, so one failure does not undo deletions
-            // already committed for earlier work orders in the list.
-            foreach (var wo in workOrders)
+            if (!workOrder.Any())
+            {
+                // The prompt text is returned as it stands and is looked up under its message key.
+                return Lang.KH2(131054L, "至少选则一个工单");
+            }
+            List<string> msg = new List<string>();
+            foreach (var item in workOrder)
             {
                 try
                 {
+
                     _unitOfWork.BeginTran();
 
-                    #region 项目验证节点
-                    // A work order with no info row is reported and skipped.
-                    var workOrderInfo =
-                        _workOrderInfoRepository.GetWorkOrderInfoByWo(wo);
-                    if (!workOrderInfo.Any())
+                    // Checks run in this order: the work order exists, it has no child work orders
+                    // (meaning it has been signed off), and no codes have been generated for it.
+                    // Only then are its dependent settings deleted.
+                    var woList = _workOrderInfoRepository.GetWorkOrderInfoByWo(item);
+                    if (!woList.Any())
                     {
-                        error.Add(Lang.KH2(130467, "【工单：【{0}】】工单不存在，无法删除",wo));
+                        msg.Add(Lang.KH2(130467L, "【工单：【{0}】】工单不存在，无法删除", item));
                         _unitOfWork.RollBackTran();
                         continue;
                     }
-                    // Any row returned by GetWoListByWorkOrder blocks deletion of this work order.
-                    var wmdata = _workOrderRepository.GetWoListByWorkOrder(wo);
-                    if (wmdata.Any())
+                    //查询工单是否存在子阶
+                    var orderList = _workOrderRepository.GetWoListByWorkOrder(item);
+                    if (orderList.Any())
                     {
-                        error.Add(Lang.KH2(130471, "【工单：【{0}】】工单已签核，无法删除",wo));
+                        msg.Add(Lang.KH2(130471L, "【工单：【{0}】】工单已签核，无法删除", item));
                         _unitOfWork.RollBackTran();
                         continue;
                     }
-                    // Existing assembly statuses also block deletion. All three checks run before
-                    // any delete, so a blocked work order loses no data.
-                    var assemblyStatuses =
-                        _assemblyStatusRepository.GetAssemblyStatusByWorkOrder(wo);
-                    if (assemblyStatuses.Any())
+                    //查询是否已生码
+                    var woCountList = _assemblyStatusRepository.GetAssemblyStatusByWorkOrder(item);
+                    if (woCountList.Any())
                     {
-                        error.Add(Lang.KH2(130469, "【工单：【{0}】】工单已生码，无法删除",wo));
+                        msg.Add(Lang.KH2(130469L, "【工单：【{0}】】工单已生码，无法删除", item));
                         _unitOfWork.RollBackTran();
                         continue;
                     }
-                    // Gear settings are deleted one at a time by their Id.
-                    var normalGear = _normalGearRepository.GetNormalGearByWo(wo);
-
-                    if (normalGear.Any())
+                    //删除工单齿轮
+                    var normalGearInfo = _normalGearRepository.GetNormalGearByWo(item);
+                    if (normalGearInfo.Any())
                     {
-                        bool isError = false;
-
-                        // The first failed delete records that setting serialized as JSON and
-                        // stops the loop; the rollback below restores any gear rows already
-                        // deleted for this work order.
-                        foreach (var ng in normalGear)
+                        // The first gear setting that cannot be deleted stops the loop, and the
+                        // whole work order's transaction is rolled back.
+                        bool bf = false;
+                        //循环删除工单设定信息
+                        foreach (var o in normalGearInfo)
                         {
-                            if (!_normalGearRepository.DeleteNormalGear(ng.Id))
+                            if (!_normalGearRepository.DeleteNormalGear(o.Id))
                             {
-                                error.Add(Lang.KH2(20817,"【工单：【{0}】】删除设定【{1}】失败",wo,JsonConvert.SerializeObject(ng)));
-                                isError = true;
+                                msg.Add(Lang.KH2(20817L, "【工单：【{0}】】删除设定【{1}】失败", item, Newtonsoft.Json.JsonConvert.SerializeObject(o)));
+                                bf = true;
                                 break;
-                            }
+                            };
                         }
-
-                        if (isError)
+                        if (bf)
                         {
                             _unitOfWork.RollBackTran();
                             continue;
                         }
                     }
-
                     //删除包装设定
-                    var con = _woPackConditionRepository.GetWoPackCondition(wo);
-
-                    if (con.Any())
+                    var woPackConditionInfo = _woPackConditionRepository.GetWoPackCondition(item);
+                    if (woPackConditionInfo.Any())
                     {
-                        if (!_woPackConditionRepository.DelWoPackCondition(wo))
+                        var packDel = _woPackConditionRepository.DelWoPackCondition(item);
+                        if (!packDel)
                         {
-                            error.Add(Lang.KH2(130304, "【工单:\u00A0\u00A0 【{0}】】删除包装设定失败",wo));
+                            msg.Add(Lang.KH2(130304L, "【工单:\u00A0\u00A0 【{0}】】删除包装设定失败", item));
                             _unitOfWork.RollBackTran();
                             continue;
                         }
                     }
-                    #endregion
-
-                    // The info row is deleted last, after its dependent settings, and the commit
-                    // happens only once every step for this work order has succeeded.
-                    if (!_workOrderInfoRepository.DeleteWorkOrderInfo(wo))
+                    //删除工单信息
+                    var workOrderInfoDel = _workOrderInfoRepository.DeleteWorkOrderInfo(item);
+                    if (!workOrderInfoDel)
                     {
                         _unitOfWork.RollBackTran();
-                        error.Add(Lang.KH2(130303, "【工单：【{0}】】删除信息失败",wo));
+                        msg.Add(Lang.KH2(130303L, "【工单：【{0}】】删除信息失败", item));
                         continue;
                     }
-
                     _unitOfWork.CommitTran();
                 }
-                catch (Exception ex)
+                catch (Exception e)
                 {
-                    // An exception is logged, recorded with the work order number and rolled back,
-                    // and the loop goes on with the next work order.
-                    _logger.LogError(ex, ex.Message + "--" + ex.StackTrace);
-                    error.Add(Lang.KH2(130309, "【工单:\u00A0\u00A0 【{0}】】执行异常",wo));
+                    _logger.LogError(e, e.Message + "--" + e.StackTrace);
+                    msg.Add(Lang.KH2(130309L, "【工单:\u00A0\u00A0 【{0}】】执行异常", item));
                     _unitOfWork.RollBackTran();
                 }
             }
-            // An empty string means every work order was deleted; with two failures the result is
-            // the two messages joined by a comma.
-            return string.Join(",", error);
-        }
 
+            // Messages for failed work orders are joined with commas; an empty result means every
+            // work order was deleted.
+            return string.Join(",", msg);
+        }
     }
 }
