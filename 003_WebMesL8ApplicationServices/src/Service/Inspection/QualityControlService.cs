@@ -1,69 +1,93 @@
-/*
- * Looks up a module by serial and fills the out model, returning an empty string on success or a
- * message from the first failed check. The serial is trimmed and upper-cased, and its dynamic
- * record must pass the row and cell-count checks. Only then are the grade, trace, QC, defect and
- * material lists read through the class's repository fields.
- */
 using System;
 using System.Collections.Generic;
 using WebMes_L8.Application.Services.IService.IInspection;
-using WebMes_L8.Domain.ViewModel;
+using WebMes_L8.Infrastructure.unitOfWork;
+using Microsoft.Extensions.Logging;
+using WebMes_L8.Infrastructure.Interfaces.IWorkOrder;
+using WebMes_L8.Infrastructure.Interfaces.ISystem;
+using WebMes_L8.Infrastructure.Interfaces.IProduce;
+using ICSharpCode.SharpZipLib.Zip;
+using Newtonsoft.Json;
+using WebMes_L8.Application.Services.IService.IUser;
+using WebMes_L8.Application.Services.IService.ISystem;
+
 namespace WebMes_L8.Application.Services.Service.Inspection
 {
     public partial class QualityControlService : IQualityControlService
     {
-        public string GetQualityDetail(string serialNbr, out QualityControlReturnModel returnModel)
+        private readonly IUnitOfWork _unitOfWork;
+        private readonly ILogger<QualityControlService> _logger;
+        private readonly IAssemblyStatusRepository _assemblyStatusRepository;
+        private readonly IConfigFinalGradeRepository _configFinalGradeRepository;
+        private readonly ITraceWorkstationVisitRepository _traceWorkstationVisitRepository;
+        private readonly ITraceComponnetLotRepository _traceComponnetLotRepository;
+        private readonly IQcVisitRepository _qcVisitRepository;
+        private readonly IDefectRepository _defectRepository;
+        private readonly IWorkOrderRepository _workOrderRepository;
+        private readonly IELRepository _eLRepository;
+        private readonly ISeqCtrlChecknbrRepository _sccRepository;
+        private readonly IConfigDefectTypeRepository _configDefectTypeRepository;
+        private readonly IConfigWorkStationRepository _configWorkStationRepository;
+        private readonly IDfProcessRepository _dfProcessRepository;
+        private readonly IConfigCellQty _configCellQty;
+        public readonly IUserSettingService _userSettingService;
+
+        public QualityControlService(
+            IUnitOfWork unitOfWork,
+            ILogger<QualityControlService> logger,
+            IAssemblyStatusRepository assemblyStatusRepository,
+            IConfigFinalGradeRepository configFinalGradeRepository,
+            ITraceWorkstationVisitRepository traceWorkstationVisitRepository,
+            ITraceComponnetLotRepository traceComponnetLotRepository,
+            IQcVisitRepository qcVisitRepository,
+            IDefectRepository defectRepository,
+            IWorkOrderRepository workOrderRepository,
+            IELRepository eLRepository,
+            IConfigDefectTypeRepository configDefectTypeRepository,
+            ISeqCtrlChecknbrRepository sccRepository,
+            IConfigWorkStationRepository configWorkStationRepository,
+            IDfProcessRepository dfProcessRepository,
+            IConfigCellQty configCellQty,
+            IUserSettingService userSettingService)
         {
-            string result = "";
-            // Assigned before the try, so the caller always gets a non-null model, even after an
-            // early return or an exception.
-            returnModel = new QualityControlReturnModel();
-            try
-            {
-                if (string.IsNullOrEmpty(serialNbr))
-                {
-                    return Domain.Common.Lang.KH2(130749, "请输入序列号");
-                }
-                serialNbr = serialNbr.Trim().ToUpper();
-                dynamic serialInfo = _assemblyStatusRepository.GetQualityInfo(serialNbr);
-                if (serialInfo == null)
-                {
-                    return Domain.Common.Lang.KH2(130915, "序列号【{0}】基础信息不存在", serialNbr);
-                }
-                returnModel.SerialInfo = serialInfo;
-                returnModel.SerialInfo.serialStatus = string.Format("{0},{1}", serialInfo.serial_status, serialInfo.serial_status_desc);
-                // An empty quantity defaults to "60"; either way the value becomes a string, so
-                // the int.Parse calls below can read it.
-                returnModel.SerialInfo.cell_qty = string.IsNullOrEmpty(Convert.ToString(returnModel.SerialInfo.cell_qty)) ? "60" : returnModel.SerialInfo.cell_qty.ToString();
-                if ((int)serialInfo.CellRow > 26)
-                {
-                    return Domain.Common.Lang.KH2(130077, "序列号【{0}】电池片行数过多", serialNbr);
-                }
-                List<string> cellList = GetCellPic((int)serialInfo.CellRow, (int)serialInfo.CellColumn);
-                // Accepts a list that is half, equal to or double the quantity: 60 entries pass
-                // for cell_qty 30, 60 or 120. The halving uses integer division, so 61 entries
-                // also pass for 30.
-                if (cellList.Count / 2 != int.Parse(serialInfo.cell_qty)
-                    && cellList.Count != int.Parse(serialInfo.cell_qty)
-                    && cellList.Count * 2 != int.Parse(serialInfo.cell_qty))
-                {
-                    return Domain.Common.Lang.KH2(130916, "序列号【{0}】电池片数量不对", serialNbr);
-                }
-                returnModel.CellList = cellList;
-                returnModel.GradeList = _configFinalGradeRepository.GetGradeOption(returnModel.SerialInfo.customer);
-                returnModel.TraceList = _traceWorkstationVisitRepository.GetTraceListForQuality(serialNbr);
-                returnModel.QcList = _qcVisitRepository.GetQcListForQuality(serialNbr);
-                returnModel.DefectList = _defectRepository.GetDefectListForQuality(serialNbr);
-                returnModel.MaterialList = _traceComponnetLotRepository.GetComponentList(serialNbr);
-            }
-            catch (Exception ex)
-            {
-                // A non-numeric cell_qty failing int.Parse, or a failing repository call, also
-                // ends up here.
-                _logger.LogError(ex.Message + "--" + ex.StackTrace);
-                result = Domain.Common.Lang.KH2(130656, "查询失败");
-            }
-            return result;
+            _unitOfWork = unitOfWork;
+            _logger = logger;
+            _assemblyStatusRepository = assemblyStatusRepository;
+            _configFinalGradeRepository = configFinalGradeRepository;
+            _traceWorkstationVisitRepository = traceWorkstationVisitRepository;
+            _traceComponnetLotRepository = traceComponnetLotRepository;
+            _qcVisitRepository = qcVisitRepository;
+            _defectRepository = defectRepository;
+            _workOrderRepository = workOrderRepository;
+            _eLRepository = eLRepository;
+            _sccRepository = sccRepository;
+            _configDefectTypeRepository = configDefectTypeRepository;
+            _configWorkStationRepository = configWorkStationRepository;
+            _dfProcessRepository = dfProcessRepository;
+            _configCellQty = configCellQty;
+            _userSettingService = userSettingService;
         }
+        #region GetCellColumn
+        public List<object> GetCellColumn(string serial)
+        {
+            string safeSerial = serial?.Replace("'", "''");
+            string sql = @"SELECT A.cell_qty,A.CellColumn,A.CellRow
+                   FROM
+                   (
+                   SELECT top 1 a.serial_nbr,a.workorder,a.schedule_nbr,a.product_code,a.serial_status,c.descriptions serial_status_desc,
+                   a.exterior_grade,a.process_idx,a.process_code,b.wks_id,b.wks_visit_date,b.aiid,d.customer,a.pallet_nbr,a.el_grade,a.final_grade,f.cell_qty
+                   ,isnull(e.[CellColumn],'0') CellColumn,isnull(e.[CellRow],'0') CellRow,d.Nameplate_Code,g.source_desc Mod_Color
+                   FROM mes_main.dbo.assembly_status a
+                   inner join mes_main.dbo.df_serial_status c on a.serial_status=c.serial_status
+                   inner join mes_main.dbo.wo_mfg d on d.workorder = a.workorder 
+                   left join mes_main.dbo.config_products f on f.product_code = d.product_code
+                   left join mes_main.dbo.trace_workstation_visit b  on a.serial_nbr=b.serial_nbr
+                   left join mes_main.dbo.[config_Cell_qty] e on f.cell_qty=e.cell_qty
+                   left join mes_main.dbo.df_source g on g.source_group_name='MOD_COLOR' AND d.mod_color=g.source_value
+                   where a.serial_nbr='" + safeSerial + "' order by aiid desc ) A";
+            var re = _assemblyStatusRepository.GetAssemblyStatusBySql(sql);
+            return re;
+        }
+        #endregion
     }
 }
