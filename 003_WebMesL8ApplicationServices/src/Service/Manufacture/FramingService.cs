@@ -1,40 +1,28 @@
-using Apewer;
-using AutoMapper.Configuration;
-using ICSharpCode.SharpZipLib.Zip;
-using Microsoft.Extensions.Logging;
-using NPOI.OpenXmlFormats.Dml.Diagram;
-using OfficeOpenXml.FormulaParsing.Excel.Functions.DateTime;
-using RestSharp;
-using RestSharp.Extensions;
 using System;
 using System.Collections.Generic;
+using System.Text;
+using WebMes_L8.Infrastructure;
 using System.Linq;
+using AutoMapper;
+using Apewer.Source;
+
 using WebMes_L8.Application.Services.IService.IManufacture;
-using WebMes_L8.Application.Services.IService.IMaterial;
-using WebMes_L8.Application.Services.Service.Base;
-using WebMes_L8.Application.Services.Service.System;
-using WebMes_L8.Core;
-using WebMes_L8.Domain.Entity.L8;
-using WebMes_L8.Domain.Entity.Main;
-using WebMes_L8.Domain.ViewModel;
 using WebMes_L8.Infrastructure.Entity.L8;
-using WebMes_L8.Infrastructure.Entity.Main;
-using WebMes_L8.Infrastructure.Interfaces;
-using WebMes_L8.Infrastructure.Interfaces.IManufacture;
-using WebMes_L8.Infrastructure.Interfaces.IMaterial;
-using WebMes_L8.Infrastructure.Interfaces.IPreparation;
-using WebMes_L8.Infrastructure.Interfaces.IProduce;
-using WebMes_L8.Infrastructure.Interfaces.IQuality;
-using WebMes_L8.Infrastructure.Interfaces.ISystem;
 using WebMes_L8.Infrastructure.Interfaces.IWorkOrder;
 using WebMes_L8.Infrastructure.unitOfWork;
+using WebMes_L8.Application.Services.Service.Base;
+using WebMes_L8.Infrastructure.Interfaces.IMaterial;
+using WebMes_L8.Domain.ViewModel;
+using WebMes_L8.Infrastructure.Interfaces.IProduce;
+using WebMes_L8.Infrastructure.Interfaces.IPreparation;
+using WebMes_L8.Infrastructure.Interfaces.ISystem;
+using WebMes_L8.Infrastructure.Interfaces.IManufacture;
+using WebMes_L8.Application.Services.IService.IMaterial;
+using Microsoft.Extensions.Logging;
+using SqlConnection = Apewer.Source.SqlClient;
 
 namespace WebMes_L8.Application.Services.Service.Manufacture
 {
-    /// <summary>
-    /// Framing-station checks and lot binding. Every query is built as text, so each value placed
-    /// inside quotes goes through EscapeSql.
-    /// </summary>
     public class FramingService : IFramingService
     {
         private readonly ILogger<FramingService> _logger;
@@ -47,8 +35,8 @@ namespace WebMes_L8.Application.Services.Service.Manufacture
         private readonly ICfgBomMfgRepository _cfgBomMfgRepository;
         private readonly IWorkOrderRepository _workOrderRepository;
         private readonly IDfInstanceAttributeRepository _dfInstanceAttributeRepository;
-        private readonly IConfigWorkstationAttributeRepository _configWorkstationAttributeRepository;
         private readonly IWksComponentRepository _wksComponentRepository;
+        private readonly IConfigWorkstationAttributeRepository _configWorkstationAttributeRepository;
         private readonly ITraceComponnetLotRepository _traceComponnetLotRepository;
         private readonly ITraceComponnetEqpparaRepository _traceComponnetEqpparaRepository;
         private readonly IDefectRepository _defectRepository;
@@ -60,7 +48,28 @@ namespace WebMes_L8.Application.Services.Service.Manufacture
         private readonly IWorkOrderInfoRepository _workOrderInfoRepository;
         private readonly IPassingStationService _passingStationService;
 
-        public FramingService(ILogger<FramingService> logger, IUnitOfWork unitOfWork, IAssemblyStatusRepository assemblyStatusRepository, ICfgProcessRepository cfgProcessRepository, ITraceWorkstationLaminateAutoRepository traceWorkstationLaminateAutoRepository, ITraceWorkstationVisitRepository traceWorkstationVisitRepository, IPackMaterialLotRepository packMaterialLotRepository, ICfgBomMfgRepository cfgBomMfgRepository, IWorkOrderRepository workOrderRepository, IDfInstanceAttributeRepository dfInstanceAttributeRepository, IWksComponentRepository wksComponentRepository, IConfigWorkstationAttributeRepository configWorkstationAttributeRepository, ITraceComponnetLotRepository traceComponnetLotRepository, IDefectRepository defectRepository, IQcVisitRepository qcVisitRepository, ITraceComponnetEqpparaRepository traceComponnetEqpparaRepository, IDfShiftTypeRepository dfShiftTypeRepository, IProductSettingService productSettingService, IPressureService pressureService, IConfigWorkStationRepository configWorkStationRepository, IWorkOrderInfoRepository workOrderInfoRepository, IPassingStationService passingStationService)
+        public FramingService(ILogger<FramingService> logger,
+            IUnitOfWork unitOfWork,
+            IAssemblyStatusRepository assemblyStatusRepository,
+            ICfgProcessRepository cfgProcessRepository,
+            ITraceWorkstationLaminateAutoRepository traceWorkstationLaminateAutoRepository,
+            ITraceWorkstationVisitRepository traceWorkstationVisitRepository,
+            IPackMaterialLotRepository packMaterialLotRepository,
+            ICfgBomMfgRepository cfgBomMfgRepository,
+            IWorkOrderRepository workOrderRepository,
+            IDfInstanceAttributeRepository dfInstanceAttributeRepository,
+            IWksComponentRepository wksComponentRepository,
+            IConfigWorkstationAttributeRepository configWorkstationAttributeRepository,
+            ITraceComponnetLotRepository traceComponnetLotRepository,
+            IDefectRepository defectRepository,
+            IQcVisitRepository qcVisitRepository,
+            ITraceComponnetEqpparaRepository traceComponnetEqpparaRepository,
+            IDfShiftTypeRepository dfShiftTypeRepository,
+            IProductSettingService productSettingService,
+            IPressureService pressureService,
+            IConfigWorkStationRepository configWorkStationRepository,
+            IWorkOrderInfoRepository workOrderInfoRepository,
+            IPassingStationService passingStationService)
         {
             _logger = logger;
             _unitOfWork = unitOfWork;
@@ -86,18 +95,11 @@ namespace WebMes_L8.Application.Services.Service.Manufacture
             _passingStationService = passingStationService;
         }
 
-
-        /// <summary>
-        /// 工站过站验证
-        /// </summary>
-        /// <param name="serialNo"></param>
-        /// <param name="wksId"></param>
-        /// <returns></returns>
-        public CheckResponse WksVisitCheck(string serialNo, string wksId)//工站过站验证
+        public CheckResponse WksVisitCheck(string serialNo, string wksId)
         {
-            CheckResponse response = new CheckResponse();
-            //获取工单,产品，工艺路线，组件工艺单元数据
-            string sql = $@"SELECT 
+            var model = new CheckResponse() { };
+            //查询工单，组件品号等信息
+            var sql = $@"SELECT 
                             a.workorder v_wo,
                             a.product_code v_product_code,
                             a.process_idx v_current_process_idx,
@@ -112,46 +114,35 @@ namespace WebMes_L8.Application.Services.Service.Manufacture
 	                    left join config_products f on f.product_code=d.product_code
 	                    left join mes_level4_iface.dbo.customers e on d.customer=e.cust_id
 						left join mes_main.dbo.df_source b on a.Module_Color = b.source_value and b.source_group_name = 'MOD_COLOR'
-	                    where a.serial_nbr='{EscapeSql(serialNo)}'";
-            CkeckDateMode result = _assemblyStatusRepository.Query<CkeckDateMode>(sql).FirstOrDefault();
-
-            // No assembly_status row at all gives a different message from a row whose status is
-            // empty.
-            if (result == null)
+	                    where a.serial_nbr='{EscapeLiteral(serialNo)}'";
+            var obj = _assemblyStatusRepository.Query<CkeckDateMode>(sql).FirstOrDefault();
+            if (obj == null)
             {
-                response.VErrorMsg = Lang.KH2(20896L, "未找到组件【{0}】数据，请检查!!!", serialNo + "");
-                return response;
+                model.VErrorMsg = Lang.KH2(20896, "未找到组件【{0}】数据，请检查!!!", serialNo);
+                return model;
             }
-
-            if (String.IsNullOrEmpty(result.v_serial_status))
+            if (string.IsNullOrEmpty(obj.v_serial_status))
             {
-                response.VErrorMsg = Lang.KH2(20897L, "组件序列号组件【{0}】不存在，请检查!!!", serialNo + "");
-                return response;
+                model.VErrorMsg = Lang.KH2(20897, "组件序列号组件【{0}】不存在，请检查!!!", serialNo);
+                return model;
             }
-                 
-            // Status G always passes. H passes only while Config.ControlPassH is on, and every
-            // other status is rejected.
-            if(result.v_serial_status!="G")
+            if (obj.v_serial_status != "G")
             {
-                if (result.v_serial_status!="H"|| !Config.ControlPassH)
+                if (obj.v_serial_status != "H" || !Config.ControlPassH)
                 {
-                    response.VErrorMsg = Lang.KH2(20908L, "组件【{0}】当前状态为: 【{1}】, 不允许过站！",serialNo,result.v_serial_status);
-                    return response;
+                    model.VErrorMsg = Lang.KH2(20908, "组件【{0}】当前状态为: 【{1}】, 不允许过站！", serialNo, obj.v_serial_status);
+                    return model;
                 }
             }
-            // The process group id and current index are spliced into the next query without
-            // quotes. This check must therefore come before that query runs.
-            if (String.IsNullOrEmpty(result.v_process_group_id))
+            if (string.IsNullOrEmpty(obj.v_process_group_id))
             {
-                response.VErrorMsg = Lang.KH2(20898L, "没有找到组件【{0}】工艺路线配置信息，请检查!!!",serialNo);
-                return response;
+                model.VErrorMsg = Lang.KH2(20898, "没有找到组件【{0}】工艺路线配置信息，请检查!!!", serialNo);
+                return model;
             }
-            // These are set before the route checks, so later error responses still carry the work
-            // order and colour.
-            response.VWo = result.v_wo;
-            response.Color= result.source_desc;
-            //获取当前工艺单元和绑定工站对比
-            string sql2 = $@"SELECT  d.process_code v_next_wks_type,
+            model.VWo = obj.v_wo;
+            model.Color = obj.source_desc;
+
+            var q = $@"SELECT  d.process_code v_next_wks_type,
 		                                 e.descriptions v_next_wks_type_desc,
 		                                 g.process_code v_visited_wks_type,
                                          f.descriptions now_process_desc,
@@ -159,81 +150,60 @@ namespace WebMes_L8.Application.Services.Service.Manufacture
                                          i.process_code front_process
 	                            FROM config_process d
 	                            left join df_processes e on d.process_code=e.process_code
-	                            right join dbo.config_workstation g on g.wks_id='{EscapeSql(wksId)}'
-	                            left join config_process h on h.process_group_id = {result.v_process_group_id} and  {result.v_current_process_idx} = h.process_idx
+	                            right join dbo.config_workstation g on g.wks_id='{EscapeLiteral(wksId)}'
+	                            left join config_process h on h.process_group_id = {obj.v_process_group_id} and  {obj.v_current_process_idx} = h.process_idx
 	                            left join df_processes f on h.process_code=f.process_code
-                                left join config_process i on i.process_group_id = {result.v_process_group_id} and  {result.v_current_process_idx}-1 = i.process_idx
-	                            where d.process_group_id = {result.v_process_group_id} and {result.v_current_process_idx} + 1 = d.process_idx";
-            // The row compares the route step at current index + 1 with the process code of the
-            // given workstation. Alias h is the step at the current index and is passed on as the
-            // last process. Alias i is the step before it. For example, with current index 3 the
-            // next step is 4, h is 3 and i is 2. If there is no step after the current one, the
-            // where clause drops every row and the result is null.
-            ConfigMode configModel = _cfgProcessRepository.Query<ConfigMode>(sql2).FirstOrDefault();
-            if (configModel == null)
+                                left join config_process i on i.process_group_id = {obj.v_process_group_id} and  {obj.v_current_process_idx}-1 = i.process_idx
+	                            where d.process_group_id = {obj.v_process_group_id} and {obj.v_current_process_idx} + 1 = d.process_idx";
+            var m = _cfgProcessRepository.Query<ConfigMode>(q).FirstOrDefault();
+            if (m == null)
             {
-                response.VErrorMsg=Lang.KH2(20899L, "组件序列号【{0}】超出流程配置，请检查!!!", serialNo+"");
-                return response;
+                model.VErrorMsg = Lang.KH2(20899, "组件序列号【{0}】超出流程配置，请检查!!!", serialNo);
+                return model;
             }
-            // A next step whose process code is empty is reported the same way as having no next
-            // step.
-            if (String.IsNullOrEmpty(configModel.v_next_wks_type))
+            if (string.IsNullOrEmpty(m.v_next_wks_type))
             {
-                response.VErrorMsg = Lang.KH2(20899L, "组件序列号【{0}】超出流程配置，请检查!!!", serialNo + "");
-                return response;
+                model.VErrorMsg = Lang.KH2(20899, "组件序列号【{0}】超出流程配置，请检查!!!", serialNo);
+                return model;
             }
-            // The module may pass only at a station whose process equals the next step on its
-            // route.
-            if (configModel.v_next_wks_type != configModel.v_visited_wks_type)
+            if (m.v_next_wks_type != m.v_visited_wks_type)
             {
-                response.VErrorMsg = Lang.KH2(20916L, "此组件未过当前站点，组件【{0}】已不在装框站点，应当在【{1}】】，请检查!!!", serialNo + "", configModel.v_next_wks_type_desc);
-                return response;
+                model.VErrorMsg = Lang.KH2(20916, "此组件未过当前站点，组件【{0}】已不在装框站点，应当在【{1}】】，请检查!!!", serialNo, m.v_next_wks_type_desc);
+                return model;
             }
-            response.nextProcess=configModel.v_next_wks_type;
-            // This overwrites VErrorMsg with whatever the Q-time check returns. VWo, Color and
-            // nextProcess are already filled, so they go back with any message it gives.
-            string done= _pressureService.CheckPassQtime(serialNo, result.v_wo, result.v_area_code, wksId, configModel.v_last_wks_type);
-            response.VErrorMsg = done;
-            //钩子
+            model.nextProcess = m.v_next_wks_type;
+            var qtime = _pressureService.CheckPassQtime(serialNo, obj.v_wo, obj.v_area_code, wksId, m.v_last_wks_type);
+            model.VErrorMsg = qtime;
+
             Apewer.RuntimeUtility.InBackground(() =>
             {
-                // It fires only for the talbefen profile and only when a hook URL is configured.
-                // Everywhere else this block does nothing.
                 if (Config.Profile == "talbefen" && Config.M45HookOk.NotEmpty())
                 {
-                    string icb = "";
-                    //查询机台号
-                    using (Apewer.Source.SqlClient ddm = Config.MesMain())
+                    string icbcode = "";
+                    using (var db = Config.MesMain())
+                        icbcode = db.Cell("select icb_ecode from config_workstation where wks_id = '" + EscapeLiteral(wksId) + "'") ?? "";
+                    if (icbcode.NotEmpty())
                     {
-                        // The `?? ""` keeps icb non-null when the workstation has no row or no
-                        // code, so the NotEmpty check below can skip the call.
-                        icb = Apewer.Source.SourceUtility.SimpleCell(ddm, string.Format("select icb_ecode from config_workstation where wks_id = '{0}'", EscapeSql(wksId))) ?? "";
-                    }
-                    if (icb.NotEmpty())
-                    {
-                        // The {icbcode} placeholder in the configured URL is replaced with the
-                        // station's code. The request times out after 30000 ms.
-                        string aaa = Apewer.NetworkUtility.HttpGet(Config.M45HookOk.Replace("{icbcode}", icb), 30000).ResponseData.Text();
-                        Apewer.Logger.Write("装框钩子","OK", aaa);
+                        string url = Config.M45HookOk.Replace("{icbcode}", icbcode);
+                        var response = Apewer.NetworkUtility.HttpGet(url, 30 * 1000);
+
+                        var result = response.ResponseData.Text();
+                        Apewer.Logger.Write("装框钩子", "OK", result);
                     }
                 }
             });
-            return response;
+            return model;
         }
 
         /// <summary>
-        /// 获取工单Bom
+        /// 装框过站，获取工单BOM数据
         /// </summary>
         /// <param name="SerialNo"></param>
         /// <param name="ProcessCode"></param>
         /// <returns></returns>
-        public List<object> GetWoBom(string SerialNo, string ProcessCode)//获取工单Bom
+        public List<object> GetWoBom(string SerialNo, string ProcessCode)
         {
-            // LH lists, comma separated, the lots for each work order and part that still hold at
-            // least one serial_requirement. For example, lots L1 and L2 build ",L1,L2", and
-            // stuff(...,1,1,'') strips the leading comma to give "L1,L2". A part with no such lot
-            // gets ''. The group by keeps one row per BOM line.
-            string sql = $@"SELECT b.workorder,c.bom_part_nbr,d.descriptions part_desc,
+            var q = $@"SELECT b.workorder,c.bom_part_nbr,d.descriptions part_desc,
                                   c.is_primary,c.primary_part,c.serial_requirement,c.uom,c.process_code,d.part_type,c.part_type_desc
                                   ,isnull(c.real_nbr,0) real_nbr,isnull(c.orig_batch_nbr,'') orig_batch_nbr,isnull(f.LH,'') LH
                                   ,null as PartialVolume,null as balance,null as lot_qty,0.00 as llfx
@@ -259,149 +229,121 @@ namespace WebMes_L8.Application.Services.Service.Manufacture
 	                              				--where td.workorder = '1301-191022001'
 	                              			group by td.workorder,td.part_nbr) f
                                   on f.workorder = e.workorder and f.part_nbr = c.bom_part_nbr
-                                  where e.serial_nbr='{EscapeSql(SerialNo)}' and c.process_code='{EscapeSql(ProcessCode)}'
+                                  where e.serial_nbr='{EscapeLiteral(SerialNo)}' and c.process_code='{EscapeLiteral(ProcessCode)}'
                                   group by b.workorder,c.bom_part_nbr,d.descriptions,
                                   c.is_primary,c.primary_part,c.serial_requirement,c.uom,c.process_code,d.part_type,c.part_type_desc,c.real_nbr,c.orig_batch_nbr
                                   ,f.LH";
-
-            return _assemblyStatusRepository.GetAssemblyStatusBySql(sql);
-
-            
+            return _assemblyStatusRepository.GetAssemblyStatusBySql(q);
         }
 
         /// <summary>
-        /// 获取批次物料信息
+        /// 获取工单批次信息
         /// </summary>
         /// <param name="model"></param>
         /// <returns></returns>
         public LotInfoResponse GetLotInfo(LotInfoMode model)
         {
-            LotInfoResponse response = new LotInfoResponse();
-
-            string sql = $@"SELECT b.part_type v_part_type,
+            var res = new LotInfoResponse();
+            var sql = $@"SELECT b.part_type v_part_type,
 					              a.part_nbr v_part_nbr,
 					              workorder v_lot_wo,
 					              lot_qty_remaining v_lot_qty_remaining,
 					              serial_requirement v_serial_requirement
                    FROM dbo.pack_material_lot a
                    left join mes_level4_iface.dbo.master_part b on a.part_nbr=b.bom_part_nbr
-                    WHERE a.lot_nbr='{EscapeSql(model.v_lot_nbr)}' and a.workorder = '{EscapeSql(model.v_wo)}'";
-            List<dynamic> lotInfo = _packMaterialLotRepository.GetDataBySql(sql);
-            List<LotInfo> rs = new BaseService<LotInfo>().ConvertDynamicToDto(lotInfo);
-            LotInfo lotInfoModel = rs.FirstOrDefault();
-
-            // No row means no lot with this number on this work order. A row with an empty part
-            // number is reported separately below.
-            if (lotInfoModel == null)
+                    WHERE a.lot_nbr='{EscapeLiteral(model.v_lot_nbr)}' and a.workorder = '{EscapeLiteral(model.v_wo)}'";
+            var result = _packMaterialLotRepository.GetDataBySql(sql);
+            var lots = new BaseService<LotInfo>().ConvertDynamicToDto(result);
+            var lot = lots.FirstOrDefault();
+            if (lot == null)
             {
-                response.ErrMsg = Lang.KH2(20882L, "未获取到批次基本信息");
-                return response;
+                res.ErrMsg = Lang.KH2(20882, "未获取到批次基本信息");
+                return res;
             }
-
-            
-            if (String.IsNullOrEmpty(lotInfoModel.v_part_nbr))
+            if (string.IsNullOrEmpty(lot.v_part_nbr))
             {
-                response.ErrMsg =Lang.KH2(20883L, "未找到该批次物料, 请检查!!!");
-                return response;
+                res.ErrMsg = Lang.KH2(20883, "未找到该批次物料, 请检查!!!");
+                return res;
             }
-            if (lotInfoModel.v_lot_wo != model.v_wo)
+            if (lot.v_lot_wo != model.v_wo)
             {
-                response.ErrMsg = Lang.KH2(20892L, "物料工单【{0}】与组件工单【{1}】不符，请检查!!!", lotInfoModel.v_lot_wo, model.v_wo);
-                return response;
+                res.ErrMsg = Lang.KH2(20892, "物料工单【{0}】与组件工单【{1}】不符，请检查!!!", lot.v_lot_wo, model.v_wo);
+                return res;
             }
-
-            List<object> parttypelist = _packMaterialLotRepository.GetMaterial(model.v_wo, new List<string>() { model.v_lot_nbr });
-            if (!parttypelist.Any())
+            //判断这个批次是不是自己的类型
+            List<object> materials = _packMaterialLotRepository.GetMaterial(model.v_wo, new List<string>() { model.v_lot_nbr });
+            if (!materials.Any())
             {
-                response.ErrMsg = Lang.KH2(131325L, "原材料信息获取失败");
-                return response;
+                res.ErrMsg = Lang.KH2(131325, "原材料信息获取失败");
+                return res;
             }
-            dynamic parttype = parttypelist.FirstOrDefault();
-            //剔除该工站物料类型已经绑定其他批次
-            string sql2 = $@"select * from mes_main.dbo.wks_component com where com.wks_id = '{EscapeSql(model.v_wks)}' and com.workorder = '{EscapeSql(model.v_wo)}' and com.lot_status = '1' and part_type ='{EscapeSql(parttype.part_type)}'";
-            // Rejects the lot when the station already has an active binding (lot_status '1') for
-            // this part type on this work order. Because of this check, the delete below only
-            // removes inactive rows of that type.
-            if (_wksComponentRepository.GetBySQL(sql2).Count > 0)
+            dynamic parttype = materials.FirstOrDefault();
+            string querySql = string.Format(@"select * from mes_main.dbo.wks_component com where com.wks_id = '{0}' and com.workorder = '{1}' and com.lot_status = '1' and part_type ='{2}'",
+                EscapeLiteral(model.v_wks), EscapeLiteral(model.v_wo), parttype.part_type);
+            if (_wksComponentRepository.GetBySQL(querySql).Count > 0)
             {
-                response.ErrMsg = Lang.KH2(131326L, "机台已绑定同类型的材料，无需再绑定");
-                return response;
+                res.ErrMsg = Lang.KH2(131326, "机台已绑定同类型的材料，无需再绑定");
+                return res;
             }
-
-            List<dynamic> bomList = _workOrderRepository.GetUsingMaterial(model.v_wo);
-            // The lot's part type must appear on the work order's material list for this process
-            // code.
-            if (bomList.FindAll(s => (s.process_code == model.process_code && s.part_type == parttype.part_type)).Count == 0)
+            List<dynamic> requireMaterial = _workOrderRepository.GetUsingMaterial(model.v_wo);
+            if (requireMaterial.FindAll(S => S.process_code == model.process_code && S.part_type == parttype.part_type).Count == 0)
             {
-                response.ErrMsg = Lang.KH2(131327L, "该站点无需绑定此物料，请检查");
-                return response;
+                res.ErrMsg = Lang.KH2(131327, "该站点无需绑定此物料，请检查");
+                return res;
             }
-            // A null remaining or null requirement counts as too little. Otherwise remaining must
-            // be at least the requirement, so remaining 5 against a requirement of 6 is rejected.
-            if (!lotInfoModel.v_lot_qty_remaining.HasValue || !lotInfoModel.v_serial_requirement.HasValue || lotInfoModel.v_lot_qty_remaining < lotInfoModel.v_serial_requirement) 
+            //判断改站点是否需要该类型的该批次，检查物料数量是否足够，检查是否存在mbom
+            if (lot.v_lot_qty_remaining == null || lot.v_serial_requirement == null || lot.v_lot_qty_remaining < lot.v_serial_requirement)
             {
-                response.ErrMsg = Lang.KH2(20884L, "物料数量不足，请更换批次!!!");
-                return response;
+                res.ErrMsg = Lang.KH2(20884, "物料数量不足，请更换批次!!!");
+                return res;
             }
-            // The lot's part number itself must also be on the manufacturing BOM for this work
-            // order and process.
-            if (_cfgBomMfgRepository.GetBomMfgByWo(lotInfoModel.v_lot_wo, lotInfoModel.v_part_nbr, model.process_code).Count == 0)      
+            var s = _cfgBomMfgRepository.GetBomMfgByWo(lot.v_lot_wo, lot.v_part_nbr, model.process_code);
+            if (s.Count == 0)
             {
-                response.ErrMsg = Lang.KH2(20885L, "物料与MBOM不符，请检查!!!");
-                return response;
+                res.ErrMsg = Lang.KH2(20885, "物料与MBOM不符，请检查!!!");
+                return res;
             }
-
-            // The work order is read before the transaction, but its null check comes after the
-            // commit. A missing work order therefore returns an error even though the binding has
-            // already been saved.
-            wo_mfg woModel = _workOrderRepository.GetWoListByWorkOrder(model.v_wo).FirstOrDefault();
+            var wo = _workOrderRepository.GetWoListByWorkOrder(model.v_wo).FirstOrDefault();
 
             try
             {
                 _unitOfWork.BeginTran();
-                // Delete then insert, so the station holds at most one binding row per work order
-                // and part type. The commit happens only when both the delete and the insert
-                // report true. Otherwise everything rolls back and a generic failure is returned.
-                bool bo1 = _wksComponentRepository.Delete(s => s.wks_id == model.v_wks && s.workorder == model.v_wo && s.part_type == lotInfoModel.v_part_type);
-                wks_component wksComponentModel = new wks_component();
-                wksComponentModel.wks_id = model.v_wks;
-                wksComponentModel.workorder = model.v_wo;
-                wksComponentModel.part_type = lotInfoModel.v_part_type;
-                wksComponentModel.part_nbr = lotInfoModel.v_part_nbr;
-                wksComponentModel.lot_nbr = model.v_lot_nbr;
-                wksComponentModel.lot_status = 1;
-                bool bo2 = _wksComponentRepository.AddSingleBool(wksComponentModel);
-                if (bo1 && bo2)
-                {
+                var s1 = _wksComponentRepository.Delete(s => s.wks_id == model.v_wks && s.workorder == model.v_wo && s.part_type == lot.v_part_type);
+                var wksComponent = new wks_component();
+                wksComponent.wks_id = model.v_wks;
+                wksComponent.workorder = model.v_wo;
+                wksComponent.part_type = lot.v_part_type;
+                wksComponent.part_nbr = lot.v_part_nbr;
+                wksComponent.lot_nbr = model.v_lot_nbr;
+                wksComponent.lot_status = 1;
+                var s2 = _wksComponentRepository.AddSingleBool(wksComponent);
+                if (s1 && s2)
                     _unitOfWork.CommitTran();
-                }
                 else
                 {
                     _unitOfWork.RollBackTran();
-                    response.ErrMsg = Lang.KH2(20889L, "绑定机台工单物料批次失败");
-                    return response;
+                    res.ErrMsg = Lang.KH2(20889, "绑定机台工单物料批次失败");
+                    return res;
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
                 _unitOfWork.RollBackTran();
-                response.ErrMsg = Lang.KH2(20889L, "绑定机台工单物料批次失败");
-                return response;
+                res.ErrMsg = Lang.KH2(20889, "绑定机台工单物料批次失败");
+                return res;
             }
 
-            //主+副类型信息获取
-            if (woModel == null)
+            if (wo == null)
             {
-                response.ErrMsg = Lang.KH2(20890L, "未获取到工单数据");
-                return response;
+                res.ErrMsg = Lang.KH2(20890, "未获取到工单数据");
+                return res;
             }
-            // For Supervision orders the part number, description and supplier shown come from the
-            // matching primary-part lot. Quantities, dates and the batch still come from the
-            // scanned lot itself. If no primary-part lot is found, the error returns after the
-            // binding has been committed.
-            if (woModel.Order_Type == "Supervision")
+
+            #region 供应商代工判断
+
+            if (wo.Order_Type == "Supervision")
             {
-                string sql2222 = $@"  select  a.part_nbr v_p_part_nbr,
+                var q = $@"  select  a.part_nbr v_p_part_nbr,
                                                c.descriptions v_p_part_desc,
                                                a.supplier_code v_p_supplier_code,
                                                d.descriptions v_p_supplier
@@ -409,7 +351,7 @@ namespace WebMes_L8.Application.Services.Service.Manufacture
                                           config_bom_mfg b,
                                           mes_level4_iface.dbo.master_part c,
                                           mes_level4_iface.dbo.master_supplier d
-                                    where a.workorder='{ EscapeSql(model.v_wo) }'
+                                    where a.workorder='{EscapeLiteral(model.v_wo)}'
                                     and a.workorder=b.workorder
                                     and a.part_nbr=b.bom_part_nbr
                                     and b.is_primary='1'
@@ -418,36 +360,33 @@ namespace WebMes_L8.Application.Services.Service.Manufacture
                                     and c.part_type=(SELECT c.part_type
                                     FROM pack_material_lot a
                                     left join mes_level4_iface.dbo.master_part c  on a.part_nbr=c.bom_part_nbr
-                                    where a.lot_nbr='{ EscapeSql(model.v_lot_nbr) }')  and a.part_nbr=(
+                                    where a.lot_nbr='{EscapeLiteral(model.v_lot_nbr)}')  and a.part_nbr=(
                                       select b.primary_part
                                       from pack_material_lot a
                                       left join config_bom_mfg b on a.part_nbr=b.bom_part_nbr and a.workorder=b.workorder
-                                      where a.workorder='{ EscapeSql(model.v_wo) }' and a.lot_nbr='{ EscapeSql(model.v_lot_nbr)}')";
-                List<dynamic> ff = _packMaterialLotRepository.GetDataBySql(sql2222);
-                lotGetMode zzz = new BaseService<lotGetMode>().ConvertDynamicToDto(ff).FirstOrDefault();
-                if (zzz == null)
+                                      where a.workorder='{EscapeLiteral(model.v_wo)}' and a.lot_nbr='{EscapeLiteral(model.v_lot_nbr)}')";
+                var o = _packMaterialLotRepository.GetDataBySql(q);
+                var v = new BaseService<lotGetMode>().ConvertDynamicToDto(o).FirstOrDefault();
+                if (v == null)
                 {
-                    response.ErrMsg = Lang.KH2(20891L, "主料批次未维护请检查!!!");
-                    return response;
+                    res.ErrMsg = Lang.KH2(20891, "主料批次未维护请检查!!!");
+                    return res;
                 }
-                // The primary part's values are re-embedded as quoted literals, so they are
-                // escaped again.
-                string sql3 = $@" SELECT a.lot_nbr,a.lot_qty,'{EscapeSql(zzz.v_p_part_nbr)}' part_nbr,c.part_type,
-                                        '{EscapeSql(zzz.v_p_part_desc)}' part_desc, '{EscapeSql(zzz.v_p_supplier_code) }' supplier_code,'{EscapeSql(zzz.v_p_supplier)}'  supplier, a.orig_batch_nbr,
+                string bomSql = @" SELECT a.lot_nbr,a.lot_qty,'" + EscapeLiteral(v.v_p_part_nbr) + @"' part_nbr,c.part_type,
+                                        '" + EscapeLiteral(v.v_p_part_desc) + @"' part_desc, '" + EscapeLiteral(v.v_p_supplier_code) + @"' supplier_code,'" + EscapeLiteral(v.v_p_supplier) + @"'  supplier, a.orig_batch_nbr,
                                        a.workorder,a.schedule_nbr,a.uom,a.lot_qty_remaining,a.serial_requirement,
                                        a.create_date,a.operator,d.descriptions part_type_desc, isnull(a.supplier_lot, '') supplier_lot
                                          FROM pack_material_lot a
                                        left join mes_level4_iface.dbo.master_supplier b  on a.supplier_code = b.supplier_code
                                        left join mes_level4_iface.dbo.master_part c  on a.part_nbr = c.bom_part_nbr
                                        left join mes_level4_iface.dbo.df_part_type d on c.part_type = d.part_type
-                                       where a.workorder='{EscapeSql(model.v_wo)}' and a.lot_nbr = '{EscapeSql(model.v_lot_nbr)}'";
-                List<dynamic> wolist = _packMaterialLotRepository.GetDataBySql(sql3);
-                response.WoBomlist = wolist;
-                return response;
+                                       where a.workorder='" + EscapeLiteral(model.v_wo) + @"' and a.lot_nbr = '" + EscapeLiteral(model.v_lot_nbr) + @"'";
+                var bomlist = _packMaterialLotRepository.GetDataBySql(bomSql);
+                res.WoBomlist = bomlist;
             }
             else
             {
-                string sql4 = $@" SELECT a.lot_nbr,a.lot_qty,a.part_nbr,c.part_type,
+                var bomSql = $@" SELECT a.lot_nbr,a.lot_qty,a.part_nbr,c.part_type,
                                              c.descriptions part_desc,a.supplier_code,b.descriptions supplier,a.orig_batch_nbr,
                                              a.workorder,a.schedule_nbr,a.uom,a.lot_qty_remaining,a.serial_requirement,
                                              a.create_date,a.operator,d.descriptions part_type_desc,isnull(a.supplier_lot,'') supplier_lot
@@ -455,52 +394,297 @@ namespace WebMes_L8.Application.Services.Service.Manufacture
                                              left join mes_level4_iface.dbo.master_supplier b  on a.supplier_code=b.supplier_code
                                              left join mes_level4_iface.dbo.master_part c  on a.part_nbr=c.bom_part_nbr
                                              left join mes_level4_iface.dbo.df_part_type d on c.part_type=d.part_type
-                                             where a.workorder='{EscapeSql(model.v_wo)}' and a.lot_nbr= '{EscapeSql(model.v_lot_nbr)}'";
-                List<dynamic> wolist = _packMaterialLotRepository.GetDataBySql(sql4);
-                response.WoBomlist = wolist;
-                return response;
+                                             where a.workorder='{EscapeLiteral(model.v_wo)}' and a.lot_nbr= '{EscapeLiteral(model.v_lot_nbr)}'";
+                var bomlist = _packMaterialLotRepository.GetDataBySql(bomSql);
+                res.WoBomlist = bomlist;
             }
+
+            #endregion
+
+            return res;
         }
 
         /// <summary>
-        /// 获取组件颜色
+        /// 获取颜色
         /// </summary>
         /// <param name="SerialNo"></param>
         /// <returns></returns>
-        public string GetColor(string SerialNo)//获取组件颜色
+        public string GetColor(string SerialNo)
         {
-            string sql = $@"SELECT isnull(b.source_desc,'未找到颜色') source_desc
+            var sql = @"SELECT isnull(b.source_desc,'未找到颜色') source_desc
                                     FROM[mes_main].[dbo].[assembly_status] a
                                     left join mes_main.dbo.df_source b
                                     on a.Module_Color = b.source_value and b.source_group_name = 'MOD_COLOR'
-                                    where a.serial_nbr = '{EscapeSql(SerialNo)}'";
-
-            List<dynamic> list= _assemblyStatusRepository.GetAssemblyStatusBySql(sql);
-            // A missing colour mapping gives a row with the text '未找到颜色', because of isnull;
-            // an unknown serial gives no row and the same text.
-            return new BaseService<ColorData>().ConvertDynamicToDto(list).FirstOrDefault()?.source_desc ?? "未找到颜色";
+                                    where a.serial_nbr = '" + EscapeLiteral(SerialNo) + "'";
+            var aa = _assemblyStatusRepository.GetAssemblyStatusBySql(sql);
+            var vaule = new BaseService<ColorData>().ConvertDynamicToDto(aa).FirstOrDefault();
+            return vaule?.source_desc ?? "未找到颜色";
         }
 
         /// <summary>
-        /// Counts the bindings for this station and work order, whatever their lot_status.
+        /// 判断是否已经绑定过此物料
+        /// 返回绑定数量，0为没有绑定过
         /// </summary>
+        /// <param name="workorder"></param>
+        /// <param name="wks_id"></param>
+        /// <returns></returns>
         private int IsWksComponent(string workorder, string wks_id)
         {
-            return _wksComponentRepository.QueryList(s=>s.wks_id ==wks_id&&s.workorder==workorder).Count;
+            var wks_component = _wksComponentRepository.QueryList(s => s.wks_id == wks_id && s.workorder == workorder);
+            return wks_component.Count;
         }
 
+        /// <summary>
+        /// 过站
+        /// </summary>
+        /// <param name="v_wo"></param>
+        /// <param name="process_code"></param>
+        /// <param name="wks_id"></param>
+        /// <param name="SerialNo"></param>
+        /// <param name="v_shift_type"></param>
+        /// <param name="Operator"></param>
+        /// <param name="v_classTime"></param>
+        /// <param name="UserName"></param>
+        /// <param name="nextProcess"></param>
+        /// <param name="ClassTypeName"></param>
+        /// <returns></returns>
+        public LotInfoResponse PasssStationLot(string v_wo, string process_code, string wks_id, string SerialNo, string v_shift_type,string Operator,string v_classTime, string UserName,string nextProcess, string ClassTypeName)
+        {
+            LotInfoResponse response = new LotInfoResponse();
+            bool materialLegal = true;
+            List<dynamic> bomlist = GetWoBom(SerialNo, process_code);
+            if (bomlist.Count == 0)
+            {
+                response.ErrMsg = Lang.KH2(20903, "工单mbom值未绑定bom材料");
+                return response;
+            }
+            var q = bomlist.GroupBy(s => s.part_type).Select(s => new { name = s.Key, qty = s.Count() });
+
+            //1、没绑当前组件
+            var wkscq = $@"select com.* from mes_main.dbo.wks_component com
+                             left join mes_main.dbo.assembly_status a on a.workorder=com.workorder 
+                             where com.wks_id = '{EscapeLiteral(wks_id)}' and a.serial_nbr ='{EscapeLiteral(SerialNo)}' and com.lot_status = '1'";
+            List<dynamic> wksComponent = _packMaterialLotRepository.GetDataBySql(wkscq);
+
+            var wkscq_auto = $@"select
+                                        com.*
+                                    from
+                                        mes_main.dbo.wks_component_auto com
+                                        left join mes_main.dbo.assembly_status a on a.workorder = com.workorder
+                                        LEFT JOIN mes_main.dbo.pack_material_lot b ON com.lot_nbr = b.lot_nbr
+                                    where
+                                        com.wks_id = '{EscapeLiteral(wks_id)}'
+                                        and a.serial_nbr = '{EscapeLiteral(SerialNo)}'
+                                        AND (b.lot_qty_remaining - b.serial_requirement) > 0";
+            List<dynamic> resultInfo_auto = _packMaterialLotRepository.GetDataBySql(wkscq_auto);
+
+            foreach (var s in q)
+            {
+                //1
+                if (wksComponent.FindAll(S => S.part_type == s.name).Count == 0)
+                {
+                    //2
+                    if (resultInfo_auto.FindAll(S => S.part_type == s.name).Count == 0)
+                    {
+                        materialLegal = false;
+                        continue;
+                    }
+                    //3
+                    var _tempMaterial = resultInfo_auto.FindAll(S => S.part_type == s.name).OrderByDescending(x => x.created).FirstOrDefault();
+                    var wksC = new wks_component();
+                    wksC.wks_id = wks_id;
+                    wksC.workorder = v_wo;
+                    wksC.part_type = _tempMaterial?.part_type;
+                    wksC.part_nbr = _tempMaterial?.part_nbr;
+                    wksC.lot_nbr = _tempMaterial?.lot_nbr;
+                    wksC.lot_status = 1;
+                    var sss = _wksComponentRepository.Insert(wksC);
+                    if (!sss.IsEmpty())
+                    {
+                        materialLegal = false;
+                        Apewer.Logger.Write("PasssStationLot", "叠层扣料", "叠层扣料", $"同步子批{_tempMaterial?.lot_nbr}上料信息失败:{sss}");
+                        continue;
+                    }
+                    else
+                    {
+                        Apewer.Logger.Write("PasssStationLot", "叠层扣料", "叠层扣料", $"同步子批{_tempMaterial?.lot_nbr}上料信息成功");
+                    }
+                }
+            }
+            //没找到全部物品
+            if (!materialLegal && bomlist.Count > 0)
+            {
+                response.WoBomlist = bomlist;
+                response.ErrMsg = Lang.KH2(41005, "过站材料缺失，请补充");
+                return response;
+            }
+            //机台绑定的子批数量不足时，改绑自动上料的子批
+            if (materialLegal)
+            {
+                var notEnoughSql = $@"	select 	a.lot_qty_remaining-a.serial_requirement as qty,a.lot_nbr,a.part_nbr,a.workorder,b.part_type  from pack_material_lot a
+                                     left join mes_main.dbo.batches_OriginBatches b
+                                     on a.workorder = b.workorder and a.orig_batch_nbr = b.orig_batch_nbr and a.part_nbr = b.part_nbr
+		                             WHERE a.lot_nbr IN ( SELECT lot_nbr FROM dbo.wks_component
+			                            WHERE wks_id='{EscapeLiteral(wks_id)}' AND workorder='{EscapeLiteral(v_wo)}' )  and a.lot_qty_remaining-a.serial_requirement<0 and a.workorder='{EscapeLiteral(v_wo)}'";
+                var notEnoughList = _packMaterialLotRepository.GetDataBySql(notEnoughSql);
+                if (notEnoughList.Count > 0)
+                {
+                    foreach (var item in new BaseService<LotNoEnough>().ConvertDynamicToDto(notEnoughList))
+                    {
+                        var newMaterial = resultInfo_auto.FindAll(s => s.part_type == item.part_type && s.workorder == item.workorder && s.wks_id == wks_id).OrderByDescending(x => x.created).FirstOrDefault();
+                        if (newMaterial == null)
+                        {
+                            response.ErrMsg = Lang.KH2(20902, "材料不足,请补充材料,子批:【{0}】", item.lot_nbr);
+                            return response;
+                        }
+                        if (_wksComponentRepository.Delete(x => x.lot_nbr == item.lot_nbr && x.part_type == item.part_type && x.wks_id == wks_id && x.workorder == item.workorder))
+                        {
+                            var component = new wks_component();
+                            component.wks_id = wks_id;
+                            component.workorder = v_wo;
+                            component.part_type = newMaterial?.part_type;
+                            component.part_nbr = newMaterial?.part_nbr;
+                            component.lot_nbr = newMaterial?.lot_nbr;
+                            component.lot_status = 1;
+                            var insertMsg = _wksComponentRepository.Insert(component);
+                            if (!insertMsg.IsEmpty())
+                            {
+                                Apewer.Logger.Write("PasssStationLot", "装框扣料", "装框扣料", $"同步子批{newMaterial?.lot_nbr}上料信息失败:{insertMsg}");
+                                response.ErrMsg = Lang.KH2(20902, "材料不足,请补充材料,子批:【{0}】", newMaterial?.lot_nbr);
+                                return response;
+                            }
+                            Apewer.Logger.Write("PasssStationLot", "装框扣料", "装框扣料", $"同步子批{newMaterial?.lot_nbr}上料信息成功");
+                        }
+                    }
+                }
+            }
+            var shiftType = _dfShiftTypeRepository.GetClassTime(DateTime.Now, v_shift_type);
+            var trace = new trace_workstation_visit(){
+                serial_nbr = SerialNo,
+                schedule_nbr = v_wo,
+                wks_id = wks_id,
+                wks_visit_date = DateTime.Now,
+                visit_type = "P",
+                shift_type = Convert.ToByte(v_shift_type),
+                Operator = UserName,
+                other_user = Operator,
+                ClassTime = v_classTime.IsEmpty() ? Convert.ToDateTime(DateTime.Now.ToLongDateString()) : Convert.ToDateTime(v_classTime),
+                ClassTypeName = ClassTypeName,
+                ProcessCode = "M45"
+            };
+
+            _logger.LogInformation(DateTime.Now.Lucid() + SerialNo + "装框过站事务提交");
+            var isSucc = _unitOfWork.InTran(() =>
+            {
+                //1、插入trace
+                var s1 = _traceWorkstationVisitRepository.SaveTraceWorkstationVisit(trace);
+                if (materialLegal && bomlist.Count > 0)
+                {
+                    //2、材料组件关系
+                    #region 批量插入
+
+                    StringBuilder builder = new StringBuilder();
+                    builder.Append(@"  INSERT INTO dbo.trace_componnet_lot(wks_visit_aiid,serial_nbr,wks_id,wks_visit_date,part_type,part_nbr,supplier_code,lot_nbr )
+	    SELECT " + s1.ToString() + ",'" + EscapeLiteral(SerialNo) + "',a.wks_id,'" + DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + "',a.part_type,a.part_nbr,b.supplier_code,a.lot_nbr");
+                    builder.Append(@"
+		FROM dbo.wks_component a
+		left JOIN dbo.pack_material_lot b ON a.lot_nbr=b.lot_nbr");
+                    builder.Append(@"
+		WHERE a.wks_id='" + EscapeLiteral(wks_id) + @"' AND a.workorder='" + EscapeLiteral(v_wo) + @"'  AND b.workorder='" + EscapeLiteral(v_wo) + @"';select @@identity");
+
+                    var sss = _traceComponnetLotRepository.InsetBySql(builder.ToString());
+                    #endregion
+
+                    //3、扣除物料数
+                    var sq = $@"	UPDATE pack_material_lot 
+	SET lot_qty_remaining=lot_qty_remaining-serial_requirement
+	WHERE lot_nbr IN ( SELECT lot_nbr FROM dbo.wks_component
+		WHERE wks_id='{EscapeLiteral(wks_id)}' AND workorder='{EscapeLiteral(v_wo)}' ) AND workorder='{EscapeLiteral(v_wo)}'";
+                    var b = _packMaterialLotRepository.UpdateBySql(sq);
+                    if (s1 < 1 || sss < 1 || b < 1)
+                    {
+                        response.ErrMsg = Lang.KH2(20901, "过站数据录入失败");
+                        return false;
+                    }
+                    _logger.LogInformation(DateTime.Now.ToString() + "装框过站sql:" + builder.ToString());
+                }
+                //4、修改process
+                var s3 = @"UPDATE assembly_status 
+	                                     SET process_idx= c.process_idx, process_code=c.process_code
+	                                     from assembly_status a
+                                      left join New_WorkOrder_info b on a.workorder = b.workorder
+                                      left join config_process c on c.process_group_id = b.ProcessGroupId and c.process_code ='M45' 
+                                      where serial_nbr = '" + EscapeLiteral(SerialNo) + @"'  and c.process_idx is not NULL";
+
+                var num = _assemblyStatusRepository.ExecuteSql(s3);
+                if (num < 1)
+                {
+                    response.ErrMsg = Lang.KH2(131067, "修改生码流程失败！！");
+                    return false;
+                }
+
+                return true;
+            });
+            _logger.LogInformation(DateTime.Now.Lucid() + SerialNo + "装框过站事务结束");
+
+            if (isSucc)
+            {
+                Apewer.RuntimeUtility.InBackground(() =>
+                {
+                    if (Config.Profile != "talbefen" && Config.M45HookOk.NotEmpty() && !wks_id.IsEmpty())
+                    {
+                        // 通知站点状态
+                        string url = Config.M45HookOk;
+                        Apewer.Json.ForceAll = true;
+                        var data = Apewer.Json.From(new
+                        {
+                            wks = wks_id.ToString(),
+                            status = "1"
+                        }).ToString().Bytes();
+
+                        var res2 = Apewer.NetworkUtility.HttpPost(url, data, 10 * 1000);
+                        if (res2.ResponseStatus != "200")
+                        {
+                            res2.Exception.ToString();
+                            Apewer.Logger.Write("装框过站钩子", "NG", res2.Exception);
+                            return;
+                        }
+                        var result = res2.ResponseData.Text();
+                        var jobj = Apewer.Json.From(result);
+                        var data1 = Apewer.Json.From(jobj["data"]);
+                        if (jobj["succeeded"].ToString() == "true")
+                        {
+                            if (data1["success"] != "true" && !string.IsNullOrEmpty(jobj["data"]))
+                            {
+                                var msg = data1["msg"].ToString();
+                            }
+                        }
+                        else
+                        {
+                            var msg = jobj["errors"].ToString();
+                        }
+
+                        Apewer.Logger.Write("装框过站钩子", "OK", result);
+                    }
+                });
+            }
+
+            return response;
+        }
+
+        /// <summary>
+        /// 获取子批列表
+        /// </summary>
+        /// <param name="wks_id"></param>
+        /// <param name="workorder"></param>
+        /// <returns></returns>
         public List<object> GetLotList(string wks_id, string workorder)
         {
-            // The work order must exist, because Order_Type is read from the first row without a
-            // null check.
-            wo_mfg Model = _workOrderRepository.GetWoListByWorkOrder(workorder).FirstOrDefault();
-            List<dynamic> result = new List<dynamic>();
-            string sql3;
-            if (Model.Order_Type != "Supervision")
+            var wos = _workOrderRepository.GetWoListByWorkOrder(workorder).FirstOrDefault();
+            List<object> result = new List<object>();
+            if (wos.Order_Type != "Supervision")
             {
-                // The where clause on w keeps only lots bound to this station and work order,
-                // whatever their lot_status.
-                sql3 = $@" SELECT a.lot_nbr,a.lot_qty,a.part_nbr,c.part_type,
+                string sql = @" SELECT a.lot_nbr,a.lot_qty,a.part_nbr,c.part_type,
                                              c.descriptions part_desc,a.supplier_code,b.descriptions supplier,a.orig_batch_nbr,
                                              a.workorder,a.schedule_nbr,a.uom,a.lot_qty_remaining,a.serial_requirement,
                                              a.create_date,a.operator,d.descriptions part_type_desc,isnull(a.supplier_lot,'') supplier_lot
@@ -509,20 +693,22 @@ namespace WebMes_L8.Application.Services.Service.Manufacture
                                              left join mes_level4_iface.dbo.master_part c  on a.part_nbr=c.bom_part_nbr
                                              left join mes_level4_iface.dbo.df_part_type d on c.part_type=d.part_type
                                              left join mes_main.dbo.wks_component w on a.lot_nbr=w.lot_nbr and a.workorder = w.workorder
-						                             where w.wks_id='{EscapeSql(wks_id)}' and w.workorder='{EscapeSql(workorder)}'";
-                result = _packMaterialLotRepository.GetDataBySql(sql3);
+			 				 where w.wks_id='" + EscapeLiteral(wks_id) + "' and w.workorder='" + EscapeLiteral(workorder) + "'";
+                result = _packMaterialLotRepository.GetDataBySql(sql);
                 return result;
             }
             else
             {
-                // For Supervision orders each bound lot is shown with its primary part's details.
-                // Lots for which no primary-part lot is found are left out of the result.
-                List<wks_component> llot = _wksComponentRepository.QueryList(s=>s.wks_id ==wks_id&&s.workorder == workorder);
-                if (llot.Count != 0)
+                var list = _wksComponentRepository.QueryList(s => s.wks_id == wks_id && s.workorder == workorder);
+                if (list.Count == 0)
                 {
-                    foreach (string lot_nbr in llot.Select(s=>s.lot_nbr))
-                    {
-                        string sql2222 = $@"  select  a.part_nbr v_p_part_nbr,
+                    return result;
+                }
+                var lotnums = list.Select(s => s.lot_nbr);
+
+                foreach (var lotNbr in lotnums)
+                {
+                    var q = $@"  select  a.part_nbr v_p_part_nbr,
                                                c.descriptions v_p_part_desc,
                                                a.supplier_code v_p_supplier_code,
                                                d.descriptions v_p_supplier
@@ -530,7 +716,7 @@ namespace WebMes_L8.Application.Services.Service.Manufacture
                                           config_bom_mfg b,
                                           mes_level4_iface.dbo.master_part c,
                                           mes_level4_iface.dbo.master_supplier d
-                                    where a.workorder='{ EscapeSql(workorder) }'
+                                    where a.workorder='{EscapeLiteral(workorder)}'
                                     and a.workorder=b.workorder
                                     and a.part_nbr=b.bom_part_nbr
                                     and b.is_primary='1'
@@ -539,61 +725,260 @@ namespace WebMes_L8.Application.Services.Service.Manufacture
                                     and c.part_type=(SELECT c.part_type
                                     FROM pack_material_lot a
                                     left join mes_level4_iface.dbo.master_part c  on a.part_nbr=c.bom_part_nbr
-                                    where a.lot_nbr ='{ EscapeSql(lot_nbr) }')  and a.part_nbr=(
+                                    where a.lot_nbr ='{EscapeLiteral(lotNbr)}')  and a.part_nbr=(
                                       select b.primary_part
                                       from pack_material_lot a
                                       left join config_bom_mfg b on a.part_nbr=b.bom_part_nbr and a.workorder=b.workorder
-                                      where a.workorder='{ EscapeSql(workorder) }' and a.lot_nbr='{ EscapeSql(lot_nbr)}')";
-                        List<dynamic> ff = _packMaterialLotRepository.GetDataBySql(sql2222);
-                        if (ff.Count != 0)
-                        {
-                            lotGetMode zzz = new BaseService<lotGetMode>().ConvertDynamicToDto(ff).FirstOrDefault();
-                            sql3 = $@" SELECT a.lot_nbr,a.lot_qty,'{EscapeSql(zzz.v_p_part_nbr)}' part_nbr,c.part_type,
-                                        '{EscapeSql(zzz.v_p_part_desc)}' part_desc, '{EscapeSql(zzz.v_p_supplier_code) }' supplier_code,'{EscapeSql(zzz.v_p_supplier)}'  supplier, a.orig_batch_nbr,
+                                      where a.workorder='{EscapeLiteral(workorder)}' and a.lot_nbr='{EscapeLiteral(lotNbr)}')";
+                    var o = _packMaterialLotRepository.GetDataBySql(q);
+                    if (o.Count != 0)
+                    {
+                        var v = new BaseService<lotGetMode>().ConvertDynamicToDto(o).FirstOrDefault();
+                        string sql = @" SELECT a.lot_nbr,a.lot_qty,'" + EscapeLiteral(v.v_p_part_nbr) + @"' part_nbr,c.part_type,
+                                        '" + EscapeLiteral(v.v_p_part_desc) + @"' part_desc, '" + EscapeLiteral(v.v_p_supplier_code) + @"' supplier_code,'" + EscapeLiteral(v.v_p_supplier) + @"'  supplier, a.orig_batch_nbr,
                                        a.workorder,a.schedule_nbr,a.uom,a.lot_qty_remaining,a.serial_requirement,
                                        a.create_date,a.operator,d.descriptions part_type_desc, isnull(a.supplier_lot, '') supplier_lot
                                          FROM pack_material_lot a
                                        left join mes_level4_iface.dbo.master_supplier b  on a.supplier_code = b.supplier_code
                                        left join mes_level4_iface.dbo.master_part c  on a.part_nbr = c.bom_part_nbr
                                        left join mes_level4_iface.dbo.df_part_type d on c.part_type = d.part_type
-                                       where a.workorder='{ EscapeSql(workorder)}'and a.lot_nbr = '{ EscapeSql(lot_nbr)}'";
-                            List<dynamic> ffh = _packMaterialLotRepository.GetDataBySql(sql3);
-                            result = result.Union(ffh).ToList();
-                        }
+                                       where a.workorder='" + EscapeLiteral(workorder) + @"'and a.lot_nbr = '" + EscapeLiteral(lotNbr) + @"'";
+                        var bomlist = _packMaterialLotRepository.GetDataBySql(sql);
+                        result = result.Union(bomlist).ToList();
                     }
                 }
+
                 return result;
             }
 
         }
 
         /// <summary>
-        /// Returns true when every part type on the BOM has at least one lot of that type.
-        /// Quantities are not compared. For example, BOM types A, A, B with lots of type A only
-        /// gives false, and an empty BOM gives true.
+        /// 判断子批是不是满足所有物料
         /// </summary>
-        public bool CheckLotIsadequate(List<dynamic> bomList, List<dynamic> lotList)
+        /// <param name="bomList"></param>
+        /// <param name="lotList"></param>
+        /// <returns></returns>
+        public bool CheckLotIsadequate(List<object> bomList, List<object> lotList)
         {
-            List<BomListDto> bomlist = new BaseService<BomListDto>().ConvertDynamicToDto(bomList);
-            List<LotListDto> lotlist = new BaseService<LotListDto>().ConvertDynamicToDto(lotList);
-            foreach (var model in bomlist.GroupBy(s => s.part_type).Select(s => new { name = s.Key, count = s.Count() }))
+            var bom = new BaseService<BomListDto>().ConvertDynamicToDto(bomList);
+            var lot = new BaseService<LotListDto>().ConvertDynamicToDto(lotList);
+            var q = bom.GroupBy(s => s.part_type).Select(s => new { name = s.Key, qty = s.Count() });
+            foreach (var s in q)
             {
-                if (lotlist.FindAll(s => s.part_type == model.name).Count < 1)
-                {
+                if (lot.FindAll(S => S.part_type == s.name).Count < 1)
                     return false;
-                }
             }
             return true;
         }
 
         /// <summary>
-        /// Doubles every single quote so the value can sit inside a '...' SQL literal, e.g. a'b
-        /// becomes a''b. A null value gives null back, and string interpolation writes null as
-        /// empty text, so the literal becomes ''.
+        /// 机台过站
         /// </summary>
-        private static string EscapeSql(string value)
+        /// <param name="Sn">组件序列号</param>
+        /// <param name="wks_id">机台号</param>
+        /// <returns></returns>
+        public string FramingVisit(string Sn, string wks_id)
+        {
+            if (Sn.IsEmpty())
+            {
+                return Lang.KH2(130948, "序列号输入为空");
+            }
+            //01 判断扫描站点是否正确，获取站点信息
+            var wksCode = string.Empty;
+            var queryWks = _configWorkStationRepository.QuerySingle(s => s.wks_id == wks_id && s.process_code == "M45");
+            if (queryWks == null)
+            {
+                return Lang.KH2(1, "未获取到【{0}】对应的叠层机台数据", wks_id);
+            }
+            wksCode = queryWks.wks_id;
+            //02 获取组件序列号信息
+            var snInfo = _assemblyStatusRepository.QuerySingle(x => x.serial_nbr == Sn);
+            if (snInfo == null)
+            {
+                return Lang.KH2(130949, "组件序列号未生码，无法过站");
+            }
+            //03 判断组件是不是良品可以过站
+            if (snInfo.serial_status != "G")
+            {
+                return Lang.KH2(130103, "组件：【{0}】当前状态不为Good，过站失败", Sn);
+            }
+            //04 判断工单的状态和正误 获取当前组件所在工序
+            var passinfoSql = $@" select a.serial_nbr,b.wo_status,c.workorder,c.ProcessGroupId,d.process_idx from assembly_status a
+ left join wo_mfg b on b.workorder =a.workorder
+ left join New_WorkOrder_info c on c.workorder =a.workorder
+ left join config_process d on d.process_group_id =c.ProcessGroupId and d.process_code = 'M45'
+ where a.serial_nbr ='{EscapeLiteral(Sn)}'";
+            var passinfo = _assemblyStatusRepository.Query<SerialData>(passinfoSql).FirstOrDefault(); ;
+            if (passinfo == null)
+            {
+                return Lang.KH2(130949, "组件序列号未生码，无法过站");
+            }
+            if (passinfo.wo_status != "O")
+            {
+                return Lang.KH2(130106, "工单号：【{0}】无效或者已关闭，无法过站", snInfo.workorder);
+            }
+            if (passinfo.workorder.IsEmpty())
+            {
+                return Lang.KH2(130107, "工单号：【{0}】无效，无法过站", snInfo.workorder);
+            }
+            #region 获取全部的站点类型
+            var sqlq = @"select * from mes_main.dbo.df_processes where active_flag = 1";
+            var processesList = _assemblyStatusRepository.Query<df_processes>(sqlq).ToList();
+            #endregion
+            //前站过站后站判断
+            if (snInfo.process_idx + 1 != passinfo.process_idx)
+            {
+                var crocesses = _cfgProcessRepository.QueryList(x => x.process_group_id.ToString() == passinfo.ProcessGroupId);
+                var process = crocesses.Find(s => s.process_idx == snInfo.process_idx + 1);
+
+                var descripti = processesList.Find(s => s.process_code == process?.process_code);
+                if (Config.AutoTraceMode)
+                {
+                    if(_passingStationService.CheckAndSupplyPassStation(snInfo.serial_nbr, snInfo.workorder, snInfo.process_idx.ToString(), "M45", wksCode, "") != "")
+                    {
+                        _logger.LogInformation(DateTime.Now.ToString() + "装框站点补充过站信息:" + passinfo?.ToString());
+                    }
+                    if (_assemblyStatusRepository.QuerySingle(x => x.serial_nbr == Sn).process_idx + 1 != passinfo.process_idx)
+                    {
+                        return Lang.KH2(21282, "组件:【{0}】当前站点在【{1}】不在装框，过站失败", Sn, descripti?.descriptions);
+                    }
+                }
+                else
+                {
+                    return Lang.KH2(21282, "组件:【{0}】当前站点在【{1}】不在装框，过站失败", Sn, descripti?.descriptions);
+                }
+            }
+            //05 获取当前工序需要的物料
+            var boMfgs = _cfgBomMfgRepository.QueryList(x => x.workorder == snInfo.workorder && x.process_code == "M45");
+            if (boMfgs == null)
+            {
+                return Lang.KH2(21283, "工单:【{0}】未维护装框站点的物料，请先维护物料后再进行过站", snInfo.workorder);
+            }
+            //06 获取机台绑定的子批
+            var autoBondingList = _workOrderInfoRepository.GetBindList(snInfo.workorder, wksCode);
+            if (autoBondingList.Count == 0)
+            {
+                return Lang.KH2(130958, "机台号:【{0}】未绑定工单:【{1}】的子批号，请绑定物料子批号", wksCode, snInfo.workorder);
+            }
+            var groupByInfo = autoBondingList.GroupBy(s => s.part_type);
+            var resultBom2 = boMfgs.GroupBy(x => x.part_type);
+            var materialVisit = new List<trace_componnet_lot>();
+            var lotNbrs = new List<string>();
+
+            foreach (var mbom in resultBom2)
+            {
+                //是否启用了合批扣料先对数据进行预处理
+                if (Config.MaterialLotAutoMerge)
+                {
+                    //拿出来在叠层机台绑定的物料在给定的部件类型部件碱式小于物料需求子批数量>0的物料
+                    var queryList1 = autoBondingList.FindAll(s => s.part_type == mbom.Key && s.lot_qty_remaining < s.serial_requirement && s.lot_qty_remaining > 0);
+                    //从机台绑定的同类型物料中找到剩余数量最多的物料(如果没有就是IsDefault为true就是什么都没有)
+                    var queryList2 = autoBondingList.FindAll(x => x.part_type == mbom.Key).OrderByDescending(x => x.lot_qty_remaining).FirstOrDefault();
+                    if (queryList1.Count() > 0 && !queryList2.IsDefault())
+                    {
+                        foreach (var item in queryList1)
+                        {
+                            if (item.lot_nbr == queryList2.lot_nbr)
+                                continue;
+                            var sqk = $@" UPDATE mes_main.dbo.pack_material_lot  
+                                            SET lot_qty_remaining = CASE 
+                                                WHEN lot_nbr = '{EscapeLiteral(item.lot_nbr)}' THEN 0
+                                                WHEN lot_nbr = '{EscapeLiteral(queryList2.lot_nbr)}' THEN {queryList2.lot_qty_remaining + item.lot_qty_remaining}
+                                                ELSE lot_qty_remaining
+                                            END
+                                            WHERE lot_nbr in ( '{EscapeLiteral(item.lot_nbr)}', '{EscapeLiteral(queryList2.lot_nbr)}') AND workorder = '{EscapeLiteral(snInfo.workorder)}'";
+                            var ip = _packMaterialLotRepository.UpdateBySql(sqk);
+                            if (ip > 0)
+                            {
+                                queryList2.lot_qty_remaining += item.lot_qty_remaining;
+                                Apewer.Logger.Write("子批【" + item.lot_nbr + "】、【" + queryList2.lot_nbr + "】，并批成功");
+                            }
+                        }
+                    }
+                    //批完数据重新获取item重新判断物料够不够
+                    autoBondingList = _workOrderInfoRepository.GetBindList(snInfo.workorder, wksCode);
+                }
+                var list = autoBondingList.FindAll(s => s.part_type == mbom.Key && s.lot_qty_remaining >= s.serial_requirement && s.lot_qty_remaining > 0);
+
+                if (list.Count() == 0)
+                {
+                    return Lang.KH2(132171, "机台号:【{0}】在工单:【{1}】绑定的物料子批号不足，请换料", wksCode, snInfo.workorder);
+                }
+
+                var lot = list.OrderByDescending(s => s.created).FirstOrDefault();
+                var info = new trace_componnet_lot
+                {
+                    serial_nbr = Sn,
+                    wks_id = wksCode,
+                    wks_visit_date = DateTime.Now,
+                    part_type = lot.part_type,
+                    part_nbr = lot.part_nbr
+                };
+                info.lot_nbr = lot.lot_nbr;
+                info.supplier_code = lot.supplier_code;
+
+                lotNbrs.Add(lot.lot_nbr);
+                materialVisit.Add(info);
+            }
+            var sq = $@"	UPDATE pack_material_lot 
+	SET lot_qty_remaining=lot_qty_remaining-serial_requirement
+	WHERE lot_nbr IN ('{string.Join("','", lotNbrs.Select(x => EscapeLiteral(x)))}') 
+	AND workorder='{EscapeLiteral(snInfo.workorder)}' ";
+            //07、修改process_code
+            snInfo.process_idx = (byte)passinfo.process_idx;
+            snInfo.process_code = "M45";
+            snInfo.last_update = DateTime.Now;
+            var visit = new trace_workstation_visit
+            {
+                serial_nbr = snInfo.serial_nbr,
+                schedule_nbr = snInfo.workorder,
+                wks_id = wksCode,
+                wks_visit_date = DateTime.Now,
+                visit_type = "P",
+                shift_type = 1,
+                ProcessCode = "M45",
+                Operator = Config.AutoTraceMode ? "auto" : "system",
+            };
+            var msg = string.Empty;
+            _unitOfWork.InTran(() =>
+            {
+                if (!_assemblyStatusRepository.UpdateSingle(snInfo))
+                {
+                    msg = Lang.KH2(132047, "生码表更新失败！！");
+                    return false;
+                }
+                var vt = _traceWorkstationVisitRepository.AddSingle(visit);
+                if (vt == 0)
+                {
+                    msg = Lang.KH2(20894, "录入生码过站时间失败");
+                    return false;
+                }
+
+                foreach (var item in materialVisit)
+                {
+                    item.wks_visit_aiid = vt;
+                }
+
+                if (!_traceComponnetLotRepository.AddList(materialVisit))
+                {
+                    msg = Lang.KH2(20895, "录入物料过站数据失败");
+                    return false;
+                }
+                if (!Config.DoNotCost)
+                {
+                    _traceComponnetLotRepository.ExecuteSql(sq);
+                }
+
+                return true;
+            });
+            return msg;
+        }
+
+        private static string EscapeLiteral(string value)
         {
             return value?.Replace("'", "''");
         }
+
     }
 }
