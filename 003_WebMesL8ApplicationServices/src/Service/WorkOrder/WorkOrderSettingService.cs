@@ -1,21 +1,13 @@
-/*
- * Stores a work order's grading ranges and packing check conditions. Each write method returns an
- * empty string on success and a message string on any refusal or failure, so callers can show the
- * text as is. Grading rows are NormalGear records read and written through the gear repository. An
- * add is validated, checked for an exact duplicate, then checked for overlap against rows of the
- * same type and parent before it is inserted. Deleting a power range runs inside a unit-of-work
- * transaction, so the current ranges filed under that gear are removed with it or nothing is
- * removed. Packing conditions are one row per work order, updated when present and inserted
- * otherwise.
- */
+using FluentValidation;
+using Microsoft.Extensions.Logging;
+using NPOI.HSSF.Util;
+using RestSharp;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using FluentValidation.Results;
-using Microsoft.Extensions.Logging;
 using WebMes_L8.Application.Services.IService.IWorkOrder;
-using WebMes_L8.Domain.ViewModel;
 using WebMes_L8.Domain.Validator;
+using WebMes_L8.Domain.ViewModel;
 using WebMes_L8.Infrastructure.Entity.L8;
 using WebMes_L8.Infrastructure.Interfaces.IMaterial;
 using WebMes_L8.Infrastructure.Interfaces.ISystem;
@@ -24,13 +16,9 @@ using WebMes_L8.Infrastructure.unitOfWork;
 
 namespace WebMes_L8.Application.Services.Service.WorkOrder
 {
-    public class WorkOrderSettingService : IWorkOrderSettingService
+    public partial class WorkOrderSettingService : IWorkOrderSettingService
     {
         private readonly ILogger<WorkOrderSettingService> _logger;
-        /// <summary>
-        /// Shared transaction scope: DeleteSettingData begins it, then commits or rolls it back
-        /// around the gear deletes.
-        /// </summary>
         private readonly IUnitOfWork _unitOfWork;
         private readonly INormalGearRepository _normalGearRepository;
         private readonly IAssemblyStatusRepository _assemblyStatusRepository;
@@ -43,18 +31,7 @@ namespace WebMes_L8.Application.Services.Service.WorkOrder
         private readonly IRuleCreateNewWorkOrderRepository _ruleCreateNewWorkOrderRepository;
         private readonly IDfSourceRepository _dfSourceRepository;
         private readonly IWorkOrderInfoRepository _workOrderInfoRepository;
-        public WorkOrderSettingService(ILogger<WorkOrderSettingService> logger, IUnitOfWork unitOfWork,
-            INormalGearRepository normalGearRepository,
-            IAssemblyStatusRepository assemblyStatusRepository,
-            IWoPackConditionRepository woPackConditionRepository,
-            ICodeSectionRepository codeSectionRepository,
-            IProductAuthorizedStateRepository productAuthorizedStateRepository,
-            IWorkOrderRepository workOrderRepository,
-            IConfigTransferWORepository configTransferWORepository,
-            ICodeRuleRepository codeRuleRepository,
-            IRuleCreateNewWorkOrderRepository ruleCreateNewWorkOrderRepository,
-            IDfSourceRepository dfSourceRepository,
-            IWorkOrderInfoRepository workOrderInfoRepository)
+        public WorkOrderSettingService(ILogger<WorkOrderSettingService> logger, IUnitOfWork unitOfWork, INormalGearRepository normalGearRepository, IAssemblyStatusRepository assemblyStatusRepository, IWoPackConditionRepository woPackConditionRepository, ICodeSectionRepository codeSectionRepository, IProductAuthorizedStateRepository productAuthorizedStateRepository, IWorkOrderRepository workOrderRepository, IConfigTransferWORepository configTransferWORepository, ICodeRuleRepository codeRuleRepository, IRuleCreateNewWorkOrderRepository ruleCreateNewWorkOrderRepository, IDfSourceRepository dfSourceRepository, IWorkOrderInfoRepository workOrderInfoRepository)
         {
             _logger = logger;
             _unitOfWork = unitOfWork;
@@ -70,103 +47,96 @@ namespace WebMes_L8.Application.Services.Service.WorkOrder
             _dfSourceRepository = dfSourceRepository;
             _workOrderInfoRepository = workOrderInfoRepository;
         }
-
         /// <summary>
-        /// Lists gear rows for one work order filtered by type. Any repository exception is logged
-        /// and an empty list is returned, so an empty result does not tell "no rows" from "failed".
+        /// A repository failure is logged and an empty list is returned, so callers cannot tell an
+        /// error apart from a work order with no grades.
         /// </summary>
-        public List<object> GetSettingData(GetWoSettingModel model)
+        public List<Object> GetSettingData(GetWoSettingModel model)
         {
-            List<object> result = new List<object>();
-
+            List<Object> result = new List<Object>();
             try
             {
-                result = _normalGearRepository.GetNormalGearList(model.WorkOrder,model.Type);
+                result = _normalGearRepository.GetNormalGearList(model.WorkOrder, model.Type);
             }
-            catch (Exception e)
+            catch (Exception ex)
             {
-                _logger.LogError(e, e.Message + "--" + e.StackTrace);
+                _logger.LogError(ex, ex.Message + "--" + ex.StackTrace);
             }
             return result;
         }
-
         /// <summary>
-        /// Lists gear rows of every type for the work order. Errors likewise give an empty list.
+        /// This overload lists every type for the work order. It has the same error behavior as the
+        /// filtered overload above.
         /// </summary>
-        public List<object> GetSettingData(string workOrder)
+        public List<Object> GetSettingData(string workOrder)
         {
-            List<object> result = new List<object>();
-
+            List<Object> result = new List<Object>();
             try
             {
                 result = _normalGearRepository.GetNormalGearList(workOrder);
             }
-            catch (Exception e)
+            catch (Exception ex)
             {
-                _logger.LogError(e, e.Message + "--" + e.StackTrace);
+                _logger.LogError(ex, ex.Message + "--" + ex.StackTrace);
             }
             return result;
         }
 
-        /// <summary>
-        /// Adds one grading range and returns "" on success, otherwise the first message that
-        /// stopped it.
-        /// </summary>
         public string AddSettingData(AddWoSettingModel model)
         {
+            // An empty string means success. Any other value is a localized error text for the
+            // caller to show.
             string result = "";
+            var validator = new AddWoSettingModelValidator();
+            var validatorResult = validator.Validate(model);
 
-            // Validation runs before anything else and only its first error is returned, so a
-            // model with several problems shows them one per call.
-            AddWoSettingModelValidator addWoSettingModelValidator = new AddWoSettingModelValidator();
-            ValidationResult validationResults = addWoSettingModelValidator.Validate(model);
-            if (!validationResults.IsValid)
+            if (validatorResult.IsValid == false)
             {
-                return validationResults.Errors[0].ErrorMessage;
+                // Only the first validation error is returned, even when several rules fail.
+                return validatorResult.Errors[0].ErrorMessage;
             }
-
-            // Current ranges sit under a parent value held in ManagerData, so they must carry one.
-            // Other types may leave it empty.
-            if (model.Type == "NormalCurrentGear")
+            // A current grade must name the power grade it belongs to. Without one, it could not
+            // be found by the cascade delete in DeleteSettingData.
+            if (model.Type == "NormalCurrentGear" && string.IsNullOrEmpty(model.ManagerData))
             {
-                if (string.IsNullOrEmpty(model.ManagerData))
-                {
-                    return Lang.KH2(131925L, "上级参数不能为空");
-                }
+                return Lang.KH2(131925L, "上级参数不能为空");
             }
-            
             try
             {
-                // An existing row with the same work order, type, gear and parent rejects the add
-                // before any overlap test runs.
-                if (_normalGearRepository.GetCheckSingle(model.WorkOrder, model.Type, model.Gear,model.ManagerData).Any())
+                // The exact-duplicate check runs before the overlap check, so an identical entry
+                // reports "already exists" rather than "overlap".
+                var checks = _normalGearRepository.GetCheckSingle(model.WorkOrder, model.Type, model.Gear, model.ManagerData);
+                if (checks.Any())
                 {
-                    return  Lang.KH2(131926L, "此配置已存在，无法新增");
+                    return Lang.KH2(131926L, "此配置已存在，无法新增");
                 }
-
-                // Overlap is checked only for these four types. Any other type goes straight to
-                // insert.
+                // Only these four grade types get the overlap check. Other types only get the
+                // exact-duplicate check above.
                 if (model.Type == "NormalPowerGear" || model.Type == "NormalCurrentGear" || model.Type == "FallPowerGear" || model.Type == "FallCurrentGear")
                 {
-                    List<NormalGear> normalGearForCheck = _normalGearRepository.GetNormalGearForCheck(model.WorkOrder, model.Type);
-                    foreach (NormalGear normalGear in normalGearForCheck)
+                    var currentGears = _normalGearRepository.GetNormalGearForCheck(model.WorkOrder, model.Type);
+                    foreach (var item in currentGears)
                     {
-                        // Two ranges clash only when they share the same parent and overlap under
-                        // strict bounds, so ranges that just touch are allowed. Existing 400–405
-                        // against new 405–410 gives 400 < 410 true but 405 > 405 false, so it is
-                        // accepted, while new 404–410 is refused. decimal.Parse throws on text
-                        // that is not a number, and the catch below turns that into the generic
-                        // exception message.
-                        if (normalGear.ManagerData == model.ManagerData && normalGear.Min < decimal.Parse(model.Max) && normalGear.Max > decimal.Parse(model.Min))
+                        // Overlap is only checked among grades with the same parent value, so
+                        // different parents may reuse the same range.
+                        if (item.ManagerData == model.ManagerData)
                         {
-                            return Lang.KH2(131927L, "设置有交叉，无法新增");
+                            // Two ranges overlap when each starts below the other's end, so ranges
+                            // that only touch are allowed. With an existing 400–410, a new 410–420
+                            // passes because 410 > 410 is false, but 405–415 is rejected. A
+                            // non-numeric Min or Max makes decimal.Parse throw, which ends in the
+                            // generic error below.
+                            if (item.Min < decimal.Parse(model.Max) && item.Max > decimal.Parse(model.Min))
+                            {
+
+                                return Lang.KH2(131927L, "设置有交叉，无法新增");
+                            }
                         }
+
+
                     }
                 }
-
-                // Min and Max are parsed again here, and CreateTime takes the server's local
-                // clock.
-                NormalGear normalGear2 = new NormalGear
+                var data = new NormalGear
                 {
                     WorkOrder = model.WorkOrder,
                     Gear = model.Gear,
@@ -178,133 +148,129 @@ namespace WebMes_L8.Application.Services.Service.WorkOrder
                     CreateUser = model.UserName,
                     ManagerId = 0,
                     ManagerData = model.ManagerData,
+
                     FixedPackString = model.FixedPackString,
                 };
-                // An insert count of zero or less is treated as failure.
-                if (_normalGearRepository.AddNormalGear(normalGear2) <= 0)
+                var dataRow = _normalGearRepository.AddNormalGear(data);
+                // AddNormalGear returns the number of rows written, and zero or less counts as
+                // failure.
+                if (dataRow <= 0)
                 {
                     return Lang.KH2(130605L, "新增失败");
                 }
             }
-            catch (Exception e)
+            catch (Exception ex)
             {
-                // Any exception, parse errors included, is logged and reported as the generic
-                // exception message instead of being rethrown.
-                _logger.LogError(e, e.Message + "--" + e.StackTrace); 
+                _logger.LogError(ex, ex.Message + "--" + ex.StackTrace);
                 result = Lang.KH2(130666L, "执行异常");
             }
             return result;
         }
 
-        /// <summary>
-        /// Deletes one range by Id. For a power type it also removes the matching current ranges
-        /// for the same work order and gear, all in one transaction.
-        /// </summary>
         public string DeleteSettingData(DelWoSettingModel model)
         {
             string result = "";
+            var validator = new DelWoSettingModelValidator();
+            var validatorResult = validator.Validate(model);
 
-            DelWoSettingModelValidator delWoSettingModelValidator = new DelWoSettingModelValidator();
-            ValidationResult validationResults = delWoSettingModelValidator.Validate(model);
-            if (!validationResults.IsValid)
+            if (validatorResult.IsValid == false)
             {
-                return validationResults.Errors[0].ErrorMessage;
+                return validatorResult.Errors[0].ErrorMessage;
             }
-
-            
             try
             {
+                // The transaction covers the parent delete and the child delete so they succeed or
+                // fail together.
                 _unitOfWork.BeginTran();
-                // The row is read before it is deleted so that its WorkOrder and Gear can locate
-                // the dependent current ranges afterwards.
-                List<NormalGear> normalGearById = _normalGearRepository.GetNormalGearById(model.Id);
-                if(!normalGearById.Any())
+                var checks = _normalGearRepository.GetNormalGearById(model.Id);
+                if (!checks.Any())
                 {
                     _unitOfWork.RollBackTran();
                     return Lang.KH2(131928L, "此配置不存在，无法删除");
                 }
-                NormalGear normalGear = normalGearById.FirstOrDefault();
-                bool flag = _normalGearRepository.DeleteNormalGear(model.Id);
-                if (!flag)
+                // The row is read before it is deleted because its WorkOrder and Gear are needed
+                // afterwards to find its child current grades.
+                var check = checks.FirstOrDefault();
+                var targetResult = _normalGearRepository.DeleteNormalGear(model.Id);
+                if (!targetResult)
                 {
                     _unitOfWork.RollBackTran();
                     return Lang.KH2(131747L, "删除失败");
                 }
-                // The cascade follows model.Type as sent by the caller, not the Type stored on the
-                // row. NormalPowerGear maps to NormalCurrentGear and FallPowerGear to
-                // FallCurrentGear, while any other type deletes only the single row.
-                if(model.Type== "NormalPowerGear")
+                // The cascade is chosen by the request's Type. Deleting a power grade also removes
+                // the current grades under the same work order and gear. Any other type deletes
+                // only the single row.
+                if (model.Type == "NormalPowerGear")
                 {
-                    // Checking for dependents first skips the bulk delete when there are none. A
-                    // false return from that delete is treated as failure and rolls back the power
-                    // row's delete as well.
-                    if (_normalGearRepository.GetNormalGearBlow(normalGear.WorkOrder, normalGear.Gear, "NormalCurrentGear").Any())
+                    var current = _normalGearRepository.GetNormalGearBlow(check.WorkOrder, check.Gear, "NormalCurrentGear");
+                    if (current.Any())
                     {
-                        if (_normalGearRepository.DeleteNormalGearBlow(normalGear.WorkOrder, normalGear.Gear, "NormalCurrentGear") == false)
+                        var currentResult = _normalGearRepository.DeleteNormalGearBlow(check.WorkOrder, check.Gear, "NormalCurrentGear");
+                        // Failing to remove the child rows rolls back the power-grade delete too,
+                        // so a power grade is never removed while its current grades stay behind.
+                        if (!currentResult)
                         {
                             _unitOfWork.RollBackTran();
                             return Lang.KH2(132649L, "删除电流失败");
                         }
                     }
+
                 }
                 else if (model.Type == "FallPowerGear")
                 {
-                    if (_normalGearRepository.GetNormalGearBlow(normalGear.WorkOrder, normalGear.Gear, "FallCurrentGear").Any())
+                    var current = _normalGearRepository.GetNormalGearBlow(check.WorkOrder, check.Gear, "FallCurrentGear");
+                    if (current.Any())
                     {
-                        if (_normalGearRepository.DeleteNormalGearBlow(normalGear.WorkOrder, normalGear.Gear, "FallCurrentGear") == false)
+                        var currentResult = _normalGearRepository.DeleteNormalGearBlow(check.WorkOrder, check.Gear, "FallCurrentGear");
+                        if (!currentResult)
                         {
                             _unitOfWork.RollBackTran();
                             return Lang.KH2(132649L, "删除电流失败");
                         }
                     }
+
                 }
-                // Commits only after the row and all its dependents have been removed.
+                // Nothing is persisted until this commit. Every failure path above ends the
+                // transaction through a rollback.
                 _unitOfWork.CommitTran();
-                
             }
-            catch (Exception e)
+            catch (Exception ex)
             {
-                _logger.LogError(e, e.Message + "--" + e.StackTrace); 
-                // Rolling back here undoes a cascade that was only partly done when the exception
-                // was thrown.
+                _logger.LogError(ex, ex.Message + "--" + ex.StackTrace);
+                // An exception between BeginTran and the commit is undone here, so a partial
+                // cascade is not kept.
                 _unitOfWork.RollBackTran();
                 result = Lang.KH2(130666L, "执行异常");
             }
             return result;
         }
 
-
         /// <summary>
-        /// No try block here, so repository exceptions reach the caller instead of giving an empty
-        /// list.
+        /// Exceptions from the repository are not caught here and propagate to the caller.
         /// </summary>
         public List<WoPackCondition> GetWoPackCondition(string workOrder)
         {
             List<WoPackCondition> result = new List<WoPackCondition>();
-
             result = _woPackConditionRepository.GetWoPackCondition(workOrder);
-
             return result;
         }
 
         /// <summary>
-        /// Saves the packing conditions as an upsert. Unlike the gear methods there is no try
-        /// block, so repository exceptions propagate to the caller.
+        /// This method has no try/catch, so repository exceptions reach the caller instead of
+        /// becoming a message.
         /// </summary>
         public string UpdateWoPackCondition(UpdateWoPackConditionModel model)
         {
             string result = "";
-
-            UpdateWoPackConditionModelValidator updateWoPackConditionModelValidator = new UpdateWoPackConditionModelValidator();
-            ValidationResult validationResults = updateWoPackConditionModelValidator.Validate(model);
-            if (!validationResults.IsValid)
+            var validator = new UpdateWoPackConditionModelValidator();
+            var validatorResult = validator.Validate(model);
+            if (validatorResult.IsValid == false)
             {
-                return validationResults.Errors[0].ErrorMessage;
+                return validatorResult.Errors[0].ErrorMessage;
             }
-
-            // The whole row is rebuilt from the model on every save, so an update writes every
-            // check flag from the request, not only the ones that changed.
-            WoPackCondition condition = new WoPackCondition
+            // The whole record is rebuilt from the request on every save, so any flag the caller
+            // leaves out is stored with its default value.
+            var data = new WoPackCondition
             {
                 WorkOrder = model.WorkOrder,
                 CheckProduct = model.CheckProduct,
@@ -319,27 +285,31 @@ namespace WebMes_L8.Application.Services.Service.WorkOrder
                 LastUpdateTime = DateTime.Now,
                 LastUpdateUser = model.LastUpdateUser,
                 CheckWo = model.CheckWo,
+
                 CheckGlassSupplier = model.CheckGlassSupplier,
                 CheckFrameThickness = model.CheckFrameThickness,
                 CheckNyResult = model.CheckNyResult,
-                CheckJBoxStatus= model.CheckJBoxStatus,
+                CheckJBoxStatus = model.CheckJBoxStatus
+
+
+
             };
-            // Whether any row exists for the work order decides between update and insert.
-            List<WoPackCondition> woPackCondition = _woPackConditionRepository.GetWoPackCondition(model.WorkOrder);
-            if (woPackCondition.Any())
+            // A work order has at most one pack-condition record, so an existing one is updated
+            // and otherwise a new one is added.
+            var check = _woPackConditionRepository.GetWoPackCondition(model.WorkOrder);
+
+            if (check.Any())
             {
-                // A false result from the update is reported as an update failure.
-                bool flag = _woPackConditionRepository.UpdateWoPackCondition(condition);
-                if (!flag)
+                var dataResult = _woPackConditionRepository.UpdateWoPackCondition(data);
+                if (!dataResult)
                 {
                     return Lang.KH2(131909L, "更新失败");
                 }
             }
             else
             {
-                // A count of zero or less from the insert is reported as an add failure.
-                int i = _woPackConditionRepository.AddWoPackCondition(condition);
-                if (i<=0)
+                var dataResult = _woPackConditionRepository.AddWoPackCondition(data);
+                if (dataResult <= 0)
                 {
                     return Lang.KH2(132362L, "新增失败");
                 }
@@ -347,36 +317,28 @@ namespace WebMes_L8.Application.Services.Service.WorkOrder
 
             return result;
         }
-
-
-        /// <summary>
-        /// Deletes the work order's packing conditions after confirming some exist, so a missing
-        /// row gets a different message from a failed delete.
-        /// </summary>
         public string DeleteWoPackCondition(string workOrder)
         {
             string result = "";
-            
+
             try
             {
-                List<WoPackCondition> woPackCondition = _woPackConditionRepository.GetWoPackCondition(workOrder);
-                if (!woPackCondition.Any())
+                var check = _woPackConditionRepository.GetWoPackCondition(workOrder);
+                // A missing record is reported as an error rather than treated as already deleted.
+                if (!check.Any())
                 {
                     return Lang.KH2(131930L, "包装条件不存在，无法删除");
+
                 }
-                bool flag = _woPackConditionRepository.DelWoPackCondition(workOrder);
-                if (!flag)
+                var target = _woPackConditionRepository.DelWoPackCondition(workOrder);
+                if (!target)
                 {
                     return Lang.KH2(131747L, "删除失败");
                 }
-                
-
             }
-            catch (Exception e)
-            { 
-                // Exceptions are logged and turned into the generic exception message, matching
-                // the gear methods.
-                _logger.LogError(e, e.Message + "--" + e.StackTrace);
+            catch (Exception ex)
+            {
+                _logger.LogError(ex, ex.Message + "--" + ex.StackTrace);
                 result = Lang.KH2(130666L, "执行异常");
             }
             return result;
