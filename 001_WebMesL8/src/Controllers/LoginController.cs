@@ -60,7 +60,7 @@ namespace WebMes_L8.Controllers
                 lineId = autoComplete.LineId,
                 stationDes = autoComplete.StationDes,
                 stationCode = autoComplete.StationCode,
-                isSpecialUser = (int)autoComplete.IsSpecialUser,       // 是否特殊用户
+                isSpecialUser = autoComplete.IsSpecialUser,       // 是否特殊用户
                 btnRole = autoComplete.BtnRole,
 
 

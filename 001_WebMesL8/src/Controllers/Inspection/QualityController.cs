@@ -761,7 +761,7 @@ namespace WebMes_L8.Controllers.Inspection
                 };
                 for (int columnIndex = 1; columnIndex < heads.Count; columnIndex++)
                 {
-                    sheetNPOI.SetColumnWidth(columnIndex, (int)(50 * 100));
+                    sheetNPOI.SetColumnWidth(columnIndex, 50 * 100);
                 }
 
 

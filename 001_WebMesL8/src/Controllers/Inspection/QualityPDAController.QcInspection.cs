@@ -45,9 +45,7 @@ namespace WebMes_L8.Controllers.Inspection
             // Assigning the dynamic token to a string converts it at runtime; an absent "module"
             // field gives null here.
             string module = request.module;
-            // The cast throws at runtime if the service returns anything other than a
-            // List<object>.
-            return new JsonResult((List<object>)_qualityPDAService.QCrecord(module));
+            return new JsonResult(_qualityPDAService.QCrecord(module));
         }
 
 
@@ -57,7 +55,7 @@ namespace WebMes_L8.Controllers.Inspection
         {
             dynamic request = JsonConvert.DeserializeObject(Convert.ToString(para));
             string module = request.module;
-            return new JsonResult((List<object>)_qualityPDAService.DefectRecord(module));
+            return new JsonResult(_qualityPDAService.DefectRecord(module));
         }
 
         [HttpPost, Route("api/exteriorGrade/exteriorGrade")]
@@ -66,7 +64,7 @@ namespace WebMes_L8.Controllers.Inspection
         {
             dynamic request = JsonConvert.DeserializeObject(Convert.ToString(para));
             string module = request.module;
-            return new JsonResult((List<object>)_qualityPDAService.ExteriorGrade(module));
+            return new JsonResult(_qualityPDAService.ExteriorGrade(module));
         }
     }
 }

@@ -52,7 +52,7 @@ namespace WebMes_L8.Controllers.Inspection
         [HttpPost, Route("api/searchBigBad/searchBigBad")]
         public IActionResult searchBigBad()
         {
-            List<object> data = (List<object>)_qualityPDAService.searchBigBad();
+            List<object> data = _qualityPDAService.searchBigBad();
             return new JsonResult(data);
         }
 
@@ -61,7 +61,7 @@ namespace WebMes_L8.Controllers.Inspection
         {
             dynamic json = JsonConvert.DeserializeObject(Convert.ToString(para));
             string BigBad = json.BigBad;
-            List<object> data = (List<object>)_qualityPDAService.searchSmallBad(BigBad);
+            List<object> data = _qualityPDAService.searchSmallBad(BigBad);
             return new JsonResult(data);
         }
     }

@@ -93,7 +93,7 @@ namespace WebMes_L8.Controllers.Manufacture
                 string icbMsg = null;
                 var WeddingMsg = string.Empty;
                 // 通过机台号分配的区域配置来判断是否使用虚拟id
-                var areaInfo = (Json.From(_passingStationService.GetAreaByWks(model.WksId).FirstOrDefault(), false, 3, true) as Json).Object<df_areas>();
+                var areaInfo = Json.From(_passingStationService.GetAreaByWks(model.WksId).FirstOrDefault(), false, 3, true).Object<df_areas>();
                 if (areaInfo == null)
                 {
                     return Failure("机台【" + model.WksId + "】不属于任何车间。");

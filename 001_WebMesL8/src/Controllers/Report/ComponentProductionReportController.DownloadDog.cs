@@ -149,24 +149,24 @@ namespace WebMes_L8.Controllers.Report
                         string onlyftpport = "";
                         // An ELHTTPPORT row supplies the port for every image. Its address
                         // overrides the per-process host unless it is "" or "-".
-                        var onlyftp = ftpSetting.Find(s => ((dynamic)s).Sort == "ELHTTPPORT");
+                        var onlyftp = ftpSetting.Find(s => s.Sort == "ELHTTPPORT");
                         string onlyftpaddr = null;
                         if (onlyftp != null)
                         {
-                            onlyftpaddr = ((dynamic)onlyftp).Address as string;
+                            onlyftpaddr = onlyftp.Address as string;
                             if (onlyftpaddr == "" || onlyftpaddr == "-")
                             {
                                 onlyftpaddr = null;
                             }
-                            onlyftpport = ":" + ((dynamic)onlyftp).Port;
+                            onlyftpport = ":" + onlyftp.Port;
                         }
 
                         // Without a usable ELHTTPPORT address, a row whose Sort equals the item's
                         // process_code must exist to supply the host.
-                        var ftp1 = ftpSetting.Find(s => ((dynamic)s).Sort == item.process_code);
+                        var ftp1 = ftpSetting.Find(s => s.Sort == item.process_code);
 
                         //本地下载是一个路径，用于打包
-                        string url = "http://" + (onlyftpaddr == null ? ((dynamic)ftp1).Address : onlyftpaddr) + onlyftpport + newshareaddress;
+                        string url = "http://" + (onlyftpaddr == null ? ftp1.Address : onlyftpaddr) + onlyftpport + newshareaddress;
                         // The count of earlier identical paths is inserted before every '.' in the
                         // path. The second "x.jpg" becomes "x-1.jpg" and the third becomes
                         // "x-2.jpg".
@@ -189,7 +189,7 @@ namespace WebMes_L8.Controllers.Report
                 var res = new
                 {
                     data = lst,
-                    address = ((dynamic)ftpSetting[0]).Address
+                    address = ftpSetting[0].Address
                 };
                 return Success(res);
             }

@@ -102,7 +102,7 @@ namespace WebMes_L8.Controllers.Report
             var list = _componentProductionReportService.GetIVInfo(model.isList, ss1,
                 model.barcodeType, model.isDelegate,model.isIVMore,model.startTime,model.endTime,model.elType);
             report.IVlist = list;
-               ApiLog.Received("mes/lot/getIVReport", Newtonsoft.Json.JsonConvert.SerializeObject(model), "1", "得到IV查询结果数量:" + ((List<object>)report.IVlist).Count().ToString());
+               ApiLog.Received("mes/lot/getIVReport", Newtonsoft.Json.JsonConvert.SerializeObject(model), "1", "得到IV查询结果数量:" + report.IVlist.Count().ToString());
 
             return Success(report);
         }
