@@ -35,8 +35,8 @@ namespace WebMes_L8.Infrastructure.Repositories.WorkOrder
             Db.Ado.UseStoredProcedure().GetDataTable(sqlStr, p);
             // Reads the outputs by position after the call. A null v_err would throw on ToString.
             // The return value is always an empty string, so callers must use the out values.
-            sep_pos = ((SugarParameter)p[3]).Value.Int32();
-            v_err = ((SugarParameter)p[4]).Value.ToString();
+            sep_pos = p[3].Value.Int32();
+            v_err = p[4].Value.ToString();
             return ("");
         }
 
