@@ -172,7 +172,7 @@ namespace WebMes_L8.Application.Services.Service.Base
                 FROM assembly_status b 
                 left join mes_level2_iface.dbo.el a on a.serial_nbr=b.serial_nbr and a.process_code='{EscapeSql(sort)}'
                 left join pack_pallets c on b.pallet_nbr=c.pallet_nbr where b.serial_nbr= '{EscapeSql(serialNbr)}' order by a.wks_visit_date desc";
-            dynamic data = ((List<object>)_iAssemblyStatusRepository.GetAssemblyStatusBySql(sql)).FirstOrDefault();
+            dynamic data = _iAssemblyStatusRepository.GetAssemblyStatusBySql(sql).FirstOrDefault();
             if (data != null)
             {
                 return data.el_path;

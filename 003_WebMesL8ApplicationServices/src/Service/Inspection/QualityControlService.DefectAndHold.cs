@@ -82,9 +82,7 @@ namespace WebMes_L8.Application.Services.Service.Inspection
                 }
 
                 var serialCode = serialNbr.Trim().ToUpper();
-                // If the repository returns another collection type, this cast throws and the
-                // catch reports a reload failure.
-                list = (List<object>)_defectRepository.GetDefectListForQuality(serialCode);
+                list = _defectRepository.GetDefectListForQuality(serialCode);
             }
             catch (Exception ex)
             {

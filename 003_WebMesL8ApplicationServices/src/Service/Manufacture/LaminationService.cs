@@ -513,7 +513,7 @@ WHERE a.serial_nbr = '{EscapeSql(code)}' and a.process_code = cp.process_code";
                 return response;
             }
 
-            var woInfo = _workOrderRepository.GetWoListByWorkOrder(model.v_wo).FirstOrDefault() as wo_mfg;
+            var woInfo = _workOrderRepository.GetWoListByWorkOrder(model.v_wo).FirstOrDefault();
 
             #region 如果工单有分批时间限制
             if (woInfo != null && woInfo.customer == "JK")
@@ -865,7 +865,7 @@ WHERE a.serial_nbr = '{EscapeSql(code)}' and a.process_code = cp.process_code";
                 return response;
             }
 
-            var woInfo = _workOrderRepository.GetWoListByWorkOrder(model.v_wo).FirstOrDefault() as wo_mfg;
+            var woInfo = _workOrderRepository.GetWoListByWorkOrder(model.v_wo).FirstOrDefault();
 
             var wo_component = new wks_component_auto()
             {
@@ -969,7 +969,7 @@ WHERE a.serial_nbr = '{EscapeSql(code)}' and a.process_code = cp.process_code";
         /// <returns></returns>
         public List<object> GetLotListOld(string wks_id, string workorder)
         {
-            var woInfo = _workOrderRepository.GetWoListByWorkOrder(workorder).FirstOrDefault() as wo_mfg;
+            var woInfo = _workOrderRepository.GetWoListByWorkOrder(workorder).FirstOrDefault();
 
             var wksCom = new List<object>();
 
@@ -1066,7 +1066,7 @@ WHERE a.serial_nbr = '{EscapeSql(code)}' and a.process_code = cp.process_code";
         {
             _wksComponentRepository.DeleteExact(s => s.wks_id == wks_id && s.workorder == workorder && s.lot_nbr == vLot);
 
-            var woInfo = _workOrderRepository.GetWoListByWorkOrder(workorder).FirstOrDefault() as wo_mfg;
+            var woInfo = _workOrderRepository.GetWoListByWorkOrder(workorder).FirstOrDefault();
 
             var lotNbrList = _wksComponentRepository.QueryList(s => s.wks_id == wks_id && s.workorder == workorder).Select(s => s.lot_nbr);
             var wksCom = new List<object>();
@@ -1164,7 +1164,7 @@ WHERE a.serial_nbr = '{EscapeSql(code)}' and a.process_code = cp.process_code";
         public string FetchIcbData(string wks_id, string serial_nbr, string username, object areaInfo, ref string vId)
         {
             var area = areaInfo as df_areas;
-            if (area == null && areaInfo != null) area = (Apewer.Json.From(areaInfo, false, 3, true) as Apewer.Json)?.Object<df_areas>();
+            if (area == null && areaInfo != null) area = Apewer.Json.From(areaInfo, false, 3, true)?.Object<df_areas>();
             var url = area?.overlay_composer_url;
             if (url.IsEmpty()) url = Config.OverlayComposerUrl;
             if (url.IsEmpty()) return "未配置虚拟id接口";

@@ -72,9 +72,7 @@ namespace WebMes_L8.Application.Services.Service.Manufacture
             {
                 return "请选择车间";
             }
-            // The cast needs the repository to return a List<object>; any other collection type
-            // throws InvalidCastException here.
-            data = (List<Object>)_workOrderInfoRepository.GetSelectedWo(areaCode);
+            data = _workOrderInfoRepository.GetSelectedWo(areaCode);
             return "";
         }
 

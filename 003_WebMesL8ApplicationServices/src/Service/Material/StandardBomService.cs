@@ -249,7 +249,7 @@ namespace WebMes_L8.Application.Services.Service.Material
                     }
 
                     //供应商
-                    List<object> supplierList = (List<object>)_cfgBomIdRepository.CheckSupplier(item.Supplier);
+                    List<object> supplierList = _cfgBomIdRepository.CheckSupplier(item.Supplier);
                     if (!supplierList.Any())
                     {
                         errorList.Add(Lang.KH2(130523, "【SupplierCode：【{0}】】供应商代码不存在，无法新增，请在备料模块-原材料供应商配置中维护", item.Supplier));

@@ -171,7 +171,7 @@ order by x.wks_visit_date desc) y ";
                            inner join mes_main.dbo.config_workstation b on a.wks_id=b.wks_id 
                            inner join mes_main.dbo.df_processes g on b.process_code=g.process_code
                             where serial_nbr='" + EscapeSql(serialNbr) + "' order by aiid desc";
-            return ((List<object>)_traceWorkstationVisitRepository.GetBySQL(strSql)).FirstOrDefault();
+            return _traceWorkstationVisitRepository.GetBySQL(strSql).FirstOrDefault();
 
         }
 

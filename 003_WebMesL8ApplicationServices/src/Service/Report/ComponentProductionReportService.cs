@@ -225,10 +225,10 @@ namespace WebMes_L8.Application.Services.Service.Report
             // handled, so no query is sent.
             if (sql.NotEmpty())
             {
-                // GetBySQL's result is cast to List<object>, serialized to JSON and read back as
+                // GetBySQL's result is serialized to JSON and read back as
                 // ELData. Columns therefore map by name onto fields such as serial_nbr and
                 // el_path.
-                dataList = Json.From((List<object>)_assemblyStatusRepository.GetBySQL(sql)).Array<ELData>();
+                dataList = Json.From(_assemblyStatusRepository.GetBySQL(sql)).Array<ELData>();
             }
 
             // For el_previous, one row per serial is kept: the only row if there is one, otherwise
@@ -304,7 +304,7 @@ namespace WebMes_L8.Application.Services.Service.Report
             ELData[] dataList = new ELData[0];
             if (sql.NotEmpty())
             {
-                dataList = Json.From((List<object>)_assemblyStatusRepository.GetBySQL(sql)).Array<ELData>();
+                dataList = Json.From(_assemblyStatusRepository.GetBySQL(sql)).Array<ELData>();
             }
 
             // Same el_previous reduction as in GetELInfor. With several EL types, all rows of a
@@ -358,8 +358,7 @@ namespace WebMes_L8.Application.Services.Service.Report
 
             if (!string.IsNullOrEmpty(sql))
             {
-                // GetBySQL's result must be a List<object>; any other type makes this cast throw.
-                dataList = (List<object>)_assemblyStatusRepository.GetBySQL(sql);
+                dataList = _assemblyStatusRepository.GetBySQL(sql);
             }
 
             return dataList;
@@ -388,7 +387,7 @@ namespace WebMes_L8.Application.Services.Service.Report
 
             if (!string.IsNullOrEmpty(sql))
             {
-                dataList = (List<object>)_assemblyStatusRepository.GetBySQL(sql);
+                dataList = _assemblyStatusRepository.GetBySQL(sql);
 
                 // Rows are grouped by each row's pallet_nbr member, read dynamically, and
                 // flattened again. Rows of one pallet become adjacent, with pallets in order of

@@ -1222,7 +1222,7 @@ namespace WebMes_L8.Application.Services.Service.User
                 }
 
                 //核查按钮权限
-                var btnPower = (List<object>)_buttonGroupRepository.GetCheckBtn(user, btnName);
+                var btnPower = _buttonGroupRepository.GetCheckBtn(user, btnName);
                 if (btnPower.Count < 1)
                 {
                     return Lang.KH2(131813, "没有权限");
@@ -1245,7 +1245,7 @@ namespace WebMes_L8.Application.Services.Service.User
         public string AutoCheckUser(string userName, string BtnName)
         {
             //核查按钮权限
-            var btnPower = (List<object>)_buttonGroupRepository.GetCheckBtn(userName, BtnName);
+            var btnPower = _buttonGroupRepository.GetCheckBtn(userName, BtnName);
             if (btnPower.Count < 1)
             {
                 return Lang.KH2(131949, "没有权限");

@@ -159,7 +159,7 @@ namespace WebMes_L8.Application.Services.Service.WorkOrder
 
                         // A missing container_complete on the old row is normalized to 0 before it
                         // is copied.
-                        if (!((object)ces).IsNull() && ((object)ces.container_complete).IsNull())
+                        if (!ces.IsNull() && ces.container_complete.IsNull())
                             ces.container_complete = 0;
 
                         // woCodeRuleList was read before the delete, so container_complete is
@@ -172,7 +172,7 @@ namespace WebMes_L8.Application.Services.Service.WorkOrder
                             SourceGroup_Desc = data.CodeSection_Decs,
                             Source_Code = data.source_value,
                             Source_Desc = data.source_desc,
-                            container_complete = ((object)ces).IsNull() ? 0 : ces.container_complete,
+                            container_complete = ces.IsNull() ? 0 : ces.container_complete,
                             Attribute = attribute
                         };
                     }

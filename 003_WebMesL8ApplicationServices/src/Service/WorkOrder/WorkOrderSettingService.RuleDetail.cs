@@ -22,9 +22,7 @@ namespace WebMes_L8.Application.Services.Service.WorkOrder
 
             try
             {
-                // The result must be a List<dynamic>. Any other type throws, is caught below and
-                // gives an empty list.
-                var rule = (List<dynamic>)_codeSectionRepository.GetRuleList2(codeRule);
+                var rule = _codeSectionRepository.GetRuleList2(codeRule);
 
                 rule.ForEach(x =>
                 {

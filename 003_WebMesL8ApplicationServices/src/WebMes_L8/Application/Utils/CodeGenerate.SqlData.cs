@@ -29,7 +29,7 @@ namespace WebMes_L8.Application.Utils
             {
                 throw (new Exception(Lang.KH2(50626L, "自定义sql条件存在问题")));
             }
-            string sql = (string)str;
+            string sql = str;
             string startNum = (string)rule.startfrom ?? "";
             sql = sql.Replace("~$", startNum + "(").Replace("#$", "," + rule.CodeSection_Lenght + ")");
 

@@ -125,9 +125,9 @@ namespace WebMes_L8.Application.Utils
                         // Keeps the rightmost characters when the value is too long, then
                         // left-pads with zeros. For example, with length 3, "12345" becomes "345"
                         // and "7" becomes "007".
-                        if (((string)input).Length > (int)rule.CodeSection_Lenght)
+                        if (input.Length > (int)rule.CodeSection_Lenght)
                         {
-                            input = ((string)input).Substring(((string)input).Length - (int)rule.CodeSection_Lenght);
+                            input = input.Substring(input.Length - (int)rule.CodeSection_Lenght);
                         }
                         id = (input).PadLeft((int)rule.CodeSection_Lenght, '0');
                         break;

@@ -152,7 +152,7 @@ namespace WebMes_L8.Application.Utils
                           "left join mes_main.dbo.wo_mfg mfg on sta.ex_workorder = mfg.workorder\r\n" +
                           "left join mes_main.dbo.config_finalgrade fi on fi.customer = mfg.customer and fi.final_grade = sta.final_grade\r\n" +
                           "where sta.serial_nbr = '" + (serial_nbr ?? "").Replace("'", "''") + "'";
-            var data_raw = ((IRepository<wo_mfg>)_workOrderRepository).GetBySQL(sql).ToList();
+            var data_raw = _workOrderRepository.GetBySQL(sql).ToList();
              
             dynamic fda = data_raw != null ? data_raw.FirstOrDefault() : null;
             // Returns null when no row is found or when the grade has no configuration for the
