@@ -65,8 +65,7 @@ namespace WebMes_L8.Controllers
         /// <param name="attachment">指示浏览器显示文件对话框，并获取文件名。</param>
         public static IActionResult Bytes(byte[] bytes, string contentType = "application/octet-stream", string attachment = null)
         {
-            var result = new RawResult(bytes, contentType, attachment);
-            return result;
+            return new RawResult(bytes, contentType, attachment);
         }
 
         public static IActionResult Text(string text, string contentType = "text/plain; charset=utf-8")

@@ -29,8 +29,7 @@ namespace WebMes_L8.Controllers
             return Call(() =>
             {
                 
-                var list = _wms.GetPallet(new[] { pallet_nbr });
-                return list;
+                return _wms.GetPallet(new[] { pallet_nbr });
             });
             
         }
@@ -44,8 +43,7 @@ namespace WebMes_L8.Controllers
         {
             return Call(() =>
             {
-                var list1 = _wms.CallErpStockIn(UserName, pallet, stock, location,salesman,  type,lotno);
-                return list1;
+                return _wms.CallErpStockIn(UserName, pallet, stock, location,salesman,  type,lotno);
             });
         }
 
@@ -60,8 +58,7 @@ namespace WebMes_L8.Controllers
         {
             return Call(() =>
             {
-                var list1 = _wms.CallErpStockIn(UserName, model.pallet, model.stock, model.location,model.salesman,  model.type,model.lotno);
-                return list1;
+                return _wms.CallErpStockIn(UserName, model.pallet, model.stock, model.location,model.salesman,  model.type,model.lotno);
             });
             
         }
@@ -78,8 +75,7 @@ namespace WebMes_L8.Controllers
             
             return Call(() =>
             {
-                var result = _wms.ChangePalletStauts(UserName, pallet_nbr);
-                return result;
+                return _wms.ChangePalletStauts(UserName, pallet_nbr);
             });
             
         }
@@ -95,8 +91,7 @@ namespace WebMes_L8.Controllers
         {
             return Call(() =>
             {
-                var result = _wms.GetUnapprovalLog();
-                return result;
+                return _wms.GetUnapprovalLog();
             }); ;
         }
     }

@@ -66,8 +66,7 @@ namespace WebMes_L8.Controllers.Inspection
             try
             {
                 string checkOut = _qualityControlService.GetQualityDetail(serialNbr, out QualityControlReturnModel returnModel);
-                var result = string.IsNullOrEmpty(checkOut) ? Success(returnModel) : Failure(checkOut);
-                return result;
+                return string.IsNullOrEmpty(checkOut) ? Success(returnModel) : Failure(checkOut);
             }
             catch (Exception ex)
             {
@@ -88,8 +87,7 @@ namespace WebMes_L8.Controllers.Inspection
             try
             {
                 string checkOut = _qualityControlService.GetQualityZFDetail(serialNbr, out QualityControlReturnModel returnModel);
-                var result = string.IsNullOrEmpty(checkOut) ? Success(returnModel) : Failure(checkOut);
-                return result;
+                return string.IsNullOrEmpty(checkOut) ? Success(returnModel) : Failure(checkOut);
             }
             catch (Exception ex)
             {

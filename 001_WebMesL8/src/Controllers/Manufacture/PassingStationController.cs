@@ -165,8 +165,7 @@ namespace WebMes_L8.Controllers.Manufacture
             // A null result from GetUserInfo means no user was found.
             if (entity == null)
             {
-                IActionResult actionResult = Failure(Lang.KH2(130670, "未查到用户"));
-                return actionResult;
+                return Failure(Lang.KH2(130670, "未查到用户"));
             }
             return Success(entity);
         }

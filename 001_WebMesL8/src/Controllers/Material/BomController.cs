@@ -220,8 +220,7 @@ namespace WebMes_L8.Controllers.Material
             {
                 // The service builds the whole response message, so the file content and headers
                 // are decided there.
-                var response = _bomService.DownloadMasterPart(model);
-                return response;
+                return _bomService.DownloadMasterPart(model);
             }
             catch (Exception ex)
             {

@@ -576,8 +576,7 @@ namespace WebMes_L8.Controllers.Production
             string res = _repairService.RepairInfoInput(requset);
             if (!res.IsEmpty())
             {
-                var featureBack = Failure(res);
-                return featureBack;
+                return Failure(res);
             }
             return Success("");
 

@@ -78,8 +78,7 @@ namespace WebMes_L8.Controllers.System
             // An id above int.MaxValue would also fail to parse and be reported as a failure.
             if (!int.TryParse(output, out temp))
             {
-                var failureResult = Failure(output);
-                return failureResult;
+                return Failure(output);
             }
             return Success(output);
         }
@@ -386,8 +385,7 @@ namespace WebMes_L8.Controllers.System
             // because the service returns no key.
             if (!string.IsNullOrEmpty(output))
             {
-                var failureResult = Failure(output);
-                return failureResult;
+                return Failure(output);
             }
             return Success(model.FamilyCode);
         }
@@ -566,8 +564,7 @@ namespace WebMes_L8.Controllers.System
             // an int is passed back to the caller as the failure message.
             if(!int.TryParse(output,out temp))
             {
-                var failureResult = Failure(output);
-                return failureResult;
+                return Failure(output);
             }
             return Success(output);
         }
@@ -586,8 +583,7 @@ namespace WebMes_L8.Controllers.System
             // Like the other add calls, success here means the returned text parses as an int id.
             if (!int.TryParse(output, out temp))
             {
-                var failureResult = Failure(output);
-                return failureResult;
+                return Failure(output);
             }
             return Success(output);
         }
@@ -605,8 +601,7 @@ namespace WebMes_L8.Controllers.System
             // response data.
             if(!String.IsNullOrEmpty(output))
             {
-                var failureResult = Failure(output);
-                return failureResult;
+                return Failure(output);
             }
             return Success(model);
         }
@@ -624,8 +619,7 @@ namespace WebMes_L8.Controllers.System
             // An empty result means the delete succeeded, and the request model is echoed back.
             if (!String.IsNullOrEmpty(output))
             {
-                var failureResult = Failure(output);
-                return failureResult;
+                return Failure(output);
             }
             return Success(model);
         }
@@ -739,8 +733,7 @@ namespace WebMes_L8.Controllers.System
             // ever returns an empty value.
             if(!output.IsEmpty())
             {
-                var result = Failure(output);
-                return result;
+                return Failure(output);
             }
             return Success(output);
         }
@@ -757,8 +750,7 @@ namespace WebMes_L8.Controllers.System
             // An empty result means success; the edited model is echoed back.
             if(!string.IsNullOrEmpty(output))
             {
-                var result = Failure(output);
-                return result;
+                return Failure(output);
             }
             return Success(model);
         }
@@ -775,8 +767,7 @@ namespace WebMes_L8.Controllers.System
             // An empty result means success; the model is echoed back.
             if (!string.IsNullOrEmpty(output))
             {
-                var result = Failure(output);
-                return result;
+                return Failure(output);
             }
             return Success(model);
         }
@@ -873,8 +864,7 @@ namespace WebMes_L8.Controllers.System
                 // successful save returns an empty value.
                 if(!output.IsEmpty())
                 {
-                    var result = Failure(output);
-                    return result;
+                    return Failure(output);
                 }
                 return Success(output);
                 
@@ -884,8 +874,7 @@ namespace WebMes_L8.Controllers.System
                 var output = _optionService.UpdatePrdAttrData(model);
                 if (!output.IsEmpty())
                 {
-                    var result = Failure(output);
-                    return result;
+                    return Failure(output);
                 }
 
                 return Success(output);
@@ -906,8 +895,7 @@ namespace WebMes_L8.Controllers.System
             // A non-empty result is an error message; on success nothing meaningful is returned.
             if (!output.IsEmpty())
             {
-                var result = Failure(output);
-                return result;
+                return Failure(output);
             }
             return Success(output);
         }
