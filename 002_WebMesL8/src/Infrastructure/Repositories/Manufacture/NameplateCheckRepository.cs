@@ -72,8 +72,7 @@ namespace WebMes_L8.Infrastructure.Repositories.Manufacture
                 { "@power", power ?? "" },
                 { "@module_size", module_size ?? "" },
             };
-            nameplate_check[] result = Query<nameplate_check>(sql, conditions);
-            return result;
+            return Query<nameplate_check>(sql, conditions);
         }
 
         public nx_parameter ListNameplateCheckSizeByFamily(string family)

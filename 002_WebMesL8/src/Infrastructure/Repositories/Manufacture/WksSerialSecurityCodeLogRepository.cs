@@ -17,8 +17,7 @@ namespace WebMes_L8.Infrastructure.Repositories.Manufacture
         {
             // Rows are fetched before ordering, so the sort by create_date runs in memory. Null
             // when the serial has no rows.
-            var info = Db.Queryable<wks_SerialSecurityCode_Log>().Where(s => s.serial_nbr == serial_nbr).ToList().OrderByDescending(s => s.create_date).FirstOrDefault();
-            return info;
+            return Db.Queryable<wks_SerialSecurityCode_Log>().Where(s => s.serial_nbr == serial_nbr).ToList().OrderByDescending(s => s.create_date).FirstOrDefault();
         }
 
         /// <summary>

@@ -61,18 +61,15 @@ ORDER BY a.process_idx";
         public bool DeleteProcess(int groupId)
         {
             var sql = string.Format("DELETE FROM mes_main.dbo.config_process WHERE process_group_id = {0}", groupId);
-            var result = Db.Ado.ExecuteCommand(sql) > 0;
-            return result;
+            return Db.Ado.ExecuteCommand(sql) > 0;
         }
         public int AddData(config_process model)
         {
-            var result = Db.Insertable(model).ExecuteCommand();
-            return result;
+            return Db.Insertable(model).ExecuteCommand();
         }
         public List<object> GetDataBySql(string sqlParam)
         {
-            var result = Db.SqlQueryable<dynamic>(sqlParam).ToList();
-            return result;
+            return Db.SqlQueryable<dynamic>(sqlParam).ToList();
         }
 
     }

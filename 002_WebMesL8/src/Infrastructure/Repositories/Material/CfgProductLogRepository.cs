@@ -16,8 +16,7 @@ namespace WebMes_L8.Infrastructure.Repositories.Material
 
         public int Insert(config_products_log model)
         {
-            var strsql = Db.Insertable(model).ExecuteCommand();
-            return strsql;
+            return Db.Insertable(model).ExecuteCommand();
         }
 
     }

@@ -20,21 +20,18 @@ namespace WebMes_L8.Infrastructure.Repositories.Material
         public List<config_products> GetProductList(string productCode)
         {
             var strsql = "SELECT * FROM mes_main.dbo.config_products WHERE product_code = @ProductCode";
-            var strsql2 = Db.SqlQueryable<config_products>(strsql).AddParameters(new { ProductCode = productCode }).ToList();
-            return strsql2;
+            return Db.SqlQueryable<config_products>(strsql).AddParameters(new { ProductCode = productCode }).ToList();
         }
 
         public List<New_WorkOrder_info> GetWorkOrderList(string productCode)
         {
             var strsql = "SELECT * FROM [mes_main].[dbo].[New_WorkOrder_info] WHERE product_code = @ProductCode";
-            var strsql2 = Db.SqlQueryable<New_WorkOrder_info>(strsql).AddParameters(new { ProductCode = productCode }).ToList();
-            return strsql2;
+            return Db.SqlQueryable<New_WorkOrder_info>(strsql).AddParameters(new { ProductCode = productCode }).ToList();
         }
 
         public int Insert(config_products model)
         {
-            var strsql = Db.Insertable(model).ExecuteCommand();
-            return strsql;
+            return Db.Insertable(model).ExecuteCommand();
         }
 
         public int UpdateProduct(ProductModel model)
@@ -75,8 +72,7 @@ WHERE product_code=@ProductCode";
         public bool DeleteProduct(string productCode)
         {
             var strsql = "delete from mes_main.dbo.config_products WHERE product_code = @ProductCode";
-            var strsql2 = Db.Ado.ExecuteCommand(strsql, new { ProductCode = productCode }) > 0;
-            return strsql2;
+            return Db.Ado.ExecuteCommand(strsql, new { ProductCode = productCode }) > 0;
         }
 
         public List<config_products> GetOptionProduct(int optionId)
@@ -85,8 +81,7 @@ WHERE product_code=@ProductCode";
 DECLARE @id INT
 SET @id = {0}
 SELECT * FROM mes_main.dbo.config_products WHERE crys_type_id = @id OR busbar_type_id = @id OR mod_spec_id = @id OR cell_qty = @id OR process_type = @id", optionId);
-            var strsql2 = Db.Ado.SqlQuery<config_products>(strsql);
-            return strsql2;
+            return Db.Ado.SqlQuery<config_products>(strsql);
         }
 
         public bool UpdateProductOption(int optionId)
@@ -99,21 +94,18 @@ UPDATE mes_main.dbo.config_products SET crys_type_id = 0, crys_type_desc = '', c
 UPDATE mes_main.dbo.config_products SET mod_spec_id = 0, mod_spec_desc = '', mod_spec_value = '' WHERE mod_spec_id = @id
 UPDATE mes_main.dbo.config_products SET cell_qty = 0, cell_qty_desc = '', cell_qty_value = '' WHERE cell_qty = @id
 UPDATE mes_main.dbo.config_products SET process_type = 0, process_type_desc = '', process_type_value = '' WHERE process_type = @id", optionId);
-            var result = Db.Ado.ExecuteCommand(strsql) > 0;
-            return result;
+            return Db.Ado.ExecuteCommand(strsql) > 0;
         }
 
         public bool UpdateProductSerialCodeRule(string productCode, string serialCodeRule)
         {
             var strsql = "UPDATE mes_main.dbo.config_products SET SerialCodeRule = @SerialCodeRule WHERE product_code = @ProductCode";
-            var result = Db.Ado.ExecuteCommand(strsql, new { SerialCodeRule = serialCodeRule ?? "", ProductCode = productCode }) > 0;
-            return result;
+            return Db.Ado.ExecuteCommand(strsql, new { SerialCodeRule = serialCodeRule ?? "", ProductCode = productCode }) > 0;
         }
         public bool UpdateProductPalletCodeRule(string productCode, string palletCodeRule)
         {
             var strsql = "UPDATE mes_main.dbo.config_products SET PalletCodeRule = @PalletCodeRule WHERE product_code = @ProductCode";
-            var result = Db.Ado.ExecuteCommand(strsql, new { PalletCodeRule = palletCodeRule ?? "", ProductCode = productCode }) > 0;
-            return result;
+            return Db.Ado.ExecuteCommand(strsql, new { PalletCodeRule = palletCodeRule ?? "", ProductCode = productCode }) > 0;
         }
 
 
@@ -156,15 +148,13 @@ WHERE ISNULL(b.Authorized_state, 1) = 1";
 
         public List<config_products> GetProductByFamilyCode(string familyCode)
         {
-            var list = Db.Queryable<config_products>().Where(it => it.family_code == familyCode).ToList();
-            return list;
+            return Db.Queryable<config_products>().Where(it => it.family_code == familyCode).ToList();
         }
 
         public bool UpdateProductFamilyCode(string familyCode)
         {
             var strsql = "UPDATE mes_main.dbo.config_products SET family_code = '' WHERE family_code = @FamilyCode";
-            var result = Db.Ado.ExecuteCommand(strsql, new { FamilyCode = familyCode }) > 0;
-            return result;
+            return Db.Ado.ExecuteCommand(strsql, new { FamilyCode = familyCode }) > 0;
         }
 
         public List<config_products> CheckCodeRule(string codeRule)

@@ -17,14 +17,12 @@ namespace WebMes_L8.Infrastructure.Repositories.Material
         { }
         public List<config_WoGradeBindingPowerGrade> GetListByOrder(string workorder)
         {
-            var list = Db.Queryable<config_WoGradeBindingPowerGrade>().Where(it=>it.workorder== workorder).ToList();
-            return list;
+            return Db.Queryable<config_WoGradeBindingPowerGrade>().Where(it=>it.workorder== workorder).ToList();
         }
 
         public List<object> GetDataBySql(string sqlParam)
         {
-            var result = Db.SqlQueryable<dynamic>(sqlParam).ToList();
-            return result;
+            return Db.SqlQueryable<dynamic>(sqlParam).ToList();
         }
     }
 

@@ -22,8 +22,7 @@ namespace WebMes_L8.Infrastructure.Repositories.Material
 
         public List<config_workstation_attribute> GetAttributeList(string wks_id, string attribute_name)
         {
-            var entity = Db.Queryable<config_workstation_attribute>().Where(s => s.wks_id == wks_id).ToList();
-            return entity;
+            return Db.Queryable<config_workstation_attribute>().Where(s => s.wks_id == wks_id).ToList();
         }
 
         public bool Insert(config_workstation_attribute data)

@@ -24,8 +24,7 @@ namespace WebMes_L8.Infrastructure.Repositories.Material
 
         public int Insert(df_familys model)
         {
-            var strsql = Db.Insertable(model).ExecuteCommand();
-            return strsql;
+            return Db.Insertable(model).ExecuteCommand();
         }
 
         public List<df_familys> GetDfFamilyOption()
@@ -47,8 +46,7 @@ namespace WebMes_L8.Infrastructure.Repositories.Material
         public bool DeleteDfFamily(string familyCode)
         {
             var strsql = "DELETE FROM mes_main.dbo.df_familys WHERE family_code = @FamilyCode";
-            var result = Db.Ado.ExecuteCommand(strsql, new { FamilyCode = familyCode }) > 0;
-            return result;
+            return Db.Ado.ExecuteCommand(strsql, new { FamilyCode = familyCode }) > 0;
         }
     }
 

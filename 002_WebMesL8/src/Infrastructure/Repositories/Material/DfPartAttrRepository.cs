@@ -19,8 +19,7 @@ namespace WebMes_L8.Infrastructure.Repositories.Material
         {
 
             var strsql = @"select part_type,descriptions from  [mes_level4_iface].[dbo].[df_part_attr] GROUP BY part_type,descriptions ";
-            var list = Db.SqlQueryable<df_part_attr>(strsql).ToList();
-            return list;
+            return Db.SqlQueryable<df_part_attr>(strsql).ToList();
         }
 
         public List<df_part_attr> GetPartList(DfPartAttrGet request)
@@ -50,8 +49,7 @@ namespace WebMes_L8.Infrastructure.Repositories.Material
                 strsql += "  and (part_type LIKE @Search or descriptions LIKE @Search)";
                 parameters.Add(new SugarParameter("@Search", "%" + request.Search + "%"));
             }
-            var list = Db.SqlQueryable<df_part_attr>(strsql).AddParameters(parameters).ToList();
-            return list;
+            return Db.SqlQueryable<df_part_attr>(strsql).AddParameters(parameters).ToList();
         }
 
 
@@ -59,15 +57,13 @@ namespace WebMes_L8.Infrastructure.Repositories.Material
         {
 
             var strsql = @"select DISTINCT part_type,descriptions from  [mes_level4_iface].[dbo].[df_part_attr]";
-            var list = Db.SqlQueryable<df_part_attr>(strsql).ToList();
-            return list;
+            return Db.SqlQueryable<df_part_attr>(strsql).ToList();
         }
         public List<config_mat_attr> GetConfig_Mat_Attrs()
         {
 
             var strsql = @"select * from  [mes_main].[dbo].[config_mat_attr]";
-            var list = Db.SqlQueryable<config_mat_attr>(strsql).ToList();
-            return list;
+            return Db.SqlQueryable<config_mat_attr>(strsql).ToList();
         }
 
         public df_part_attr GetPartAttr(PartGetRequest request)
@@ -84,8 +80,7 @@ namespace WebMes_L8.Infrastructure.Repositories.Material
 
         public bool AddPartAttr(df_part_attr request)
         {
-            var list = Db.Insertable(request).ExecuteCommand() > 0;
-            return list;
+            return Db.Insertable(request).ExecuteCommand() > 0;
 
         }
 

@@ -31,8 +31,7 @@ namespace WebMes_L8.Infrastructure.Repositories.Preparation
             var whereExpress = SqlSugar.Expressionable.Create<config_pack_rule>()
              .AndIF(!string.IsNullOrEmpty(wksid), s => s.wks_id == wksid)
              .ToExpression();
-            var query = Db.Queryable<config_pack_rule>().Where(whereExpress).ToList();
-            return query;
+            return Db.Queryable<config_pack_rule>().Where(whereExpress).ToList();
         }
 
         public dynamic[] GetPackRuleObj(string serial)

@@ -83,8 +83,7 @@ namespace WebMes_L8.Infrastructure.Repositories.Preparation
                 left join mes_level4_iface.dbo.df_part_type d on c.part_type=d.part_type
                 where a.lot_nbr in (@LotNbrs) and a.workorder=@WorkOrder";
 
-            var data = Db.Ado.SqlQuery<object>(sql, new { LotNbrs = lotNbrs, WorkOrder = workorder }).ToList();
-            return data;
+            return Db.Ado.SqlQuery<object>(sql, new { LotNbrs = lotNbrs, WorkOrder = workorder }).ToList();
         }
 
         /// <summary>

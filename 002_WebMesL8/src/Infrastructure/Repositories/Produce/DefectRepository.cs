@@ -27,8 +27,7 @@ namespace WebMes_L8.Infrastructure.Repositories.Produce
         /// </summary>
         public int GetCheckDataByWks(List<defects> defectsList)
         {
-            var row=Db.Insertable(defectsList).ExecuteCommand();
-            return row;
+            return Db.Insertable(defectsList).ExecuteCommand();
 
         }
 

@@ -28,8 +28,7 @@ namespace WebMes_L8.Infrastructure.Repositories.Produce
         public List<qc_visit> GetCheckDataByWks(string wksId)
         {
             // Matches wks_id exactly and returns an empty list when no visit has that workstation.
-            var result = Db.Queryable<qc_visit>().Where(it => it.wks_id == wksId).ToList();
-            return result;
+            return Db.Queryable<qc_visit>().Where(it => it.wks_id == wksId).ToList();
         }
 
         #region 目检保存

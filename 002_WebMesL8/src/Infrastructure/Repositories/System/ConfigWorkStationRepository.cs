@@ -37,16 +37,14 @@ FROM mes_main.dbo.config_workstation a
            AND a.active_flag = '1'
 left join mes_main.dbo.df_processes c on a.process_code = c.process_code
 WHERE c.is_pic_uploader = 1";
-            var result = Db.Ado.SqlQuery<dynamic>(sql);
-            return result;
+            return Db.Ado.SqlQuery<dynamic>(sql);
         }
 
         public List<dynamic> GetIVWorkStationList()
         {
             string sql = @"SELECT wks_id,wks_desc,process_code,area_code,line_id FROM mes_main.dbo.config_workstation
 WHERE active_flag = 1 AND process_code = 'IV'";
-            var result = Db.Ado.SqlQuery<dynamic>(sql);
-            return result;
+            return Db.Ado.SqlQuery<dynamic>(sql);
         }
 
         public List<dynamic> GetWorkStationListForShow(string areaCode,string LineId, string processCode)
@@ -191,8 +189,7 @@ on a.line_id = b.line_id
 left join mes_main.dbo.df_areas c
 on c.area_code = a.area_code
 where b.separator_pos_id is not NULL and b.line_id = @LineId and b.active_flag = 1\r\norder by b.separator_pos_id ASC".Replace("\\r\\n", "\r\n");
-            var result = Db.SqlQueryable<dynamic>(sql).AddParameters(new { LineId = line_id }).ToList();
-            return result;
+            return Db.SqlQueryable<dynamic>(sql).AddParameters(new { LineId = line_id }).ToList();
         }
 
         public List<dynamic> ListSeparatorPositionSerial(string line_id, string serial_nbr, string position)

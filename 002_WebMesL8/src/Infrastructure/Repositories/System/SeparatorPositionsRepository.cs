@@ -19,8 +19,7 @@ namespace WebMes_L8.Infrastructure.Repositories.System
 
         public List<separator_positions> GetPositionsList(string lineId)
         {
-            var positionsList = Db.Queryable<separator_positions>().Where(it => it.active_flag == 1 && it.line_id == lineId).ToList();
-            return positionsList;
+            return Db.Queryable<separator_positions>().Where(it => it.active_flag == 1 && it.line_id == lineId).ToList();
         }
 
 

@@ -116,9 +116,8 @@ WHERE 1 = 1 and mp.part_type = 'MODULE'
         /// <returns></returns>
         public int AddOrderData(OrderData model)
         {
-            // Despite the variable name, this holds the new identity value, not a count of rows.
-            int rowsAffected = Db.Insertable(model).ExecuteReturnIdentity();
-            return rowsAffected;
+            // Returns the new identity value, not a count of rows.
+            return Db.Insertable(model).ExecuteReturnIdentity();
         }
 
 
@@ -278,8 +277,7 @@ FROM mes_main.dbo.OrderData od
                 sql += " WHERE od.SaleOrder LIKE @SaleOrder";
             }
 
-            var list = Db.SqlQueryable<object>(sql).AddParameters(new { SaleOrder = "%" + model.SearchData + "%" }).ToPageList(model.Page, model.PageSize, ref total);
-            return list;
+            return Db.SqlQueryable<object>(sql).AddParameters(new { SaleOrder = "%" + model.SearchData + "%" }).ToPageList(model.Page, model.PageSize, ref total);
         }
 
 
