@@ -235,8 +235,7 @@ namespace WebMes_L8.Application.Services.Service
                     }
                 }
             }
-            var result = new TextSet(dictionary, true);
-            return result;
+            return new TextSet(dictionary, true);
         }
 
         /// <summary>

@@ -1301,8 +1301,7 @@ left join [mes_level2_iface].[dbo].[laminate] d on a.serial_nbr = LotNumber
 left join config_workstation e on d.EquipmentCode = e.wks_id
 WHERE a.process_code = 'N40'
 ORDER BY a.create_date desc) tt ORDER BY tt.create_date ;";
-            var data = _assemblyStatusRepository.Query<RecentlyDefectsResponse>(sql).ToList();
-            return data;
+            return _assemblyStatusRepository.Query<RecentlyDefectsResponse>(sql).ToList();
         }
 
 

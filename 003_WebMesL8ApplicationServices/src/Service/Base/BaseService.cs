@@ -10,8 +10,7 @@ namespace WebMes_L8.Application.Services.Service.Base
         public List<T> ConvertDynamicToDto(List<dynamic> list)
         {
             string content = JsonConvert.SerializeObject(list);
-            List<T> listData = JsonConvert.DeserializeObject<List<T>>(content);
-            return listData;
+            return JsonConvert.DeserializeObject<List<T>>(content);
         }
 
         //动态类型转具体类型取第一条数据

@@ -571,8 +571,7 @@ namespace WebMes_L8.Application.Services.Service.Base
             {
                 sql += "and a.workorder = '" + SqlText(workorder) + "'";
             }
-            var data = _configMarkLabelsRepository.GetDataBySql(sql);
-            return data;
+            return _configMarkLabelsRepository.GetDataBySql(sql);
 
            
 

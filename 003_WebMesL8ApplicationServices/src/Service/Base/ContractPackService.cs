@@ -81,8 +81,7 @@ namespace WebMes_L8.Application.Services.Service.Base
 
         public List<pack_pallets> GetAllUnfinished(string wks_id)
         {
-            var packPalletsEntity = _packPalletsRepository.QueryList(s => s.wks_id == wks_id && s.pallet_status == 0);
-            return packPalletsEntity;
+            return _packPalletsRepository.QueryList(s => s.wks_id == wks_id && s.pallet_status == 0);
         }
         public GetNameplateModel GetNameplate(string v_serial)
         {
@@ -244,8 +243,7 @@ namespace WebMes_L8.Application.Services.Service.Base
                            left join mes_main.dbo.config_marklabels d
                            on d.marklabel_id = b.Code
                            where a.serial_nbr='{EscapeSqlLiteral(serialNbr)}' and d.marklabel_id is not null";
-            var data = _workOrderRepository.GetBySQL(marklabelListSql);
-            return data;
+            return _workOrderRepository.GetBySQL(marklabelListSql);
         }
 
         public CheckMode<string> CheckSerialInfoRd(string v_serial, string v_wks)

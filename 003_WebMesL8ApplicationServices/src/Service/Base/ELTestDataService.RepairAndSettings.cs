@@ -208,8 +208,7 @@ namespace WebMes_L8.Application.Services.Service.Base
                 FROM   mes_level2_iface.dbo.el a   
 				 left join mes_main.dbo.df_processes b on a.process_code = b.process_code
                   where a.serial_nbr= '{EscapeSql(serialNbr)}' {sortStr} order by a.wks_visit_date desc";
-            var data = _iAssemblyStatusRepository.Query<GetPictureInfo>(sql, false).ToList();
-            return data;
+            return _iAssemblyStatusRepository.Query<GetPictureInfo>(sql, false).ToList();
         }
 
         private static string EscapeSql(string value)

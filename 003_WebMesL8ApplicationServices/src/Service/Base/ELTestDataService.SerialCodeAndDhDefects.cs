@@ -212,8 +212,7 @@ namespace WebMes_L8.Application.Services.Service.Base
 
         public List<df_processes> getProcessList()
         {
-            var dfprocesses = _configDefectTypeRepository.GetProcessList();
-            return dfprocesses;
+            return _configDefectTypeRepository.GetProcessList();
         }
 
         /// <summary>

@@ -112,17 +112,14 @@ namespace WebMes_L8.Application.Services.Service.Base
             // Matches on action_barcode and keeps the first row, so if several actions share a
             // barcode, which one returns depends on the repository's row order; null means the
             // barcode is unknown.
-            Scan_Code_Special_Action info = _scanCodeSpecialActionRepository.QueryList(s => s.action_barcode == code).FirstOrDefault();
-
-            return info;
+            return _scanCodeSpecialActionRepository.QueryList(s => s.action_barcode == code).FirstOrDefault();
         }
 
         public config_defect_type GetDefectByCode(string code)
         {
             // The code is compared with defect_type_name, not with the numeric id, and the result
             // is null when no type has that name.
-            config_defect_type info = _configDefectTypeRepository.QueryList(s => s.defect_type_name == code).FirstOrDefault();
-            return info;
+            return _configDefectTypeRepository.QueryList(s => s.defect_type_name == code).FirstOrDefault();
         }
 
         /// <summary>

@@ -53,8 +53,7 @@ namespace WebMes_L8.Application.Services.Service.Base
                                       left join New_WorkOrder_info b on a.workorder = b.workorder
                                       left join config_process c on c.process_group_id = b.ProcessGroupId and c.process_code ='" + SqlEscape(process_code) + @"' 
                                       where serial_nbr = '" + SqlEscape(serial_nbr) + @"'  and c.process_idx is not NULL and c.process_code !='P100'";
-                var result = _assemblyStatusRepository.ExecuteSql(sqlUpdate);
-                return result;
+                return _assemblyStatusRepository.ExecuteSql(sqlUpdate);
             }
         }
 

@@ -430,8 +430,7 @@ namespace WebMes_L8.Application.Services.Service.Inspection
         public List<object> GetCheckNumber()
         {
             var sql ="SELECT top 100000 * FROM [mes_main].[dbo].[pallets_check] where check_status = 'W' order by create_date desc";
-            var res= _assemblyStatusRepository.GetBySQL(sql);
-            return res;
+            return _assemblyStatusRepository.GetBySQL(sql);
         }
         /// <summary>
         /// 二维码导入
@@ -495,8 +494,7 @@ namespace WebMes_L8.Application.Services.Service.Inspection
         public List<object> getDefectByDefectTypeName(string code)
         {
             var sql= "SELECT * FROM [dbo].[config_defect_type] where defect_type_name ='"+ code?.Replace("'", "''") + "' and active_flag=1 ";
-            var res = _assemblyStatusRepository.GetBySQL(sql);
-            return res;
+            return _assemblyStatusRepository.GetBySQL(sql);
         }
     }
 }

@@ -85,8 +85,7 @@ namespace WebMes_L8.Application.Services.Service.Inspection
                    left join mes_main.dbo.[config_Cell_qty] e on f.cell_qty=e.cell_qty
                    left join mes_main.dbo.df_source g on g.source_group_name='MOD_COLOR' AND d.mod_color=g.source_value
                    where a.serial_nbr='" + safeSerial + "' order by aiid desc ) A";
-            var re = _assemblyStatusRepository.GetAssemblyStatusBySql(sql);
-            return re;
+            return _assemblyStatusRepository.GetAssemblyStatusBySql(sql);
         }
         #endregion
     }

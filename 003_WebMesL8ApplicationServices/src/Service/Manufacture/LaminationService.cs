@@ -1144,16 +1144,12 @@ WHERE a.serial_nbr = '{EscapeSql(code)}' and a.process_code = cp.process_code";
 
         public bool SetWksAttr(config_workstation_attribute model)
         {
-            var flag = _configWorkstationAttributeRepository.Insert(model);
-
-            return flag;
+            return _configWorkstationAttributeRepository.Insert(model);
         }
 
         public List<config_workstation_attribute> GetWksAttr(string wksId, string attrname)
         {
-            var list = _configWorkstationAttributeRepository.GetAttributeList(wksId, attrname);
-
-            return list;
+            return _configWorkstationAttributeRepository.GetAttributeList(wksId, attrname);
         }
 
         /// <summary>
@@ -1216,8 +1212,7 @@ WHERE a.serial_nbr = '{EscapeSql(code)}' and a.process_code = cp.process_code";
                 var response = (global::System.Net.HttpWebResponse)client.GetResponse();
                 var stream = response.GetResponseStream();
                 var responsedata = stream.Read(1024);
-                var errMess = responsedata.Text();
-                return errMess;
+                return responsedata.Text();
             }
             catch (Exception eeee)
             {

@@ -333,8 +333,7 @@ namespace WebMes_L8.Application.Services.Service.Manufacture
                                   group by b.workorder,c.bom_part_nbr,d.descriptions,
                                   c.is_primary,c.primary_part,c.serial_requirement,c.uom,c.process_code,d.part_type,c.part_type_desc,c.real_nbr,c.orig_batch_nbr
                                   ,f.LH";
-            var data = _assemblyStatusRepository.GetAssemblyStatusBySql(sql);
-            return data;
+            return _assemblyStatusRepository.GetAssemblyStatusBySql(sql);
         }
 
         /// <summary>

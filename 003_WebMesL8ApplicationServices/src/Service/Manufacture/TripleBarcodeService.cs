@@ -27,8 +27,7 @@ namespace WebMes_L8.Application.Services.Service.Manufacture
 				// their full rows. Results are ordered newest first.
 				const string sql =
 					"" + "\r\nselect y.*" + "\r\nfrom (" + "\r\n    select top 100" + "\r\n        id" + "\r\n    from wks_SerialSecurityCode_Log" + "\r\n    where wks_id = @wksId" + "\r\n    order by id desc" + "\r\n) x left join wks_SerialSecurityCode_Log y on x.id = y.id" + "\r\norder by x.id desc" + "\r\n";
-				var result = db.Query<wks_SerialSecurityCode_Log>(sql, new { wksId });
-				return result;
+				return db.Query<wks_SerialSecurityCode_Log>(sql, new { wksId });
 			}
 		}
 	}

@@ -330,8 +330,7 @@ namespace WebMes_L8.Application.Services.Service.Pack
             else
             {
                 dynamic a = generalReport.FirstOrDefault();
-                string b = a?.family_code;
-                return b;
+                return a?.family_code;
             }
         }
 

@@ -800,8 +800,7 @@ namespace WebMes_L8.Application.Services.Service.Preparation
         public int GetBarIsUseDownload(string SerialSource)
         {
             string sql = "SELECT serial_nbr FROM serial_Distribute_log where serial_nbr = '" + EscapeSql(SerialSource) + "'";
-            var reslist = _assemblyStatusRepository.GetBarIsUseDownloadBySql(sql);
-            return reslist;
+            return _assemblyStatusRepository.GetBarIsUseDownloadBySql(sql);
         }
 
         public int GetBarIsDownload(string code)
@@ -1028,8 +1027,7 @@ WHERE
         {
             var rep = new List<OrderDataDetail>();
             var sql = $"SELECT * FROM OrderDataDetail WHERE SaleOrder = '{EscapeSql(saleorder)}'";
-            var data = _packMaterialLotRepository.Query<OrderDataDetail>(sql).ToList();
-            return data;
+            return _packMaterialLotRepository.Query<OrderDataDetail>(sql).ToList();
         }
 
         public List<string> GetErrorSerials(DisableSNRequest request)
@@ -1054,8 +1052,7 @@ WHERE
         {
             string serials = string.Join("','", request.serials.Select(s => EscapeSql(s)));
             var sql = $"DELETE FROM [mes_main].[dbo].[serial_Distribute_log] WHERE [serial_nbr] IN ('{serials}')";
-            var row = _packMaterialLotRepository.ExecuteSql(sql);
-            return row;
+            return _packMaterialLotRepository.ExecuteSql(sql);
 
         }
 

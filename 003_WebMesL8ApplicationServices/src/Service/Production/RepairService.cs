@@ -57,8 +57,7 @@ namespace WebMes_L8.Application.Services.Service.Production
         {
          
 
-            var data = _configDefectGroupRepository.QueryList(s=>s.active_flag == 1 && s.defect_group_desc == des);
-            return data;
+            return _configDefectGroupRepository.QueryList(s=>s.active_flag == 1 && s.defect_group_desc == des);
         }
 
         public List<object> GetDefectTypeList(string groupId)
@@ -72,8 +71,7 @@ namespace WebMes_L8.Application.Services.Service.Production
                 strSql = strSql + @" where b.defect_group_id ='" + EscapeSql(groupId) + "' ";
             }
              
-            var data = _configDefectTypeRepository.GetBySQL(strSql);
-            return data;
+            return _configDefectTypeRepository.GetBySQL(strSql);
         }
 
         public LotNbrModel GetLotNbr(string lotNbr)
@@ -91,8 +89,7 @@ namespace WebMes_L8.Application.Services.Service.Production
                         where  (a.lot_nbr='" + EscapeSql(lotNbr) + @"' or a.[Orig_Batch_Nbr]='"+ EscapeSql(lotNbr) + @"') and c.part_type='CELL'";
             var data = _packMaterialLotRepository.GetBySQL(strSql);
 
-            var resultData = new BaseService<LotNbrModel>().ConvertDynamicGetFirst(data);
-            return resultData;
+            return new BaseService<LotNbrModel>().ConvertDynamicGetFirst(data);
         }
 
        
@@ -110,9 +107,7 @@ namespace WebMes_L8.Application.Services.Service.Production
                        left join config_defect_type d on a.defect_type_id=d.defect_type_id
                        where  a.Original_Batch_Nbr='" + EscapeSql(OrigignalBatch) + @"'
                        group by   a.[Original_Batch_Nbr] ,a.cell_supplier ,a.cell_power ,defect_type_name";
-            var data = _defectsLotRepository.GetBySQL(strSql);
-
-            return data;
+            return _defectsLotRepository.GetBySQL(strSql);
         }
 
         public List<object> GetPassInfo(string serialNbr)
@@ -132,9 +127,7 @@ left join config_workstation w on x.wks_id = w.wks_id
 left join df_processes p on p.process_code = w.process_code
 left join df_areas d on w.area_code = d.area_code
 order by x.wks_visit_date desc";
-            var data = _traceWorkstationVisitRepository.GetBySQL(strSql);
-
-            return data;
+            return _traceWorkstationVisitRepository.GetBySQL(strSql);
         }
 
 
@@ -194,8 +187,7 @@ order by x.wks_visit_date desc) y ";
                            left join mes_level4_iface.dbo.master_supplier d on d.supplier_code=b.supplier_code
                            left join mes_level4_iface.dbo.df_part_type e on e.part_type=c.part_type
                            where serial_nbr='" + EscapeSql(serialNbr) + @"' and a.part_type not in ('HuLian','HuiLiu','Solder') order by a.wks_visit_date";
-            var data = _traceWorkstationVisitRepository.GetBySQL(strSql);
-            return data;
+            return _traceWorkstationVisitRepository.GetBySQL(strSql);
         }
 
         public List<object> GetQCvisit(string serialNbr)
@@ -205,8 +197,7 @@ order by x.wks_visit_date desc) y ";
                             left join mes_auth.dbo.df_user b on a.operator = b.username
                             left join df_wks_visit_type c on a.visit_type=c.visit_type	
                             where a.serial_nbr = '" + EscapeSql(serialNbr) + @"'";
-            var data = _qcVisitRepository.GetBySQL(strSql);
-            return data;
+            return _qcVisitRepository.GetBySQL(strSql);
         }
 
         public List<object> GetBEDefects(string serialNbr)
@@ -226,8 +217,7 @@ order by x.wks_visit_date desc) y ";
                            left join config_defect_group c on b.defect_group_id=c.defect_group_id
                            left join config_workstation e  on a.wks_id=e.wks_id
                            where a.serial_nbr='" + EscapeSql(serialNbr) + @"' order by a.create_date desc";
-            var data = _idefectsRepository.GetBySQL(strSql);
-            return data;
+            return _idefectsRepository.GetBySQL(strSql);
         }
 
         public List<RepairDefectInfos> GetRepairDefects(string num)
@@ -247,9 +237,7 @@ order by x.wks_visit_date desc) y ";
                            left join config_defect_group c on b.defect_group_id=c.defect_group_id
                            left join config_workstation e  on a.wks_id=e.wks_id
                            where a.serial_nbr='" + EscapeSql(num) + "' and a.process_code in ('MENDING','MEL') order by a.create_date desc";
-            var data = _idefectsRepository.Query<RepairDefectInfos>(strSql).ToList();
-
-            return data;
+            return _idefectsRepository.Query<RepairDefectInfos>(strSql).ToList();
         }
 
         public List<RepairDefectInfos> GetCYHJDefects(string num)
@@ -269,9 +257,7 @@ order by x.wks_visit_date desc) y ";
                            left join config_defect_group c on b.defect_group_id=c.defect_group_id
                            left join config_workstation e  on a.wks_id=e.wks_id
                            where a.serial_nbr='" + EscapeSql(num) + "' and a.process_code = 'N40' order by a.create_date desc";
-            var data = _idefectsRepository.Query<RepairDefectInfos>(strSql).ToList();
-
-            return data;
+            return _idefectsRepository.Query<RepairDefectInfos>(strSql).ToList();
         }
 
         public List<RepairDefectInfos> getZWGBadInfo(string num)
@@ -291,9 +277,7 @@ order by x.wks_visit_date desc) y ";
                            left join config_defect_group c on b.defect_group_id=c.defect_group_id
                            left join config_workstation e  on a.wks_id=e.wks_id
                            where a.serial_nbr='" + EscapeSql(num) + "' and a.process_code = 'CYHLCHECKZUPLOAD' order by a.create_date desc";
-            var data = _idefectsRepository.Query<RepairDefectInfos>(strSql).ToList();
-
-            return data;
+            return _idefectsRepository.Query<RepairDefectInfos>(strSql).ToList();
         }
 
         public List<RepairDefectInfos> getFWGBadInfo(string num)
@@ -313,9 +297,7 @@ order by x.wks_visit_date desc) y ";
                            left join config_defect_group c on b.defect_group_id=c.defect_group_id
                            left join config_workstation e  on a.wks_id=e.wks_id
                            where a.serial_nbr='" + EscapeSql(num) + "' and a.process_code = 'CYHLCHECKFUPLOAD' order by a.create_date desc";
-            var data = _idefectsRepository.Query<RepairDefectInfos>(strSql).ToList();
-
-            return data;
+            return _idefectsRepository.Query<RepairDefectInfos>(strSql).ToList();
         }
 
         public List<ELBadInfo> GetBEDefectsEL(string serialNbr)
@@ -326,8 +308,7 @@ order by x.wks_visit_date desc) y ";
                            FROM defects a
                            left join config_defect_type b  on a.defect_type_id=b.defect_type_id
                            where a.serial_nbr='" + EscapeSql(serialNbr) + @"' and a.process_code = 'MENDING'";
-            var data = _idefectsRepository.Query<ELBadInfo>(strSql).ToList();
-            return data;
+            return _idefectsRepository.Query<ELBadInfo>(strSql).ToList();
         }
 
         public List<object> GetBEDefectsLX(string serialNbr)
@@ -347,8 +328,7 @@ order by x.wks_visit_date desc) y ";
                            left join config_defect_group c on b.defect_group_id=c.defect_group_id and a.process_code = 'MENDING'
                            left join config_workstation e  on a.wks_id=e.wks_id
                            where a.serial_nbr='" + EscapeSql(serialNbr) + @"' order by a.create_date desc";
-            var data = _idefectsRepository.GetBySQL(strSql);
-            return data;
+            return _idefectsRepository.GetBySQL(strSql);
         }
 
         public List<SerialLotInfo> GetBomList(string serialNbr)
@@ -358,8 +338,7 @@ order by x.wks_visit_date desc) y ";
 						 left join mes_level4_iface.dbo.df_part_attr partatt on partatt.part_type='CELL' and partatt.active_flag=1 and partatt.attr_name='单片功率'
 						 where lot.part_type='CELL' and  lot.[serial_nbr]='" + EscapeSql(serialNbr) + @"'";
             var data = _assemblyStatusRepository.GetAssemblyStatusBySql(strSql);
-            var resultData = new BaseService<SerialLotInfo>().ConvertDynamicToDto(data);
-            return resultData;
+            return new BaseService<SerialLotInfo>().ConvertDynamicToDto(data);
         }
 
         public object GetCellStation(string serialNbr)
@@ -388,8 +367,7 @@ order by x.wks_visit_date desc) y ";
         public string GetELPicUrl(string serialNbr, string imagetype)
         {
             var strSql = "SELECT TOP 5 el_path FROM mes_level2_iface.[dbo].[el] WHERE serial_nbr = '" + EscapeSql(serialNbr) + "' AND process_code = '" + EscapeSql(imagetype) + "' ORDER BY wks_visit_date DESC";
-            var data = _eLRepository.GetDataBySQL(strSql).FirstOrDefault()?.el_path;
-            return data;
+            return _eLRepository.GetDataBySQL(strSql).FirstOrDefault()?.el_path;
         }
 
         public string GetLotInfo(string lotNbr, int nbr,string serial_nbr)
@@ -512,8 +490,7 @@ order by x.wks_visit_date desc) y ";
         {
             string strSql = @" select * from mes_main.dbo.defects where serial_nbr='" + EscapeSql(SerialNbr) + @"' and process_code='MENDING'";
 
-            var data = _idefectsRepository.GetBySQL(strSql);
-            return data;
+            return _idefectsRepository.GetBySQL(strSql);
 
         }
 
@@ -665,8 +642,7 @@ order by x.wks_visit_date desc) y ";
             string strSql = @"select top 1 * from mes_main.dbo.dhqc_visit
             where vid = '" + EscapeSql(vid) + "' order by create_date desc";
 
-            var data = _idefectsRepository.Query<dhqc_visit>(strSql).ToList();
-            return data;
+            return _idefectsRepository.Query<dhqc_visit>(strSql).ToList();
         }
 
         public List<dh_defects> GetDhDefects(string vid)
@@ -674,8 +650,7 @@ order by x.wks_visit_date desc) y ";
             string strSql = @"select * from mes_main.dbo.dh_defects 
             where virtual_id = '" + EscapeSql(vid) + "'";
 
-            var data = _idefectsRepository.Query<dh_defects>(strSql).ToList();
-            return data;
+            return _idefectsRepository.Query<dh_defects>(strSql).ToList();
         }
 
         public List<dhqc_visit> GetDhQcVisitInfo(string serial_nbr)
@@ -683,8 +658,7 @@ order by x.wks_visit_date desc) y ";
             string strSql = @"select top 1 * from mes_main.dbo.dhqc_visit
             where serial_nbr = '" + EscapeSql(serial_nbr) + "' order by create_date desc";
 
-            var data = _idefectsRepository.Query<dhqc_visit>(strSql).ToList();
-            return data;
+            return _idefectsRepository.Query<dhqc_visit>(strSql).ToList();
         }
 
         public List<dh_defects> GetDhDefectsInfo(string serial_nbr)
@@ -692,8 +666,7 @@ order by x.wks_visit_date desc) y ";
             string strSql = @"select * from mes_main.dbo.dh_defects 
             where serial_nbr = '" + EscapeSql(serial_nbr) + "'";
 
-            var data = _idefectsRepository.Query<dh_defects>(strSql).ToList();
-            return data;
+            return _idefectsRepository.Query<dh_defects>(strSql).ToList();
         }
         /// <summary>
         /// 查询叠焊机机台

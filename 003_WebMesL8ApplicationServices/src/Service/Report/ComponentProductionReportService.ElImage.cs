@@ -22,8 +22,7 @@ namespace WebMes_L8.Application.Services.Service.Report
 
             string sql = " SELECT  [serial_nbr],[wks_id],[wks_visit_date] ,[el_grade] ,[process_code],[el_path] ,[operator] FROM [mes_level2_iface].[dbo].[el_hist] where 1=1 " + wherestr;
             List<object> list = _elHistControlRepository.GetBySQL(sql);
-            dynamic obj = list != null ? list.FirstOrDefault() : null;
-            return obj;
+            return list != null ? list.FirstOrDefault() : null;
         }
     }
 }

@@ -84,9 +84,7 @@ order by h.wks_visit_date
         {
             string sql = QuerySql2(serialnum);
 
-            var componentData = _assemblyStatusRepository.GetBySQL(sql);
-
-            return componentData;
+            return _assemblyStatusRepository.GetBySQL(sql);
 
         }
 
@@ -99,9 +97,7 @@ order by h.wks_visit_date
         {
             string sql = $"select shift_time from mes_main.dbo.df_shift_type where active_flag = 1 and shift_type = '{EscapeSqlText(shiftType)}'";
 
-            var shiftTime = _assemblyStatusRepository.GetBySQL(sql).FirstOrDefault();
-
-            return shiftTime;
+            return _assemblyStatusRepository.GetBySQL(sql).FirstOrDefault();
 
         }
 
@@ -222,9 +218,7 @@ FROM mes_main.dbo.FragmentRecord a
 where a.AreaCode = '{EscapeSqlText(areaCode)}'
       and a.ProductionLine = '{EscapeSqlText(lineId)}'";
 
-            var dailyProductionPlanData = _assemblyStatusRepository.GetBySQL(sql).ToList();
-
-            return dailyProductionPlanData;
+            return _assemblyStatusRepository.GetBySQL(sql).ToList();
         }
 
         /// <summary>
@@ -281,9 +275,7 @@ where a.AreaCode = '{EscapeSqlText(areaCode)}'
                                        @" AND InputType = 'Investment' AND active_flag = 1
                         GROUP BY Id,PlanDate,WorkOrder,PowerGrade,PlanQty";
 
-            var dailyProductionPlanData = _assemblyStatusRepository.GetBySQL(sql).ToList();
-
-            return dailyProductionPlanData;
+            return _assemblyStatusRepository.GetBySQL(sql).ToList();
         }
 
         /// <summary>
@@ -314,9 +306,7 @@ where a.AreaCode = '{EscapeSqlText(areaCode)}'
                                        @" AND InputType = 'Packing' AND active_flag = 1
                         GROUP BY Id,PlanDate,WorkOrder,PowerGrade,PlanQty";
 
-            var dailyPackingPlanData = _assemblyStatusRepository.GetBySQL(sql).ToList();
-
-            return dailyPackingPlanData;
+            return _assemblyStatusRepository.GetBySQL(sql).ToList();
         }
 
         /// <summary>
@@ -335,9 +325,7 @@ where a.AreaCode = '{EscapeSqlText(areaCode)}'
                         WHERE InputType IN ('ARate','Fragement','StringBack','StackingBack','OnceRate') AND active_flag = 1
                         GROUP BY WorkOrder ";
 
-            var dataList = _assemblyStatusRepository.GetBySQL(sql).OrderByDescending(x => ((dynamic)x).WorkOrder).ToList();
-
-            return dataList;
+            return _assemblyStatusRepository.GetBySQL(sql).OrderByDescending(x => ((dynamic)x).WorkOrder).ToList();
         }
 
         /// <summary>
@@ -354,9 +342,7 @@ where a.AreaCode = '{EscapeSqlText(areaCode)}'
                         WHERE InputType IN ('OnDuty','OutDuty') AND active_flag = 1
                         GROUP BY PlanDate,ShiftType ";
 
-            var dataList = _assemblyStatusRepository.GetBySQL(sql).OrderByDescending(x => ((dynamic)x).StatisticsDate).ToList();
-
-            return dataList;
+            return _assemblyStatusRepository.GetBySQL(sql).OrderByDescending(x => ((dynamic)x).StatisticsDate).ToList();
         }
 
         /// <summary>
@@ -378,9 +364,7 @@ where a.AreaCode = '{EscapeSqlText(areaCode)}'
                         WHERE InputType IN ('SglTgtCsm','SglActCsm','ActCsm','NoLdCsm','PrdDevCsm','PubDevCsm','WkCsm','Gas') AND active_flag = 1
                         GROUP BY PlanDate";
 
-            var dataList = _assemblyStatusRepository.GetBySQL(sql).OrderByDescending(x => ((dynamic)x).StatisticsDate).ToList();
-
-            return dataList;
+            return _assemblyStatusRepository.GetBySQL(sql).OrderByDescending(x => ((dynamic)x).StatisticsDate).ToList();
         }
 
         /// <summary>

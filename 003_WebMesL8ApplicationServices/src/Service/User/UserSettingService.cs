@@ -948,8 +948,7 @@ namespace WebMes_L8.Application.Services.Service.User
         public List<TreeData> GetMenuTree()
         {
             var menuList = _menuRepository.GetAll();
-            var treeList = GenerateTree(menuList, 0);
-            return treeList;
+            return GenerateTree(menuList, 0);
         }
 
         /// <summary>
@@ -1858,8 +1857,7 @@ namespace WebMes_L8.Application.Services.Service.User
         public List<TreeData> GetOldMenuTree()
         {
             var menuList = _menuRepository.GetAll();
-            var treeList = GenerateTree(menuList, 0);
-            return treeList;
+            return GenerateTree(menuList, 0);
         }
 
         /// <summary>
@@ -1879,8 +1877,7 @@ namespace WebMes_L8.Application.Services.Service.User
         public List<TreeData> GetClientMenuTree()
         {
             var menuList = _dfMenuRepository.QueryList(x => x.active_flag == 1);
-            var treeList = GenerateTree(menuList, "");
-            return treeList;
+            return GenerateTree(menuList, "");
         }
 
         /// <summary>

@@ -122,8 +122,7 @@ namespace WebMes_L8.Application.Services.Service.WorkOrder
         public assembly_status GetAssemblyStatusByBarCode(string serial_nbr)
         {
            
-            var assemblyStatus = _assemblyStatusRepository.GetAssemblyStatusBySerialNal(serial_nbr).FirstOrDefault();
-            return assemblyStatus;
+            return _assemblyStatusRepository.GetAssemblyStatusBySerialNal(serial_nbr).FirstOrDefault();
         }
 
 

@@ -61,8 +61,7 @@ namespace WebMes_L8.Application.Services.Service.WorkOrder
         /// </summary>
         public List<object> GetOrderDataListByProductCode(string saleorder)
         {
-            var result = _orderDataRepository.GetOrderDataListByProductCode(saleorder);
-            return result;
+            return _orderDataRepository.GetOrderDataListByProductCode(saleorder);
         }
 
         public string AddOrderData(AddOrderDataModel model)

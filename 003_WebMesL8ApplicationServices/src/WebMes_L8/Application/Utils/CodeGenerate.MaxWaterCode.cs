@@ -101,8 +101,7 @@ namespace WebMes_L8.Application.Utils
             else
             {
                 // Convert.ToInt32 throws on non-numeric text or on a value past int range.
-                string maxSerial = (Convert.ToInt32(Max) + 1).ToString();
-                return maxSerial;
+                return (Convert.ToInt32(Max) + 1).ToString();
             }
         }
         /// <summary>
