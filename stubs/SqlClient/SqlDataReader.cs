@@ -156,8 +156,7 @@ namespace System.Data.SqlClient
         /// <summary>The declared type of a column as SQLite reports it ("" where it has none).</summary>
         public string GetDeclaredType(int ordinal)
         {
-            var name = _inner.GetDataTypeName(ordinal) ?? "";
-            return name;
+            return _inner.GetDataTypeName(ordinal) ?? "";
         }
 
         Kind KindOf(int ordinal)
