@@ -10,6 +10,7 @@ using System.Linq;
 using System.Linq.Expressions;
 using WebMes_L8.Application.Services.IService.IPreparation;
 using WebMes_L8.Application.Utils;
+using WebMes_L8.Domain.Enum;
 using WebMes_L8.Domain.ViewModel;
 using WebMes_L8.Domain.Validator;
 using WebMes_L8.Infrastructure.Entity.L8;
@@ -124,7 +125,7 @@ namespace WebMes_L8.Application.Services.Service.Preparation
 
             switch (model.CreateType)
             {
-                case 1:
+                case (int)CreateTypeEnum.普通生码:
                     CreateBarCodeModelValidator validator = new CreateBarCodeModelValidator();
                     var result = validator.Validate(model);
                     if (!result.IsValid) return result.Errors[0].ErrorMessage;
@@ -141,7 +142,7 @@ namespace WebMes_L8.Application.Services.Service.Preparation
                     printText.TemplateEnglishName = model.MarkLabelName;
                     printText.PrintText = string.Format("{0},{1},{2}", model.BarCodeList.FirstOrDefault(), model.RepeatTime, model.CreateCount);
                     return returnStr;
-                case 2:
+                case (int)CreateTypeEnum.代工生码:
                     var oemValidator = new CreateBarCodeOemModelValidator();
                     var oemResult = oemValidator.Validate(model);
                     if (!oemResult.IsValid) return oemResult.Errors[0].ErrorMessage;
@@ -174,7 +175,7 @@ namespace WebMes_L8.Application.Services.Service.Preparation
                         returnStr = Lang.KH2(130666, "执行异常");
                     }
                     return returnStr;
-                case 3:
+                case (int)CreateTypeEnum.乱码生码:
                     if (!model.BarCodeList.Any()) return Lang.KH2(132500, "未输入任何条码，请检查");
                     CreateBarCodeMessyModelValidator messyValidator = new CreateBarCodeMessyModelValidator();
                     var messyResult = messyValidator.Validate(model);
