@@ -52,7 +52,7 @@ namespace WebMes_L8.Controllers.Manufacture
                     return Failure(Lang.KH2(130675, "Excel 文件中不包含有效行"));
                 }
 
-                return Success(new r<nameplate> (result));
+                return Success(new SamplesReply<nameplate> (result));
             }
             catch (Exception ex)
             {

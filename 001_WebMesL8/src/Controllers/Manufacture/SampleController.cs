@@ -108,7 +108,7 @@ public class SampleController: BaseController
             var samples = _service.ParseTemplate(bytes);
             if(samples.Length < 1)
                 return Failure(Lang.KH2(130675, "Excel 文件中不包含有效行"));
-            return Success(new r<Sample[]>(samples));
+            return Success(new SamplesReply<Sample[]>(samples));
         }
         catch(Exception e)
         {
