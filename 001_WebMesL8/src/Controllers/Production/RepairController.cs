@@ -301,8 +301,8 @@ namespace WebMes_L8.Controllers.Production
                     // Each path segment is encoded on its own so the '/' separators survive. Any
                     // '+' from the encoder becomes %20, so an encoded space reads as a space in
                     // the URL path.
-                    string visboniStr = picurl.Split('/').Select(x => x.EncodeUrl().Replace("+", "%20")).ToArray().Join("/");
-                    visboniStr = Apewer.TextUtility.AssureStarts(visboniStr, "/", true);//组成图片地址
+                    string urlPath = picurl.Split('/').Select(x => x.EncodeUrl().Replace("+", "%20")).ToArray().Join("/");
+                    urlPath = Apewer.TextUtility.AssureStarts(urlPath, "/", true);//组成图片地址
                     List<dynamic> sss = _ielTestDataService.GetFtpSetting();
 
                     // An empty settings table fails the whole request, even after the defect text
@@ -315,17 +315,17 @@ namespace WebMes_L8.Controllers.Production
                     var port = "";
                     // The ELHTTPPORT row is the only source of the port; without it the URL
                     // carries no port. Its Address is used for every image type unless it is "-".
-                    var visboni = sss.Find(s => s.Sort == "ELHTTPPORT");
-                    if (visboni != null)
+                    var httpPort = sss.Find(s => s.Sort == "ELHTTPPORT");
+                    if (httpPort != null)
                     {
-                        port = ":" + visboni.Port;//图片端口
+                        port = ":" + httpPort.Port;//图片端口
                     }
-                    if (visboni != null && visboni.Address != "-")
-                        ftpip = visboni.Address;
+                    if (httpPort != null && httpPort.Address != "-")
+                        ftpip = httpPort.Address;
                     else //未配置统一地址时，取对应类型的地址
                         ftpip = sss.Find(s => s.Sort == type).Address;
 
-                    var resultt = "http://" + ftpip + port + visboniStr;
+                    var resultt = "http://" + ftpip + port + urlPath;
 
                     switch (type)
                     {
@@ -386,8 +386,8 @@ namespace WebMes_L8.Controllers.Production
                 if (!picurl.IsEmpty())
                 {
 
-                    string visboniStr = picurl.Split('/').Select(x => x.EncodeUrl().Replace("+", "%20")).ToArray().Join("/");
-                    visboniStr = Apewer.TextUtility.AssureStarts(visboniStr, "/", true);//组成图片地址
+                    string urlPath = picurl.Split('/').Select(x => x.EncodeUrl().Replace("+", "%20")).ToArray().Join("/");
+                    urlPath = Apewer.TextUtility.AssureStarts(urlPath, "/", true);//组成图片地址
                     List<dynamic> sss = _ielTestDataService.GetFtpSetting();
 
                     if (sss.Count == 0)
@@ -396,17 +396,17 @@ namespace WebMes_L8.Controllers.Production
                     }
                     var ftpip = "";
                     var port = "";
-                    var visboni = sss.Find(s => s.Sort == "ELHTTPPORT");
-                    if (visboni != null)
+                    var httpPort = sss.Find(s => s.Sort == "ELHTTPPORT");
+                    if (httpPort != null)
                     {
-                        port = ":" + visboni.Port;//图片端口
+                        port = ":" + httpPort.Port;//图片端口
                     }
-                    if (visboni != null && visboni.Address != "-")
-                        ftpip = visboni.Address;
+                    if (httpPort != null && httpPort.Address != "-")
+                        ftpip = httpPort.Address;
                     else //未配置统一地址时，取对应类型的地址
                         ftpip = sss.Find(s => s.Sort == type).Address;
 
-                    var resultt = "http://" + ftpip + port + visboniStr;
+                    var resultt = "http://" + ftpip + port + urlPath;
 
                     switch (type)
                     {
