@@ -263,26 +263,26 @@ namespace WebMes_L8.Controllers.Production
             }
 
             //模块EL
-            var tejb = _repairService.getZWGBadInfo(request.BarCode);
-            var fejb = _repairService.getFWGBadInfo(request.BarCode);
+            var zwgDefects = _repairService.getZWGBadInfo(request.BarCode);
+            var fwgDefects = _repairService.getFWGBadInfo(request.BarCode);
 
 
-            var ztp = "";
-            foreach (var item in tejb.GroupBy(x => x.defect_type_name).Select(x => new RepairDefectInfos { defect_type_name = x.Key, defect_position = string.Join(",", x.Select(j => j.defect_position)) }).ToList())
-
-            {
-                ztp += item.defect_type_name + "：" + string.Join(",", item.defect_position.Split(",").ToList().Distinct()) + "；";
-            }
-            response.ZWGBadInfo = ztp;
-
-            var ftp = "";
-            foreach (var item in fejb.GroupBy(x => x.defect_type_name).Select(x => new RepairDefectInfos { defect_type_name = x.Key, defect_position = string.Join(",", x.Select(j => j.defect_position)) }).ToList())
-
+            var zwgBadInfo = "";
+            foreach (var item in zwgDefects.GroupBy(x => x.defect_type_name).Select(x => new RepairDefectInfos { defect_type_name = x.Key, defect_position = string.Join(",", x.Select(j => j.defect_position)) }).ToList())
 
             {
-                ftp += item.defect_type_name + "：" + string.Join(",", item.defect_position.Split(",").ToList().Distinct()) + "；";
+                zwgBadInfo += item.defect_type_name + "：" + string.Join(",", item.defect_position.Split(",").ToList().Distinct()) + "；";
             }
-            response.FWGBadInfo = ftp;
+            response.ZWGBadInfo = zwgBadInfo;
+
+            var fwgBadInfo = "";
+            foreach (var item in fwgDefects.GroupBy(x => x.defect_type_name).Select(x => new RepairDefectInfos { defect_type_name = x.Key, defect_position = string.Join(",", x.Select(j => j.defect_position)) }).ToList())
+
+
+            {
+                fwgBadInfo += item.defect_type_name + "：" + string.Join(",", item.defect_position.Split(",").ToList().Distinct()) + "；";
+            }
+            response.FWGBadInfo = fwgBadInfo;
 
             var ELList = _componentProductionReportService.GetELInfor("QEL", "el_hist", false, request.BarCode, "SERIAL", false, "", "", "");
             // The attempt count is the number of EL history rows. Three rows give "第3次", and none
