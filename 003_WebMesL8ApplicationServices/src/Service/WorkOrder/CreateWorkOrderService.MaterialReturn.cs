@@ -55,12 +55,12 @@ namespace WebMes_L8.Application.Services.Service.WorkOrder
                 return Lang.First2(21293,"箱号数据存在空白字符串，请重新维护");
             }
 
-            var casirl = Config.WmsApiUrl;
+            var wmsUrl = Config.WmsApiUrl;
 
             RestClient wmsClient = null;
             RestRequest wmsRequest = null;
             // 暂时读取 WMS 接口服务车间等其他附加参数
-            if (casirl.NotEmpty() && profile.NotEmpty())
+            if (wmsUrl.NotEmpty() && profile.NotEmpty())
             {
                 var tData = new CheckBatchPackage();
                 tData.profile = profile;
@@ -120,13 +120,13 @@ namespace WebMes_L8.Application.Services.Service.WorkOrder
                 throw new Exception(Lang.First2(21293,"箱号数据存在空白字符串，请重新维护"));
             }
 
-            var casirl = Config.WmsApiUrl;
+            var wmsUrl = Config.WmsApiUrl;
             {
                 Dictionary<string, string> dataDict = new Dictionary<string, string>();
                 dataDict.Add("profile", profile);
                 dataDict.Add("packages", String.Join(",", packagesList));
 
-                One.ApiClient.Response result = new ApiClient(casirl).Get("WhMaterialBack", "GetPackages", new TextSet(dataDict, true));
+                One.ApiClient.Response result = new ApiClient(wmsUrl).Get("WhMaterialBack", "GetPackages", new TextSet(dataDict, true));
 
                 if (result.Status == "ok")
                 {
