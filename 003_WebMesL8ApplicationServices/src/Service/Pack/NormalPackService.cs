@@ -260,10 +260,10 @@ VALUES('{record.Key}',1,{record.Created},{record.Created},N'{SqlText(record.pall
             {
                 var sqlupdate = $@"update pack_pallets  set stack_pallet_no ='{SqlText(pallet1)}'  where pallet_nbr = '{SqlText(pallet2)}';
                              update pack_pallets  set stack_pallet_no ='{SqlText(pallet2)}'  where pallet_nbr = '{SqlText(pallet1)}';";
-                IExecute iular = _packPalletsRepository.Execute(sqlupdate, false);
-                if (!iular.Success)
+                IExecute swapResult = _packPalletsRepository.Execute(sqlupdate, false);
+                if (!swapResult.Success)
                 {
-                    return iular.Message;
+                    return swapResult.Message;
                 }
             }
 
