@@ -225,8 +225,8 @@ namespace WebMes_L8.Application.Services.Service.WorkOrder
                         // Quotes in the value and the work order are doubled before they go into
                         // the literal SQL text, so a code like O'B stays inside the string. Zero
                         // rows updated rolls back the attribute insert too.
-                        var retwof = _workOrderRepository.ExecuteSql(sql);
-                        if (retwof <= 0)
+                        var updatedRows = _workOrderRepository.ExecuteSql(sql);
+                        if (updatedRows <= 0)
                         {
                             _unitOfWork.RollBackTran();
                             return Lang.KH2(131915, "修改工单铭牌代码失败");
@@ -361,8 +361,8 @@ namespace WebMes_L8.Application.Services.Service.WorkOrder
                     // delete. If the update touches zero rows, the attribute rows are restored as
                     // well.
                     var sql = "update [dbo].[wo_mfg]  set Nameplate_Code ='' where workorder ='" + model.WorkOrder.Replace("'", "''") + "'";
-                    var retwof = _workOrderRepository.ExecuteSql(sql);
-                    if (retwof <= 0)
+                    var updatedRows = _workOrderRepository.ExecuteSql(sql);
+                    if (updatedRows <= 0)
                     {
                         _unitOfWork.RollBackTran();
                         return Lang.KH2(131915, "修改工单铭牌代码失败");
