@@ -487,8 +487,8 @@ namespace WebMes_L8.Application.Services.Service.Manufacture
                     // The row is read again after the update so the caller receives the changed
                     // values. It is added as an assembly_status entity, unlike the anonymous
                     // objects in SerialTransWo.
-                    assembly_status toatcment = _assemblyStatusRepository.QuerySingle(x => x.serial_nbr == serialInfo.serial_nbr);
-                    serialsList.Add(toatcment);
+                    assembly_status updatedSerial = _assemblyStatusRepository.QuerySingle(x => x.serial_nbr == serialInfo.serial_nbr);
+                    serialsList.Add(updatedSerial);
                 }
 
                 _unitOfWork.CommitTran();
