@@ -539,8 +539,8 @@ order by x.wks_visit_date desc) y ";
                 return Lang.Get(131682, "序列号：【{0}】不存在，请检查是否生码", model.SerialNbr);
             }
 
-            var macranum = _configWorkStationRepository.QuerySingle(x => x.wks_id == model.WksId);
-            if (macranum == null)
+            var workstation = _configWorkStationRepository.QuerySingle(x => x.wks_id == model.WksId);
+            if (workstation == null)
             {
                 return Lang.Get(131683, "机台号：【{0}】不存在，请检查机台是否异常", Convert.ToString(model.WksId));
             }
