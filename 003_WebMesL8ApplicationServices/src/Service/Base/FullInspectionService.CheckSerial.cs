@@ -66,8 +66,8 @@ namespace WebMes_L8.Application.Services.Service.Base
                                     from assembly_status a
                                     left join NormalGear n on a.ex_workorder=n.WorkOrder and n.Type ='" + P_GEAR + @"'
                                     left join  WoSettingOption s on n.OptionId=s.Id  where a.serial_nbr='"+v_serial_sql+@"'";
-            var fukl = _assemblyStatusRepository.GetAssemblyStatusBySql(SQL1);
-            GradeinfoMode woading_info = new BaseService<GradeinfoMode>().ConvertDynamicToDto(fukl).FirstOrDefault();
+            var gradeTypeRows = _assemblyStatusRepository.GetAssemblyStatusBySql(SQL1);
+            GradeinfoMode woading_info = new BaseService<GradeinfoMode>().ConvertDynamicToDto(gradeTypeRows).FirstOrDefault();
             // The work order must have a power gear setting for the chosen pack type.
             if (woading_info == null || string.IsNullOrEmpty(woading_info.v_grade_type))
             {
@@ -283,8 +283,8 @@ namespace WebMes_L8.Application.Services.Service.Base
             var barrierSql = @" select  n.Gear,n.Min,n.Max from assembly_status a
                                	left join NormalGear n  on a.ex_workorder=n.WorkOrder and n.Type ='ParameterBarrier'
                                	where a.serial_nbr='" + v_serial_sql+"'";
-            var fukl2 = _assemblyStatusRepository.GetAssemblyStatusBySql(barrierSql);
-            var barrierList = new BaseService<BarrierCursor>().ConvertDynamicToDto(fukl2);
+            var barrierRows = _assemblyStatusRepository.GetAssemblyStatusBySql(barrierSql);
+            var barrierList = new BaseService<BarrierCursor>().ConvertDynamicToDto(barrierRows);
             // The left join returns one all-null row when the work order has no ParameterBarrier
             // setting, so the whole check is skipped in that case.
             if (barrierList.FirstOrDefault().Gear != null && barrierList.FirstOrDefault().Max != null && barrierList.FirstOrDefault().Min != null)
