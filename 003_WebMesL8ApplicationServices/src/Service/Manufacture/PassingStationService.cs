@@ -853,12 +853,12 @@ namespace WebMes_L8.Application.Services.Service.Manufacture
                             return model;
                         }
 
-                        string cnll = @" SELECT  a.* FROM dbo.assembly_status a
+                        string n30RouteSql = @" SELECT  a.* FROM dbo.assembly_status a
 	                                        left JOIN dbo.config_products b ON a.product_code=b.product_code
 	                                        left JOIN dbo.config_process c ON b.process_group_id=c.process_group_id AND c.process_code='N30'
 	                                        WHERE a.serial_nbr='" + SerialNo + "'";
 
-                        flag = _assemblyStatusRepository.GetAssemblyStatusBySql(cnll).Count;
+                        flag = _assemblyStatusRepository.GetAssemblyStatusBySql(n30RouteSql).Count;
                     }
                     if (process_code == "N05")
                     {
