@@ -72,7 +72,7 @@ namespace WebMes_L8.Controllers
             var userName = this.UserName;
 
             string IsTestStatus = string.Empty;
-            PlateResponse modek = new PlateResponse();
+            PlateResponse reply = new PlateResponse();
 
             //1.检验组件数据
             var checkserial = _contractPackService.CheckSerialInfo(request.serial_nbr, request.v_wks);
@@ -140,7 +140,7 @@ namespace WebMes_L8.Controllers
 
             var workOrder = res.data?.ex_workorder;
 
-            modek.PackNum = number;    //包装方式
+            reply.PackNum = number;    //包装方式
             bool isPrint = false;
             //新建托盘 完成打印包装--开启事务
             if (string.IsNullOrEmpty(pallet_nbr))
@@ -191,10 +191,10 @@ namespace WebMes_L8.Controllers
                 });
                 //托盘总数量
 
-                modek.palletCount = 1;
+                reply.palletCount = 1;
                 // A new pallet holds only this module. It is ready to print at once only when
                 // PackCloseNum is 1.
-                if (modek.palletCount == request.PackCloseNum)
+                if (reply.palletCount == request.PackCloseNum)
                 {
                     isPrint = true;
                 }
@@ -208,7 +208,7 @@ namespace WebMes_L8.Controllers
                 if (!global::Extensions.IsNull(pallet_nbrinfo))
                 {
                     //托盘总数量
-                    modek.palletCount = pallet_nbrinfo.pallet_qty + 1;
+                    reply.palletCount = pallet_nbrinfo.pallet_qty + 1;
                 }
                 // Packing an existing pallet runs in its own transaction. A failure message is
                 // turned into a throw so the insert is rolled back.
@@ -223,16 +223,16 @@ namespace WebMes_L8.Controllers
 
                 // Fullness is judged against the request's PackCloseNum, not the pallet's stored
                 // full count.
-                if (modek.palletCount == request.PackCloseNum)
+                if (reply.palletCount == request.PackCloseNum)
                 {
                     isPrint = true;
                 }
             }
 
             // Print data is read after the transaction, so it includes the module just packed.
-            modek.PrintTxt = _contractPackService.GetPrintData(pallet_nbr);
+            reply.PrintTxt = _contractPackService.GetPrintData(pallet_nbr);
             //工单包装信息
-            modek.OrderInfo = _contractPackService.GetOrderInfo(workOrder);
+            reply.OrderInfo = _contractPackService.GetOrderInfo(workOrder);
             // The response lists every unfinished pallet on this workstation so the client can
             // refresh its list.
             var unfinished = _contractPackService.GetAllUnfinished(request.v_wks);
@@ -243,13 +243,13 @@ namespace WebMes_L8.Controllers
                 {
                     data.Add(item);
                 }
-                modek.PackList = data;
+                reply.PackList = data;
             }
             // Only the first process status row is returned.
-            modek.StatusInfo = _contractPackService.GetStaticAfterUpdate(request.serial_nbr)?.FirstOrDefault();          //最新流程状态
-            modek.PackNbr = pallet_nbr;
-            modek.isPrint = isPrint;
-            return this.Success(modek);
+            reply.StatusInfo = _contractPackService.GetStaticAfterUpdate(request.serial_nbr)?.FirstOrDefault();          //最新流程状态
+            reply.PackNbr = pallet_nbr;
+            reply.isPrint = isPrint;
+            return this.Success(reply);
         }
 
         [HttpPost]
@@ -467,7 +467,7 @@ namespace WebMes_L8.Controllers
             request.pallet_nbr = request.pallet_nbr.Trim();
 
             //返回前端数据模型
-            PlateResponse modek = new PlateResponse();
+            PlateResponse reply = new PlateResponse();
 
             //1.检验组件数据
             var checkserial = _contractPackService.CheckSerialInfo(request.serial_nbr, request.v_wks);
@@ -667,7 +667,7 @@ namespace WebMes_L8.Controllers
                 }
 
                 //托盘总数量
-                modek.palletCount = 1;
+                reply.palletCount = 1;
             }
             else
             {
@@ -751,7 +751,7 @@ namespace WebMes_L8.Controllers
                     number = (int)palletinfo.FullNumber;
                 }
                 //托盘总数量
-                modek.palletCount = palletinfo.pallet_qty + 1;
+                reply.palletCount = palletinfo.pallet_qty + 1;
 
                 // The pallet is full once this module is added. Example: qty 29 + 1 = 30 with
                 // FullNumber 30 triggers printing.
@@ -852,9 +852,9 @@ namespace WebMes_L8.Controllers
             }
             // PackNum reports the pallet's full count: PackCloseNum for a new pallet, FullNumber
             // or the rule value for an existing one.
-            modek.PackNum = number;    //包装方式
+            reply.PackNum = number;    //包装方式
             //工单包装信息
-            modek.OrderInfo = _contractPackService.GetOrderInfo(packinfo.data?.ex_workorder);
+            reply.OrderInfo = _contractPackService.GetOrderInfo(packinfo.data?.ex_workorder);
             var unfinished = _contractPackService.GetAllUnfinished(request.v_wks);
             if (unfinished.Any())
             {
@@ -863,12 +863,12 @@ namespace WebMes_L8.Controllers
                 {
                     data.Add(item);
                 }
-                modek.PackList = data;
+                reply.PackList = data;
             }
-            modek.StatusInfo = _contractPackService.GetStaticAfterUpdate(request.serial_nbr)?.FirstOrDefault();          //最新流程状态
-            modek.PackNbr = pallet_nbr;
-            modek.isPrint = isPrint;
-            return this.Success(modek);
+            reply.StatusInfo = _contractPackService.GetStaticAfterUpdate(request.serial_nbr)?.FirstOrDefault();          //最新流程状态
+            reply.PackNbr = pallet_nbr;
+            reply.isPrint = isPrint;
+            return this.Success(reply);
         }
 
         [HttpPost]
@@ -880,7 +880,7 @@ namespace WebMes_L8.Controllers
             request.pallet_nbr = request.pallet_nbr.Trim();
 
             //返回前端数据模型
-            PlateResponse modek = new PlateResponse();
+            PlateResponse reply = new PlateResponse();
 
             //1.检验组件数据
             var checkserial = _contractPackService.CheckSerialInfoRd(request.serial_nbr, request.v_wks);
@@ -1038,8 +1038,8 @@ namespace WebMes_L8.Controllers
                     return this.Failure(packcurd);
                 }
             }
-            modek.PackNum = number;    //包装方式
-            modek.OrderInfo = _contractPackService.GetOrderInfo(packinfo.data?.workorder);
+            reply.PackNum = number;    //包装方式
+            reply.OrderInfo = _contractPackService.GetOrderInfo(packinfo.data?.workorder);
             var unfinished = _contractPackService.GetAllUnfinished(request.v_wks);
             if (unfinished.Any())
             {
@@ -1048,13 +1048,13 @@ namespace WebMes_L8.Controllers
                 {
                     data.Add(item);
                 }
-                modek.PackList = data;
+                reply.PackList = data;
             }
 
-            modek.StatusInfo = _contractPackService.GetStaticAfterUpdate(request.serial_nbr)?.FirstOrDefault();          //最新流程状态
-            modek.PackNbr = pallet_nbr;
-            modek.isPrint = isPrint;
-            return this.Success(modek);
+            reply.StatusInfo = _contractPackService.GetStaticAfterUpdate(request.serial_nbr)?.FirstOrDefault();          //最新流程状态
+            reply.PackNbr = pallet_nbr;
+            reply.isPrint = isPrint;
+            return this.Success(reply);
         }
 
         [HttpPost]
