@@ -708,7 +708,7 @@ namespace WebMes_L8.Controllers
                             }
                         }
                     }
-                    var sleengt = "";
+                    var mismatches = "";
 
                     if (isMix)
                     {
@@ -718,14 +718,14 @@ namespace WebMes_L8.Controllers
                             // must still match.
                             if (flightStr[i] != serialStr[i] && flightStr[i].Split(':')[0] != "工单号" && serialStr[i].Split(':')[0] != "工单号")
                             {
-                                sleengt = sleengt + "托盘号(" + flightStr[i] + "),组件（" + serialStr[i] + ")";
+                                mismatches = mismatches + "托盘号(" + flightStr[i] + "),组件（" + serialStr[i] + ")";
                             }
                         }
-                        // An empty sleengt means only the work order differed, which mix mode
+                        // Empty mismatches mean only the work order differed, which mix mode
                         // accepts.
-                        if (sleengt != "")
+                        if (mismatches != "")
                         {
-                            return this.Failure(Lang.KH2(130725, "组件【{0}】不服合该托盘入托条件，请更换托盘号【{1}】", request.serial_nbr, sleengt));
+                            return this.Failure(Lang.KH2(130725, "组件【{0}】不服合该托盘入托条件，请更换托盘号【{1}】", request.serial_nbr, mismatches));
                         }
                     }
                     else
@@ -736,10 +736,10 @@ namespace WebMes_L8.Controllers
                         {
                             if (flightStr[i] != serialStr[i])
                             {
-                                sleengt = sleengt + "托盘号(" + flightStr[i] + "),组件（" + serialStr[i] + ")";
+                                mismatches = mismatches + "托盘号(" + flightStr[i] + "),组件（" + serialStr[i] + ")";
                             }
                         }
-                        return this.Failure(Lang.KH2(130725, "组件【{0}】不服合该托盘入托条件，请更换托盘号【{1}】", request.serial_nbr, sleengt));
+                        return this.Failure(Lang.KH2(130725, "组件【{0}】不服合该托盘入托条件，请更换托盘号【{1}】", request.serial_nbr, mismatches));
                     }
                 }
 
@@ -1008,15 +1008,15 @@ namespace WebMes_L8.Controllers
                 {
                     var flightStr = palletinfo.packrule_string.Split('@');
                     var serialStr = rules.Split('@');
-                    var sleengt = "";
+                    var mismatches = "";
                     for (var i = 0; i < flightStr.Length; i++)
                     {
                         if (flightStr[i] != serialStr[i])
                         {
-                            sleengt = sleengt + "托盘号(" + flightStr[i] + "),组件（" + serialStr[i] + ")";
+                            mismatches = mismatches + "托盘号(" + flightStr[i] + "),组件（" + serialStr[i] + ")";
                         }
                     }
-                    return this.Failure("组件不服合该托盘入托条件，请更换托盘号[" + sleengt + "]");
+                    return this.Failure("组件不服合该托盘入托条件，请更换托盘号[" + mismatches + "]");
                 }
 
                 pallet_nbr = palletinfo.pallet_nbr;
