@@ -28,25 +28,25 @@ namespace WebMes_L8.Application.Utils
             }
             // The remark must have at least three '_'-separated parts: date kind (Y, M, D or W),
             // optional formula tail, and optional lookup list.
-            string[] remarkach = remark.Split('_');
-            if (remarkach.Length < 3)
+            string[] remarkParts = remark.Split('_');
+            if (remarkParts.Length < 3)
             {
                 return resultChar;
             }
             // An unknown kind leaves the value empty, which the width step later turns into all
             // zeros.
-            switch (remarkach[0].Trim().ToUpper())
+            switch (remarkParts[0].Trim().ToUpper())
             {
                 case "Y":
                     int year = DateTime.Now.Year;//year
-                    if (remarkach[1].Length>0)
+                    if (remarkParts[1].Length>0)
                     {
                         using (DataTable dt = new DataTable())
                         {
                             // The remark's middle part is appended to the number as an arithmetic
                             // tail, so "-2000" with year 2024 computes "2024-2000" = 24; a tail
                             // that does not form a valid expression makes Compute throw.
-                            string expression = year + remarkach[1]; 
+                            string expression = year + remarkParts[1]; 
                             object result = dt.Compute(expression, "");
                             resultChar = result.IsNull()? "0": result.ToString();
                         }
@@ -59,11 +59,11 @@ namespace WebMes_L8.Application.Utils
                     break;
                 case "M":
                     int month = DateTime.Now.Month;//month
-                    if (remarkach[1].Length > 0)
+                    if (remarkParts[1].Length > 0)
                     {
                         using (DataTable dt = new DataTable())
                         {
-                            string expression = month + remarkach[1];
+                            string expression = month + remarkParts[1];
                             object result = dt.Compute(expression, "");
                             resultChar = result.IsNull() ? "0" : result.ToString();
                         }
@@ -75,11 +75,11 @@ namespace WebMes_L8.Application.Utils
                     break;
                 case "D":
                     int day = DateTime.Now.Day;//day
-                    if (remarkach[1].Length > 0)
+                    if (remarkParts[1].Length > 0)
                     {
                         using (DataTable dt = new DataTable())
                         {
-                            string expression = day + remarkach[1];
+                            string expression = day + remarkParts[1];
                             object result = dt.Compute(expression, "");
                             resultChar = result.IsNull() ? "0" : result.ToString();
                         }
@@ -94,11 +94,11 @@ namespace WebMes_L8.Application.Utils
                     // Weeks start on Monday and week 1 is the week holding January 1, so early
                     // January days can fall in a short week 1.
                     int week = gc.GetWeekOfYear(DateTime.Now, CalendarWeekRule.FirstDay, DayOfWeek.Monday);
-                    if (remarkach[1].Length>0)
+                    if (remarkParts[1].Length>0)
                     {
                         using (DataTable dt = new DataTable())
                         {
-                            string expression = week + remarkach[1];
+                            string expression = week + remarkParts[1];
                             object result = dt.Compute(expression, "");
                             resultChar = result.IsNull() ? "0" : result.ToString();
                         }
@@ -110,11 +110,11 @@ namespace WebMes_L8.Application.Utils
                     break;
                 default:break;
             }
-            if (!string.IsNullOrWhiteSpace(remarkach[2].Trim()))
+            if (!string.IsNullOrWhiteSpace(remarkParts[2].Trim()))
             {
                 // Lookup entries are separated by a full-width or ASCII colon, each as "from=to",
                 // for example "10=A:11=B".
-                string[] rules = remarkach[2].Split(new char[]{ '：', ':' });
+                string[] rules = remarkParts[2].Split(new char[]{ '：', ':' });
                 for (int i = 0; i < rules.Count(); i++)
                 {
                     string[] rulesKeyValue = rules[i].Split('=');
