@@ -114,9 +114,9 @@ namespace WebMes_L8.Application.Services.Service.Manufacture
             {
                 return Lang.Get("工单号：【{0}】无效，无法过站", snInfo.workorder);
             }
-            string sssw = "select * from mes_main.dbo.df_processes where active_flag = 1";
+            string processSql = "select * from mes_main.dbo.df_processes where active_flag = 1";
 
-            var allprocess = _assemblyStatusRepository.Query<df_processes>(sssw).ToList();
+            var allprocess = _assemblyStatusRepository.Query<df_processes>(processSql).ToList();
             //第1步需要验证一下工单和机台是否切换窗口了，现在组件电池已经精确到工单了，不需要再考虑机台和工单的关联
 
 
