@@ -146,12 +146,12 @@ namespace WebMes_L8.Application.Services.Service.Manufacture
             // One lot is picked per part type in the BOM, whatever the number of BOM rows for that
             // type. If any part type has no lot with enough quantity, the whole visit is rejected
             // and nothing is written.
-            var mllst = cfgBomMfgs.GroupBy(s => s.part_type);
+            var bomByPartType = cfgBomMfgs.GroupBy(s => s.part_type);
 
 
             List<trace_componnet_lot> materialVisit = new List<trace_componnet_lot>();
             var batchnos = new List<string>();
-            foreach (var mbom in mllst)
+            foreach (var mbom in bomByPartType)
             {
                 // 子批合批前判断
                 if (Config.MaterialLotAutoMerge)
