@@ -46,8 +46,8 @@ namespace WebMes_L8.Application.Utils
                              left join wo_mfg b on a.ProductCode = b.product_code where b.workorder = '{workOrder?.Replace("'", "''")}'";
             var products = _assemblyStatusRepository.Query<WebMes_L8.Infrastructure.Entity.L8.config_products_data>(sqlppp).ToList();
 
-            string fsaaa = $"select * from df_areas where area_code = '{_model.AreaCode?.Replace("'", "''")}'";
-            var area = _assemblyStatusRepository.Query<WebMes_L8.Infrastructure.Entity.L8.df_areas>(fsaaa).ToList();
+            string areaSql = $"select * from df_areas where area_code = '{_model.AreaCode?.Replace("'", "''")}'";
+            var area = _assemblyStatusRepository.Query<WebMes_L8.Infrastructure.Entity.L8.df_areas>(areaSql).ToList();
             if(area.Count == 0)
             {
                 throw new Exception(Lang.KH2(21173L, "未获取到车间【{0}】的信息",_model.AreaCode));
