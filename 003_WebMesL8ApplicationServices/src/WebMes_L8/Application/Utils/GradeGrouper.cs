@@ -30,7 +30,7 @@ namespace WebMes_L8.Application.Utils
 
         private static Dictionary<string, Dictionary<string, List<NormalGear>>> Group(NormalGear[] normalGears)
         {
-            var ddoo = new Dictionary<string, Dictionary<string, List<NormalGear>>>();
+            var groups = new Dictionary<string, Dictionary<string, List<NormalGear>>>();
             foreach (var normalGear in normalGears)
             {
                 // Entries with no object, work order or type are dropped rather than failing, so
@@ -40,12 +40,12 @@ namespace WebMes_L8.Application.Utils
                 if (workorder.IsEmpty()) continue;
                 var type = normalGear.Type;
                 if (type.IsEmpty()) continue;
-                if (!ddoo.ContainsKey(workorder)) { ddoo.Add(workorder, new Dictionary<string, List<NormalGear>>()); }
-                var oo = ddoo[workorder];
-                if (!oo.ContainsKey(type)) { oo.Add(type, new List<NormalGear>()); }
-                oo[type].Add(normalGear);
+                if (!groups.ContainsKey(workorder)) { groups.Add(workorder, new Dictionary<string, List<NormalGear>>()); }
+                var byType = groups[workorder];
+                if (!byType.ContainsKey(type)) { byType.Add(type, new List<NormalGear>()); }
+                byType[type].Add(normalGear);
             }
-            return ddoo;
+            return groups;
         }
 
 
