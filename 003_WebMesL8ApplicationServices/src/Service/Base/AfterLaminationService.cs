@@ -1142,21 +1142,21 @@ namespace WebMes_L8.Application.Services.Service.Base
             if (result == "2")
             {
                 string uni_guid = Guid.NewGuid().ToString();
-                var qcli_sedis = new qc_visit();
-                qcli_sedis.create_date = DateTime.Now;
-                qcli_sedis.original_exterior_grade = dr.v_ex_grade;
-                qcli_sedis.el_grade = dr.el_grade;
-                qcli_sedis.exterior_grade = "";
-                qcli_sedis.Mark = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
-                qcli_sedis.MendingOperator = "";
-                qcli_sedis.Operator = v_operator;
-                qcli_sedis.schedule_nbr = dr.v_workorder;
-                qcli_sedis.serial_nbr = v_serial_nbr;
-                qcli_sedis.serial_status = "H";
-                qcli_sedis.visit_type = "H";
-                qcli_sedis.wks_id = v_wks;
-                qcli_sedis.UniqueId = uni_guid;
-                qcli.Add(qcli_sedis);
+                var holdVisit = new qc_visit();
+                holdVisit.create_date = DateTime.Now;
+                holdVisit.original_exterior_grade = dr.v_ex_grade;
+                holdVisit.el_grade = dr.el_grade;
+                holdVisit.exterior_grade = "";
+                holdVisit.Mark = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
+                holdVisit.MendingOperator = "";
+                holdVisit.Operator = v_operator;
+                holdVisit.schedule_nbr = dr.v_workorder;
+                holdVisit.serial_nbr = v_serial_nbr;
+                holdVisit.serial_status = "H";
+                holdVisit.visit_type = "H";
+                holdVisit.wks_id = v_wks;
+                holdVisit.UniqueId = uni_guid;
+                qcli.Add(holdVisit);
 
 
                 if (deFects.Count == 0)
@@ -1406,21 +1406,21 @@ ORDER BY a.create_date desc) tt ORDER BY tt.create_date ;";
             if (result == "2")
             {
                 string uni_guid = Guid.NewGuid().ToString();
-                var qcli_sedis = new qc_visit();
-                qcli_sedis.create_date = DateTime.Now;
-                qcli_sedis.original_exterior_grade = dr.v_ex_grade;
-                qcli_sedis.el_grade = dr.el_grade;
-                qcli_sedis.exterior_grade = "";
-                qcli_sedis.Mark = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
-                qcli_sedis.MendingOperator = "";
-                qcli_sedis.Operator = v_operator;
-                qcli_sedis.schedule_nbr = dr.v_workorder;
-                qcli_sedis.serial_nbr = v_serial_nbr;
-                qcli_sedis.serial_status = "H";
-                qcli_sedis.visit_type = "H";
-                qcli_sedis.wks_id = v_wks;
-                qcli_sedis.UniqueId = uni_guid;
-                qcli.Add(qcli_sedis);
+                var holdVisit = new qc_visit();
+                holdVisit.create_date = DateTime.Now;
+                holdVisit.original_exterior_grade = dr.v_ex_grade;
+                holdVisit.el_grade = dr.el_grade;
+                holdVisit.exterior_grade = "";
+                holdVisit.Mark = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
+                holdVisit.MendingOperator = "";
+                holdVisit.Operator = v_operator;
+                holdVisit.schedule_nbr = dr.v_workorder;
+                holdVisit.serial_nbr = v_serial_nbr;
+                holdVisit.serial_status = "H";
+                holdVisit.visit_type = "H";
+                holdVisit.wks_id = v_wks;
+                holdVisit.UniqueId = uni_guid;
+                qcli.Add(holdVisit);
 
 
                 if (deFects.Count == 0)
