@@ -1815,8 +1815,8 @@ namespace WebMes_L8.Application.Services.Service.User
                     return false;
                 }
 
-                var muplist = _configUserRoleMenuRoleRepository.QueryList(x => x.menurole_id == menuGroupId);
-                if (muplist.Any())
+                var rolesOfGroup = _configUserRoleMenuRoleRepository.QueryList(x => x.menurole_id == menuGroupId);
+                if (rolesOfGroup.Any())
                 {
                     _unitOfWork.RollBackTran();
                     msg = "组已被角色使用，无法删除";
