@@ -42,9 +42,9 @@ namespace WebMes_L8.Application.Utils
             var nowLength = 0;
             
             _subDic = new Dictionary<int, int>();
-            string sqlppp= $@"select a.* from config_products_data a
+            string productsSql= $@"select a.* from config_products_data a
                              left join wo_mfg b on a.ProductCode = b.product_code where b.workorder = '{workOrder?.Replace("'", "''")}'";
-            var products = _assemblyStatusRepository.Query<WebMes_L8.Infrastructure.Entity.L8.config_products_data>(sqlppp).ToList();
+            var products = _assemblyStatusRepository.Query<WebMes_L8.Infrastructure.Entity.L8.config_products_data>(productsSql).ToList();
 
             string areaSql = $"select * from df_areas where area_code = '{_model.AreaCode?.Replace("'", "''")}'";
             var area = _assemblyStatusRepository.Query<WebMes_L8.Infrastructure.Entity.L8.df_areas>(areaSql).ToList();
