@@ -191,13 +191,13 @@ namespace One
         public static string[] SplitCodes(string[] codes)
         {
             if (codes.IsEmpty()) return new string[0];
-            List<string> sest = new List<string>();
+            List<string> allCodes = new List<string>();
             foreach (string item in codes)
             {
                 // Duplicates across items are not removed, e.g. {"en,zh", "zh"} gives en, zh, zh.
-                sest.AddRange(SplitCodes(item));
+                allCodes.AddRange(SplitCodes(item));
             }
-            string[] a = sest.ToArray();
+            string[] a = allCodes.ToArray();
             Trim(a);
             return a;
         }
