@@ -105,8 +105,8 @@ namespace WebMes_L8.Controllers
                 string filePath;
 
 
-                var vxb = HttpContext.Request.Form["url"];
-                filePath = vxb.ToString();
+                var postedUrl = HttpContext.Request.Form["url"];
+                filePath = postedUrl.ToString();
                 if (uploadFile == null)
                 {
                     return Failure(Lang.KH2(130607L, "上传图片不存在"));
