@@ -1214,11 +1214,11 @@ WHERE a.serial_nbr = '{EscapeSql(code)}' and a.process_code = cp.process_code";
                 var responsedata = stream.Read(1024);
                 return responsedata.Text();
             }
-            catch (Exception eeee)
+            catch (Exception ex)
             {
-                Apewer.Logger.Write(nameof(LaminationService), nameof(PostIcbDataMITEVAN), eeee.GetType().Name, eeee.Message());
+                Apewer.Logger.Write(nameof(LaminationService), nameof(PostIcbDataMITEVAN), ex.GetType().Name, ex.Message());
 
-                if (eeee is global::System.Net.WebException ee)
+                if (ex is global::System.Net.WebException ee)
                 {
                     try
                     {
@@ -1229,7 +1229,7 @@ WHERE a.serial_nbr = '{EscapeSql(code)}' and a.process_code = cp.process_code";
                         }
                     }
                     catch { }
-                    return eeee.ToString();
+                    return ex.ToString();
                 }
             }
             return null;
@@ -1285,10 +1285,10 @@ WHERE a.serial_nbr = '{EscapeSql(code)}' and a.process_code = cp.process_code";
                     }
                 }
             }
-            catch (Exception eeee)
+            catch (Exception ex)
             {
-                Apewer.Logger.Write(nameof(LaminationService), nameof(GetIcbDataBELTATRO), eeee.GetType().Name, eeee.Message());
-                if (eeee is global::System.Net.WebException ee)
+                Apewer.Logger.Write(nameof(LaminationService), nameof(GetIcbDataBELTATRO), ex.GetType().Name, ex.Message());
+                if (ex is global::System.Net.WebException ee)
                 {
                     try
                     {
@@ -1547,9 +1547,9 @@ WHERE a.serial_nbr = '{EscapeSql(code)}' and a.process_code = cp.process_code";
                 var flag = _traceWorkstationVisitRepository.ExecuteSql(sql) > 0;
                 return flag ? "" : $"条码{serialNo}焊接机台信息更新失败。";
             }
-            catch (Exception eeee)
+            catch (Exception ex)
             {
-                err = eeee.Message;
+                err = ex.Message;
             }
             return err;
         }
