@@ -63,13 +63,13 @@ namespace System.Data.SqlClient
     internal static class TSqlRewriter
     {
 
-        internal enum K { Word, Bracket, Quoted, String, Number, Param, Op, Space }
+        internal enum TokenKind { Word, Bracket, Quoted, String, Number, Param, Op, Space }
 
         internal sealed class Tok
         {
-            public K Kind;
+            public TokenKind Kind;
             public string Text;
-            public Tok(K kind, string text) { Kind = kind; Text = text; }
+            public Tok(TokenKind kind, string text) { Kind = kind; Text = text; }
             public override string ToString() => Text;
         }
 
@@ -190,18 +190,18 @@ namespace System.Data.SqlClient
                 if (char.IsWhiteSpace(c))
                 {
                     while (i < n && char.IsWhiteSpace(sql[i])) i++;
-                    list.Add(new Tok(K.Space, sql.Substring(start, i - start)));
+                    list.Add(new Tok(TokenKind.Space, sql.Substring(start, i - start)));
                 }
                 else if (c == '-' && i + 1 < n && sql[i + 1] == '-')
                 {
                     while (i < n && sql[i] != '\n') i++;
-                    list.Add(new Tok(K.Space, " "));
+                    list.Add(new Tok(TokenKind.Space, " "));
                 }
                 else if (c == '/' && i + 1 < n && sql[i + 1] == '*')
                 {
                     var end = sql.IndexOf("*/", i + 2, StringComparison.Ordinal);
                     i = end < 0 ? n : end + 2;
-                    list.Add(new Tok(K.Space, " "));
+                    list.Add(new Tok(TokenKind.Space, " "));
                 }
                 else if (c == '\'' || ((c == 'N' || c == 'n') && i + 1 < n && sql[i + 1] == '\'' && !PrevIsWordChar(sql, i)))
                 {
@@ -217,37 +217,37 @@ namespace System.Data.SqlClient
                         }
                         i++;
                     }
-                    list.Add(new Tok(K.String, sql.Substring(start, i - start)));
+                    list.Add(new Tok(TokenKind.String, sql.Substring(start, i - start)));
                 }
                 else if (c == '[')
                 {
                     while (i < n && sql[i] != ']') i++;
                     i = Math.Min(n, i + 1);
-                    list.Add(new Tok(K.Bracket, sql.Substring(start, i - start)));
+                    list.Add(new Tok(TokenKind.Bracket, sql.Substring(start, i - start)));
                 }
                 else if (c == '"')
                 {
                     i++;
                     while (i < n && sql[i] != '"') i++;
                     i = Math.Min(n, i + 1);
-                    list.Add(new Tok(K.Quoted, sql.Substring(start, i - start)));
+                    list.Add(new Tok(TokenKind.Quoted, sql.Substring(start, i - start)));
                 }
                 else if (c == '@' || c == ':' && i + 1 < n && IsWordStart(sql[i + 1]) || c == '$' && i + 1 < n && IsWordStart(sql[i + 1]))
                 {
                     i++;
                     if (i < n && sql[i] == '@') i++;
                     while (i < n && IsWordChar(sql[i])) i++;
-                    list.Add(new Tok(K.Param, sql.Substring(start, i - start)));
+                    list.Add(new Tok(TokenKind.Param, sql.Substring(start, i - start)));
                 }
                 else if (char.IsDigit(c) || (c == '.' && i + 1 < n && char.IsDigit(sql[i + 1])))
                 {
                     while (i < n && (char.IsLetterOrDigit(sql[i]) || sql[i] == '.')) i++;
-                    list.Add(new Tok(K.Number, sql.Substring(start, i - start)));
+                    list.Add(new Tok(TokenKind.Number, sql.Substring(start, i - start)));
                 }
                 else if (IsWordStart(c))
                 {
                     while (i < n && IsWordChar(sql[i])) i++;
-                    list.Add(new Tok(K.Word, sql.Substring(start, i - start)));
+                    list.Add(new Tok(TokenKind.Word, sql.Substring(start, i - start)));
                 }
                 else
                 {
@@ -258,7 +258,7 @@ namespace System.Data.SqlClient
                         if (two == "<>" || two == "!=" || two == ">=" || two == "<=" || two == "||" || two == "!<" || two == "!>") op = two;
                     }
                     i += op.Length;
-                    list.Add(new Tok(K.Op, op));
+                    list.Add(new Tok(TokenKind.Op, op));
                 }
             }
             return list;
@@ -277,21 +277,21 @@ namespace System.Data.SqlClient
             return sb.ToString();
         }
 
-        static bool Is(List<Tok> t, int i, string word) => i >= 0 && i < t.Count && t[i].Kind == K.Word && string.Equals(t[i].Text, word, StringComparison.OrdinalIgnoreCase);
+        static bool Is(List<Tok> t, int i, string word) => i >= 0 && i < t.Count && t[i].Kind == TokenKind.Word && string.Equals(t[i].Text, word, StringComparison.OrdinalIgnoreCase);
 
-        static bool IsOp(List<Tok> t, int i, string op) => i >= 0 && i < t.Count && t[i].Kind == K.Op && t[i].Text == op;
+        static bool IsOp(List<Tok> t, int i, string op) => i >= 0 && i < t.Count && t[i].Kind == TokenKind.Op && t[i].Text == op;
 
         static int Next(List<Tok> t, int i)
         {
             i++;
-            while (i < t.Count && t[i].Kind == K.Space) i++;
+            while (i < t.Count && t[i].Kind == TokenKind.Space) i++;
             return i;
         }
 
         static int Prev(List<Tok> t, int i)
         {
             i--;
-            while (i >= 0 && t[i].Kind == K.Space) i--;
+            while (i >= 0 && t[i].Kind == TokenKind.Space) i--;
             return i;
         }
 
@@ -319,11 +319,11 @@ namespace System.Data.SqlClient
             return -1;
         }
 
-        static bool IsName(Tok t) => t.Kind == K.Word || t.Kind == K.Bracket || t.Kind == K.Quoted;
+        static bool IsName(Tok t) => t.Kind == TokenKind.Word || t.Kind == TokenKind.Bracket || t.Kind == TokenKind.Quoted;
 
         static string Bare(Tok t)
         {
-            if (t.Kind == K.Bracket || t.Kind == K.Quoted) return t.Text.Substring(1, Math.Max(0, t.Text.Length - 2));
+            if (t.Kind == TokenKind.Bracket || t.Kind == TokenKind.Quoted) return t.Text.Substring(1, Math.Max(0, t.Text.Length - 2));
             return t.Text;
         }
 
@@ -351,7 +351,7 @@ namespace System.Data.SqlClient
             var definition = Definition(t, sql);
             if (definition != null) return definition;
             result.SessionViews = t.Any(x => IsName(x) && _sessionViews.Contains(Bare(x)));
-            result.SystemViews = t.Any(x => x.Kind == K.Word && (x.Text.Equals("sysobjects", StringComparison.OrdinalIgnoreCase) || x.Text.Equals("syscolumns", StringComparison.OrdinalIgnoreCase)));
+            result.SystemViews = t.Any(x => x.Kind == TokenKind.Word && (x.Text.Equals("sysobjects", StringComparison.OrdinalIgnoreCase) || x.Text.Equals("syscolumns", StringComparison.OrdinalIgnoreCase)));
             Names(t, ownCatalog, result.Catalogs);
             Apply(t);
             Simple(t);
@@ -399,24 +399,24 @@ namespace System.Data.SqlClient
                     if (replacement != "main") catalogs.Add(catalog);
                     // Keep "catalog." and drop the schema part up to the third part.
                     var third = parts[2];
-                    t[i] = t[i].Kind == K.Word ? new Tok(K.Word, replacement) : new Tok(K.Bracket, "[" + replacement + "]");
-                    for (int k = i + 2; k < third; k++) t[k] = new Tok(K.Space, "");
+                    t[i] = t[i].Kind == TokenKind.Word ? new Tok(TokenKind.Word, replacement) : new Tok(TokenKind.Bracket, "[" + replacement + "]");
+                    for (int k = i + 2; k < third; k++) t[k] = new Tok(TokenKind.Space, "");
                     i = j;
                 }
                 else if (parts.Count == 2 && parts[1] >= 0 && Bare(t[i]).Equals("sys", StringComparison.OrdinalIgnoreCase) && _sessionViews.Contains(Bare(t[parts[1]])))
                 {
-                    t[i] = new Tok(K.Word, "temp");
+                    t[i] = new Tok(TokenKind.Word, "temp");
                     i = j;
                 }
                 else if (parts.Count >= 2 && parts[1] >= 0 && Bare(t[i]).Equals("dbo", StringComparison.OrdinalIgnoreCase))
                 {
-                    t[i] = new Tok(K.Space, "");
-                    t[i + 1] = new Tok(K.Space, "");
+                    t[i] = new Tok(TokenKind.Space, "");
+                    t[i + 1] = new Tok(TokenKind.Space, "");
                     i = j;
                 }
                 else i = j;
             }
-            t.RemoveAll(x => x.Kind == K.Space && x.Text.Length == 0);
+            t.RemoveAll(x => x.Kind == TokenKind.Space && x.Text.Length == 0);
         }
 
         /// <summary>The session views that SqlSessions.Fill serves as temporary tables.</summary>
@@ -437,13 +437,13 @@ namespace System.Data.SqlClient
                 if (close >= t.Count) continue;
                 int alias = Next(t, close);
                 if (Is(t, alias, "as")) alias = Next(t, alias);
-                bool named = alias < t.Count && IsName(t[alias]) && !(t[alias].Kind == K.Word && _keywords.Contains(t[alias].Text));
+                bool named = alias < t.Count && IsName(t[alias]) && !(t[alias].Kind == TokenKind.Word && _keywords.Contains(t[alias].Text));
                 var aliasName = named ? t[alias].Text : "dm_exec_sql_text";
                 int end = named ? alias + 1 : close + 1;
                 var join = (Is(t, i, "outer") ? "left join " : "join ") + Join(t, name, last + 1) + " " + aliasName + " on " + aliasName
                     + ".sql_handle = (" + Join(t, open + 1, close).Trim() + ")";
                 t.RemoveRange(i, end - i);
-                t.Insert(i, new Tok(K.Word, join));
+                t.Insert(i, new Tok(TokenKind.Word, join));
             }
         }
 
@@ -485,17 +485,17 @@ namespace System.Data.SqlClient
         /// <summary>Rewrites the item from start to end (exclusive) when it is "alias = expression"; returns the new end.</summary>
         static int SelectAlias(List<Tok> t, int start, int end)
         {
-            if (start >= end || !IsName(t[start]) || t[start].Kind == K.Word && _keywords.Contains(t[start].Text)) return end;
+            if (start >= end || !IsName(t[start]) || t[start].Kind == TokenKind.Word && _keywords.Contains(t[start].Text)) return end;
             int eq = Next(t, start);
             if (eq >= end || !IsOp(t, eq, "=")) return end;
             int expr = Next(t, eq);
             if (expr >= end) return end;
             var alias = t[start];
-            t.Insert(end, new Tok(K.Space, " "));
-            t.Insert(end + 1, new Tok(K.Word, "as"));
-            t.Insert(end + 2, new Tok(K.Space, " "));
+            t.Insert(end, new Tok(TokenKind.Space, " "));
+            t.Insert(end + 1, new Tok(TokenKind.Word, "as"));
+            t.Insert(end + 2, new Tok(TokenKind.Space, " "));
             t.Insert(end + 3, alias);
-            t.Insert(end + 4, new Tok(K.Space, " "));
+            t.Insert(end + 4, new Tok(TokenKind.Space, " "));
             t.RemoveRange(start, expr - start);
             return end + 5 - (expr - start);
         }
@@ -507,14 +507,14 @@ namespace System.Data.SqlClient
             for (int i = 0; i < t.Count; i++)
             {
                 var tok = t[i];
-                if (tok.Kind == K.Param)
+                if (tok.Kind == TokenKind.Param)
                 {
-                    if (tok.Text.Equals("@@identity", StringComparison.OrdinalIgnoreCase)) t[i] = new Tok(K.Word, "last_insert_rowid()");
-                    else if (tok.Text.Equals("@@spid", StringComparison.OrdinalIgnoreCase)) t[i] = new Tok(K.Word, "tsql_spid()");
-                    else if (tok.Text.Equals("@@rowcount", StringComparison.OrdinalIgnoreCase)) t[i] = new Tok(K.Word, "changes()");
+                    if (tok.Text.Equals("@@identity", StringComparison.OrdinalIgnoreCase)) t[i] = new Tok(TokenKind.Word, "last_insert_rowid()");
+                    else if (tok.Text.Equals("@@spid", StringComparison.OrdinalIgnoreCase)) t[i] = new Tok(TokenKind.Word, "tsql_spid()");
+                    else if (tok.Text.Equals("@@rowcount", StringComparison.OrdinalIgnoreCase)) t[i] = new Tok(TokenKind.Word, "changes()");
                     continue;
                 }
-                if (tok.Kind == K.Op && (tok.Text == "+" || tok.Text == "-" || tok.Text == "*" || tok.Text == "/") && IsOp(t, i + 1, "="))
+                if (tok.Kind == TokenKind.Op && (tok.Text == "+" || tok.Text == "-" || tok.Text == "*" || tok.Text == "/") && IsOp(t, i + 1, "="))
                 {
                     // SET a += x -> SET a = a + x
                     int end = Prev(t, i);
@@ -523,16 +523,16 @@ namespace System.Data.SqlClient
                     if (end >= 0 && IsName(t[end]))
                     {
                         var target = Join(t, start, end + 1);
-                        t[i] = new Tok(K.Op, "=");
-                        t[i + 1] = new Tok(K.Word, " " + target + " " + tok.Text);
+                        t[i] = new Tok(TokenKind.Op, "=");
+                        t[i + 1] = new Tok(TokenKind.Word, " " + target + " " + tok.Text);
                     }
                     continue;
                 }
-                if (tok.Kind == K.Op && tok.Text == "(")
+                if (tok.Kind == TokenKind.Op && tok.Text == "(")
                 {
                     // Bare (NOLOCK) after a table name.
                     int a = Next(t, i);
-                    if (a < t.Count && t[a].Kind == K.Word && _lockHints.Contains(t[a].Text) && IsOp(t, Next(t, a), ")")
+                    if (a < t.Count && t[a].Kind == TokenKind.Word && _lockHints.Contains(t[a].Text) && IsOp(t, Next(t, a), ")")
                         && i > 0 && Prev(t, i) >= 0 && IsName(t[Prev(t, i)]) && !Is(t, Prev(t, i), "with"))
                     {
                         int close = Next(t, a);
@@ -541,24 +541,24 @@ namespace System.Data.SqlClient
                     }
                     continue;
                 }
-                if (tok.Kind != K.Word) continue;
+                if (tok.Kind != TokenKind.Word) continue;
                 var word = tok.Text.ToLowerInvariant();
                 int next = Next(t, i);
                 bool call = IsOp(t, next, "(");
                 switch (word)
                 {
                     case "isnull":
-                        if (call) t[i] = new Tok(K.Word, "ifnull");
+                        if (call) t[i] = new Tok(TokenKind.Word, "ifnull");
                         break;
                     case "insert":
                         {
                             // INSERT t (...) VALUES ... -> INSERT INTO t (...) VALUES ...
                             int prev = Prev(t, i);
                             if (next < t.Count && IsName(t[next]) && !Is(t, prev, "of") && !Is(t, prev, "on")
-                                && !(t[next].Kind == K.Word && (_keywords.Contains(t[next].Text) || Is(t, next, "or"))))
+                                && !(t[next].Kind == TokenKind.Word && (_keywords.Contains(t[next].Text) || Is(t, next, "or"))))
                             {
-                                t.Insert(next, new Tok(K.Word, "into"));
-                                t.Insert(next + 1, new Tok(K.Space, " "));
+                                t.Insert(next, new Tok(TokenKind.Word, "into"));
+                                t.Insert(next + 1, new Tok(TokenKind.Space, " "));
                             }
                         }
                         break;
@@ -567,30 +567,30 @@ namespace System.Data.SqlClient
                             // DELETE t WHERE ... -> DELETE FROM t WHERE ...
                             int prev = Prev(t, i);
                             if (next < t.Count && IsName(t[next]) && !Is(t, prev, "on") && !Is(t, next, "from") && !Is(t, next, "top") && !Is(t, NameEnd(t, next), "from")
-                                && !(t[next].Kind == K.Word && _keywords.Contains(t[next].Text)) && !Is(t, next, "cascade") && !Is(t, next, "restrict") && !Is(t, next, "no"))
+                                && !(t[next].Kind == TokenKind.Word && _keywords.Contains(t[next].Text)) && !Is(t, next, "cascade") && !Is(t, next, "restrict") && !Is(t, next, "no"))
                             {
-                                t.Insert(next, new Tok(K.Word, "from"));
-                                t.Insert(next + 1, new Tok(K.Space, " "));
+                                t.Insert(next, new Tok(TokenKind.Word, "from"));
+                                t.Insert(next + 1, new Tok(TokenKind.Space, " "));
                             }
                         }
                         break;
                     case "collate":
-                        if (next < t.Count && t[next].Kind == K.Word)
+                        if (next < t.Count && t[next].Kind == TokenKind.Word)
                         {
                             var name = t[next].Text;
                             if (!name.Equals("binary", StringComparison.OrdinalIgnoreCase) && !name.Equals("nocase", StringComparison.OrdinalIgnoreCase) && !name.Equals("rtrim", StringComparison.OrdinalIgnoreCase))
-                                t[next] = new Tok(K.Word, name.IndexOf("_CI", StringComparison.OrdinalIgnoreCase) >= 0 ? "nocase" : "binary");
+                                t[next] = new Tok(TokenKind.Word, name.IndexOf("_CI", StringComparison.OrdinalIgnoreCase) >= 0 ? "nocase" : "binary");
                         }
                         break;
                     case "current_timestamp":
-                        t[i] = new Tok(K.Word, "getdate()");
+                        t[i] = new Tok(TokenKind.Word, "getdate()");
                         break;
                     case "scope_identity":
                         if (call)
                         {
                             int close = Close(t, next);
                             t.RemoveRange(i, close - i + 1);
-                            t.Insert(i, new Tok(K.Word, "last_insert_rowid()"));
+                            t.Insert(i, new Tok(TokenKind.Word, "last_insert_rowid()"));
                         }
                         break;
                     case "with":
@@ -601,14 +601,14 @@ namespace System.Data.SqlClient
                             for (int k = next + 1; k < close && hints; k++)
                             {
                                 if (Is(t, k, "index") && IsOp(t, Next(t, k), "(")) { k = Close(t, Next(t, k)); continue; }
-                                if (t[k].Kind == K.Word && !_lockHints.Contains(t[k].Text)) hints = false;
-                                else if (t[k].Kind == K.Op && t[k].Text != "," && t[k].Text != "(" && t[k].Text != ")" && t[k].Text != "=") hints = false;
-                                else if (t[k].Kind == K.String || t[k].Kind == K.Param) hints = false;
+                                if (t[k].Kind == TokenKind.Word && !_lockHints.Contains(t[k].Text)) hints = false;
+                                else if (t[k].Kind == TokenKind.Op && t[k].Text != "," && t[k].Text != "(" && t[k].Text != ")" && t[k].Text != "=") hints = false;
+                                else if (t[k].Kind == TokenKind.String || t[k].Kind == TokenKind.Param) hints = false;
                             }
                             if (hints)
                             {
                                 t.RemoveRange(i, close - i + 1);
-                                t.Insert(i, new Tok(K.Space, " "));
+                                t.Insert(i, new Tok(TokenKind.Space, " "));
                             }
                         }
                         break;
@@ -616,21 +616,21 @@ namespace System.Data.SqlClient
                         if (call)
                         {
                             int a = Next(t, next);
-                            if (a < t.Count && t[a].Kind == K.Word) t[a] = new Tok(K.String, "'" + t[a].Text.ToLowerInvariant() + "'");
+                            if (a < t.Count && t[a].Kind == TokenKind.Word) t[a] = new Tok(TokenKind.String, "'" + t[a].Text.ToLowerInvariant() + "'");
                         }
                         break;
                     case "convert":
                         if (call)
                         {
                             int a = Next(t, next);
-                            if (a < t.Count && t[a].Kind == K.Word)
+                            if (a < t.Count && t[a].Kind == TokenKind.Word)
                             {
                                 int end = TypeEnd(t, a);
                                 if (IsOp(t, Next(t, end - 1), ","))
                                 {
                                     var type = Join(t, a, end).Trim();
                                     t.RemoveRange(a, end - a);
-                                    t.Insert(a, new Tok(K.String, "'" + type.Replace("'", "''") + "'"));
+                                    t.Insert(a, new Tok(TokenKind.String, "'" + type.Replace("'", "''") + "'"));
                                 }
                             }
                         }
@@ -650,9 +650,9 @@ namespace System.Data.SqlClient
                             {
                                 var type = Join(t, asAt + 1, close).Trim();
                                 var expr = t.GetRange(next + 1, asAt - next - 1);
-                                var replacement = new List<Tok> { new Tok(K.Word, "convert"), new Tok(K.Op, "("), new Tok(K.String, "'" + type.Replace("'", "''") + "'"), new Tok(K.Op, ","), new Tok(K.Space, " ") };
+                                var replacement = new List<Tok> { new Tok(TokenKind.Word, "convert"), new Tok(TokenKind.Op, "("), new Tok(TokenKind.String, "'" + type.Replace("'", "''") + "'"), new Tok(TokenKind.Op, ","), new Tok(TokenKind.Space, " ") };
                                 replacement.AddRange(expr);
-                                replacement.Add(new Tok(K.Op, ")"));
+                                replacement.Add(new Tok(TokenKind.Op, ")"));
                                 t.RemoveRange(i, close - i + 1);
                                 t.InsertRange(i, replacement);
                             }
@@ -665,11 +665,11 @@ namespace System.Data.SqlClient
                             int close = Next(t, next);
                             int op = Next(t, close);
                             int num = Next(t, op);
-                            if ((IsOp(t, op, "+") || IsOp(t, op, "-")) && num < t.Count && t[num].Kind == K.Number)
+                            if ((IsOp(t, op, "+") || IsOp(t, op, "-")) && num < t.Count && t[num].Kind == TokenKind.Number)
                             {
                                 var days = (t[op].Text == "-" ? "-" : "") + t[num].Text;
                                 t.RemoveRange(i, num - i + 1);
-                                t.Insert(i, new Tok(K.Word, "dateadd('day', " + days + ", " + word + "())"));
+                                t.Insert(i, new Tok(TokenKind.Word, "dateadd('day', " + days + ", " + word + "())"));
                             }
                         }
                         break;
@@ -691,12 +691,12 @@ namespace System.Data.SqlClient
                             }
                             if (!ok) break;
                             t.RemoveRange(next, end - next + 1);
-                            t.Insert(next, new Tok(K.Word, "(strftime('%Y-%m-%d %H:%M:%f', 'now', 'localtime'))"));
+                            t.Insert(next, new Tok(TokenKind.Word, "(strftime('%Y-%m-%d %H:%M:%f', 'now', 'localtime'))"));
                         }
                         break;
                     case "max":
                         // nvarchar(max) in DDL.
-                        if (IsOp(t, i - 1, "(") && IsOp(t, i + 1, ")") && i >= 2 && t[i - 2].Kind == K.Word && (_charTypes.Contains(t[i - 2].Text) || t[i - 2].Text.Equals("varbinary", StringComparison.OrdinalIgnoreCase)))
+                        if (IsOp(t, i - 1, "(") && IsOp(t, i + 1, ")") && i >= 2 && t[i - 2].Kind == TokenKind.Word && (_charTypes.Contains(t[i - 2].Text) || t[i - 2].Text.Equals("varbinary", StringComparison.OrdinalIgnoreCase)))
                         {
                             t.RemoveRange(i - 1, 3);
                             i -= 2;
@@ -813,7 +813,7 @@ namespace System.Data.SqlClient
                     if (plus.Count == 0 || !plus.Any(p => t[p].Text == "+")) continue;
                     bool text = plus.Any(p => t[p].Text == "||") || operands.Any(o => IsStringOperand(t, o.Item1, o.Item2));
                     if (!text) continue;
-                    foreach (var p in plus) t[p] = new Tok(K.Op, "||");
+                    foreach (var p in plus) t[p] = new Tok(TokenKind.Op, "||");
                     changed = true;
                 }
             }
@@ -833,7 +833,7 @@ namespace System.Data.SqlClient
                 if (!OperandStart(t, i) || !Operand(t, i, match, out int end)) continue;
                 if (!IsOp(t, Next(t, end - 1), "+")) continue;
                 int prev = Prev(t, i);
-                if (prev >= 0 && t[prev].Kind == K.Op && "*/%-+|&^~".IndexOf(t[prev].Text[0]) >= 0) continue;
+                if (prev >= 0 && t[prev].Kind == TokenKind.Op && "*/%-+|&^~".IndexOf(t[prev].Text[0]) >= 0) continue;
                 starts.Add(i);
             }
             for (int s = starts.Count - 1; s >= 0; s--)
@@ -855,11 +855,11 @@ namespace System.Data.SqlClient
                 }
                 int after = Next(t, j - 1);
                 if (!ok || operands.Count < 2) continue;
-                if (after < t.Count && t[after].Kind == K.Op && (t[after].Text == "*" || t[after].Text == "/" || t[after].Text == "%" || t[after].Text == "||")) continue;
+                if (after < t.Count && t[after].Kind == TokenKind.Op && (t[after].Text == "*" || t[after].Text == "/" || t[after].Text == "%" || t[after].Text == "||")) continue;
                 var text = operands[0];
                 for (int k = 1; k < operands.Count; k++) text = "tsql_add(" + text + ", " + operands[k] + ")";
                 t.RemoveRange(i, j - i);
-                t.Insert(i, new Tok(K.Word, text));
+                t.Insert(i, new Tok(TokenKind.Word, text));
             }
         }
 
@@ -870,7 +870,7 @@ namespace System.Data.SqlClient
             if (IsOp(t, i, "("))
             {
                 int prev = Prev(t, i);
-                if (prev >= 0 && (t[prev].Kind == K.Bracket || t[prev].Kind == K.Quoted || t[prev].Kind == K.Word && !_keywords.Contains(t[prev].Text))) return false;
+                if (prev >= 0 && (t[prev].Kind == TokenKind.Bracket || t[prev].Kind == TokenKind.Quoted || t[prev].Kind == TokenKind.Word && !_keywords.Contains(t[prev].Text))) return false;
             }
             return true;
         }
@@ -899,12 +899,12 @@ namespace System.Data.SqlClient
             var tok = t[i];
             switch (tok.Kind)
             {
-                case K.String:
-                case K.Number:
-                case K.Param:
+                case TokenKind.String:
+                case TokenKind.Number:
+                case TokenKind.Param:
                     end = i + 1;
                     return true;
-                case K.Op:
+                case TokenKind.Op:
                     if (tok.Text == "(")
                     {
                         int close = match != null ? (match[i] < 0 ? t.Count : match[i]) : Close(t, i);
@@ -913,11 +913,11 @@ namespace System.Data.SqlClient
                         return true;
                     }
                     return false;
-                case K.Word:
-                case K.Bracket:
-                case K.Quoted:
+                case TokenKind.Word:
+                case TokenKind.Bracket:
+                case TokenKind.Quoted:
                     {
-                        if (tok.Kind == K.Word && IsKeyword(tok.Text))
+                        if (tok.Kind == TokenKind.Word && IsKeyword(tok.Text))
                         {
                             if (!tok.Text.Equals("case", StringComparison.OrdinalIgnoreCase)) return false;
                             int depth = 0;
@@ -929,7 +929,7 @@ namespace System.Data.SqlClient
                             return false;
                         }
                         int j = i;
-                        while (IsOp(t, j + 1, ".") && j + 2 < t.Count && (IsName(t[j + 2]) || t[j + 2].Kind == K.Op && t[j + 2].Text == "*")) j += 2;
+                        while (IsOp(t, j + 1, ".") && j + 2 < t.Count && (IsName(t[j + 2]) || t[j + 2].Kind == TokenKind.Op && t[j + 2].Text == "*")) j += 2;
                         int next = Next(t, j);
                         if (IsOp(t, next, "(") && j == i)
                         {
@@ -960,8 +960,8 @@ namespace System.Data.SqlClient
         static bool IsStringOperand(List<Tok> t, int start, int end)
         {
             var tok = t[start];
-            if (tok.Kind == K.String) return true;
-            if (tok.Kind == K.Op && tok.Text == "(")
+            if (tok.Kind == TokenKind.String) return true;
+            if (tok.Kind == TokenKind.Op && tok.Text == "(")
             {
                 for (int k = start + 1; k < end - 1; k++)
                 {
@@ -982,11 +982,11 @@ namespace System.Data.SqlClient
             {
                 for (int k = start; k < end; k++)
                 {
-                    if ((Is(t, k, "then") || Is(t, k, "else")) && Next(t, k) < t.Count && t[Next(t, k)].Kind == K.String) return true;
+                    if ((Is(t, k, "then") || Is(t, k, "else")) && Next(t, k) < t.Count && t[Next(t, k)].Kind == TokenKind.String) return true;
                 }
                 return false;
             }
-            if (tok.Kind == K.Word)
+            if (tok.Kind == TokenKind.Word)
             {
                 int open = Next(t, start);
                 if (open >= end || !IsOp(t, open, "(")) return false;
@@ -995,7 +995,7 @@ namespace System.Data.SqlClient
                 if (name.Equals("convert", StringComparison.OrdinalIgnoreCase))
                 {
                     int a = Next(t, open);
-                    if (a < end && t[a].Kind == K.String)
+                    if (a < end && t[a].Kind == TokenKind.String)
                     {
                         var type = t[a].Text.Trim('\'').Trim();
                         var paren = type.IndexOf('(');
@@ -1048,13 +1048,13 @@ namespace System.Data.SqlClient
                 var toks = statement.Toks;
                 int first = Next(toks, -1);
                 if (first >= toks.Count) continue;
-                var head = toks[first].Kind == K.Word ? toks[first].Text.ToLowerInvariant() : "";
+                var head = toks[first].Kind == TokenKind.Word ? toks[first].Text.ToLowerInvariant() : "";
                 // Variables: replaced by their expression in the statements that follow (not where they are assigned).
                 for (int i = 0; i < toks.Count && head != "declare"; i++)
                 {
-                    if (toks[i].Kind != K.Param || !variables.TryGetValue(toks[i].Text, out string expr)) continue;
+                    if (toks[i].Kind != TokenKind.Param || !variables.TryGetValue(toks[i].Text, out string expr)) continue;
                     if ((head == "set" || head == "select" || head == "exec" || head == "execute") && IsOp(toks, Next(toks, i), "=")) continue;
-                    toks[i] = new Tok(K.Word, "(" + expr + ")");
+                    toks[i] = new Tok(TokenKind.Word, "(" + expr + ")");
                 }
                 if (head == "declare")
                 {
@@ -1064,7 +1064,7 @@ namespace System.Data.SqlClient
                 if (head == "set")
                 {
                     int v = Next(toks, first);
-                    if (v < toks.Count && toks[v].Kind == K.Param && IsOp(toks, Next(toks, v), "="))
+                    if (v < toks.Count && toks[v].Kind == TokenKind.Param && IsOp(toks, Next(toks, v), "="))
                     {
                         var before = new Dictionary<string, string>(variables, StringComparer.OrdinalIgnoreCase);
                         variables[toks[v].Text] = Join(toks, Next(toks, Next(toks, v)), toks.Count).Trim();
@@ -1087,7 +1087,7 @@ namespace System.Data.SqlClient
                 if (head == "select")
                 {
                     int v = Next(toks, first);
-                    if (v < toks.Count && toks[v].Kind == K.Param && IsOp(toks, Next(toks, v), "="))
+                    if (v < toks.Count && toks[v].Kind == TokenKind.Param && IsOp(toks, Next(toks, v), "="))
                     {
                         var before = new Dictionary<string, string>(variables, StringComparer.OrdinalIgnoreCase);
                         SelectAssign(toks, first, variables);
@@ -1131,7 +1131,7 @@ namespace System.Data.SqlClient
         static List<Statement> ParseStatement(List<Tok> t, ref int pos, string condition, int blockDepth, Context context)
         {
             // Skip spaces and ';'.
-            while (pos < t.Count && (t[pos].Kind == K.Space || IsOp(t, pos, ";"))) pos++;
+            while (pos < t.Count && (t[pos].Kind == TokenKind.Space || IsOp(t, pos, ";"))) pos++;
             if (pos >= t.Count) return null;
             if (Is(t, pos, "if"))
             {
@@ -1143,7 +1143,7 @@ namespace System.Data.SqlClient
                 {
                     if (IsOp(t, end, "(")) depth++;
                     else if (IsOp(t, end, ")")) depth--;
-                    else if (depth == 0 && t[end].Kind == K.Word && _statementStarts.Contains(t[end].Text) && end > start) break;
+                    else if (depth == 0 && t[end].Kind == TokenKind.Word && _statementStarts.Contains(t[end].Text) && end > start) break;
                     end++;
                 }
                 var condToks = t.GetRange(start, end - start);
@@ -1160,7 +1160,7 @@ namespace System.Data.SqlClient
                 var no = "__tsql_if_" + n + " = 0";
                 all.AddRange(ParseStatement(t, ref pos, And(condition, yes), blockDepth, context) ?? new List<Statement>());
                 int save = pos;
-                while (pos < t.Count && (t[pos].Kind == K.Space || IsOp(t, pos, ";"))) pos++;
+                while (pos < t.Count && (t[pos].Kind == TokenKind.Space || IsOp(t, pos, ";"))) pos++;
                 if (Is(t, pos, "else"))
                 {
                     pos++;
@@ -1176,7 +1176,7 @@ namespace System.Data.SqlClient
                 var all = new List<Statement>();
                 while (true)
                 {
-                    while (pos < t.Count && (t[pos].Kind == K.Space || IsOp(t, pos, ";"))) pos++;
+                    while (pos < t.Count && (t[pos].Kind == TokenKind.Space || IsOp(t, pos, ";"))) pos++;
                     if (pos >= t.Count) break;
                     if (Is(t, pos, "end")) { pos++; break; }
                     var inner = ParseStatement(t, ref pos, condition, blockDepth + 1, context);
@@ -1189,20 +1189,20 @@ namespace System.Data.SqlClient
             var statement = new Statement { Condition = condition };
             int begin = pos;
             int parens = 0, cases = 0;
-            string kind = t[pos].Kind == K.Word ? t[pos].Text.ToLowerInvariant() : "";
+            string kind = t[pos].Kind == TokenKind.Word ? t[pos].Text.ToLowerInvariant() : "";
             bool setSeen = false, sourceSeen = false;
             int i = pos;
             for (; i < t.Count; i++)
             {
                 var tok = t[i];
-                if (tok.Kind == K.Op)
+                if (tok.Kind == TokenKind.Op)
                 {
                     if (tok.Text == "(") parens++;
                     else if (tok.Text == ")") parens--;
                     else if (tok.Text == ";" && parens == 0) break;
                     continue;
                 }
-                if (tok.Kind != K.Word || parens != 0) continue;
+                if (tok.Kind != TokenKind.Word || parens != 0) continue;
                 var word = tok.Text.ToLowerInvariant();
                 if (word == "case") { cases++; continue; }
                 if (word == "end" && cases > 0) { cases--; continue; }
@@ -1260,7 +1260,7 @@ namespace System.Data.SqlClient
                 piece.Dynamic = Join(t, i + 1, Close(t, i)).Trim();
                 return piece;
             }
-            if (i < t.Count && t[i].Kind == K.Param && IsOp(t, Next(t, i), "=")) i = Next(t, Next(t, i));
+            if (i < t.Count && t[i].Kind == TokenKind.Param && IsOp(t, Next(t, i), "=")) i = Next(t, Next(t, i));
             if (i >= t.Count || !IsName(t[i])) throw new FormatException("Incorrect syntax near 'exec'.");
             int last = NameEndLast(t, i);
             var call = new Call { Name = Bare(t[last]), Catalog = last > i ? Bare(t[i]) : null };
@@ -1276,7 +1276,7 @@ namespace System.Data.SqlClient
                 }
                 var arg = new Arg();
                 int a = k;
-                if (t[a].Kind == K.Param && IsOp(t, Next(t, a), "="))
+                if (t[a].Kind == TokenKind.Param && IsOp(t, Next(t, a), "="))
                 {
                     arg.Name = t[a].Text;
                     a = Next(t, Next(t, a));
@@ -1339,7 +1339,7 @@ namespace System.Data.SqlClient
                 else if (depth == 0 && Is(t, k, "as"))
                 {
                     int prev = Prev(t, k);
-                    if (prev >= 0 && (t[prev].Kind == K.Param || Is(t, prev, "execute") || Is(t, prev, "exec"))) continue;
+                    if (prev >= 0 && (t[prev].Kind == TokenKind.Param || Is(t, prev, "execute") || Is(t, prev, "exec"))) continue;
                     body = k;
                     break;
                 }
@@ -1356,7 +1356,7 @@ namespace System.Data.SqlClient
                 else if (k < to && IsOp(t, k, ")")) depth--;
                 if (k < to && !(depth == 0 && IsOp(t, k, ","))) continue;
                 int p = Next(t, start - 1);
-                if (p < k && t[p].Kind == K.Param)
+                if (p < k && t[p].Kind == TokenKind.Param)
                 {
                     var parameter = new Parameter { Name = t[p].Text };
                     var type = new StringBuilder();
@@ -1394,7 +1394,7 @@ namespace System.Data.SqlClient
             int i = Next(t, first);
             while (i < t.Count)
             {
-                if (t[i].Kind != K.Param) { i++; continue; }
+                if (t[i].Kind != TokenKind.Param) { i++; continue; }
                 var name = t[i].Text;
                 int depth = 0, k = Next(t, i), eq = -1;
                 int end = k;
@@ -1426,7 +1426,7 @@ namespace System.Data.SqlClient
             int i = Next(t, first);
             while (i < from)
             {
-                if (t[i].Kind != K.Param || !IsOp(t, Next(t, i), "=")) { i++; continue; }
+                if (t[i].Kind != TokenKind.Param || !IsOp(t, Next(t, i), "=")) { i++; continue; }
                 var name = t[i].Text;
                 int start = Next(t, Next(t, i));
                 int end = start;
@@ -1473,14 +1473,14 @@ namespace System.Data.SqlClient
             string table = null, innerAlias = alias, byName = null, byNameAlias = null;
             for (int k = Next(t, from); k < fromEnd; k++)
             {
-                if (!IsName(t[k]) || t[k].Kind == K.Word && _keywords.Contains(t[k].Text)) continue;
+                if (!IsName(t[k]) || t[k].Kind == TokenKind.Word && _keywords.Contains(t[k].Text)) continue;
                 int prev = Prev(t, k);
                 if (!(prev == from || Is(t, prev, "join") || IsOp(t, prev, ","))) continue;
                 int last = NameEndLast(t, k);
                 var name = Join(t, k, last + 1);
                 int a = Next(t, last);
                 if (Is(t, a, "as")) a = Next(t, a);
-                string itsAlias = a < fromEnd && IsName(t[a]) && !(t[a].Kind == K.Word && _keywords.Contains(t[a].Text)) ? Bare(t[a]) : Bare(t[last]);
+                string itsAlias = a < fromEnd && IsName(t[a]) && !(t[a].Kind == TokenKind.Word && _keywords.Contains(t[a].Text)) ? Bare(t[a]) : Bare(t[last]);
                 if (string.Equals(itsAlias, alias, StringComparison.OrdinalIgnoreCase)) { table = name; innerAlias = itsAlias; break; }
                 // UPDATE t SET ... FROM t a ...: the target named by its table stands for that table's alias.
                 if (byName == null && string.Equals(Bare(t[last]), alias, StringComparison.OrdinalIgnoreCase)) { byName = name; byNameAlias = itsAlias; }
@@ -1544,11 +1544,11 @@ namespace System.Data.SqlClient
         {
             for (int i = 0; i < t.Count; i++)
             {
-                if (t[i].Kind != K.String || !_dateText.IsMatch(t[i].Text)) continue;
+                if (t[i].Kind != TokenKind.String || !_dateText.IsMatch(t[i].Text)) continue;
                 int prev = Prev(t, i), next = Next(t, i);
-                bool compared = prev >= 0 && t[prev].Kind == K.Op && _comparisons.Contains(t[prev].Text) || next < t.Count && t[next].Kind == K.Op && _comparisons.Contains(t[next].Text)
+                bool compared = prev >= 0 && t[prev].Kind == TokenKind.Op && _comparisons.Contains(t[prev].Text) || next < t.Count && t[next].Kind == TokenKind.Op && _comparisons.Contains(t[next].Text)
                     || Is(t, prev, "between") || Is(t, prev, "and") && BetweenAnd(t, prev);
-                if (compared) t.Insert(i + 1, new Tok(K.Word, " collate tsql_date "));
+                if (compared) t.Insert(i + 1, new Tok(TokenKind.Word, " collate tsql_date "));
             }
         }
 
@@ -1556,7 +1556,7 @@ namespace System.Data.SqlClient
         static bool BetweenAnd(List<Tok> t, int i)
         {
             int j = Prev(t, i);
-            while (j >= 0 && !(t[j].Kind == K.Word && IsKeyword(t[j].Text)) && !IsOp(t, j, "(") && !IsOp(t, j, ","))
+            while (j >= 0 && !(t[j].Kind == TokenKind.Word && IsKeyword(t[j].Text)) && !IsOp(t, j, "(") && !IsOp(t, j, ","))
                 j = Prev(t, IsOp(t, j, ")") ? Open(t, j) : j);
             return Is(t, j, "between");
         }
@@ -1569,12 +1569,12 @@ namespace System.Data.SqlClient
         {
             for (int i = 0; i < t.Count; i++)
             {
-                if (t[i].Kind != K.Word || !_charTypes.Contains(t[i].Text)) continue;
+                if (t[i].Kind != TokenKind.Word || !_charTypes.Contains(t[i].Text)) continue;
                 int prev = Prev(t, i);
-                if (prev < 0 || !IsName(t[prev]) || t[prev].Kind == K.Word && _keywords.Contains(t[prev].Text)) continue;
+                if (prev < 0 || !IsName(t[prev]) || t[prev].Kind == TokenKind.Word && _keywords.Contains(t[prev].Text)) continue;
                 int end = TypeEnd(t, i);
                 if (Is(t, Next(t, end - 1), "collate")) continue;
-                t.Insert(end, new Tok(K.Word, " collate nocase"));
+                t.Insert(end, new Tok(TokenKind.Word, " collate nocase"));
             }
         }
 
@@ -1667,7 +1667,7 @@ namespace System.Data.SqlClient
                     count = Join(t, a + 1, close).Trim();
                     countEnd = close;
                 }
-                else if (a < t.Count && (t[a].Kind == K.Number || t[a].Kind == K.Param))
+                else if (a < t.Count && (t[a].Kind == TokenKind.Number || t[a].Kind == TokenKind.Param))
                 {
                     count = t[a].Text;
                     countEnd = a;
@@ -1677,7 +1677,7 @@ namespace System.Data.SqlClient
                 if (percent) countEnd = Next(t, countEnd);
                 if (Is(t, Next(t, countEnd), "with") && Is(t, Next(t, Next(t, countEnd)), "ties")) countEnd = Next(t, Next(t, countEnd));
                 t.RemoveRange(i, countEnd - i + 1);
-                t.Insert(i, new Tok(K.Space, " "));
+                t.Insert(i, new Tok(TokenKind.Space, " "));
                 if (percent) continue;
                 if (isUpdate)
                 {
@@ -1692,7 +1692,7 @@ namespace System.Data.SqlClient
                     if (IsOp(t, k, "(")) depth++;
                     else if (IsOp(t, k, ")")) { if (depth == 0) { end = k; break; } depth--; }
                     else if (depth == 0 && IsOp(t, k, ";")) { end = k; break; }
-                    else if (depth == 0 && t[k].Kind == K.Word)
+                    else if (depth == 0 && t[k].Kind == TokenKind.Word)
                     {
                         var w = t[k].Text.ToLowerInvariant();
                         if (w == "case") cases++;
@@ -1701,11 +1701,11 @@ namespace System.Data.SqlClient
                         else if (w != "end" && w != "else" && w != "set" && w != "select" && _statementStarts.Contains(w)) { end = k; break; }
                     }
                 }
-                var limit = new Tok(K.Word, " limit " + count + " ");
+                var limit = new Tok(TokenKind.Word, " limit " + count + " ");
                 if (compound)
                 {
-                    t.Insert(end, new Tok(K.Word, " limit " + count + ") "));
-                    t.Insert(select, new Tok(K.Word, "select * from ("));
+                    t.Insert(end, new Tok(TokenKind.Word, " limit " + count + ") "));
+                    t.Insert(select, new Tok(TokenKind.Word, "select * from ("));
                     i++;
                 }
                 else t.Insert(end, limit);
@@ -1725,9 +1725,9 @@ namespace System.Data.SqlClient
             for (int k = nameEnd; k < t.Count; k++) if (Is(t, k, "where")) { where = k; break; }
             var condition = where < 0 ? "" : " where " + Join(t, where + 1, t.Count).Trim();
             var sub = "rowid in (select rowid from " + table + condition + " limit " + count + ")";
-            if (where < 0) { t.Add(new Tok(K.Word, " where " + sub)); return; }
+            if (where < 0) { t.Add(new Tok(TokenKind.Word, " where " + sub)); return; }
             t.RemoveRange(where + 1, t.Count - where - 1);
-            t.Add(new Tok(K.Word, " " + sub));
+            t.Add(new Tok(TokenKind.Word, " " + sub));
         }
 
         /// <summary>
@@ -1780,16 +1780,16 @@ namespace System.Data.SqlClient
                     if (IsOp(t, k, "(")) depth++;
                     else if (IsOp(t, k, ")")) { if (depth == 0) break; depth--; }
                     else if (depth == 0 && IsOp(t, k, ";")) break;
-                    if (depth != 0 || !IsName(t[k]) || t[k].Kind == K.Quoted) continue;
+                    if (depth != 0 || !IsName(t[k]) || t[k].Kind == TokenKind.Quoted) continue;
                     var word = Bare(t[k]);
-                    if (t[k].Kind == K.Word && (_keywords.Contains(word) || _statementStarts.Contains(word) || word.Equals("for", StringComparison.OrdinalIgnoreCase)))
+                    if (t[k].Kind == TokenKind.Word && (_keywords.Contains(word) || _statementStarts.Contains(word) || word.Equals("for", StringComparison.OrdinalIgnoreCase)))
                     {
                         if (Is(t, k, "asc") || Is(t, k, "desc") || Is(t, k, "case") || Is(t, k, "when") || Is(t, k, "then") || Is(t, k, "else") || Is(t, k, "end")) continue;
                         break;
                     }
                     int before = Prev(t, k);
                     if (!(IsOp(t, before, ",") || Is(t, before, "by")) || IsOp(t, Next(t, k), ".") || IsOp(t, Next(t, k), "(")) continue;
-                    if (qualified.TryGetValue(word, out string column) && outputs[word] == 1) t[k] = new Tok(K.Word, column);
+                    if (qualified.TryGetValue(word, out string column) && outputs[word] == 1) t[k] = new Tok(TokenKind.Word, column);
                 }
             }
         }
@@ -1814,13 +1814,13 @@ namespace System.Data.SqlClient
                     else if (k < t.Count && IsOp(t, k, ")") && depth > 0) { depth--; continue; }
                     if (!end) continue;
                     int last = Prev(t, k);
-                    if (last >= start && IsName(t[last]) && !(t[last].Kind == K.Word && IsKeyword(t[last].Text)))
+                    if (last >= start && IsName(t[last]) && !(t[last].Kind == TokenKind.Word && IsKeyword(t[last].Text)))
                     {
                         int dot = Prev(t, last);
                         bool bare = last == start || IsOp(t, dot, ".") && Prev(t, dot) == start && IsName(t[start]);
                         if (bare)
                         {
-                            t.InsertRange(last + 1, new[] { new Tok(K.Space, " "), new Tok(K.Word, "as"), new Tok(K.Space, " "), new Tok(K.Bracket, "[" + Bare(t[last]).Replace("]", "]]") + "]") });
+                            t.InsertRange(last + 1, new[] { new Tok(TokenKind.Space, " "), new Tok(TokenKind.Word, "as"), new Tok(TokenKind.Space, " "), new Tok(TokenKind.Bracket, "[" + Bare(t[last]).Replace("]", "]]") + "]") });
                             k += 4;
                         }
                     }
@@ -1853,7 +1853,7 @@ namespace System.Data.SqlClient
                     end = Next(t, Next(t, bEnd));
                 }
                 t.RemoveRange(i, end - i + 1);
-                t.Insert(i, new Tok(K.Word, "limit " + fetch + " offset " + offset));
+                t.Insert(i, new Tok(TokenKind.Word, "limit " + fetch + " offset " + offset));
             }
         }
 
