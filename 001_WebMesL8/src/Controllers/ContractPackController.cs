@@ -681,7 +681,7 @@ namespace WebMes_L8.Controllers
                 // assumed to have at least as many segments as the pallet's.
                 if (palletinfo.packrule_string != rules)
                 {
-                    var flightStr = palletinfo.packrule_string.Split('@');
+                    var palletRuleStr = palletinfo.packrule_string.Split('@');
                     var serialStr = rules.Split('@');
                     // Mix settings for the pallet's work order decide whether a different work
                     // order may share this pallet.
@@ -712,13 +712,13 @@ namespace WebMes_L8.Controllers
 
                     if (isMix)
                     {
-                        for (var i = 0; i < flightStr.Length; i++)
+                        for (var i = 0; i < palletRuleStr.Length; i++)
                         {
                             // In mix mode the work order segments are skipped. Every other segment
                             // must still match.
-                            if (flightStr[i] != serialStr[i] && flightStr[i].Split(':')[0] != "工单号" && serialStr[i].Split(':')[0] != "工单号")
+                            if (palletRuleStr[i] != serialStr[i] && palletRuleStr[i].Split(':')[0] != "工单号" && serialStr[i].Split(':')[0] != "工单号")
                             {
-                                mismatches = mismatches + "托盘号(" + flightStr[i] + "),组件（" + serialStr[i] + ")";
+                                mismatches = mismatches + "托盘号(" + palletRuleStr[i] + "),组件（" + serialStr[i] + ")";
                             }
                         }
                         // Empty mismatches mean only the work order differed, which mix mode
@@ -732,11 +732,11 @@ namespace WebMes_L8.Controllers
                     {
                         // Without mixing, any difference in the rule string is rejected. This
                         // holds even if no single segment is reported.
-                        for (var i = 0; i < flightStr.Length; i++)
+                        for (var i = 0; i < palletRuleStr.Length; i++)
                         {
-                            if (flightStr[i] != serialStr[i])
+                            if (palletRuleStr[i] != serialStr[i])
                             {
-                                mismatches = mismatches + "托盘号(" + flightStr[i] + "),组件（" + serialStr[i] + ")";
+                                mismatches = mismatches + "托盘号(" + palletRuleStr[i] + "),组件（" + serialStr[i] + ")";
                             }
                         }
                         return this.Failure(Lang.KH2(130725, "组件【{0}】不服合该托盘入托条件，请更换托盘号【{1}】", request.serial_nbr, mismatches));
@@ -1006,14 +1006,14 @@ namespace WebMes_L8.Controllers
                 // Any rule difference is rejected. The Rd path has no mixed work order check.
                 if (palletinfo.packrule_string != rules)
                 {
-                    var flightStr = palletinfo.packrule_string.Split('@');
+                    var palletRuleStr = palletinfo.packrule_string.Split('@');
                     var serialStr = rules.Split('@');
                     var mismatches = "";
-                    for (var i = 0; i < flightStr.Length; i++)
+                    for (var i = 0; i < palletRuleStr.Length; i++)
                     {
-                        if (flightStr[i] != serialStr[i])
+                        if (palletRuleStr[i] != serialStr[i])
                         {
-                            mismatches = mismatches + "托盘号(" + flightStr[i] + "),组件（" + serialStr[i] + ")";
+                            mismatches = mismatches + "托盘号(" + palletRuleStr[i] + "),组件（" + serialStr[i] + ")";
                         }
                     }
                     return this.Failure("组件不服合该托盘入托条件，请更换托盘号[" + mismatches + "]");
