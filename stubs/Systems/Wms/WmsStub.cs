@@ -52,7 +52,7 @@ public static class WmsStub
 
     static Store Of(JObject data)
     {
-        var profile = (string)P(data, "profile") ?? "";
+        var profile = (string)Property(data, "profile") ?? "";
         lock (Stores)
         {
             if (!Stores.TryGetValue(profile, out var store)) Stores[profile] = store = new Store();
@@ -61,7 +61,7 @@ public static class WmsStub
     }
 
     /// <summary>A property of what the program sent, whatever the case of its name.</summary>
-    static JToken P(JToken o, string name) => (o as JObject)?.GetValue(name, StringComparison.OrdinalIgnoreCase);
+    static JToken Property(JToken o, string name) => (o as JObject)?.GetValue(name, StringComparison.OrdinalIgnoreCase);
 
     static object Ok(object data) => new { status = "ok", message = "", data };
     static object Error(string message) => new { status = "error", message, data = (object)null };
@@ -76,30 +76,30 @@ public static class WmsStub
         ["ApplyStorageIn"] = data =>
         {
             var store = Of(data);
-            var head = P(data, "applyMode") as JObject;
-            var rows = P(data, "palletApplyMode") as JArray;
-            if (head == null || string.IsNullOrEmpty((string)P(head, "ApplyId")) || rows == null || rows.Count == 0)
+            var head = Property(data, "applyMode") as JObject;
+            var rows = Property(data, "palletApplyMode") as JArray;
+            if (head == null || string.IsNullOrEmpty((string)Property(head, "ApplyId")) || rows == null || rows.Count == 0)
                 return Error("申请单为空");
             lock (store)
             {
-                var taken = rows.Select(r => (string)P(r, "Pallet")).Where(p => store.Stock.Any(s => (string)s["pallet_nbr"] == p)).ToList();
+                var taken = rows.Select(r => (string)Property(r, "Pallet")).Where(p => store.Stock.Any(s => (string)s["pallet_nbr"] == p)).ToList();
                 if (taken.Count > 0) return Error("托盘已在库：" + string.Join(",", taken));
                 var key = Guid.NewGuid().ToString("N");
                 store.Applies.Add(new JObject
                 {
-                    ["applyKey"] = key, ["applyId"] = P(head, "ApplyId"), ["Areacode"] = P(head, "Areacode"), ["_profile"] = P(data, "profile"),
-                    ["userName"] = P(head, "CreateUser"), ["remark"] = P(head, "Remark"), ["status"] = 0, ["_created"] = Now(), ["_updated"] = Now(),
-                    ["pallect_nbr"] = string.Join(",", rows.Select(r => (string)P(r, "Pallet"))),
+                    ["applyKey"] = key, ["applyId"] = Property(head, "ApplyId"), ["Areacode"] = Property(head, "Areacode"), ["_profile"] = Property(data, "profile"),
+                    ["userName"] = Property(head, "CreateUser"), ["remark"] = Property(head, "Remark"), ["status"] = 0, ["_created"] = Now(), ["_updated"] = Now(),
+                    ["pallect_nbr"] = string.Join(",", rows.Select(r => (string)Property(r, "Pallet"))),
                     ["palletQty"] = rows.Count.ToString(),
-                    ["power_grade"] = P(rows[0], "PowerGrade"), ["current_grade"] = P(rows[0], "IGrade"), ["final_grade"] = P(rows[0], "FinalGrade"),
+                    ["power_grade"] = Property(rows[0], "PowerGrade"), ["current_grade"] = Property(rows[0], "IGrade"), ["final_grade"] = Property(rows[0], "FinalGrade"),
                     ["rows"] = rows,
                 });
                 foreach (var r in rows)
                     store.Stock.Add(new JObject
                     {
-                        ["_key"] = Guid.NewGuid().ToString("N"), ["applyKey"] = key, ["applyId"] = P(head, "ApplyId"), ["warehouse_name"] = Warehouse,
-                        ["pallet_nbr"] = P(r, "Pallet"), ["remark"] = P(head, "Remark"), ["pallet_qty"] = (string)P(r, "PackNumber"),
-                        ["power_grade"] = P(r, "PalletPowerGrade"), ["current_grade"] = P(r, "PalletCurrentGrade"), ["final_grade"] = P(r, "PalletFinalGrade"), ["status"] = 1,
+                        ["_key"] = Guid.NewGuid().ToString("N"), ["applyKey"] = key, ["applyId"] = Property(head, "ApplyId"), ["warehouse_name"] = Warehouse,
+                        ["pallet_nbr"] = Property(r, "Pallet"), ["remark"] = Property(head, "Remark"), ["pallet_qty"] = (string)Property(r, "PackNumber"),
+                        ["power_grade"] = Property(r, "PalletPowerGrade"), ["current_grade"] = Property(r, "PalletCurrentGrade"), ["final_grade"] = Property(r, "PalletFinalGrade"), ["status"] = 1,
                     });
                 return Ok(new { applyKey = key });
             }
@@ -109,7 +109,7 @@ public static class WmsStub
         ["ListForMesStockReturn"] = data =>
         {
             var store = Of(data);
-            var code = (string)P(data, "code") ?? (string)P(data, "pallet_nbr");
+            var code = (string)Property(data, "code") ?? (string)Property(data, "pallet_nbr");
             lock (store)
             {
                 var list = store.Stock.Where(s => string.IsNullOrEmpty(code) || (string)s["pallet_nbr"] == code)
@@ -122,7 +122,7 @@ public static class WmsStub
         ["BringOut"] = data =>
         {
             var store = Of(data);
-            var pallet = (string)P(data, "pallet_nbr");
+            var pallet = (string)Property(data, "pallet_nbr");
             lock (store)
             {
                 var item = store.Stock.FirstOrDefault(s => (string)s["pallet_nbr"] == pallet);
@@ -130,7 +130,7 @@ public static class WmsStub
                 store.Stock.Remove(item);
                 var apply = store.Applies.FirstOrDefault(a => (string)a["applyKey"] == (string)item["applyKey"]);
                 if (apply != null) { apply["status"] = 3; apply["_updated"] = Now(); }
-                return Ok(new { pallet_nbr = pallet, port = P(data, "type") });
+                return Ok(new { pallet_nbr = pallet, port = Property(data, "type") });
             }
         },
 
@@ -138,8 +138,8 @@ public static class WmsStub
         ["GetApplyStorageInList"] = data =>
         {
             var store = Of(data);
-            string type = (string)P(data, "type") ?? (string)P(data, "ApplyType"), applyno = (string)P(data, "applyno");
-            int page = (int?)P(data, "page") ?? (int?)P(data, "pageNum") ?? 1, size = (int?)P(data, "pagesize") ?? 0;
+            string type = (string)Property(data, "type") ?? (string)Property(data, "ApplyType"), applyno = (string)Property(data, "applyno");
+            int page = (int?)Property(data, "page") ?? (int?)Property(data, "pageNum") ?? 1, size = (int?)Property(data, "pagesize") ?? 0;
             lock (store)
             {
                 var rows = store.Applies.Where(a => (string.IsNullOrEmpty(type) || (string)a["status"] == type)
@@ -157,20 +157,20 @@ public static class WmsStub
             var store = Of(data);
             lock (store)
             {
-                var apply = store.Applies.FirstOrDefault(a => (string)a["applyKey"] == (string)P(data, "applykey"));
+                var apply = store.Applies.FirstOrDefault(a => (string)a["applyKey"] == (string)Property(data, "applykey"));
                 if (apply == null) return Ok(new JArray());
                 return Ok(new JArray(((JArray)apply["rows"]).Select(r => new JObject
                 {
-                    ["userName"] = apply["userName"], ["pallet_nbr"] = P(r, "Pallet"), ["wks_id"] = P(r, "Workstation"),
-                    ["pallet_qty"] = P(r, "PackNumber"), ["power_grade"] = int.TryParse((string)P(r, "PalletPowerGrade"), out var p) ? p : 0,
-                    ["final_grade"] = P(r, "PalletFinalGrade"), ["current_grade"] = P(r, "PalletCurrentGrade"), ["cell_color"] = P(r, "PalletSerialColor"),
+                    ["userName"] = apply["userName"], ["pallet_nbr"] = Property(r, "Pallet"), ["wks_id"] = Property(r, "Workstation"),
+                    ["pallet_qty"] = Property(r, "PackNumber"), ["power_grade"] = int.TryParse((string)Property(r, "PalletPowerGrade"), out var p) ? p : 0,
+                    ["final_grade"] = Property(r, "PalletFinalGrade"), ["current_grade"] = Property(r, "PalletCurrentGrade"), ["cell_color"] = Property(r, "PalletSerialColor"),
                 })));
             }
         },
 
         ["GetGroupListByGroup"] = data =>
         {
-            var code = (string)P(data, "groupCode");
+            var code = (string)Property(data, "groupCode");
             return Ok(new { list = Groups.Where(g => string.IsNullOrEmpty(code) || (string)g["groupCode"] == code) });
         },
         ["GetRmOptionList"] = data => Ok(new { dataList = DealTypes, count = DealTypes.Count }),
@@ -180,9 +180,9 @@ public static class WmsStub
         ["ErpStockIn"] = data =>
         {
             var store = Of(data);
-            var pallets = (P(data, "pallets") as JArray)?.Select(p => (string)p).Where(p => !string.IsNullOrEmpty(p)).ToList() ?? new List<string>();
+            var pallets = (Property(data, "pallets") as JArray)?.Select(p => (string)p).Where(p => !string.IsNullOrEmpty(p)).ToList() ?? new List<string>();
             if (pallets.Count == 0) return Error("托盘号为空");
-            if (string.IsNullOrEmpty((string)P(data, "stock"))) return Error("ERP仓库为空");
+            if (string.IsNullOrEmpty((string)Property(data, "stock"))) return Error("ERP仓库为空");
             lock (store)
             {
                 var again = pallets.Where(p => store.ErpStockIns.Any(s => (string)s["pallet_nbr"] == p)).ToList();
@@ -190,8 +190,8 @@ public static class WmsStub
                 foreach (var p in pallets)
                     store.ErpStockIns.Add(new JObject
                     {
-                        ["pallet_nbr"] = p, ["stock"] = P(data, "stock"), ["location"] = P(data, "location"), ["salesman"] = P(data, "salesman"),
-                        ["type"] = P(data, "type"), ["lotno"] = P(data, "lotno"), ["userName"] = P(data, "userName"), ["_created"] = Now(),
+                        ["pallet_nbr"] = p, ["stock"] = Property(data, "stock"), ["location"] = Property(data, "location"), ["salesman"] = Property(data, "salesman"),
+                        ["type"] = Property(data, "type"), ["lotno"] = Property(data, "lotno"), ["userName"] = Property(data, "userName"), ["_created"] = Now(),
                     });
                 return Ok(new { list = pallets, count = pallets.Count });
             }
@@ -289,7 +289,7 @@ public static class WmsStub
             try { body = JObject.Parse(string.IsNullOrEmpty(text) ? "{}" : text); } catch (JsonException) { }
             if (parts.Length == 2 && parts[0] == "WhOpen" && (WhOpen.TryGetValue(parts[1], out var function) || StockOut.TryGetValue(parts[1], out function)))
             {
-                answer = body == null ? Error("请求不是 JSON") : function(P(body, "data") as JObject ?? new JObject());
+                answer = body == null ? Error("请求不是 JSON") : function(Property(body, "data") as JObject ?? new JObject());
             }
             else if (parts.Length == 2 && parts[0] == "WhMaterialBack" && body != null
                 && MaterialBack(parts[1], context.Request.Query["profile"], body, context.Request) is object back)
