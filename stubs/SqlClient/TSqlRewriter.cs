@@ -277,7 +277,7 @@ namespace System.Data.SqlClient
             return sb.ToString();
         }
 
-        static bool Is(List<Tok> t, int i, string word) => i >= 0 && i < t.Count && t[i].Kind == TokenKind.Word && string.Equals(t[i].Text, word, StringComparison.OrdinalIgnoreCase);
+        static bool IsWord(List<Tok> t, int i, string word) => i >= 0 && i < t.Count && t[i].Kind == TokenKind.Word && string.Equals(t[i].Text, word, StringComparison.OrdinalIgnoreCase);
 
         static bool IsOp(List<Tok> t, int i, string op) => i >= 0 && i < t.Count && t[i].Kind == TokenKind.Op && t[i].Text == op;
 
@@ -427,7 +427,7 @@ namespace System.Data.SqlClient
         {
             for (int i = 0; i < t.Count; i++)
             {
-                if (!(Is(t, i, "cross") || Is(t, i, "outer")) || !Is(t, Next(t, i), "apply")) continue;
+                if (!(IsWord(t, i, "cross") || IsWord(t, i, "outer")) || !IsWord(t, Next(t, i), "apply")) continue;
                 int name = Next(t, Next(t, i));
                 if (name >= t.Count || !IsName(t[name])) continue;
                 int last = NameEndLast(t, name);
@@ -436,11 +436,11 @@ namespace System.Data.SqlClient
                 int close = Close(t, open);
                 if (close >= t.Count) continue;
                 int alias = Next(t, close);
-                if (Is(t, alias, "as")) alias = Next(t, alias);
+                if (IsWord(t, alias, "as")) alias = Next(t, alias);
                 bool named = alias < t.Count && IsName(t[alias]) && !(t[alias].Kind == TokenKind.Word && _keywords.Contains(t[alias].Text));
                 var aliasName = named ? t[alias].Text : "dm_exec_sql_text";
                 int end = named ? alias + 1 : close + 1;
-                var join = (Is(t, i, "outer") ? "left join " : "join ") + Join(t, name, last + 1) + " " + aliasName + " on " + aliasName
+                var join = (IsWord(t, i, "outer") ? "left join " : "join ") + Join(t, name, last + 1) + " " + aliasName + " on " + aliasName
                     + ".sql_handle = (" + Join(t, open + 1, close).Trim() + ")";
                 t.RemoveRange(i, end - i);
                 t.Insert(i, new Tok(TokenKind.Word, join));
@@ -454,21 +454,21 @@ namespace System.Data.SqlClient
         {
             for (int i = 0; i < t.Count; i++)
             {
-                if (!Is(t, i, "select")) continue;
+                if (!IsWord(t, i, "select")) continue;
                 int start = Next(t, i);
-                if (Is(t, start, "distinct") || Is(t, start, "all")) start = Next(t, start);
-                if (Is(t, start, "top"))
+                if (IsWord(t, start, "distinct") || IsWord(t, start, "all")) start = Next(t, start);
+                if (IsWord(t, start, "top"))
                 {
                     start = Next(t, start);
                     start = IsOp(t, start, "(") ? Next(t, Close(t, start)) : Next(t, start);
-                    if (Is(t, start, "percent")) start = Next(t, start);
-                    if (Is(t, start, "with") && Is(t, Next(t, start), "ties")) start = Next(t, Next(t, start));
+                    if (IsWord(t, start, "percent")) start = Next(t, start);
+                    if (IsWord(t, start, "with") && IsWord(t, Next(t, start), "ties")) start = Next(t, Next(t, start));
                 }
                 int depth = 0;
                 for (int j = start; j <= t.Count; j++)
                 {
-                    bool end = j == t.Count || depth == 0 && (IsOp(t, j, ")") || IsOp(t, j, ";") || Is(t, j, "from") || Is(t, j, "into")
-                        || Is(t, j, "where") || Is(t, j, "union") || Is(t, j, "except") || Is(t, j, "intersect") || Is(t, j, "order") || Is(t, j, "group"));
+                    bool end = j == t.Count || depth == 0 && (IsOp(t, j, ")") || IsOp(t, j, ";") || IsWord(t, j, "from") || IsWord(t, j, "into")
+                        || IsWord(t, j, "where") || IsWord(t, j, "union") || IsWord(t, j, "except") || IsWord(t, j, "intersect") || IsWord(t, j, "order") || IsWord(t, j, "group"));
                     if (end || depth == 0 && IsOp(t, j, ","))
                     {
                         j = SelectAlias(t, start, j);
@@ -533,7 +533,7 @@ namespace System.Data.SqlClient
                     // Bare (NOLOCK) after a table name.
                     int a = Next(t, i);
                     if (a < t.Count && t[a].Kind == TokenKind.Word && _lockHints.Contains(t[a].Text) && IsOp(t, Next(t, a), ")")
-                        && i > 0 && Prev(t, i) >= 0 && IsName(t[Prev(t, i)]) && !Is(t, Prev(t, i), "with"))
+                        && i > 0 && Prev(t, i) >= 0 && IsName(t[Prev(t, i)]) && !IsWord(t, Prev(t, i), "with"))
                     {
                         int close = Next(t, a);
                         t.RemoveRange(i, close - i + 1);
@@ -554,8 +554,8 @@ namespace System.Data.SqlClient
                         {
                             // INSERT t (...) VALUES ... -> INSERT INTO t (...) VALUES ...
                             int prev = Prev(t, i);
-                            if (next < t.Count && IsName(t[next]) && !Is(t, prev, "of") && !Is(t, prev, "on")
-                                && !(t[next].Kind == TokenKind.Word && (_keywords.Contains(t[next].Text) || Is(t, next, "or"))))
+                            if (next < t.Count && IsName(t[next]) && !IsWord(t, prev, "of") && !IsWord(t, prev, "on")
+                                && !(t[next].Kind == TokenKind.Word && (_keywords.Contains(t[next].Text) || IsWord(t, next, "or"))))
                             {
                                 t.Insert(next, new Tok(TokenKind.Word, "into"));
                                 t.Insert(next + 1, new Tok(TokenKind.Space, " "));
@@ -566,8 +566,8 @@ namespace System.Data.SqlClient
                         {
                             // DELETE t WHERE ... -> DELETE FROM t WHERE ...
                             int prev = Prev(t, i);
-                            if (next < t.Count && IsName(t[next]) && !Is(t, prev, "on") && !Is(t, next, "from") && !Is(t, next, "top") && !Is(t, NameEnd(t, next), "from")
-                                && !(t[next].Kind == TokenKind.Word && _keywords.Contains(t[next].Text)) && !Is(t, next, "cascade") && !Is(t, next, "restrict") && !Is(t, next, "no"))
+                            if (next < t.Count && IsName(t[next]) && !IsWord(t, prev, "on") && !IsWord(t, next, "from") && !IsWord(t, next, "top") && !IsWord(t, NameEnd(t, next), "from")
+                                && !(t[next].Kind == TokenKind.Word && _keywords.Contains(t[next].Text)) && !IsWord(t, next, "cascade") && !IsWord(t, next, "restrict") && !IsWord(t, next, "no"))
                             {
                                 t.Insert(next, new Tok(TokenKind.Word, "from"));
                                 t.Insert(next + 1, new Tok(TokenKind.Space, " "));
@@ -600,7 +600,7 @@ namespace System.Data.SqlClient
                             bool hints = close < t.Count;
                             for (int k = next + 1; k < close && hints; k++)
                             {
-                                if (Is(t, k, "index") && IsOp(t, Next(t, k), "(")) { k = Close(t, Next(t, k)); continue; }
+                                if (IsWord(t, k, "index") && IsOp(t, Next(t, k), "(")) { k = Close(t, Next(t, k)); continue; }
                                 if (t[k].Kind == TokenKind.Word && !_lockHints.Contains(t[k].Text)) hints = false;
                                 else if (t[k].Kind == TokenKind.Op && t[k].Text != "," && t[k].Text != "(" && t[k].Text != ")" && t[k].Text != "=") hints = false;
                                 else if (t[k].Kind == TokenKind.String || t[k].Kind == TokenKind.Param) hints = false;
@@ -644,7 +644,7 @@ namespace System.Data.SqlClient
                             {
                                 if (IsOp(t, k, "(")) depth++;
                                 else if (IsOp(t, k, ")")) depth--;
-                                else if (depth == 0 && Is(t, k, "as")) asAt = k;
+                                else if (depth == 0 && IsWord(t, k, "as")) asAt = k;
                             }
                             if (asAt > 0 && close < t.Count)
                             {
@@ -679,7 +679,7 @@ namespace System.Data.SqlClient
                             int a = next;
                             int depth = 0;
                             while (IsOp(t, a, "(")) { depth++; a = Next(t, a); }
-                            if (!Is(t, a, "getdate") && !Is(t, a, "sysdatetime")) break;
+                            if (!IsWord(t, a, "getdate") && !IsWord(t, a, "sysdatetime")) break;
                             int end = Next(t, a);
                             if (!IsOp(t, end, "(") || !IsOp(t, Next(t, end), ")")) break;
                             end = Next(t, end);
@@ -732,40 +732,40 @@ namespace System.Data.SqlClient
         {
             for (int i = 0; i < t.Count; i++)
             {
-                if (!Is(t, i, "for") || !Is(t, Next(t, i), "xml")) continue;
+                if (!IsWord(t, i, "for") || !IsWord(t, Next(t, i), "xml")) continue;
                 int path = Next(t, Next(t, i));
-                if (!Is(t, path, "path")) continue;
+                if (!IsWord(t, path, "path")) continue;
                 int pathOpen = Next(t, path);
                 int pathClose = Close(t, pathOpen);
                 if (pathClose >= t.Count) continue;
                 int end = Next(t, pathClose);
                 // FOR XML PATH(''), TYPE).value('.', 'nvarchar(max)')
                 int typeEnd = -1;
-                if (IsOp(t, end, ",") && Is(t, Next(t, end), "type")) { typeEnd = Next(t, end); end = Next(t, typeEnd); }
+                if (IsOp(t, end, ",") && IsWord(t, Next(t, end), "type")) { typeEnd = Next(t, end); end = Next(t, typeEnd); }
                 if (!IsOp(t, end, ")")) continue;
                 int open = Open(t, end);
                 int select = Next(t, open);
-                if (open < 0 || !Is(t, select, "select")) continue;
+                if (open < 0 || !IsWord(t, select, "select")) continue;
                 // The select items run up to FROM at depth 0.
                 int depth = 0, from = -1;
                 for (int k = select + 1; k < i; k++)
                 {
                     if (IsOp(t, k, "(")) depth++;
                     else if (IsOp(t, k, ")")) depth--;
-                    else if (depth == 0 && Is(t, k, "from")) { from = k; break; }
+                    else if (depth == 0 && IsWord(t, k, "from")) { from = k; break; }
                 }
                 int itemsStart = Next(t, select);
-                bool distinct = Is(t, itemsStart, "distinct");
+                bool distinct = IsWord(t, itemsStart, "distinct");
                 if (distinct) itemsStart = Next(t, itemsStart);
                 int itemsEnd = from < 0 ? i : from;
                 // Drop an alias of the item: AS [text()] / AS x.
                 int itemsLast = Prev(t, itemsEnd);
-                if (itemsLast > itemsStart && Is(t, Prev(t, itemsLast), "as")) itemsEnd = Prev(t, itemsLast);
+                if (itemsLast > itemsStart && IsWord(t, Prev(t, itemsLast), "as")) itemsEnd = Prev(t, itemsLast);
                 var items = t.GetRange(itemsStart, itemsEnd - itemsStart);
                 var rest = from < 0 ? new List<Tok>() : t.GetRange(from, i - from);
                 // After ").value(...)" of the TYPE form.
                 int tail = end;
-                if (typeEnd > 0 && IsOp(t, Next(t, end), ".") && Is(t, Next(t, Next(t, end)), "value"))
+                if (typeEnd > 0 && IsOp(t, Next(t, end), ".") && IsWord(t, Next(t, Next(t, end)), "value"))
                 {
                     int valueOpen = Next(t, Next(t, Next(t, end)));
                     if (IsOp(t, valueOpen, "(")) tail = Close(t, valueOpen);
@@ -923,8 +923,8 @@ namespace System.Data.SqlClient
                             int depth = 0;
                             for (int k = i; k < t.Count; k++)
                             {
-                                if (Is(t, k, "case")) depth++;
-                                else if (Is(t, k, "end")) { depth--; if (depth == 0) { end = k + 1; return true; } }
+                                if (IsWord(t, k, "case")) depth++;
+                                else if (IsWord(t, k, "end")) { depth--; if (depth == 0) { end = k + 1; return true; } }
                             }
                             return false;
                         }
@@ -967,7 +967,7 @@ namespace System.Data.SqlClient
                 {
                     if (IsOp(t, k, "(")) { k = Close(t, k); continue; }
                     if (IsOp(t, k, "||")) return true;
-                    if (Is(t, k, "select"))
+                    if (IsWord(t, k, "select"))
                     {
                         // (select 'x' + ...) or a scalar subquery of a string function.
                         int item = Next(t, k);
@@ -978,11 +978,11 @@ namespace System.Data.SqlClient
                 if (only < end - 1 && Operand(t, only, out int oe) && Next(t, oe - 1) == end - 1) return IsStringOperand(t, only, oe);
                 return false;
             }
-            if (Is(t, start, "case"))
+            if (IsWord(t, start, "case"))
             {
                 for (int k = start; k < end; k++)
                 {
-                    if ((Is(t, k, "then") || Is(t, k, "else")) && Next(t, k) < t.Count && t[Next(t, k)].Kind == TokenKind.String) return true;
+                    if ((IsWord(t, k, "then") || IsWord(t, k, "else")) && Next(t, k) < t.Count && t[Next(t, k)].Kind == TokenKind.String) return true;
                 }
                 return false;
             }
@@ -1096,11 +1096,11 @@ namespace System.Data.SqlClient
                     }
                 }
                 if (head == "update" || head == "delete") toks = JoinedWrite(toks, first, head);
-                if ((head == "create" || head == "alter") && Is(toks, Next(toks, first), "table")) NoCase(toks);
+                if ((head == "create" || head == "alter") && IsWord(toks, Next(toks, first), "table")) NoCase(toks);
                 Top(toks);
                 OffsetFetch(toks);
                 var text = Join(toks, 0, toks.Count).Trim();
-                if (head == "create" && Is(toks, Next(toks, first), "table")) text = Identity(text);
+                if (head == "create" && IsWord(toks, Next(toks, first), "table")) text = Identity(text);
                 if (statement.Condition != null) text = Conditioned(toks, head, statement.Condition);
                 if (text.Length < 1) continue;
                 output.Add(new Piece
@@ -1120,7 +1120,7 @@ namespace System.Data.SqlClient
             "insert", "update", "delete", "create", "drop", "alter", "replace", "merge", "truncate", "vacuum", "reindex",
         };
 
-        static bool IsTranWord(List<Tok> t, int i) => Is(t, i, "tran") || Is(t, i, "transaction") || i >= t.Count;
+        static bool IsTranWord(List<Tok> t, int i) => IsWord(t, i, "tran") || IsWord(t, i, "transaction") || i >= t.Count;
 
         sealed class Context
         {
@@ -1133,7 +1133,7 @@ namespace System.Data.SqlClient
             // Skip spaces and ';'.
             while (pos < t.Count && (t[pos].Kind == TokenKind.Space || IsOp(t, pos, ";"))) pos++;
             if (pos >= t.Count) return null;
-            if (Is(t, pos, "if"))
+            if (IsWord(t, pos, "if"))
             {
                 int start = Next(t, pos);
                 int end = start;
@@ -1161,7 +1161,7 @@ namespace System.Data.SqlClient
                 all.AddRange(ParseStatement(t, ref pos, And(condition, yes), blockDepth, context) ?? new List<Statement>());
                 int save = pos;
                 while (pos < t.Count && (t[pos].Kind == TokenKind.Space || IsOp(t, pos, ";"))) pos++;
-                if (Is(t, pos, "else"))
+                if (IsWord(t, pos, "else"))
                 {
                     pos++;
                     var otherwise = ParseStatement(t, ref pos, And(condition, no), blockDepth, context);
@@ -1170,7 +1170,7 @@ namespace System.Data.SqlClient
                 else pos = save;
                 return all;
             }
-            if (Is(t, pos, "begin") && !IsTranWord(t, Next(t, pos)))
+            if (IsWord(t, pos, "begin") && !IsTranWord(t, Next(t, pos)))
             {
                 pos++;
                 var all = new List<Statement>();
@@ -1178,7 +1178,7 @@ namespace System.Data.SqlClient
                 {
                     while (pos < t.Count && (t[pos].Kind == TokenKind.Space || IsOp(t, pos, ";"))) pos++;
                     if (pos >= t.Count) break;
-                    if (Is(t, pos, "end")) { pos++; break; }
+                    if (IsWord(t, pos, "end")) { pos++; break; }
                     var inner = ParseStatement(t, ref pos, condition, blockDepth + 1, context);
                     if (inner == null) break;
                     all.AddRange(inner);
@@ -1215,7 +1215,7 @@ namespace System.Data.SqlClient
                 if (word == "select")
                 {
                     int prev = Prev(t, i);
-                    if (prev >= 0 && (Is(t, prev, "union") || Is(t, prev, "all") || Is(t, prev, "except") || Is(t, prev, "intersect") || IsOp(t, prev, "("))) continue;
+                    if (prev >= 0 && (IsWord(t, prev, "union") || IsWord(t, prev, "all") || IsWord(t, prev, "except") || IsWord(t, prev, "intersect") || IsOp(t, prev, "("))) continue;
                     if (kind == "insert" && !sourceSeen) { sourceSeen = true; continue; }
                     if (kind == "create" || kind == "with") continue;
                 }
@@ -1282,7 +1282,7 @@ namespace System.Data.SqlClient
                     a = Next(t, Next(t, a));
                 }
                 int z = Prev(t, end);
-                if (Is(t, z, "output") || Is(t, z, "out"))
+                if (IsWord(t, z, "output") || IsWord(t, z, "out"))
                 {
                     arg.Output = true;
                     z = Prev(t, z);
@@ -1300,14 +1300,14 @@ namespace System.Data.SqlClient
         static Result Definition(List<Tok> t, string sql)
         {
             int i = Next(t, -1);
-            bool create = Is(t, i, "create"), alter = Is(t, i, "alter");
-            if (create && Is(t, Next(t, i), "or") && Is(t, Next(t, Next(t, i)), "alter"))
+            bool create = IsWord(t, i, "create"), alter = IsWord(t, i, "alter");
+            if (create && IsWord(t, Next(t, i), "or") && IsWord(t, Next(t, Next(t, i)), "alter"))
             {
                 alter = true;
                 i = Next(t, Next(t, i));
             }
             int proc = Next(t, i);
-            if (!(create || alter) || !(Is(t, proc, "proc") || Is(t, proc, "procedure"))) return null;
+            if (!(create || alter) || !(IsWord(t, proc, "proc") || IsWord(t, proc, "procedure"))) return null;
             int name = Next(t, proc);
             if (name >= t.Count || !IsName(t[name])) return null;
             var piece = new Piece { Sql = (sql ?? "").Trim(), Define = Bare(t[NameEndLast(t, name)]), Create = create, Alter = alter, Writes = true };
@@ -1325,7 +1325,7 @@ namespace System.Data.SqlClient
             if (_procedures.TryGetValue(definition, out Procedure cached)) return cached;
             var t = Tokenize(definition);
             int i = Next(t, -1);
-            if (Is(t, Next(t, i), "or")) i = Next(t, Next(t, i));
+            if (IsWord(t, Next(t, i), "or")) i = Next(t, Next(t, i));
             int name = Next(t, Next(t, i));
             int last = NameEndLast(t, name);
             var procedure = new Procedure { Name = Bare(t[last]) };
@@ -1335,11 +1335,11 @@ namespace System.Data.SqlClient
             {
                 if (IsOp(t, k, "(")) depth++;
                 else if (IsOp(t, k, ")")) depth--;
-                else if (depth == 0 && Is(t, k, "with") && header == t.Count) header = k;
-                else if (depth == 0 && Is(t, k, "as"))
+                else if (depth == 0 && IsWord(t, k, "with") && header == t.Count) header = k;
+                else if (depth == 0 && IsWord(t, k, "as"))
                 {
                     int prev = Prev(t, k);
-                    if (prev >= 0 && (t[prev].Kind == TokenKind.Param || Is(t, prev, "execute") || Is(t, prev, "exec"))) continue;
+                    if (prev >= 0 && (t[prev].Kind == TokenKind.Param || IsWord(t, prev, "execute") || IsWord(t, prev, "exec"))) continue;
                     body = k;
                     break;
                 }
@@ -1365,8 +1365,8 @@ namespace System.Data.SqlClient
                     for (int m = Next(t, p); m < k; m++)
                     {
                         if (!afterEquals && IsOp(t, m, "=")) { afterEquals = true; continue; }
-                        if (Is(t, m, "output") || Is(t, m, "out")) { parameter.Output = true; continue; }
-                        if (Is(t, m, "readonly") || Is(t, m, "varying") || !afterEquals && type.Length == 0 && Is(t, m, "as")) continue;
+                        if (IsWord(t, m, "output") || IsWord(t, m, "out")) { parameter.Output = true; continue; }
+                        if (IsWord(t, m, "readonly") || IsWord(t, m, "varying") || !afterEquals && type.Length == 0 && IsWord(t, m, "as")) continue;
                         (afterEquals ? value : type).Append(t[m].Text);
                     }
                     parameter.Type = type.ToString().Trim();
@@ -1418,7 +1418,7 @@ namespace System.Data.SqlClient
             {
                 if (IsOp(t, k, "(")) depth++;
                 else if (IsOp(t, k, ")")) depth--;
-                else if (depth == 0 && Is(t, k, "from")) { from = k; break; }
+                else if (depth == 0 && IsWord(t, k, "from")) { from = k; break; }
             }
             var rest = new List<Tok>(t.GetRange(from, t.Count - from));
             Top(rest);
@@ -1452,7 +1452,7 @@ namespace System.Data.SqlClient
         static List<Tok> JoinedWrite(List<Tok> t, int first, string head)
         {
             int target = Next(t, first);
-            if (head == "update" && Is(t, target, "top")) return t;
+            if (head == "update" && IsWord(t, target, "top")) return t;
             if (target >= t.Count || !IsName(t[target])) return t;
             int afterTarget = NameEnd(t, target);
             int set = -1, from = -1, where = -1, depth = 0;
@@ -1460,9 +1460,9 @@ namespace System.Data.SqlClient
             {
                 if (IsOp(t, k, "(")) depth++;
                 else if (IsOp(t, k, ")")) depth--;
-                else if (depth == 0 && Is(t, k, "set") && set < 0) set = k;
-                else if (depth == 0 && Is(t, k, "from") && from < 0) from = k;
-                else if (depth == 0 && Is(t, k, "where") && where < 0 && from >= 0) where = k;
+                else if (depth == 0 && IsWord(t, k, "set") && set < 0) set = k;
+                else if (depth == 0 && IsWord(t, k, "from") && from < 0) from = k;
+                else if (depth == 0 && IsWord(t, k, "where") && where < 0 && from >= 0) where = k;
             }
             if (head == "update" && (set < 0 || from < set)) return t;
             if (head == "delete" && (from < 0 || from != afterTarget)) return t;
@@ -1475,11 +1475,11 @@ namespace System.Data.SqlClient
             {
                 if (!IsName(t[k]) || t[k].Kind == TokenKind.Word && _keywords.Contains(t[k].Text)) continue;
                 int prev = Prev(t, k);
-                if (!(prev == from || Is(t, prev, "join") || IsOp(t, prev, ","))) continue;
+                if (!(prev == from || IsWord(t, prev, "join") || IsOp(t, prev, ","))) continue;
                 int last = NameEndLast(t, k);
                 var name = Join(t, k, last + 1);
                 int a = Next(t, last);
-                if (Is(t, a, "as")) a = Next(t, a);
+                if (IsWord(t, a, "as")) a = Next(t, a);
                 string itsAlias = a < fromEnd && IsName(t[a]) && !(t[a].Kind == TokenKind.Word && _keywords.Contains(t[a].Text)) ? Bare(t[a]) : Bare(t[last]);
                 if (string.Equals(itsAlias, alias, StringComparison.OrdinalIgnoreCase)) { table = name; innerAlias = itsAlias; break; }
                 // UPDATE t SET ... FROM t a ...: the target named by its table stands for that table's alias.
@@ -1547,7 +1547,7 @@ namespace System.Data.SqlClient
                 if (t[i].Kind != TokenKind.String || !_dateText.IsMatch(t[i].Text)) continue;
                 int prev = Prev(t, i), next = Next(t, i);
                 bool compared = prev >= 0 && t[prev].Kind == TokenKind.Op && _comparisons.Contains(t[prev].Text) || next < t.Count && t[next].Kind == TokenKind.Op && _comparisons.Contains(t[next].Text)
-                    || Is(t, prev, "between") || Is(t, prev, "and") && BetweenAnd(t, prev);
+                    || IsWord(t, prev, "between") || IsWord(t, prev, "and") && BetweenAnd(t, prev);
                 if (compared) t.Insert(i + 1, new Tok(TokenKind.Word, " collate tsql_date "));
             }
         }
@@ -1558,7 +1558,7 @@ namespace System.Data.SqlClient
             int j = Prev(t, i);
             while (j >= 0 && !(t[j].Kind == TokenKind.Word && IsKeyword(t[j].Text)) && !IsOp(t, j, "(") && !IsOp(t, j, ","))
                 j = Prev(t, IsOp(t, j, ")") ? Open(t, j) : j);
-            return Is(t, j, "between");
+            return IsWord(t, j, "between");
         }
 
         /// <summary>
@@ -1573,7 +1573,7 @@ namespace System.Data.SqlClient
                 int prev = Prev(t, i);
                 if (prev < 0 || !IsName(t[prev]) || t[prev].Kind == TokenKind.Word && _keywords.Contains(t[prev].Text)) continue;
                 int end = TypeEnd(t, i);
-                if (Is(t, Next(t, end - 1), "collate")) continue;
+                if (IsWord(t, Next(t, end - 1), "collate")) continue;
                 t.Insert(end, new Tok(TokenKind.Word, " collate nocase"));
             }
         }
@@ -1610,11 +1610,11 @@ namespace System.Data.SqlClient
                 {
                     if (IsOp(t, k, "(")) depth++;
                     else if (IsOp(t, k, ")")) depth--;
-                    else if (depth == 0 && (Is(t, k, "values") || Is(t, k, "select"))) { values = k; break; }
+                    else if (depth == 0 && (IsWord(t, k, "values") || IsWord(t, k, "select"))) { values = k; break; }
                 }
                 if (values < 0) return Join(t, 0, t.Count);
                 var target = Join(t, first, values).Trim();
-                if (Is(t, values, "select"))
+                if (IsWord(t, values, "select"))
                     return target + " select * from (" + Join(t, values, t.Count).Trim() + ") where " + condition;
                 // VALUES (a), (b) -> SELECT a WHERE cond UNION ALL SELECT b WHERE cond
                 var rows = new List<string>();
@@ -1635,7 +1635,7 @@ namespace System.Data.SqlClient
                 {
                     if (IsOp(t, k, "(")) depth++;
                     else if (IsOp(t, k, ")")) depth--;
-                    else if (depth == 0 && Is(t, k, "where")) { where = k; break; }
+                    else if (depth == 0 && IsWord(t, k, "where")) { where = k; break; }
                 }
                 if (where < 0) return Join(t, 0, t.Count).Trim() + " where " + condition;
                 return Join(t, 0, where + 1) + " (" + Join(t, where + 1, t.Count).Trim() + ") and (" + condition + ")";
@@ -1651,12 +1651,12 @@ namespace System.Data.SqlClient
         {
             for (int i = 0; i < t.Count; i++)
             {
-                if (!Is(t, i, "top")) continue;
+                if (!IsWord(t, i, "top")) continue;
                 int prev = Prev(t, i);
-                bool afterDistinct = Is(t, prev, "distinct") || Is(t, prev, "all");
+                bool afterDistinct = IsWord(t, prev, "distinct") || IsWord(t, prev, "all");
                 int select = afterDistinct ? Prev(t, prev) : prev;
-                bool isSelect = Is(t, select, "select");
-                bool isUpdate = Is(t, select, "update") || Is(t, select, "delete");
+                bool isSelect = IsWord(t, select, "select");
+                bool isUpdate = IsWord(t, select, "update") || IsWord(t, select, "delete");
                 if (!isSelect && !isUpdate) continue;
                 int a = Next(t, i);
                 string count;
@@ -1673,9 +1673,9 @@ namespace System.Data.SqlClient
                     countEnd = a;
                 }
                 else continue;
-                bool percent = Is(t, Next(t, countEnd), "percent");
+                bool percent = IsWord(t, Next(t, countEnd), "percent");
                 if (percent) countEnd = Next(t, countEnd);
-                if (Is(t, Next(t, countEnd), "with") && Is(t, Next(t, Next(t, countEnd)), "ties")) countEnd = Next(t, Next(t, countEnd));
+                if (IsWord(t, Next(t, countEnd), "with") && IsWord(t, Next(t, Next(t, countEnd)), "ties")) countEnd = Next(t, Next(t, countEnd));
                 t.RemoveRange(i, countEnd - i + 1);
                 t.Insert(i, new Tok(TokenKind.Space, " "));
                 if (percent) continue;
@@ -1686,7 +1686,7 @@ namespace System.Data.SqlClient
                 }
                 // The end of this SELECT: ')' closing its level, ';', UNION/EXCEPT/INTERSECT or a new statement.
                 int depth = 0, cases = 0, end = t.Count;
-                bool compound = Is(t, Prev(t, select), "union") || Is(t, Prev(t, select), "all") || Is(t, Prev(t, select), "except") || Is(t, Prev(t, select), "intersect");
+                bool compound = IsWord(t, Prev(t, select), "union") || IsWord(t, Prev(t, select), "all") || IsWord(t, Prev(t, select), "except") || IsWord(t, Prev(t, select), "intersect");
                 for (int k = i; k < t.Count; k++)
                 {
                     if (IsOp(t, k, "(")) depth++;
@@ -1715,14 +1715,14 @@ namespace System.Data.SqlClient
         static void TopUpdate(List<Tok> t, int head, string count)
         {
             // UPDATE TOP (n) x SET ... WHERE w -> UPDATE x SET ... WHERE rowid IN (SELECT rowid FROM x WHERE w LIMIT n)
-            bool delete = Is(t, head, "delete");
+            bool delete = IsWord(t, head, "delete");
             int name = Next(t, head);
-            if (delete && Is(t, name, "from")) name = Next(t, name);
+            if (delete && IsWord(t, name, "from")) name = Next(t, name);
             int nameEnd = name;
             while (IsOp(t, nameEnd + 1, ".")) nameEnd += 2;
             var table = Join(t, name, nameEnd + 1);
             int where = -1;
-            for (int k = nameEnd; k < t.Count; k++) if (Is(t, k, "where")) { where = k; break; }
+            for (int k = nameEnd; k < t.Count; k++) if (IsWord(t, k, "where")) { where = k; break; }
             var condition = where < 0 ? "" : " where " + Join(t, where + 1, t.Count).Trim();
             var sub = "rowid in (select rowid from " + table + condition + " limit " + count + ")";
             if (where < 0) { t.Add(new Tok(TokenKind.Word, " where " + sub)); return; }
@@ -1738,27 +1738,27 @@ namespace System.Data.SqlClient
         {
             for (int i = 0; i < t.Count; i++)
             {
-                if (!Is(t, i, "order") || !Is(t, Next(t, i), "by")) continue;
+                if (!IsWord(t, i, "order") || !IsWord(t, Next(t, i), "by")) continue;
                 // The SELECT of this ORDER BY: back at the same level, stopping at a compound or an opening '('.
                 int select = -1, depth = 0;
                 for (int k = Prev(t, i); k >= 0; k--)
                 {
                     if (IsOp(t, k, ")")) depth++;
                     else if (IsOp(t, k, "(")) { if (depth == 0) break; depth--; }
-                    else if (depth == 0 && (Is(t, k, "union") || Is(t, k, "except") || Is(t, k, "intersect") || IsOp(t, k, ";"))) break;
-                    else if (depth == 0 && Is(t, k, "select")) { select = k; break; }
+                    else if (depth == 0 && (IsWord(t, k, "union") || IsWord(t, k, "except") || IsWord(t, k, "intersect") || IsOp(t, k, ";"))) break;
+                    else if (depth == 0 && IsWord(t, k, "select")) { select = k; break; }
                 }
-                if (select < 0 || Is(t, Prev(t, select), "union") || Is(t, Prev(t, select), "all") || Is(t, Prev(t, select), "except") || Is(t, Prev(t, select), "intersect")) continue;
+                if (select < 0 || IsWord(t, Prev(t, select), "union") || IsWord(t, Prev(t, select), "all") || IsWord(t, Prev(t, select), "except") || IsWord(t, Prev(t, select), "intersect")) continue;
                 // Its select list: the items up to FROM, split at the commas of that level.
                 var qualified = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
                 var outputs = new Dictionary<string, int>(StringComparer.OrdinalIgnoreCase);
                 int start = Next(t, select);
-                if (Is(t, start, "distinct") || Is(t, start, "all")) start = Next(t, start);
-                if (Is(t, start, "top")) start = Next(t, IsOp(t, Next(t, start), "(") ? Close(t, Next(t, start)) : Next(t, start));
+                if (IsWord(t, start, "distinct") || IsWord(t, start, "all")) start = Next(t, start);
+                if (IsWord(t, start, "top")) start = Next(t, IsOp(t, Next(t, start), "(") ? Close(t, Next(t, start)) : Next(t, start));
                 depth = 0;
                 for (int k = start; k <= i; k++)
                 {
-                    bool endOfItem = k == i || depth == 0 && (IsOp(t, k, ",") || Is(t, k, "from"));
+                    bool endOfItem = k == i || depth == 0 && (IsOp(t, k, ",") || IsWord(t, k, "from"));
                     if (IsOp(t, k, "(")) depth++;
                     else if (IsOp(t, k, ")")) depth--;
                     if (!endOfItem) continue;
@@ -1770,7 +1770,7 @@ namespace System.Data.SqlClient
                         int dot = Prev(t, last);
                         if (IsOp(t, dot, ".") && Prev(t, dot) == start && IsName(t[start])) qualified[name] = Join(t, start, last + 1).Trim();
                     }
-                    if (Is(t, k, "from")) break;
+                    if (IsWord(t, k, "from")) break;
                     start = Next(t, k);
                 }
                 // The terms of the ORDER BY that are a bare name.
@@ -1784,11 +1784,11 @@ namespace System.Data.SqlClient
                     var word = Bare(t[k]);
                     if (t[k].Kind == TokenKind.Word && (_keywords.Contains(word) || _statementStarts.Contains(word) || word.Equals("for", StringComparison.OrdinalIgnoreCase)))
                     {
-                        if (Is(t, k, "asc") || Is(t, k, "desc") || Is(t, k, "case") || Is(t, k, "when") || Is(t, k, "then") || Is(t, k, "else") || Is(t, k, "end")) continue;
+                        if (IsWord(t, k, "asc") || IsWord(t, k, "desc") || IsWord(t, k, "case") || IsWord(t, k, "when") || IsWord(t, k, "then") || IsWord(t, k, "else") || IsWord(t, k, "end")) continue;
                         break;
                     }
                     int before = Prev(t, k);
-                    if (!(IsOp(t, before, ",") || Is(t, before, "by")) || IsOp(t, Next(t, k), ".") || IsOp(t, Next(t, k), "(")) continue;
+                    if (!(IsOp(t, before, ",") || IsWord(t, before, "by")) || IsOp(t, Next(t, k), ".") || IsOp(t, Next(t, k), "(")) continue;
                     if (qualified.TryGetValue(word, out string column) && outputs[word] == 1) t[k] = new Tok(TokenKind.Word, column);
                 }
             }
@@ -1802,14 +1802,14 @@ namespace System.Data.SqlClient
         {
             for (int i = 0; i < t.Count; i++)
             {
-                if (!Is(t, i, "select")) continue;
+                if (!IsWord(t, i, "select")) continue;
                 int start = Next(t, i);
-                if (Is(t, start, "distinct") || Is(t, start, "all")) start = Next(t, start);
+                if (IsWord(t, start, "distinct") || IsWord(t, start, "all")) start = Next(t, start);
                 int depth = 0;
                 for (int k = start; k <= t.Count; k++)
                 {
-                    bool end = k == t.Count || depth == 0 && (IsOp(t, k, ",") || IsOp(t, k, ")") || IsOp(t, k, ";") || Is(t, k, "from")
-                        || Is(t, k, "into") || Is(t, k, "where") || Is(t, k, "union") || Is(t, k, "order") || Is(t, k, "group") || Is(t, k, "limit"));
+                    bool end = k == t.Count || depth == 0 && (IsOp(t, k, ",") || IsOp(t, k, ")") || IsOp(t, k, ";") || IsWord(t, k, "from")
+                        || IsWord(t, k, "into") || IsWord(t, k, "where") || IsWord(t, k, "union") || IsWord(t, k, "order") || IsWord(t, k, "group") || IsWord(t, k, "limit"));
                     if (k < t.Count && IsOp(t, k, "(")) depth++;
                     else if (k < t.Count && IsOp(t, k, ")") && depth > 0) { depth--; continue; }
                     if (!end) continue;
@@ -1834,17 +1834,17 @@ namespace System.Data.SqlClient
         {
             for (int i = 0; i < t.Count; i++)
             {
-                if (!Is(t, i, "offset")) continue;
+                if (!IsWord(t, i, "offset")) continue;
                 int a = Next(t, i);
                 int aEnd = a;
                 if (IsOp(t, a, "(")) aEnd = Close(t, a);
                 int rows = Next(t, aEnd);
-                if (!Is(t, rows, "rows") && !Is(t, rows, "row")) continue;
+                if (!IsWord(t, rows, "rows") && !IsWord(t, rows, "row")) continue;
                 var offset = Join(t, a, aEnd + 1).Trim();
                 string fetch = "-1";
                 int end = rows;
                 int f = Next(t, rows);
-                if (Is(t, f, "fetch"))
+                if (IsWord(t, f, "fetch"))
                 {
                     int b = Next(t, Next(t, f));
                     int bEnd = b;
