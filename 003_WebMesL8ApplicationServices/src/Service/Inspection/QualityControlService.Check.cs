@@ -11,7 +11,7 @@ namespace WebMes_L8.Application.Services.Service.Inspection
         /// <summary>
         /// 托盘报检：为录入的托盘（逗号或换行分隔）生成报检单号，写入 pallets_check 并回写 pack_pallets.check_nbr，
         /// 返回这些托盘中的组件列表。托盘不存在或在未审核的报检单中时抛出异常。
-        /// (The body follows UpdateCheckStatePallets in QualityControlService.6.cs.)
+        /// (The body follows UpdateCheckStatePallets in QualityControlService.SecondConstructor.cs.)
         /// </summary>
         public List<object> getPalletListbyPalletnbr(string palletsstr, string username)
         {
