@@ -149,26 +149,26 @@ namespace WebMes_L8.Application.Services.Service.Base
             string curingTime = string.Empty;
             if (lifetestBeginTime.Year > 2000 && lifetestEndTime.Year > 2000)
             {
-                TimeSpan aa = lifetestBeginTime.Subtract(lifetestEndTime);
-                if (aa.Days > 0)
+                TimeSpan curingSpan = lifetestBeginTime.Subtract(lifetestEndTime);
+                if (curingSpan.Days > 0)
                 {
-                    curingTime = curingTime + aa.Days.ToString() + Lang.First2(21464, "天");
+                    curingTime = curingTime + curingSpan.Days.ToString() + Lang.First2(21464, "天");
                 }
-                if (aa.Hours > 0)
+                if (curingSpan.Hours > 0)
                 {
-                    curingTime = curingTime + aa.Hours.ToString() + Lang.First2(21465, "小时");
+                    curingTime = curingTime + curingSpan.Hours.ToString() + Lang.First2(21465, "小时");
                 }
-                if (aa.Minutes > 0)
+                if (curingSpan.Minutes > 0)
                 {
-                    curingTime = curingTime + aa.Minutes.ToString() + Lang.First2(21466, "分钟");
+                    curingTime = curingTime + curingSpan.Minutes.ToString() + Lang.First2(21466, "分钟");
                 }
-                if (aa.Seconds > 0)
+                if (curingSpan.Seconds > 0)
                 {
-                    curingTime = curingTime + aa.Seconds.ToString() + Lang.First2(21467, "秒");
+                    curingTime = curingTime + curingSpan.Seconds.ToString() + Lang.First2(21467, "秒");
                 }
-                if (aa.Minutes > 0)
+                if (curingSpan.Minutes > 0)
                 {
-                    curingTime = curingTime + "(" + aa.TotalMinutes.ToString("F3") + Lang.First2(21466, "分钟") + ")";
+                    curingTime = curingTime + "(" + curingSpan.TotalMinutes.ToString("F3") + Lang.First2(21466, "分钟") + ")";
                 }
 
                 _showDataMode.curingTime = curingTime;
