@@ -252,8 +252,8 @@ namespace WebMes_L8.Application.Services.Service.Base
 
             if (curremt != null && curremt.Max != 0 && curremt.Min != null && curremt.Max != null)
             {
-                string kk = Math.Round((decimal)curremt.Min, 2) + "A～" + Math.Round((decimal)curremt.Max, 2) + "A";
-                return curremt.v_current_grade + "," + kk + "," + serial + "," + curremt.v_power_grade;
+                string currentRange = Math.Round((decimal)curremt.Min, 2) + "A～" + Math.Round((decimal)curremt.Max, 2) + "A";
+                return curremt.v_current_grade + "," + currentRange + "," + serial + "," + curremt.v_power_grade;
             }
 
 
