@@ -67,9 +67,9 @@ namespace WebMes_L8.Application.Services.Service.Base
                                     left join NormalGear n on a.ex_workorder=n.WorkOrder and n.Type ='" + P_GEAR + @"'
                                     left join  WoSettingOption s on n.OptionId=s.Id  where a.serial_nbr='"+v_serial_sql+@"'";
             var gradeTypeRows = _assemblyStatusRepository.GetAssemblyStatusBySql(SQL1);
-            GradeinfoMode woading_info = new BaseService<GradeinfoMode>().ConvertDynamicToDto(gradeTypeRows).FirstOrDefault();
+            GradeinfoMode gradeInfo = new BaseService<GradeinfoMode>().ConvertDynamicToDto(gradeTypeRows).FirstOrDefault();
             // The work order must have a power gear setting for the chosen pack type.
-            if (woading_info == null || string.IsNullOrEmpty(woading_info.v_grade_type))
+            if (gradeInfo == null || string.IsNullOrEmpty(gradeInfo.v_grade_type))
             {
                 return Lang.KH2(131017L, "未找到工单包装档位设置!!!");
             }
