@@ -49,8 +49,8 @@ namespace WebMes_L8.Application.Services.Service.Base
                               left join wo_mfg h on h.workorder=a.ex_workorder
                               left join NormalGear n on a.ex_workorder=n.WorkOrder and n.Type ='"+P_CURRENT_GEAR+@"'
                               left join  WoSettingOption s on n.OptionId=s.Id where a.serial_nbr='"+v_serial_sql+@"'";
-            var fullinspectun =  this._assemblyStatusRepository.GetAssemblyStatusBySql(SQL);
-            List<CurrentInfoMode> currentInfoList =new BaseService<CurrentInfoMode>().ConvertDynamicToDto(fullinspectun);
+            var currentInfoRows =  this._assemblyStatusRepository.GetAssemblyStatusBySql(SQL);
+            List<CurrentInfoMode> currentInfoList =new BaseService<CurrentInfoMode>().ConvertDynamicToDto(currentInfoRows);
             CurrentInfoMode v_current_info = currentInfoList.FirstOrDefault();
             if (v_current_info == null)
             {
