@@ -296,7 +296,7 @@ namespace WebMes_L8.Application.Services.Service.Base
                     var v_sql_barrier = "select  [" + (v_qx.Gear ?? string.Empty).Replace("]", "]]") + "] v_values   from  mes_level2_iface.dbo.iv f  where serial_nbr='" + v_serial_sql + "'";
                     var v_barrier_data = _ivRepository.GetDataBySql(v_sql_barrier);
 
-                    var v_current =   new BaseService<ContinueFlag>().ConvertDynamicGetFirst(v_barrier_data);
+                    var v_barrier_value =   new BaseService<ContinueFlag>().ConvertDynamicGetFirst(v_barrier_data);
 
 
                     if (v_qx.Min == null || v_qx.Max == null)
@@ -304,14 +304,14 @@ namespace WebMes_L8.Application.Services.Service.Base
                         return Lang.KH2(131022L, "未获取到卡控信息最大值，最小值");
                     }
                     // Both bounds are inclusive. The first parameter out of range ends the check.
-                    if (v_current.v_values < v_qx.Min)
+                    if (v_barrier_value.v_values < v_qx.Min)
                     {
-                        return Lang.KH2(131023L, "【{0}】:当前值为:【{1}】低于设置的最小值:【{2}】", v_qx.Gear, v_current.v_values.ToString(), v_qx.Min.ToString());
+                        return Lang.KH2(131023L, "【{0}】:当前值为:【{1}】低于设置的最小值:【{2}】", v_qx.Gear, v_barrier_value.v_values.ToString(), v_qx.Min.ToString());
 
                     }
-                    if (v_current.v_values > v_qx.Max)
+                    if (v_barrier_value.v_values > v_qx.Max)
                     {
-                        return Lang.KH2(131024L, "【{0}】:当前值为:【{1}】大于设置的最大值:【{2}】", v_qx.Gear, v_current.v_values.ToString(), v_qx.Max.Value.ToString());
+                        return Lang.KH2(131024L, "【{0}】:当前值为:【{1}】大于设置的最大值:【{2}】", v_qx.Gear, v_barrier_value.v_values.ToString(), v_qx.Max.Value.ToString());
                     }
 
                 }
