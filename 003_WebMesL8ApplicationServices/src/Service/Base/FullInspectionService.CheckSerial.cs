@@ -289,29 +289,29 @@ namespace WebMes_L8.Application.Services.Service.Base
             // setting, so the whole check is skipped in that case.
             if (barrierList.FirstOrDefault().Gear != null && barrierList.FirstOrDefault().Max != null && barrierList.FirstOrDefault().Min != null)
             {
-                foreach (var v_qx in barrierList)
+                foreach (var v_barrier in barrierList)
                 {
                     // Gear names a column of the iv table. It is bracket-quoted with "]" doubled
                     // so it can't end the identifier early.
-                    var v_sql_barrier = "select  [" + (v_qx.Gear ?? string.Empty).Replace("]", "]]") + "] v_values   from  mes_level2_iface.dbo.iv f  where serial_nbr='" + v_serial_sql + "'";
+                    var v_sql_barrier = "select  [" + (v_barrier.Gear ?? string.Empty).Replace("]", "]]") + "] v_values   from  mes_level2_iface.dbo.iv f  where serial_nbr='" + v_serial_sql + "'";
                     var v_barrier_data = _ivRepository.GetDataBySql(v_sql_barrier);
 
                     var v_barrier_value =   new BaseService<ContinueFlag>().ConvertDynamicGetFirst(v_barrier_data);
 
 
-                    if (v_qx.Min == null || v_qx.Max == null)
+                    if (v_barrier.Min == null || v_barrier.Max == null)
                     {
                         return Lang.KH2(131022L, "未获取到卡控信息最大值，最小值");
                     }
                     // Both bounds are inclusive. The first parameter out of range ends the check.
-                    if (v_barrier_value.v_values < v_qx.Min)
+                    if (v_barrier_value.v_values < v_barrier.Min)
                     {
-                        return Lang.KH2(131023L, "【{0}】:当前值为:【{1}】低于设置的最小值:【{2}】", v_qx.Gear, v_barrier_value.v_values.ToString(), v_qx.Min.ToString());
+                        return Lang.KH2(131023L, "【{0}】:当前值为:【{1}】低于设置的最小值:【{2}】", v_barrier.Gear, v_barrier_value.v_values.ToString(), v_barrier.Min.ToString());
 
                     }
-                    if (v_barrier_value.v_values > v_qx.Max)
+                    if (v_barrier_value.v_values > v_barrier.Max)
                     {
-                        return Lang.KH2(131024L, "【{0}】:当前值为:【{1}】大于设置的最大值:【{2}】", v_qx.Gear, v_barrier_value.v_values.ToString(), v_qx.Max.Value.ToString());
+                        return Lang.KH2(131024L, "【{0}】:当前值为:【{1}】大于设置的最大值:【{2}】", v_barrier.Gear, v_barrier_value.v_values.ToString(), v_barrier.Max.Value.ToString());
                     }
 
                 }
