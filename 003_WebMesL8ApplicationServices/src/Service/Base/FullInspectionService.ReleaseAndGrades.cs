@@ -352,12 +352,11 @@ namespace WebMes_L8.Application.Services.Service.Base
         /// <summary>
         /// 修改外观等级
         /// </summary>
-        /// <param name="el_grade"></param>
+        /// <param name="exterior_grade"></param>
         /// <returns></returns>
-        public string ChangeExteriorGrade(string el_grade, string serial)
+        public string ChangeExteriorGrade(string exterior_grade, string serial)
         {
-            // The el_grade argument is written to exterior_grade, not to el_grade.
-            var sql = "update  [mes_main].[dbo].[assembly_status] set exterior_grade = '" + SqlEscape(el_grade) + "' where serial_nbr = '" + SqlEscape(serial) + "'";
+            var sql = "update  [mes_main].[dbo].[assembly_status] set exterior_grade = '" + SqlEscape(exterior_grade) + "' where serial_nbr = '" + SqlEscape(serial) + "'";
             if (_assemblyStatusRepository.ExecuteSql(sql) > 0)
             {
                 return "";
