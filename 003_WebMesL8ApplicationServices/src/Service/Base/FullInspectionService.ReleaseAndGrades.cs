@@ -34,9 +34,9 @@ namespace WebMes_L8.Application.Services.Service.Base
                 return 2;
             // This runs after a successful flag update, so a row for the serial exists and
             // FirstOrDefault should not return null here.
-            var lstassemblystatus = "select  process_idx,process_code\n" +
+            var processSql = "select  process_idx,process_code\n" +
                                 "                                    from assembly_status where serial_nbr='" + SqlEscape(serial_nbr) + "'";
-            dynamic dcassemblystatus = (_assemblyStatusRepository.GetAssemblyStatusBySql(lstassemblystatus)).FirstOrDefault();
+            dynamic dcassemblystatus = (_assemblyStatusRepository.GetAssemblyStatusBySql(processSql)).FirstOrDefault();
             // Return code 3 means the unit already sits at the requested step. The pass flag has
             // still been saved.
             if (dcassemblystatus.process_code == process_code)
