@@ -287,9 +287,9 @@ namespace WebMes_L8.Application.Services.Service.Base
             if (serialInfo.process_code == "N50")
             {
                 var workOrderInfoModel = _workOrderInfoRepository.QuerySingle(x => x.workorder == serialInfo.workorder);
-                string processId = workOrderInfoModel.ProcessGroupId;
+                string processGroupId = workOrderInfoModel.ProcessGroupId;
 
-                var n50 = _cfgProcessRepository.QuerySingle(x => x.process_group_id.ToString() == processId && x.process_code == "N50");
+                var n50 = _cfgProcessRepository.QuerySingle(x => x.process_group_id.ToString() == processGroupId && x.process_code == "N50");
                 if (n50 == null || n50.process_idx == null)
                 {
                     return Lang.KH2(130860L, "组件流程获取失败，返工失败");
