@@ -124,8 +124,8 @@ namespace WebMes_L8.Application.Services.Service.Base
                 if (asslist.Count() != position.quantity)
                 {
                     ApiLog.Received("api/mes/getGradingInfo", Newtonsoft.Json.JsonConvert.SerializeObject(position), "1", "正在执行第" + position.position + "垛位包装失败，包装组件数量[" + asslist.Count() + "]和垛位数量[" + position.quantity + "]不一致，请确认,失败条码为：[" + serialNbrs + "]");
-                    var ScannedSql = $"update mes_level2_iface.dbo.separator_pack_log set flag = 2 where serial_nbr in ('{serialNbrs}')";
-                     _separatorPacklogRepository.ExecuteSql(ScannedSql);
+                    var failedLogSql = $"update mes_level2_iface.dbo.separator_pack_log set flag = 2 where serial_nbr in ('{serialNbrs}')";
+                     _separatorPacklogRepository.ExecuteSql(failedLogSql);
                     return;
                 }
                 // The log with the lowest pack_seq chooses the module whose work order, grade and
