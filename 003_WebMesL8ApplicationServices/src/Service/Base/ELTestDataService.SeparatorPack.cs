@@ -208,7 +208,7 @@ namespace WebMes_L8.Application.Services.Service.Base
                         WarehousTime = DateTime.Now,
                     };
 
-                    StringBuilder stringsqL = new StringBuilder();
+                    StringBuilder assemblySql = new StringBuilder();
                     StringBuilder stringlog = new StringBuilder();
                     // One statement per eligible module copies the rule string and pack_seq from
                     // that module's own log.
@@ -216,7 +216,7 @@ namespace WebMes_L8.Application.Services.Service.Base
                     {
                         //托盘条码 规则串 垛位顺序 包装时间 组件条码
                         var log = data.Find(s => s.serial_nbr == li.serial_nbr);
-                        stringsqL.Append(string.Format(" update mes_main.dbo.assembly_status set pallet_nbr ='{0}' , packrule_string='{1}' , pack_seq={2},pack_date ='{3}' where serial_nbr='{4}'", palletCode?.Replace("'", "''"), log.rule_string?.Replace("'", "''"), log.pack_seq, DateTime.Now.Lucid(), li.serial_nbr?.Replace("'", "''")));
+                        assemblySql.Append(string.Format(" update mes_main.dbo.assembly_status set pallet_nbr ='{0}' , packrule_string='{1}' , pack_seq={2},pack_date ='{3}' where serial_nbr='{4}'", palletCode?.Replace("'", "''"), log.rule_string?.Replace("'", "''"), log.pack_seq, DateTime.Now.Lucid(), li.serial_nbr?.Replace("'", "''")));
                     }
 
                     foreach (var item in data)
@@ -238,7 +238,7 @@ namespace WebMes_L8.Application.Services.Service.Base
                             return false;
                         }
 
-                        int upcount = _iAssemblyStatusRepository.ExecuteSql(stringsqL.ToString());
+                        int upcount = _iAssemblyStatusRepository.ExecuteSql(assemblySql.ToString());
                         // Every eligible module must receive the pallet code, or the pallet is not
                         // accepted.
                         if (upcount != asslist.Count())
