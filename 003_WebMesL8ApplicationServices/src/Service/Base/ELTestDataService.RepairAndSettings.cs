@@ -55,8 +55,8 @@ namespace WebMes_L8.Application.Services.Service.Base
 
             #region 数据库验证
             //组件信息
-            AssStaticInf ded = _afterLaminationService.GetstaticInfo(request.serial_nbr);
-            if (ded == null)
+            AssStaticInf staticInfo = _afterLaminationService.GetstaticInfo(request.serial_nbr);
+            if (staticInfo == null)
             {
                 request.result = false;
                 request.msg = Lang.KH2(130740L, "【{0}】: 未找到此组件信息！", request.serial_nbr);
@@ -86,7 +86,7 @@ namespace WebMes_L8.Application.Services.Service.Base
                 exterior_grade = "",
                 MendingOperator = user.IsNull() ? "admin" : request.repair_user,
                 Operator = user.IsNull() ? "admin" : request.repair_user,
-                schedule_nbr = ded.workorder,
+                schedule_nbr = staticInfo.workorder,
                 serial_nbr = request.serial_nbr,
                 serial_status = "G",
                 visit_type = "M",
