@@ -72,8 +72,8 @@ namespace WebMes_L8.Application.Services.Service.Base
                 return request;
             }
 
-            List<object> ds = _repairService.getMendingDefectsUniq(request.serial_nbr);
-            if (ds == null || ds.Count == 0)
+            List<object> mendingDefects = _repairService.getMendingDefectsUniq(request.serial_nbr);
+            if (mendingDefects == null || mendingDefects.Count == 0)
             {
                 request.result = false;
                 request.msg = Lang.KH2(130737L, "未找到不良表扣留信息");
@@ -94,7 +94,7 @@ namespace WebMes_L8.Application.Services.Service.Base
                 changeNumber = 0,
                 changeLot = "",
                 Mark = "返修换片",
-                UniqueId = (string)((dynamic)ds[0]).UniqueId
+                UniqueId = (string)((dynamic)mendingDefects[0]).UniqueId
             };
 
             List<qc_visit> versions = new List<qc_visit>();
