@@ -97,10 +97,10 @@ namespace WebMes_L8.Application.Services.Service.Base
                 UniqueId = (string)((dynamic)mendingDefects[0]).UniqueId
             };
 
-            List<qc_visit> versions = new List<qc_visit>();
-            versions.Add(qc_visit);
+            List<qc_visit> visits = new List<qc_visit>();
+            visits.Add(qc_visit);
 
-            var msg = _repairService.ChangeDefects(request.serial_nbr, versions);
+            var msg = _repairService.ChangeDefects(request.serial_nbr, visits);
             if (!string.IsNullOrEmpty(msg))
             {
                 request.result = false;
