@@ -46,7 +46,7 @@ namespace WebMes_L8.Application.Services.Service.Base
             var list = _normalGearRepository.GetWorkOrder(serialInfo.workorder);
             if (list.Count == 0)
                 throw new Exception("组件条码:" + serialInfo.serial_nbr + ",工单不存在");
-            dynamic ge = list.FirstOrDefault();
+            dynamic workOrder = list.FirstOrDefault();
             if (string.IsNullOrEmpty(serialInfo.el_grade))
             {
                 throw new Exception("组件条码:" + serialInfo.serial_nbr + ",EL未测试");
@@ -57,7 +57,7 @@ namespace WebMes_L8.Application.Services.Service.Base
                 throw new Exception("组件条码:" + serialInfo.serial_nbr + ",已包装");
             }
             //匹配最终等级
-            List<config_finalgrade> finalgradeList = _configFinalGradeRepository.GetCheckUnique(ge.customer, serialInfo.exterior_grade, serialInfo.el_grade);
+            List<config_finalgrade> finalgradeList = _configFinalGradeRepository.GetCheckUnique(workOrder.customer, serialInfo.exterior_grade, serialInfo.el_grade);
             // When no final-grade rule matches the customer, exterior grade and EL grade,
             // final_grade keeps its stored value.
             if (finalgradeList.Count() > 0)
