@@ -102,14 +102,14 @@ namespace WebMes_L8.Application.Services.Service.Base
             }
             #endregion
 
-            using (DravafenService ls = new DravafenService())
+            using (DravafenService dravafenService = new DravafenService())
             {
                 // The module is only added when ModuleRequired says so; otherwise an empty module
                 // is returned and nothing is printed.
-                bool isuse = ls.ModuleRequired(serialInfo.serial_nbr);
+                bool isuse = dravafenService.ModuleRequired(serialInfo.serial_nbr);
                 if (isuse)
                 {
-                    return ls.AddModule(serialInfo, nameplatePowerGradeConfig, result.ToArray());
+                    return dravafenService.AddModule(serialInfo, nameplatePowerGradeConfig, result.ToArray());
                 }
                 return new DravafenModule();
             }
