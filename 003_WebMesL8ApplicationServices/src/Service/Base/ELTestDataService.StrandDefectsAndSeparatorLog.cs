@@ -232,7 +232,7 @@ namespace WebMes_L8.Application.Services.Service.Base
             try
             {
                 var aiid = Guid.NewGuid().ToString();
-                var strandELDefects = new Strandel_trace_workstation_visit()
+                var strandVisit = new Strandel_trace_workstation_visit()
                 {
                     aiid = aiid,
                     strandCode = request.virtulBarcode,  //串编码
@@ -294,7 +294,7 @@ namespace WebMes_L8.Application.Services.Service.Base
                         {
                             return false;
                         }
-                        if (!_strandelTraceWorkstationVisitRepository.Saveable(strandELDefects))
+                        if (!_strandelTraceWorkstationVisitRepository.Saveable(strandVisit))
                         {
 
                             return false;
