@@ -320,8 +320,8 @@ namespace WebMes_L8.Application.Services.Service.Base
         public string ChangePositon(string profile, string UseLine, string areacode, string pos)
         {
             string profile1 = Config.Profile;
-            string sql_isLevel = " select * from mes_level2_iface.dbo.separator_lines where line_id = '" + EscapeSqlText(UseLine) + "'";
-            var Ser_lineNo = _separatorRuleSettingRepository.Query<separator_lines>(sql_isLevel).FirstOrDefault();
+            string lineSql = " select * from mes_level2_iface.dbo.separator_lines where line_id = '" + EscapeSqlText(UseLine) + "'";
+            var Ser_lineNo = _separatorRuleSettingRepository.Query<separator_lines>(lineSql).FirstOrDefault();
             // The requested position is kept only when the caller's profile matches this
             // installation's profile and the area matches the line's area. Every other case routes
             // to position "10".
