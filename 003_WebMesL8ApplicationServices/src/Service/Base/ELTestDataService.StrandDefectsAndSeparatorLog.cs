@@ -321,11 +321,11 @@ namespace WebMes_L8.Application.Services.Service.Base
         {
             string profile1 = Config.Profile;
             string lineSql = " select * from mes_level2_iface.dbo.separator_lines where line_id = '" + EscapeSqlText(UseLine) + "'";
-            var Ser_lineNo = _separatorRuleSettingRepository.Query<separator_lines>(lineSql).FirstOrDefault();
+            var separatorLine = _separatorRuleSettingRepository.Query<separator_lines>(lineSql).FirstOrDefault();
             // The requested position is kept only when the caller's profile matches this
             // installation's profile and the area matches the line's area. Every other case routes
             // to position "10".
-            if (profile1 == profile && areacode == Ser_lineNo?.area_code)
+            if (profile1 == profile && areacode == separatorLine?.area_code)
             {
                 return pos;
             }
