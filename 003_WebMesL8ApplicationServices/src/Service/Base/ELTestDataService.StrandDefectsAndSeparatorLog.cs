@@ -344,11 +344,11 @@ namespace WebMes_L8.Application.Services.Service.Base
         }
         public bool AddSeparatorRequsetAll(separator_request_log log)
         {
-            var EXCEPTION = _separatorRrequestLogRepository.Addlog(log);
+            var error = _separatorRrequestLogRepository.Addlog(log);
 
             // Addlog reports failure as a non-empty message, so null or empty means the row was
             // saved.
-            if (EXCEPTION != "" && EXCEPTION.NotNull())
+            if (error != "" && error.NotNull())
             {
                 return false;
             }
@@ -359,7 +359,7 @@ namespace WebMes_L8.Application.Services.Service.Base
             // The default sequence is the position's current count plus one. For example, 4
             // modules already there gives pack_seq 5.
             var poslist = fullPosition.Find(s => s.position == model.sep_pos);
-            string EXCEPTION = string.Empty;
+            string error = string.Empty;
             separator_pack_log log = new separator_pack_log()
             {
                 aiid = TextUtility.Key(),
@@ -402,27 +402,27 @@ where b.return_value is not null and a.active_flag = '1' and b.line_id = '" + Es
                 if (lst.Count() == 0)
                 {
                     log.pack_seq = 1;
-                    EXCEPTION = _separatorPacklogRepository.Addlog(log);
+                    error = _separatorPacklogRepository.Addlog(log);
                 }
                 else if (lst.Count() == posModle?.quantity)
                 {
-                    EXCEPTION = _separatorPacklogRepository.Addlog(log);
+                    error = _separatorPacklogRepository.Addlog(log);
                 }
                 else
                 {
                     // Otherwise the sequence follows the open rows actually logged. For example, 7
                     // open rows gives pack_seq 8.
                     log.pack_seq = lst.Count() + 1;
-                    EXCEPTION = _separatorPacklogRepository.Addlog(log);
+                    error = _separatorPacklogRepository.Addlog(log);
                 }
             }
             else
             {
-                EXCEPTION = _separatorPacklogRepository.Addlog(log);
+                error = _separatorPacklogRepository.Addlog(log);
             }
 
             // Success is signalled only by an empty or null message from Addlog.
-            if (EXCEPTION.IsEmpty() || EXCEPTION.IsNull())
+            if (error.IsEmpty() || error.IsNull())
             {
                 return true;
             }
