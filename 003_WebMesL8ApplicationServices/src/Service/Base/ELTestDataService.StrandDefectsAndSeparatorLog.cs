@@ -358,7 +358,7 @@ namespace WebMes_L8.Application.Services.Service.Base
         {
             // The default sequence is the position's current count plus one. For example, 4
             // modules already there gives pack_seq 5.
-            var poslist = fullPosition.Find(s => s.position == model.sep_pos);
+            var pilePosition = fullPosition.Find(s => s.position == model.sep_pos);
             string error = string.Empty;
             separator_pack_log log = new separator_pack_log()
             {
@@ -367,7 +367,7 @@ namespace WebMes_L8.Application.Services.Service.Base
                 line_id = line,
                 return_value = model.sep_pos,
                 rule_string = rule_string,
-                pack_seq = poslist != null ? poslist.quantity + 1 : 1,
+                pack_seq = pilePosition != null ? pilePosition.quantity + 1 : 1,
                 request_time = DateTime.Now.Lucid(),
                 error_msg = msg,
                 flag = 1,
