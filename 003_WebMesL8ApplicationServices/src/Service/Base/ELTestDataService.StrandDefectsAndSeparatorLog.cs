@@ -391,9 +391,9 @@ on a.line_id = b.line_id and a.return_value = b.return_value
 where b.return_value is not null and a.active_flag = '1' and b.line_id = '" + EscapeSqlText(line) + "'";
                     lstIsFull = _separatorPacklogRepository.Query<Position>(sql).ToList().FindAll(s => s.isfull);
                 }
-                foreach (var _s in lstIsFull)
+                foreach (var fullPile in lstIsFull)
                 {
-                    PackFullPosition(_s, line);
+                    PackFullPosition(fullPile, line);
                 }
                 string strWhere = " select * from mes_level2_iface.dbo.separator_pack_log where (pack_pallet is null or pack_pallet='' ) and line_id='" + EscapeSqlText(line) + "' and return_value ='" + EscapeSqlText(model.sep_pos) + "' and flag = 1 ";
                 var lst = this._separatorPacklogRepository.Query<separator_pack_log>(strWhere);
