@@ -161,7 +161,7 @@ namespace WebMes_L8.Application.Services.Service.Base
                 string workOrder = _iAssemblyStatusRepository.GetAssemblyStatusBySerialNal(barCode).FirstOrDefault()?.workorder;
                 // One GUID ties this panel's hold visit, degrade visit and every defect row
                 // together.
-                string todo = Guid.NewGuid().ToString();
+                string uniqueId = Guid.NewGuid().ToString();
 
                 string hold = "",  //组件扣留状态
                 visit_type = "",//组件扣留
@@ -205,7 +205,7 @@ namespace WebMes_L8.Application.Services.Service.Base
                     Operator = "admin",//操作人
                     visit_type = visit_type,//组件扣留
                     wks_id = machineNo,
-                    UniqueId = todo
+                    UniqueId = uniqueId
 
                 });
 
@@ -223,7 +223,7 @@ namespace WebMes_L8.Application.Services.Service.Base
                     visit_type = "RL",////降级扣留 RL
                     el_grade = elgrade,
                     wks_id = machineNo,
-                    UniqueId = todo
+                    UniqueId = uniqueId
 
                 });
                 List<defects> DefectsLists = new List<defects>();
@@ -265,7 +265,7 @@ namespace WebMes_L8.Application.Services.Service.Base
                                     process_code = process,
                                     process_code_desc = process_desc,
                                     defect_cell_qty = defectcount,
-                                    UniqueId = todo
+                                    UniqueId = uniqueId
                                 });
                             }
 
@@ -315,7 +315,7 @@ namespace WebMes_L8.Application.Services.Service.Base
                                     process_code = process,
                                     process_code_desc = process_desc,
                                     defect_cell_qty = defectcount,
-                                    UniqueId = todo
+                                    UniqueId = uniqueId
                                 });
                             }
                         }
