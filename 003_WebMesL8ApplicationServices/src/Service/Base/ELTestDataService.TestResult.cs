@@ -416,9 +416,9 @@ namespace WebMes_L8.Application.Services.Service.Base
                                     x.serial_status = "H";
                                     // The hold visit is inserted before the update result is
                                     // checked, and the rollback on failure covers both.
-                                    var XuRes = _iAssemblyStatusRepository.UpdateSingle(x);
+                                    var held = _iAssemblyStatusRepository.UpdateSingle(x);
                                     _qcVisitRepository.InQCHVisist(holdlist);
-                                    if (XuRes)
+                                    if (held)
                                     {
                                         _logger.LogInformation(DateTime.Now.ToString() + "组件序列号:" + barCode + "扣留成功");
                                     }
