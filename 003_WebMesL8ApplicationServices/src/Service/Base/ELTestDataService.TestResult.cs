@@ -441,11 +441,11 @@ namespace WebMes_L8.Application.Services.Service.Base
                                 //降级
                                 else if (elgrade == "A1" || elgrade == "B" || elgrade == "C")
                                 {
-                                    int xuRes2 = _qcVisitRepository.InQCHVisist(holdlist);
+                                    int holdRows = _qcVisitRepository.InQCHVisist(holdlist);
                                     int XuRes3 = _qcVisitRepository.InQCHVisist(degradelist);
                                     // Both inserts must report at least one row, otherwise the
                                     // whole panel is rolled back.
-                                    if (xuRes2 > 0 && XuRes3 > 0)
+                                    if (holdRows > 0 && XuRes3 > 0)
                                     {
                                         _logger.LogInformation(DateTime.Now.ToString() + "组件序列号:" + barCode + "降级成功");
                                     }
