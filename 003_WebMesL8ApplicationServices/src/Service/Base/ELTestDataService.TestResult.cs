@@ -442,10 +442,10 @@ namespace WebMes_L8.Application.Services.Service.Base
                                 else if (elgrade == "A1" || elgrade == "B" || elgrade == "C")
                                 {
                                     int holdRows = _qcVisitRepository.InQCHVisist(holdlist);
-                                    int XuRes3 = _qcVisitRepository.InQCHVisist(degradelist);
+                                    int degradeRows = _qcVisitRepository.InQCHVisist(degradelist);
                                     // Both inserts must report at least one row, otherwise the
                                     // whole panel is rolled back.
-                                    if (holdRows > 0 && XuRes3 > 0)
+                                    if (holdRows > 0 && degradeRows > 0)
                                     {
                                         _logger.LogInformation(DateTime.Now.ToString() + "组件序列号:" + barCode + "降级成功");
                                     }
