@@ -133,10 +133,10 @@ namespace WebMes_L8.Application.Services.Service.Base
                     typeS = defectTypes.Split(';');
                     postions = ngpostions.Split(';');
                 }
-                string[] viDescripTions = new string[0];//外观
+                string[] viDefectTypeNames = new string[0];//外观
                 if (requst.ViResult == "2")
                 {
-                    viDescripTions = viDefectTypes.Split(';');
+                    viDefectTypeNames = viDefectTypes.Split(';');
                     postions2 = viNgpostions.Split(';');
                 }
                 string[] viDescripTioNS = requst.ViDescription?.Split(';');
@@ -288,9 +288,9 @@ namespace WebMes_L8.Application.Services.Service.Base
                 }
                 if (requst.ViResult == "2")//外观不良2
                 {
-                    for (int i = 0; i < viDescripTions.Length; i++)
+                    for (int i = 0; i < viDefectTypeNames.Length; i++)
                     {
-                        var vi_defect_type_id = defectList.Find(x => x.defect_type_name == viDescripTions[i])?.defect_type_id;//缺陷类型
+                        var vi_defect_type_id = defectList.Find(x => x.defect_type_name == viDefectTypeNames[i])?.defect_type_id;//缺陷类型
                                                                                                                          //外观不良的不良未维护在数据库
                         if (vi_defect_type_id != null)
                         {
@@ -324,11 +324,11 @@ namespace WebMes_L8.Application.Services.Service.Base
                             response.Code = 1;
                             if (Optionassemblyinfo.vid.NotEmpty() && Optionassemblyinfo.vid.NotNull())
                             {
-                                response.Msg = "虚拟ID:" + Optionassemblyinfo.vid + "在 MES表里未获取到" + viDescripTions[i] + "描述的外观不良";
+                                response.Msg = "虚拟ID:" + Optionassemblyinfo.vid + "在 MES表里未获取到" + viDefectTypeNames[i] + "描述的外观不良";
                             }
                             else
                             {
-                                response.Msg = "在 MES表里未获取到" + viDescripTions[i] + "描述的外观不良";
+                                response.Msg = "在 MES表里未获取到" + viDefectTypeNames[i] + "描述的外观不良";
                             }
                             return response;
                         }
