@@ -124,13 +124,13 @@ namespace WebMes_L8.Application.Services.Service.Base
                 string[] descriptioNS = descriptions.Split(';');
                 string[] postions = new string[0];
                 string[] postions2 = new string[0];//外观
-                string[] typeS = new string[0];
+                string[] defectTypeNames = new string[0];
                 // Only result "2" fills the EL arrays. Any other result that is not "1" adds no EL
                 // defects, and without appearance defects the request then fails at the
                 // empty-defect check.
                 if (result == "2")
                 {
-                    typeS = defectTypes.Split(';');
+                    defectTypeNames = defectTypes.Split(';');
                     postions = ngpostions.Split(';');
                 }
                 string[] viDefectTypeNames = new string[0];//外观
@@ -234,9 +234,9 @@ namespace WebMes_L8.Application.Services.Service.Base
                     // cells 1 and 2 and B on cell 5. A shorter NgPosition throws here, before the
                     // try block, so the exception reaches the caller instead of a response
                     // message.
-                    for (int i = 0; i < typeS.Length; i++)
+                    for (int i = 0; i < defectTypeNames.Length; i++)
                     {
-                        var config_defect_type_id = defectList.Find(x => x.defect_type_name == typeS[i])?.defect_type_id;//缺陷类型
+                        var config_defect_type_id = defectList.Find(x => x.defect_type_name == defectTypeNames[i])?.defect_type_id;//缺陷类型
                         if (config_defect_type_id != null)
                         {
                             // EL and appearance defects share DefectsLists, so a type reported
@@ -276,11 +276,11 @@ namespace WebMes_L8.Application.Services.Service.Base
                             response.Code = 1;
                             if (Optionassemblyinfo.vid.NotEmpty() && Optionassemblyinfo.vid.NotNull())
                             {
-                                response.Msg = "虚拟ID:" + Optionassemblyinfo.vid + "在 MES表里未获取到" + typeS[i] + "描述的不良";
+                                response.Msg = "虚拟ID:" + Optionassemblyinfo.vid + "在 MES表里未获取到" + defectTypeNames[i] + "描述的不良";
                             }
                             else
                             {
-                                response.Msg = "在 MES表里未获取到" + typeS[i] + "描述的不良";
+                                response.Msg = "在 MES表里未获取到" + defectTypeNames[i] + "描述的不良";
                             }
                             return response;
                         }
