@@ -95,15 +95,15 @@ namespace WebMes_L8.Application.Services.Service.Base
             response.nameplate_check= nameplatecheck;
             //获取 标签+功率 能效参数
             var label = productStatus.family_code.Replace("***", powergrade.ToString());
-            var Ny_data = _nameplateCheckRepository.Listnxdata(label);
-            if (Ny_data.Length == 0)
+            var nxParameters = _nameplateCheckRepository.Listnxdata(label);
+            if (nxParameters.Length == 0)
             {
                 response.result = true;
-                response.nx_parameter = Ny_data;
+                response.nx_parameter = nxParameters;
                 response.errmsg = "标签【" + label + "】的能效参数不存在请及时维护";
                 return response;
             }
-            response.nx_parameter = Ny_data;
+            response.nx_parameter = nxParameters;
             response.result = true;
            
             return response;
