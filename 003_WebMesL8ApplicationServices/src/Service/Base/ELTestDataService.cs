@@ -135,10 +135,10 @@ namespace WebMes_L8.Application.Services.Service.Base
 
         public string GetElSerialMultiple(string startTime, string endTime, string[] type)
         {
-            var ws = string.Join("','", type.Select(t => t?.Replace("'", "''")));
+            var processCodes = string.Join("','", type.Select(t => t?.Replace("'", "''")));
             string sql = @"SELECT  * FROM  mes_level2_iface.[dbo].[el] 
                             where wks_visit_date >='" + startTime?.Replace("'", "''") + "'and wks_visit_date<='"
-                            + endTime?.Replace("'", "''") + "' and process_code in ('" + ws + "')";
+                            + endTime?.Replace("'", "''") + "' and process_code in ('" + processCodes + "')";
 
             var res = _iELRepository.GetDataBySQL(sql);
 
