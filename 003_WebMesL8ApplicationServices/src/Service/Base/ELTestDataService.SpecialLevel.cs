@@ -24,7 +24,7 @@ namespace WebMes_L8.Application.Services.Service.Base
         public string GetSerialSpecialLevel(dynamic env, dynamic surf, List<dynamic> data)
         {
             string speciallevel = "other";
-            bool b = false;
+            bool matched = false;
             try
             {
                 // A binding failure or null data lands in the catch before any match is taken, so
@@ -40,7 +40,7 @@ namespace WebMes_L8.Application.Services.Service.Base
                             // A matching entry with a null Gear still ends the search, returning
                             // "other".
                             speciallevel = i?.Gear ?? "other";
-                            b = true;
+                            matched = true;
                         }
                     }
                     else if (i.Value as string == "<Temp<")
@@ -49,7 +49,7 @@ namespace WebMes_L8.Application.Services.Service.Base
                         surf > i.Min && surf < i.Max)
                         {
                             speciallevel = i?.Gear ?? "other";
-                            b = true;
+                            matched = true;
                         }
                     }
                     else if (i.Value as string == "≤Temp<")
@@ -58,7 +58,7 @@ namespace WebMes_L8.Application.Services.Service.Base
                         surf >= i.Min && surf < i.Max)
                         {
                             speciallevel = i?.Gear ?? "other";
-                            b = true;
+                            matched = true;
                         }
                     }
                     else if (i.Value as string == "<Temp≤")
@@ -68,15 +68,15 @@ namespace WebMes_L8.Application.Services.Service.Base
                         surf > i.Min && surf <= i.Max)
                         {
                             speciallevel = i?.Gear ?? "other";
-                            b = true;
+                            matched = true;
                         }
                     }
                     else
                     {
                         // An unrecognised bound form is skipped, and the search goes on.
-                        b = false;
+                        matched = false;
                     }
-                    if (b)
+                    if (matched)
                     {
                         break;
                     }
