@@ -15,16 +15,16 @@ namespace WebMes_L8.Application.Services.Service.Base
         {
             string v_serial_sql = (v_serial ?? string.Empty).Replace("'", "''");
             string v_packtype_gear = string.Empty;
-            string v_packtype_currentgear = string.Empty;
+            string v_packtype_powergear = string.Empty;
             if (v_packtype == "Normal")
             {
                 v_packtype_gear = "NormalCurrentGear";
-                v_packtype_currentgear = "NormalPowerGear";
+                v_packtype_powergear = "NormalPowerGear";
             }
             else if (v_packtype == "Fall")
             {
                 v_packtype_gear = "FallCurrentGear";
-                v_packtype_currentgear = "FallPowerGear";
+                v_packtype_powergear = "FallPowerGear";
             }
             else
             {
@@ -51,7 +51,7 @@ namespace WebMes_L8.Application.Services.Service.Base
             }
             string sql2 = $@"select  top 1 s.value  v_grade_type
                                     from mes_main.dbo.assembly_status a
-                                    left join mes_main.dbo.NormalGear n on a.ex_workorder=n.WorkOrder and n.Type ='{v_packtype_currentgear}'
+                                    left join mes_main.dbo.NormalGear n on a.ex_workorder=n.WorkOrder and n.Type ='{v_packtype_powergear}'
                                     left join  mes_main.dbo.WoSettingOption s on n.OptionId=s.Id  where a.serial_nbr='{v_serial_sql}'";
             List<dynamic> qrList2 = _iAssemblyStatusRepository.GetBySQL(sql2);
             GradeinfoMode info2 = new BaseService<GradeinfoMode>().ConvertDynamicToDto(qrList2).FirstOrDefault();
@@ -307,7 +307,7 @@ namespace WebMes_L8.Application.Services.Service.Base
 		                                       a.el_grade v_el_grade,
 		                                       f.pmax v_pmax, a.ex_workorder v_pack_workorder from mes_main.dbo.assembly_status a
 		                             left join mes_level2_iface.dbo.iv f on f.serial_nbr=a.serial_nbr
-		                             left join mes_main.dbo.NormalGear n on n.workorder=a.ex_workorder and n.Type in ('{v_packtype_currentgear}') and  f.pmax>=n.Min and  f.pmax<n.Max
+		                             left join mes_main.dbo.NormalGear n on n.workorder=a.ex_workorder and n.Type in ('{v_packtype_powergear}') and  f.pmax>=n.Min and  f.pmax<n.Max
 	                                 left join  mes_main.dbo.WoSettingOption s on n.OptionId=s.Id and s.value='≤Pmax<'
 		                             left join mes_main.dbo.NormalGear nc on nc.workorder=a.ex_workorder and nc.Type in ('{v_packtype_gear}') and nc.ManagerData=n.Gear 
                                                and {info3.v_current}>=nc.min and {info3.v_current}<nc.Max where a.serial_nbr='{v_serial_sql}'";
@@ -316,7 +316,7 @@ namespace WebMes_L8.Application.Services.Service.Base
                 {
                     sql7 = $@"	select   n.gear v_power_grade, nc.gear v_current_grade, a.el_grade v_el_grade, f.pmax v_pmax, a.ex_workorder v_pack_workorder from mes_main.dbo.assembly_status a
 	                                   left join mes_level2_iface.dbo.iv f on f.serial_nbr=a.serial_nbr
-	                                   left join mes_main.dbo.NormalGear n on n.workorder=a.ex_workorder and n.Type in ('{v_packtype_currentgear}') and  f.pmax>n.Min and  f.pmax<=n.Max
+	                                   left join mes_main.dbo.NormalGear n on n.workorder=a.ex_workorder and n.Type in ('{v_packtype_powergear}') and  f.pmax>n.Min and  f.pmax<=n.Max
 	                                   left join  mes_main.dbo.WoSettingOption s on n.OptionId=s.Id  and s.value='<Pmax≤'
 	                                   left join mes_main.dbo.NormalGear nc on nc.workorder=a.ex_workorder and nc.Type in ('{v_packtype_gear}') and nc.ManagerData=n.Gear
 	                                    and {info3.v_current}>nc.min and {info3.v_current}<=nc.Max where a.serial_nbr='{v_serial_sql}'";
