@@ -14,16 +14,16 @@ namespace WebMes_L8.Application.Services.Service.Base
         public string CheckSerial(string v_serial, string v_packtype)
         {
             string v_serial_sql = (v_serial ?? string.Empty).Replace("'", "''");
-            string v_packtype_gear = string.Empty;
+            string v_packtype_currentgear = string.Empty;
             string v_packtype_powergear = string.Empty;
             if (v_packtype == "Normal")
             {
-                v_packtype_gear = "NormalCurrentGear";
+                v_packtype_currentgear = "NormalCurrentGear";
                 v_packtype_powergear = "NormalPowerGear";
             }
             else if (v_packtype == "Fall")
             {
-                v_packtype_gear = "FallCurrentGear";
+                v_packtype_currentgear = "FallCurrentGear";
                 v_packtype_powergear = "FallPowerGear";
             }
             else
@@ -36,7 +36,7 @@ namespace WebMes_L8.Application.Services.Service.Base
                                       a.ny_result v_ny_result, a.el_grade v_el_grade
                               from mes_main.dbo.assembly_status a
                               left join mes_main.dbo.wo_mfg h on h.workorder=a.ex_workorder
-                              left join mes_main.dbo.NormalGear n on a.ex_workorder=n.WorkOrder and n.Type ='{v_packtype_gear}'
+                              left join mes_main.dbo.NormalGear n on a.ex_workorder=n.WorkOrder and n.Type ='{v_packtype_currentgear}'
                               left join  mes_main.dbo.WoSettingOption s on n.OptionId=s.Id where a.serial_nbr='{v_serial_sql}'";
             List<dynamic> qrList = _iAssemblyStatusRepository.GetBySQL(sql);
             List<CurrentInfoMode> list = new BaseService<CurrentInfoMode>().ConvertDynamicToDto(qrList);
@@ -97,7 +97,7 @@ namespace WebMes_L8.Application.Services.Service.Base
                     $"\r\n                            FROM mes_main.dbo.NormalGear a" +
                     $"\r\n                            left join mes_main.dbo.WoSettingOption b on a.OptionId = b.Id" +
                     $"\r\n                            left join mes_main.dbo.assembly_status c on a.WorkOrder = c.ex_workorder" +
-                    $"\r\n                            where c.serial_nbr = '{v_serial_sql}' and a.Type = '{v_packtype_gear}'";
+                    $"\r\n                            where c.serial_nbr = '{v_serial_sql}' and a.Type = '{v_packtype_currentgear}'";
             List<dynamic> currentGearList = _normalGearRepository.GetBySQL(sql4);
             decimal v_current_value = 0;
             if (currentGearList.Any())
@@ -309,7 +309,7 @@ namespace WebMes_L8.Application.Services.Service.Base
 		                             left join mes_level2_iface.dbo.iv f on f.serial_nbr=a.serial_nbr
 		                             left join mes_main.dbo.NormalGear n on n.workorder=a.ex_workorder and n.Type in ('{v_packtype_powergear}') and  f.pmax>=n.Min and  f.pmax<n.Max
 	                                 left join  mes_main.dbo.WoSettingOption s on n.OptionId=s.Id and s.value='≤Pmax<'
-		                             left join mes_main.dbo.NormalGear nc on nc.workorder=a.ex_workorder and nc.Type in ('{v_packtype_gear}') and nc.ManagerData=n.Gear 
+		                             left join mes_main.dbo.NormalGear nc on nc.workorder=a.ex_workorder and nc.Type in ('{v_packtype_currentgear}') and nc.ManagerData=n.Gear 
                                                and {info3.v_current}>=nc.min and {info3.v_current}<nc.Max where a.serial_nbr='{v_serial_sql}'";
                 }
                 else if (info2.v_grade_type == "<Pmax≤")
@@ -318,7 +318,7 @@ namespace WebMes_L8.Application.Services.Service.Base
 	                                   left join mes_level2_iface.dbo.iv f on f.serial_nbr=a.serial_nbr
 	                                   left join mes_main.dbo.NormalGear n on n.workorder=a.ex_workorder and n.Type in ('{v_packtype_powergear}') and  f.pmax>n.Min and  f.pmax<=n.Max
 	                                   left join  mes_main.dbo.WoSettingOption s on n.OptionId=s.Id  and s.value='<Pmax≤'
-	                                   left join mes_main.dbo.NormalGear nc on nc.workorder=a.ex_workorder and nc.Type in ('{v_packtype_gear}') and nc.ManagerData=n.Gear
+	                                   left join mes_main.dbo.NormalGear nc on nc.workorder=a.ex_workorder and nc.Type in ('{v_packtype_currentgear}') and nc.ManagerData=n.Gear
 	                                    and {info3.v_current}>nc.min and {info3.v_current}<=nc.Max where a.serial_nbr='{v_serial_sql}'";
                 }
                 else
