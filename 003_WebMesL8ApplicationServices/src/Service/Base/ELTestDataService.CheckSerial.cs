@@ -54,8 +54,8 @@ namespace WebMes_L8.Application.Services.Service.Base
                                     left join mes_main.dbo.NormalGear n on a.ex_workorder=n.WorkOrder and n.Type ='{v_packtype_powergear}'
                                     left join  mes_main.dbo.WoSettingOption s on n.OptionId=s.Id  where a.serial_nbr='{v_serial_sql}'";
             List<dynamic> qrList2 = _iAssemblyStatusRepository.GetBySQL(sql2);
-            GradeinfoMode info2 = new BaseService<GradeinfoMode>().ConvertDynamicToDto(qrList2).FirstOrDefault();
-            if (info2 == null || string.IsNullOrEmpty(info2.v_grade_type))
+            GradeinfoMode gradeInfo = new BaseService<GradeinfoMode>().ConvertDynamicToDto(qrList2).FirstOrDefault();
+            if (gradeInfo == null || string.IsNullOrEmpty(gradeInfo.v_grade_type))
             {
                 return "未找到工单包装档位设置!!!";
             }
@@ -300,7 +300,7 @@ namespace WebMes_L8.Application.Services.Service.Base
             if (qrList7.Count != 1)
             {
                 string sql7 = string.Empty;
-                if (info2.v_grade_type == "≤Pmax<")
+                if (gradeInfo.v_grade_type == "≤Pmax<")
                 {
                     sql7 = $@"select n.gear v_power_grade,
 		                                       nc.gear v_current_grade,
@@ -312,7 +312,7 @@ namespace WebMes_L8.Application.Services.Service.Base
 		                             left join mes_main.dbo.NormalGear nc on nc.workorder=a.ex_workorder and nc.Type in ('{v_packtype_currentgear}') and nc.ManagerData=n.Gear 
                                                and {info3.v_current}>=nc.min and {info3.v_current}<nc.Max where a.serial_nbr='{v_serial_sql}'";
                 }
-                else if (info2.v_grade_type == "<Pmax≤")
+                else if (gradeInfo.v_grade_type == "<Pmax≤")
                 {
                     sql7 = $@"	select   n.gear v_power_grade, nc.gear v_current_grade, a.el_grade v_el_grade, f.pmax v_pmax, a.ex_workorder v_pack_workorder from mes_main.dbo.assembly_status a
 	                                   left join mes_level2_iface.dbo.iv f on f.serial_nbr=a.serial_nbr
@@ -323,7 +323,7 @@ namespace WebMes_L8.Application.Services.Service.Base
                 }
                 else
                 {
-                    return "功率档位对比关系异常：" + info2.v_grade_type;
+                    return "功率档位对比关系异常：" + gradeInfo.v_grade_type;
                 }
                 List<dynamic> qrList8 = _iAssemblyStatusRepository.GetBySQL(sql7);
                 PowerInfo info8 = new BaseService<PowerInfo>().ConvertDynamicGetFirst(qrList8);
