@@ -81,12 +81,12 @@ namespace WebMes_L8.Application.Services.Service.Base
             }
             //判断是否有电性能数据
             List<dynamic> qrList3 = _ivRepository.GetBySQL(sqlisc);
-            serial_iv info3 = new BaseService<serial_iv>().ConvertDynamicGetFirst(qrList3);
-            if (info3 == null || info3.v_current == null)
+            serial_iv ivData = new BaseService<serial_iv>().ConvertDynamicGetFirst(qrList3);
+            if (ivData == null || ivData.v_current == null)
             {
                 return "电性能未测试!!!";
             }
-            if (info3.v_pmax.IndexOf("-") > -1 || info3.v_current.IndexOf("-") > -1)
+            if (ivData.v_pmax.IndexOf("-") > -1 || ivData.v_current.IndexOf("-") > -1)
             {
                 return "功率或电流测试小于0!!!";
             }
@@ -108,21 +108,21 @@ namespace WebMes_L8.Application.Services.Service.Base
                     switch (item.Value as string)
                     {
                         case "ISC":
-                            v_current_value = Convert.ToDecimal(info3.v_current);
+                            v_current_value = Convert.ToDecimal(ivData.v_current);
                             break;
                         case "IPM":
-                            v_current_value = Convert.ToDecimal(info3.v_current);
+                            v_current_value = Convert.ToDecimal(ivData.v_current);
                             break;
                         case "≤IPM<":
-                            if (info3.v_current != null)
+                            if (ivData.v_current != null)
                             {
-                                if (Convert.ToDecimal(info3.v_current) > item.Max || Convert.ToDecimal(info3.v_current) < item.Min || Convert.ToDecimal(info3.v_current) == item.Max)
+                                if (Convert.ToDecimal(ivData.v_current) > item.Max || Convert.ToDecimal(ivData.v_current) < item.Min || Convert.ToDecimal(ivData.v_current) == item.Max)
                                 {
                                     i += 1;
                                 }
                                 else
                                 {
-                                    v_current_value = Convert.ToDecimal(info3.v_current);
+                                    v_current_value = Convert.ToDecimal(ivData.v_current);
                                 }
                             }
                             else
@@ -131,15 +131,15 @@ namespace WebMes_L8.Application.Services.Service.Base
                             }
                             break;
                         case "≤IPM≤":
-                            if (info3.v_current != null)
+                            if (ivData.v_current != null)
                             {
-                                if (Convert.ToDecimal(info3.v_current) > item.Max || Convert.ToDecimal(info3.v_current) < item.Min)
+                                if (Convert.ToDecimal(ivData.v_current) > item.Max || Convert.ToDecimal(ivData.v_current) < item.Min)
                                 {
                                     i += 1;
                                 }
                                 else
                                 {
-                                    v_current_value = Convert.ToDecimal(info3.v_current);
+                                    v_current_value = Convert.ToDecimal(ivData.v_current);
                                 }
                             }
                             else
@@ -149,15 +149,15 @@ namespace WebMes_L8.Application.Services.Service.Base
                             break;
                         case "≤ISC<":
                         case "≤ISC＜":
-                            if (info3.v_current != null)
+                            if (ivData.v_current != null)
                             {
-                                if (Convert.ToDecimal(info3.v_current) > item.Max || Convert.ToDecimal(info3.v_current) < item.Min || Convert.ToDecimal(info3.v_current) == item.Max)
+                                if (Convert.ToDecimal(ivData.v_current) > item.Max || Convert.ToDecimal(ivData.v_current) < item.Min || Convert.ToDecimal(ivData.v_current) == item.Max)
                                 {
                                     i += 1;
                                 }
                                 else
                                 {
-                                    v_current_value = Convert.ToDecimal(info3.v_current);
+                                    v_current_value = Convert.ToDecimal(ivData.v_current);
                                 }
                             }
                             else
@@ -166,15 +166,15 @@ namespace WebMes_L8.Application.Services.Service.Base
                             }
                             break;
                         case "≤ISC≤":
-                            if (info3.v_current != null)
+                            if (ivData.v_current != null)
                             {
-                                if (Convert.ToDecimal(info3.v_current) > item.Max || Convert.ToDecimal(info3.v_current) < item.Min)
+                                if (Convert.ToDecimal(ivData.v_current) > item.Max || Convert.ToDecimal(ivData.v_current) < item.Min)
                                 {
                                     i += 1;
                                 }
                                 else
                                 {
-                                    v_current_value = Convert.ToDecimal(info3.v_current);
+                                    v_current_value = Convert.ToDecimal(ivData.v_current);
                                 }
                             }
                             else
@@ -262,17 +262,17 @@ namespace WebMes_L8.Application.Services.Service.Base
             //JK客户电流保留两位小数
             if (info.v_customer == "JK")
             {
-                info3.v_current = Math.Round(Convert.ToDecimal(info3.v_current), 2).ToString();
+                ivData.v_current = Math.Round(Convert.ToDecimal(ivData.v_current), 2).ToString();
             }
 
             string v_workorder = string.Empty;
             string sql6 = $@"select  * from mes_main.dbo.config_transfer_wo a
 					       where a.workorder = '{info7.workorder}'
 					       and  (a.final_grade='{info6.v_final_grade}' or a.final_grade='ALL')
-					       and '{info3.v_pmax}'>=a.lower_power
-					       and '{info3.v_pmax}'<a.upper_power
-				           and '{info3.v_current}'>=a.lower_current
-			    	       and '{info3.v_current}'<a.upper_current
+					       and '{ivData.v_pmax}'>=a.lower_power
+					       and '{ivData.v_pmax}'<a.upper_power
+				           and '{ivData.v_current}'>=a.lower_current
+			    	       and '{ivData.v_current}'<a.upper_current
 					       and (a.qc_type='{if_qc}' or a.qc_type='ALL')
 						   and a.grade_type='>=<'";
             List<dynamic> qrList7 = _configTransferWoRepository.GetBySQL(sql6);
@@ -285,10 +285,10 @@ namespace WebMes_L8.Application.Services.Service.Base
                 sql6 = $@"select  * from mes_main.dbo.config_transfer_wo a
 					       where a.workorder = '{info7.workorder}'
 					       and  (a.final_grade='{info6.v_final_grade}' or a.final_grade='ALL')
-					       and '{info3.v_pmax}'>a.lower_power
-					       and '{info3.v_pmax}'<=a.upper_power
-				          and '{info3.v_current}'>a.lower_current
-			    	       and '{info3.v_current}'<=a.upper_current
+					       and '{ivData.v_pmax}'>a.lower_power
+					       and '{ivData.v_pmax}'<=a.upper_power
+				          and '{ivData.v_current}'>a.lower_current
+			    	       and '{ivData.v_current}'<=a.upper_current
 					       and (a.qc_type='{if_qc}' or a.qc_type='ALL')
 						   and a.grade_type='>=<'";
                 qrList7 = _configTransferWoRepository.GetBySQL(sql6);
@@ -310,7 +310,7 @@ namespace WebMes_L8.Application.Services.Service.Base
 		                             left join mes_main.dbo.NormalGear n on n.workorder=a.ex_workorder and n.Type in ('{v_packtype_powergear}') and  f.pmax>=n.Min and  f.pmax<n.Max
 	                                 left join  mes_main.dbo.WoSettingOption s on n.OptionId=s.Id and s.value='≤Pmax<'
 		                             left join mes_main.dbo.NormalGear nc on nc.workorder=a.ex_workorder and nc.Type in ('{v_packtype_currentgear}') and nc.ManagerData=n.Gear 
-                                               and {info3.v_current}>=nc.min and {info3.v_current}<nc.Max where a.serial_nbr='{v_serial_sql}'";
+                                               and {ivData.v_current}>=nc.min and {ivData.v_current}<nc.Max where a.serial_nbr='{v_serial_sql}'";
                 }
                 else if (gradeInfo.v_grade_type == "<Pmax≤")
                 {
@@ -319,7 +319,7 @@ namespace WebMes_L8.Application.Services.Service.Base
 	                                   left join mes_main.dbo.NormalGear n on n.workorder=a.ex_workorder and n.Type in ('{v_packtype_powergear}') and  f.pmax>n.Min and  f.pmax<=n.Max
 	                                   left join  mes_main.dbo.WoSettingOption s on n.OptionId=s.Id  and s.value='<Pmax≤'
 	                                   left join mes_main.dbo.NormalGear nc on nc.workorder=a.ex_workorder and nc.Type in ('{v_packtype_currentgear}') and nc.ManagerData=n.Gear
-	                                    and {info3.v_current}>nc.min and {info3.v_current}<=nc.Max where a.serial_nbr='{v_serial_sql}'";
+	                                    and {ivData.v_current}>nc.min and {ivData.v_current}<=nc.Max where a.serial_nbr='{v_serial_sql}'";
                 }
                 else
                 {
