@@ -209,18 +209,18 @@ namespace WebMes_L8.Application.Services.Service.Base
                         {
                             string sqlValue = $"select  {barrier.Gear} v_values   from  mes_level2_iface.dbo.iv f  where serial_nbr='{v_serial_sql}'";
                             List<dynamic> qrList5 = _ivRepository.GetBySQL(sqlValue);
-                            ContinueFlag info5 = new BaseService<ContinueFlag>().ConvertDynamicGetFirst(qrList5);
+                            ContinueFlag barrierValue = new BaseService<ContinueFlag>().ConvertDynamicGetFirst(qrList5);
                             if (barrier.Min == null || barrier.Max == null)
                             {
                                 return "未获取到卡控信息最大值，最小值";
                             }
-                            if (Math.Round(info5.v_values, 4) < Math.Round(Convert.ToDecimal(barrier.Min), 4))
+                            if (Math.Round(barrierValue.v_values, 4) < Math.Round(Convert.ToDecimal(barrier.Min), 4))
                             {
-                                return barrier.Gear + ":当前值为:'" + Math.Round(info5.v_values, 4).ToString() + "'" + "低于设置的最小值:" + Math.Round(Convert.ToDecimal(barrier.Min), 4).ToString();
+                                return barrier.Gear + ":当前值为:'" + Math.Round(barrierValue.v_values, 4).ToString() + "'" + "低于设置的最小值:" + Math.Round(Convert.ToDecimal(barrier.Min), 4).ToString();
                             }
-                            if (Math.Round(info5.v_values, 4) > Math.Round(Convert.ToDecimal(barrier.Max), 4))
+                            if (Math.Round(barrierValue.v_values, 4) > Math.Round(Convert.ToDecimal(barrier.Max), 4))
                             {
-                                return barrier.Gear + ":当前值为:'" + Math.Round(info5.v_values, 4).ToString() + "'" + "大于设置的最大值:" + Math.Round(Convert.ToDecimal(barrier.Max), 4).ToString();
+                                return barrier.Gear + ":当前值为:'" + Math.Round(barrierValue.v_values, 4).ToString() + "'" + "大于设置的最大值:" + Math.Round(Convert.ToDecimal(barrier.Max), 4).ToString();
                             }
                         }
                     }
