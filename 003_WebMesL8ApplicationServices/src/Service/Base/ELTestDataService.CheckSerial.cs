@@ -233,8 +233,8 @@ namespace WebMes_L8.Application.Services.Service.Base
 				LEFT JOIN mes_main.dbo.config_finalgrade t2  ON ( t2.customer=t3.customer and t1.exterior_grade = t2.exterior_grade  and t1.el_grade = t2.el_grade)
 				WHERE t1.serial_nbr='{v_serial_sql}'";
             List<dynamic> qrList6 = _iAssemblyStatusRepository.GetBySQL(sql5);
-            FinalGradeMode info6 = new BaseService<FinalGradeMode>().ConvertDynamicGetFirst(qrList6);
-            if (string.IsNullOrEmpty(info6.v_final_grade))
+            FinalGradeMode finalGradeInfo = new BaseService<FinalGradeMode>().ConvertDynamicGetFirst(qrList6);
+            if (string.IsNullOrEmpty(finalGradeInfo.v_final_grade))
             {
                 return "找不到等级关系，请检查配置!!!";
             }
@@ -268,7 +268,7 @@ namespace WebMes_L8.Application.Services.Service.Base
             string v_workorder = string.Empty;
             string sql6 = $@"select  * from mes_main.dbo.config_transfer_wo a
 					       where a.workorder = '{info7.workorder}'
-					       and  (a.final_grade='{info6.v_final_grade}' or a.final_grade='ALL')
+					       and  (a.final_grade='{finalGradeInfo.v_final_grade}' or a.final_grade='ALL')
 					       and '{ivData.v_pmax}'>=a.lower_power
 					       and '{ivData.v_pmax}'<a.upper_power
 				           and '{ivData.v_current}'>=a.lower_current
@@ -284,7 +284,7 @@ namespace WebMes_L8.Application.Services.Service.Base
             {
                 sql6 = $@"select  * from mes_main.dbo.config_transfer_wo a
 					       where a.workorder = '{info7.workorder}'
-					       and  (a.final_grade='{info6.v_final_grade}' or a.final_grade='ALL')
+					       and  (a.final_grade='{finalGradeInfo.v_final_grade}' or a.final_grade='ALL')
 					       and '{ivData.v_pmax}'>a.lower_power
 					       and '{ivData.v_pmax}'<=a.upper_power
 				          and '{ivData.v_current}'>a.lower_current
