@@ -254,8 +254,8 @@ namespace WebMes_L8.Application.Services.Service.Base
             //判断当前组件是否复检
             string if_qc = _qcVisitRepository.QueryList(s => s.serial_nbr == v_serial && s.visit_type == "H").Count > 0 ? "Y" : "N";
             //查询产品的最终等级
-            assembly_status info7 = _iAssemblyStatusRepository.QueryList(S => S.serial_nbr == v_serial).FirstOrDefault();
-            if (string.IsNullOrEmpty(info7.final_grade))
+            assembly_status assemblyStatus = _iAssemblyStatusRepository.QueryList(S => S.serial_nbr == v_serial).FirstOrDefault();
+            if (string.IsNullOrEmpty(assemblyStatus.final_grade))
             {
                 return "最终等级未更新成功!!!";
             }
@@ -267,7 +267,7 @@ namespace WebMes_L8.Application.Services.Service.Base
 
             string v_workorder = string.Empty;
             string sql6 = $@"select  * from mes_main.dbo.config_transfer_wo a
-					       where a.workorder = '{info7.workorder}'
+					       where a.workorder = '{assemblyStatus.workorder}'
 					       and  (a.final_grade='{finalGradeInfo.v_final_grade}' or a.final_grade='ALL')
 					       and '{ivData.v_pmax}'>=a.lower_power
 					       and '{ivData.v_pmax}'<a.upper_power
@@ -283,7 +283,7 @@ namespace WebMes_L8.Application.Services.Service.Base
             else
             {
                 sql6 = $@"select  * from mes_main.dbo.config_transfer_wo a
-					       where a.workorder = '{info7.workorder}'
+					       where a.workorder = '{assemblyStatus.workorder}'
 					       and  (a.final_grade='{finalGradeInfo.v_final_grade}' or a.final_grade='ALL')
 					       and '{ivData.v_pmax}'>a.lower_power
 					       and '{ivData.v_pmax}'<=a.upper_power
