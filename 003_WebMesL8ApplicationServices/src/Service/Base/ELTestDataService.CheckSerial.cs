@@ -326,21 +326,21 @@ namespace WebMes_L8.Application.Services.Service.Base
                     return "功率档位对比关系异常：" + gradeInfo.v_grade_type;
                 }
                 List<dynamic> qrList8 = _iAssemblyStatusRepository.GetBySQL(sql7);
-                PowerInfo info8 = new BaseService<PowerInfo>().ConvertDynamicGetFirst(qrList8);
+                PowerInfo powerInfo = new BaseService<PowerInfo>().ConvertDynamicGetFirst(qrList8);
 
-                if (info8 == null)
+                if (powerInfo == null)
                 {
                     return "无法确定功率或电流等级，请检查档位设置!!!";
                 }
-                if (string.IsNullOrEmpty(info8.v_el_grade))
+                if (string.IsNullOrEmpty(powerInfo.v_el_grade))
                 {
                     return "EL未测试!!!";
                 }
-                if (string.IsNullOrEmpty(info8.v_current_grade))
+                if (string.IsNullOrEmpty(powerInfo.v_current_grade))
                 {
-                    return "功率不在设置范围，当前功率是:" + info8.v_pmax;
+                    return "功率不在设置范围，当前功率是:" + powerInfo.v_pmax;
                 }
-                v_workorder = info8.v_pack_workorder;
+                v_workorder = powerInfo.v_pack_workorder;
             }
 
 
