@@ -449,13 +449,13 @@ namespace WebMes_L8.Application.Services.Service.Base
             if (Config.Profile == "昱辉")
             {
                 Logger.Write("GetPrintInfo", "开始判断工单是否绑定二维码池。", $"序列号 {serialNbr}。");
-                var material = _woAttributeDataRepository.GetAttributeDataByWo(serialInfo.workorder).Find(x => x.Code=="security_code_pool");
+                var codePool = _woAttributeDataRepository.GetAttributeDataByWo(serialInfo.workorder).Find(x => x.Code=="security_code_pool");
                 // A workorder with no pool attribute only writes a log line. Printing then
                 // continues without a pool code.
-                if (material.NotNull())
+                if (codePool.NotNull())
                 {
-                    Logger.Write("GetPrintInfo", $"工单{serialInfo.workorder}维护防伪码池信息{material.Value},开始获取二维码信息。", $"序列号 {serialNbr}。");
-                    var contents = _securityCodeItemRepository.GetSecurityCodeInfo(material.Value);
+                    Logger.Write("GetPrintInfo", $"工单{serialInfo.workorder}维护防伪码池信息{codePool.Value},开始获取二维码信息。", $"序列号 {serialNbr}。");
+                    var contents = _securityCodeItemRepository.GetSecurityCodeInfo(codePool.Value);
                     if (contents.Count() > 0)
                     { 
                         // The pool must still hold at least one unbound item, unless this
@@ -499,14 +499,14 @@ namespace WebMes_L8.Application.Services.Service.Base
                         else
                         {
                             printInfo.Result = false;
-                            printInfo.ErrMsg = "二维码池" + material.ValueDesc + "维护的二维码信息已经被使用完成，请继续维护！";
+                            printInfo.ErrMsg = "二维码池" + codePool.ValueDesc + "维护的二维码信息已经被使用完成，请继续维护！";
                             return printInfo;
                         }
                     }
                     else
                     {
                         printInfo.Result = false;
-                        printInfo.ErrMsg = "二维码池" + material.ValueDesc + "未维护二维码信息！";
+                        printInfo.ErrMsg = "二维码池" + codePool.ValueDesc + "未维护二维码信息！";
                         return printInfo;
                     }
                 }
