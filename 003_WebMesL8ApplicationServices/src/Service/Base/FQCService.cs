@@ -135,9 +135,9 @@ namespace WebMes_L8.Application.Services.Service.Base
 
             // The record found here supplies uni, which becomes the defect's UniqueId and ties the
             // defect to that visit.
-            var wipOrder = _qcVisitRepository.GetUni(SerialNO);
+            var holdUni = _qcVisitRepository.GetUni(SerialNO);
 
-            if (wipOrder == null)
+            if (holdUni == null)
             {
                 _unitOfWork.RollBackTran();
                 return "【序列号（" + SerialNO + "）】在 qc_visit中没有扣留记录";
@@ -159,7 +159,7 @@ namespace WebMes_L8.Application.Services.Service.Base
                     defect_cell_qty = 0,
                     remark = BadDes,
                     Mark = timeStr,
-                    UniqueId = wipOrder.uni,
+                    UniqueId = holdUni.uni,
                 });
                 // ListAdd reports failure as false rather than by throwing, so both paths roll
                 // back and return a message.
