@@ -279,10 +279,10 @@ namespace WebMes_L8.Application.Services.Service.Base
             // A serial that is missing, packed or not "G" drops out of this result. The count test
             // below then rejects the whole batch. A serial listed twice in the request also makes
             // the counts differ, so the hold is refused.
-            var xeList = _assemblyStatusRepository.QueryList(it =>
+            var modules = _assemblyStatusRepository.QueryList(it =>
                 model.SerialNbrList.Contains(it.serial_nbr) && it.serial_status == "G" &&
                 string.IsNullOrEmpty(it.pallet_nbr));
-            if (xeList.Count != model.SerialNbrList.Count)
+            if (modules.Count != model.SerialNbrList.Count)
             {
                 return Lang.KH2(131076, "存在已包或者状态不为Good的组件，无法批次扣留");
             }
@@ -299,9 +299,9 @@ namespace WebMes_L8.Application.Services.Service.Base
                     return Lang.KH2(131077, "组件状态更新失败，请联系管理员");
                 }
 
-                // xeList was loaded before the bulk update, so each qc_visit row below records the
+                // modules was loaded before the bulk update, so each qc_visit row below records the
                 // status read earlier ("G"), not "H".
-                foreach (var xeModel in xeList)
+                foreach (var xeModel in modules)
                 {
                     // The same GUID goes on the qc_visit row and the defect row, which links the
                     // hold visit to its defect. BatchRelease later reuses it for the release
@@ -373,14 +373,14 @@ namespace WebMes_L8.Application.Services.Service.Base
                 return Lang.KH2(131080, "请选择需要释放的组件");
             }
 
-            var xeList = _assemblyStatusRepository.QueryList(it =>
+            var modules = _assemblyStatusRepository.QueryList(it =>
                 model.SerialNbrList.Contains(it.serial_nbr) &&
                 (it.serial_status == "H" || it.serial_status == "R") &&
                 string.IsNullOrEmpty(it.pallet_nbr));
             // As in BatchHold, a missing, packed or wrongly-statused module, or a serial listed
             // twice, makes the counts differ and stops the whole batch before the transaction
             // starts.
-            if (xeList.Count != model.SerialNbrList.Count)
+            if (modules.Count != model.SerialNbrList.Count)
             {
                 return Lang.KH2(131081, "存在已包或者状态不为扣留（H）/已返（R）的组件，无法批次释放");
             }
@@ -391,7 +391,7 @@ namespace WebMes_L8.Application.Services.Service.Base
             _unitOfWork.BeginTran();
             try
             {
-                foreach (var item in xeList)
+                foreach (var item in modules)
                 {
                     if (string.IsNullOrEmpty(item.exterior_grade))
                     {
