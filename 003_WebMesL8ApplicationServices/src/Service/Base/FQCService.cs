@@ -301,7 +301,7 @@ namespace WebMes_L8.Application.Services.Service.Base
 
                 // modules was loaded before the bulk update, so each qc_visit row below records the
                 // status read earlier ("G"), not "H".
-                foreach (var xeModel in modules)
+                foreach (var module in modules)
                 {
                     // The same GUID goes on the qc_visit row and the defect row, which links the
                     // hold visit to its defect. BatchRelease later reuses it for the release
@@ -309,9 +309,9 @@ namespace WebMes_L8.Application.Services.Service.Base
                     var guid = Guid.NewGuid().ToString();
                     var qcVisit = new qc_visit()
                     {
-                        serial_nbr = xeModel.serial_nbr,
-                        schedule_nbr = xeModel.workorder,
-                        serial_status = xeModel.serial_status,
+                        serial_nbr = module.serial_nbr,
+                        schedule_nbr = module.workorder,
+                        serial_status = module.serial_status,
                         create_date = DateTime.Now,
                         visit_type = "H",
                         Operator = user,
@@ -321,13 +321,13 @@ namespace WebMes_L8.Application.Services.Service.Base
                     if (!_qcVisitRepository.AddSingleBool(qcVisit))
                     {
                         _unitOfWork.RollBackTran();
-                        return Lang.KH2(131078, "【序列号（" + xeModel.serial_nbr + "）】qc插入失败，请联系管理员", new [] { xeModel.serial_nbr });
+                        return Lang.KH2(131078, "【序列号（" + module.serial_nbr + "）】qc插入失败，请联系管理员", new [] { module.serial_nbr });
                     }
 
                     // 写入defect信息
                     var defect = new defects()
                     {
-                        serial_nbr = xeModel.serial_nbr,
+                        serial_nbr = module.serial_nbr,
                         wks_id = "BatchHold",
                         create_date = DateTime.Now,
                         defect_type_id = 555,
@@ -341,7 +341,7 @@ namespace WebMes_L8.Application.Services.Service.Base
                     if (!_defectRepository.AddSingleBool(defect))
                     {
                         _unitOfWork.RollBackTran();
-                        return Lang.KH2(131079, "【序列号（" + xeModel.serial_nbr + "）】defect插入失败，请联系管理员", new [] { xeModel.serial_nbr });
+                        return Lang.KH2(131079, "【序列号（" + module.serial_nbr + "）】defect插入失败，请联系管理员", new [] { module.serial_nbr });
                     }
                 }
 
