@@ -73,7 +73,7 @@ namespace WebMes_L8.Application.Services.Service.Inspection
             {
                 string uid = Guid.NewGuid().ToString();
 
-                var qymodle = new qc_visit
+                var qcVisit = new qc_visit
                 {
                     serial_nbr = model.SerialNbr,
                     schedule_nbr = assemblyStatusInfo.workorder,
@@ -84,7 +84,7 @@ namespace WebMes_L8.Application.Services.Service.Inspection
                     wks_id = model.WksId,
                     UniqueId = uid
                 };
-                if (!_qcVisitRepository.AddSingleBool(qymodle))
+                if (!_qcVisitRepository.AddSingleBool(qcVisit))
                 {
                     throw new Exception("序列号：" + model.SerialNbr + " 品管记录写入失败");
                 }
