@@ -347,8 +347,8 @@ namespace WebMes_L8.Application.Services.Service.Inspection
             }
             //获取线别和车间
             //获取机台
-            string ss = "select top 1 a.serial_nbr,b.area_code,b.line_id from mes_main.dbo.trace_workstation_visit  a\r\n                            left join mes_main.dbo.config_workstation b on a.wks_id = b.wks_id\r\n                            where a.serial_nbr = '" + model.SN.Replace("'", "''") + "' and b.process_code = 'M10'";
-            List<dynamic> ssresult = _assemblyStatusRepository.GetBySQL(ss);
+            string weldVisitSql = "select top 1 a.serial_nbr,b.area_code,b.line_id from mes_main.dbo.trace_workstation_visit  a\r\n                            left join mes_main.dbo.config_workstation b on a.wks_id = b.wks_id\r\n                            where a.serial_nbr = '" + model.SN.Replace("'", "''") + "' and b.process_code = 'M10'";
+            List<dynamic> ssresult = _assemblyStatusRepository.GetBySQL(weldVisitSql);
             if (ssresult == null)
             {
                 return "序列号:" + model.SN + ".无法通过过站记录获取车间线别";
