@@ -348,17 +348,17 @@ namespace WebMes_L8.Application.Services.Service.Inspection
             //获取线别和车间
             //获取机台
             string weldVisitSql = "select top 1 a.serial_nbr,b.area_code,b.line_id from mes_main.dbo.trace_workstation_visit  a\r\n                            left join mes_main.dbo.config_workstation b on a.wks_id = b.wks_id\r\n                            where a.serial_nbr = '" + model.SN.Replace("'", "''") + "' and b.process_code = 'M10'";
-            List<dynamic> ssresult = _assemblyStatusRepository.GetBySQL(weldVisitSql);
-            if (ssresult == null)
+            List<dynamic> weldVisit = _assemblyStatusRepository.GetBySQL(weldVisitSql);
+            if (weldVisit == null)
             {
                 return "序列号:" + model.SN + ".无法通过过站记录获取车间线别";
             }
-            if (ssresult.Count == 0)
+            if (weldVisit.Count == 0)
             {
                 return "序列号:" + model.SN + ".无法通过过站记录获取车间线别";
             }
-            string areacode = ssresult[0].area_code;
-            string lineid = ssresult[0].line_id;
+            string areacode = weldVisit[0].area_code;
+            string lineid = weldVisit[0].line_id;
             config_workstation Wksinfo = _configWorkStationRepository.QuerySingle(x => x.area_code == areacode && x.line_id == lineid && x.process_code == processInfo.process_code);
             if (Wksinfo == null)
             {
