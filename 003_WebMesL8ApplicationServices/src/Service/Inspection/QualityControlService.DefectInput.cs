@@ -453,14 +453,14 @@ namespace WebMes_L8.Application.Services.Service.Inspection
                 }
                 foreach(var item in qrdata)
                 {
-                    var defectModel = new QrCodeInsert
+                    var qrCodeRow = new QrCodeInsert
                     {
                         
                         qrCode = item.qrCode.ToString(),
                         createDate = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss"),
                         username = username
                     };
-                    qrCode.Add(defectModel);
+                    qrCode.Add(qrCodeRow);
                 }
                 _unitOfWork.BeginTran();
                 if (qrCode.Count>0&&_defectRepository.AddqrCode(qrCode) != qrCode.Count)
