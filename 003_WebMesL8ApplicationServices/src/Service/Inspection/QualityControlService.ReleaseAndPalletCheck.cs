@@ -130,7 +130,7 @@ namespace WebMes_L8.Application.Services.Service.Inspection
 
                 // The new RL record carries the same UniqueId that GetUni returns for this serial,
                 // so the release can be paired with its hold.
-                var pFlag = _qcVisitRepository.GetUni(serialCode);
+                var holdUni = _qcVisitRepository.GetUni(serialCode);
                 if (qcData == null)
                 {
                     _unitOfWork.RollBackTran();
@@ -152,7 +152,7 @@ namespace WebMes_L8.Application.Services.Service.Inspection
                     original_el_grade = asData.el_grade,
                     el_grade = model.ElGrade
                 };
-                qcMdl.UniqueId = pFlag.uni;
+                qcMdl.UniqueId = holdUni.uni;
 
                
 
