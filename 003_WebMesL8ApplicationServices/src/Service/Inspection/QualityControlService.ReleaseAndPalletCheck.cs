@@ -114,15 +114,15 @@ namespace WebMes_L8.Application.Services.Service.Inspection
                                                                     && it.el_grade == model.ElGrade);
             //非释放EL修改情况下不需要考虑EL
             var isCol = String.IsNullOrEmpty(model.ElGrade) ? true : false;
-            var hasCol = cfData != null;
-            if (!hasCol && !isCol)
+            var hasFinalGrade = cfData != null;
+            if (!hasFinalGrade && !isCol)
             {
                 return "组件（" + serialCode + "）的最终等级匹配关系不存在，请前往系统模块-其他设置进行等级关系设置";
             }
 
-            // When no mapping row exists, finalGrade is empty; it is only passed on in the hasCol
+            // When no mapping row exists, finalGrade is empty; it is only passed on in the hasFinalGrade
             // branch.
-            var finalGrade = hasCol ? cfData.final_grade : "";
+            var finalGrade = hasFinalGrade ? cfData.final_grade : "";
 
             try
             {
@@ -177,7 +177,7 @@ namespace WebMes_L8.Application.Services.Service.Inspection
                         return "组件状态更新异常，请联系管理员";
                     }
                 }
-                else if (hasCol)
+                else if (hasFinalGrade)
                 {
                     var updateFlag = _assemblyStatusRepository.UpdateSerialStatus("G", serialCode,
                                                                    model.ExteriorGrade,
