@@ -113,9 +113,9 @@ namespace WebMes_L8.Application.Services.Service.Inspection
                                                                     && it.exterior_grade == model.ExteriorGrade
                                                                     && it.el_grade == model.ElGrade);
             //非释放EL修改情况下不需要考虑EL
-            var isCol = String.IsNullOrEmpty(model.ElGrade) ? true : false;
+            var elGradeKept = String.IsNullOrEmpty(model.ElGrade) ? true : false;
             var hasFinalGrade = cfData != null;
-            if (!hasFinalGrade && !isCol)
+            if (!hasFinalGrade && !elGradeKept)
             {
                 return "组件（" + serialCode + "）的最终等级匹配关系不存在，请前往系统模块-其他设置进行等级关系设置";
             }
@@ -164,7 +164,7 @@ namespace WebMes_L8.Application.Services.Service.Inspection
                 // When ElGrade is empty, status stays as it is and only the grades are rewritten;
                 // when a grade mapping exists, status becomes "G" together with the EL and final
                 // grades.
-                if (isCol)
+                if (elGradeKept)
                 {
                     // ExteriorGrade is passed twice to this overload on purpose, matching its
                     // argument order; swapping either argument changes which column gets it.
