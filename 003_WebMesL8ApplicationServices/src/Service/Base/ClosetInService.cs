@@ -241,8 +241,8 @@ namespace WebMes_L8.Application.Services.Service.Base
                 pre_suffix = presuffix,
                 seq_nbr = 0
             };
-           bool boo_ = _seqCtrlContainerOemRepository.Saveable(seq_Ctrl_Container_Oem);
-            if (!boo_)
+           bool seqSaved = _seqCtrlContainerOemRepository.Saveable(seq_Ctrl_Container_Oem);
+            if (!seqSaved)
             {
                 response.ErrorMsg = "柜号生成记录表保存出错!!";
                 return response;
