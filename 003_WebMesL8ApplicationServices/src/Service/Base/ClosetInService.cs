@@ -299,17 +299,17 @@ namespace WebMes_L8.Application.Services.Service.Base
         }
         public string UpdateContainerCondation(container_condition conditions)
         {
-            string oemsg = "";
+            string insertError = "";
             string sql = "select * from container_condition where wks_id = '" + SqlText(conditions.wks_id) + "'";
             var datelist = _packContainerRepository.GetBySQL(sql);
             if (datelist.IsNull() || datelist.Count == 0)
             {
                 conditions.create_time = DateTime.Now.Lucid(true, true, true, false);
                 conditions.last_updatetime = DateTime.Now.Lucid(true, true, true, false);
-                oemsg = _packContainerRepository.Insert(conditions);
-                if (!oemsg.IsEmpty())
+                insertError = _packContainerRepository.Insert(conditions);
+                if (!insertError.IsEmpty())
                 {
-                    return oemsg;
+                    return insertError;
                 }
 
             }
