@@ -413,7 +413,7 @@ namespace WebMes_L8.Application.Services.Service.Base
             _unitOfWork.BeginTran();
             try
             {
-                bool boo1 = _packPalletsRepository.UpdateSingle(oldcode);
+                bool oldSaved = _packPalletsRepository.UpdateSingle(oldcode);
                 bool boo2 = _packPalletsRepository.UpdateSingle(newcode);
                 bool boo4 = _packPalletsRepository.ExecuteSql(sql)>0;
 
@@ -438,7 +438,7 @@ namespace WebMes_L8.Application.Services.Service.Base
                 }
 
 
-                if (boo1 && boo2 && boo3 && boo4)
+                if (oldSaved && boo2 && boo3 && boo4)
                 {
                     _unitOfWork.CommitTran();
                     return "";
