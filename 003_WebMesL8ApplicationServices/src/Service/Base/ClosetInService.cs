@@ -414,7 +414,7 @@ namespace WebMes_L8.Application.Services.Service.Base
             try
             {
                 bool oldSaved = _packPalletsRepository.UpdateSingle(oldcode);
-                bool boo2 = _packPalletsRepository.UpdateSingle(newcode);
+                bool newSaved = _packPalletsRepository.UpdateSingle(newcode);
                 bool boo4 = _packPalletsRepository.ExecuteSql(sql)>0;
 
 
@@ -438,7 +438,7 @@ namespace WebMes_L8.Application.Services.Service.Base
                 }
 
 
-                if (oldSaved && boo2 && boo3 && boo4)
+                if (oldSaved && newSaved && boo3 && boo4)
                 {
                     _unitOfWork.CommitTran();
                     return "";
