@@ -418,7 +418,7 @@ namespace WebMes_L8.Application.Services.Service.Base
                 bool boo4 = _packPalletsRepository.ExecuteSql(sql)>0;
 
 
-                bool boo3 = true;
+                bool containerSaved = true;
                 //柜内仅一托时同步更新柜号信息
                 if (qty == 1)
                 {
@@ -433,12 +433,12 @@ namespace WebMes_L8.Application.Services.Service.Base
                     pack_container.current_grade = newcode.current_grade;
                     pack_container.mod_color = newcode.mod_color;
                     pack_container.workorder_original = newcode.workorder_original;
-                   boo3 = _packContainerRepository.UpdateSingle(pack_container);
+                   containerSaved = _packContainerRepository.UpdateSingle(pack_container);
 
                 }
 
 
-                if (oldSaved && newSaved && boo3 && boo4)
+                if (oldSaved && newSaved && containerSaved && boo4)
                 {
                     _unitOfWork.CommitTran();
                     return "";
