@@ -415,7 +415,7 @@ namespace WebMes_L8.Application.Services.Service.Base
             {
                 bool oldSaved = _packPalletsRepository.UpdateSingle(oldcode);
                 bool newSaved = _packPalletsRepository.UpdateSingle(newcode);
-                bool boo4 = _packPalletsRepository.ExecuteSql(sql)>0;
+                bool replaceLogged = _packPalletsRepository.ExecuteSql(sql)>0;
 
 
                 bool containerSaved = true;
@@ -438,7 +438,7 @@ namespace WebMes_L8.Application.Services.Service.Base
                 }
 
 
-                if (oldSaved && newSaved && containerSaved && boo4)
+                if (oldSaved && newSaved && containerSaved && replaceLogged)
                 {
                     _unitOfWork.CommitTran();
                     return "";
