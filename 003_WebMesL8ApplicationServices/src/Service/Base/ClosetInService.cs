@@ -812,7 +812,7 @@ namespace WebMes_L8.Application.Services.Service.Base
            
             string rule = "";    //卡关规则
             int qty = 0;        //装柜总托数
-            int processid = 0;   //配置项
+            int containerStatus = 0;   //配置项
             pack_containers pack_Containers = _packContainerRepository.QuerySingle(x => x.container_nbr == model.ContainerNbr);
             if (pack_Containers == null)//拼柜卡关
             {
@@ -880,11 +880,11 @@ namespace WebMes_L8.Application.Services.Service.Base
             if (filterPallets.Count == 0) return new Result<List<pack_pallets>>("所有录入的托盘号均为无效托盘\n" + err_str);
             if (filterPallets.Count < qty)
             {
-                processid = 0;
+                containerStatus = 0;
             }
             else if (filterPallets.Count == qty)
             {
-                processid = 1;
+                containerStatus = 1;
             }
             else
             {
@@ -927,7 +927,7 @@ namespace WebMes_L8.Application.Services.Service.Base
                     _packPalletsRepository.UpdatePalletStatus(item.pallet_nbr);
                 }
 
-                _packContainerRepository.UpdateContainerStatusEnd(model.ContainerNbr, processid);
+                _packContainerRepository.UpdateContainerStatusEnd(model.ContainerNbr, containerStatus);
                 _unitOfWork.CommitTran();
 
                 return err_str;
