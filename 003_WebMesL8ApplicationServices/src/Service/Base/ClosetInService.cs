@@ -105,7 +105,7 @@ namespace WebMes_L8.Application.Services.Service.Base
                 return response;
             }
 
-            if(pallet.pallet_status==0)
+            if(pallet.pallet_status==(byte)PalletStatusEnum.正在包装)
             {
                 response.ErrorMsg = Lang._("该托盘号【{0}】还未封托,无法拼柜!", palletNbr);
                 return response;
@@ -624,7 +624,7 @@ namespace WebMes_L8.Application.Services.Service.Base
 
                 if (Config.Profile == "sytatia")
                 {
-                    palletsInfo.pallet_status = 3;
+                    palletsInfo.pallet_status = (byte)PalletStatusEnum.已入库;
                     if (!_packPalletsRepository.UpdateSingle(palletsInfo))
                     {
                         _unitOfWork.RollBackTran();
@@ -733,7 +733,7 @@ namespace WebMes_L8.Application.Services.Service.Base
 
             pack_pallets pallet = _packPalletsRepository.QuerySingle(x=>x.pallet_nbr==model.PalletNbr);
             if (pallet == null) return "托盘号：" + model.PalletNbr + "不存在，请检查";
-            if (pallet.pallet_status != 1)
+            if (pallet.pallet_status != (byte)PalletStatusEnum.已封箱)
                 return "托盘当前状态为" + PalletStatusExternsions.Explain(pallet.pallet_status) + "，只有已封箱托盘才能入库！";
 
             _unitOfWork.BeginTran();
@@ -741,7 +741,7 @@ namespace WebMes_L8.Application.Services.Service.Base
             try
             {
                 //插入入库记录
-                pallet.pallet_status = 3;
+                pallet.pallet_status = (byte)PalletStatusEnum.已入库;
                 if (!_packPalletsRepository.UpdateSingle(pallet)) throw new Exception("托盘号：" + model.PalletNbr + " 的状态反写失败");
 
                 InBound inBound = new InBound 
@@ -800,7 +800,7 @@ namespace WebMes_L8.Application.Services.Service.Base
                     err_str = err_str + "托盘号：" + item + "不存在\n"; 
                     continue;
                 }
-                if (pallets.pallet_status !=3)
+                if (pallets.pallet_status !=(byte)PalletStatusEnum.已入库)
                 {
                     err_str = err_str + "托盘号：" + item + "当前状态为" + PalletStatusExternsions.Explain(pallets.pallet_status) + "，无法拼柜\n"; 
                     continue;
@@ -952,7 +952,7 @@ namespace WebMes_L8.Application.Services.Service.Base
             if (config_Pack_Rule == null) return new Result<List<pack_pallets>>("未获取到拼柜卡关条件");
             pack_pallets pack_Pallet = _packPalletsRepository.QuerySingle(x => x.pallet_nbr ==model.PalletNbr);
             if (pack_Pallet == null) return "输入的托盘号：" + model.PalletNbr + "不存在，请检查托盘号，拼柜失败";
-            if (pack_Pallet.pallet_status != 3) return "托盘号：" + model.PalletNbr + "当前状态为" + PalletStatusExternsions.Explain(pack_Pallet.pallet_status) + "，拼柜失败";
+            if (pack_Pallet.pallet_status != (byte)PalletStatusEnum.已入库) return "托盘号：" + model.PalletNbr + "当前状态为" + PalletStatusExternsions.Explain(pack_Pallet.pallet_status) + "，拼柜失败";
 
 
             string rule = "";
