@@ -201,7 +201,7 @@ namespace WebMes_L8.Application.Services.Service.Base
                 response.container_nbr = containers.container_nbr;
             }
             //父层级内容判断
-            if (containers != null && containers.container_status != 0)
+            if (containers != null && containers.container_status != (int)ContainerStatusEnum.正在拼柜)
             {
                 response.ErrorMsg = Lang._("该柜号【{0}】已经封柜，请更换柜号！", containers.container_nbr);
                 return response;
@@ -288,7 +288,7 @@ namespace WebMes_L8.Application.Services.Service.Base
             pack_Containers.pack_date = DateTime.Now;
             if ((pack_Containers.closed_num > 0 && pack_Containers.pack_qty>=pack_Containers.closed_num)||(pack_Containers.closed_num == 0 && pack_Containers.pack_qty >= closedNum))
             {
-                pack_Containers.container_status = 1;
+                pack_Containers.container_status = (byte)ContainerStatusEnum.已封柜;
             }
             if (!_packContainerRepository.UpdateSingle(pack_Containers))
             {
@@ -482,7 +482,7 @@ namespace WebMes_L8.Application.Services.Service.Base
         /// <returns></returns>
         public List<pack_containers> GetComtainerNotEnd()
         {
-            return _packContainerRepository.QueryList(s => s.container_status != 1);
+            return _packContainerRepository.QueryList(s => s.container_status != (int)ContainerStatusEnum.已封柜);
         }
 
         /// <summary>
@@ -614,7 +614,7 @@ namespace WebMes_L8.Application.Services.Service.Base
                 pack_Containers.pack_date = DateTime.Now;
                 if (pack_Containers.pack_qty <= pack_Containers.closed_num)
                 {
-                    pack_Containers.container_status = 0;
+                    pack_Containers.container_status = (byte)ContainerStatusEnum.正在拼柜;
                 }
                 if (!_packContainerRepository.UpdateSingle(pack_Containers))
                 {
@@ -653,7 +653,7 @@ namespace WebMes_L8.Application.Services.Service.Base
             pack_containers containers = _packContainerRepository.QuerySingle(x=>x.container_nbr==model.Container);
             if (containers == null) return "柜号:" + model.Container + "不存在";
             if (containers.container_status == 3) return "柜号:" + model.Container + "已出库";
-            if (containers.container_status != 1) return "柜号:" + model.Container + "当前状态并不是封柜，无法出货";
+            if (containers.container_status != (int)ContainerStatusEnum.已封柜) return "柜号:" + model.Container + "当前状态并不是封柜，无法出货";
 
             _unitOfWork.BeginTran();
             try
@@ -880,11 +880,11 @@ namespace WebMes_L8.Application.Services.Service.Base
             if (filterPallets.Count == 0) return new Result<List<pack_pallets>>("所有录入的托盘号均为无效托盘\n" + err_str);
             if (filterPallets.Count < qty)
             {
-                containerStatus = 0;
+                containerStatus = (int)ContainerStatusEnum.正在拼柜;
             }
             else if (filterPallets.Count == qty)
             {
-                containerStatus = 1;
+                containerStatus = (int)ContainerStatusEnum.已封柜;
             }
             else
             {
@@ -911,7 +911,7 @@ namespace WebMes_L8.Application.Services.Service.Base
                         power_grade = packPallets.FirstOrDefault().power_grade,
                         current_grade = packPallets.FirstOrDefault().current_grade,
                         final_grade = packPallets.FirstOrDefault().final_grade,
-                        container_status=0,
+                        container_status=(byte)ContainerStatusEnum.正在拼柜,
                         shift_type=1,
                         Operator=model.UserName,
                         closed_num= config_Pack_Rule.pack_qty
