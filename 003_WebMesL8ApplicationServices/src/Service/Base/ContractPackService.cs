@@ -217,16 +217,16 @@ namespace WebMes_L8.Application.Services.Service.Base
 		                               inner join df_processes e on d.process_code=e.process_code
 		                               where d.process_group_id = '{EscapeSqlLiteral(entity.v_process_group_id)}' and {entity.v_current_process_idx} + 1 = d.process_idx";
             var list = _cfgProcessRepository.GetDataBySql(strGetNextWksType);
-            var cfgProcessRepository = new BaseService<TypeInfo>().ConvertDynamicToDto(list).FirstOrDefault();
-            if (cfgProcessRepository == null || string.IsNullOrEmpty(cfgProcessRepository.v_next_wks_type))
+            var nextProcess = new BaseService<TypeInfo>().ConvertDynamicToDto(list).FirstOrDefault();
+            if (nextProcess == null || string.IsNullOrEmpty(nextProcess.v_next_wks_type))
             {
                 checkmode.ErrorMsg = Lang.KH2(20899L, "组件序列号【{0}】超出流程配置，请检查!!!", new string[] { v_serial });
                 return checkmode;
             }
             //判断当前的工序是否是包装
-            if (!cfgProcessRepository.v_next_wks_type_desc.Contains("包装") && !cfgProcessRepository.v_next_wks_type_desc.Contains("Pack"))
+            if (!nextProcess.v_next_wks_type_desc.Contains("包装") && !nextProcess.v_next_wks_type_desc.Contains("Pack"))
             {
-                checkmode.ErrorMsg = Lang.KH2(131605L, "组件序列号【{0}】当前站点为: 【{1}】, 请检查!!!", new string[] { v_serial, cfgProcessRepository.v_next_wks_type_desc });
+                checkmode.ErrorMsg = Lang.KH2(131605L, "组件序列号【{0}】当前站点为: 【{1}】, 请检查!!!", new string[] { v_serial, nextProcess.v_next_wks_type_desc });
                 return checkmode;
             }
             return checkmode;
@@ -313,8 +313,8 @@ namespace WebMes_L8.Application.Services.Service.Base
 		                               inner join df_processes e on d.process_code=e.process_code
 		                               where d.process_group_id = '{EscapeSqlLiteral(entity.v_process_group_id)}' and {entity.v_current_process_idx} + 1 = d.process_idx";
             var list = _cfgProcessRepository.GetDataBySql(strGetNextWksType);
-            var cfgProcessRepository = new BaseService<TypeInfo>().ConvertDynamicToDto(list).FirstOrDefault();
-            if (cfgProcessRepository == null || string.IsNullOrEmpty(cfgProcessRepository.v_next_wks_type))
+            var nextProcess = new BaseService<TypeInfo>().ConvertDynamicToDto(list).FirstOrDefault();
+            if (nextProcess == null || string.IsNullOrEmpty(nextProcess.v_next_wks_type))
             {
                 checkmode.ErrorMsg = "组件号[" + v_serial + "]超出流程配置，请检查!!!";
                 return checkmode;
