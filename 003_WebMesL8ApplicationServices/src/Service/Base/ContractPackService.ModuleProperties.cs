@@ -74,11 +74,11 @@ namespace WebMes_L8.Application.Services.Service.Base
                       left join mes_main.dbo.config_products b
                       on a.product_code = b.product_code
                       where workorder = '{v_workorder?.Replace("'", "''")}' ";
-            List<dynamic> cuttingGrain = _assemblyStatusRepository.GetAssemblyStatusBySql(search);
+            List<dynamic> moduleSpec = _assemblyStatusRepository.GetAssemblyStatusBySql(search);
 
-            if (cuttingGrain.Count() != 0)
+            if (moduleSpec.Count() != 0)
             {
-                item.v_module_size = cuttingGrain[0].mod_spec_value;
+                item.v_module_size = moduleSpec[0].mod_spec_value;
             }
             else
             {
