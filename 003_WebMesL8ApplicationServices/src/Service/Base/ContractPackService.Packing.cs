@@ -104,19 +104,19 @@ namespace WebMes_L8.Application.Services.Service.Base
                                     // slot. Only open pallets at this station with room left
                                     // (pallet_qty < FullNumber) qualify.
                                     string newrule = arr[0] + grade + arr[2];
-                                    pack_pallets data3 = _packPalletsRepository.QuerySingle(it => it.packrule_string == newrule && it.pallet_status == 0 && it.wks_id == wks_id && it.pallet_qty < it.FullNumber);
+                                    pack_pallets openPallet = _packPalletsRepository.QuerySingle(it => it.packrule_string == newrule && it.pallet_status == 0 && it.wks_id == wks_id && it.pallet_qty < it.FullNumber);
 
-                                    if (data3 != null)
+                                    if (openPallet != null)
                                     {
                                         var sql5 = "INSERT INTO mes_main.[dbo].[HomeBoardLog]( [CreateTime], [Type], [Param], [Message]) "
                                           + "VALUES (GETDATE(), '包装混包记录', N'', N'组件号(" + EscapeSql(serialNo) + ")混包进托盘号("
-                                          + EscapeSql(data3.pallet_nbr) + "),混包配置(" + EscapeSql(gradestr) + ")');";
+                                          + EscapeSql(openPallet.pallet_nbr) + "),混包配置(" + EscapeSql(gradestr) + ")');";
                                         int ret = _packPalletsRepository.ExecuteSql(sql5);
                                         // A match writes a log row and returns the found pallet
                                         // number to the caller.
                                         if (ret >= 1)
                                         {
-                                            return data3.pallet_nbr;
+                                            return openPallet.pallet_nbr;
                                         }
                                     }
                                 }
