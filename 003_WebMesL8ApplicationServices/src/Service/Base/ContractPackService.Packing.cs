@@ -161,11 +161,11 @@ namespace WebMes_L8.Application.Services.Service.Base
             // The new module's sequence is the count of modules already on the pallet plus one. It
             // is counted before the update below, so this serial number must not already be on
             // this pallet or it is counted twice.
-            int tnum = _assemblyStatusRepository.QueryList(s => s.pallet_nbr == pallet_nbr).Count + 1;
+            int packSeq = _assemblyStatusRepository.QueryList(s => s.pallet_nbr == pallet_nbr).Count + 1;
             // 更新组件表托盘数据
             var sql1 = "update assembly_status set pallet_nbr='" + EscapeSql(pallet_nbr) + "', " +
                 "pack_date=getdate(), packrule_string='" + EscapeSql(rule_string) + "', " +
-                "pack_seq=" + tnum.ToString() +
+                "pack_seq=" + packSeq.ToString() +
                 " where serial_nbr='" + EscapeSql(serial_nbr) + "'";
             // Each step must affect exactly one row. A zero or duplicate match stops processing
             // and returns the SQL text as the error. Earlier updates are not undone.
@@ -174,7 +174,7 @@ namespace WebMes_L8.Application.Services.Service.Base
                 return Lang.KH2(131551, "更新组件表托盘数据失败,执行错误sql:【{0}】", sql1);
             }
             //更新托盘表
-            var sql2 = "update pack_pallets set pallet_qty=" + tnum.ToString()
+            var sql2 = "update pack_pallets set pallet_qty=" + packSeq.ToString()
             + ", packrule_string = '" + EscapeSql(rule_string) + "' "
             + "where pallet_nbr = '" + EscapeSql(pallet_nbr) + "' ";
             if (_packPalletsRepository.ExecuteSql(sql2) != 1)
@@ -182,7 +182,7 @@ namespace WebMes_L8.Application.Services.Service.Base
                 return Lang.KH2(131552, "更新托盘表失败,执行错误sql:【{0}】", sql2);
             }
             //封托
-            if (tnum == packNum)
+            if (packSeq == packNum)
             {
                 var sql3 = "update pack_pallets set pallet_status=1, container_nbr='"
                     + EscapeSql(container_nbr) + "', end_time=getdate() where pallet_nbr='"
