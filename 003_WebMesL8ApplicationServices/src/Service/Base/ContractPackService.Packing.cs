@@ -262,8 +262,8 @@ namespace WebMes_L8.Application.Services.Service.Base
             {
                 // Customer description, final grade and work order are appended comma-joined, with
                 // a trailing comma.
-                var messa = string.Join(',', GetCustomerGradeWoByPalletNbr(PalletNbr));
-                version = version + messa + ",";
+                var customerGradeWo = string.Join(',', GetCustomerGradeWoByPalletNbr(PalletNbr));
+                version = version + customerGradeWo + ",";
             }
             return version;
         }
@@ -335,8 +335,8 @@ namespace WebMes_L8.Application.Services.Service.Base
             dt.Dispose();
             if (Config.Profile == "nortalia")
             {
-                var messa = string.Join(',', GetCustomerGradeWoByPalletNbr(PalletNbr));
-                version = version + messa + ",";
+                var customerGradeWo = string.Join(',', GetCustomerGradeWoByPalletNbr(PalletNbr));
+                version = version + customerGradeWo + ",";
             }
             return version;
         }
