@@ -221,7 +221,7 @@ namespace WebMes_L8.Application.Services.Service.Base
         {
             DataTable dt = new DataTable();
             string printdata;
-            string version;
+            string printText;
             if (Config.Profile == "telnorio")
             {
                 string customer = "";
@@ -256,16 +256,16 @@ namespace WebMes_L8.Application.Services.Service.Base
             {
                 printdata = Lang.KH2(131395, "此托盘号尚未封箱");
             }
-            version = printdata;
+            printText = printdata;
             dt.Dispose();
             if (Config.Profile == "nortalia")
             {
                 // Customer description, final grade and work order are appended comma-joined, with
                 // a trailing comma.
                 var customerGradeWo = string.Join(',', GetCustomerGradeWoByPalletNbr(PalletNbr));
-                version = version + customerGradeWo + ",";
+                printText = printText + customerGradeWo + ",";
             }
-            return version;
+            return printText;
         }
 
         public string AddPackPalletZY(string PalletNbr)
@@ -300,7 +300,7 @@ namespace WebMes_L8.Application.Services.Service.Base
         {
             DataTable dt = new DataTable();
             string PrintData;
-            var version = "";
+            var printText = "";
             if (Config.Profile == "telnorio")
             {
                 var palletdata = _packPalletsRepository.QuerySingle(x => x.pallet_nbr == PalletNbr);
@@ -331,14 +331,14 @@ namespace WebMes_L8.Application.Services.Service.Base
 
             PrintData = new Query(dt).Text(0, 0);
             if (PrintData == null) { PrintData = ""; }
-            version = PrintData;
+            printText = PrintData;
             dt.Dispose();
             if (Config.Profile == "nortalia")
             {
                 var customerGradeWo = string.Join(',', GetCustomerGradeWoByPalletNbr(PalletNbr));
-                version = version + customerGradeWo + ",";
+                printText = printText + customerGradeWo + ",";
             }
-            return version;
+            return printText;
         }
 
         public string GetPrintProductData(string PalletNbr)
