@@ -5,6 +5,7 @@ using WebMes_L8.Infrastructure.Entity.L8;
 using WebMes_L8.Application.Services.IService;
 using WebMes_L8.Infrastructure.Interfaces.ISystem;
 using WebMes_L8.Domain.ViewModel;
+using WebMes_L8.Domain.Enum;
 using Apewer;
 using Apewer.Source;
 using WebMes_L8.Infrastructure.Interfaces.IPack;
@@ -69,7 +70,7 @@ namespace WebMes_L8.Application.Services.Service.Base
             }
             // An open pallet has pallet_status 0 and must match station and stripped rule exactly.
             // If several match, the first returned is used.
-            var plist = _packPalletsRepository.QueryList(s => s.pallet_status == 0 && s.wks_id == wks_id && s.packrule_string == packrulestring);
+            var plist = _packPalletsRepository.QueryList(s => s.pallet_status == (byte)PalletStatusEnum.正在包装 && s.wks_id == wks_id && s.packrule_string == packrulestring);
             if (plist.Count > 0)
             {
                 return plist.FirstOrDefault().pallet_nbr;
@@ -104,7 +105,7 @@ namespace WebMes_L8.Application.Services.Service.Base
                                     // slot. Only open pallets at this station with room left
                                     // (pallet_qty < FullNumber) qualify.
                                     string newrule = arr[0] + grade + arr[2];
-                                    pack_pallets openPallet = _packPalletsRepository.QuerySingle(it => it.packrule_string == newrule && it.pallet_status == 0 && it.wks_id == wks_id && it.pallet_qty < it.FullNumber);
+                                    pack_pallets openPallet = _packPalletsRepository.QuerySingle(it => it.packrule_string == newrule && it.pallet_status == (byte)PalletStatusEnum.正在包装 && it.wks_id == wks_id && it.pallet_qty < it.FullNumber);
 
                                     if (openPallet != null)
                                     {

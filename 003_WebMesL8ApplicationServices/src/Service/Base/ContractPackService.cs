@@ -4,6 +4,7 @@ namespace WebMes_L8.Application.Services.Service.Base
     using global::System.Collections.Generic;
     using global::System.Linq;
     using WebMes_L8.Domain.ViewModel;
+    using WebMes_L8.Domain.Enum;
     using WebMes_L8.Infrastructure.Entity.L8;
     using WebMes_L8.Infrastructure.Interfaces.IMaterial;
     using WebMes_L8.Infrastructure.Interfaces.IPack;
@@ -81,7 +82,7 @@ namespace WebMes_L8.Application.Services.Service.Base
 
         public List<pack_pallets> GetAllUnfinished(string wks_id)
         {
-            return _packPalletsRepository.QueryList(s => s.wks_id == wks_id && s.pallet_status == 0);
+            return _packPalletsRepository.QueryList(s => s.wks_id == wks_id && s.pallet_status == (byte)PalletStatusEnum.正在包装);
         }
         public GetNameplateModel GetNameplate(string v_serial)
         {
