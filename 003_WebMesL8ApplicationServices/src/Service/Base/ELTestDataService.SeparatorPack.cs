@@ -6,6 +6,7 @@ using System.Text;
 using Apewer;
 
 using WebMes_L8.Domain.ViewModel;
+using WebMes_L8.Domain.Enum;
 using WebMes_L8.Infrastructure.Interfaces;
 using WebMes_L8.Infrastructure.Interfaces.IPack;
 using WebMes_L8.Infrastructure.Interfaces.IWorkOrder;
@@ -202,7 +203,7 @@ namespace WebMes_L8.Application.Services.Service.Base
                         frame_length_desc = "",    
                         is_DownshiftPack = false,
                         FullNumber = position.quantity,
-                        pallet_status = 1,
+                        pallet_status = (byte)PalletStatusEnum.已封箱,
                         Operators = "",    //包装人
                         WarehousApplyTime = DateTime.Now,
                         WarehousTime = DateTime.Now,
