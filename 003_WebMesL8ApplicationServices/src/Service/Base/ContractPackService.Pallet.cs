@@ -21,13 +21,13 @@ namespace WebMes_L8.Application.Services.Service.Base
         public NewPalletNum CreatFixPallet(NewPalletGet mode)
         {
             NewPalletNum newPalletNum = new NewPalletNum();
-            bool isDoubleGlassPack = false;
+            bool isDownshiftPack = false;
             // "!!:" is three characters, so a length drop of exactly 3 means it occurs once. For
             // example, "A!!:B" becomes "AB", a drop of 3. No occurrence, or two (a drop of 6),
             // leaves the flag false.
             if (mode.v_packrule_string.Length - mode.v_packrule_string.Replace("!!:", "").Length == 3)
             {
-                isDoubleGlassPack = true;
+                isDownshiftPack = true;
             }
             // If no product matches, Cfgproduct is null and reading crys_type_id below throws.
             config_products Cfgproduct = _cfgProductRepository.QueryList(s => s.product_code == mode.v_product_code).FirstOrDefault();
@@ -65,7 +65,7 @@ namespace WebMes_L8.Application.Services.Service.Base
             entity.power_grade_group_id = woMfg.power_grade_group_id;
             entity.mod_color = woMfg.mod_color;
             entity.frame_length_desc = null;
-            entity.is_DownshiftPack = isDoubleGlassPack;
+            entity.is_DownshiftPack = isDownshiftPack;
             entity.FullNumber = mode.FullNumber;
             entity.Operators = mode.Operators;
             entity.container_nbr = mode.v_container_nbr;
