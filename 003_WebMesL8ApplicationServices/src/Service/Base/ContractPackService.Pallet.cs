@@ -93,7 +93,7 @@ namespace WebMes_L8.Application.Services.Service.Base
                 // Modules are unlinked from the pallet first, inside the same transaction as the
                 // pallet delete.
                 string updateStr = "update assembly_status set pallet_nbr=null, pack_date=null where pallet_nbr='" + EscapeSqlValue(pallet_nbr) + "'";
-                int assemblyLine = _assemblyStatusRepository.ExecuteSql(updateStr);
+                int unlinkedModules = _assemblyStatusRepository.ExecuteSql(updateStr);
 
                 // Only open pallets (pallet_status 0) are deleted. Closed pallets are left
                 // unchanged.
@@ -101,7 +101,7 @@ namespace WebMes_L8.Application.Services.Service.Base
                 // Both statements must touch at least one row. An already-closed pallet, a missing
                 // one, or one with no linked modules makes the whole delete roll back and return
                 // false.
-                if (_packPalletsRepository.ExecuteSql(pallet_str) < 1|| assemblyLine<1)
+                if (_packPalletsRepository.ExecuteSql(pallet_str) < 1|| unlinkedModules<1)
                 {
                     _unitOfWork.RollBackTran();
                     return false;
