@@ -91,12 +91,12 @@ namespace WebMes_L8.Application.Services.Service.Base
 
 			
 			decimal gear = 0;
-			string sqlMessage = $@"SELECT a.WorkOrder,a.Gear,a.Max,a.Min,a.Type,b.Value
+			string bandSql = $@"SELECT a.WorkOrder,a.Gear,a.Max,a.Min,a.Type,b.Value
                             FROM NormalGear a
                             left join WoSettingOption b on a.OptionId = b.Id
                             left join assembly_status c on a.WorkOrder = c.ex_workorder
                             where c.serial_nbr = '{safeSerial}' and a.Type = 'NormalCurrentGear'";
-			var resGear = _normalGearRepository.GetBySQL(sqlMessage);
+			var resGear = _normalGearRepository.GetBySQL(bandSql);
 			// With no band rows the check is skipped and grading goes straight to the final query.
 			if (resGear.Any())
 			{
