@@ -101,9 +101,9 @@ namespace WebMes_L8.Application.Services.Service.Base
 			if (resGear.Any())
 			{
 				int num = 0;
-				foreach (dynamic el in resGear)
+				foreach (dynamic band in resGear)
 				{
-                    var token = el.Value;
+                    var token = band.Value;
 					if (!string.IsNullOrEmpty(serialIv.v_current))
 					{
 						decimal _current = Convert.ToDecimal(serialIv.v_current);
@@ -126,7 +126,7 @@ namespace WebMes_L8.Application.Services.Service.Base
 									// This is the half-open band [Min, Max). With Min 9.5 and Max
 									// 10, a current of 9.5 is accepted and a current of 10 is
 									// counted as a miss.
-									if (_current > el.Max || _current < el.Min || _current == el.Max)
+									if (_current > band.Max || _current < band.Min || _current == band.Max)
 										num++;
 									else
 										gear = _current;
@@ -143,7 +143,7 @@ namespace WebMes_L8.Application.Services.Service.Base
 								if (serialIv.v_current != null)
 								{
 									// Closed band: both Min and Max are inside.
-									if (_current > el.Max || _current < el.Min)
+									if (_current > band.Max || _current < band.Min)
 										num++;
 									else
 										gear = _current;
@@ -158,7 +158,7 @@ namespace WebMes_L8.Application.Services.Service.Base
 								if (serialIv.v_current != null)
 								{
 									// Open band: a current equal to Min or Max counts as a miss.
-									if (_current > el.Min && _current < el.Max)
+									if (_current > band.Min && _current < band.Max)
 									{
 										gear = _current;
 									}
@@ -177,7 +177,7 @@ namespace WebMes_L8.Application.Services.Service.Base
 
 								if (serialIv.v_current != null)
 								{
-									if (_current > el.Max || _current < el.Min || _current == el.Max)
+									if (_current > band.Max || _current < band.Min || _current == band.Max)
 										num++;
 									else
 										gear = _current;
@@ -194,7 +194,7 @@ namespace WebMes_L8.Application.Services.Service.Base
 
 								if (serialIv.v_current != null)
 								{
-									if (_current > el.Max || _current < el.Min)
+									if (_current > band.Max || _current < band.Min)
 										num++;
 									else
 										gear = _current;
@@ -212,7 +212,7 @@ namespace WebMes_L8.Application.Services.Service.Base
 								{
 									// Band (Min, Max]: a current equal to Min is a miss, and a
 									// current equal to Max is accepted.
-									if (_current > el.Max || _current < el.Min || _current == el.Min)
+									if (_current > band.Max || _current < band.Min || _current == band.Min)
 										num++;
 									else
 										gear = _current;
@@ -226,7 +226,7 @@ namespace WebMes_L8.Application.Services.Service.Base
 							case "＜ISC＜":
 								if (serialIv.v_current != null)
 								{
-									if (_current > el.Min && _current < el.Max)
+									if (_current > band.Min && _current < band.Max)
 									{
 										gear = _current;
 									}
