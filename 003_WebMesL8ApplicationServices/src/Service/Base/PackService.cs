@@ -132,8 +132,8 @@ namespace WebMes_L8.Application.Services.Service.Base
 	                    where a.serial_nbr='{SqlText(original_serial_nbr)}'";
             // Only the first matching row is checked.
             var dynamicOriginals = _assemblyStatusRepository.GetAssemblyStatusBySql(sqlserialNbr);
-            BaseService<OriginalModel> baseUPServicese = new BaseService<OriginalModel>();
-            var original = baseUPServicese.ConvertDynamicToDto(dynamicOriginals).FirstOrDefault();
+            BaseService<OriginalModel> originalConverter = new BaseService<OriginalModel>();
+            var original = originalConverter.ConvertDynamicToDto(dynamicOriginals).FirstOrDefault();
 
             //判断原组件序列号是否存在
             if (original is null || original.serial_nbr is null) throw new Exception(Lang._("原组件序列号不存在，请检查。"));
