@@ -679,13 +679,13 @@ namespace WebMes_L8.Application.Services.Service.Base
                        eva_supplier_code = '{SqlText(eva_lot.supplier_code)}',
                        eva_lot_nbr = '{SqlText(eva_lot.lot_nbr)}',";
             }
-            var guiku_lot = GetLot("FRAME", v_serial_new);
-            if (guiku_lot != null)
+            var frame_lot = GetLot("FRAME", v_serial_new);
+            if (frame_lot != null)
             {
                 l_sql += $@"
-                       frame_part_nbr = '{SqlText(guiku_lot.part_nbr)}',
-                       frame_supplier_code = '{SqlText(guiku_lot.supplier_code)}',
-                       frame_lot_nbr = '{SqlText(guiku_lot.lot_nbr)}',";
+                       frame_part_nbr = '{SqlText(frame_lot.part_nbr)}',
+                       frame_supplier_code = '{SqlText(frame_lot.supplier_code)}',
+                       frame_lot_nbr = '{SqlText(frame_lot.lot_nbr)}',";
             }
             var jbox_lot = GetLot("JBOX", v_serial_new);
             if (jbox_lot != null) {
@@ -732,7 +732,7 @@ namespace WebMes_L8.Application.Services.Service.Base
 
             // When no material lot was found the SET clause would be empty, so no update is sent
             // and the method returns success.
-            if (cell_lot == null && bks_lot == null && glass_lot == null && eva_lot == null && guiku_lot == null && jbox_lot == null && huiliu_lot == null && hulian_lot == null && glue_lot == null && solder_lot == null)
+            if (cell_lot == null && bks_lot == null && glass_lot == null && eva_lot == null && frame_lot == null && jbox_lot == null && huiliu_lot == null && hulian_lot == null && glue_lot == null && solder_lot == null)
             {
                 return "";
             }
