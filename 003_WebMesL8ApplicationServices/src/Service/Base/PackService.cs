@@ -903,14 +903,14 @@ namespace WebMes_L8.Application.Services.Service.Base
                 {
                     throw new Exception("The new module doesn't exist.");
                 }
-                int LeftTableResult = _assemblyStatusRepository.ExecuteSql(originalsql);
+                int originalResult = _assemblyStatusRepository.ExecuteSql(originalsql);
                 int resultA = _assemblyStatusRepository.ExecuteSql(newsql);
                 int resultB = _assemblyStatusRepository.ExecuteSql(insertReplace);
                 // Each statement must touch exactly one row. Zero or several rows abort the
                 // replacement.
-                if (LeftTableResult == 1 && resultA == 1 && resultB == 1)
+                if (originalResult == 1 && resultA == 1 && resultB == 1)
                 {
-                    Logger.Write("ReplaceModuleInPallet", "修改原组件托盘信息:" + LeftTableResult + ",修改新组件托盘信息:" + resultA + ",插入替换记录:" + resultB);
+                    Logger.Write("ReplaceModuleInPallet", "修改原组件托盘信息:" + originalResult + ",修改新组件托盘信息:" + resultA + ",插入替换记录:" + resultB);
                 }
                 else
                 {
