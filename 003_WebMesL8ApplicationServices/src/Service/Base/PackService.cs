@@ -7,6 +7,7 @@ using System.Linq;
 using System.Web;
 using WebMes_L8.Application.Services.IService.IEL;
 using WebMes_L8.Domain.ViewModel;
+using WebMes_L8.Domain.Enum;
 using WebMes_L8.Infrastructure.Entity.L8;
 using WebMes_L8.Infrastructure.Interfaces.IMaterial;
 using WebMes_L8.Infrastructure.Interfaces.IPack;
@@ -408,7 +409,7 @@ namespace WebMes_L8.Application.Services.Service.Base
                 List<SettingModle> normalCurrentGears = new List<SettingModle>();
                 // packModel 1 uses the Normal gear rows; any other value uses the Fall rows. The
                 // same choice is repeated for current gears.
-                if (packModel == 1)
+                if (packModel == (int)PackTypeEnum.正常包装)
                 {
                     normalPowerGears = modles.FindAll(s => s.Type == "NormalPowerGear");
                 }
@@ -486,7 +487,7 @@ namespace WebMes_L8.Application.Services.Service.Base
                 // gear just found. The current grade therefore depends on the power grade. If no
                 // power gear matched, powergrade is empty and only rows with an empty ManagerData
                 // can match.
-                if (packModel == 1)
+                if (packModel == (int)PackTypeEnum.正常包装)
                 {
                     normalCurrentGears = modles.FindAll(s => s.Type == "NormalCurrentGear" && s.ManagerData == powergrade);
                 }
