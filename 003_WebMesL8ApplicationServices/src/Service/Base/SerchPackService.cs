@@ -115,7 +115,7 @@ namespace WebMes_L8.Application.Services.Service.Base
                     return result;
                 }
 
-                var fg = woList.First().power_grade_group_id ?? 0;
+                var powerGradeGroupId = woList.First().power_grade_group_id ?? 0;
 
                 if (pMax <= 0)
                 {
