@@ -159,7 +159,7 @@ FROM mes_main.dbo.assembly_status a
                 if (markLabelZx != null)
                 {
                     dynamic mark = markLabelZx[2].Value;
-                    dynamic add = markLabelZx[3]?.Value;
+                    dynamic positionText = markLabelZx[3]?.Value;
                     dynamic msg = markLabelZx[4]?.Value;
 
                     if (!string.IsNullOrEmpty(msg))
@@ -168,7 +168,7 @@ FROM mes_main.dbo.assembly_status a
                         return result;
                     }
 
-                    if (!int.TryParse(add, out position) || position <= 0)
+                    if (!int.TryParse(positionText, out position) || position <= 0)
                     {
                         result = "获取位置异常";
                         return result;
