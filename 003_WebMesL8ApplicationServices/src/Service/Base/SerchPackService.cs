@@ -208,8 +208,8 @@ FROM mes_main.dbo.assembly_status a
                 dynamic isPackFlag = packProtectors.IsPack;
                 List<dynamic> list = new List<dynamic>();
                 string selectSql = $@"SELECT Position, MAX(Place) AS Place, MAX(MaxCount) AS MaxCount FROM [dbo].[PackProtectorSetting] WITH(NOLOCK) WHERE Line = '{safeLine}' GROUP BY Position";
-                List<dynamic> dy = _packProtectorSetting.GetBySQL(selectSql);
-                dy.ForEach(x =>
+                List<dynamic> positionSettings = _packProtectorSetting.GetBySQL(selectSql);
+                positionSettings.ForEach(x =>
                 {
                     int count = x.Position == position ? place : packList.FindAll(y => x.Position == y.Position).ToList().Count;
                     list.Add(new
