@@ -43,8 +43,8 @@ namespace WebMes_L8.Application.Services.Service.Base
         public List<TreeData> GenerateTree(List<Menu> list,int parentId)
         {
             List<TreeData> ret = new List<TreeData>();
-            List<Menu> pts = list.FindAll(x => x.ManagerId == parentId);
-            foreach (var item in pts)
+            List<Menu> children = list.FindAll(x => x.ManagerId == parentId);
+            foreach (var item in children)
             {
                 TreeData tree = new TreeData();
                 tree.Title = item.Name;
