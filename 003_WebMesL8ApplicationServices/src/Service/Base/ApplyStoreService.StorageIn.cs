@@ -207,8 +207,8 @@ namespace WebMes_L8.Application.Services.Service.Base
                                 str = prefix + "-01";
                                 Logger.Write("SearchApplyStorageIn", "生成申请单号【" + str + "】", "托盘号【" + inputData + "】", "无前缀");
                                 //增加单号
-                                string inLog = "INSERT mes_main.dbo.rule_ApplyId (id,[prefix], [NowWaterCode]) SELECT '" + TextUtility.Key() + "', N'" + prefix + "',2 WHERE NOT EXISTS (SELECT 1 FROM mes_main.dbo.rule_ApplyId WITH (UPDLOCK, HOLDLOCK) WHERE prefix = @prefix)";
-                                if (_itrawruleapplyidRepository.Execute(inLog, new[] { _itrawruleapplyidRepository.Parameter("@prefix", prefix) }).Rows < 1)
+                                string insertRuleSql = "INSERT mes_main.dbo.rule_ApplyId (id,[prefix], [NowWaterCode]) SELECT '" + TextUtility.Key() + "', N'" + prefix + "',2 WHERE NOT EXISTS (SELECT 1 FROM mes_main.dbo.rule_ApplyId WITH (UPDLOCK, HOLDLOCK) WHERE prefix = @prefix)";
+                                if (_itrawruleapplyidRepository.Execute(insertRuleSql, new[] { _itrawruleapplyidRepository.Parameter("@prefix", prefix) }).Rows < 1)
                                 {
                                     Result.Message = Lang.KH2(130524, "inLog插入申请入库编号规则数据失败。【{0}】", new string[] { JsonConvert.SerializeObject(prefix) });
                                     _unitOfWork.RollBackTran();
