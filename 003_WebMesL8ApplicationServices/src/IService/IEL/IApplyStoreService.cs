@@ -22,7 +22,7 @@ namespace WebMes_L8.Application.Services.IService.IEL
         /// here.
         /// </summary>
         List<WMSReturnData> GetReturnData(string code, ref string msg);
-        List<assembly_status> GetAssemblyStatus(string st);
+        List<assembly_status> GetAssemblyStatus(string palletNbr);
         //获取条码
         string GetBarcode(string pro);
         //出库

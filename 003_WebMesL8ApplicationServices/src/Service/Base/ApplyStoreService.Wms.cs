@@ -59,10 +59,10 @@ namespace WebMes_L8.Application.Services.Service.Base
 		///拿组装信息 
 		/// </summary>
 		/// <returns></returns>
-		public List<assembly_status> GetAssemblyStatus(string st)
+		public List<assembly_status> GetAssemblyStatus(string palletNbr)
 		{
-			// Returns every assembly_status row whose pallet_nbr equals st.
-			return _assemblyStatusRepository.QueryList(s => s.pallet_nbr == st);
+			// Returns every assembly_status row whose pallet_nbr equals palletNbr.
+			return _assemblyStatusRepository.QueryList(s => s.pallet_nbr == palletNbr);
 		}
 
 		/// <summary>
