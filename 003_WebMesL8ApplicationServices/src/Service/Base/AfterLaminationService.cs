@@ -203,7 +203,7 @@ namespace WebMes_L8.Application.Services.Service.Base
                     }
                 }
             }
-            bool isnewUser = false;
+            bool stationNotInRoute = false;
             if (dr.v_nxt_process_code != v_wks_type) //判断是否是下一站点组件，如果不是则提示
             {
                 var cehck_pass = $@"SELECT  df.* FROM dbo.assembly_status a
@@ -239,7 +239,7 @@ namespace WebMes_L8.Application.Services.Service.Base
                 }
                 else
                 {
-                    isnewUser = true;
+                    stationNotInRoute = true;
                 }
             }
 
@@ -284,7 +284,7 @@ namespace WebMes_L8.Application.Services.Service.Base
                         qcli.Add(quc);
                     }
 
-                    if (!isnewUser)
+                    if (!stationNotInRoute)
                     {
                         var process_update = $@" process_idx=( select top 1 c.process_idx   from assembly_status a
                                          left join New_WorkOrder_info b on a.workorder = b.workorder
@@ -328,7 +328,7 @@ namespace WebMes_L8.Application.Services.Service.Base
                         }
                     }
 
-                    if (!isnewUser)
+                    if (!stationNotInRoute)
                     {
                         var process_update = $@" process_idx=( select top 1 c.process_idx   from assembly_status a
                                          left join New_WorkOrder_info b on a.workorder = b.workorder
@@ -355,7 +355,7 @@ namespace WebMes_L8.Application.Services.Service.Base
                         qcli.Add(quc);
                     }
 
-                    if (!isnewUser)
+                    if (!stationNotInRoute)
                     {
                         var process_update = $@" process_idx=( select top 1 c.process_idx   from assembly_status a
                                          left join New_WorkOrder_info b on a.workorder = b.workorder
@@ -385,7 +385,7 @@ namespace WebMes_L8.Application.Services.Service.Base
                     qcli.Add(quc);
                 }
 
-                if (!isnewUser)
+                if (!stationNotInRoute)
                 {
                     var process_update = "";
                     if (exteriorGrade != "")
@@ -536,7 +536,7 @@ namespace WebMes_L8.Application.Services.Service.Base
             {
                 return "找不到此组件[" + v_serial_nbr + "]!!!";
             }
-            bool isnewUser = false;
+            bool stationNotInRoute = false;
             if (dr.v_nxt_process_code != v_wks_type) //判断是否是下一站点组件，如果不是则提示
             {
                 var cehck_pass = $@"SELECT  df.* FROM dbo.assembly_status a
@@ -554,7 +554,7 @@ namespace WebMes_L8.Application.Services.Service.Base
                    
                 }else
                 {
-                    isnewUser = true;
+                    stationNotInRoute = true;
                 }
 
             }
@@ -595,7 +595,7 @@ namespace WebMes_L8.Application.Services.Service.Base
 
             var lastExGrade = exteriorGrade;
 
-            if (!isnewUser)
+            if (!stationNotInRoute)
             {
                 var process_update = $@" process_idx=( select top 1 c.process_idx   from assembly_status a
                                          left join New_WorkOrder_info b on a.workorder = b.workorder
@@ -1097,7 +1097,7 @@ namespace WebMes_L8.Application.Services.Service.Base
                     return Lang.KH2(131057, "当前状态为【{0}】不允许过站!!!", dr.v_serial_status_desc);
                 }
             }
-            bool isnewUser = false;
+            bool stationNotInRoute = false;
             if (dr.v_nxt_process_code != v_wks_type) //判断是否是下一站点组件，如果不是则提示
             {
                 var cehck_pass = $@"SELECT  df.* FROM dbo.assembly_status a
@@ -1112,7 +1112,7 @@ namespace WebMes_L8.Application.Services.Service.Base
                 }
                 else
                 {
-                    isnewUser = true;
+                    stationNotInRoute = true;
                 }
 
             }
@@ -1203,7 +1203,7 @@ namespace WebMes_L8.Application.Services.Service.Base
                 }
             }
             string upsql = String.Empty;
-            if (!isnewUser)
+            if (!stationNotInRoute)
             {
                 var process_update = "";
                 process_update = $@" process_idx=( select top 1 c.process_idx   from assembly_status a
@@ -1361,7 +1361,7 @@ ORDER BY a.create_date desc) tt ORDER BY tt.create_date ;";
                     return Lang.KH2(131057, "当前状态为【{0}】不允许过站!!!", dr.v_serial_status_desc);
                 }
             }
-            bool isnewUser = false;
+            bool stationNotInRoute = false;
             if (dr.v_nxt_process_code != v_wks_type) //判断是否是下一站点组件，如果不是则提示
             {
                 var cehck_pass = $@"SELECT  df.* FROM dbo.assembly_status a
@@ -1376,7 +1376,7 @@ ORDER BY a.create_date desc) tt ORDER BY tt.create_date ;";
                 }
                 else
                 {
-                    isnewUser = true;
+                    stationNotInRoute = true;
                 }
 
             }
@@ -1490,7 +1490,7 @@ ORDER BY a.create_date desc) tt ORDER BY tt.create_date ;";
             }
 
             string upsql = String.Empty;
-            if (!isnewUser)
+            if (!stationNotInRoute)
             {
                 var process_update = "";
 
