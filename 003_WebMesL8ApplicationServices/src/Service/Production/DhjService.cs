@@ -40,17 +40,17 @@ namespace WebMes_L8.Application.Services.Service.Production
                 new global::System.Data.SqlClient.SqlParameter("@processCode", processCode ?? "")
             };
             var reVal = new DhjPic();
-            var vid_Url = "";
+            var virtualId = "";
             var singlePath = "";
             using (SqlClient sqlClient = Config.MesLevel2())
             {
                 using (var rs = sqlClient.Query(sql, parameters))
                 {
-                    // Only an exactly one-row result is read; otherwise vid_Url and singlePath
+                    // Only an exactly one-row result is read; otherwise virtualId and singlePath
                     // stay empty, and the defect query below then runs with an empty virtual_id.
                     if (rs.Rows == 1)
                     {
-                        vid_Url = rs.Text(0, 0) ?? "";
+                        virtualId = rs.Text(0, 0) ?? "";
                         singlePath = rs.Text(0, 1) ?? "";
                     }
                 }
@@ -78,7 +78,7 @@ namespace WebMes_L8.Application.Services.Service.Production
                                 WHERE virtual_id = @virtualId AND create_date >= @createDate ";
             var parameters1 = new IDataParameter[]
             {
-                new global::System.Data.SqlClient.SqlParameter("@virtualId", vid_Url),
+                new global::System.Data.SqlClient.SqlParameter("@virtualId", virtualId),
                 new global::System.Data.SqlClient.SqlParameter("@createDate", today)
             };
             using (SqlClient sqlClient = Config.MesMain())
@@ -95,12 +95,12 @@ namespace WebMes_L8.Application.Services.Service.Production
                     }
                     // The "ID：" prefix is added only when at least one defect row exists; with
                     // none, defects stays an empty string.
-                    defect_txt = "ID：" + vid_Url + "；" + defect_txt;
+                    defect_txt = "ID：" + virtualId + "；" + defect_txt;
                 }
             }
 
 
-            reVal.virtual_id = vid_Url;
+            reVal.virtual_id = virtualId;
             reVal.el_path = singlePath;
             reVal.message = message;
             reVal.defects = defect_txt;
