@@ -72,14 +72,14 @@ namespace WebMes_L8.Application.Services.Service.Production
 
             //已经查询到图片路径
             //开始获取该ID的缺陷统计
-            DateTime today = new DateTime(day: 1, month: 1, year: DateTime.Now.Year);//获取今年数据
+            DateTime yearStart = new DateTime(day: 1, month: 1, year: DateTime.Now.Year);//获取今年数据
             var defect_txt = "";
             var sql1 = $@"SELECT virtual_id,stringcode,defectname,defectnum FROM [mes_main].[dbo].[dh_defects]
                                 WHERE virtual_id = @virtualId AND create_date >= @createDate ";
             var parameters1 = new IDataParameter[]
             {
                 new global::System.Data.SqlClient.SqlParameter("@virtualId", virtualId),
-                new global::System.Data.SqlClient.SqlParameter("@createDate", today)
+                new global::System.Data.SqlClient.SqlParameter("@createDate", yearStart)
             };
             using (SqlClient sqlClient = Config.MesMain())
             {
