@@ -220,7 +220,7 @@ order by x.wks_visit_date desc) y ";
             return _idefectsRepository.GetBySQL(strSql);
         }
 
-        public List<RepairDefectInfos> GetRepairDefects(string num)
+        public List<RepairDefectInfos> GetRepairDefects(string serialNum)
         {
             string strSql = @"SELECT top 10000 a.aiid,a.serial_nbr,a.wks_id,a.create_date,a.defect_type_id,a.color,
                                   b.defect_type_desc as defect_type_name,b.defect_group_id,c.defect_group_name, c.defect_group_desc,
@@ -236,11 +236,11 @@ order by x.wks_visit_date desc) y ";
                            left join config_defect_type b  on a.defect_type_id=b.defect_type_id
                            left join config_defect_group c on b.defect_group_id=c.defect_group_id
                            left join config_workstation e  on a.wks_id=e.wks_id
-                           where a.serial_nbr='" + EscapeSql(num) + "' and a.process_code in ('MENDING','MEL') order by a.create_date desc";
+                           where a.serial_nbr='" + EscapeSql(serialNum) + "' and a.process_code in ('MENDING','MEL') order by a.create_date desc";
             return _idefectsRepository.Query<RepairDefectInfos>(strSql).ToList();
         }
 
-        public List<RepairDefectInfos> GetCYHJDefects(string num)
+        public List<RepairDefectInfos> GetCYHJDefects(string serialNum)
         {
             string strSql = @"SELECT top 10000 a.aiid,a.serial_nbr,a.wks_id,a.create_date,a.defect_type_id,a.color,
                                   b.defect_type_desc as defect_type_name,b.defect_group_id,c.defect_group_name, c.defect_group_desc,
@@ -256,11 +256,11 @@ order by x.wks_visit_date desc) y ";
                            left join config_defect_type b  on a.defect_type_id=b.defect_type_id
                            left join config_defect_group c on b.defect_group_id=c.defect_group_id
                            left join config_workstation e  on a.wks_id=e.wks_id
-                           where a.serial_nbr='" + EscapeSql(num) + "' and a.process_code = 'N40' order by a.create_date desc";
+                           where a.serial_nbr='" + EscapeSql(serialNum) + "' and a.process_code = 'N40' order by a.create_date desc";
             return _idefectsRepository.Query<RepairDefectInfos>(strSql).ToList();
         }
 
-        public List<RepairDefectInfos> getZWGBadInfo(string num)
+        public List<RepairDefectInfos> getZWGBadInfo(string serialNum)
         {
             string strSql = @"SELECT top 10000 a.aiid,a.serial_nbr,a.wks_id,a.create_date,a.defect_type_id,a.color,
                                   b.defect_type_desc as defect_type_name,b.defect_group_id,c.defect_group_name, c.defect_group_desc,
@@ -276,11 +276,11 @@ order by x.wks_visit_date desc) y ";
                            left join config_defect_type b  on a.defect_type_id=b.defect_type_id
                            left join config_defect_group c on b.defect_group_id=c.defect_group_id
                            left join config_workstation e  on a.wks_id=e.wks_id
-                           where a.serial_nbr='" + EscapeSql(num) + "' and a.process_code = 'CYHLCHECKZUPLOAD' order by a.create_date desc";
+                           where a.serial_nbr='" + EscapeSql(serialNum) + "' and a.process_code = 'CYHLCHECKZUPLOAD' order by a.create_date desc";
             return _idefectsRepository.Query<RepairDefectInfos>(strSql).ToList();
         }
 
-        public List<RepairDefectInfos> getFWGBadInfo(string num)
+        public List<RepairDefectInfos> getFWGBadInfo(string serialNum)
         {
             string strSql = @"SELECT top 10000 a.aiid,a.serial_nbr,a.wks_id,a.create_date,a.defect_type_id,a.color,
                                   b.defect_type_desc as defect_type_name,b.defect_group_id,c.defect_group_name, c.defect_group_desc,
@@ -296,7 +296,7 @@ order by x.wks_visit_date desc) y ";
                            left join config_defect_type b  on a.defect_type_id=b.defect_type_id
                            left join config_defect_group c on b.defect_group_id=c.defect_group_id
                            left join config_workstation e  on a.wks_id=e.wks_id
-                           where a.serial_nbr='" + EscapeSql(num) + "' and a.process_code = 'CYHLCHECKFUPLOAD' order by a.create_date desc";
+                           where a.serial_nbr='" + EscapeSql(serialNum) + "' and a.process_code = 'CYHLCHECKFUPLOAD' order by a.create_date desc";
             return _idefectsRepository.Query<RepairDefectInfos>(strSql).ToList();
         }
 
