@@ -390,19 +390,19 @@ order by x.wks_visit_date desc) y ";
 
             List<SerialLotInfo> bom = GetBomList(serial_nbr);
 
-            bool iscup = false;
+            bool supplierMatches = false;
             bool ispower = false;
 
             foreach (SerialLotInfo b in bom)
             {
                 if (info.cell_supplier == b.cell_supplier)
-                    iscup = true;
+                    supplierMatches = true;
 
                 if (info.cell_power == b.cell_power)
                     ispower = true;
             }
 
-            if (!iscup)
+            if (!supplierMatches)
                 return Lang.Get(131680, "此批次电池厂家为【{0}】与BOM中电池厂家不匹配！", info.cell_supplier);
 
             if (!ispower)
