@@ -533,8 +533,8 @@ order by x.wks_visit_date desc) y ";
 
         public string RepairInfoInput(RepairInfoRequset model)
         {
-            var material = _assemblyStatusRepository.QuerySingle(x => x.serial_nbr == model.SerialNbr);
-            if (material == null)
+            var module = _assemblyStatusRepository.QuerySingle(x => x.serial_nbr == model.SerialNbr);
+            if (module == null)
             {
                 return Lang.Get(131682, "序列号：【{0}】不存在，请检查是否生码", model.SerialNbr);
             }
@@ -574,8 +574,8 @@ order by x.wks_visit_date desc) y ";
                 var qCMode = new qc_visit()
                 {
                     serial_nbr = model.SerialNbr,
-                    schedule_nbr = material.workorder,//工单信息
-                    serial_status = material.serial_status,//序列码状态
+                    schedule_nbr = module.workorder,//工单信息
+                    serial_status = module.serial_status,//序列码状态
                     create_date = dataTime,
                     visit_type = model.RepairType == 1 ? "MS" : "M",//01串叠修 02叠修
                     wks_id = model.WksId,//返修机台
