@@ -560,15 +560,15 @@ order by x.wks_visit_date desc) y ";
 
             foreach (var data in model.DefectData)
             {
-                string sn = string.Empty;
+                string uniqueId = string.Empty;
 
                 if (model.RepairType == 2)
                 {
                     var defItem = defResult.Where(a => a.defect_type_id == data.DefectTypeId).FirstOrDefault();
                     if (defItem == null)
-                        sn = "";
+                        uniqueId = "";
                     else
-                        sn = defItem.UniqueId;
+                        uniqueId = defItem.UniqueId;
                 }
 
                 var qCMode = new qc_visit()
@@ -582,11 +582,11 @@ order by x.wks_visit_date desc) y ";
                     Operator = model.UserName,//返修站点
                     MendingOperator = model.Repairor, //返修人
                     changeNumber = Convert.ToInt32(data.DefectNumber),
-                    UniqueId = sn.IsEmpty() ? Guid.NewGuid().ToString() : sn,
+                    UniqueId = uniqueId.IsEmpty() ? Guid.NewGuid().ToString() : uniqueId,
                 };
 
                 qcList.Add(qCMode);
-                if (model.RepairType == 1 || sn.IsEmpty())
+                if (model.RepairType == 1 || uniqueId.IsEmpty())
                 {
                     var defItem = new defects()
                     {
