@@ -501,8 +501,8 @@ namespace WebMes_L8.Application.Services.Service.Preparation
                         returnStr = Lang.KH2(130387, "【代工生码】条码（{item}）插入assemblyBasis失败", new[] { item });
                         return returnStr;
                     }
-                    var temp = item.Substring(model.Prefix.Length);
-                    temp = temp.Substring(0, temp.Length - model.Suffix.Length);
+                    var serialWaterCode = item.Substring(model.Prefix.Length);
+                    serialWaterCode = serialWaterCode.Substring(0, serialWaterCode.Length - model.Suffix.Length);
                     var assemblyStatusData = new assembly_status()
                     {
                         serial_nbr = item,
@@ -521,7 +521,7 @@ namespace WebMes_L8.Application.Services.Service.Preparation
                         ny_result = "",
                         prefix = model.Prefix,
                         suffix = model.Suffix,
-                        waterCode = temp,
+                        waterCode = serialWaterCode,
                         ex_workorder = model.WorkOrder,
                         pack_workorder = model.WorkOrder,
                         pass_flag = ""
