@@ -957,8 +957,8 @@ namespace WebMes_L8.Application.Services.Service.Preparation
             // 返回值
             List<TransMoonTransWoRequest> reslist = new List<TransMoonTransWoRequest>();
             // 存在还未封箱的托盘
-            var wrap = "select * from pack_pallets where pallet_status = 0 and workorder = '" + EscapeSql(workOrder) + "'";
-            var unpackPallets = _packPalletsRepository.Query<pack_pallets>(wrap, false).ToList();
+            var unpackedSql = "select * from pack_pallets where pallet_status = 0 and workorder = '" + EscapeSql(workOrder) + "'";
+            var unpackPallets = _packPalletsRepository.Query<pack_pallets>(unpackedSql, false).ToList();
             if (unpackPallets.Count() > 0)
             {
                 throw new Exception("工单：" + workOrder + " 存在未封箱完成的托盘，请先进行托盘删托！");
