@@ -93,8 +93,8 @@ namespace WebMes_L8.Application.Services.Service.Material
             getRequest.part_type = request.part_type;
             // An existing row for the same attr_code and part_type is updated; otherwise a new row
             // is inserted. This makes the add an upsert on that pair.
-            var IsOrNo = _dfPartAttrRepository.GetPartAttr(getRequest);
-            if (IsOrNo != null)
+            var existing = _dfPartAttrRepository.GetPartAttr(getRequest);
+            if (existing != null)
             {
                 return _dfPartAttrRepository.EditPartAttr(request);
             }
