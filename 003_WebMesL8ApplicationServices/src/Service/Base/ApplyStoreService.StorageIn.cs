@@ -46,17 +46,17 @@ namespace WebMes_L8.Application.Services.Service.Base
             PackPalletData[] packPalletData = _packPalletsRepository.Query<PackPalletData>(sqlInfo, false);
             // The scanned values stay in the list and members are appended after them. A member
             // that was also scanned directly is added only once, so it is checked only once.
-            List<string> strArrayN = strArray.ToList();
+            List<string> palletNbrs = strArray.ToList();
             foreach (var d in packPalletData)
             {
-                if (strArrayN.Find(s => s == d.pallet_nbr) == null)
+                if (palletNbrs.Find(s => s == d.pallet_nbr) == null)
                 {
-                    strArrayN.Add(d.pallet_nbr);
+                    palletNbrs.Add(d.pallet_nbr);
                 }
             }
             // A blank line or a doubled comma in the scan produces an empty entry. The
             // IsNullOrEmpty check skips it without adding a row.
-            foreach (var nstr in strArrayN)
+            foreach (var nstr in palletNbrs)
             {
                 inputData = nstr;
                 if (!string.IsNullOrEmpty(inputData))
