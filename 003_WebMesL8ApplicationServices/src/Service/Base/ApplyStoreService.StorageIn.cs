@@ -56,9 +56,9 @@ namespace WebMes_L8.Application.Services.Service.Base
             }
             // A blank line or a doubled comma in the scan produces an empty entry. The
             // IsNullOrEmpty check skips it without adding a row.
-            foreach (var nstr in palletNbrs)
+            foreach (var palletNbr in palletNbrs)
             {
-                inputData = nstr;
+                inputData = palletNbr;
                 if (!string.IsNullOrEmpty(inputData))
                 {
                     var List = _packPalletsRepository.GetPalletInfoList(inputData);
