@@ -306,11 +306,11 @@ namespace WebMes_L8.Application.Services.Service.Inspection
                 // Letters come from ASCII 65 upward, so row must stay at 26 or below to remain
                 // within A–Z. For row=2 and column=3 the result is A3,A2,A1,B3,B2,B1.
                 byte[] btNumber = new byte[] { (byte)(i + 65) };//A的ASCII值是65
-                string number = Convert.ToString(Encoding.ASCII.GetString(btNumber));
+                string rowLetter = Convert.ToString(Encoding.ASCII.GetString(btNumber));
 
                 for (int j = column; j > 0; j--)
                 {
-                    lst.Add(number + j.ToString());
+                    lst.Add(rowLetter + j.ToString());
 
                 }
 
