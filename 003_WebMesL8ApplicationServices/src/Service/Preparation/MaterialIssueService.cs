@@ -535,7 +535,7 @@ namespace WebMes_L8.Application.Services.Service.Preparation
                         // lot. A change made from any lot applies to the whole material.
                         if (_configMatAttrRepository.QueryList(it => it.part_nbr == attr.PartNbr && it.attr_code == attr.AttrCode).Any())
                         {
-                            var exec = new config_mat_attr()
+                            var attrRow = new config_mat_attr()
                             {
                                 part_nbr = attr.PartNbr,
                                 attr_code = attr.AttrCode,
@@ -543,15 +543,15 @@ namespace WebMes_L8.Application.Services.Service.Preparation
                                 attr_value = attr.NewAttrValue,
                                 attr_valuecode = attr.NewAttrValueCode
                             };
-                            if (!_configMatAttrRepository.update(exec))
+                            if (!_configMatAttrRepository.update(attrRow))
                             {
                                 _unitOfWork.RollBackTran();
-                                return Lang.KH2(132515, "数据更新失败。【{0}】", JsonConvert.SerializeObject(exec));
+                                return Lang.KH2(132515, "数据更新失败。【{0}】", JsonConvert.SerializeObject(attrRow));
                             }
                         }
                         else
                         {
-                            var exec = new config_mat_attr()
+                            var attrRow = new config_mat_attr()
                             {
                                 part_nbr = attr.PartNbr,
                                 part_type = attr.PartType,
@@ -559,10 +559,10 @@ namespace WebMes_L8.Application.Services.Service.Preparation
                                 attr_value = attr.NewAttrValue,
                                 attr_valuecode = attr.NewAttrValueCode
                             };
-                            if (!_configMatAttrRepository.Insert(exec))
+                            if (!_configMatAttrRepository.Insert(attrRow))
                             {
                                 _unitOfWork.RollBackTran();
-                                return Lang.KH2(130397, "数据新增失败【{0}】", JsonConvert.SerializeObject(exec));
+                                return Lang.KH2(130397, "数据新增失败【{0}】", JsonConvert.SerializeObject(attrRow));
                             }
                         }
                     }
@@ -622,7 +622,7 @@ namespace WebMes_L8.Application.Services.Service.Preparation
 
                             if (_configMatCellAttrRepository.QueryList(it => it.lot_nbr == attr.LotNbr && it.attr_code == attr.AttrCode).Any())
                             {
-                                var exec = new config_mat_cell_attr()
+                                var attrRow = new config_mat_cell_attr()
                                 {
                                     lot_nbr = attr.LotNbr,
                                     part_nbr = attr.PartNbr,
@@ -630,15 +630,15 @@ namespace WebMes_L8.Application.Services.Service.Preparation
                                     attr_value = attr.NewAttrValue,
                                     attr_valuecode = attr.NewAttrValueCode
                                 };
-                                if (!_configMatCellAttrRepository.UpdateSingle(exec))
+                                if (!_configMatCellAttrRepository.UpdateSingle(attrRow))
                                 {
                                     _unitOfWork.RollBackTran();
-                                    return Lang.KH2(131652, "电池数据更新失败【{0}】", JsonConvert.SerializeObject(exec));
+                                    return Lang.KH2(131652, "电池数据更新失败【{0}】", JsonConvert.SerializeObject(attrRow));
                                 }
                             }
                             else
                             {
-                                var exec = new config_mat_cell_attr()
+                                var attrRow = new config_mat_cell_attr()
                                 {
                                     part_nbr = attr.PartNbr,
                                     lot_nbr = attr.LotNbr,
@@ -646,10 +646,10 @@ namespace WebMes_L8.Application.Services.Service.Preparation
                                     attr_value = attr.NewAttrValue,
                                     attr_valuecode = attr.NewAttrValueCode
                                 };
-                                if (!_configMatCellAttrRepository.Insert(exec))
+                                if (!_configMatCellAttrRepository.Insert(attrRow))
                                 {
                                     _unitOfWork.RollBackTran();
-                                    return Lang.KH2(131653, "电池数据新增失败【{0}】", JsonConvert.SerializeObject(exec));
+                                    return Lang.KH2(131653, "电池数据新增失败【{0}】", JsonConvert.SerializeObject(attrRow));
                                 }
                             }
                         }
@@ -676,7 +676,7 @@ namespace WebMes_L8.Application.Services.Service.Preparation
 
                             if (_configMatAttrRepository.QueryList(it => it.part_nbr == attr.PartNbr && it.attr_code == attr.AttrCode).Any())
                             {
-                                var exec = new config_mat_attr()
+                                var attrRow = new config_mat_attr()
                                 {
                                     part_nbr = attr.PartNbr,
                                     attr_code = attr.AttrCode,
@@ -684,15 +684,15 @@ namespace WebMes_L8.Application.Services.Service.Preparation
                                     attr_value = attr.NewAttrValue,
                                     attr_valuecode = attr.NewAttrValueCode
                                 };
-                                if (!_configMatAttrRepository.UpdateSingle(exec))
+                                if (!_configMatAttrRepository.UpdateSingle(attrRow))
                                 {
                                     _unitOfWork.RollBackTran();
-                                    return Lang.KH2(131648, "数据更新失败【{0}】", JsonConvert.SerializeObject(exec));
+                                    return Lang.KH2(131648, "数据更新失败【{0}】", JsonConvert.SerializeObject(attrRow));
                                 }
                             }
                             else
                             {
-                                var exec = new config_mat_attr()
+                                var attrRow = new config_mat_attr()
                                 {
                                     part_nbr = attr.PartNbr,
                                     part_type = attr.PartType,
@@ -700,10 +700,10 @@ namespace WebMes_L8.Application.Services.Service.Preparation
                                     attr_value = attr.NewAttrValue,
                                     attr_valuecode = attr.NewAttrValueCode
                                 };
-                                if (!_configMatAttrRepository.Insert(exec))
+                                if (!_configMatAttrRepository.Insert(attrRow))
                                 {
                                     _unitOfWork.RollBackTran();
-                                    return Lang.KH2(131649, "数据新增失败【{0}】", JsonConvert.SerializeObject(exec));
+                                    return Lang.KH2(131649, "数据新增失败【{0}】", JsonConvert.SerializeObject(attrRow));
                                 }
                             }
                         }
