@@ -1271,8 +1271,8 @@ namespace WebMes_L8.Application.Services.Service.Preparation
                     return Lang.KH2(130251, "【子批【{0}】】已绑定不能损坏", lotNbr);
                 }
 
-                var massLot = _packMaterialLotRepository.QuerySingle(it => it.lot_nbr == lotNbr && it.workorder == workorder);
-                if (massLot == null)
+                var materialLot = _packMaterialLotRepository.QuerySingle(it => it.lot_nbr == lotNbr && it.workorder == workorder);
+                if (materialLot == null)
                 {
                     _unitOfWork.RollBackTran();
                     return Lang.KH2(132529, "【子批【{0}】】数据不存在", lotNbr);
@@ -1289,7 +1289,7 @@ namespace WebMes_L8.Application.Services.Service.Preparation
                 // lot_qty 100 and lot_qty_remaining 30 adds 30 to damage_qty. The workorder and
                 // batch number are escaped with SqlValue because they are spliced into the SQL
                 // text.
-                string updateSQL = string.Format("update [dbo].[batches_OriginBatches]  SET damage_qty=damage_qty+{0}  WHERE workorder = '{1}' and orig_batch_nbr = '{2}'", massLot.lot_qty_remaining, SqlValue(massLot.workorder), SqlValue(massLot.orig_batch_nbr));
+                string updateSQL = string.Format("update [dbo].[batches_OriginBatches]  SET damage_qty=damage_qty+{0}  WHERE workorder = '{1}' and orig_batch_nbr = '{2}'", materialLot.lot_qty_remaining, SqlValue(materialLot.workorder), SqlValue(materialLot.orig_batch_nbr));
                 var updateRow = _originBatchesRepository.ExecuteSql(updateSQL);
 
                 // The parent update runs after the sub-lot is marked damaged but inside the same
@@ -1309,7 +1309,7 @@ namespace WebMes_L8.Application.Services.Service.Preparation
                     OperateUser = user,
                     CreateTime = DateTime.Now,
                     OperateTable = "pack_material_lot",
-                    OperateParam = JsonConvert.SerializeObject(massLot),
+                    OperateParam = JsonConvert.SerializeObject(materialLot),
                     OperateCount = 1
                 });
                 if (!insertIntoLog)
@@ -1361,13 +1361,13 @@ namespace WebMes_L8.Application.Services.Service.Preparation
                     throw new Exception(Lang.KH2(130251, "子批【{0}】已绑定机台，不能删除。", lotNbr));
 
                 }
-                var massLot = _packMaterialLotRepository.QuerySingle(it => it.lot_nbr == lotNbr && it.workorder == workorder);
-                if (massLot == null)
+                var materialLot = _packMaterialLotRepository.QuerySingle(it => it.lot_nbr == lotNbr && it.workorder == workorder);
+                if (materialLot == null)
                 {
                     throw new Exception(Lang.KH2(130254, "子批【{0}】数据不存在", lotNbr));
                 }
                 //子批已使用不能删
-                if (massLot.lot_qty_remaining < massLot.lot_qty)
+                if (materialLot.lot_qty_remaining < materialLot.lot_qty)
                 {
                     throw new Exception(Lang.KH2(132717, "子批【{0}】已经使用，不能删除。", lotNbr));
                 }
@@ -1376,7 +1376,7 @@ namespace WebMes_L8.Application.Services.Service.Preparation
                 // above ensures that remaining equals lot_qty, so the whole sub-lot amount is
                 // returned. For example, a 50-unit untouched sub-lot raises surplus_qty by 50. The
                 // match includes part_nbr as well as batch and workorder.
-                var sql2 = $"UPDATE [dbo].[batches_OriginBatches]  set surplus_qty = surplus_qty+{massLot.lot_qty_remaining}  where orig_batch_nbr  = '{SqlValue(massLot.orig_batch_nbr)}' and workorder ='{SqlValue(massLot.workorder)}' and part_nbr = '{SqlValue(massLot.part_nbr)}'";
+                var sql2 = $"UPDATE [dbo].[batches_OriginBatches]  set surplus_qty = surplus_qty+{materialLot.lot_qty_remaining}  where orig_batch_nbr  = '{SqlValue(materialLot.orig_batch_nbr)}' and workorder ='{SqlValue(materialLot.workorder)}' and part_nbr = '{SqlValue(materialLot.part_nbr)}'";
                 var updateRow = _originBatchesRepository.ExecuteSql(sql2);
 
                 if (updateRow < 1)
@@ -1402,7 +1402,7 @@ namespace WebMes_L8.Application.Services.Service.Preparation
                     OperateUser = user,
                     CreateTime = DateTime.Now,
                     OperateTable = "pack_material_lot",
-                    OperateParam = JsonConvert.SerializeObject(massLot),
+                    OperateParam = JsonConvert.SerializeObject(materialLot),
                     OperateCount = 1
                 });
                 if (!insertIntoLog)
