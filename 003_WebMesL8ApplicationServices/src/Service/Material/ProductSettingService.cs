@@ -179,7 +179,7 @@ namespace WebMes_L8.Application.Services.Service.Material
                     }
                 }
                 //【3】插入产品状态 False
-                var model1 = new New_ProductAuthorizedState()
+                var productState = new New_ProductAuthorizedState()
                 {
                     product_code = model.ProductCode,
                     family_code = model.FamilyCode,
@@ -191,7 +191,7 @@ namespace WebMes_L8.Application.Services.Service.Material
                 // The sign-off row starts as false, so a newly added product must go through
                 // SignProduct before it counts as signed. A product can still be deleted until
                 // then.
-                if (_productAuthorizedStateRepository.Insert(model1) <= 0)
+                if (_productAuthorizedStateRepository.Insert(productState) <= 0)
                 {
                     _unitOfWork.RollBackTran();
                     return Lang.KH2(131040, "产品状态插入异常");
@@ -330,7 +330,7 @@ namespace WebMes_L8.Application.Services.Service.Material
                     }
                 }
                 //【3】插入产品状态 False
-                var model1 = new New_ProductAuthorizedState()
+                var productState = new New_ProductAuthorizedState()
                 {
                     product_code = model.ProductCode,
                     family_code = model.FamilyCode,
@@ -339,7 +339,7 @@ namespace WebMes_L8.Application.Services.Service.Material
                     product_desc = model.ProductDesc,
                     family_desc = model.FamilyCode
                 };
-                if (_productAuthorizedStateRepository.Insert(model1) <= 0)
+                if (_productAuthorizedStateRepository.Insert(productState) <= 0)
                 {
                     _unitOfWork.RollBackTran();
                     return Lang.KH2(132370, "产品状态插入异常");
