@@ -197,7 +197,7 @@ namespace WebMes_L8.Application.Services.Service.Material
                     return Lang.KH2(131040, "产品状态插入异常");
                 }
                 //【4】插入产品
-                var model2 = new config_products()
+                var newProduct = new config_products()
                 {
                     product_code = model.ProductCode,
                     busbar_type_desc = model.BusBarDesc,
@@ -233,7 +233,7 @@ namespace WebMes_L8.Application.Services.Service.Material
                 // code and colour are filled with N/A or 0, and process_group_id is 0. The byte
                 // and short casts run in the default unchecked context, so a cell count of 300 is
                 // stored as 44.
-                if (_cfgProductRepository.Insert(model2) <= 0)
+                if (_cfgProductRepository.Insert(newProduct) <= 0)
                 {
                     _unitOfWork.RollBackTran();
                     return Lang.KH2(131041, "产品插入异常");
@@ -358,7 +358,7 @@ namespace WebMes_L8.Application.Services.Service.Material
                 // colour, process group and both code rules. The copy therefore starts with its
                 // source's serial and pallet code rules.
                 var product = productlist.FirstOrDefault();
-                var model2 = new config_products()
+                var newProduct = new config_products()
                 {
                     product_code = model.ProductCode,
                     busbar_type_desc = model.BusBarDesc,
@@ -392,7 +392,7 @@ namespace WebMes_L8.Application.Services.Service.Material
                     SerialCodeRule = product.SerialCodeRule,
                     PalletCodeRule = product.PalletCodeRule,
                 };
-                if (_cfgProductRepository.Insert(model2) <= 0)
+                if (_cfgProductRepository.Insert(newProduct) <= 0)
                 {
                     _unitOfWork.RollBackTran();
                     return Lang.KH2(132371, "产品插入异常");
