@@ -239,7 +239,7 @@ namespace WebMes_L8.Application.Services.Service.Material
                     return Lang.KH2(131041, "产品插入异常");
                 }
                 //【5】插入产品日志
-                var model3 = new config_products_log()
+                var productLog = new config_products_log()
                 {
                     product_code = model.ProductCode,
                     family_code = model.FamilyCode,
@@ -261,7 +261,7 @@ namespace WebMes_L8.Application.Services.Service.Material
                 // The log row repeats the ids just written together with the add action label,
                 // giving a snapshot of the product at creation. It is inserted before CommitTran
                 // so it belongs to the same unit.
-                if (_cfgProductLogRepository.Insert(model3) <= 0)
+                if (_cfgProductLogRepository.Insert(productLog) <= 0)
                 {
                     _unitOfWork.RollBackTran();
                     return Lang.KH2(131042, "产品日志插入异常");
@@ -398,7 +398,7 @@ namespace WebMes_L8.Application.Services.Service.Material
                     return Lang.KH2(132371, "产品插入异常");
                 }
                 //【5】插入产品日志
-                var model3 = new config_products_log()
+                var productLog = new config_products_log()
                 {
                     product_code = model.ProductCode,
                     family_code = model.FamilyCode,
@@ -419,7 +419,7 @@ namespace WebMes_L8.Application.Services.Service.Material
                 };
                 // The log takes process group, colour, weight and finished-goods code from the
                 // source and the rest from the form, with the copy-add action label.
-                if (_cfgProductLogRepository.Insert(model3) <= 0)
+                if (_cfgProductLogRepository.Insert(productLog) <= 0)
                 {
                     _unitOfWork.RollBackTran();
                     return Lang.KH2(132372, "产品日志插入异常");
@@ -561,7 +561,7 @@ namespace WebMes_L8.Application.Services.Service.Material
                 }
 
                 //【5】插入产品日志 Action 修改
-                var model3 = new config_products_log()
+                var productLog = new config_products_log()
                 {
                     product_code = model.ProductCode,
                     family_code = model.FamilyCode,
@@ -580,7 +580,7 @@ namespace WebMes_L8.Application.Services.Service.Material
                     feature_code = (short)model.FeatureCode,
                     PerformActions = "修改"
                 };
-                if (_cfgProductLogRepository.Insert(model3) <= 0)
+                if (_cfgProductLogRepository.Insert(productLog) <= 0)
                 {
                     _unitOfWork.RollBackTran();
                     return Lang.KH2(132372, "产品日志插入异常");
@@ -663,7 +663,7 @@ namespace WebMes_L8.Application.Services.Service.Material
                         continue;
                     }
                     //【5】插入产品日志
-                    var model3 = new config_products_log()
+                    var productLog = new config_products_log()
                     {
                         product_code = d,
                         family_code = product.family_code,
@@ -685,7 +685,7 @@ namespace WebMes_L8.Application.Services.Service.Material
                     // The log is written before any delete so it can copy the product's values
                     // while the row still exists. The rollback on a later failure also removes
                     // this log row.
-                    if (_cfgProductLogRepository.Insert(model3) <= 0)
+                    if (_cfgProductLogRepository.Insert(productLog) <= 0)
                     {
                         _unitOfWork.RollBackTran();
                         strListJson.Add(Lang.KH2(130347, "【产品：【{0}】】产品日志插入异常", d));
