@@ -430,16 +430,16 @@ namespace WebMes_L8.Application.Services.Service.Material
                 // Each source route is copied with its area, group, status and process type. The
                 // first failed insert rolls back everything, including the product rows above. A
                 // source with no routes simply copies nothing.
-                foreach (var product1 in productProcessList)
+                foreach (var process in productProcessList)
                 {
                     var productProcess = new config_product_process()
                     {
                         product_code = model.ProductCode,
-                        area_code = product1.area_code,
-                        process_group_id = product1.process_group_id,
-                        status_flag = product1.status_flag,
-                        ProcessTypeId = product1.ProcessTypeId,
-                        ProcessTypeName = product1.ProcessTypeName,
+                        area_code = process.area_code,
+                        process_group_id = process.process_group_id,
+                        status_flag = process.status_flag,
+                        ProcessTypeId = process.ProcessTypeId,
+                        ProcessTypeName = process.ProcessTypeName,
                     };
                     if (_productProcessRepository.InsertProductProcess(productProcess)<=0)
                     {
