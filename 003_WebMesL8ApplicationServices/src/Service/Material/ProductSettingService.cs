@@ -452,22 +452,22 @@ namespace WebMes_L8.Application.Services.Service.Material
                 var productEBomList = _cfgBomRepository.GetBomListByProduct(model.ChooseProductCode);
                 // BOM rows are copied field by field under the new product code. The source keeps
                 // its own rows, and the copy gets the same bom_id, primary part and loss ratio.
-                foreach (var product1 in productEBomList)
+                foreach (var bom in productEBomList)
                 {
                     var productBom = new config_bom()
                     {
                         product_code = model.ProductCode,
-                        bom_part_nbr = product1.bom_part_nbr,
-                        bom_id = product1.bom_id,
-                        is_primary = product1.is_primary,
-                        primary_part = product1.primary_part,
-                        process_code = product1.process_code,
-                        serial_requirement = product1.serial_requirement,
-                        uom = product1.uom,
-                        part_type = product1.part_type,
-                        part_type_desc = product1.part_type_desc,
-                        lost_ratio = product1.lost_ratio,
-                        gluetype = product1.gluetype,
+                        bom_part_nbr = bom.bom_part_nbr,
+                        bom_id = bom.bom_id,
+                        is_primary = bom.is_primary,
+                        primary_part = bom.primary_part,
+                        process_code = bom.process_code,
+                        serial_requirement = bom.serial_requirement,
+                        uom = bom.uom,
+                        part_type = bom.part_type,
+                        part_type_desc = bom.part_type_desc,
+                        lost_ratio = bom.lost_ratio,
+                        gluetype = bom.gluetype,
                     };
                     if (_cfgBomRepository.InsertBom(productBom)<=0)
                     {
