@@ -133,7 +133,7 @@ namespace WebMes_L8.Application.Services.Service.Material
         /// </summary>
         public string AddProduct(ProductModel model)
         {
-            var strJson = "";
+            var message = "";
             // All text fields and the five option ids must be set. FeatureCode is not checked
             // here, so zero or a negative code passes and is stored as given. This check runs
             // before BeginTran, so bad input opens no transaction.
@@ -266,7 +266,7 @@ namespace WebMes_L8.Application.Services.Service.Material
                     _unitOfWork.RollBackTran();
                     return Lang.KH2(131042, "产品日志插入异常");
                 }
-                // Commit only after all four inserts succeeded. strJson is still empty here, which
+                // Commit only after all four inserts succeeded. message is still empty here, which
                 // is the success result.
                 _unitOfWork.CommitTran();
             }
@@ -278,7 +278,7 @@ namespace WebMes_L8.Application.Services.Service.Material
                 _unitOfWork.RollBackTran();
                 throw new Exception(e.Message);
             }
-            return strJson;
+            return message;
         }
         #endregion
 
@@ -291,7 +291,7 @@ namespace WebMes_L8.Application.Services.Service.Material
         /// </summary>
         public string CopyProduct(ProductModel model)
         {
-            var strJson = "";
+            var message = "";
             // Same checks as AddProduct, plus a required source product code and a FeatureCode
             // greater than zero.
             if (string.IsNullOrEmpty(model.ProductCode) || string.IsNullOrEmpty(model.Edition) ||
@@ -483,11 +483,11 @@ namespace WebMes_L8.Application.Services.Service.Material
             catch (Exception e)
             {
                 _logger.LogError(e, e.Message + "--" + e.StackTrace);
-                strJson = Lang.KH2(130666, "执行异常");
+                message = Lang.KH2(130666, "执行异常");
                 _unitOfWork.RollBackTran();
             }
 
-            return strJson;
+            return message;
         }
         #endregion
 
@@ -498,7 +498,7 @@ namespace WebMes_L8.Application.Services.Service.Material
         /// </summary>
         public string EditProduct(ProductModel model)
         {
-            var strJson = "";
+            var message = "";
             if (string.IsNullOrEmpty(model.ProductCode) || string.IsNullOrEmpty(model.Edition) ||
                 string.IsNullOrEmpty(model.ProductDesc) || string.IsNullOrEmpty(model.FamilyCode) ||
                 string.IsNullOrEmpty(model.OperateTime) || string.IsNullOrEmpty(model.Operator) || string.IsNullOrEmpty(model.ChooseProductCode) || model.BusBarType <= 0 || model.CryType <= 0 || model.ModSpec <= 0 || model.CellQty <= 0 || model.ProcessType <= 0)
@@ -591,11 +591,11 @@ namespace WebMes_L8.Application.Services.Service.Material
             catch (Exception e)
             {
                 _logger.LogError(e, e.Message + "--" + e.StackTrace);
-                strJson = Lang.KH2(130666, "执行异常");
+                message = Lang.KH2(130666, "执行异常");
                 _unitOfWork.RollBackTran();
             }
 
-            return strJson;
+            return message;
         }
         #endregion
 
@@ -869,7 +869,7 @@ namespace WebMes_L8.Application.Services.Service.Material
         /// </summary>
         public string AddEBom(EBomModel model)
         {
-            var strJson = "";
+            var message = "";
             //【0】表单验证
             var validator = new EBomModelValidator();
             var result = validator.Validate(model);
@@ -914,9 +914,9 @@ namespace WebMes_L8.Application.Services.Service.Material
             catch (Exception e)
             {
                 _logger.LogError(e, e.Message + "--" + e.StackTrace);
-                strJson = Lang.KH2(130666, "执行异常");
+                message = Lang.KH2(130666, "执行异常");
             }
-            return strJson;
+            return message;
         }
         /// <summary>
         /// Adds many BOM rows, each checked and inserted on its own with no transaction, so rows
@@ -1064,7 +1064,7 @@ namespace WebMes_L8.Application.Services.Service.Material
         /// </summary>
         public string AddProcessGroup(ProcessGroupModel model)
         {
-            var strJson = "";
+            var message = "";
             if (string.IsNullOrEmpty(model.ProductCode) || string.IsNullOrEmpty(model.AreaCode) ||string.IsNullOrEmpty(model.ProcessTypeName)  || model.ProcessGroupId <= 0 || model.ProcessTypeId<=0)
             {
                 return Lang.KH2(130821, "参数错误");
@@ -1094,9 +1094,9 @@ namespace WebMes_L8.Application.Services.Service.Material
             catch (Exception e)
             {
                 _logger.LogError(e, e.Message + "--" + e.StackTrace);
-                strJson = Lang.KH2(130666, "执行异常");
+                message = Lang.KH2(130666, "执行异常");
             }
-            return strJson;
+            return message;
         }
         /// <summary>
         /// Deletes routes one by one with no transaction. Existence and deletion use product, area
@@ -1174,7 +1174,7 @@ namespace WebMes_L8.Application.Services.Service.Material
         /// </summary>
         public string UpdateProductSerialCodeRule(ProductCodeRoleModel model)
         {
-            var strJson = "";
+            var message = "";
             if (string.IsNullOrEmpty(model.ProductCode))
             {
                 return Lang.KH2(131509, "请先选择产品");
@@ -1189,7 +1189,7 @@ namespace WebMes_L8.Application.Services.Service.Material
             {
                 return Lang.KH2(132388, "执行失败");
             }
-            return strJson;
+            return message;
         }
 
         /// <summary>
@@ -1199,7 +1199,7 @@ namespace WebMes_L8.Application.Services.Service.Material
         /// </summary>
         public string UpdateProductPalletCodeRule(ProductCodeRoleModel model)
         {
-            var strJson = "";
+            var message = "";
             if (string.IsNullOrEmpty(model.ProductCode))
             {
                 return Lang.KH2(131509, "请先选择产品");
@@ -1220,9 +1220,9 @@ namespace WebMes_L8.Application.Services.Service.Material
             catch (Exception e)
             {
                 _logger.LogError(e, e.Message + "--" + e.StackTrace);
-                strJson = Lang.KH2(130666, "执行异常");
+                message = Lang.KH2(130666, "执行异常");
             }
-            return strJson;
+            return message;
         }
         #endregion
     }
