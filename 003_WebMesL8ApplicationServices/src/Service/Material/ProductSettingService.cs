@@ -616,7 +616,7 @@ namespace WebMes_L8.Application.Services.Service.Material
             {
                 return Lang.KH2(131500, "没有选则产品");
             }
-            var strListJson = new List<string>();
+            var errorList = new List<string>();
             foreach (var d in productList)
             {
                 try
@@ -632,7 +632,7 @@ namespace WebMes_L8.Application.Services.Service.Material
                         // Only this product is skipped; products later in the list are still
                         // processed and reported.
                         _unitOfWork.RollBackTran();
-                        strListJson.Add(Lang.KH2(130512, "【产品：【{0}】】已绑定工单：【{1}】，无法删除该产品", d, workOrder[0].workorder));
+                        errorList.Add(Lang.KH2(130512, "【产品：【{0}】】已绑定工单：【{1}】，无法删除该产品", d, workOrder[0].workorder));
                         continue;
                     }
                     //【2】判断选中产品是否已存在，不存在 直接返回
@@ -640,7 +640,7 @@ namespace WebMes_L8.Application.Services.Service.Material
                     if (!productlist.Any() || productlist.FirstOrDefault() == null)
                     {
                         _unitOfWork.RollBackTran();
-                        strListJson.Add(Lang.KH2(130359, "【产品：【{0}】】选中的产品数据已不存在", d));
+                        errorList.Add(Lang.KH2(130359, "【产品：【{0}】】选中的产品数据已不存在", d));
                         continue;
                     }
                     // product is kept so the delete log can record its stored values.
@@ -650,7 +650,7 @@ namespace WebMes_L8.Application.Services.Service.Material
                     if (state == null)
                     {
                         _unitOfWork.RollBackTran();
-                        strListJson.Add(Lang.KH2(130360, "【产品：【{0}】】选中的产品数据状态已不存在", d));
+                        errorList.Add(Lang.KH2(130360, "【产品：【{0}】】选中的产品数据状态已不存在", d));
                         continue;
                     }
                     //【4】查询产品状态为签核 则不允许删除
@@ -659,7 +659,7 @@ namespace WebMes_L8.Application.Services.Service.Material
                         // Only unsigned products can be deleted. Sign-off must be withdrawn first,
                         // and withdrawal is itself refused while a work order is bound.
                         _unitOfWork.RollBackTran();
-                        strListJson.Add(Lang.KH2(130353, "【产品：【{0}】】已签核的产品无法删除", d));
+                        errorList.Add(Lang.KH2(130353, "【产品：【{0}】】已签核的产品无法删除", d));
                         continue;
                     }
                     //【5】插入产品日志
@@ -688,14 +688,14 @@ namespace WebMes_L8.Application.Services.Service.Material
                     if (_cfgProductLogRepository.Insert(productLog) <= 0)
                     {
                         _unitOfWork.RollBackTran();
-                        strListJson.Add(Lang.KH2(130347, "【产品：【{0}】】产品日志插入异常", d));
+                        errorList.Add(Lang.KH2(130347, "【产品：【{0}】】产品日志插入异常", d));
                         continue;
                     }
                     //【6】删除产品
                     if (!_cfgProductRepository.DeleteProduct(d))
                     {
                         _unitOfWork.RollBackTran();
-                        strListJson.Add(Lang.KH2(130350, "【产品：【{0}】】删除产品异常", d));
+                        errorList.Add(Lang.KH2(130350, "【产品：【{0}】】删除产品异常", d));
                         continue;
                     }
                     //【7】删除产品工艺BOM
@@ -706,7 +706,7 @@ namespace WebMes_L8.Application.Services.Service.Material
                         if (!_cfgBomRepository.DeleteAllBom(d))
                         {
                             _unitOfWork.RollBackTran();
-                            strListJson.Add(Lang.KH2(130349, "【产品：【{0}】】删除EBOM异常", d));
+                            errorList.Add(Lang.KH2(130349, "【产品：【{0}】】删除EBOM异常", d));
                             continue;
                         }
                     }
@@ -718,7 +718,7 @@ namespace WebMes_L8.Application.Services.Service.Material
                         if (!_productProcessRepository.DeleteProductProcessAll(d))
                         {
                             _unitOfWork.RollBackTran();
-                            strListJson.Add(Lang.KH2(130352, "【产品：【{0}】】删除流程组异常", d));
+                            errorList.Add(Lang.KH2(130352, "【产品：【{0}】】删除流程组异常", d));
                             continue;
                         }
                     }
@@ -726,7 +726,7 @@ namespace WebMes_L8.Application.Services.Service.Material
                     if (!_productAuthorizedStateRepository.DeleteProductState(d))
                     {
                         _unitOfWork.RollBackTran();
-                        strListJson.Add(Lang.KH2(130351, "【产品：【{0}】】删除产品状态异常", d));
+                        errorList.Add(Lang.KH2(130351, "【产品：【{0}】】删除产品状态异常", d));
                         continue;
                     }
                     // The sign-off row is removed last, after the product, BOM and routes, and the
@@ -738,11 +738,11 @@ namespace WebMes_L8.Application.Services.Service.Material
                     // An exception rolls back only the current product. The loop then moves on to
                     // the next product.
                     _logger.LogError(e, e.Message + "--" + e.StackTrace);
-                    strListJson.Add(Lang.KH2(130355, "【产品；【{0}】】执行异常", d));
+                    errorList.Add(Lang.KH2(130355, "【产品；【{0}】】执行异常", d));
                     _unitOfWork.RollBackTran();
                 }
             }
-            return string.Join(",", strListJson);
+            return string.Join(",", errorList);
         }
         #endregion
 
@@ -762,7 +762,7 @@ namespace WebMes_L8.Application.Services.Service.Material
             {
                 return Lang.KH2(131500, "没有选择产品");
             }
-            var strListJson = new List<string>();
+            var errorList = new List<string>();
             foreach (var d in productList)
             {
                 try
@@ -775,7 +775,7 @@ namespace WebMes_L8.Application.Services.Service.Material
                     if (!productlist.Any() || productlist.FirstOrDefault() == null)
                     {
                         _unitOfWork.RollBackTran();
-                        strListJson.Add(Lang.KH2(130359, "【产品：【{0}】】选中的产品数据已不存在", d));
+                        errorList.Add(Lang.KH2(130359, "【产品：【{0}】】选中的产品数据已不存在", d));
                         continue;
                     }
                     //【2】查询产品状态是否存在
@@ -783,7 +783,7 @@ namespace WebMes_L8.Application.Services.Service.Material
                     if (state == null)
                     {
                         _unitOfWork.RollBackTran();
-                        strListJson.Add(Lang.KH2(130360, "【产品：【{0}】】选中的产品数据状态已不存在", d));
+                        errorList.Add(Lang.KH2(130360, "【产品：【{0}】】选中的产品数据状态已不存在", d));
                         continue;
                     }
                     //【3】如何状态为TRUE 且想要更新的状态为1，直接返回“该产品已签核，无需操作”
@@ -792,7 +792,7 @@ namespace WebMes_L8.Application.Services.Service.Material
                         // Signing an already signed product is reported and skipped without
                         // touching the row.
                         _unitOfWork.RollBackTran();
-                        strListJson.Add(Lang.KH2(130357, "【产品：【{0}】】该产品已签核，无需操作", d));
+                        errorList.Add(Lang.KH2(130357, "【产品：【{0}】】该产品已签核，无需操作", d));
                         continue;
                     }
 
@@ -807,8 +807,8 @@ namespace WebMes_L8.Application.Services.Service.Material
                         if (workOrder.Count != 0)
                         {
                             _unitOfWork.RollBackTran();
-                            strListJson.Add(Lang.KH2(130513, "【产品：【{0}】】已绑定工单：【{1}】，无法退签该产品", d, workOrder[0].workorder));
-                            return string.Join(",", strListJson);
+                            errorList.Add(Lang.KH2(130513, "【产品：【{0}】】已绑定工单：【{1}】，无法退签该产品", d, workOrder[0].workorder));
+                            return string.Join(",", errorList);
                         }
                     }
 
@@ -820,14 +820,14 @@ namespace WebMes_L8.Application.Services.Service.Material
                         // guards above, the only cases that reach UpdateState are signed with 0
                         // and no work orders, unsigned with 1, and any other State value.
                         _unitOfWork.RollBackTran();
-                        strListJson.Add(Lang.KH2(130358, "【产品：【{0}】】该产品状态是未签核，无需操作", d));
+                        errorList.Add(Lang.KH2(130358, "【产品：【{0}】】该产品状态是未签核，无需操作", d));
                         continue;
                     }
                     //【6】修改状态
                     if (!_productAuthorizedStateRepository.UpdateState(d, model.State))
                     {
                         _unitOfWork.RollBackTran();
-                        strListJson.Add(Lang.KH2(130348, "【产品：【{0}】】修改状态失败", d));
+                        errorList.Add(Lang.KH2(130348, "【产品：【{0}】】修改状态失败", d));
                         continue;
                     }
 
@@ -836,11 +836,11 @@ namespace WebMes_L8.Application.Services.Service.Material
                 catch (Exception e)
                 {
                     _logger.LogError(e, e.Message + "--" + e.StackTrace);
-                    strListJson.Add(Lang.KH2(130355, "【产品；【{0}】】执行异常", d));
+                    errorList.Add(Lang.KH2(130355, "【产品；【{0}】】执行异常", d));
                     _unitOfWork.RollBackTran();
                 }
             }
-            return string.Join(",", strListJson);
+            return string.Join(",", errorList);
         }
         #endregion
 
@@ -931,7 +931,7 @@ namespace WebMes_L8.Application.Services.Service.Material
                 return Lang.KH2(131503, "提交值为空");
             }
 
-            var strListJson = new List<string>();
+            var errorList = new List<string>();
             foreach (var b in bomList)
             {
                 try
@@ -941,7 +941,7 @@ namespace WebMes_L8.Application.Services.Service.Material
                     var result = validator.Validate(b);
                     if (!result.IsValid)
                     {
-                        strListJson.Add("【EBom：" + b.BomPartNbr + "】" + result.Errors[0].ErrorMessage);
+                        errorList.Add("【EBom：" + b.BomPartNbr + "】" + result.Errors[0].ErrorMessage);
                         continue;
                     }
 
@@ -950,7 +950,7 @@ namespace WebMes_L8.Application.Services.Service.Material
                     // the part category settings.
                     if (string.IsNullOrEmpty(b.Uom))
                     {
-                        strListJson.Add(Lang.KH2(130511, "【EBom：【{0}】】未获取到物料类别单位，请到[物料信息]-[物料分类]内不全信息", b.BomPartNbr, b.PartTypeDesc));
+                        errorList.Add(Lang.KH2(130511, "【EBom：【{0}】】未获取到物料类别单位，请到[物料信息]-[物料分类]内不全信息", b.BomPartNbr, b.PartTypeDesc));
                         continue;
                     }
                     //【1】检验是否已经存在同一个料号
@@ -966,7 +966,7 @@ namespace WebMes_L8.Application.Services.Service.Material
                     {
                         // The part must already exist as a master part. Unlike AddProduct, nothing
                         // is created here, and the row is reported as missing raw material.
-                        strListJson.Add(Lang.KH2(130343, "【EBom：【{0}】】原材料不存在", b.BomPartNbr));
+                        errorList.Add(Lang.KH2(130343, "【EBom：【{0}】】原材料不存在", b.BomPartNbr));
                         continue;
                     }
 
@@ -989,16 +989,16 @@ namespace WebMes_L8.Application.Services.Service.Material
                     // Unlike AddEBom, this batch path also stores gluetype from the submitted row.
                     if (_cfgBomRepository.InsertBom(bom) <= 0)
                     {
-                        strListJson.Add(Lang.KH2(130345, "【EBOM：【{0}】】插入失败", b.BomPartNbr));
+                        errorList.Add(Lang.KH2(130345, "【EBOM：【{0}】】插入失败", b.BomPartNbr));
                     }
                 }
                 catch (Exception e)
                 {
                     _logger.LogError(e, e.Message + "--" + e.StackTrace);
-                    strListJson.Add(Lang.KH2(130344, "【EBom：【{0}】】执行异常", b.BomPartNbr));
+                    errorList.Add(Lang.KH2(130344, "【EBom：【{0}】】执行异常", b.BomPartNbr));
                 }
             }
-            return string.Join(",", strListJson);
+            return string.Join(",", errorList);
         }
         /// <summary>
         /// Removes BOM rows by product and part number, each on its own with no transaction. A pair
@@ -1012,7 +1012,7 @@ namespace WebMes_L8.Application.Services.Service.Material
                 return Lang.KH2(132359, "参数错误");
             }
 
-            var strListJson = new List<string>();
+            var errorList = new List<string>();
             foreach (var b in bomLotList)
             {
                 try
@@ -1020,22 +1020,22 @@ namespace WebMes_L8.Application.Services.Service.Material
                     //【1】检验是否已经存在同一个料号
                     if (!_cfgBomRepository.GetUniqueList(b.ProductCode, b.BomPartNbr).Any())
                     {
-                        strListJson.Add(Lang.KH2(130341, "【EBom：【{0}】】不存在，无法删除", b.BomPartNbr));
+                        errorList.Add(Lang.KH2(130341, "【EBom：【{0}】】不存在，无法删除", b.BomPartNbr));
                         continue;
                     }
                     //【2】删除数据
                     if (!_cfgBomRepository.DeleteBom(b.ProductCode, b.BomPartNbr))
                     {
-                        strListJson.Add(Lang.KH2(130342, "【EBom：【{0}】】删除失败", b.BomPartNbr));
+                        errorList.Add(Lang.KH2(130342, "【EBom：【{0}】】删除失败", b.BomPartNbr));
                     }
                 }
                 catch (Exception e)
                 {
                     _logger.LogError(e, e.Message + "--" + e.StackTrace);
-                    strListJson.Add(Lang.KH2(130344, "【EBom：【{0}】】执行异常", b.BomPartNbr));
+                    errorList.Add(Lang.KH2(130344, "【EBom：【{0}】】执行异常", b.BomPartNbr));
                 }
             }
-            return string.Join(",", strListJson);
+            return string.Join(",", errorList);
         }
         #endregion
 
@@ -1111,7 +1111,7 @@ namespace WebMes_L8.Application.Services.Service.Material
                 return Lang.KH2(132385, "请先选择流程");
             }
 
-            var strListJson = new List<string>();
+            var errorList = new List<string>();
             foreach (var t in productList)
             {
                 try
@@ -1122,28 +1122,28 @@ namespace WebMes_L8.Application.Services.Service.Material
 
                         // These three messages are built as literal text with the process type id
                         // rather than through Lang.KH2.
-                        strListJson.Add($"【流程类型：{t.ProcessTypeId}】没有此流程");
+                        errorList.Add($"【流程类型：{t.ProcessTypeId}】没有此流程");
                         continue;
                     }
                     //【2】查询是否已经被绑定
                     if (_workOrderRepository.GetWoListWithProductAndArea(t.ProductCode, t.AreaCode, t.ProcessGroupId).Any())
                     {
-                        strListJson.Add($"【流程类型：{t.ProcessTypeId}】流程已被使用");
+                        errorList.Add($"【流程类型：{t.ProcessTypeId}】流程已被使用");
                         continue;
                     }
                     //【3】删除流程
                     if (!_productProcessRepository.DeleteProductProcessByProductAndArea(t.ProductCode, t.AreaCode, t.ProcessTypeId))
                     {
-                        strListJson.Add($"【流程类型：{t.ProcessTypeId}】删除失败");
+                        errorList.Add($"【流程类型：{t.ProcessTypeId}】删除失败");
                     }
                 }
                 catch (Exception e)
                 {
                     _logger.LogError(e, e.Message + "--" + e.StackTrace);
-                    strListJson.Add(Lang.KH2(130362, "【流程类型：【{0}】】执行异常", t.ProcessTypeId.ToString()));
+                    errorList.Add(Lang.KH2(130362, "【流程类型：【{0}】】执行异常", t.ProcessTypeId.ToString()));
                 }
             }
-            return string.Join(",", strListJson);
+            return string.Join(",", errorList);
         }
         #endregion
 
