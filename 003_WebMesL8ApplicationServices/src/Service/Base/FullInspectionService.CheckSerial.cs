@@ -118,9 +118,9 @@ namespace WebMes_L8.Application.Services.Service.Base
                     break;
             }
             var v_iv_data = _ivRepository.GetDataBySql(v_sql);
-            serial_iv v_current_flag = new BaseService<serial_iv>().ConvertDynamicGetFirst(v_iv_data);
+            serial_iv v_iv = new BaseService<serial_iv>().ConvertDynamicGetFirst(v_iv_data);
             // No iv row, or no current measured, means electrical performance was not tested.
-            if (v_current_flag == null || v_current_flag.v_current == null)
+            if (v_iv == null || v_iv.v_current == null)
             {
                 return Lang.KH2(131020L, "电性能未测试!!!");
             }
@@ -148,12 +148,12 @@ namespace WebMes_L8.Application.Services.Service.Base
                     switch (item.Value)
                     {
                         case "ISC":
-                            v_current_qadata = Convert.ToDecimal(v_current_flag.v_current);
+                            v_current_qadata = Convert.ToDecimal(v_iv.v_current);
                             break;
 
 
                         case "IPM":
-                            v_current_qadata = Convert.ToDecimal(v_current_flag.v_current);
+                            v_current_qadata = Convert.ToDecimal(v_iv.v_current);
                             break;
                         case "≤IPM<":
                         case "≤IPM＜":
@@ -161,16 +161,16 @@ namespace WebMes_L8.Application.Services.Service.Base
                         case "<=IPM<":
                             // Half-open range [Min, Max). With Min 9.0 and Max 9.5, a current of
                             // 9.5 is rejected here but accepted by the ≤…≤ cases.
-                            if (v_current_flag.v_current != null
-                            && (Convert.ToDecimal(v_current_flag.v_current) > item.Max ||
-                            Convert.ToDecimal(v_current_flag.v_current) < item.Min ||
-                            Convert.ToDecimal(v_current_flag.v_current) == item.Max))
+                            if (v_iv.v_current != null
+                            && (Convert.ToDecimal(v_iv.v_current) > item.Max ||
+                            Convert.ToDecimal(v_iv.v_current) < item.Min ||
+                            Convert.ToDecimal(v_iv.v_current) == item.Max))
                             {
                                 v_out_count += 1;
                             }
                             else
                             {
-                                v_current_qadata = Convert.ToDecimal(v_current_flag.v_current);
+                                v_current_qadata = Convert.ToDecimal(v_iv.v_current);
                             }
                             break;
                         // Closed range [Min, Max]. Both bounds are accepted.
@@ -178,60 +178,60 @@ namespace WebMes_L8.Application.Services.Service.Base
                         case "<=IPM≤":
                         case "≤IPM<=":
                         case "<=IPM<=":
-                            if (v_current_flag.v_current != null
-                                && (Convert.ToDecimal(v_current_flag.v_current) > item.Max ||
-                                Convert.ToDecimal(v_current_flag.v_current) < item.Min))
+                            if (v_iv.v_current != null
+                                && (Convert.ToDecimal(v_iv.v_current) > item.Max ||
+                                Convert.ToDecimal(v_iv.v_current) < item.Min))
                             {
                                 v_out_count += 1;
                             }
                             else
                             {
-                                v_current_qadata = Convert.ToDecimal(v_current_flag.v_current);
+                                v_current_qadata = Convert.ToDecimal(v_iv.v_current);
                             }
                             break;
                         // Open range (Min, Max). Both bounds are rejected.
                         case "<IPM<":
                         case "＜IPM＜":
-                            if (v_current_flag.v_current != null
-                            && (item.Min >= Convert.ToDecimal(v_current_flag.v_current) ||
-                            Convert.ToDecimal(v_current_flag.v_current) >= item.Max))
+                            if (v_iv.v_current != null
+                            && (item.Min >= Convert.ToDecimal(v_iv.v_current) ||
+                            Convert.ToDecimal(v_iv.v_current) >= item.Max))
                             {
                                 v_out_count += 1;
                             }
                             else
                             {
-                                v_current_qadata = Convert.ToDecimal(v_current_flag.v_current);
+                                v_current_qadata = Convert.ToDecimal(v_iv.v_current);
                             }
                             break;
                         case "≤ISC<":
                         case "≤ISC＜":
                         case "<=ISC＜":
                         case "<=ISC<":
-                            if (v_current_flag.v_current != null
-                               && (Convert.ToDecimal(v_current_flag.v_current) > item.Max ||
-                               Convert.ToDecimal(v_current_flag.v_current) < item.Min ||
-                               Convert.ToDecimal(v_current_flag.v_current) == item.Max))
+                            if (v_iv.v_current != null
+                               && (Convert.ToDecimal(v_iv.v_current) > item.Max ||
+                               Convert.ToDecimal(v_iv.v_current) < item.Min ||
+                               Convert.ToDecimal(v_iv.v_current) == item.Max))
                             {
                                 v_out_count += 1;
                             }
                             else
                             {
-                                v_current_qadata = Convert.ToDecimal(v_current_flag.v_current);
+                                v_current_qadata = Convert.ToDecimal(v_iv.v_current);
                             }
                             break;
                         case "≤ISC≤":
                         case "<=ISC≤":
                         case "≤ISC<=":
                         case "<=ISC<=":
-                            if (v_current_flag.v_current != null
-                                && (Convert.ToDecimal(v_current_flag.v_current) > item.Max ||
-                                Convert.ToDecimal(v_current_flag.v_current) < item.Min))
+                            if (v_iv.v_current != null
+                                && (Convert.ToDecimal(v_iv.v_current) > item.Max ||
+                                Convert.ToDecimal(v_iv.v_current) < item.Min))
                             {
                                 v_out_count += 1;
                             }
                             else
                             {
-                                v_current_qadata = Convert.ToDecimal(v_current_flag.v_current);
+                                v_current_qadata = Convert.ToDecimal(v_iv.v_current);
                             }
                             break;
                         // Range (Min, Max]. Min is rejected and Max is accepted.
@@ -239,28 +239,28 @@ namespace WebMes_L8.Application.Services.Service.Base
                         case "＜ISC≤":
                         case "<ISC<=":
                         case "＜ISC<=":
-                            if (v_current_flag.v_current != null
-                               && (Convert.ToDecimal(v_current_flag.v_current) > item.Max ||
-                               Convert.ToDecimal(v_current_flag.v_current) < item.Min || Convert.ToDecimal(v_current_flag.v_current) == item.Min))
+                            if (v_iv.v_current != null
+                               && (Convert.ToDecimal(v_iv.v_current) > item.Max ||
+                               Convert.ToDecimal(v_iv.v_current) < item.Min || Convert.ToDecimal(v_iv.v_current) == item.Min))
                             {
                                 v_out_count += 1;
                             }
                             else
                             {
-                                v_current_qadata = Convert.ToDecimal(v_current_flag.v_current);
+                                v_current_qadata = Convert.ToDecimal(v_iv.v_current);
                             }
                             break;
                         case "<ISC<":
                         case "＜ISC＜":
-                            if (v_current_flag.v_current != null
-                            && (item.Min >= Convert.ToDecimal(v_current_flag.v_current) ||
-                            Convert.ToDecimal(v_current_flag.v_current) >= item.Max))
+                            if (v_iv.v_current != null
+                            && (item.Min >= Convert.ToDecimal(v_iv.v_current) ||
+                            Convert.ToDecimal(v_iv.v_current) >= item.Max))
                             {
                                 v_out_count = v_out_count + 1;
                             }
                             else
                             {
-                                v_current_qadata = Convert.ToDecimal(v_current_flag.v_current);
+                                v_current_qadata = Convert.ToDecimal(v_iv.v_current);
                                 break;
                             }
                             break;
@@ -367,7 +367,7 @@ namespace WebMes_L8.Application.Services.Service.Base
             // 9.12.
             if (v_current_info.v_customer == "JK")
             {
-                v_current_flag.v_current = Math.Round(Convert.ToDecimal(v_current_flag.v_current), 2).ToString();
+                v_iv.v_current = Math.Round(Convert.ToDecimal(v_iv.v_current), 2).ToString();
             }
       
             var v_power_grade = string.Empty;
@@ -379,10 +379,10 @@ namespace WebMes_L8.Application.Services.Service.Base
             var v_sql3 = @"select  * from mes_main.dbo.config_transfer_wo a
 					       where a.workorder = '" + EscapeSqlLiteral(v_assembly.workorder) + @"'
 					       and  (a.final_grade='" + EscapeSqlLiteral(v_final_grade.v_final_grade) + @"' or a.final_grade='ALL')
-					       and '" + EscapeSqlLiteral(v_current_flag.v_pmax) + @"'>=a.lower_power
-					       and '" + EscapeSqlLiteral(v_current_flag.v_pmax) + @"'<a.upper_power
-				           and '" + EscapeSqlLiteral(v_current_flag.v_current) + @"'>=a.lower_current
-			    	       and '" + EscapeSqlLiteral(v_current_flag.v_current) + @"'<a.upper_current
+					       and '" + EscapeSqlLiteral(v_iv.v_pmax) + @"'>=a.lower_power
+					       and '" + EscapeSqlLiteral(v_iv.v_pmax) + @"'<a.upper_power
+				           and '" + EscapeSqlLiteral(v_iv.v_current) + @"'>=a.lower_current
+			    	       and '" + EscapeSqlLiteral(v_iv.v_current) + @"'<a.upper_current
 					       and (a.qc_type='" + v_qc_type + @"' or a.qc_type='ALL')
 						   and a.grade_type='>=<'";
             var v_transfer_data = _configTransferWORepository.GetAssemblyStatusBySql(v_sql3);
@@ -403,10 +403,10 @@ namespace WebMes_L8.Application.Services.Service.Base
                 v_sql3 = @"select  * from mes_main.dbo.config_transfer_wo a
 					       where a.workorder = '" + EscapeSqlLiteral(v_assembly.workorder) + @"'
 					       and  (a.final_grade='" + EscapeSqlLiteral(v_final_grade.v_final_grade) + @"' or a.final_grade='ALL')
-					       and '" + EscapeSqlLiteral(v_current_flag.v_pmax) + @"'>a.lower_power
-					       and '" + EscapeSqlLiteral(v_current_flag.v_pmax) + @"'<=a.upper_power
-				          and '" + EscapeSqlLiteral(v_current_flag.v_current) + @"'>a.lower_current
-			    	       and '" + EscapeSqlLiteral(v_current_flag.v_current) + @"'<=a.upper_current
+					       and '" + EscapeSqlLiteral(v_iv.v_pmax) + @"'>a.lower_power
+					       and '" + EscapeSqlLiteral(v_iv.v_pmax) + @"'<=a.upper_power
+				          and '" + EscapeSqlLiteral(v_iv.v_current) + @"'>a.lower_current
+			    	       and '" + EscapeSqlLiteral(v_iv.v_current) + @"'<=a.upper_current
 					       and (a.qc_type='" + v_qc_type + @"' or a.qc_type='ALL')
 						   and a.grade_type='>=<'";
                 v_transfer_data = _configTransferWORepository.GetAssemblyStatusBySql(v_sql3);
