@@ -255,7 +255,7 @@ namespace WebMes_L8.Application.Services.Service.Base
                 return Lang.KH2(132476, "组件【{0}】未查到生码表数据", v_serial_new);
             }
             
-            string l_final_sql = "";
+            string l_iv_sql = "";
             // The work order's power group decides which measured current is graded. Any of the
             // listed ISC spellings reads the isc column; every other value, including null, reads
             // ipm. Both land in v_current, so the gear loops below grade whichever column was
@@ -276,14 +276,14 @@ namespace WebMes_L8.Application.Services.Service.Base
                 case "＜ISC<=":
                 case "<=ISC<=":
                 case "<ISC<=":
-                    l_final_sql = $@"select isc v_current, surf_temp v_surf_temp, pmax v_pmax from mes_level2_iface.dbo.iv where serial_nbr='{SqlText(v_serial_new)}'";
+                    l_iv_sql = $@"select isc v_current, surf_temp v_surf_temp, pmax v_pmax from mes_level2_iface.dbo.iv where serial_nbr='{SqlText(v_serial_new)}'";
                     break;
                 default:
-                    l_final_sql = $@"	select  ipm v_current,surf_temp v_surf_temp,pmax v_pmax from mes_level2_iface.dbo.iv where serial_nbr='{SqlText(v_serial_new)}'";
+                    l_iv_sql = $@"	select  ipm v_current,surf_temp v_surf_temp,pmax v_pmax from mes_level2_iface.dbo.iv where serial_nbr='{SqlText(v_serial_new)}'";
                     break;
             }
             
-            var l_data2 = _ivRepository.GetDataBySql(l_final_sql);
+            var l_data2 = _ivRepository.GetDataBySql(l_iv_sql);
             var l_final = new BaseService<serial_iv>().ConvertDynamicGetFirst(l_data2);
             // A missing IV row, or a null current, means the module has no electrical test.
             if (l_final == null || l_final.v_current == null)
