@@ -284,9 +284,9 @@ namespace WebMes_L8.Application.Services.Service.Base
             }
             
             var l_data2 = _ivRepository.GetDataBySql(l_iv_sql);
-            var l_final = new BaseService<serial_iv>().ConvertDynamicGetFirst(l_data2);
+            var l_iv = new BaseService<serial_iv>().ConvertDynamicGetFirst(l_data2);
             // A missing IV row, or a null current, means the module has no electrical test.
-            if (l_final == null || l_final.v_current == null)
+            if (l_iv == null || l_iv.v_current == null)
             {
                 return Lang.KH2(131610, "组件【{0}】电性能未测试!!!", v_serial_new);
             }
@@ -384,7 +384,7 @@ namespace WebMes_L8.Application.Services.Service.Base
             {
                 // The current is rounded to two decimals before it goes into the range SQL, e.g.
                 // 9.876 becomes 9.88. decimal.Parse throws on text that is not a number.
-                decimal current = Math.Round(decimal.Parse(l_final.v_current), 2);
+                decimal current = Math.Round(decimal.Parse(l_iv.v_current), 2);
                 string l_sql5 = $@"select j.power_grade v_power_grade,k.current_grade v_current_grade,a.el_grade v_el_grade,f.pmax v_pmax from assembly_status a
 				left join mes_level2_iface.dbo.iv f on f.serial_nbr=a.serial_nbr
 				left join wo_mfg h on h.workorder=a.ex_workorder
@@ -434,47 +434,47 @@ namespace WebMes_L8.Application.Services.Service.Base
                     // Bare "Pmax" is treated as closed on both ends, the same as "≤Pmax≤".
                     // One-sided forms test only Min or only Max. A spelling not listed here never
                     // matches.
-                    if (_Value == "Pmax" && mode.Min <= Convert.ToDouble(l_final.v_pmax) && Convert.ToDouble(l_final.v_pmax) <= mode.Max)
+                    if (_Value == "Pmax" && mode.Min <= Convert.ToDouble(l_iv.v_pmax) && Convert.ToDouble(l_iv.v_pmax) <= mode.Max)
                     {
                         powergrade = mode.Gear;
                         break;
                     }
-                    else if (_Value == "≤Pmax≤" && mode.Min <= Convert.ToDouble(l_final.v_pmax) && Convert.ToDouble(l_final.v_pmax) <= mode.Max)
+                    else if (_Value == "≤Pmax≤" && mode.Min <= Convert.ToDouble(l_iv.v_pmax) && Convert.ToDouble(l_iv.v_pmax) <= mode.Max)
                     {
                         powergrade = mode.Gear;
                         break;
                     }
-                    else if (_Value == "≤Pmax<" && mode.Min <= Convert.ToDouble(l_final.v_pmax) && Convert.ToDouble(l_final.v_pmax) < mode.Max)
+                    else if (_Value == "≤Pmax<" && mode.Min <= Convert.ToDouble(l_iv.v_pmax) && Convert.ToDouble(l_iv.v_pmax) < mode.Max)
                     {
                         powergrade = mode.Gear;
                         break;
                     }
-                    else if (_Value == "<Pmax≤" && mode.Min < Convert.ToDouble(l_final.v_pmax) && Convert.ToDouble(l_final.v_pmax) <= mode.Max)
+                    else if (_Value == "<Pmax≤" && mode.Min < Convert.ToDouble(l_iv.v_pmax) && Convert.ToDouble(l_iv.v_pmax) <= mode.Max)
                     {
                         powergrade = mode.Gear;
                         break;
                     }
-                    else if (_Value == "<Pmax<" && mode.Min < Convert.ToDouble(l_final.v_pmax) && Convert.ToDouble(l_final.v_pmax) < mode.Max)
+                    else if (_Value == "<Pmax<" && mode.Min < Convert.ToDouble(l_iv.v_pmax) && Convert.ToDouble(l_iv.v_pmax) < mode.Max)
                     {
                         powergrade = mode.Gear;
                         break;
                     }
-                    else if (_Value == "≤Pmax" && mode.Min <= Convert.ToDouble(l_final.v_pmax))
+                    else if (_Value == "≤Pmax" && mode.Min <= Convert.ToDouble(l_iv.v_pmax))
                     {
                         powergrade = mode.Gear;
                         break;
                     }
-                    else if (_Value == "<Pmax" && mode.Min < Convert.ToDouble(l_final.v_pmax))
+                    else if (_Value == "<Pmax" && mode.Min < Convert.ToDouble(l_iv.v_pmax))
                     {
                         powergrade = mode.Gear;
                         break;
                     }
-                    else if (_Value == "Pmax≤" && Convert.ToDouble(l_final.v_pmax) <= mode.Max)
+                    else if (_Value == "Pmax≤" && Convert.ToDouble(l_iv.v_pmax) <= mode.Max)
                     {
                         powergrade = mode.Gear;
                         break;
                     }
-                    else if (_Value == "Pmax<" && Convert.ToDouble(l_final.v_pmax) < mode.Max)
+                    else if (_Value == "Pmax<" && Convert.ToDouble(l_iv.v_pmax) < mode.Max)
                     {
                         powergrade = mode.Gear;
                         break;
@@ -502,47 +502,47 @@ namespace WebMes_L8.Application.Services.Service.Base
                     _Value = _Value.Replace("＜", "<");
                     _Value = _Value.Replace("<=", "≤");
 
-                    if (_Value == "IPM" && mode.Min <= Convert.ToDouble(l_final.v_current) && Convert.ToDouble(l_final.v_current) <= mode.Max)
+                    if (_Value == "IPM" && mode.Min <= Convert.ToDouble(l_iv.v_current) && Convert.ToDouble(l_iv.v_current) <= mode.Max)
                     {
                         current_grade = mode.Gear;
                         break;
                     }
-                    else if (_Value == "≤IPM≤" && mode.Min <= Convert.ToDouble(l_final.v_current) && Convert.ToDouble(l_final.v_current) <= mode.Max)
+                    else if (_Value == "≤IPM≤" && mode.Min <= Convert.ToDouble(l_iv.v_current) && Convert.ToDouble(l_iv.v_current) <= mode.Max)
                     {
                         current_grade = mode.Gear;
                         break;
                     }
-                    else if (_Value == "≤IPM<" && mode.Min <= Convert.ToDouble(l_final.v_current) && Convert.ToDouble(l_final.v_current) < mode.Max)
+                    else if (_Value == "≤IPM<" && mode.Min <= Convert.ToDouble(l_iv.v_current) && Convert.ToDouble(l_iv.v_current) < mode.Max)
                     {
                         current_grade = mode.Gear;
                         break;
                     }
-                    else if (_Value == "<IPM≤" && mode.Min < Convert.ToDouble(l_final.v_current) && Convert.ToDouble(l_final.v_current) <= mode.Max)
+                    else if (_Value == "<IPM≤" && mode.Min < Convert.ToDouble(l_iv.v_current) && Convert.ToDouble(l_iv.v_current) <= mode.Max)
                     {
                         current_grade = mode.Gear;
                         break;
                     }
-                    else if (_Value == "<IPM<" && mode.Min < Convert.ToDouble(l_final.v_current) && Convert.ToDouble(l_final.v_current) < mode.Max)
+                    else if (_Value == "<IPM<" && mode.Min < Convert.ToDouble(l_iv.v_current) && Convert.ToDouble(l_iv.v_current) < mode.Max)
                     {
                         current_grade = mode.Gear;
                         break;
                     }
-                    else if (_Value == "≤IPM" && mode.Min <= Convert.ToDouble(l_final.v_current))
+                    else if (_Value == "≤IPM" && mode.Min <= Convert.ToDouble(l_iv.v_current))
                     {
                         current_grade = mode.Gear;
                         break;
                     }
-                    else if (_Value == "<IPM" && mode.Min < Convert.ToDouble(l_final.v_current))
+                    else if (_Value == "<IPM" && mode.Min < Convert.ToDouble(l_iv.v_current))
                     {
                         current_grade = mode.Gear;
                         break;
                     }
-                    else if (_Value == "IPM≤" && Convert.ToDouble(l_final.v_current) <= mode.Max)
+                    else if (_Value == "IPM≤" && Convert.ToDouble(l_iv.v_current) <= mode.Max)
                     {
                         current_grade = mode.Gear;
                         break;
                     }
-                    else if (_Value == "IPM<" && Convert.ToDouble(l_final.v_current) < mode.Max)
+                    else if (_Value == "IPM<" && Convert.ToDouble(l_iv.v_current) < mode.Max)
                     {
                         current_grade = mode.Gear;
                         break;
@@ -550,47 +550,47 @@ namespace WebMes_L8.Application.Services.Service.Base
                     // IPM and ISC ranges share one loop and both compare v_current. That value is
                     // the column chosen by current_var, so the label in the gear setting and the
                     // measured column can differ.
-                    if (_Value == "ISC" && mode.Min <= Convert.ToDouble(l_final.v_current) && Convert.ToDouble(l_final.v_current) <= mode.Max)
+                    if (_Value == "ISC" && mode.Min <= Convert.ToDouble(l_iv.v_current) && Convert.ToDouble(l_iv.v_current) <= mode.Max)
                     {
                         current_grade = mode.Gear;
                         break;
                     }
-                    else if (_Value == "≤ISC≤" && mode.Min <= Convert.ToDouble(l_final.v_current) && Convert.ToDouble(l_final.v_current) <= mode.Max)
+                    else if (_Value == "≤ISC≤" && mode.Min <= Convert.ToDouble(l_iv.v_current) && Convert.ToDouble(l_iv.v_current) <= mode.Max)
                     {
                         current_grade = mode.Gear;
                         break;
                     }
-                    else if (_Value == "≤ISC<" && mode.Min <= Convert.ToDouble(l_final.v_current) && Convert.ToDouble(l_final.v_current) < mode.Max)
+                    else if (_Value == "≤ISC<" && mode.Min <= Convert.ToDouble(l_iv.v_current) && Convert.ToDouble(l_iv.v_current) < mode.Max)
                     {
                         current_grade = mode.Gear;
                         break;
                     }
-                    else if (_Value == "<ISC≤" && mode.Min < Convert.ToDouble(l_final.v_current) && Convert.ToDouble(l_final.v_current) <= mode.Max)
+                    else if (_Value == "<ISC≤" && mode.Min < Convert.ToDouble(l_iv.v_current) && Convert.ToDouble(l_iv.v_current) <= mode.Max)
                     {
                         current_grade = mode.Gear;
                         break;
                     }
-                    else if (_Value == "<ISC<" && mode.Min < Convert.ToDouble(l_final.v_current) && Convert.ToDouble(l_final.v_current) < mode.Max)
+                    else if (_Value == "<ISC<" && mode.Min < Convert.ToDouble(l_iv.v_current) && Convert.ToDouble(l_iv.v_current) < mode.Max)
                     {
                         current_grade = mode.Gear;
                         break;
                     }
-                    else if (_Value == "≤ISC" && mode.Min <= Convert.ToDouble(l_final.v_current))
+                    else if (_Value == "≤ISC" && mode.Min <= Convert.ToDouble(l_iv.v_current))
                     {
                         current_grade = mode.Gear;
                         break;
                     }
-                    else if (_Value == "<ISC" && mode.Min < Convert.ToDouble(l_final.v_current))
+                    else if (_Value == "<ISC" && mode.Min < Convert.ToDouble(l_iv.v_current))
                     {
                         current_grade = mode.Gear;
                         break;
                     }
-                    else if (_Value == "ISC≤" && Convert.ToDouble(l_final.v_current) <= mode.Max)
+                    else if (_Value == "ISC≤" && Convert.ToDouble(l_iv.v_current) <= mode.Max)
                     {
                         current_grade = mode.Gear;
                         break;
                     }
-                    else if (_Value == "ISC<" && Convert.ToDouble(l_final.v_current) < mode.Max)
+                    else if (_Value == "ISC<" && Convert.ToDouble(l_iv.v_current) < mode.Max)
                     {
                         current_grade = mode.Gear;
                         break;
@@ -609,7 +609,7 @@ namespace WebMes_L8.Application.Services.Service.Base
             //5、写入生码表 功率等级及电流等级
             else if (string.IsNullOrEmpty(powergrade))
             {
-                return Lang.KH2(132483, "组件【{0}】功率不在设置范围，当前功率是:【{1}】", v_serial_new, l_final.v_pmax);
+                return Lang.KH2(132483, "组件【{0}】功率不在设置范围，当前功率是:【{1}】", v_serial_new, l_iv.v_pmax);
             }
              
             // power_grade is written without quotes, so the gear text must be numeric SQL.
