@@ -90,7 +90,7 @@ namespace WebMes_L8.Application.Services.Service.Base
 
 
 			
-			decimal gear = 0;
+			decimal acceptedCurrent = 0;
 			string bandSql = $@"SELECT a.WorkOrder,a.Gear,a.Max,a.Min,a.Type,b.Value
                             FROM NormalGear a
                             left join WoSettingOption b on a.OptionId = b.Id
@@ -112,10 +112,10 @@ namespace WebMes_L8.Application.Services.Service.Base
 						switch (token)
 						{
 							case "ISC":
-								gear = _current;
+								acceptedCurrent = _current;
 								break;
 							case "IPM":
-								gear = _current;
+								acceptedCurrent = _current;
 								break;
 							case "≤IPM<":
 							case "≤IPM＜":
@@ -129,11 +129,11 @@ namespace WebMes_L8.Application.Services.Service.Base
 									if (_current > band.Max || _current < band.Min || _current == band.Max)
 										num++;
 									else
-										gear = _current;
+										acceptedCurrent = _current;
 								}
 								else
 								{
-									gear = 0;
+									acceptedCurrent = 0;
 								}
 								break;
 							case "≤IPM≤":
@@ -146,11 +146,11 @@ namespace WebMes_L8.Application.Services.Service.Base
 									if (_current > band.Max || _current < band.Min)
 										num++;
 									else
-										gear = _current;
+										acceptedCurrent = _current;
 								}
 								else
 								{
-									gear = 0;
+									acceptedCurrent = 0;
 								}
 								break;
 							case "<IPM<":
@@ -160,14 +160,14 @@ namespace WebMes_L8.Application.Services.Service.Base
 									// Open band: a current equal to Min or Max counts as a miss.
 									if (_current > band.Min && _current < band.Max)
 									{
-										gear = _current;
+										acceptedCurrent = _current;
 									}
 									else
 										num++;
 								}
 								else
 								{
-									gear = 0;
+									acceptedCurrent = 0;
 								}
 								break;
 							case "≤ISC<":
@@ -180,11 +180,11 @@ namespace WebMes_L8.Application.Services.Service.Base
 									if (_current > band.Max || _current < band.Min || _current == band.Max)
 										num++;
 									else
-										gear = _current;
+										acceptedCurrent = _current;
 								}
 								else
 								{
-									gear = 0;
+									acceptedCurrent = 0;
 								}
 								break;
 							case "≤ISC≤":
@@ -197,11 +197,11 @@ namespace WebMes_L8.Application.Services.Service.Base
 									if (_current > band.Max || _current < band.Min)
 										num++;
 									else
-										gear = _current;
+										acceptedCurrent = _current;
 								}
 								else
 								{
-									gear = 0;
+									acceptedCurrent = 0;
 								}
 								break;
 							case "<ISC≤":
@@ -215,11 +215,11 @@ namespace WebMes_L8.Application.Services.Service.Base
 									if (_current > band.Max || _current < band.Min || _current == band.Min)
 										num++;
 									else
-										gear = _current;
+										acceptedCurrent = _current;
 								}
 								else
 								{
-									gear = 0;
+									acceptedCurrent = 0;
 								}
 								break;
 							case "<ISC<":
@@ -228,26 +228,26 @@ namespace WebMes_L8.Application.Services.Service.Base
 								{
 									if (_current > band.Min && _current < band.Max)
 									{
-										gear = _current;
+										acceptedCurrent = _current;
 									}
 									else
 										num++;
 								}
 								else
 								{
-									gear = 0;
+									acceptedCurrent = 0;
 								}
 								break;
 							// An unknown token does not increase num, so a row like this can never
 							// make the all-rows-missed error fire.
 							default:
-								gear = 0;
+								acceptedCurrent = 0;
 								break;
 						}
 					}
 					else
 					{
-						gear = 0;
+						acceptedCurrent = 0;
 					}
 					// The count is checked on every row, but num can equal the row count only on
 					// the last row. With 3 rows all missing, num reaches 3 on the third row and
@@ -258,9 +258,9 @@ namespace WebMes_L8.Application.Services.Service.Base
 						return info;
 					}
 
-					// The first row that accepts the current ends the loop, because gear is then
+					// The first row that accepts the current ends the loop, because acceptedCurrent is then
 					// nonzero.
-					if (gear != 0)
+					if (acceptedCurrent != 0)
 						break;
 				}
 
