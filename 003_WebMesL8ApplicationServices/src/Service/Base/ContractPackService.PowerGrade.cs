@@ -100,7 +100,7 @@ namespace WebMes_L8.Application.Services.Service.Base
 			// With no band rows the check is skipped and grading goes straight to the final query.
 			if (resGear.Any())
 			{
-				int num = 0;
+				int missCount = 0;
 				foreach (dynamic band in resGear)
 				{
                     var token = band.Value;
@@ -127,7 +127,7 @@ namespace WebMes_L8.Application.Services.Service.Base
 									// 10, a current of 9.5 is accepted and a current of 10 is
 									// counted as a miss.
 									if (_current > band.Max || _current < band.Min || _current == band.Max)
-										num++;
+										missCount++;
 									else
 										acceptedCurrent = _current;
 								}
@@ -144,7 +144,7 @@ namespace WebMes_L8.Application.Services.Service.Base
 								{
 									// Closed band: both Min and Max are inside.
 									if (_current > band.Max || _current < band.Min)
-										num++;
+										missCount++;
 									else
 										acceptedCurrent = _current;
 								}
@@ -163,7 +163,7 @@ namespace WebMes_L8.Application.Services.Service.Base
 										acceptedCurrent = _current;
 									}
 									else
-										num++;
+										missCount++;
 								}
 								else
 								{
@@ -178,7 +178,7 @@ namespace WebMes_L8.Application.Services.Service.Base
 								if (serialIv.v_current != null)
 								{
 									if (_current > band.Max || _current < band.Min || _current == band.Max)
-										num++;
+										missCount++;
 									else
 										acceptedCurrent = _current;
 								}
@@ -195,7 +195,7 @@ namespace WebMes_L8.Application.Services.Service.Base
 								if (serialIv.v_current != null)
 								{
 									if (_current > band.Max || _current < band.Min)
-										num++;
+										missCount++;
 									else
 										acceptedCurrent = _current;
 								}
@@ -213,7 +213,7 @@ namespace WebMes_L8.Application.Services.Service.Base
 									// Band (Min, Max]: a current equal to Min is a miss, and a
 									// current equal to Max is accepted.
 									if (_current > band.Max || _current < band.Min || _current == band.Min)
-										num++;
+										missCount++;
 									else
 										acceptedCurrent = _current;
 								}
@@ -231,14 +231,14 @@ namespace WebMes_L8.Application.Services.Service.Base
 										acceptedCurrent = _current;
 									}
 									else
-										num++;
+										missCount++;
 								}
 								else
 								{
 									acceptedCurrent = 0;
 								}
 								break;
-							// An unknown token does not increase num, so a row like this can never
+							// An unknown token does not increase missCount, so a row like this can never
 							// make the all-rows-missed error fire.
 							default:
 								acceptedCurrent = 0;
@@ -249,10 +249,10 @@ namespace WebMes_L8.Application.Services.Service.Base
 					{
 						acceptedCurrent = 0;
 					}
-					// The count is checked on every row, but num can equal the row count only on
-					// the last row. With 3 rows all missing, num reaches 3 on the third row and
+					// The count is checked on every row, but missCount can equal the row count only on
+					// the last row. With 3 rows all missing, missCount reaches 3 on the third row and
 					// the method returns.
-					if (num == resGear.Count())
+					if (missCount == resGear.Count())
 					{
 						info.ErrorMsg = "当前电流档位的值不在设置的范围";
 						return info;
