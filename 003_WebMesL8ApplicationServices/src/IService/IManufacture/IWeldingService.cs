@@ -30,7 +30,7 @@ namespace WebMes_L8.Application.Services.IService.IManufacture
         /// <summary>
         /// Returns a list from a fixed value, suffix and two more bounds.
         /// </summary>
-        List<object> GetList(string FixedValue,string Suffix,string firstWaterCode, string la);
+        List<object> GetList(string FixedValue,string Suffix,string firstWaterCode, string lastWaterCode);
         /// <summary>
         /// Binds material. The bound list comes back through materialList.
         /// </summary>

@@ -23,15 +23,15 @@ namespace WebMes_L8.Application.Services.Service.Manufacture
     public partial class WeldingService : IWeldingService
     {
         #region
-        public List<object> GetList(string FixedValue, string Suffix, string firstWaterCode, string la)
+        public List<object> GetList(string FixedValue, string Suffix, string firstWaterCode, string lastWaterCode)
         {
             // Each value has single quotes doubled before being placed inside N'...' literals.
             // Null prefix or suffix columns compare as empty strings through isnull. waterCode
-            // bounds compare as strings, so firstWaterCode and la must share one width and format for the
+            // bounds compare as strings, so firstWaterCode and lastWaterCode must share one width and format for the
             // range to hold.
             string sql = string.Format("SELECT serial_nbr  FROM [dbo].[assembly_status] WHERE isnull([prefix],'') = N'{0}' " +
                            "AND isnull([suffix],'') = N'{1}' AND [waterCode] >= N'{2}' AND [waterCode] <= N'{3}'",
-                           FixedValue?.Replace("'", "''"), Suffix?.Replace("'", "''"), firstWaterCode?.Replace("'", "''"), la?.Replace("'", "''"));
+                           FixedValue?.Replace("'", "''"), Suffix?.Replace("'", "''"), firstWaterCode?.Replace("'", "''"), lastWaterCode?.Replace("'", "''"));
 
             return _assemblyStatusRepository.GetBySQL(sql);
         }
