@@ -85,9 +85,9 @@ namespace WebMes_L8.Application.Services.IService.IManufacture
         /// </summary>
         string GetSerialDetail(string paramData, out PalletOperateModel data);
         /// <summary>
-        /// Lists pallets matching par.
+        /// Lists pallets matching palletNbrs.
         /// </summary>
-        List<pack_pallets> GetPalletList(string par);
+        List<pack_pallets> GetPalletList(string palletNbrs);
         //切换上下电池串
         string ChangePalletStatus(OptionChangeRequst request, string userName,string userId);
         //topcon补打标

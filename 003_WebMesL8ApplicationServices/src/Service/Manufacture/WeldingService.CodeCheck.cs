@@ -323,12 +323,12 @@ namespace WebMes_L8.Application.Services.Service.Manufacture
             }
         }
 
-        public List<pack_pallets> GetPalletList(string par)
+        public List<pack_pallets> GetPalletList(string palletNbrs)
         {
             string sql = "select * from pack_pallets where pallet_status=1  ";
-            if (!string.IsNullOrEmpty(par))
+            if (!string.IsNullOrEmpty(palletNbrs))
             {
-                string par1 = par.Replace("'", "''").Replace("\n", "' or pallet_nbr ='");
+                string par1 = palletNbrs.Replace("'", "''").Replace("\n", "' or pallet_nbr ='");
                 sql += $@" and (pallet_nbr ='{par1}')";
 
             }
