@@ -328,8 +328,8 @@ namespace WebMes_L8.Application.Services.Service.Manufacture
             string sql = "select * from pack_pallets where pallet_status=1  ";
             if (!string.IsNullOrEmpty(palletNbrs))
             {
-                string par1 = palletNbrs.Replace("'", "''").Replace("\n", "' or pallet_nbr ='");
-                sql += $@" and (pallet_nbr ='{par1}')";
+                string palletFilter = palletNbrs.Replace("'", "''").Replace("\n", "' or pallet_nbr ='");
+                sql += $@" and (pallet_nbr ='{palletFilter}')";
 
             }
             return _packPalletsRepository.Query<pack_pallets>(sql).OrderBy(s => s.detention_status).ToList();
