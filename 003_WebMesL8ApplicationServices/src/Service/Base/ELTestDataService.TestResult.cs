@@ -365,8 +365,8 @@ namespace WebMes_L8.Application.Services.Service.Base
                     {
                         if (workstation != null && workstation.process_code == "HEL")
                         {
-                            var x = _iAssemblyStatusRepository.QuerySingle(x => x.serial_nbr == barCode);//组件
-                            if (x == null)
+                            var panel = _iAssemblyStatusRepository.QuerySingle(x => x.serial_nbr == barCode);//组件
+                            if (panel == null)
                             {
                                 _unitOfWork.RollBackTran();
                                 _logger.LogInformation(DateTime.Now.ToString() + "组件序列号:" + barCode + "不存在，无法进行扣留");
@@ -386,7 +386,7 @@ namespace WebMes_L8.Application.Services.Service.Base
                             // are written again with no new BeginTran. Code 0 is returned, and the
                             // message lists only earlier barcodes because this one is not yet in
                             // realsucess.
-                            if (x.serial_status != "G")
+                            if (panel.serial_status != "G")
                             {
                                 _unitOfWork.RollBackTran();
                                 holdlist[0].visit_type = "Record";
@@ -413,10 +413,10 @@ namespace WebMes_L8.Application.Services.Service.Base
                                 //降级
                                 if (elgrade == "HA1" || elgrade == "HB" || elgrade == "HC")
                                 {
-                                    x.serial_status = "H";
+                                    panel.serial_status = "H";
                                     // The hold visit is inserted before the update result is
                                     // checked, and the rollback on failure covers both.
-                                    var held = _iAssemblyStatusRepository.UpdateSingle(x);
+                                    var held = _iAssemblyStatusRepository.UpdateSingle(panel);
                                     _qcVisitRepository.InQCHVisist(holdlist);
                                     if (held)
                                     {
@@ -469,8 +469,8 @@ namespace WebMes_L8.Application.Services.Service.Base
                             else
                             {
                                 ////扣除
-                                x.serial_status = "H";
-                                var Res = _iAssemblyStatusRepository.UpdateSingle(x);
+                                panel.serial_status = "H";
+                                var Res = _iAssemblyStatusRepository.UpdateSingle(panel);
                                 _qcVisitRepository.InQCHVisist(holdlist);
                                 if (Res)
                                 {
