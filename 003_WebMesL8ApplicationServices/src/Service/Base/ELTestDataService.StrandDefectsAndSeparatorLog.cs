@@ -144,7 +144,7 @@ namespace WebMes_L8.Application.Services.Service.Base
             var DfShiftTypes = _dfShiftTypeRepository.QueryList(s => s.active_flag == 1);
 
             string createTeam = string.Empty;
-            string gc_type = string.Empty;
+            string shiftType = string.Empty;
             DateTime now = DateTime.Now;
             // attribute3 carries the shift name and must match df_shift_type.descriptions. Only
             // the production day is then derived from the clock.
@@ -155,7 +155,7 @@ namespace WebMes_L8.Application.Services.Service.Base
                 {
                     return "班组未获取到，请确认MES中df_shift_type表是否含有descriptions=" + request.attribute3;
                 }
-                gc_type = DfShiftTypeModel.shift_type.ToString();
+                shiftType = DfShiftTypeModel.shift_type.ToString();
                 if (DfShiftTypeModel.is_nextday != null && DfShiftTypeModel.is_nextday.Value)
                 {
                     // Overnight shift, first window: it started yesterday at shift_time and ends
@@ -169,7 +169,7 @@ namespace WebMes_L8.Application.Services.Service.Base
                     }
                     // Overnight shift, second window: it starts today and ends tomorrow. A pass at
                     // 22:00 on day D belongs to day D. If neither window matches, createTeam stays
-                    // empty while gc_type is already set.
+                    // empty while shiftType is already set.
                     DateTime date3 = Convert.ToDateTime(now.ToString("yyyy-MM-dd ") + DfShiftTypeModel.shift_time + ":00");
                     DateTime date4 = Convert.ToDateTime(now.AddDays(1).ToString("yyyy-MM-dd ") + DfShiftTypeModel.end_time + ":00");
                     if (date3 < now && now <= date4)
@@ -192,7 +192,7 @@ namespace WebMes_L8.Application.Services.Service.Base
             else
             {
                 // With no shift name given, the first active shift whose window contains now wins.
-                // If none matches, gc_type and createTeam both stay empty.
+                // If none matches, shiftType and createTeam both stay empty.
                 foreach (df_shift_type item in DfShiftTypes)
                 {
                     if (item.is_nextday != null && item.is_nextday.Value)
@@ -201,7 +201,7 @@ namespace WebMes_L8.Application.Services.Service.Base
                         DateTime date2 = Convert.ToDateTime(now.ToString("yyyy-MM-dd ") + item.end_time + ":00");
                         if (date1 < now && now <= date2)
                         {
-                            gc_type = item.shift_type.ToString();
+                            shiftType = item.shift_type.ToString();
                             createTeam = now.AddDays(-1).ToString("yyyy-MM-dd") + " 00:00:00";
                             break;
                         }
@@ -209,7 +209,7 @@ namespace WebMes_L8.Application.Services.Service.Base
                         DateTime date4 = Convert.ToDateTime(now.AddDays(1).ToString("yyyy-MM-dd ") + item.end_time + ":00");
                         if (date3 < now && now <= date4)
                         {
-                            gc_type = item.shift_type.ToString();
+                            shiftType = item.shift_type.ToString();
                             createTeam = now.ToString("yyyy-MM-dd") + " 00:00:00";
                             break;
                         }
@@ -220,7 +220,7 @@ namespace WebMes_L8.Application.Services.Service.Base
                         DateTime date2 = Convert.ToDateTime(now.ToString("yyyy-MM-dd ") + item.end_time + ":00");
                         if (date1 < now && now <= date2)
                         {
-                            gc_type = item.shift_type.ToString();
+                            shiftType = item.shift_type.ToString();
                             createTeam = now.ToString("yyyy-MM-dd") + " 00:00:00";
                             break;
 
@@ -246,7 +246,7 @@ namespace WebMes_L8.Application.Services.Service.Base
                     lineName = line?.descriptions,
                     createTeam = createTeam,
                     createDay = createTeam,
-                    shifttype_id = gc_type,
+                    shifttype_id = shiftType,
                     picture = request.attribute2,//图片字符串
                 };
 
