@@ -635,9 +635,9 @@ namespace WebMes_L8.Application.Services.Service.Base
             var sql1 = $@"SELECT top 1  part_nbr,supplier_code, lot_nbr 
                     FROM trace_componnet_lot a where a.serial_nbr='{SqlText(serial_nbr)}' and a.part_type='{SqlText(part_type)}' order by aiid desc";
 
-            var b_data1 = _traceComponnetLotRepository.GetDataBySql(sql1);
+            var lotRows = _traceComponnetLotRepository.GetDataBySql(sql1);
             
-            return new BaseService<PartMode>().ConvertDynamicToDto(b_data1).FirstOrDefault();
+            return new BaseService<PartMode>().ConvertDynamicToDto(lotRows).FirstOrDefault();
         }
 
         /// <summary>
