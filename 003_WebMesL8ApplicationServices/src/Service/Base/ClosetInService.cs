@@ -301,8 +301,8 @@ namespace WebMes_L8.Application.Services.Service.Base
         {
             string insertError = "";
             string sql = "select * from container_condition where wks_id = '" + SqlText(conditions.wks_id) + "'";
-            var datelist = _packContainerRepository.GetBySQL(sql);
-            if (datelist.IsNull() || datelist.Count == 0)
+            var conditionRows = _packContainerRepository.GetBySQL(sql);
+            if (conditionRows.IsNull() || conditionRows.Count == 0)
             {
                 conditions.create_time = DateTime.Now.Lucid(true, true, true, false);
                 conditions.last_updatetime = DateTime.Now.Lucid(true, true, true, false);
