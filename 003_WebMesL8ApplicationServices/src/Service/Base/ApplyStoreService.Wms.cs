@@ -71,7 +71,7 @@ namespace WebMes_L8.Application.Services.Service.Base
 		/// </summary>
 		public string GetBarcode(string pro)
 		{
-			string num = string.Empty;
+			string barcode = string.Empty;
 			DateTime nows = DateTime.Now;
 			string prefix = pro + nows.ToString("yy") + nows.ToString("MM") + nows.ToString("dd");
 			lock (_counterLock)
@@ -91,7 +91,7 @@ namespace WebMes_L8.Application.Services.Service.Base
 					no = list.FirstOrDefault().NowWaterCode.ToString();
 				}
 
-				num = prefix  + no.PadLeft(4,'0');
+				barcode = prefix  + no.PadLeft(4,'0');
 				var sql = $"UPDATE mes_main.dbo.rule_ApplyId SET NowWaterCode = {Convert.ToInt32(no) + 1}  WHERE prefix = '{EscapeSqlText(prefix)}'";
 				// Returns null when the counter row was not updated, so callers must treat null as
 				// "no barcode issued".
@@ -105,7 +105,7 @@ namespace WebMes_L8.Application.Services.Service.Base
 			{
 				// The first barcode of a day for this prefix gets serial 0001, and the counter row
 				// is created holding 2, the next serial.
-				num = prefix + "1".PadLeft(4,'0');
+				barcode = prefix + "1".PadLeft(4,'0');
 				string sql = $@"INSERT mes_main.dbo.rule_ApplyId (id,[prefix], [NowWaterCode]) VALUES ('" + Apewer.TextUtility.Key() + "', N'" + EscapeSqlText(prefix) + "',2)";
 
 				if (_itrawruleapplyidRepository.ExecuteSql(sql) < 1)
@@ -115,7 +115,7 @@ namespace WebMes_L8.Application.Services.Service.Base
 
 			}
 			}
-			return num;
+			return barcode;
 		}
 
 		public void ChangeRecord(PermissionRecord record)
