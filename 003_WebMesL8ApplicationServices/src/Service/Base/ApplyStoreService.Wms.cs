@@ -139,7 +139,7 @@ namespace WebMes_L8.Application.Services.Service.Base
         /// <returns></returns>
 		public string CreateApplyId()
 		{
-			string num = string.Empty;
+			string applyId = string.Empty;
 			// The prefix is the date alone. GetBarcode uses the same rule_ApplyId table with pro
 			// in front, so the two share a counter row only when pro is empty.
 			string prefix = DateTime.Now.ToString("yy") + DateTime.Now.ToString("MM") + DateTime.Now.ToString("dd");
@@ -160,19 +160,19 @@ namespace WebMes_L8.Application.Services.Service.Base
 
 				// The serial has at least two digits and is not padded further. A counter of 12
 				// gives yyMMdd-12, and 123 gives yyMMdd-123.
-				num = prefix + "-" + no;
+				applyId = prefix + "-" + no;
 				var sql = $"UPDATE mes_main.dbo.rule_ApplyId SET NowWaterCode = {Convert.ToInt32(no) + 1}  WHERE prefix = '{prefix}'";
 				_itrawruleapplyidRepository.ExecuteSql(sql);
-				return num;
+				return applyId;
 			}
 			else
 			{
-				num = prefix + "-" + "01";
+				applyId = prefix + "-" + "01";
 				string sql = $@"INSERT mes_main.dbo.rule_ApplyId (id,[prefix], [NowWaterCode]) VALUES ('{
 					Apewer.TextUtility.Key()}', N'" + prefix + "',2)";
 
 				_itrawruleapplyidRepository.ExecuteSql(sql);
-				return num;
+				return applyId;
 			}
 			}
 		}
