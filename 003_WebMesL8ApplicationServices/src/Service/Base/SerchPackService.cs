@@ -17,7 +17,7 @@ namespace WebMes_L8.Application.Services.Service.Base
 
         private ILogger<ISerchPackService> _logger;
         private readonly IPackCornerProtectorRepository _packCornerProtectorRepository;
-        private readonly IPackProtectorSettingRepository _packProtectorSetting;
+        private readonly IPackProtectorSettingRepository _packProtectorSettingRepository;
         private readonly IAssemblyStatusRepository _assemblyStatusRepository;
         private readonly IIvRepository _ivRepository;
         private readonly IWorkOrderRepository _woMfgRepository;
@@ -27,7 +27,7 @@ namespace WebMes_L8.Application.Services.Service.Base
         public SerchPackService(ILogger<ISerchPackService> logger,
             IUnitOfWork unitOfWork,
             IPackCornerProtectorRepository packCornerProtectorRepository,
-            IPackProtectorSettingRepository packProtectorSetting,
+            IPackProtectorSettingRepository packProtectorSettingRepository,
             IAssemblyStatusRepository assemblyStatusRepository,
             IIvRepository ivRepository,
             IWorkOrderRepository woMfgRepository,
@@ -37,7 +37,7 @@ namespace WebMes_L8.Application.Services.Service.Base
             this._unitOfWork = unitOfWork;
             this._logger = logger;
             this._packCornerProtectorRepository = packCornerProtectorRepository;
-            this._packProtectorSetting = packProtectorSetting;
+            this._packProtectorSettingRepository = packProtectorSettingRepository;
             this._assemblyStatusRepository = assemblyStatusRepository;
             this._ivRepository = ivRepository;
             this._woMfgRepository = woMfgRepository;
@@ -68,7 +68,7 @@ namespace WebMes_L8.Application.Services.Service.Base
                 string safeLine = Line.Replace("'", "''");
 
                 string sql = $@"SELECT TOP(1000)* FROM [dbo].[PackProtectorSetting] WITH(NOLOCK) WHERE Line = '{safeLine}' ORDER BY Position, Place";
-                List<dynamic> packProtectionSetting = _packProtectorSetting.GetBySQL(sql);
+                List<dynamic> packProtectionSetting = _packProtectorSettingRepository.GetBySQL(sql);
                 if (!packProtectionSetting.Any())
                 {
                     result = "请先设置配置";
@@ -208,7 +208,7 @@ FROM mes_main.dbo.assembly_status a
                 dynamic isPackFlag = packProtectors.IsPack;
                 List<dynamic> list = new List<dynamic>();
                 string selectSql = $@"SELECT Position, MAX(Place) AS Place, MAX(MaxCount) AS MaxCount FROM [dbo].[PackProtectorSetting] WITH(NOLOCK) WHERE Line = '{safeLine}' GROUP BY Position";
-                List<dynamic> positionSettings = _packProtectorSetting.GetBySQL(selectSql);
+                List<dynamic> positionSettings = _packProtectorSettingRepository.GetBySQL(selectSql);
                 positionSettings.ForEach(x =>
                 {
                     int count = x.Position == position ? place : packList.FindAll(y => x.Position == y.Position).ToList().Count;
