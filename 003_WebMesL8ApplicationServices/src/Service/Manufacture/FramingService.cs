@@ -416,8 +416,8 @@ namespace WebMes_L8.Application.Services.Service.Manufacture
                                     left join mes_main.dbo.df_source b
                                     on a.Module_Color = b.source_value and b.source_group_name = 'MOD_COLOR'
                                     where a.serial_nbr = '" + EscapeLiteral(SerialNo) + "'";
-            var aa = _assemblyStatusRepository.GetAssemblyStatusBySql(sql);
-            var vaule = new BaseService<ColorData>().ConvertDynamicToDto(aa).FirstOrDefault();
+            var colorRows = _assemblyStatusRepository.GetAssemblyStatusBySql(sql);
+            var vaule = new BaseService<ColorData>().ConvertDynamicToDto(colorRows).FirstOrDefault();
             return vaule?.source_desc ?? "未找到颜色";
         }
 
