@@ -498,11 +498,11 @@ namespace WebMes_L8.Application.Services.Service.Manufacture
                     wksC.part_nbr = _tempMaterial?.part_nbr;
                     wksC.lot_nbr = _tempMaterial?.lot_nbr;
                     wksC.lot_status = 1;
-                    var sss = _wksComponentRepository.Insert(wksC);
-                    if (!sss.IsEmpty())
+                    var insertError = _wksComponentRepository.Insert(wksC);
+                    if (!insertError.IsEmpty())
                     {
                         materialLegal = false;
-                        Apewer.Logger.Write("PasssStationLot", "叠层扣料", "叠层扣料", $"同步子批{_tempMaterial?.lot_nbr}上料信息失败:{sss}");
+                        Apewer.Logger.Write("PasssStationLot", "叠层扣料", "叠层扣料", $"同步子批{_tempMaterial?.lot_nbr}上料信息失败:{insertError}");
                         continue;
                     }
                     else
