@@ -592,7 +592,7 @@ namespace WebMes_L8.Application.Services.Service.Manufacture
                     builder.Append(@"
 		WHERE a.wks_id='" + EscapeLiteral(wks_id) + @"' AND a.workorder='" + EscapeLiteral(v_wo) + @"'  AND b.workorder='" + EscapeLiteral(v_wo) + @"';select @@identity");
 
-                    var sss = _traceComponnetLotRepository.InsetBySql(builder.ToString());
+                    var insertedLots = _traceComponnetLotRepository.InsetBySql(builder.ToString());
                     #endregion
 
                     //3、扣除物料数
@@ -601,7 +601,7 @@ namespace WebMes_L8.Application.Services.Service.Manufacture
 	WHERE lot_nbr IN ( SELECT lot_nbr FROM dbo.wks_component
 		WHERE wks_id='{EscapeLiteral(wks_id)}' AND workorder='{EscapeLiteral(v_wo)}' ) AND workorder='{EscapeLiteral(v_wo)}'";
                     var b = _packMaterialLotRepository.UpdateBySql(sq);
-                    if (s1 < 1 || sss < 1 || b < 1)
+                    if (s1 < 1 || insertedLots < 1 || b < 1)
                     {
                         response.ErrMsg = Lang.KH2(20901, "过站数据录入失败");
                         return false;
