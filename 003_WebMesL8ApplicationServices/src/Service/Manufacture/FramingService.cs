@@ -600,8 +600,8 @@ namespace WebMes_L8.Application.Services.Service.Manufacture
 	SET lot_qty_remaining=lot_qty_remaining-serial_requirement
 	WHERE lot_nbr IN ( SELECT lot_nbr FROM dbo.wks_component
 		WHERE wks_id='{EscapeLiteral(wks_id)}' AND workorder='{EscapeLiteral(v_wo)}' ) AND workorder='{EscapeLiteral(v_wo)}'";
-                    var b = _packMaterialLotRepository.UpdateBySql(consumeSql);
-                    if (s1 < 1 || insertedLots < 1 || b < 1)
+                    var consumedLots = _packMaterialLotRepository.UpdateBySql(consumeSql);
+                    if (s1 < 1 || insertedLots < 1 || consumedLots < 1)
                     {
                         response.ErrMsg = Lang.KH2(20901, "过站数据录入失败");
                         return false;
