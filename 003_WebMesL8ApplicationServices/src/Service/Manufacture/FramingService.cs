@@ -577,7 +577,7 @@ namespace WebMes_L8.Application.Services.Service.Manufacture
             var isSucc = _unitOfWork.InTran(() =>
             {
                 //1、插入trace
-                var s1 = _traceWorkstationVisitRepository.SaveTraceWorkstationVisit(trace);
+                var visitAiid = _traceWorkstationVisitRepository.SaveTraceWorkstationVisit(trace);
                 if (materialLegal && bomlist.Count > 0)
                 {
                     //2、材料组件关系
@@ -585,7 +585,7 @@ namespace WebMes_L8.Application.Services.Service.Manufacture
 
                     StringBuilder builder = new StringBuilder();
                     builder.Append(@"  INSERT INTO dbo.trace_componnet_lot(wks_visit_aiid,serial_nbr,wks_id,wks_visit_date,part_type,part_nbr,supplier_code,lot_nbr )
-	    SELECT " + s1.ToString() + ",'" + EscapeLiteral(SerialNo) + "',a.wks_id,'" + DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + "',a.part_type,a.part_nbr,b.supplier_code,a.lot_nbr");
+	    SELECT " + visitAiid.ToString() + ",'" + EscapeLiteral(SerialNo) + "',a.wks_id,'" + DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + "',a.part_type,a.part_nbr,b.supplier_code,a.lot_nbr");
                     builder.Append(@"
 		FROM dbo.wks_component a
 		left JOIN dbo.pack_material_lot b ON a.lot_nbr=b.lot_nbr");
@@ -601,7 +601,7 @@ namespace WebMes_L8.Application.Services.Service.Manufacture
 	WHERE lot_nbr IN ( SELECT lot_nbr FROM dbo.wks_component
 		WHERE wks_id='{EscapeLiteral(wks_id)}' AND workorder='{EscapeLiteral(v_wo)}' ) AND workorder='{EscapeLiteral(v_wo)}'";
                     var consumedLots = _packMaterialLotRepository.UpdateBySql(consumeSql);
-                    if (s1 < 1 || insertedLots < 1 || consumedLots < 1)
+                    if (visitAiid < 1 || insertedLots < 1 || consumedLots < 1)
                     {
                         response.ErrMsg = Lang.KH2(20901, "过站数据录入失败");
                         return false;
