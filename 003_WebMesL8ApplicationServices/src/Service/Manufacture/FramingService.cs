@@ -609,14 +609,14 @@ namespace WebMes_L8.Application.Services.Service.Manufacture
                     _logger.LogInformation(DateTime.Now.ToString() + "装框过站sql:" + builder.ToString());
                 }
                 //4、修改process
-                var s3 = @"UPDATE assembly_status 
+                var processSql = @"UPDATE assembly_status 
 	                                     SET process_idx= c.process_idx, process_code=c.process_code
 	                                     from assembly_status a
                                       left join New_WorkOrder_info b on a.workorder = b.workorder
                                       left join config_process c on c.process_group_id = b.ProcessGroupId and c.process_code ='M45' 
                                       where serial_nbr = '" + EscapeLiteral(SerialNo) + @"'  and c.process_idx is not NULL";
 
-                var num = _assemblyStatusRepository.ExecuteSql(s3);
+                var num = _assemblyStatusRepository.ExecuteSql(processSql);
                 if (num < 1)
                 {
                     response.ErrMsg = Lang.KH2(131067, "修改生码流程失败！！");
