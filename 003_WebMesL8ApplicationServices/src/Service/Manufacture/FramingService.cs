@@ -490,24 +490,24 @@ namespace WebMes_L8.Application.Services.Service.Manufacture
                         continue;
                     }
                     //3
-                    var _tempMaterial = resultInfo_auto.FindAll(S => S.part_type == s.name).OrderByDescending(x => x.created).FirstOrDefault();
+                    var autoLot = resultInfo_auto.FindAll(S => S.part_type == s.name).OrderByDescending(x => x.created).FirstOrDefault();
                     var wksC = new wks_component();
                     wksC.wks_id = wks_id;
                     wksC.workorder = v_wo;
-                    wksC.part_type = _tempMaterial?.part_type;
-                    wksC.part_nbr = _tempMaterial?.part_nbr;
-                    wksC.lot_nbr = _tempMaterial?.lot_nbr;
+                    wksC.part_type = autoLot?.part_type;
+                    wksC.part_nbr = autoLot?.part_nbr;
+                    wksC.lot_nbr = autoLot?.lot_nbr;
                     wksC.lot_status = 1;
                     var insertError = _wksComponentRepository.Insert(wksC);
                     if (!insertError.IsEmpty())
                     {
                         materialLegal = false;
-                        Apewer.Logger.Write("PasssStationLot", "叠层扣料", "叠层扣料", $"同步子批{_tempMaterial?.lot_nbr}上料信息失败:{insertError}");
+                        Apewer.Logger.Write("PasssStationLot", "叠层扣料", "叠层扣料", $"同步子批{autoLot?.lot_nbr}上料信息失败:{insertError}");
                         continue;
                     }
                     else
                     {
-                        Apewer.Logger.Write("PasssStationLot", "叠层扣料", "叠层扣料", $"同步子批{_tempMaterial?.lot_nbr}上料信息成功");
+                        Apewer.Logger.Write("PasssStationLot", "叠层扣料", "叠层扣料", $"同步子批{autoLot?.lot_nbr}上料信息成功");
                     }
                 }
             }
