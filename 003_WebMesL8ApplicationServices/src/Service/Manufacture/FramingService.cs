@@ -872,12 +872,12 @@ namespace WebMes_L8.Application.Services.Service.Manufacture
                 if (Config.MaterialLotAutoMerge)
                 {
                     //拿出来在叠层机台绑定的物料在给定的部件类型部件碱式小于物料需求子批数量>0的物料
-                    var queryList1 = autoBondingList.FindAll(s => s.part_type == mbom.Key && s.lot_qty_remaining < s.serial_requirement && s.lot_qty_remaining > 0);
+                    var mergeableLots = autoBondingList.FindAll(s => s.part_type == mbom.Key && s.lot_qty_remaining < s.serial_requirement && s.lot_qty_remaining > 0);
                     //从机台绑定的同类型物料中找到剩余数量最多的物料(如果没有就是IsDefault为true就是什么都没有)
                     var queryList2 = autoBondingList.FindAll(x => x.part_type == mbom.Key).OrderByDescending(x => x.lot_qty_remaining).FirstOrDefault();
-                    if (queryList1.Count() > 0 && !queryList2.IsDefault())
+                    if (mergeableLots.Count() > 0 && !queryList2.IsDefault())
                     {
-                        foreach (var item in queryList1)
+                        foreach (var item in mergeableLots)
                         {
                             if (item.lot_nbr == queryList2.lot_nbr)
                                 continue;
