@@ -874,25 +874,25 @@ namespace WebMes_L8.Application.Services.Service.Manufacture
                     //拿出来在叠层机台绑定的物料在给定的部件类型部件碱式小于物料需求子批数量>0的物料
                     var mergeableLots = autoBondingList.FindAll(s => s.part_type == mbom.Key && s.lot_qty_remaining < s.serial_requirement && s.lot_qty_remaining > 0);
                     //从机台绑定的同类型物料中找到剩余数量最多的物料(如果没有就是IsDefault为true就是什么都没有)
-                    var queryList2 = autoBondingList.FindAll(x => x.part_type == mbom.Key).OrderByDescending(x => x.lot_qty_remaining).FirstOrDefault();
-                    if (mergeableLots.Count() > 0 && !queryList2.IsDefault())
+                    var fullestLot = autoBondingList.FindAll(x => x.part_type == mbom.Key).OrderByDescending(x => x.lot_qty_remaining).FirstOrDefault();
+                    if (mergeableLots.Count() > 0 && !fullestLot.IsDefault())
                     {
                         foreach (var item in mergeableLots)
                         {
-                            if (item.lot_nbr == queryList2.lot_nbr)
+                            if (item.lot_nbr == fullestLot.lot_nbr)
                                 continue;
                             var sqk = $@" UPDATE mes_main.dbo.pack_material_lot  
                                             SET lot_qty_remaining = CASE 
                                                 WHEN lot_nbr = '{EscapeLiteral(item.lot_nbr)}' THEN 0
-                                                WHEN lot_nbr = '{EscapeLiteral(queryList2.lot_nbr)}' THEN {queryList2.lot_qty_remaining + item.lot_qty_remaining}
+                                                WHEN lot_nbr = '{EscapeLiteral(fullestLot.lot_nbr)}' THEN {fullestLot.lot_qty_remaining + item.lot_qty_remaining}
                                                 ELSE lot_qty_remaining
                                             END
-                                            WHERE lot_nbr in ( '{EscapeLiteral(item.lot_nbr)}', '{EscapeLiteral(queryList2.lot_nbr)}') AND workorder = '{EscapeLiteral(snInfo.workorder)}'";
+                                            WHERE lot_nbr in ( '{EscapeLiteral(item.lot_nbr)}', '{EscapeLiteral(fullestLot.lot_nbr)}') AND workorder = '{EscapeLiteral(snInfo.workorder)}'";
                             var ip = _packMaterialLotRepository.UpdateBySql(sqk);
                             if (ip > 0)
                             {
-                                queryList2.lot_qty_remaining += item.lot_qty_remaining;
-                                Apewer.Logger.Write("子批【" + item.lot_nbr + "】、【" + queryList2.lot_nbr + "】，并批成功");
+                                fullestLot.lot_qty_remaining += item.lot_qty_remaining;
+                                Apewer.Logger.Write("子批【" + item.lot_nbr + "】、【" + fullestLot.lot_nbr + "】，并批成功");
                             }
                         }
                     }
