@@ -881,14 +881,14 @@ namespace WebMes_L8.Application.Services.Service.Manufacture
                         {
                             if (item.lot_nbr == fullestLot.lot_nbr)
                                 continue;
-                            var sqk = $@" UPDATE mes_main.dbo.pack_material_lot  
+                            var mergeSql = $@" UPDATE mes_main.dbo.pack_material_lot  
                                             SET lot_qty_remaining = CASE 
                                                 WHEN lot_nbr = '{EscapeLiteral(item.lot_nbr)}' THEN 0
                                                 WHEN lot_nbr = '{EscapeLiteral(fullestLot.lot_nbr)}' THEN {fullestLot.lot_qty_remaining + item.lot_qty_remaining}
                                                 ELSE lot_qty_remaining
                                             END
                                             WHERE lot_nbr in ( '{EscapeLiteral(item.lot_nbr)}', '{EscapeLiteral(fullestLot.lot_nbr)}') AND workorder = '{EscapeLiteral(snInfo.workorder)}'";
-                            var ip = _packMaterialLotRepository.UpdateBySql(sqk);
+                            var ip = _packMaterialLotRepository.UpdateBySql(mergeSql);
                             if (ip > 0)
                             {
                                 fullestLot.lot_qty_remaining += item.lot_qty_remaining;
