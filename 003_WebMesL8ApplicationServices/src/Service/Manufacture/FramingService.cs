@@ -888,8 +888,8 @@ namespace WebMes_L8.Application.Services.Service.Manufacture
                                                 ELSE lot_qty_remaining
                                             END
                                             WHERE lot_nbr in ( '{EscapeLiteral(item.lot_nbr)}', '{EscapeLiteral(fullestLot.lot_nbr)}') AND workorder = '{EscapeLiteral(snInfo.workorder)}'";
-                            var ip = _packMaterialLotRepository.UpdateBySql(mergeSql);
-                            if (ip > 0)
+                            var mergedRows = _packMaterialLotRepository.UpdateBySql(mergeSql);
+                            if (mergedRows > 0)
                             {
                                 fullestLot.lot_qty_remaining += item.lot_qty_remaining;
                                 Apewer.Logger.Write("子批【" + item.lot_nbr + "】、【" + fullestLot.lot_nbr + "】，并批成功");
