@@ -921,7 +921,7 @@ namespace WebMes_L8.Application.Services.Service.Manufacture
                 lotNbrs.Add(lot.lot_nbr);
                 materialVisit.Add(info);
             }
-            var sq = $@"	UPDATE pack_material_lot 
+            var consumeSql = $@"	UPDATE pack_material_lot 
 	SET lot_qty_remaining=lot_qty_remaining-serial_requirement
 	WHERE lot_nbr IN ('{string.Join("','", lotNbrs.Select(x => EscapeLiteral(x)))}') 
 	AND workorder='{EscapeLiteral(snInfo.workorder)}' ";
@@ -967,7 +967,7 @@ namespace WebMes_L8.Application.Services.Service.Manufacture
                 }
                 if (!Config.DoNotCost)
                 {
-                    _traceComponnetLotRepository.ExecuteSql(sq);
+                    _traceComponnetLotRepository.ExecuteSql(consumeSql);
                 }
 
                 return true;
