@@ -948,8 +948,8 @@ namespace WebMes_L8.Application.Services.Service.Manufacture
                     msg = Lang.KH2(132047, "生码表更新失败！！");
                     return false;
                 }
-                var vt = _traceWorkstationVisitRepository.AddSingle(visit);
-                if (vt == 0)
+                var visitAiid = _traceWorkstationVisitRepository.AddSingle(visit);
+                if (visitAiid == 0)
                 {
                     msg = Lang.KH2(20894, "录入生码过站时间失败");
                     return false;
@@ -957,7 +957,7 @@ namespace WebMes_L8.Application.Services.Service.Manufacture
 
                 foreach (var item in materialVisit)
                 {
-                    item.wks_visit_aiid = vt;
+                    item.wks_visit_aiid = visitAiid;
                 }
 
                 if (!_traceComponnetLotRepository.AddList(materialVisit))
