@@ -862,11 +862,11 @@ namespace WebMes_L8.Application.Services.Service.Manufacture
                 return Lang.KH2(130958, "机台号:【{0}】未绑定工单:【{1}】的子批号，请绑定物料子批号", wksCode, snInfo.workorder);
             }
             var groupByInfo = autoBondingList.GroupBy(s => s.part_type);
-            var resultBom2 = boMfgs.GroupBy(x => x.part_type);
+            var bomsByPartType = boMfgs.GroupBy(x => x.part_type);
             var materialVisit = new List<trace_componnet_lot>();
             var lotNbrs = new List<string>();
 
-            foreach (var mbom in resultBom2)
+            foreach (var mbom in bomsByPartType)
             {
                 //是否启用了合批扣料先对数据进行预处理
                 if (Config.MaterialLotAutoMerge)
