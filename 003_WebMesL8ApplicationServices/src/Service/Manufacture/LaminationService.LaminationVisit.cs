@@ -106,10 +106,10 @@ namespace WebMes_L8.Application.Services.Service.Manufacture
                     var processs = _cfgProcessRepository.QueryList(x => x.process_group_id.ToString() == passinfo.ProcessGroupId);
                     var process = processs.Find(s => (s.process_idx ?? 0) == snInfo.process_idx + 1);
                     var dPro = processes.Find(s => s.process_code == process?.process_code);
-                    string sqlss = $@"SELECT a.* FROM dbo.config_process_group a
+                    string processGroupSql = $@"SELECT a.* FROM dbo.config_process_group a
                             LEFT JOIN mes_main.dbo.New_WorkOrder_info inf on inf.ProcessGroupId = a.process_group_id
                             where inf.workorder = '{snInfo.workorder?.Replace("'", "''")}'";
-                    var acti = _dfProcessRepository.Query<config_process_group>(sqlss).FirstOrDefault();
+                    var acti = _dfProcessRepository.Query<config_process_group>(processGroupSql).FirstOrDefault();
                     // Missing steps are filled in only in full-auto mode and only when the work
                     // order's process group allows it; afterwards the serial is read again,
                     // because the fill-in moves its process_idx, and the step check is repeated.
