@@ -109,11 +109,11 @@ namespace WebMes_L8.Application.Services.Service.Manufacture
                     string processGroupSql = $@"SELECT a.* FROM dbo.config_process_group a
                             LEFT JOIN mes_main.dbo.New_WorkOrder_info inf on inf.ProcessGroupId = a.process_group_id
                             where inf.workorder = '{snInfo.workorder?.Replace("'", "''")}'";
-                    var acti = _dfProcessRepository.Query<config_process_group>(processGroupSql).FirstOrDefault();
+                    var processGroup = _dfProcessRepository.Query<config_process_group>(processGroupSql).FirstOrDefault();
                     // Missing steps are filled in only in full-auto mode and only when the work
                     // order's process group allows it; afterwards the serial is read again,
                     // because the fill-in moves its process_idx, and the step check is repeated.
-                    if (Config.AutoTraceMode && acti.NotNull() && acti.is_makeup_station == 1)//全自动并且编辑了流程组判断是否补全站点信息
+                    if (Config.AutoTraceMode && processGroup.NotNull() && processGroup.is_makeup_station == 1)//全自动并且编辑了流程组判断是否补全站点信息
                     {
                         //补全站点信息
                         if (_passingStationService.CheckAndSupplyPassStation(snInfo.serial_nbr, snInfo.workorder, snInfo.process_idx.ToString(), "M15", thisWksId, "") != "")
