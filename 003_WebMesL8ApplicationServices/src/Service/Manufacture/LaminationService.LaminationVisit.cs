@@ -120,8 +120,8 @@ namespace WebMes_L8.Application.Services.Service.Manufacture
                         {
                             _logger.LogInformation(DateTime.Now.ToString() + "叠层站点补充过站信息:" + passinfo.ToString());
                         }
-                        var nextProcess = _assemblyStatusRepository.QuerySingle(x => x.serial_nbr == Sn);
-                        if (nextProcess.process_idx + 1 != passinfo.process_idx)
+                        var updatedSnInfo = _assemblyStatusRepository.QuerySingle(x => x.serial_nbr == Sn);
+                        if (updatedSnInfo.process_idx + 1 != passinfo.process_idx)
                         {
                             return Lang.KH2(1, "组件:【{0}】当前站点在【{1}】不在叠层，过站失败", Sn, dPro?.descriptions);
                         }
