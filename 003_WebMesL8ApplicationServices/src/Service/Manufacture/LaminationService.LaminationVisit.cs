@@ -152,10 +152,10 @@ namespace WebMes_L8.Application.Services.Service.Manufacture
                 #region 自动换料
 
                 //按物料分组
-                IEnumerable<IGrouping<string, config_bom_mfg>> ggf = boms.GroupBy(s => s.part_type);
+                IEnumerable<IGrouping<string, config_bom_mfg>> bomsByPartType = boms.GroupBy(s => s.part_type);
                 List<trace_componnet_lot> complits = new List<trace_componnet_lot>();
                 var strLotNbrs = new List<string>();
-                foreach (var mbom in ggf)
+                foreach (var mbom in bomsByPartType)
                 {
                     if (Config.MaterialLotAutoMerge)//自动换料+并批
                     {
