@@ -162,15 +162,15 @@ namespace WebMes_L8.Application.Services.Service.Manufacture
                         // Merge candidates are lots of this part type that still hold something
                         // but too little for one serial; empty lots and lots that can already
                         // supply a serial are left alone.
-                        var compInfosss = compInfos.FindAll(s => s.part_type == mbom.Key && s.lot_qty_remaining < s.serial_requirement && s.lot_qty_remaining > 0);
+                        var mergeableLots = compInfos.FindAll(s => s.part_type == mbom.Key && s.lot_qty_remaining < s.serial_requirement && s.lot_qty_remaining > 0);
                         var rslt = compInfos.FindAll(x => x.part_type == mbom.Key).OrderByDescending(x => x.lot_qty_remaining).FirstOrDefault();
                         // Merging needs at least one short lot and a target lot; the target is the
                         // lot of this part type with the most remaining, and it is skipped inside
                         // the loop so it never merges into itself.
-                        if (compInfosss.Count() > 0 && !rslt.IsDefault())
+                        if (mergeableLots.Count() > 0 && !rslt.IsDefault())
                         {
                             var mergedQty = rslt.lot_qty_remaining;
-                            foreach (var cinfo in compInfosss)
+                            foreach (var cinfo in mergeableLots)
                             {
                                 if (cinfo.lot_nbr == rslt.lot_nbr)
                                 {
