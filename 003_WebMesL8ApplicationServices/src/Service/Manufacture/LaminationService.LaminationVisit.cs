@@ -163,16 +163,16 @@ namespace WebMes_L8.Application.Services.Service.Manufacture
                         // but too little for one serial; empty lots and lots that can already
                         // supply a serial are left alone.
                         var mergeableLots = compInfos.FindAll(s => s.part_type == mbom.Key && s.lot_qty_remaining < s.serial_requirement && s.lot_qty_remaining > 0);
-                        var rslt = compInfos.FindAll(x => x.part_type == mbom.Key).OrderByDescending(x => x.lot_qty_remaining).FirstOrDefault();
+                        var fullestLot = compInfos.FindAll(x => x.part_type == mbom.Key).OrderByDescending(x => x.lot_qty_remaining).FirstOrDefault();
                         // Merging needs at least one short lot and a target lot; the target is the
                         // lot of this part type with the most remaining, and it is skipped inside
                         // the loop so it never merges into itself.
-                        if (mergeableLots.Count() > 0 && !rslt.IsDefault())
+                        if (mergeableLots.Count() > 0 && !fullestLot.IsDefault())
                         {
-                            var mergedQty = rslt.lot_qty_remaining;
+                            var mergedQty = fullestLot.lot_qty_remaining;
                             foreach (var cinfo in mergeableLots)
                             {
-                                if (cinfo.lot_nbr == rslt.lot_nbr)
+                                if (cinfo.lot_nbr == fullestLot.lot_nbr)
                                 {
                                     continue;
                                 }
@@ -187,8 +187,8 @@ namespace WebMes_L8.Application.Services.Service.Manufacture
                                                 ELSE lot_qty_remaining
                                             END
                                             WHERE lot_nbr in ( '{3}', '{4}') AND workorder = '{5}'",
-                                                                   cinfo.lot_nbr?.Replace("'", "''"), rslt.lot_nbr?.Replace("'", "''"), mergedQty + cinfo.lot_qty_remaining,
-                                                                   cinfo.lot_nbr?.Replace("'", "''"), rslt.lot_nbr?.Replace("'", "''"), snInfo.workorder?.Replace("'", "''"));
+                                                                   cinfo.lot_nbr?.Replace("'", "''"), fullestLot.lot_nbr?.Replace("'", "''"), mergedQty + cinfo.lot_qty_remaining,
+                                                                   cinfo.lot_nbr?.Replace("'", "''"), fullestLot.lot_nbr?.Replace("'", "''"), snInfo.workorder?.Replace("'", "''"));
                                 if (_packMaterialLotRepository.UpdateBySql(sql) > 0)
                                 {
                                     // The running total grows only when the update touched rows,
@@ -196,7 +196,7 @@ namespace WebMes_L8.Application.Services.Service.Manufacture
                                     // far into the fullest lot; e.g. 30 plus short lots of 5 and 7
                                     // writes 35, then 42.
                                     mergedQty += cinfo.lot_qty_remaining;
-                                    Apewer.Logger.Write("子批【" + cinfo.lot_nbr + "】、【" + rslt.lot_nbr + "】，并批成功");
+                                    Apewer.Logger.Write("子批【" + cinfo.lot_nbr + "】、【" + fullestLot.lot_nbr + "】，并批成功");
                                 }
                             }
                         }
