@@ -249,14 +249,14 @@ namespace WebMes_L8.Application.Services.Service.Manufacture
                 };
                 // The value returned by AddSingle is stored on each material record as the visit
                 // it belongs to, and 0 is treated as a failed insert.
-                var counts = _traceWorkstationVisitRepository.AddSingle(twv);
-                if (counts == 0)
+                var visitAiid = _traceWorkstationVisitRepository.AddSingle(twv);
+                if (visitAiid == 0)
                 {
                     return Lang.KH2(20894, "录入生码过站时间失败");
                 }
                 foreach (var item in complits)
                 {
-                    item.wks_visit_aiid = counts;
+                    item.wks_visit_aiid = visitAiid;
                 }
                 // A failure here leaves the visit row already written; earlier steps are not
                 // undone.
