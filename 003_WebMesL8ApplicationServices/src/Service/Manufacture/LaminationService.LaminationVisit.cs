@@ -211,19 +211,19 @@ namespace WebMes_L8.Application.Services.Service.Manufacture
                         return Lang.KH2(132171, "机台号:【{0}】在工单:【{1}】绑定的物料子批号不足，请换料", thisWksId, snInfo.workorder);
                     }
                     // Among qualifying lots the most recently created one is consumed.
-                    var lotNbr = lotNbrs.OrderByDescending(s => s.created).FirstOrDefault();
+                    var lot = lotNbrs.OrderByDescending(s => s.created).FirstOrDefault();
                     trace_componnet_lot compLit = new trace_componnet_lot()
                     {
                         serial_nbr = Sn,
                         wks_id = thisWksId,
                         wks_visit_date = DateTime.Now,
-                        part_type = lotNbr.part_type,
-                        part_nbr = lotNbr.part_nbr
+                        part_type = lot.part_type,
+                        part_nbr = lot.part_nbr
                     };
-                    compLit.lot_nbr = lotNbr.lot_nbr;
-                    compLit.supplier_code = lotNbr.supplier_code;
+                    compLit.lot_nbr = lot.lot_nbr;
+                    compLit.supplier_code = lot.supplier_code;
 
-                    strLotNbrs.Add(lotNbr.lot_nbr);
+                    strLotNbrs.Add(lot.lot_nbr);
                     complits.Add(compLit);
                 }      
                 #endregion
