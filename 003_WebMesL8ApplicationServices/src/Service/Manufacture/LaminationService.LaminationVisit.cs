@@ -205,13 +205,13 @@ namespace WebMes_L8.Application.Services.Service.Manufacture
                     }
                     // Only lots that can cover a full serial's requirement qualify; if any part
                     // type has none, the whole check-in stops before anything is written.
-                    var lotNbrs = compInfos.FindAll(s => s.part_type == mbom.Key && s.lot_qty_remaining >= s.serial_requirement && s.lot_qty_remaining > 0);
-                    if (lotNbrs.Count() == 0)
+                    var usableLots = compInfos.FindAll(s => s.part_type == mbom.Key && s.lot_qty_remaining >= s.serial_requirement && s.lot_qty_remaining > 0);
+                    if (usableLots.Count() == 0)
                     {
                         return Lang.KH2(132171, "机台号:【{0}】在工单:【{1}】绑定的物料子批号不足，请换料", thisWksId, snInfo.workorder);
                     }
                     // Among qualifying lots the most recently created one is consumed.
-                    var lot = lotNbrs.OrderByDescending(s => s.created).FirstOrDefault();
+                    var lot = usableLots.OrderByDescending(s => s.created).FirstOrDefault();
                     trace_componnet_lot compLit = new trace_componnet_lot()
                     {
                         serial_nbr = Sn,
