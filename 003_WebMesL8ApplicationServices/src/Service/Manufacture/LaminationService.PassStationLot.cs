@@ -103,7 +103,7 @@ namespace WebMes_L8.Application.Services.Service.Manufacture
                                     com.wks_id = '{EscapeSql(wks_id)}'
                                     and a.serial_nbr = '{EscapeSql(SerialNo)}'
                                     AND (b.lot_qty_remaining - b.serial_requirement) > 0";
-            var newcom = _packMaterialLotRepository.GetDataBySql(sql1);
+            var autoLots = _packMaterialLotRepository.GetDataBySql(sql1);
 
             foreach (var s in woBom)
             {
@@ -115,14 +115,14 @@ namespace WebMes_L8.Application.Services.Service.Manufacture
                    )
                 {
                     //sps中无此类型的材料
-                    if (newcom.FindAll(x => x.part_type == s.Key).Count == 0)
+                    if (autoLots.FindAll(x => x.part_type == s.Key).Count == 0)
                     {
                         //库存中无此类型的材料
                         flag = false;
                     }
                     else
                     {
-                        var v_components = newcom.FindAll(x => x.part_type == s.Key)
+                        var v_components = autoLots.FindAll(x => x.part_type == s.Key)
                                                  .OrderByDescending(x => x.created).FirstOrDefault();
                         var trace_component = new wks_component();
                         trace_component.wks_id = wks_id;
@@ -192,7 +192,7 @@ namespace WebMes_L8.Application.Services.Service.Manufacture
                         }
                         if (delet == true)
                         {
-                            var v_components = newcom.FindAll(s => s.part_type == item.part_type && s.workorder == item.workorder &&
+                            var v_components = autoLots.FindAll(s => s.part_type == item.part_type && s.workorder == item.workorder &&
                                                              s.wks_id == wks_id).OrderByDescending(x => x.created).FirstOrDefault();
                             if (v_components == null)
                             {
