@@ -169,8 +169,8 @@ namespace WebMes_L8.Application.Services.Service.Manufacture
                 var v_result = _packMaterialLotRepository.GetDataBySql(SQL);
                 if (v_result.Count > 0)
                 {
-                    List<LotNoEnough> Losserial = new BaseService<LotNoEnough>().ConvertDynamicToDto(v_result);
-                    foreach (var item in Losserial)
+                    List<LotNoEnough> notEnoughLots = new BaseService<LotNoEnough>().ConvertDynamicToDto(v_result);
+                    foreach (var item in notEnoughLots)
                     {
                         // Each short lot is unbound and replaced by the newest auto-feed lot of
                         // the same part type and work order.
