@@ -279,10 +279,10 @@ namespace WebMes_L8.Application.Services.Service.Manufacture
                 // Subtracts one serial_requirement from each bound lot of this work order. The
                 // check above makes sure none of them goes below zero.
                 var consumeSql = $@"	UPDATE pack_material_lot  SET lot_qty_remaining=lot_qty_remaining-serial_requirement WHERE lot_nbr IN ( SELECT lot_nbr FROM dbo.wks_component WHERE wks_id='{EscapeSql(wks_id)}' AND workorder='{EscapeSql(v_wo)}' ) and  workorder='{EscapeSql(v_wo)}'";
-                var v_Vdot = _packMaterialLotRepository.UpdateBySql(consumeSql);
+                var consumedLots = _packMaterialLotRepository.UpdateBySql(consumeSql);
                 // Any of the three writes reporting zero rows makes the pass fail. The writes
                 // already done before that point are kept.
-                if (Vcount < 1 || v_Visit < 1 || v_Vdot < 1)
+                if (Vcount < 1 || v_Visit < 1 || consumedLots < 1)
                 {
                     result.ErrMsg = Lang.KH2(20901, "过站数据录入失败");
                     successFlag = false;
