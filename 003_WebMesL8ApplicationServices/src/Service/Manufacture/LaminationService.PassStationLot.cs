@@ -301,20 +301,20 @@ namespace WebMes_L8.Application.Services.Service.Manufacture
                         // icb_ecode.
                         if (Config.Profile == "talbefen")
                         {
-                            var tID = "";
+                            var icbcode = "";
 
                             using (SqlClient connection = Config.MesMain())
                             {
                                  // A missing code becomes an empty string, and then no request is
                                  // sent.
-                                 tID = connection.Cell("select icb_ecode from config_workstation where wks_id = '" + EscapeSql(wks_id) + "'") ?? "";
+                                 icbcode = connection.Cell("select icb_ecode from config_workstation where wks_id = '" + EscapeSql(wks_id) + "'") ?? "";
                             }
 
-                            if (tID.NotEmpty())
+                            if (icbcode.NotEmpty())
                             {
                                 // The {icbcode} placeholder in the configured URL is replaced with
                                 // the code. The timeout is 30 seconds.
-                                var returnResult = NetworkUtility.HttpGet(Config.M15HookOk.Replace("{icbcode}", tID), 30*1000).ResponseData.Text();
+                                var returnResult = NetworkUtility.HttpGet(Config.M15HookOk.Replace("{icbcode}", icbcode), 30*1000).ResponseData.Text();
                                 Logger.Write("叠层钩子", "OK", returnResult);
                             }
                         }
