@@ -257,7 +257,7 @@ namespace WebMes_L8.Application.Services.Service.Manufacture
             var successFlag = true;
             // The returned visit id is reused below as wks_visit_aiid, so the visit must be saved
             // before the component trace rows are written.
-            var Vcount = _traceWorkstationVisitRepository.SaveTraceWorkstationVisit(Visit);
+            var visitAiid = _traceWorkstationVisitRepository.SaveTraceWorkstationVisit(Visit);
 
             if (!Sql.IsNull() && _assemblyStatusRepository.ExecuteSql(Sql) < 1)
             {
@@ -271,7 +271,7 @@ namespace WebMes_L8.Application.Services.Service.Manufacture
                 // They are written before the deduction, so they record the lots this panel
                 // consumes.
                 var SQLInsert = $@"  INSERT INTO dbo.trace_componnet_lot(wks_visit_aiid,serial_nbr,wks_id,wks_visit_date,part_type,part_nbr,supplier_code,lot_nbr )
-	SELECT {Vcount},'{EscapeSql(SerialNo)}',a.wks_id,'{DateTime.Now.Lucid()}',a.part_type,a.part_nbr,b.supplier_code,a.lot_nbr
+	SELECT {visitAiid},'{EscapeSql(SerialNo)}',a.wks_id,'{DateTime.Now.Lucid()}',a.part_type,a.part_nbr,b.supplier_code,a.lot_nbr
 	FROM dbo.wks_component a
 	left JOIN dbo.pack_material_lot b ON a.lot_nbr=b.lot_nbr and b.workorder='{EscapeSql(v_wo)}' WHERE a.wks_id='{EscapeSql(wks_id)}' AND a.workorder='{EscapeSql(v_wo)}';select @@identity";
                 var v_Visit = _traceComponnetLotRepository.InsetBySql(SQLInsert);
@@ -282,7 +282,7 @@ namespace WebMes_L8.Application.Services.Service.Manufacture
                 var consumedLots = _packMaterialLotRepository.UpdateBySql(consumeSql);
                 // Any of the three writes reporting zero rows makes the pass fail. The writes
                 // already done before that point are kept.
-                if (Vcount < 1 || v_Visit < 1 || consumedLots < 1)
+                if (visitAiid < 1 || v_Visit < 1 || consumedLots < 1)
                 {
                     result.ErrMsg = Lang.KH2(20901, "过站数据录入失败");
                     successFlag = false;
