@@ -274,7 +274,7 @@ namespace WebMes_L8.Application.Services.Service.Manufacture
 	SELECT {visitAiid},'{EscapeSql(SerialNo)}',a.wks_id,'{DateTime.Now.Lucid()}',a.part_type,a.part_nbr,b.supplier_code,a.lot_nbr
 	FROM dbo.wks_component a
 	left JOIN dbo.pack_material_lot b ON a.lot_nbr=b.lot_nbr and b.workorder='{EscapeSql(v_wo)}' WHERE a.wks_id='{EscapeSql(wks_id)}' AND a.workorder='{EscapeSql(v_wo)}';select @@identity";
-                var v_Visit = _traceComponnetLotRepository.InsetBySql(SQLInsert);
+                var insertedLots = _traceComponnetLotRepository.InsetBySql(SQLInsert);
 
                 // Subtracts one serial_requirement from each bound lot of this work order. The
                 // check above makes sure none of them goes below zero.
@@ -282,7 +282,7 @@ namespace WebMes_L8.Application.Services.Service.Manufacture
                 var consumedLots = _packMaterialLotRepository.UpdateBySql(consumeSql);
                 // Any of the three writes reporting zero rows makes the pass fail. The writes
                 // already done before that point are kept.
-                if (visitAiid < 1 || v_Visit < 1 || consumedLots < 1)
+                if (visitAiid < 1 || insertedLots < 1 || consumedLots < 1)
                 {
                     result.ErrMsg = Lang.KH2(20901, "过站数据录入失败");
                     successFlag = false;
