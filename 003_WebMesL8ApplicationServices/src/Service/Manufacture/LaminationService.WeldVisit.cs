@@ -159,7 +159,7 @@ namespace WebMes_L8.Application.Services.Service.Manufacture
                 #region 逐个部品 检查是否有绑定物料
                 // Bound lots are matched per part type required by the BOM; a BOM part type with
                 // no qualifying lot stops the visit before anything is written.
-                var mygrp = queryWksBindStack.GroupBy(s => s.part_type);
+                var lotsByPartType = queryWksBindStack.GroupBy(s => s.part_type);
                 var grps = queryMaterialConfig.GroupBy(s => s.part_type);
                 DateTime wks_visit_date = DateTime.Now;
                 // Visit time defaults to now; on this profile it comes from the stacker's Remark,
