@@ -269,8 +269,8 @@ AND workorder=@wo ";
                     {
                         item.wks_visit_aiid = trace_aiid;
                     }
-                    var b3 = _traceComponnetLotRepository.AddList(trace_list);
-                    if (b3 == false)
+                    var lotsAdded = _traceComponnetLotRepository.AddList(trace_list);
+                    if (lotsAdded == false)
                     {
                         throw new Exception(Lang.KH2(20895, "录入物料过站数据失败"));
                     }
