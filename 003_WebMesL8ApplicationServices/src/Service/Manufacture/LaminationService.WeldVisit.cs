@@ -281,8 +281,8 @@ AND workorder=@wo ";
 
                     // Advances the serial to the welding step index; failure aborts and removes
                     // the visit row.
-                    var b1 = _assemblyStatusRepository.UpdateForWeld("M10", passinfo.process_idx.ToString(), snInfo.serial_nbr);
-                    if (b1 == false)
+                    var serialAdvanced = _assemblyStatusRepository.UpdateForWeld("M10", passinfo.process_idx.ToString(), snInfo.serial_nbr);
+                    if (serialAdvanced == false)
                     {
                         throw new Exception(Lang.KH2(132047, "生码表更新失败！！"));
                     }
