@@ -37,9 +37,9 @@ namespace WebMes_L8.Application.Services.Service.Manufacture
             {
                 // With no station code, the welding machine is resolved through the compose record
                 // of the layout machine and machine_map. It must also exist as an M10 workstation.
-                string ss = $" select top 1 m.HJJwks_id from mes_level2_iface.dbo.compose h left join mes_level2_iface.dbo.machine_map m on h.device_code = m.PBJwks_id where h.virtual_id = '{EscapeSqlLiteral(virtual_id)}'";
+                string weldWksSql = $" select top 1 m.HJJwks_id from mes_level2_iface.dbo.compose h left join mes_level2_iface.dbo.machine_map m on h.device_code = m.PBJwks_id where h.virtual_id = '{EscapeSqlLiteral(virtual_id)}'";
 
-                dynamic s = _elRepository.GetBySQL(ss)?.FirstOrDefault();
+                dynamic s = _elRepository.GetBySQL(weldWksSql)?.FirstOrDefault();
 
                 if (s!=null)
                 {
