@@ -39,11 +39,11 @@ namespace WebMes_L8.Application.Services.Service.Manufacture
                 // of the layout machine and machine_map. It must also exist as an M10 workstation.
                 string weldWksSql = $" select top 1 m.HJJwks_id from mes_level2_iface.dbo.compose h left join mes_level2_iface.dbo.machine_map m on h.device_code = m.PBJwks_id where h.virtual_id = '{EscapeSqlLiteral(virtual_id)}'";
 
-                dynamic s = _elRepository.GetBySQL(weldWksSql)?.FirstOrDefault();
+                dynamic weldWks = _elRepository.GetBySQL(weldWksSql)?.FirstOrDefault();
 
-                if (s!=null)
+                if (weldWks!=null)
                 {
-                    WksId = s.HJJwks_id;
+                    WksId = weldWks.HJJwks_id;
 
                 }
                 else
