@@ -157,19 +157,19 @@ namespace WebMes_L8.Application.Services.Service.Manufacture
                 if (Config.MaterialLotAutoMerge)
                 {
                     //可以合批的列表 as2
-                    var as2 = wkslot.FindAll(s => s.part_type == mbom.Key && s.lot_qty_remaining < s.serial_requirement && s.lot_qty_remaining > 0);
+                    var mergeableLots = wkslot.FindAll(s => s.part_type == mbom.Key && s.lot_qty_remaining < s.serial_requirement && s.lot_qty_remaining > 0);
                     //寻找子批号物料
                     var as3 = wkslot.FindAll(x => x.part_type == mbom.Key).OrderByDescending(x => x.lot_qty_remaining).FirstOrDefault();
                     //满足条件可以合批、判断是否符合条件
                     //循环批量寻找子批数量足够的
-                    if (as2.Count() > 0 && !as3.IsDefault())
+                    if (mergeableLots.Count() > 0 && !as3.IsDefault())
                     {
                         // Each small lot is folded into the one lot with the most remaining
                         // quantity, and that lot is zeroed. The target's new total is added to its
                         // stored quantity in SQL, so each merge builds on the previous one.
                         // With target 10 and small lots of 3 and 4, the first merge writes 13 and
                         // the second writes 17.
-                        foreach (var lot1 in as2)
+                        foreach (var lot1 in mergeableLots)
                         {
                             if (lot1.lot_nbr == as3.lot_nbr) continue;
                             var sql1 = $@"UPDATE mes_main.dbo.pack_material_lot  
