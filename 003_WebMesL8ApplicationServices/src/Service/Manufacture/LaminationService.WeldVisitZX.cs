@@ -159,10 +159,10 @@ namespace WebMes_L8.Application.Services.Service.Manufacture
                     //可以合批的列表 as2
                     var mergeableLots = wkslot.FindAll(s => s.part_type == mbom.Key && s.lot_qty_remaining < s.serial_requirement && s.lot_qty_remaining > 0);
                     //寻找子批号物料
-                    var as3 = wkslot.FindAll(x => x.part_type == mbom.Key).OrderByDescending(x => x.lot_qty_remaining).FirstOrDefault();
+                    var fullestLot = wkslot.FindAll(x => x.part_type == mbom.Key).OrderByDescending(x => x.lot_qty_remaining).FirstOrDefault();
                     //满足条件可以合批、判断是否符合条件
                     //循环批量寻找子批数量足够的
-                    if (mergeableLots.Count() > 0 && !as3.IsDefault())
+                    if (mergeableLots.Count() > 0 && !fullestLot.IsDefault())
                     {
                         // Each small lot is folded into the one lot with the most remaining
                         // quantity, and that lot is zeroed. The target's new total is added to its
@@ -171,17 +171,17 @@ namespace WebMes_L8.Application.Services.Service.Manufacture
                         // the second writes 17.
                         foreach (var lot1 in mergeableLots)
                         {
-                            if (lot1.lot_nbr == as3.lot_nbr) continue;
+                            if (lot1.lot_nbr == fullestLot.lot_nbr) continue;
                             var sql1 = $@"UPDATE mes_main.dbo.pack_material_lot  
                                             SET lot_qty_remaining = CASE 
                                                 WHEN lot_nbr = '{EscapeSqlLiteral(lot1.lot_nbr)}' THEN 0
-                                                WHEN lot_nbr = '{EscapeSqlLiteral(as3.lot_nbr)}' THEN lot_qty_remaining + {lot1.lot_qty_remaining}
+                                                WHEN lot_nbr = '{EscapeSqlLiteral(fullestLot.lot_nbr)}' THEN lot_qty_remaining + {lot1.lot_qty_remaining}
                                                 ELSE lot_qty_remaining
                                             END
-                                            WHERE lot_nbr in ( '{EscapeSqlLiteral(lot1.lot_nbr)}', '{EscapeSqlLiteral(as3.lot_nbr)}') AND workorder = '{EscapeSqlLiteral(snInfo.workorder)}'";
+                                            WHERE lot_nbr in ( '{EscapeSqlLiteral(lot1.lot_nbr)}', '{EscapeSqlLiteral(fullestLot.lot_nbr)}') AND workorder = '{EscapeSqlLiteral(snInfo.workorder)}'";
                             if (_packMaterialLotRepository.UpdateBySql(sql1) > 0)
                             {
-                                Logger.Write("子批【" + lot1.lot_nbr + "】、【" + as3.lot_nbr + "】，并批成功");
+                                Logger.Write("子批【" + lot1.lot_nbr + "】、【" + fullestLot.lot_nbr + "】，并批成功");
                             }
                         }
                     }
