@@ -215,7 +215,7 @@ namespace WebMes_L8.Application.Services.Service.Manufacture
             }
 
             //物料批号足够支持组件生成、开始绑定组件物料批号
-            string sql1111 = $"	UPDATE pack_material_lot " + $" SET lot_qty_remaining=lot_qty_remaining-serial_requirement " + $"WHERE lot_nbr IN ('{string.Join("','", batchnos.Select(lot => EscapeSqlLiteral(lot)))}') " + $" AND workorder='{EscapeSqlLiteral(snInfo.workorder)}' ";
+            string consumeSql = $"	UPDATE pack_material_lot " + $" SET lot_qty_remaining=lot_qty_remaining-serial_requirement " + $"WHERE lot_nbr IN ('{string.Join("','", batchnos.Select(lot => EscapeSqlLiteral(lot)))}') " + $" AND workorder='{EscapeSqlLiteral(snInfo.workorder)}' ";
 
 
             // This narrowing to byte assumes process indexes stay below 256.
@@ -271,7 +271,7 @@ namespace WebMes_L8.Application.Services.Service.Manufacture
                 // are not reduced.
                 if (!Config.DoNotCost)
                 {
-                    _traceComponnetLotRepository.ExecuteSql(sql1111);
+                    _traceComponnetLotRepository.ExecuteSql(consumeSql);
                 }
 
 
