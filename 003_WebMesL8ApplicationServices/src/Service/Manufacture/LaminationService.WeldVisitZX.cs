@@ -189,14 +189,14 @@ namespace WebMes_L8.Application.Services.Service.Manufacture
                     wkslot = _workOrderInfoRepository.GetBindList(snInfo.workorder, WksId);
                 }
                 //开始加载符合条件的子批
-                var wkslot1 = wkslot.FindAll(s => s.part_type == mbom.Key && s.lot_qty_remaining >= s.serial_requirement && s.lot_qty_remaining > 0);
-                if (wkslot1.Count() == 0)
+                var usableLots = wkslot.FindAll(s => s.part_type == mbom.Key && s.lot_qty_remaining >= s.serial_requirement && s.lot_qty_remaining > 0);
+                if (usableLots.Count() == 0)
                 {
                     return Lang.Get("机台号:【{0}】在工单:【{1}】绑定的物料子批号不足，请换料", WksId, snInfo.workorder);
                 }
                 // Among lots that can cover a full serial_requirement, the most recently created
                 // one is picked, so each part type binds exactly one lot per module.
-                var wksComponentAuto = wkslot1.OrderByDescending(s => s.created).FirstOrDefault();
+                var wksComponentAuto = usableLots.OrderByDescending(s => s.created).FirstOrDefault();
                 //绑定组件批次
                 var v1 = new trace_componnet_lot
                 {
