@@ -198,7 +198,7 @@ namespace WebMes_L8.Application.Services.Service.Manufacture
                 // one is picked, so each part type binds exactly one lot per module.
                 var wksComponentAuto = usableLots.OrderByDescending(s => s.created).FirstOrDefault();
                 //绑定组件批次
-                var v1 = new trace_componnet_lot
+                var traceLot = new trace_componnet_lot
                 {
                     serial_nbr = Sn,
                     wks_id = WksId,
@@ -211,7 +211,7 @@ namespace WebMes_L8.Application.Services.Service.Manufacture
 
 
                 batchnos.Add(wksComponentAuto.lot_nbr);
-                materialVisit.Add(v1);
+                materialVisit.Add(traceLot);
             }
 
             //物料批号足够支持组件生成、开始绑定组件物料批号
