@@ -1249,13 +1249,13 @@ WHERE a.serial_nbr = '{EscapeSql(code)}' and a.process_code = cp.process_code";
                 {
                     return "接口访问失败";
                 }
-                var ss = Apewer.Json.From(res);
-                var tt = Apewer.Json.From(ss["data"]);
+                var reply = Apewer.Json.From(res);
+                var tt = Apewer.Json.From(reply["data"]);
                 if (tt == null)
                 {
-                    tt = Apewer.Json.From(ss["result"]);
+                    tt = Apewer.Json.From(reply["result"]);
                 }
-                if (ss["succeeded"].ToString() == "true")
+                if (reply["succeeded"].ToString() == "true")
                 {
                     //icb code
                     if (isVid = tt["success"] == "true")
@@ -1268,7 +1268,7 @@ WHERE a.serial_nbr = '{EscapeSql(code)}' and a.process_code = cp.process_code";
                 else
                 {
                     //虚拟id
-                    if (ss["type"].ToString() == "success")
+                    if (reply["type"].ToString() == "success")
                     {
                         if (isVid = tt["success"] == "true")
                             return tt["result"].ToString();
@@ -1279,8 +1279,8 @@ WHERE a.serial_nbr = '{EscapeSql(code)}' and a.process_code = cp.process_code";
                     }
                     else
                     {
-                        var msg = ss["message"].ToString();
-                        var error = ss["errors"].ToString();
+                        var msg = reply["message"].ToString();
+                        var error = reply["errors"].ToString();
                         Apewer.Logger.Write("虚拟id获取", "OK", res);
                     }
                 }
