@@ -1250,19 +1250,19 @@ WHERE a.serial_nbr = '{EscapeSql(code)}' and a.process_code = cp.process_code";
                     return "接口访问失败";
                 }
                 var reply = Apewer.Json.From(res);
-                var tt = Apewer.Json.From(reply["data"]);
-                if (tt == null)
+                var data = Apewer.Json.From(reply["data"]);
+                if (data == null)
                 {
-                    tt = Apewer.Json.From(reply["result"]);
+                    data = Apewer.Json.From(reply["result"]);
                 }
                 if (reply["succeeded"].ToString() == "true")
                 {
                     //icb code
-                    if (isVid = tt["success"] == "true")
-                        return tt["result"].ToString();
+                    if (isVid = data["success"] == "true")
+                        return data["result"].ToString();
                     else
                     {
-                        return tt["msg"].ToString();
+                        return data["msg"].ToString();
                     }
                 }
                 else
@@ -1270,11 +1270,11 @@ WHERE a.serial_nbr = '{EscapeSql(code)}' and a.process_code = cp.process_code";
                     //虚拟id
                     if (reply["type"].ToString() == "success")
                     {
-                        if (isVid = tt["success"] == "true")
-                            return tt["result"].ToString();
+                        if (isVid = data["success"] == "true")
+                            return data["result"].ToString();
                         else
                         {
-                            return tt["msg"].ToString();
+                            return data["msg"].ToString();
                         }
                     }
                     else
