@@ -1218,11 +1218,11 @@ WHERE a.serial_nbr = '{EscapeSql(code)}' and a.process_code = cp.process_code";
             {
                 Apewer.Logger.Write(nameof(LaminationService), nameof(PostIcbDataMITEVAN), ex.GetType().Name, ex.Message());
 
-                if (ex is global::System.Net.WebException ee)
+                if (ex is global::System.Net.WebException webEx)
                 {
                     try
                     {
-                        var r = ee.Response;
+                        var r = webEx.Response;
                         if (r != null)
                         {
                             return r.GetResponseStream().Read(1024).Text();
@@ -1288,11 +1288,11 @@ WHERE a.serial_nbr = '{EscapeSql(code)}' and a.process_code = cp.process_code";
             catch (Exception ex)
             {
                 Apewer.Logger.Write(nameof(LaminationService), nameof(GetIcbDataBELTATRO), ex.GetType().Name, ex.Message());
-                if (ex is global::System.Net.WebException ee)
+                if (ex is global::System.Net.WebException webEx)
                 {
                     try
                     {
-                        var r = ee.Response;
+                        var r = webEx.Response;
                         if (r != null)
                         {
                             return r.GetResponseStream().Read(1024).Text();
