@@ -1462,18 +1462,18 @@ WHERE a.serial_nbr = '{EscapeSql(code)}' and a.process_code = cp.process_code";
             foreach (var item in mbom)
             {
                 trace_componnet_lot material = new trace_componnet_lot() { serial_nbr = Sn, wks_id = WksId, wks_visit_date = DateTime.Now, part_type = item.part_type, part_nbr = item.primary_part };
-                foreach (var betterMaterial in wkscomponent)//组合物料信息:料号,批号,供应商代码
+                foreach (var component in wkscomponent)//组合物料信息:料号,批号,供应商代码
                 {
-                    var boundLot = _packMaterialLotRepository.QuerySingle(x => x.lot_nbr == betterMaterial.lot_nbr);
+                    var boundLot = _packMaterialLotRepository.QuerySingle(x => x.lot_nbr == component.lot_nbr);
                     if (boundLot == null)
                     {
                         msg = "子批查询为空";
                         Log(log, "子批查询为空", "错误");
                         return false;
                     }
-                    if (item.part_type == betterMaterial.part_type)
+                    if (item.part_type == component.part_type)
                     {
-                        material.lot_nbr = betterMaterial.lot_nbr;
+                        material.lot_nbr = component.lot_nbr;
                         material.supplier_code = boundLot.supplier_code;
                         break;
                     }
