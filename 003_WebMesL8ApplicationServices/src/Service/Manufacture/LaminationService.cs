@@ -1498,10 +1498,10 @@ WHERE a.serial_nbr = '{EscapeSql(code)}' and a.process_code = cp.process_code";
                     visit_type = "P",
                     shift_type = 1,
                 };
-                var flag = _traceWorkstationVisitRepository.AddSingle(visit);
+                var visitAiid = _traceWorkstationVisitRepository.AddSingle(visit);
                 foreach (var item in materialVisit)
                 {
-                    item.wks_visit_aiid = flag;
+                    item.wks_visit_aiid = visitAiid;
                 }
                 _traceComponnetLotRepository.AddList(materialVisit);
                 msg = "组件:" + Sn + "叠层过站成功";
