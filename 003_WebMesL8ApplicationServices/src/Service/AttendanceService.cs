@@ -111,8 +111,8 @@ namespace WebMes_L8.Application.Services.Service
             {
                 // The duplicate check is limited to one department, one shift and the roster date,
                 // so the same staff number can appear on other days or in other shifts.
-                List<object> defile = employeeRepo.GetByID(id, departmentCode, shiftType, now.Lucid(true, false));       // 每天创建一次份考勤表，所以包含有日期范围。
-                if (defile != null && defile.Count > 0) throw new Exception("工号 " + id + " 已被使用。");
+                List<object> sameIdEmployees = employeeRepo.GetByID(id, departmentCode, shiftType, now.Lucid(true, false));       // 每天创建一次份考勤表，所以包含有日期范围。
+                if (sameIdEmployees != null && sameIdEmployees.Count > 0) throw new Exception("工号 " + id + " 已被使用。");
             }
 
             AttendanceEmployee employee = new AttendanceEmployee();
@@ -163,8 +163,8 @@ namespace WebMes_L8.Application.Services.Service
             {
                 // The empty department, shift and date are passed so the check covers every
                 // roster, unlike the narrower check in AddEmployee.
-                List<object> defile = employeeRepo.GetByID(value, "", "", "");
-                if (defile != null && defile.Count > 0) throw new Exception("工号 " + value + " 已被使用。");
+                List<object> sameIdEmployees = employeeRepo.GetByID(value, "", "", "");
+                if (sameIdEmployees != null && sameIdEmployees.Count > 0) throw new Exception("工号 " + value + " 已被使用。");
             }
 
             employeeRepo.SetID(key, value);
