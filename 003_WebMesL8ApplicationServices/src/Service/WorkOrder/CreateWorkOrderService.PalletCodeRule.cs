@@ -155,12 +155,12 @@ namespace WebMes_L8.Application.Services.Service.WorkOrder
                         // SingleOrDefault throws if the old detail list held more than one
                         // Container row; that exception reaches the catch below and rolls the
                         // transaction back.
-                        var ces = woCodeRuleList.SingleOrDefault(x => x.SourceGroup_Code == "Container");
+                        var containerRule = woCodeRuleList.SingleOrDefault(x => x.SourceGroup_Code == "Container");
 
                         // A missing container_complete on the old row is normalized to 0 before it
                         // is copied.
-                        if (!ces.IsNull() && ces.container_complete.IsNull())
-                            ces.container_complete = 0;
+                        if (!containerRule.IsNull() && containerRule.container_complete.IsNull())
+                            containerRule.container_complete = 0;
 
                         // woCodeRuleList was read before the delete, so container_complete is
                         // carried over from the old Container row into the rebuilt one. When no
@@ -172,7 +172,7 @@ namespace WebMes_L8.Application.Services.Service.WorkOrder
                             SourceGroup_Desc = data.CodeSection_Decs,
                             Source_Code = data.source_value,
                             Source_Desc = data.source_desc,
-                            container_complete = ces.IsNull() ? 0 : ces.container_complete,
+                            container_complete = containerRule.IsNull() ? 0 : containerRule.container_complete,
                             Attribute = attribute
                         };
                     }
