@@ -200,8 +200,8 @@ namespace WebMes_L8.Application.Services.Service.WorkOrder
 
                 // The pallet code rule stored on the work order itself is updated last, after its
                 // binding and details are in place.
-                var workOrder2 = _workOrderInfoRepository.UpdatePalletCodeRule(model.WorkOrder, model.CodeRule);
-                if (!workOrder2)
+                var updated = _workOrderInfoRepository.UpdatePalletCodeRule(model.WorkOrder, model.CodeRule);
+                if (!updated)
                 {
                     _unitOfWork.RollBackTran();
                     return Lang.KH2(131909, "更新失败");
