@@ -208,7 +208,7 @@ namespace WebMes_L8.Application.Services.Service.WorkOrder
                 }
 
                 // 写入操作日志
-                var userrecord_sweatband = new RollbackRecord
+                var rollbackRecord = new RollbackRecord
                 {
                     ProcessId = "包装规则修改",
                     OperateMethod = "api/createWorkOrder/updatePalletCodeRule",
@@ -220,7 +220,7 @@ namespace WebMes_L8.Application.Services.Service.WorkOrder
                 };
                 // The audit write's bool result is ignored, so a failed log entry does not stop
                 // the commit.
-                _rollbackRecordRepository.AddSingleBool(userrecord_sweatband);
+                _rollbackRecordRepository.AddSingleBool(rollbackRecord);
                 _unitOfWork.CommitTran();
             }
             catch (Exception ex)
