@@ -154,10 +154,10 @@ namespace WebMes_L8.Application.Utils
                           "where sta.serial_nbr = '" + (serial_nbr ?? "").Replace("'", "''") + "'";
             var data_raw = _workOrderRepository.GetBySQL(sql).ToList();
              
-            dynamic fda = data_raw != null ? data_raw.FirstOrDefault() : null;
+            dynamic gradeRow = data_raw != null ? data_raw.FirstOrDefault() : null;
             // Returns null when no row is found or when the grade has no configuration for the
             // work order's customer.
-            return fda?.final_gradecode;
+            return gradeRow?.final_gradecode;
         }
         /// <summary>
         /// Maps shift codes "1" to "4" onto letters A to D; any other value gives an empty string.
