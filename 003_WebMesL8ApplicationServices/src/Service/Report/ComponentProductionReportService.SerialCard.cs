@@ -76,11 +76,11 @@ namespace WebMes_L8.Application.Services.Service.Report
                                  on a.vid = b.virtual_id
                                  where a.serial_nbr = '" + sqlSerial + "' ORDER BY b.readtime_lucid DESC";
 
-            List<dynamic> lrWclobObjects = _assemblyStatusRepository.GetBySQL(windQuery);
+            List<dynamic> busbarRows = _assemblyStatusRepository.GetBySQL(windQuery);
 
-            if (lrWclobObjects.Count > 0)
+            if (busbarRows.Count > 0)
             {
-                resultsview.LR侧 = lrWclobObjects[0].zr21000;
+                resultsview.LR侧 = busbarRows[0].zr21000;
             }
             else
             {
