@@ -318,14 +318,14 @@ namespace WebMes_L8.Application.Services.Service.Manufacture
                                       left join config_bom_mfg b on a.part_nbr=b.bom_part_nbr and a.workorder=b.workorder
                                       where a.workorder='{SqlText(model.v_wo)}' and a.lot_nbr='{SqlText(model.v_lot_nbr)}')";
                 var dataUnion = _packMaterialLotRepository.GetDataBySql(sql);
-                var dtolotask = new BaseService<lotGetMode>().ConvertDynamicToDto(dataUnion).FirstOrDefault();
-                if (dtolotask == null)
+                var primaryMaterial = new BaseService<lotGetMode>().ConvertDynamicToDto(dataUnion).FirstOrDefault();
+                if (primaryMaterial == null)
                 {
                     res.ErrMsg = "主料批次未维护请检查!!!";
                     return res;
                 }
-                string woAllBom = $@" SELECT a.lot_nbr,a.lot_qty,'{SqlText(dtolotask.v_p_part_nbr)}' part_nbr,c.part_type,
-                                        '{SqlText(dtolotask.v_p_part_desc)}' part_desc, '{SqlText(dtolotask.v_p_supplier_code)}' supplier_code,'{SqlText(dtolotask.v_p_supplier)}'  supplier, a.orig_batch_nbr,
+                string woAllBom = $@" SELECT a.lot_nbr,a.lot_qty,'{SqlText(primaryMaterial.v_p_part_nbr)}' part_nbr,c.part_type,
+                                        '{SqlText(primaryMaterial.v_p_part_desc)}' part_desc, '{SqlText(primaryMaterial.v_p_supplier_code)}' supplier_code,'{SqlText(primaryMaterial.v_p_supplier)}'  supplier, a.orig_batch_nbr,
                                        a.workorder,a.schedule_nbr,a.uom,a.lot_qty_remaining,a.serial_requirement,
                                        a.create_date,a.operator,d.descriptions part_type_desc, isnull(a.supplier_lot, '') supplier_lot
                                          FROM pack_material_lot a
@@ -545,9 +545,9 @@ namespace WebMes_L8.Application.Services.Service.Manufacture
                                       left join config_bom_mfg b on a.part_nbr=b.bom_part_nbr and a.workorder=b.workorder
                                       where a.workorder='{SqlText(workorder)}' and a.lot_nbr='{SqlText(itemlot_nbr)}')";
                     var dataUnion = _packMaterialLotRepository.GetDataBySql(sql);
-                    var dtolotask = new BaseService<lotGetMode>().ConvertDynamicToDto(dataUnion).FirstOrDefault();
-                    string woAllBom = $@" SELECT a.lot_nbr,a.lot_qty,'{SqlText(dtolotask.v_p_part_nbr)}' part_nbr,c.part_type,
-                                        '{SqlText(dtolotask.v_p_part_desc)}' part_desc, '{SqlText(dtolotask.v_p_supplier_code)}' supplier_code,'{SqlText(dtolotask.v_p_supplier)}'  supplier, a.orig_batch_nbr,
+                    var primaryMaterial = new BaseService<lotGetMode>().ConvertDynamicToDto(dataUnion).FirstOrDefault();
+                    string woAllBom = $@" SELECT a.lot_nbr,a.lot_qty,'{SqlText(primaryMaterial.v_p_part_nbr)}' part_nbr,c.part_type,
+                                        '{SqlText(primaryMaterial.v_p_part_desc)}' part_desc, '{SqlText(primaryMaterial.v_p_supplier_code)}' supplier_code,'{SqlText(primaryMaterial.v_p_supplier)}'  supplier, a.orig_batch_nbr,
                                        a.workorder,a.schedule_nbr,a.uom,a.lot_qty_remaining,a.serial_requirement,
                                        a.create_date,a.operator,d.descriptions part_type_desc, isnull(a.supplier_lot, '') supplier_lot
                                          FROM pack_material_lot a
