@@ -185,24 +185,24 @@ namespace WebMes_L8.Application.Services.Service.Manufacture
                 var sql = $@"select * from ( select top 1 * from assembly_status where workorder='{SqlText(result.WorkOrder)}' order by waterCode) a
                                  UNION ALL
                                  select* from(select top 1 * from assembly_status where workorder = '{SqlText(result.WorkOrder)}' order by waterCode desc) b";
-                var pjs = _assemblyStatusRepository.Query<assembly_status>(sql).ToList();
-                if (pjs.Count > 0)//当配置机台信息时 条码从配置记录的条码继续
+                var firstAndLastSerials = _assemblyStatusRepository.Query<assembly_status>(sql).ToList();
+                if (firstAndLastSerials.Count > 0)//当配置机台信息时 条码从配置记录的条码继续
                 {
                     string sqlconfig = $"select top 1 * from mes_main.dbo.config_virtualId where _flag = 1 and workorder = '{SqlText(result.WorkOrder)}' ORDER BY end_water_code DESC ";
                     var virid = _virtualIdRepository.Query<ConfigVirtualId>(sqlconfig).ToList().FirstOrDefault();
                     var lastWaterCode = virid == null ? "0" : virid.EndWaterCode;
                     //获取范围内的条码
-                    pjs = pjs.Where(a => (!a.waterCode.IsEmpty()) && long.Parse(a.waterCode) > long.Parse(lastWaterCode)).OrderBy(a => a.waterCode).ToList();
-                    if (pjs.Count == 0)
+                    firstAndLastSerials = firstAndLastSerials.Where(a => (!a.waterCode.IsEmpty()) && long.Parse(a.waterCode) > long.Parse(lastWaterCode)).OrderBy(a => a.waterCode).ToList();
+                    if (firstAndLastSerials.Count == 0)
                     {
                         // Both candidates are at or below the taken end, so nothing is left to
                         // offer this workstation.
                         throw new Exception($"工单：{result.WorkOrder}条码已被其他机台号绑定完");
                     }
-                    if (pjs.Count > 0)
+                    if (firstAndLastSerials.Count > 0)
                     {
-                        result.StartNumber = pjs.FirstOrDefault().serial_nbr;
-                        result.EndNumber = pjs.LastOrDefault().serial_nbr;
+                        result.StartNumber = firstAndLastSerials.FirstOrDefault().serial_nbr;
+                        result.EndNumber = firstAndLastSerials.LastOrDefault().serial_nbr;
                     }
                 }
             }
