@@ -1137,11 +1137,11 @@ where b.active_flag = 1 and a.wks_id = '"+wks+@"'
             if (!int.TryParse(current_process_idx, out int processIndex))
             {
                 var currProcessIdx = processGroup.Where(x=>x.process_code == current_process_idx.ToString())?.FirstOrDefault()?.process_idx.ToString();
-                var nn = int.Parse(currProcessIdx);
+                var currentIndex = int.Parse(currProcessIdx);
             }
             else
             {
-                var nn =int.Parse(current_process_idx);
+                var currentIndex =int.Parse(current_process_idx);
             }
             var nowProcessSql = @"SELECT b.* FROM mes_main.dbo.trace_workstation_visit a 
                                 LEFT JOIN mes_main.dbo.config_workstation b ON a.wks_id = b.wks_id
