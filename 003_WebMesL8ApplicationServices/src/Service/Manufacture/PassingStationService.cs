@@ -1029,8 +1029,8 @@ namespace WebMes_L8.Application.Services.Service.Manufacture
         /// <returns>物料记录数量</returns>
         public int IsWksComponent(string workorder, string wks_id)
         {
-            var Sql = _wksComponentRepository.QueryList(s => s.wks_id == wks_id && s.workorder == workorder);
-            return Sql.Count;
+            var components = _wksComponentRepository.QueryList(s => s.wks_id == wks_id && s.workorder == workorder);
+            return components.Count;
         }
 
 
