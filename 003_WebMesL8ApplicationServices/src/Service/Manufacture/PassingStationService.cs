@@ -388,8 +388,8 @@ namespace WebMes_L8.Application.Services.Service.Manufacture
             var wo = _workOrderRepository.GetWoListByWorkOrder(model.v_wo)?.FirstOrDefault();
             if(wo !=null && model.process_code == "M15" && wo.customer == "JK")
             {
-                var tmp= _dfInstanceAttributeRepository.GetAttribute("CHECK_EVA_VALID_PERIOD");
-                if(tmp != null && tmp.string_value =="1")
+                var evaCheckSetting= _dfInstanceAttributeRepository.GetAttribute("CHECK_EVA_VALID_PERIOD");
+                if(evaCheckSetting != null && evaCheckSetting.string_value =="1")
                 {
                     if(info.v_part_type == "EVA" || info.v_part_type == "EVA2")
                     {
@@ -701,8 +701,8 @@ namespace WebMes_L8.Application.Services.Service.Manufacture
             var woInfo = _workOrderRepository.GetWoListByWorkOrder(v_wo)?.FirstOrDefault();
             if (woInfo != null && process_code == "M15" && woInfo.customer == "JK")
             {
-                var tmp = _dfInstanceAttributeRepository.GetAttribute("CHECK_EVA_VALID_PERIOD");
-                if (tmp != null && tmp.string_value == "1")
+                var evaCheckSetting = _dfInstanceAttributeRepository.GetAttribute("CHECK_EVA_VALID_PERIOD");
+                if (evaCheckSetting != null && evaCheckSetting.string_value == "1")
                 {
                     var configTmp = _configWorkstationAttributeRepository.GetAttributeConfig("M15", "EVA_VALID_PERIOD");
                     if (configTmp != null && configTmp.int_value != null)
