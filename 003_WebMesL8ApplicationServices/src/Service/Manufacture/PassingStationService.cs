@@ -393,8 +393,8 @@ namespace WebMes_L8.Application.Services.Service.Manufacture
                 {
                     if(info.v_part_type == "EVA" || info.v_part_type == "EVA2")
                     {
-                        var configTmp= _configWorkstationAttributeRepository.GetAttributeConfig("M15", "EVA_VALID_PERIOD");
-                        if (configTmp != null && configTmp.int_value != null)
+                        var evaTimeConfig= _configWorkstationAttributeRepository.GetAttributeConfig("M15", "EVA_VALID_PERIOD");
+                        if (evaTimeConfig != null && evaTimeConfig.int_value != null)
                         {
                             var Sqltmp = @"SELECT   DATEDIFF(minute, b.create_date,GETDATE()) v_time_span FROM dbo.pack_material_lot b
 			                                  WHERE b.lot_nbr='" + SqlText(model.v_lot_nbr) + @"'";
@@ -402,7 +402,7 @@ namespace WebMes_L8.Application.Services.Service.Manufacture
                             var tmModel = new BaseService<TimeMode>().ConvertDynamicToDto(tmResult).FirstOrDefault();
                             if(tmModel != null)
                             {
-                                if(tmModel.v_time_span > configTmp.int_value)
+                                if(tmModel.v_time_span > evaTimeConfig.int_value)
                                 {
                                     response.ErrMsg = "超过EVA有效期，距离分批时间:'" + tmModel.v_time_span + "'分钟!!!";
                                     return response;
@@ -704,8 +704,8 @@ namespace WebMes_L8.Application.Services.Service.Manufacture
                 var evaCheckSetting = _dfInstanceAttributeRepository.GetAttribute("CHECK_EVA_VALID_PERIOD");
                 if (evaCheckSetting != null && evaCheckSetting.string_value == "1")
                 {
-                    var configTmp = _configWorkstationAttributeRepository.GetAttributeConfig("M15", "EVA_VALID_PERIOD");
-                    if (configTmp != null && configTmp.int_value != null)
+                    var evaTimeConfig = _configWorkstationAttributeRepository.GetAttributeConfig("M15", "EVA_VALID_PERIOD");
+                    if (evaTimeConfig != null && evaTimeConfig.int_value != null)
                     {
                         var Sqltmp = @"SELECT top 1  DATEDIFF(minute, b.create_date,GETDATE()) v_time_span
 		                                FROM dbo.wks_component a
@@ -716,7 +716,7 @@ namespace WebMes_L8.Application.Services.Service.Manufacture
                         var tmModel = new BaseService<TimeMode>().ConvertDynamicToDto(result).FirstOrDefault();
                         if (tmModel != null)
                         {
-                            if (tmModel.v_time_span > configTmp.int_value)
+                            if (tmModel.v_time_span > evaTimeConfig.int_value)
                             {
                                 model.ErrMsg = "超过EVA有效期，距离分批时间:'" + tmModel.v_time_span + "'分钟!!!";
                                 return model;
