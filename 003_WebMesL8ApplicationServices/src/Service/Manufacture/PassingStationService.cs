@@ -396,9 +396,9 @@ namespace WebMes_L8.Application.Services.Service.Manufacture
                         var evaTimeConfig= _configWorkstationAttributeRepository.GetAttributeConfig("M15", "EVA_VALID_PERIOD");
                         if (evaTimeConfig != null && evaTimeConfig.int_value != null)
                         {
-                            var Sqltmp = @"SELECT   DATEDIFF(minute, b.create_date,GETDATE()) v_time_span FROM dbo.pack_material_lot b
+                            var timeSql = @"SELECT   DATEDIFF(minute, b.create_date,GETDATE()) v_time_span FROM dbo.pack_material_lot b
 			                                  WHERE b.lot_nbr='" + SqlText(model.v_lot_nbr) + @"'";
-                            var tmResult = _packMaterialLotRepository.GetDataBySql(Sqltmp);
+                            var tmResult = _packMaterialLotRepository.GetDataBySql(timeSql);
                             var tmModel = new BaseService<TimeMode>().ConvertDynamicToDto(tmResult).FirstOrDefault();
                             if(tmModel != null)
                             {
@@ -707,12 +707,12 @@ namespace WebMes_L8.Application.Services.Service.Manufacture
                     var evaTimeConfig = _configWorkstationAttributeRepository.GetAttributeConfig("M15", "EVA_VALID_PERIOD");
                     if (evaTimeConfig != null && evaTimeConfig.int_value != null)
                     {
-                        var Sqltmp = @"SELECT top 1  DATEDIFF(minute, b.create_date,GETDATE()) v_time_span
+                        var timeSql = @"SELECT top 1  DATEDIFF(minute, b.create_date,GETDATE()) v_time_span
 		                                FROM dbo.wks_component a
 		                                left join dbo.pack_material_lot b on a.lot_nbr=b.lot_nbr
 		                                WHERE a.wks_id='" + wks_id + "' AND a.workorder = '" + v_wo + @"' AND a.part_type IN ('EVA','EVA2')
 		                                ORDER by b.create_date";
-                        var result = _packMaterialLotRepository.GetDataBySql(Sqltmp);
+                        var result = _packMaterialLotRepository.GetDataBySql(timeSql);
                         var tmModel = new BaseService<TimeMode>().ConvertDynamicToDto(result).FirstOrDefault();
                         if (tmModel != null)
                         {
