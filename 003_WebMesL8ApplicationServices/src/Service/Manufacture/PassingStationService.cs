@@ -748,7 +748,7 @@ namespace WebMes_L8.Application.Services.Service.Manufacture
                     return model;
                 }
 
-                var tempShift = _dfShiftTypeRepository.GetClassTime(DateTime.Now, v_shift_type);
+                var classTime = _dfShiftTypeRepository.GetClassTime(DateTime.Now, v_shift_type);
                 _unitOfWork.BeginTran();
                 trace_workstation_visit result = new trace_workstation_visit();
                 result.serial_nbr = SerialNo;
@@ -794,7 +794,7 @@ namespace WebMes_L8.Application.Services.Service.Manufacture
 
                 try
                 {
-                    var tempShift = _dfShiftTypeRepository.GetClassTime(DateTime.Now, v_shift_type);
+                    var classTime = _dfShiftTypeRepository.GetClassTime(DateTime.Now, v_shift_type);
                     _unitOfWork.BeginTran();
                     trace_workstation_visit result = new trace_workstation_visit();
                     result.serial_nbr = SerialNo;
