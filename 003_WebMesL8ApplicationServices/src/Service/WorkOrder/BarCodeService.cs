@@ -391,14 +391,14 @@ and a.serial_nbr between '" + EscapeSql(request.StartBarCode) + @"' and '" + Esc
             var returnlogs = new List<assembly_returnlog>();
             foreach (var serial in assemblyStatus)
             {
-                var visitss = new List<trace_workstation_visit>();
+                var serialVisits = new List<trace_workstation_visit>();
                 var lotss = new List<trace_componnet_lot>();
                 var visit = visits.Where(x => x.serial_nbr == serial.serial_nbr);
                 if (visit.Count() > 0)
                 {
                     foreach (var visi in visit)
                     {
-                        visitss.Add(visi);
+                        serialVisits.Add(visi);
                     }
                 }
                 var lot = lots.Where(x => x.serial_nbr == serial.serial_nbr);
@@ -415,7 +415,7 @@ and a.serial_nbr between '" + EscapeSql(request.StartBarCode) + @"' and '" + Esc
                 returnlog.create_date = DateTime.Now;
                 returnlog.process_idx = serial.process_idx;
                 returnlog.process_code = serial.process_code;
-                returnlog.workstation_visit = JsonConvert.SerializeObject(visitss);
+                returnlog.workstation_visit = JsonConvert.SerializeObject(serialVisits);
                 returnlog.componnet_lot = JsonConvert.SerializeObject(lotss);
                 returnlog.username = userId;
                 returnlogs.Add(returnlog);
