@@ -392,7 +392,7 @@ and a.serial_nbr between '" + EscapeSql(request.StartBarCode) + @"' and '" + Esc
             foreach (var serial in assemblyStatus)
             {
                 var serialVisits = new List<trace_workstation_visit>();
-                var lotss = new List<trace_componnet_lot>();
+                var serialLots = new List<trace_componnet_lot>();
                 var visit = visits.Where(x => x.serial_nbr == serial.serial_nbr);
                 if (visit.Count() > 0)
                 {
@@ -406,7 +406,7 @@ and a.serial_nbr between '" + EscapeSql(request.StartBarCode) + @"' and '" + Esc
                 {
                     foreach (var l in lot)
                     {
-                        lotss.Add(l);
+                        serialLots.Add(l);
                     }
                 }
                 var returnlog = new assembly_returnlog();
@@ -416,7 +416,7 @@ and a.serial_nbr between '" + EscapeSql(request.StartBarCode) + @"' and '" + Esc
                 returnlog.process_idx = serial.process_idx;
                 returnlog.process_code = serial.process_code;
                 returnlog.workstation_visit = JsonConvert.SerializeObject(serialVisits);
-                returnlog.componnet_lot = JsonConvert.SerializeObject(lotss);
+                returnlog.componnet_lot = JsonConvert.SerializeObject(serialLots);
                 returnlog.username = userId;
                 returnlogs.Add(returnlog);
 
