@@ -58,11 +58,11 @@ namespace WebMes_L8.Application.Utils
             if (_ngd[workorder].ContainsKey(type) == false) 
                 return @default;
             // 获取工单中的档位列表。
-            var temp = _ngd[workorder][type];
+            var gears = _ngd[workorder][type];
             // The symbol is lower-cased as well, so matching "Pmax", "IPM" and "ISC" against
             // configured symbols ignores case.
             arg = arg.Lower();
-            foreach (var ng in temp)
+            foreach (var ng in gears)
             {
 
                 // 判断是否有该档位定义。
