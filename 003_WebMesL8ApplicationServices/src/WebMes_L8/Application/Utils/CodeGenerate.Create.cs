@@ -188,15 +188,15 @@ namespace WebMes_L8.Application.Utils
             // Largest number the digits can hold, e.g. 4 digits give 9999.
             int waterCodeMaxInt = Convert.ToInt32((new string('9', waterCodeLength1)));
             // Last number of the batch: start 0098 with a count of 5 gives 102.
-            int temp = Convert.ToInt32(_model.CreateCount) + Convert.ToInt32(afterWaterCode) - 1;
+            int lastWaterCode = Convert.ToInt32(_model.CreateCount) + Convert.ToInt32(afterWaterCode) - 1;
             // With 2 digits and the example above, 102 exceeds 99, so the batch is refused rather
             // than widened.
-            if (temp > waterCodeMaxInt)
+            if (lastWaterCode > waterCodeMaxInt)
             {
                 throw new Exception("超出流水码范围" + waterCodeMaxInt + ",请检查");
             }
             string start = afterWaterCode.PadLeft(waterCodeLength1, '0');
-            string end = temp.ToString().PadLeft(waterCodeLength1, '0');
+            string end = lastWaterCode.ToString().PadLeft(waterCodeLength1, '0');
             // The whole start–end range is checked against codes already issued with the same
             // prefix and suffix before any code is returned.
             if (CheckDuplicate(beforeCode, afterCode, waterCodeLength1, start, end))
