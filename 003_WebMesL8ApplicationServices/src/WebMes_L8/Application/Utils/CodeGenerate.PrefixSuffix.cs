@@ -36,7 +36,7 @@ namespace WebMes_L8.Application.Utils
                 throw new Exception(Lang.KH2(21023L, "工单生码规则长度为【{0}】,不符合规则,请检查", data[0].CodingRule_Length));
             }
             var isPrefix = true;
-            var diCode = 0;
+            var waterCodeLength = 0;
             var preFix = "";
             var suffix = "";
             var nowLength = 0;
@@ -70,7 +70,7 @@ namespace WebMes_L8.Application.Utils
                 {
                     case "Water_Code":
                         isPrefix = false;
-                        diCode = CreateWaterCode(rule);
+                        waterCodeLength = CreateWaterCode(rule);
                         break;
                     
                     case "FIXED_VALUE":
@@ -174,7 +174,7 @@ namespace WebMes_L8.Application.Utils
                 nowLength += (int)rule.CodeSection_Lenght;
             }
 
-            return new SerialInfo() { Prefix = preFix, Suffix = suffix, WaterCode = diCode };
+            return new SerialInfo() { Prefix = preFix, Suffix = suffix, WaterCode = waterCodeLength };
         }
     }
 }
