@@ -547,11 +547,11 @@ namespace WebMes_L8.Application.Services.Service.Manufacture
         public List<dynamic> GetLotList(string wks_id, string workorder)
         {
             var wo = _workOrderRepository.GetWoListByWorkOrder(workorder).FirstOrDefault();
-            var rw = _wksComponentRepository.QueryList(s => s.wks_id == wks_id && s.workorder == workorder).Select(s => s.lot_nbr);
+            var lotNbrs = _wksComponentRepository.QueryList(s => s.wks_id == wks_id && s.workorder == workorder).Select(s => s.lot_nbr);
 
             List<dynamic> withOrderPowerDtos = new List<dynamic>();
 
-            foreach (var lotNbr in rw)
+            foreach (var lotNbr in lotNbrs)
             {
                 if (wo.Order_Type == "Supervision")
                 {
