@@ -549,7 +549,7 @@ namespace WebMes_L8.Application.Services.Service.Manufacture
             var wo = _workOrderRepository.GetWoListByWorkOrder(workorder).FirstOrDefault();
             var lotNbrs = _wksComponentRepository.QueryList(s => s.wks_id == wks_id && s.workorder == workorder).Select(s => s.lot_nbr);
 
-            List<dynamic> withOrderPowerDtos = new List<dynamic>();
+            List<dynamic> lotRows = new List<dynamic>();
 
             foreach (var lotNbr in lotNbrs)
             {
@@ -593,7 +593,7 @@ namespace WebMes_L8.Application.Services.Service.Manufacture
                                        inner join mes_level4_iface.dbo.df_part_type d on c.part_type = d.part_type
                                        where a.lot_nbr = '{SqlText(lotNbr)}'";
                     var wlGetRes = _packMaterialLotRepository.GetDataBySql(wlGetSql);
-                    withOrderPowerDtos = withOrderPowerDtos.Union(wlGetRes).ToList();
+                    lotRows = lotRows.Union(wlGetRes).ToList();
                 }
                 else
                 {
@@ -607,11 +607,11 @@ namespace WebMes_L8.Application.Services.Service.Manufacture
                                              inner join mes_level4_iface.dbo.df_part_type d on c.part_type=d.part_type
                                              where a.lot_nbr= '{SqlText(lotNbr)}'";
                     var res = _packMaterialLotRepository.GetDataBySql(sql);
-                    withOrderPowerDtos = withOrderPowerDtos.Union(res).ToList();
+                    lotRows = lotRows.Union(res).ToList();
                 }
             }
 
-            return withOrderPowerDtos;
+            return lotRows;
         }
 
         public List<dynamic> GetEqpConfig(string wks_id)
