@@ -617,12 +617,12 @@ namespace WebMes_L8.Application.Services.Service.Manufacture
         public List<dynamic> GetEqpConfig(string wks_id)
         {
             var list = _dfEquipmentParamRepository.QueryList(s => s.EqpID == wks_id);
-            List<dynamic> withOrderPowerDtos = new List<dynamic>();
+            List<dynamic> equipmentParams = new List<dynamic>();
             foreach (var cfgEquipmentAttribute in list)
             {
-                withOrderPowerDtos.Add(cfgEquipmentAttribute);
+                equipmentParams.Add(cfgEquipmentAttribute);
             }
-            return withOrderPowerDtos;
+            return equipmentParams;
         }
 
         public string CheckPassQtime(string serialNo, string workorder, string area_code, string wksId, string last_wks_type)
