@@ -698,13 +698,13 @@ namespace WebMes_L8.Application.Services.Service.Manufacture
         {
             var bomList2 = new BaseService<BomListDto>().ConvertDynamicToDto(bomList);
             var lotList2 = new BaseService<LotListDto>().ConvertDynamicToDto(lotList);
-            var isOk = bomList2.GroupBy(s => s.part_type).Select(s => new
+            var bomPartTypes = bomList2.GroupBy(s => s.part_type).Select(s => new
             {
                 name = s.Key,
                 count = s.Count()
             });
 
-            foreach (var typeInfo in isOk)
+            foreach (var typeInfo in bomPartTypes)
             {
                 var lotListInfo = lotList2.FindAll(s => s.part_type == typeInfo.name);
                 if (lotListInfo.Count < 1)
