@@ -124,7 +124,7 @@ namespace WebMes_L8.Application.Services.Service
                     }
                 }
                 //产品授权
-                New_ProductAuthorizedState q = new New_ProductAuthorizedState()
+                New_ProductAuthorizedState authorizedState = new New_ProductAuthorizedState()
                 {
                     product_code = model.MaterialCode,
                     family_code = "",
@@ -187,7 +187,7 @@ namespace WebMes_L8.Application.Services.Service
                 // The authorization state, product and product log commit together; a failure in
                 // any of them rolls back all three.
                 _unitOfWork.BeginTran();
-                if (_productAuthorizedStateRepository.Insert(q) <= 0)
+                if (_productAuthorizedStateRepository.Insert(authorizedState) <= 0)
                 {
                     _unitOfWork.RollBackTran();
                     return "产品状态插入异常";
