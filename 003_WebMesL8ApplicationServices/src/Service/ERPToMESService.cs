@@ -243,8 +243,8 @@ namespace WebMes_L8.Application.Services.Service
             {
                 // The material type must already exist as a part type; no new type is created
                 // here.
-                var GetSingleData = _partTypeRepository.GetSingleData(model.MaterialType);
-                if (GetSingleData == null)
+                var partType = _partTypeRepository.GetSingleData(model.MaterialType);
+                if (partType == null)
                 {
                     return "物料类别不存在，无法执行该操作";
                 }
