@@ -248,8 +248,8 @@ namespace WebMes_L8.Application.Services.Service
                 {
                     return "物料类别不存在，无法执行该操作";
                 }
-                var getpatype = _masterPartRepository.GetDataList(model.MaterialCode);
-                if (getpatype.Any())
+                var existingParts = _masterPartRepository.GetDataList(model.MaterialCode);
+                if (existingParts.Any())
                 {
                     return "材料编码已存在，无法执行该操作";
                 }
