@@ -438,18 +438,18 @@ namespace WebMes_L8.Application.Services.Service
                     {
                         // The first gear setting that cannot be deleted stops the loop, and the
                         // whole work order's transaction is rolled back.
-                        bool bf = false;
+                        bool deleteFailed = false;
                         //循环删除工单设定信息
                         foreach (var o in normalGearInfo)
                         {
                             if (!_normalGearRepository.DeleteNormalGear(o.Id))
                             {
                                 msg.Add(Lang.KH2(20817L, "【工单：【{0}】】删除设定【{1}】失败", item, Newtonsoft.Json.JsonConvert.SerializeObject(o)));
-                                bf = true;
+                                deleteFailed = true;
                                 break;
                             };
                         }
-                        if (bf)
+                        if (deleteFailed)
                         {
                             _unitOfWork.RollBackTran();
                             continue;
