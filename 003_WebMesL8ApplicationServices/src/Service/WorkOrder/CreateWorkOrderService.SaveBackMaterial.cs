@@ -77,7 +77,7 @@ namespace WebMes_L8.Application.Services.Service.WorkOrder
             StringBuilder ostring = new StringBuilder(); // 保存更新语句
             StringBuilder zstring = new StringBuilder();
             List<BatchMaterialBack> olist = new List<BatchMaterialBack>();
-            var weixinPlist = new List<PBatchInfo>();
+            var parentBatches = new List<PBatchInfo>();
             var newWorkbatches = new List<batches_OriginBatches>(); // 新工单母批
             var newBatchestring = new StringBuilder();
             var updateBatchNbr = 0;
@@ -153,7 +153,7 @@ namespace WebMes_L8.Application.Services.Service.WorkOrder
                 {
                     zCBatchs.Add(new CBatchInfo { CBatchCode = item.LotNbr, CBatchNumber = item.BackQty.ToString(), secondeSupper = item.ZpSecondSupplierCode });
                 }
-                weixinPlist.Add(new PBatchInfo { PBatchCode = bom.OrigLot, PBatchNumber = qty.ToString(), secondeSupper = bom.OrigSecondSupplierCode, CBlist = zCBatchs });
+                parentBatches.Add(new PBatchInfo { PBatchCode = bom.OrigLot, PBatchNumber = qty.ToString(), secondeSupper = bom.OrigSecondSupplierCode, CBlist = zCBatchs });
 
                 // Material moves to the new work order only for profiles containing "seg". Other
                 // profiles record the return against the old order only.
@@ -308,7 +308,7 @@ namespace WebMes_L8.Application.Services.Service.WorkOrder
                     type = model.type.ToString(),
                     status = "1",
                     applicant = userName,
-                    Plist = weixinPlist,
+                    Plist = parentBatches,
                     productCode = model.newProductCode,
                     StockReturnDepartment = model.stockReturnDepartment,
                     OutReturnDepartment = model.outReturnDepartment
