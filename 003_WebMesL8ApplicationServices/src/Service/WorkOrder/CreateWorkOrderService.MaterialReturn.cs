@@ -190,7 +190,7 @@ namespace WebMes_L8.Application.Services.Service.WorkOrder
             }
 
             List<BatchMaterialCheck> batchMaterialCheckList = new List<BatchMaterialCheck>();
-            List<PBatchInfo> priLList = new List<PBatchInfo>();
+            List<PBatchInfo> parentBatches = new List<PBatchInfo>();
 
             foreach (var item in olist)
             {
@@ -208,7 +208,7 @@ namespace WebMes_L8.Application.Services.Service.WorkOrder
                 var z = Convert.ToDouble(item.BackQty);
 
                 List <CBatchInfo> CBlist = new List<CBatchInfo>();
-                priLList.Add(new PBatchInfo() { PBatchCode = item.OrigLot, PBatchNumber = z.ToString(),secondeSupper = item.OrigSecondSupplierCode, CBlist = CBlist });
+                parentBatches.Add(new PBatchInfo() { PBatchCode = item.OrigLot, PBatchNumber = z.ToString(),secondeSupper = item.OrigSecondSupplierCode, CBlist = CBlist });
 
 
             }
@@ -223,7 +223,7 @@ namespace WebMes_L8.Application.Services.Service.WorkOrder
             thatBody.type = model.type.ToString();
             thatBody.status = "1";
             thatBody.applicant = userName;
-            thatBody.Plist = priLList;
+            thatBody.Plist = parentBatches;
             thatBody.productCode = model.newProductCode;
             thatBody.Remark = model.checkTime;
             thatBody.StockReturnDepartment = model.stockReturnDepartment;
