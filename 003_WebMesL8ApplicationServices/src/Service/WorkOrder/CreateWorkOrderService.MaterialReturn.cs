@@ -205,10 +205,10 @@ namespace WebMes_L8.Application.Services.Service.WorkOrder
                     createDate = DateTime.Now.Lucid()
                 };
                 batchMaterialCheckList.Add(batchMateri);
-                var z = Convert.ToDouble(item.BackQty);
+                var backQty = Convert.ToDouble(item.BackQty);
 
                 List <CBatchInfo> CBlist = new List<CBatchInfo>();
-                parentBatches.Add(new PBatchInfo() { PBatchCode = item.OrigLot, PBatchNumber = z.ToString(),secondeSupper = item.OrigSecondSupplierCode, CBlist = CBlist });
+                parentBatches.Add(new PBatchInfo() { PBatchCode = item.OrigLot, PBatchNumber = backQty.ToString(),secondeSupper = item.OrigSecondSupplierCode, CBlist = CBlist });
 
 
             }
