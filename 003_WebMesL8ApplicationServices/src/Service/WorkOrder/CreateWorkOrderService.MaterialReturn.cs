@@ -334,10 +334,10 @@ namespace WebMes_L8.Application.Services.Service.WorkOrder
                     List<MaterialReturnItem> Batchs = JsonConvert.DeserializeObject<List<MaterialReturnItem>>(resultdata);
                     foreach (var item in Batchs)
                     {
-                        var dd = _cfgBomMfgRepository.GetMaterialInfo(item.materialCode);
-                        if (dd.Count > 0)
+                        var materialInfo = _cfgBomMfgRepository.GetMaterialInfo(item.materialCode);
+                        if (materialInfo.Count > 0)
                         {
-                            dynamic model = dd.First();
+                            dynamic model = materialInfo.First();
                             item.materialDesc = model.materialDesc;
                             item.partType = model.partType;
                         }
