@@ -507,12 +507,12 @@ namespace WebMes_L8.Application.Services.Service.WorkOrder
       
             // 检查托盘状态
             var palletList = model.pallets.ToList();
-            pack_pallets[] s = _cfgBomMfgRepository.Query<pack_pallets>("select * from pack_pallets where pallet_nbr in ('" + palletList.Select(x => EscapeSqlText(x)).Join("', '") + "')");
-            if (s.IsEmpty())
+            pack_pallets[] pallets = _cfgBomMfgRepository.Query<pack_pallets>("select * from pack_pallets where pallet_nbr in ('" + palletList.Select(x => EscapeSqlText(x)).Join("', '") + "')");
+            if (pallets.IsEmpty())
             {
                 throw new Exception(Lang.KH2(132702,"所有托盘均不存在"));
             }
-            foreach (var pallet in s)
+            foreach (var pallet in pallets)
             {
                 switch (pallet.pallet_status)
                 {
