@@ -238,8 +238,8 @@ namespace WebMes_L8.Application.Services.Service.WorkOrder
             }
             _unitOfWork.InTran(() =>
             {
-                var result2 = "delete MaterialBack where backNum = '" + backNum?.Replace("'", "''") + "'";
-                _cfgBomMfgRepository.ExecuteSql(result2);
+                var deleteBackSql = "delete MaterialBack where backNum = '" + backNum?.Replace("'", "''") + "'";
+                _cfgBomMfgRepository.ExecuteSql(deleteBackSql);
 
                 var result3 = "delete BatchMaterialBack where backNum = '" + backNum?.Replace("'", "''") + "'";
                 _cfgBomMfgRepository.ExecuteSql(result3);
