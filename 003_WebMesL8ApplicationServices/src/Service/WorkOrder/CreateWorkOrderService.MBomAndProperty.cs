@@ -241,8 +241,8 @@ namespace WebMes_L8.Application.Services.Service.WorkOrder
                 var deleteBackSql = "delete MaterialBack where backNum = '" + backNum?.Replace("'", "''") + "'";
                 _cfgBomMfgRepository.ExecuteSql(deleteBackSql);
 
-                var result3 = "delete BatchMaterialBack where backNum = '" + backNum?.Replace("'", "''") + "'";
-                _cfgBomMfgRepository.ExecuteSql(result3);
+                var deleteBatchBackSql = "delete BatchMaterialBack where backNum = '" + backNum?.Replace("'", "''") + "'";
+                _cfgBomMfgRepository.ExecuteSql(deleteBatchBackSql);
 
                 var result4 = "delete ZPMaterialBack where backNum = '" + backNum?.Replace("'", "''") + "'";
                 _cfgBomMfgRepository.ExecuteSql(result4);
