@@ -244,8 +244,8 @@ namespace WebMes_L8.Application.Services.Service.WorkOrder
                 var deleteBatchBackSql = "delete BatchMaterialBack where backNum = '" + backNum?.Replace("'", "''") + "'";
                 _cfgBomMfgRepository.ExecuteSql(deleteBatchBackSql);
 
-                var result4 = "delete ZPMaterialBack where backNum = '" + backNum?.Replace("'", "''") + "'";
-                _cfgBomMfgRepository.ExecuteSql(result4);
+                var deleteLotBackSql = "delete ZPMaterialBack where backNum = '" + backNum?.Replace("'", "''") + "'";
+                _cfgBomMfgRepository.ExecuteSql(deleteLotBackSql);
 
                 if (!string.IsNullOrEmpty(BatchBackSqls.ToString()))
                 {
