@@ -93,11 +93,11 @@ namespace WebMes_L8.Application.Services.Service.Report
             // returns.
             result = new MakingProductReturnModel();
             var validator = new MakingProductValidator();
-            var test = validator.Validate(model);
-            if (!test.IsValid)
+            var validation = validator.Validate(model);
+            if (!validation.IsValid)
             {
                 // Only the first validation error is reported, and result stays empty.
-                return test.Errors[0].ErrorMessage;
+                return validation.Errors[0].ErrorMessage;
             }
 
             try
