@@ -385,7 +385,7 @@ namespace WebMes_L8.Application.Services.Service.System
 
             try
             {
-                cfg_time_cnstrnt_by_wkstype CfgTimeCnstrntByWo = new cfg_time_cnstrnt_by_wkstype
+                cfg_time_cnstrnt_by_wkstype CfgTimeCnstrntByWksType = new cfg_time_cnstrnt_by_wkstype
                 {
                     wks_type = model.WksCode,
                     constraint_type = model.Relation,
@@ -396,7 +396,7 @@ namespace WebMes_L8.Application.Services.Service.System
                     comments = model.Comments,
                     area_code = model.AreaCode
                 };
-                return _cfgTimeCnstrntByWksTypeRepository.AddData(CfgTimeCnstrntByWo) > 0 ? string.Empty : Lang.KH2(132362, "新增失败");
+                return _cfgTimeCnstrntByWksTypeRepository.AddData(CfgTimeCnstrntByWksType) > 0 ? string.Empty : Lang.KH2(132362, "新增失败");
             }
             catch (Exception e)
             {
