@@ -1034,8 +1034,8 @@ namespace WebMes_L8.Application.Services.Service.User
 
             try
             {
-                var RoleList = _roleRepository.GetRoleByName(roleName).Any();
-                if (RoleList)
+                var roleExists = _roleRepository.GetRoleByName(roleName).Any();
+                if (roleExists)
                 {
                     return "角色已存在";
                 }
