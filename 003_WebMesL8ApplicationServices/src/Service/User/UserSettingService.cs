@@ -492,8 +492,8 @@ namespace WebMes_L8.Application.Services.Service.User
 
             // 重置密码
             var passWord = "123456";
-            string hashedOldPwd = CalculateHashedPassword(passWord);
-            mUser.pwd = hashedOldPwd;
+            string hashedPwd = CalculateHashedPassword(passWord);
+            mUser.pwd = hashedPwd;
             bool isReset = _dfUserRepository.UpdateSingle(mUser);
             if (!isReset)
                 return Lang.KH2(131793, "密码重置失败");
@@ -519,8 +519,8 @@ namespace WebMes_L8.Application.Services.Service.User
                 return Lang.KH2(131792, "未查询到用户{user}", user);
 
             // 重置密码
-            string hashedOldPwd = CalculateHashedPassword(password);
-            mUser.pwd = hashedOldPwd;
+            string hashedPwd = CalculateHashedPassword(password);
+            mUser.pwd = hashedPwd;
             bool isReset = _dfUserRepository.UpdateSingle(mUser);
             if (!isReset)
                 return Lang.KH2(131793, "密码重置失败");
