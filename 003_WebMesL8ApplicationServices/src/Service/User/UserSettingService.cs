@@ -1069,8 +1069,8 @@ namespace WebMes_L8.Application.Services.Service.User
             try
             {
                 _unitOfWork.BeginTran();
-                var roleName = _roleRepository.GetRoleById(roleId);
-                if (roleName == null)
+                var role = _roleRepository.GetRoleById(roleId);
+                if (role == null)
                 {
                     _unitOfWork.RollBackTran();
                     return "角色不存在";
