@@ -1582,8 +1582,8 @@ namespace WebMes_L8.Application.Services.Service.User
                 return false;
             }
             //判断角色是否存在
-            var nameList = _dfUserRoleRepository.QuerySingle(x => x.userrole_name == oldRoleName);
-            if (nameList != null)
+            var sameNameRole = _dfUserRoleRepository.QuerySingle(x => x.userrole_name == oldRoleName);
+            if (sameNameRole != null)
             {
                 msg = Lang.KH2(20746, "角色名称已存在，请修改后提交");
                 return false;
@@ -1682,8 +1682,8 @@ namespace WebMes_L8.Application.Services.Service.User
             }
 
             //判断角色是否存在
-            var nameList = _dfUserRoleRepository.QuerySingle(x => x.userrole_name == roleName);
-            if (nameList != null)
+            var sameNameRole = _dfUserRoleRepository.QuerySingle(x => x.userrole_name == roleName);
+            if (sameNameRole != null)
             {
                 msg = "用户组名称已存在";
                 return false;
