@@ -1774,8 +1774,8 @@ namespace WebMes_L8.Application.Services.Service.User
             }
 
             //判断菜单组是否存在
-            var nameList = _dfMenuRoleRepository.QuerySingle(x => x.rolename == menuGroupName);
-            if (nameList != null)
+            var sameNameGroup = _dfMenuRoleRepository.QuerySingle(x => x.rolename == menuGroupName);
+            if (sameNameGroup != null)
             {
                 msg = Lang.KH2(20632, "菜单组名称已存在，请修改后提交");
                 return false;
