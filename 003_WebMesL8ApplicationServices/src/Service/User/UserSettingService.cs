@@ -1615,8 +1615,8 @@ namespace WebMes_L8.Application.Services.Service.User
             try
             {
                 _unitOfWork.BeginTran();
-                var roleList = _dfUserRoleRepository.QuerySingle(x => x.userrole_id == roleId);
-                if (roleList == null)
+                var role = _dfUserRoleRepository.QuerySingle(x => x.userrole_id == roleId);
+                if (role == null)
                 {
                     _unitOfWork.RollBackTran();
                     msg = "菜单组不存在";
