@@ -1807,8 +1807,8 @@ namespace WebMes_L8.Application.Services.Service.User
             try
             {
                 _unitOfWork.BeginTran();
-                var menuList = _dfMenuRoleRepository.QuerySingle(x => x.menurole_id == menuGroupId);
-                if (menuList == null)
+                var menuGroup = _dfMenuRoleRepository.QuerySingle(x => x.menurole_id == menuGroupId);
+                if (menuGroup == null)
                 {
                     _unitOfWork.RollBackTran();
                     msg = "菜单组不存在";
