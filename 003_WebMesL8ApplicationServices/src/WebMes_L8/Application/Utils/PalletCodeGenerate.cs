@@ -89,7 +89,7 @@ namespace WebMes_L8.Application.Utils
             timeP = DateTime.Now;
             Logger.Write("CreatePalletCode", "寻找工单的包装编码规则。", $"{(int)(timeP - timeK).TotalMilliseconds} ms");
 
-            int ruleIndex = 0;
+            int startingSerialNbr = 0;
             
             List<rule_CodeRuleConfig> configs = _workOrderRepository.GetWorkOrderRule(Workorder);
             // With no rule config or no packaging-type rule, the starting serial index stays 0
@@ -103,7 +103,7 @@ namespace WebMes_L8.Application.Utils
                     // through the "0" fallback below.
                     if (list.First().StartingSerialNbr =="")
                     {
-                        ruleIndex = 0;
+                        startingSerialNbr = 0;
                     }
                     else
                     {
@@ -111,11 +111,11 @@ namespace WebMes_L8.Application.Utils
                         // non-numeric or out-of-range text, so a bad rule value aborts label
                         // creation. Only the first rule of type "包装" is read, even when several
                         // match.
-                        ruleIndex = Convert.ToInt32(list.First().StartingSerialNbr ?? "0");
+                        startingSerialNbr = Convert.ToInt32(list.First().StartingSerialNbr ?? "0");
                     }
                 }
             }
-            return Create(packRuleList, serial_nbr, packType, asData, ruleIndex, shiftType, ref waterCodeLength);
+            return Create(packRuleList, serial_nbr, packType, asData, startingSerialNbr, shiftType, ref waterCodeLength);
         }
     }
 }
