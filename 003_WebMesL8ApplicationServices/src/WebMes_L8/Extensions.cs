@@ -143,8 +143,8 @@ namespace WebMes_L8
         {
             if (table == null) throw new ArgumentNullException("table");
 
-            var project = new T();
-            var sheet = project.CreateSheet("sheet1");
+            var workbook = new T();
+            var sheet = workbook.CreateSheet("sheet1");
             int columnCount = table.Columns.Count;
             var titles = new object[columnCount];
             for (int i = 0; i < table.Columns.Count; i++) titles[i] = table.Columns[i].ColumnName;
@@ -155,7 +155,7 @@ namespace WebMes_L8
                 for (int j = 0; j < columnCount; j++) row[j] = table.Rows[i][j];
                 sheet.AddRow(row);
             }
-            return project;
+            return workbook;
         }
 
         /// <summary>
