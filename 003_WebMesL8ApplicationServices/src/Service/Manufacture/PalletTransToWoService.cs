@@ -15,6 +15,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Linq.Expressions;
 using WebMes_L8.Application.Services.IService.IManufacture;
+using WebMes_L8.Domain.Enum;
 using WebMes_L8.Domain.ViewModel;
 using WebMes_L8.Domain.Validator;
 using WebMes_L8.Infrastructure.Entity.L8;
@@ -120,11 +121,11 @@ namespace WebMes_L8.Application.Services.Service.Manufacture
             // the details are returned.
             switch (palletData.pallet_status)
             {
-                case 0:
+                case (byte)PalletStatusEnum.正在包装:
                     return "托盘（" + palletData.pallet_nbr + "）未满托，请检查";
-                case 3:
+                case (byte)PalletStatusEnum.已入库:
                     return "托盘（" + palletData.pallet_nbr + "）已入库，请检查";
-                case 4:
+                case (byte)PalletStatusEnum.已拼柜:
                     return "托盘（" + palletData.pallet_nbr + "）已拼柜，请检查";
             }
 
@@ -207,7 +208,7 @@ namespace WebMes_L8.Application.Services.Service.Manufacture
 
             // Only status 1 pallets may be transferred, and all offending pallet numbers are
             // listed in one message.
-            var newlist = dt.Where(x => x.pallet_status != 1);
+            var newlist = dt.Where(x => x.pallet_status != (byte)PalletStatusEnum.已封箱);
             if (newlist.Count() > 0)
             {
                 return Lang.KH2(21246L, "存在托盘号不是包装完成状态{0}", newlist.Select(x => x.pallet_nbr).Join(","));
