@@ -132,7 +132,7 @@ namespace WebMes_L8.Application.Services.Service.Manufacture
 
             // Status 0 marks a pallet that is not yet sealed, and such pallets cannot be
             // reprinted.
-            if (palletData.pallet_status==0)
+            if (palletData.pallet_status==(byte)PalletStatusEnum.List.None)
             {
                 return Lang.KH2(131395L, "此托盘号尚未封箱");
             }
