@@ -1,5 +1,6 @@
 using Microsoft.Extensions.Logging;
 using WebMes_L8.Application.Services.IService;
+using WebMes_L8.Domain.Enum;
 using WebMes_L8.Domain.ViewModel;
 using WebMes_L8.Infrastructure;
 using WebMes_L8.Infrastructure.Entity.L8;
@@ -32,7 +33,7 @@ namespace WebMes_L8.Application.Services.Service
         {
             // Pallets with status 0 are still being packed and block the whole request; no pallet
             // is changed if any one of them is open.
-            var packPallets = _packPalletsRepository.GetPackPalletByNbr(request.Pallets).Where((a) => a.pallet_status == 0).Select((a) => a.pallet_nbr);
+            var packPallets = _packPalletsRepository.GetPackPalletByNbr(request.Pallets).Where((a) => a.pallet_status == (byte)PalletStatusEnum.正在包装).Select((a) => a.pallet_nbr);
             if (packPallets.NotNull() && packPallets.Count() > 0)
             {
                 // Lists every blocking pallet number, comma-separated, in the message.
