@@ -14,6 +14,7 @@ using WebMes_L8.Infrastructure.Interfaces.IProduce;
 using WebMes_L8.Infrastructure.Interfaces.ISystem;
 using WebMes_L8.Infrastructure.Interfaces.IWorkOrder;
 using WebMes_L8.Infrastructure.unitOfWork;
+using WebMes_L8.Domain.Enum;
 using WebMes_L8.Domain.ViewModel;
 using System.Linq;
 
@@ -116,13 +117,13 @@ namespace WebMes_L8.Application.Services.Service.Pack
 
         public List<pack_pallets> GetUnClosePalletList()
         {
-            return _packPalletsRepository.QueryList(it => it.pallet_status == 0);
+            return _packPalletsRepository.QueryList(it => it.pallet_status == (byte)PalletStatusEnum.正在包装);
         }
 
         // 查询指定产线的托盘
         public List<pack_pallets> GetUnClosePalletListById(string v_wksId)
         {
-            return _packPalletsRepository.QueryList(it => it.pallet_status == 0 && it.wks_id == v_wksId);
+            return _packPalletsRepository.QueryList(it => it.pallet_status == (byte)PalletStatusEnum.正在包装 && it.wks_id == v_wksId);
         }
 
         public List<assembly_status> GetSerialByPallet(string pallet)
@@ -367,7 +368,7 @@ VALUES('{record.Key}',1,{record.Created},{record.Created},N'{SqlText(record.pall
                 return $"组件【{serial}】功率不在设置范围，当前功率是:【{pmax}】";
             var rule = "@工单号:" + workorder + "@功率档:" + powerGrade + "@组件等级:" + module.final_grade;
 
-            var pallet = _packPalletsRepository.QueryList(it => it.wks_id == model.WksId && it.pallet_status == 0 && it.packrule_string == rule)
+            var pallet = _packPalletsRepository.QueryList(it => it.wks_id == model.WksId && it.pallet_status == (byte)PalletStatusEnum.正在包装 && it.packrule_string == rule)
                 .FirstOrDefault(it => it.pallet_qty < model.PackNum);
             _unitOfWork.InTran(() =>
             {
@@ -402,7 +403,7 @@ VALUES('{record.Key}',1,{record.Created},{record.Created},N'{SqlText(record.pall
                 pallet.pallet_qty += 1;
                 if (pallet.pallet_qty >= model.PackNum)
                 {
-                    pallet.pallet_status = 1;
+                    pallet.pallet_status = (byte)PalletStatusEnum.已封箱;
                     pallet.end_time = DateTime.Now;
                 }
                 if (!_packPalletsRepository.UpdateSingle(pallet))
@@ -441,7 +442,7 @@ VALUES('{record.Key}',1,{record.Created},{record.Created},N'{SqlText(record.pall
             data.SerialInfo = module;
             data.WorkOrderInfo = GetWorkOrderInfo(pallet.pallet_nbr);
             data.MarkLable = model.TemplateCode;
-            data.Msg = pallet.pallet_status == 1 ? $"托盘【{pallet.pallet_nbr}】已满" : "";
+            data.Msg = pallet.pallet_status == (byte)PalletStatusEnum.已封箱 ? $"托盘【{pallet.pallet_nbr}】已满" : "";
             return "";
         }
 
@@ -862,7 +863,7 @@ VALUES('{record.Key}',1,{record.Created},{record.Created},N'{SqlText(record.pall
                                 power_upper = null,
                                 plt_description = null,
                                 print_cnt = 0,
-                                pallet_status = 0,
+                                pallet_status = (byte)PalletStatusEnum.正在包装,
                                 burn_in_date = null,
                                 grade = grade == "A" ? "" : grade,
                                 pack_type = packType,
