@@ -7,6 +7,7 @@ using System.Data;
 using System.Linq;
 using WebMes_L8.Application.Services.IService.IEL;
 using WebMes_L8.Application.Services.IService.Pack;
+using WebMes_L8.Domain.Enum;
 using WebMes_L8.Infrastructure.Entity.L8;
 using WebMes_L8.Infrastructure.Entity.Dravafen;
 using WebMes_L8.Infrastructure.Interfaces.IPack;
@@ -73,7 +74,7 @@ namespace WebMes_L8.Application.Services.Service.Pack
         {
             if (pallet == null)
                 throw new ArgumentNullException(nameof(pallet));
-            if (pallet.pallet_status == 0)
+            if (pallet.pallet_status == (byte)PalletStatusEnum.正在包装)
                 throw new ArgumentException(Lang.KH2(131395, "此托盘号尚未封箱"));
 
             var pallet_nbr = pallet.pallet_nbr;
