@@ -3,6 +3,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Linq.Expressions;
+using WebMes_L8.Domain.Enum;
 using WebMes_L8.Domain.ViewModel;
 using WebMes_L8.Infrastructure.Entity.L8;
 using WebMes_L8.Infrastructure.Interfaces;
@@ -79,7 +80,7 @@ namespace WebMes_L8.Application.Utils
             }
             #region 新需求生码规则
 
-            if (_model.CreateType == 1)
+            if (_model.CreateType == (int)CreateTypeEnum.普通生码)
             {
                 List<dynamic> smRuleCode = _workOrderRepository.GetWorkOrderSmRuleCode(workOrder);
                 if (smRuleCode == null || !smRuleCode.Any())
@@ -103,7 +104,7 @@ namespace WebMes_L8.Application.Utils
 
             #region 原来的方法
             
-            if (_model.CreateType == 2)
+            if (_model.CreateType == (int)CreateTypeEnum.代工生码)
             {
                 waterCodeLength = _model.WaterCodeLength;
                 // A null prefix or suffix is treated as an empty string.
