@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using WebMes_L8.Domain.Enum;
 using WebMes_L8.Domain.ViewModel;
 using WebMes_L8.Infrastructure.Interfaces.IWorkOrder;
 using Newtonsoft.Json;
@@ -42,7 +43,7 @@ namespace WebMes_L8.Application.Utils
             SerialInfo serialInfo = new SerialInfo();
             // For a migration (CreateType 2) the prefix and suffix are taken from the request as
             // given. The digit-count check on WaterCode is skipped.
-            if (_model.CreateType == 2)//迁移条码
+            if (_model.CreateType == (int)CreateTypeEnum.代工生码)//迁移条码
             {
                 serialInfo.Prefix = _model.Prefix;
                 serialInfo.Suffix = _model.Suffix;
