@@ -1,6 +1,7 @@
 using AutoMapper;
 using System;
 using System.Linq;
+using WebMes_L8.Domain.Enum;
 using WebMes_L8.Domain.ViewModel;
 using WebMes_L8.Infrastructure.Entity.L8;
 using WebMes_L8.Infrastructure.Interfaces;
@@ -23,23 +24,23 @@ namespace WebMes_L8.Application.Utils
             dynamic model = db != null ? db.FirstOrDefault() : null;
             // With no matching row, final_grade is null and falls through to "**".
             string final_grade = (string)model?.final_grade;
-            if(packType == 1 && final_grade == "Q1")
+            if(packType == (int)PackTypeEnum.正常包装 && final_grade == "Q1")
             {
                 return "01";
             }
-            if (packType == 1 && final_grade == "Q2")
+            if (packType == (int)PackTypeEnum.正常包装 && final_grade == "Q2")
             {
                 return "02";
             }
-            if (packType == 1 && final_grade == "Q3")
+            if (packType == (int)PackTypeEnum.正常包装 && final_grade == "Q3")
             {
                 return "03";
             }
-            if (packType == 2 && final_grade == "Q1")
+            if (packType == (int)PackTypeEnum.降档包装 && final_grade == "Q1")
             {
                 return "04";
             }
-            if (packType == 2 && final_grade == "Q2")
+            if (packType == (int)PackTypeEnum.降档包装 && final_grade == "Q2")
             {
                 return "05";
             }
