@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using WebMes_L8.Domain.Enum;
 
 namespace WebMes_L8.Application.Utils
 {
@@ -26,7 +27,7 @@ namespace WebMes_L8.Application.Utils
                             FROM NormalGear a
                             left join WoSettingOption b on a.OptionId = b.Id
                             where a.WorkOrder = '" + workOrder?.Replace("'", "''") + @"'";
-            if (packType == 1)
+            if (packType == (int)PackTypeEnum.正常包装)
             {
                 sql4 += "and a.Type = 'NormalPowerGear'";
             }
