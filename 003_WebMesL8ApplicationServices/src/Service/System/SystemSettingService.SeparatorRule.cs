@@ -132,14 +132,14 @@ namespace WebMes_L8.Application.Services.Service.System
 			// below are the only ones present after the call.
 			_rulerSeparatorRuleSettingRepository.DeleteRuler_SeparatorRuleSetting_defect_group();
 			List<config_defect_group> defectGroup = _rulerSeparatorRuleSettingRepository.GetDefectGroup();
-			List<dynamic> list2 = new List<dynamic>();
+			List<dynamic> elDefectTypes = new List<dynamic>();
 			// Matches the EL defect group by either its Chinese or its English name. When neither
-			// is found, list2 stays empty and every requested EL defect type resolves to null
+			// is found, elDefectTypes stays empty and every requested EL defect type resolves to null
 			// below.
 			config_defect_group val = defectGroup.Find((config_defect_group x) => x.defect_group_name == "EL不良" || x.defect_group_name == "EL Defects");
 			if (val.NotNull())
 			{
-				list2 = _configDefectTypeRepository.GetDefectTypeList(val.defect_group_id);
+				elDefectTypes = _configDefectTypeRepository.GetDefectTypeList(val.defect_group_id);
 			}
 			List<string> list3 = new List<string>();
 			foreach (AddSeparatorRuleSettingModel item in list)
@@ -167,7 +167,7 @@ namespace WebMes_L8.Application.Services.Service.System
 						int[] array2 = elDefectType;
 						foreach (int defect2 in array2)
 						{
-							dynamic item2 = list2.Where((dynamic x) => x.defect_type_id == defect2).FirstOrDefault();
+							dynamic item2 = elDefectTypes.Where((dynamic x) => x.defect_type_id == defect2).FirstOrDefault();
 							list5.Add(item2);
 						}
 					}
