@@ -136,10 +136,10 @@ namespace WebMes_L8.Application.Services.Service.System
 			// Matches the EL defect group by either its Chinese or its English name. When neither
 			// is found, elDefectTypes stays empty and every requested EL defect type resolves to null
 			// below.
-			config_defect_group val = defectGroup.Find((config_defect_group x) => x.defect_group_name == "EL不良" || x.defect_group_name == "EL Defects");
-			if (val.NotNull())
+			config_defect_group elDefectGroup = defectGroup.Find((config_defect_group x) => x.defect_group_name == "EL不良" || x.defect_group_name == "EL Defects");
+			if (elDefectGroup.NotNull())
 			{
-				elDefectTypes = _configDefectTypeRepository.GetDefectTypeList(val.defect_group_id);
+				elDefectTypes = _configDefectTypeRepository.GetDefectTypeList(elDefectGroup.defect_group_id);
 			}
 			List<string> list3 = new List<string>();
 			foreach (AddSeparatorRuleSettingModel item in list)
