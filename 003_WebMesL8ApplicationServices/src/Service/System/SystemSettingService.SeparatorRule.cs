@@ -141,7 +141,7 @@ namespace WebMes_L8.Application.Services.Service.System
 			{
 				elDefectTypes = _configDefectTypeRepository.GetDefectTypeList(elDefectGroup.defect_group_id);
 			}
-			List<string> list3 = new List<string>();
+			List<string> errors = new List<string>();
 			foreach (AddSeparatorRuleSettingModel item in list)
 			{
 				try
@@ -214,14 +214,14 @@ namespace WebMes_L8.Application.Services.Service.System
 					}
 					if (list6.Any())
 					{
-						list3.Add(Lang.KH2(130418L, "【位置：【{0}】】已存在，无法新增", new string[] { item.SeparatorPositions }));
+						errors.Add(Lang.KH2(130418L, "【位置：【{0}】】已存在，无法新增", new string[] { item.SeparatorPositions }));
 						// A duplicate skips only this item; the remaining items are still
 						// processed.
 						continue;
 					}
 					if (_rulerSeparatorRuleSettingRepository.AddData(setting) <= 0)
 					{
-                        list3.Add(Lang.KH2(130419L, "【位置：【{0}】】数据新增失败", new string[] { item.SeparatorPositions }));
+                        errors.Add(Lang.KH2(130419L, "【位置：【{0}】】数据新增失败", new string[] { item.SeparatorPositions }));
 						continue;
 					}
 					// Looks the rule up again to get its generated id. LastOrDefault assumes the
@@ -243,7 +243,7 @@ namespace WebMes_L8.Application.Services.Service.System
 							};
 							if (_rulerSeparatorRuleSettingRepository.InsertRuler_SeparatorRuleSetting_defect_group(model2) < 1)
 							{
-								list3.Add(Lang.KH2(21122L, "【位置：【{0}】】不良类型数据绑定未找到档位", new string[] { item.SeparatorPositions }));
+								errors.Add(Lang.KH2(21122L, "【位置：【{0}】】不良类型数据绑定未找到档位", new string[] { item.SeparatorPositions }));
 								//没有查找到档位 异常
 								_unitOfWork.RollBackTran();
 								break;
@@ -253,7 +253,7 @@ namespace WebMes_L8.Application.Services.Service.System
 					}
 					else
 					{
-						list3.Add(Lang.KH2(21122L, "【位置：【{0}】】不良类型数据绑定未找到档位", new string[] { item.SeparatorPositions }));
+						errors.Add(Lang.KH2(21122L, "【位置：【{0}】】不良类型数据绑定未找到档位", new string[] { item.SeparatorPositions }));
 					}
 					// The EL defect types are bound in a second, separate transaction. A failure
 					// here does not undo the group bindings committed above.
@@ -272,7 +272,7 @@ namespace WebMes_L8.Application.Services.Service.System
 							};
 							if (_rulerSeparatorRuleSettingRepository.InsertRuler_SeparatorRuleSetting_defect_group(model3) < 1)
 							{
-                                list3.Add(Lang.KH2(21122L, "【位置：【{0}】】EL不良类型数据绑定未找到档位", new string[] { item.SeparatorPositions }));
+                                errors.Add(Lang.KH2(21122L, "【位置：【{0}】】EL不良类型数据绑定未找到档位", new string[] { item.SeparatorPositions }));
 								//没有查找到档位 异常
 								_unitOfWork.RollBackTran();
 								break;
@@ -282,23 +282,23 @@ namespace WebMes_L8.Application.Services.Service.System
 					}
 					else
 					{
-						list3.Add(Lang.KH2(21122L, "【位置：【{0}】】不良类型数据绑定未找到档位", new string[] { item.SeparatorPositions }));
+						errors.Add(Lang.KH2(21122L, "【位置：【{0}】】不良类型数据绑定未找到档位", new string[] { item.SeparatorPositions }));
 					}
 					// The log row is written even when the bindings reported errors, so the log can
 					// hold rules whose bindings were never fully stored.
 					if (_rulerSeparatorRuleSettingRepository.AddLog(log) <= 0)
 					{
-						list3.Add("【位置：" + item.SeparatorPositions + "】日志数据新增失败");
+						errors.Add("【位置：" + item.SeparatorPositions + "】日志数据新增失败");
 					}
 				}
 				catch (Exception ex)
 				{
 					_logger.LogError(ex, ex.Message + "--" + ex.StackTrace);
 					_unitOfWork.RollBackTran();
-                    list3.Add(Lang.KH2(130420L, "【位置：【{0}】】数据新增异常", new string[]{item.SeparatorPositions}));
+                    errors.Add(Lang.KH2(130420L, "【位置：【{0}】】数据新增异常", new string[]{item.SeparatorPositions}));
 				}
 			}
-			return string.Join(",", list3);
+			return string.Join(",", errors);
 		}
 
 		/// <summary>
