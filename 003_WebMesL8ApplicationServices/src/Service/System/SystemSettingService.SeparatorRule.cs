@@ -147,17 +147,17 @@ namespace WebMes_L8.Application.Services.Service.System
 				try
 				{
 					string[] defectGroup2 = item.DefectGroup;
-					List<config_defect_group> list4 = new List<config_defect_group>();
+					List<config_defect_group> selectedGroups = new List<config_defect_group>();
 					if (!defectGroup2.IsNull())
 					{
 						string[] array = defectGroup2;
 						foreach (string defect in array)
 						{
-							// An unknown group name adds null to list4, and reading
+							// An unknown group name adds null to selectedGroups, and reading
 							// defect_group_id from that null in the binding loop throws, which is
 							// reported as this item's insert error.
 							config_defect_group val2 = defectGroup.Where((config_defect_group x) => x.defect_group_name == defect).FirstOrDefault();
-							list4.Add(val2);
+							selectedGroups.Add(val2);
 						}
 					}
 					int[] elDefectType = item.ElDefectType;
@@ -206,7 +206,7 @@ namespace WebMes_L8.Application.Services.Service.System
 					// rule fields counts.
 					if (rulerSeparatorRuleSettingUnique.Any() && defectGroup.Count() > 0)
 					{
-						list6 = _rulerSeparatorRuleSettingRepository.GetRulerSeparatorRuleSettingGroupUnique(rulerSeparatorRuleSettingUnique, list4);
+						list6 = _rulerSeparatorRuleSettingRepository.GetRulerSeparatorRuleSettingGroupUnique(rulerSeparatorRuleSettingUnique, selectedGroups);
 					}
 					else
 					{
@@ -233,7 +233,7 @@ namespace WebMes_L8.Application.Services.Service.System
 
 						//拿到主键ID 开启事务 添加不良档位
 						_unitOfWork.BeginTran();
-						foreach (config_defect_group item3 in list4)
+						foreach (config_defect_group item3 in selectedGroups)
 						{
 							Ruler_SeparatorRuleSetting_defect_group model2 = new Ruler_SeparatorRuleSetting_defect_group
 							{
