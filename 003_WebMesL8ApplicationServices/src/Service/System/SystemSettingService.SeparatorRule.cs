@@ -156,8 +156,8 @@ namespace WebMes_L8.Application.Services.Service.System
 							// An unknown group name adds null to selectedGroups, and reading
 							// defect_group_id from that null in the binding loop throws, which is
 							// reported as this item's insert error.
-							config_defect_group val2 = defectGroup.Where((config_defect_group x) => x.defect_group_name == defect).FirstOrDefault();
-							selectedGroups.Add(val2);
+							config_defect_group namedGroup = defectGroup.Where((config_defect_group x) => x.defect_group_name == defect).FirstOrDefault();
+							selectedGroups.Add(namedGroup);
 						}
 					}
 					int[] elDefectType = item.ElDefectType;
