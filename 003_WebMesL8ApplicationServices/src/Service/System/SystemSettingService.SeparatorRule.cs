@@ -161,14 +161,14 @@ namespace WebMes_L8.Application.Services.Service.System
 						}
 					}
 					int[] elDefectType = item.ElDefectType;
-					List<dynamic> list5 = new List<dynamic>();
+					List<dynamic> selectedElTypes = new List<dynamic>();
 					if (!elDefectType.IsNull())
 					{
 						int[] array2 = elDefectType;
 						foreach (int defect2 in array2)
 						{
 							dynamic item2 = elDefectTypes.Where((dynamic x) => x.defect_type_id == defect2).FirstOrDefault();
-							list5.Add(item2);
+							selectedElTypes.Add(item2);
 						}
 					}
 					// Both strings are built without the null checks used above, so an item with a
@@ -262,7 +262,7 @@ namespace WebMes_L8.Application.Services.Service.System
 						int id2 = rulerSeparatorRuleSettingUnique2.LastOrDefault().id;
 						//拿到主键ID 开启事务 添加El不良档位
 						_unitOfWork.BeginTran();
-						foreach (dynamic item4 in list5)
+						foreach (dynamic item4 in selectedElTypes)
 						{
 							Ruler_SeparatorRuleSetting_defect_group model3 = new Ruler_SeparatorRuleSetting_defect_group
 							{
