@@ -167,8 +167,8 @@ namespace WebMes_L8.Application.Services.Service.System
 						int[] array2 = elDefectType;
 						foreach (int defect2 in array2)
 						{
-							dynamic item2 = elDefectTypes.Where((dynamic x) => x.defect_type_id == defect2).FirstOrDefault();
-							selectedElTypes.Add(item2);
+							dynamic elType = elDefectTypes.Where((dynamic x) => x.defect_type_id == defect2).FirstOrDefault();
+							selectedElTypes.Add(elType);
 						}
 					}
 					// Both strings are built without the null checks used above, so an item with a
