@@ -200,19 +200,19 @@ namespace WebMes_L8.Application.Services.Service.System
 					};
 					Ruler_SeparatorRuleSetting_Log log = GenerateLogRecord(setting, "批量新增", model.user, strDefect, strEl);
 					List<Ruler_SeparatorRuleSetting> rulerSeparatorRuleSettingUnique = _rulerSeparatorRuleSettingRepository.GetRulerSeparatorRuleSettingUnique(setting);
-					List<Ruler_SeparatorRuleSetting> list6 = new List<Ruler_SeparatorRuleSetting>();
+					List<Ruler_SeparatorRuleSetting> duplicates = new List<Ruler_SeparatorRuleSetting>();
 					// With existing matches and a non-empty group table, a rule counts as a
 					// duplicate only if its defect groups also match. Otherwise any match on the
 					// rule fields counts.
 					if (rulerSeparatorRuleSettingUnique.Any() && defectGroup.Count() > 0)
 					{
-						list6 = _rulerSeparatorRuleSettingRepository.GetRulerSeparatorRuleSettingGroupUnique(rulerSeparatorRuleSettingUnique, selectedGroups);
+						duplicates = _rulerSeparatorRuleSettingRepository.GetRulerSeparatorRuleSettingGroupUnique(rulerSeparatorRuleSettingUnique, selectedGroups);
 					}
 					else
 					{
-						list6 = rulerSeparatorRuleSettingUnique;
+						duplicates = rulerSeparatorRuleSettingUnique;
 					}
-					if (list6.Any())
+					if (duplicates.Any())
 					{
 						errors.Add(Lang.KH2(130418L, "【位置：【{0}】】已存在，无法新增", new string[] { item.SeparatorPositions }));
 						// A duplicate skips only this item; the remaining items are still
