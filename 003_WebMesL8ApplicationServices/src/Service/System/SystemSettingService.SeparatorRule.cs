@@ -233,13 +233,13 @@ namespace WebMes_L8.Application.Services.Service.System
 
 						//拿到主键ID 开启事务 添加不良档位
 						_unitOfWork.BeginTran();
-						foreach (config_defect_group item3 in selectedGroups)
+						foreach (config_defect_group selectedGroup in selectedGroups)
 						{
 							Ruler_SeparatorRuleSetting_defect_group model2 = new Ruler_SeparatorRuleSetting_defect_group
 							{
 								setting_id = id,
-								defect_group_id = item3.defect_group_id,
-								defect_group_name = item3.defect_group_name
+								defect_group_id = selectedGroup.defect_group_id,
+								defect_group_name = selectedGroup.defect_group_name
 							};
 							if (_rulerSeparatorRuleSettingRepository.InsertRuler_SeparatorRuleSetting_defect_group(model2) < 1)
 							{
