@@ -262,13 +262,13 @@ namespace WebMes_L8.Application.Services.Service.System
 						int id2 = rulerSeparatorRuleSettingUnique2.LastOrDefault().id;
 						//拿到主键ID 开启事务 添加El不良档位
 						_unitOfWork.BeginTran();
-						foreach (dynamic item4 in selectedElTypes)
+						foreach (dynamic selectedElType in selectedElTypes)
 						{
 							Ruler_SeparatorRuleSetting_defect_group model3 = new Ruler_SeparatorRuleSetting_defect_group
 							{
 								setting_id = id2,
-								defect_type_id = item4.defect_type_id,
-								defect_type_name = item4.defect_type_name
+								defect_type_id = selectedElType.defect_type_id,
+								defect_type_name = selectedElType.defect_type_name
 							};
 							if (_rulerSeparatorRuleSettingRepository.InsertRuler_SeparatorRuleSetting_defect_group(model3) < 1)
 							{
