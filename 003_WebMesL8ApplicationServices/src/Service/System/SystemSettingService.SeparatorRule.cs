@@ -235,13 +235,13 @@ namespace WebMes_L8.Application.Services.Service.System
 						_unitOfWork.BeginTran();
 						foreach (config_defect_group selectedGroup in selectedGroups)
 						{
-							Ruler_SeparatorRuleSetting_defect_group model2 = new Ruler_SeparatorRuleSetting_defect_group
+							Ruler_SeparatorRuleSetting_defect_group groupBinding = new Ruler_SeparatorRuleSetting_defect_group
 							{
 								setting_id = id,
 								defect_group_id = selectedGroup.defect_group_id,
 								defect_group_name = selectedGroup.defect_group_name
 							};
-							if (_rulerSeparatorRuleSettingRepository.InsertRuler_SeparatorRuleSetting_defect_group(model2) < 1)
+							if (_rulerSeparatorRuleSettingRepository.InsertRuler_SeparatorRuleSetting_defect_group(groupBinding) < 1)
 							{
 								errors.Add(Lang.KH2(21122L, "【位置：【{0}】】不良类型数据绑定未找到档位", new string[] { item.SeparatorPositions }));
 								//没有查找到档位 异常
