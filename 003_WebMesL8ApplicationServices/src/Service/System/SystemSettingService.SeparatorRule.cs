@@ -264,13 +264,13 @@ namespace WebMes_L8.Application.Services.Service.System
 						_unitOfWork.BeginTran();
 						foreach (dynamic selectedElType in selectedElTypes)
 						{
-							Ruler_SeparatorRuleSetting_defect_group model3 = new Ruler_SeparatorRuleSetting_defect_group
+							Ruler_SeparatorRuleSetting_defect_group elTypeBinding = new Ruler_SeparatorRuleSetting_defect_group
 							{
 								setting_id = id2,
 								defect_type_id = selectedElType.defect_type_id,
 								defect_type_name = selectedElType.defect_type_name
 							};
-							if (_rulerSeparatorRuleSettingRepository.InsertRuler_SeparatorRuleSetting_defect_group(model3) < 1)
+							if (_rulerSeparatorRuleSettingRepository.InsertRuler_SeparatorRuleSetting_defect_group(elTypeBinding) < 1)
 							{
                                 errors.Add(Lang.KH2(21122L, "【位置：【{0}】】EL不良类型数据绑定未找到档位", new string[] { item.SeparatorPositions }));
 								//没有查找到档位 异常
