@@ -57,7 +57,7 @@ namespace WebMes_L8.Application.Services.Service.System
 			}
 			try
 			{
-				Ruler_SeparatorRuleSetting model2 = new Ruler_SeparatorRuleSetting
+				Ruler_SeparatorRuleSetting setting = new Ruler_SeparatorRuleSetting
 				{
 					workorder = model.WorkOrder,
 					Serial_status = model.SerialStatus,
@@ -73,12 +73,12 @@ namespace WebMes_L8.Application.Services.Service.System
 				};
 				// Refuses a rule when the repository already finds a matching one for these field
 				// values.
-				if (_rulerSeparatorRuleSettingRepository.GetRulerSeparatorRuleSettingUnique(model2).Any())
+				if (_rulerSeparatorRuleSettingRepository.GetRulerSeparatorRuleSettingUnique(setting).Any())
 				{
 					return Lang.KH2(132391L, "已存在，无法新增", Array.Empty<string>());
 
 				}
-				if (_rulerSeparatorRuleSettingRepository.AddData(model2) <= 0)
+				if (_rulerSeparatorRuleSettingRepository.AddData(setting) <= 0)
 				{
 					return Lang.KH2(132362L, "新增失败", Array.Empty<string>());
 
