@@ -83,7 +83,7 @@ namespace WebMes_L8.Application.Services.Service.System
 					return Lang.KH2(132362L, "新增失败", Array.Empty<string>());
 
 				}
-				Ruler_SeparatorRuleSetting_Log model3 = new Ruler_SeparatorRuleSetting_Log
+				Ruler_SeparatorRuleSetting_Log log = new Ruler_SeparatorRuleSetting_Log
 				{
 					workorder = model.WorkOrder,
 					Serial_status = model.SerialStatus,
@@ -102,7 +102,7 @@ namespace WebMes_L8.Application.Services.Service.System
 				};
                 // The rule is already saved when the log insert fails. That failure is reported
                 // through this message, and the rule is not rolled back.
-                return ((_rulerSeparatorRuleSettingRepository.AddLog(model3) <= 0) ? "日志新增失败" : "");
+                return ((_rulerSeparatorRuleSettingRepository.AddLog(log) <= 0) ? "日志新增失败" : "");
 			}
 			catch (Exception ex)
 			{
