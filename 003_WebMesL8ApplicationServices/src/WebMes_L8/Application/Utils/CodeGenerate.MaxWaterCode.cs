@@ -91,9 +91,9 @@ namespace WebMes_L8.Application.Utils
             string Max = string.Empty;
             // This builds a sample serial with the running number set to 1, padded to waterCode
             // digits. For prefix "AB", waterCode 4 and suffix "X" it gives "AB0001X".
-            var Average = prefix + "1".PadLeft(waterCode, '0') + suffix;
+            var sampleCode = prefix + "1".PadLeft(waterCode, '0') + suffix;
 
-            Max = _workOrderRepository.GetMaxWaterCode(prefix.Length, waterCode, Average, _subDic);
+            Max = _workOrderRepository.GetMaxWaterCode(prefix.Length, waterCode, sampleCode, _subDic);
 
             if (string.IsNullOrEmpty(Max))
             {
