@@ -86,14 +86,14 @@ namespace WebMes_L8.Application.Utils
         /// 获取最大水码值
         /// </summary>
         /// <returns></returns>
-        private string GetMaxWaterCode(string prefix, int waterCode, string suffix)
+        private string GetMaxWaterCode(string prefix, int waterCodeLength, string suffix)
         {
             string Max = string.Empty;
-            // This builds a sample serial with the running number set to 1, padded to waterCode
-            // digits. For prefix "AB", waterCode 4 and suffix "X" it gives "AB0001X".
-            var sampleCode = prefix + "1".PadLeft(waterCode, '0') + suffix;
+            // This builds a sample serial with the running number set to 1, padded to waterCodeLength
+            // digits. For prefix "AB", waterCodeLength 4 and suffix "X" it gives "AB0001X".
+            var sampleCode = prefix + "1".PadLeft(waterCodeLength, '0') + suffix;
 
-            Max = _workOrderRepository.GetMaxWaterCode(prefix.Length, waterCode, sampleCode, _subDic);
+            Max = _workOrderRepository.GetMaxWaterCode(prefix.Length, waterCodeLength, sampleCode, _subDic);
 
             if (string.IsNullOrEmpty(Max))
             {
