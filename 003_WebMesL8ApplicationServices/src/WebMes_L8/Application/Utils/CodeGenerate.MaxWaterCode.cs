@@ -110,11 +110,11 @@ namespace WebMes_L8.Application.Utils
         /// </summary>
         /// <param name="prefix"></param>
         /// <param name="suffix"></param>
-        /// <param name="waterCode"></param>
+        /// <param name="waterCodeLength"></param>
         /// <returns></returns>
-        private bool CheckDuplicate(string prefix, string suffix, int waterCode, string beginSeries, string endSeries)
+        private bool CheckDuplicate(string prefix, string suffix, int waterCodeLength, string beginSeries, string endSeries)
         {
-            List<object> list = _workOrderRepository.CheckDuplicate(prefix, suffix, waterCode, beginSeries, endSeries);
+            List<object> list = _workOrderRepository.CheckDuplicate(prefix, suffix, waterCodeLength, beginSeries, endSeries);
             if (list != null && list.Count > 0)
             {
                 return true;
