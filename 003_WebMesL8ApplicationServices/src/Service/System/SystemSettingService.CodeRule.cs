@@ -95,7 +95,7 @@ namespace WebMes_L8.Application.Services.Service.System
                 return Lang.KH2(132592, "未选择数据");
             }
 
-            List<string> temp = new List<string>();
+            List<string> errors = new List<string>();
             foreach (var item in list)
             {
                 try
@@ -104,25 +104,25 @@ namespace WebMes_L8.Application.Services.Service.System
                     //判断id是否存在
                     if (!flag)
                     {
-                        temp.Add(Lang.KH2(130421, "【数据id：【{0}】】不存在", item.ToString()));
+                        errors.Add(Lang.KH2(130421, "【数据id：【{0}】】不存在", item.ToString()));
                         continue;
                     }
 
                     flag = _rulerSeparatorRuleSettingRepository.DeleteRulerSeparatorRuleSetting(item);
                     if (!flag)
                     {
-                        temp.Add(Lang.KH2(130422, "【数据id：【{0}】】执行失败", item.ToString()));
+                        errors.Add(Lang.KH2(130422, "【数据id：【{0}】】执行失败", item.ToString()));
                     }
                 }
                 catch (Exception ex)
                 {
                     _logger.LogError(ex, ex.Message + "--" + ex.StackTrace);
-                    temp.Add(Lang.KH2(130423, "【数据id：【{0}】】执行异常", item.ToString()));
+                    errors.Add(Lang.KH2(130423, "【数据id：【{0}】】执行异常", item.ToString()));
                 }
             }
             // An empty string means every id was deleted; otherwise the messages for the failed
             // ids are joined with commas.
-            return string.Join(",", temp);
+            return string.Join(",", errors);
         }
 
         public string AddRule(AddRuleModel model)
