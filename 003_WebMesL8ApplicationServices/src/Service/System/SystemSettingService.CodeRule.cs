@@ -161,13 +161,13 @@ namespace WebMes_L8.Application.Services.Service.System
                     // copy leaves the rule without its sections.
                     if (model.CopyRuleCode.NotEmpty())
                     {
-                        List<rule_CodeSectionConfig> temp = _codeSectionRepository.GetCodeSectionByCodeRule(model.CopyRuleCode);
-                        temp.ForEach(item =>
+                        List<rule_CodeSectionConfig> sections = _codeSectionRepository.GetCodeSectionByCodeRule(model.CopyRuleCode);
+                        sections.ForEach(item =>
                         {
                             item.id = 0;
                             item.CodingRule_Code = model.RuleCode;
                         });
-                        _codeSectionRepository.AddList(temp);
+                        _codeSectionRepository.AddList(sections);
                     }
                     return "";
                 }
