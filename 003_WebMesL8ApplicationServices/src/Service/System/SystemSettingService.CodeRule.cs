@@ -457,19 +457,19 @@ namespace WebMes_L8.Application.Services.Service.System
 
             try
             {
-                var r1 = _codeRuleRepository.GetRuleByCode(model.RuleCode);
-                if (!r1.Any())
+                var rules = _codeRuleRepository.GetRuleByCode(model.RuleCode);
+                if (!rules.Any())
                 {
                     return Lang.KH2(131779, "编码规则不存在");
                 }
                 // A locked rule's sections cannot be replaced; unlocking first runs the in-use
                 // checks.
-                if (r1.FirstOrDefault().isLocking_Flag)
+                if (rules.FirstOrDefault().isLocking_Flag)
                 {
                     return Lang.KH2(131780, "编码规则已锁定，无法修改");
                 }
 
-                var cpRule = r1.FirstOrDefault();
+                var cpRule = rules.FirstOrDefault();
                 // The sections may sum to less than the rule length but not more. For example,
                 // with a rule length of 20, sections of 8 and 12 pass, while sections of 8 and 13
                 // are refused.
