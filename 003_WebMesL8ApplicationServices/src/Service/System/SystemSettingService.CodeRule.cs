@@ -549,20 +549,20 @@ namespace WebMes_L8.Application.Services.Service.System
 
         public List<object> GetProcessCode(string code)
         {
-            List<object> temp = new List<object>();
+            List<object> processCodes = new List<object>();
             //处理步骤编码
             try
             {
                 // On an exception the error is logged and an empty list is returned, so callers
                 // cannot tell a failure from no matches.
-                temp = _configWorkStationRepository.GetProcessCode(code);
+                processCodes = _configWorkStationRepository.GetProcessCode(code);
             }
             catch (Exception ex)
             {
                 _logger.LogError(ex, ex.Message + "--" + ex.StackTrace);
             }
 
-            return temp;
+            return processCodes;
         }
 
         public string ReleaseWorkstation(string wksId)
