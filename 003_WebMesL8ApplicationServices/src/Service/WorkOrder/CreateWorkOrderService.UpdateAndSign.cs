@@ -47,13 +47,13 @@ namespace WebMes_L8.Application.Services.Service.WorkOrder
                 //检查数量，工单点击的数量不能大于订单总数量
                 if (model.SaleOrder.NotEmpty())//判断是否需要检验订单的数量
                 {
-                    var list1 = _orderDataRepository.GetOrderDataForCheck(model.SaleOrder);
-                    if (!list1.Any())
+                    var orders = _orderDataRepository.GetOrderDataForCheck(model.SaleOrder);
+                    if (!orders.Any())
                     {
                         _unitOfWork.RollBackTran();
                         return Lang.KH2(131873L, "订单不存在，无法修改");
                     }
-                    var orderdata = list1.FirstOrDefault();
+                    var orderdata = orders.FirstOrDefault();
                     // The sales order must be for the same product as the existing work order.
                     // Otherwise its total would bound a different product's quantity.
                     if (orderdata.ProductCode != workorderinfo.product_code)
