@@ -74,8 +74,8 @@ namespace WebMes_L8.Application.Services.Service.WorkOrder
                 // signed. Then the signed copy and the work order info are both updated in the
                 // same transaction so the two stay in step. An unsigned order only has its info
                 // row changed.
-                var list2 = _workOrderRepository.GetWoListByWorkOrder(model.WorkOrder);
-                if (list2.Any())//该工单已签核
+                var signedWorkOrders = _workOrderRepository.GetWoListByWorkOrder(model.WorkOrder);
+                if (signedWorkOrders.Any())//该工单已签核
                 {
                     if (!_workOrderInfoRepository.Updatemfg(model))
                     {
