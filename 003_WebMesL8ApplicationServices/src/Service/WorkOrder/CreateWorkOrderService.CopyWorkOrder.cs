@@ -36,8 +36,8 @@ namespace WebMes_L8.Application.Services.Service.WorkOrder
                 _unitOfWork.BeginTran();
                 // The duplicate check runs inside the transaction, so its read and the insert
                 // below share one unit of work.
-                var t = _workOrderInfoRepository.GetWorkOrderInfoByWo(model.WorkOrder);
-                if (t.Any())
+                var existing = _workOrderInfoRepository.GetWorkOrderInfoByWo(model.WorkOrder);
+                if (existing.Any())
                 {
                     _unitOfWork.RollBackTran();
                     return Lang.KH2(130310L, "工单已存在，无法新增", Array.Empty<string>());
