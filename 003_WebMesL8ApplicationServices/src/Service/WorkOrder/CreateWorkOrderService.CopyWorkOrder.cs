@@ -225,7 +225,7 @@ namespace WebMes_L8.Application.Services.Service.WorkOrder
                     }
                     // NotacoriaCode is always reset to an empty string. The other grade and
                     // electrical values carry over from the source row.
-                    NameplatePowerGradeConfig model2 = new NameplatePowerGradeConfig
+                    NameplatePowerGradeConfig newNameplate = new NameplatePowerGradeConfig
                     {
                         workorder = model.WorkOrder,
                         power_grade = namePlate.power_grade,
@@ -246,7 +246,7 @@ namespace WebMes_L8.Application.Services.Service.WorkOrder
                         final_grade = namePlate.final_grade
                     };
                     // AddNamePlate reports success as a bool, not as a row count.
-                    if (!_cfgBomMfgRepository.AddNamePlate(model2))
+                    if (!_cfgBomMfgRepository.AddNamePlate(newNameplate))
                     {
                         _unitOfWork.RollBackTran();
                         return Lang.KH2(131871L, "铭牌参数复制失败", Array.Empty<string>());
