@@ -262,8 +262,8 @@ namespace WebMes_L8.Application.Services.Service.Pack
 
             // Plant and customer decide which label source is used. The order of the checks below
             // matters because each branch returns.
-            wo_mfg? line = wo_mfg.QuerySingle(it => it.workorder == pallet.workorder);
-            if (line == null)
+            wo_mfg? workOrder = wo_mfg.QuerySingle(it => it.workorder == pallet.workorder);
+            if (workOrder == null)
             {
                 throw new ArgumentException(Lang.KH2(130184, "获取工单【{0}】信息失败", pallet.workorder));
             }
@@ -287,7 +287,7 @@ namespace WebMes_L8.Application.Services.Service.Pack
                 {
                     // At ZXGT, own-customer orders use the Zx label except OEM customers JA and
                     // JK, which fall through to the OEM/remark labels below.
-                    if (line.customer == plant.string_value && line.OEMcustomer != "JA" && line.OEMcustomer != "JK")
+                    if (workOrder.customer == plant.string_value && workOrder.OEMcustomer != "JA" && workOrder.OEMcustomer != "JK")
                     {
                         return GetFirstCell(() => assembly_status.ExecSpMarkLabelZx(pallet_nbr).Table);
                     }
@@ -296,7 +296,7 @@ namespace WebMes_L8.Application.Services.Service.Pack
                 {
                     // At other plants, own-customer orders use Jy and all other customers use
                     // contract print data; the OEM/remark path is reached only from ZXGT.
-                    if (line.customer == plant.string_value)
+                    if (workOrder.customer == plant.string_value)
                     {
                         return GetFirstCell(() => assembly_status.ExecSpMarkLabelJy(pallet_nbr).Table);
                     }
