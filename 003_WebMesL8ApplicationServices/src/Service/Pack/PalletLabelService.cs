@@ -22,7 +22,7 @@ namespace WebMes_L8.Application.Services.Service.Pack
         IAssemblyStatusRepository assembly_status;
         IDfInstanceAttributeRepository df_instance_attribute;
         IPackPalletsRepository pack_pallets;
-        IWorkOrderRepository wo_mfg;
+        IWorkOrderRepository _workOrderRepository;
         IConfigProductsAttrRepository _configProductsAttrRepository;
 
         IAssemblyStatusRepository _assemblyStatusRepository;
@@ -33,7 +33,7 @@ namespace WebMes_L8.Application.Services.Service.Pack
             IAssemblyStatusRepository assembly_status,
             IDfInstanceAttributeRepository df_instance_attribute,
             IPackPalletsRepository pack_palletes,
-            IWorkOrderRepository wo_mfg,
+            IWorkOrderRepository workOrderRepository,
             IContractPackService contractPackService,
             IConfigProductsAttrRepository configProductsAttrRepository,
             IAssemblyStatusRepository assemblyStatusRepository)
@@ -41,7 +41,7 @@ namespace WebMes_L8.Application.Services.Service.Pack
             this.assembly_status = assembly_status;
             this.df_instance_attribute = df_instance_attribute;
             pack_pallets = pack_palletes;
-            this.wo_mfg = wo_mfg;
+            _workOrderRepository = workOrderRepository;
             _configProductsAttrRepository = configProductsAttrRepository;
             _assemblyStatusRepository = assemblyStatusRepository;
             this.contractPackService = contractPackService;
@@ -262,7 +262,7 @@ namespace WebMes_L8.Application.Services.Service.Pack
 
             // Plant and customer decide which label source is used. The order of the checks below
             // matters because each branch returns.
-            wo_mfg? workOrder = wo_mfg.QuerySingle(it => it.workorder == pallet.workorder);
+            wo_mfg? workOrder = _workOrderRepository.QuerySingle(it => it.workorder == pallet.workorder);
             if (workOrder == null)
             {
                 throw new ArgumentException(Lang.KH2(130184, "获取工单【{0}】信息失败", pallet.workorder));
