@@ -21,7 +21,7 @@ namespace WebMes_L8.Application.Services.Service.Pack
     {
         IAssemblyStatusRepository assembly_status;
         IDfInstanceAttributeRepository df_instance_attribute;
-        IPackPalletsRepository pack_pallets;
+        IPackPalletsRepository _packPalletsRepository;
         IWorkOrderRepository _workOrderRepository;
         IConfigProductsAttrRepository _configProductsAttrRepository;
 
@@ -32,7 +32,7 @@ namespace WebMes_L8.Application.Services.Service.Pack
         public PalletLabelService(
             IAssemblyStatusRepository assembly_status,
             IDfInstanceAttributeRepository df_instance_attribute,
-            IPackPalletsRepository pack_palletes,
+            IPackPalletsRepository packPalletsRepository,
             IWorkOrderRepository workOrderRepository,
             IContractPackService contractPackService,
             IConfigProductsAttrRepository configProductsAttrRepository,
@@ -40,7 +40,7 @@ namespace WebMes_L8.Application.Services.Service.Pack
         {
             this.assembly_status = assembly_status;
             this.df_instance_attribute = df_instance_attribute;
-            pack_pallets = pack_palletes;
+            _packPalletsRepository = packPalletsRepository;
             _workOrderRepository = workOrderRepository;
             _configProductsAttrRepository = configProductsAttrRepository;
             _assemblyStatusRepository = assemblyStatusRepository;
@@ -54,7 +54,7 @@ namespace WebMes_L8.Application.Services.Service.Pack
             {
                 throw new ArgumentNullException(nameof(pallet_nbr));
             }
-            pack_pallets pallet = pack_pallets.QuerySingle(it => it.pallet_nbr == pallet_nbr);
+            pack_pallets pallet = _packPalletsRepository.QuerySingle(it => it.pallet_nbr == pallet_nbr);
             if (pallet == null)
             {
                 throw new ArgumentException(Lang.KH2(131394, "获取托盘号信息失败"));
@@ -323,7 +323,7 @@ namespace WebMes_L8.Application.Services.Service.Pack
             // The LEFT JOIN keeps the pallet row even without a product match, so family_code may
             // be null; the caller turns null into "".
             var newSql = $@"select pro.family_code from mes_main.dbo.pack_pallets pall LEFT JOIN config_products pro on pall.product_code = pro.product_code where pall.pallet_nbr ='{SqlText(PalletNbr)}'";
-            var generalReport = pack_pallets.GetBySQL(newSql);
+            var generalReport = _packPalletsRepository.GetBySQL(newSql);
             if (generalReport.Count == 0)
             {
                 return "";
