@@ -20,7 +20,7 @@ namespace WebMes_L8.Application.Services.Service.Pack
     public class PalletLabelService : IPalletLabelService
     {
         IAssemblyStatusRepository assembly_status;
-        IDfInstanceAttributeRepository df_instance_attribute;
+        IDfInstanceAttributeRepository _dfInstanceAttributeRepository;
         IPackPalletsRepository _packPalletsRepository;
         IWorkOrderRepository _workOrderRepository;
         IConfigProductsAttrRepository _configProductsAttrRepository;
@@ -31,7 +31,7 @@ namespace WebMes_L8.Application.Services.Service.Pack
 
         public PalletLabelService(
             IAssemblyStatusRepository assembly_status,
-            IDfInstanceAttributeRepository df_instance_attribute,
+            IDfInstanceAttributeRepository dfInstanceAttributeRepository,
             IPackPalletsRepository packPalletsRepository,
             IWorkOrderRepository workOrderRepository,
             IContractPackService contractPackService,
@@ -39,7 +39,7 @@ namespace WebMes_L8.Application.Services.Service.Pack
             IAssemblyStatusRepository assemblyStatusRepository)
         {
             this.assembly_status = assembly_status;
-            this.df_instance_attribute = df_instance_attribute;
+            _dfInstanceAttributeRepository = dfInstanceAttributeRepository;
             _packPalletsRepository = packPalletsRepository;
             _workOrderRepository = workOrderRepository;
             _configProductsAttrRepository = configProductsAttrRepository;
@@ -270,7 +270,7 @@ namespace WebMes_L8.Application.Services.Service.Pack
             else
             {
 
-                var plant = df_instance_attribute.QuerySingle(it => it.attribute_name
+                var plant = _dfInstanceAttributeRepository.QuerySingle(it => it.attribute_name
                 == "PLANT_NAME");
                 if (plant == null)
                 {
