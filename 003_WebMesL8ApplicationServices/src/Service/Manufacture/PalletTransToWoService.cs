@@ -592,14 +592,14 @@ namespace WebMes_L8.Application.Services.Service.Manufacture
             // Serials come from two sources: those on status 1 pallets of the source order, and
             // unpacked ones (pallet_nbr null or empty) whose status is not S.
             string sealedPalletSql = "select * from pack_pallets where pallet_status = 1 and workorder = '" + SqlText(model.WorkOrderOutput) + "'";
-            List<pack_pallets> results_2 = _packPalletsRepository.Query<pack_pallets>(sealedPalletSql).ToList<pack_pallets>();
+            List<pack_pallets> sealedPallets = _packPalletsRepository.Query<pack_pallets>(sealedPalletSql).ToList<pack_pallets>();
             string str_2_1 = "select * from assembly_status where (pallet_nbr is null or pallet_nbr = '') and serial_status <> 'S' and workorder = '" + SqlText(model.WorkOrderOutput) + "'";
             List<assembly_status> results_2_1 = _assemblyStatusRepository.Query<assembly_status>(str_2_1).ToList<assembly_status>();
 
-            if (results_2.Count() > 0)
+            if (sealedPallets.Count() > 0)
             {
                 //查找出已封箱并为成品的托盘上的组件
-                string str1 = "select * from assembly_status where serial_status = 'G' and workorder = '" + SqlText(model.WorkOrderOutput) + "' and pallet_nbr in ('" + string.Join("','", results_2.Select(x => SqlText(x.pallet_nbr))) + "')";
+                string str1 = "select * from assembly_status where serial_status = 'G' and workorder = '" + SqlText(model.WorkOrderOutput) + "' and pallet_nbr in ('" + string.Join("','", sealedPallets.Select(x => SqlText(x.pallet_nbr))) + "')";
                 serialList2 = _assemblyStatusRepository.Query<assembly_status>(str1).ToList<assembly_status>();
             }
             // Pallet serials must have status G, while unpacked serials only need a status other
@@ -621,9 +621,9 @@ namespace WebMes_L8.Application.Services.Service.Manufacture
             {
                 // Pallet rows are moved first, inside the same transaction, so a later serial
                 // failure also undoes the pallet change.
-                if (results_2.Count() > 0)
+                if (sealedPallets.Count() > 0)
                 {
-                    if (_packPalletsRepository.UpdatePalletWorkorder(results_2.Select(x => x.pallet_nbr).ToArray(), resulttargetWo.FirstOrDefault()) == false)
+                    if (_packPalletsRepository.UpdatePalletWorkorder(sealedPallets.Select(x => x.pallet_nbr).ToArray(), resulttargetWo.FirstOrDefault()) == false)
                     {
                         throw new SqlException("托盘号更新原始工单号失败。");
                     }
