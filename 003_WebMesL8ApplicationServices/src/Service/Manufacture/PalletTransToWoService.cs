@@ -593,8 +593,8 @@ namespace WebMes_L8.Application.Services.Service.Manufacture
             // unpacked ones (pallet_nbr null or empty) whose status is not S.
             string sealedPalletSql = "select * from pack_pallets where pallet_status = 1 and workorder = '" + SqlText(model.WorkOrderOutput) + "'";
             List<pack_pallets> sealedPallets = _packPalletsRepository.Query<pack_pallets>(sealedPalletSql).ToList<pack_pallets>();
-            string str_2_1 = "select * from assembly_status where (pallet_nbr is null or pallet_nbr = '') and serial_status <> 'S' and workorder = '" + SqlText(model.WorkOrderOutput) + "'";
-            List<assembly_status> results_2_1 = _assemblyStatusRepository.Query<assembly_status>(str_2_1).ToList<assembly_status>();
+            string unpackedSerialSql = "select * from assembly_status where (pallet_nbr is null or pallet_nbr = '') and serial_status <> 'S' and workorder = '" + SqlText(model.WorkOrderOutput) + "'";
+            List<assembly_status> results_2_1 = _assemblyStatusRepository.Query<assembly_status>(unpackedSerialSql).ToList<assembly_status>();
 
             if (sealedPallets.Count() > 0)
             {
