@@ -594,7 +594,7 @@ namespace WebMes_L8.Application.Services.Service.Manufacture
             string sealedPalletSql = "select * from pack_pallets where pallet_status = 1 and workorder = '" + SqlText(model.WorkOrderOutput) + "'";
             List<pack_pallets> sealedPallets = _packPalletsRepository.Query<pack_pallets>(sealedPalletSql).ToList<pack_pallets>();
             string unpackedSerialSql = "select * from assembly_status where (pallet_nbr is null or pallet_nbr = '') and serial_status <> 'S' and workorder = '" + SqlText(model.WorkOrderOutput) + "'";
-            List<assembly_status> results_2_1 = _assemblyStatusRepository.Query<assembly_status>(unpackedSerialSql).ToList<assembly_status>();
+            List<assembly_status> unpackedSerials = _assemblyStatusRepository.Query<assembly_status>(unpackedSerialSql).ToList<assembly_status>();
 
             if (sealedPallets.Count() > 0)
             {
@@ -606,9 +606,9 @@ namespace WebMes_L8.Application.Services.Service.Manufacture
             // than S. With 3 pallet serials and 2 loose ones, 5 serials are updated below. When
             // both lists are empty, serialList stays empty and the call returns the no-serials
             // message.
-            if (serialList2.Count() > 0 || results_2_1.Count() > 0)
+            if (serialList2.Count() > 0 || unpackedSerials.Count() > 0)
             {
-                serialList = serialList2.Union(results_2_1).ToList();
+                serialList = serialList2.Union(unpackedSerials).ToList();
             }
             if (serialList.Count == 0)
             {
