@@ -599,8 +599,8 @@ namespace WebMes_L8.Application.Services.Service.Manufacture
             if (sealedPallets.Count() > 0)
             {
                 //查找出已封箱并为成品的托盘上的组件
-                string str1 = "select * from assembly_status where serial_status = 'G' and workorder = '" + SqlText(model.WorkOrderOutput) + "' and pallet_nbr in ('" + string.Join("','", sealedPallets.Select(x => SqlText(x.pallet_nbr))) + "')";
-                serialList2 = _assemblyStatusRepository.Query<assembly_status>(str1).ToList<assembly_status>();
+                string sealedSerialSql = "select * from assembly_status where serial_status = 'G' and workorder = '" + SqlText(model.WorkOrderOutput) + "' and pallet_nbr in ('" + string.Join("','", sealedPallets.Select(x => SqlText(x.pallet_nbr))) + "')";
+                serialList2 = _assemblyStatusRepository.Query<assembly_status>(sealedSerialSql).ToList<assembly_status>();
             }
             // Pallet serials must have status G, while unpacked serials only need a status other
             // than S. With 3 pallet serials and 2 loose ones, 5 serials are updated below. When
