@@ -564,7 +564,7 @@ namespace WebMes_L8.Application.Services.Service.Manufacture
 
             List<assembly_status> serialList = new List<assembly_status>();
 
-            List<assembly_status> serialList2 = new List<assembly_status>();
+            List<assembly_status> sealedSerials = new List<assembly_status>();
 
             List<New_WorkOrder_info> resulttargetWo;
             resulttargetWo = _workOrderInfoRepository.GetWorkOrderInfoByWo(model.WorkOrderImport);
@@ -600,15 +600,15 @@ namespace WebMes_L8.Application.Services.Service.Manufacture
             {
                 //查找出已封箱并为成品的托盘上的组件
                 string sealedSerialSql = "select * from assembly_status where serial_status = 'G' and workorder = '" + SqlText(model.WorkOrderOutput) + "' and pallet_nbr in ('" + string.Join("','", sealedPallets.Select(x => SqlText(x.pallet_nbr))) + "')";
-                serialList2 = _assemblyStatusRepository.Query<assembly_status>(sealedSerialSql).ToList<assembly_status>();
+                sealedSerials = _assemblyStatusRepository.Query<assembly_status>(sealedSerialSql).ToList<assembly_status>();
             }
             // Pallet serials must have status G, while unpacked serials only need a status other
             // than S. With 3 pallet serials and 2 loose ones, 5 serials are updated below. When
             // both lists are empty, serialList stays empty and the call returns the no-serials
             // message.
-            if (serialList2.Count() > 0 || unpackedSerials.Count() > 0)
+            if (sealedSerials.Count() > 0 || unpackedSerials.Count() > 0)
             {
-                serialList = serialList2.Union(unpackedSerials).ToList();
+                serialList = sealedSerials.Union(unpackedSerials).ToList();
             }
             if (serialList.Count == 0)
             {
