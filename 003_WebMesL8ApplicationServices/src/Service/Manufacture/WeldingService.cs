@@ -200,17 +200,17 @@ namespace WebMes_L8.Application.Services.Service.Manufacture
                     Query query = new Apewer.Source.Query(data);
                     // Takes the first column of the first row, and turns a null into an empty
                     // string so the Replace calls below work.
-                    string S = query.Text(0, 0) ?? "";
+                    string printText = query.Text(0, 0) ?? "";
 
-                    returnModel.PrintText = S;
+                    returnModel.PrintText = printText;
                 }
                 else
                 {
                     var data = (_assemblyStatusRepository.ExecSpMarkLabelOem(model.PalletNbr)).Table;
                     Query query = new Apewer.Source.Query(data);
-                    string S = query.Text(0, 0) ?? "";
+                    string printText = query.Text(0, 0) ?? "";
 
-                    returnModel.PrintText = S;
+                    returnModel.PrintText = printText;
                 }
             }
             _logger.LogInformation("4获取值：" + returnModel.PrintText);
