@@ -55,26 +55,26 @@ namespace WebMes_L8.Application.Utils
                 throw new NullReferenceException(Lang.KH2(40366, "请输入工单号"));
             }
 
-            var or = _workOrderRepository.QuerySingle(x => x.workorder == workOrder);
-            if (or == null)
+            var mfg = _workOrderRepository.QuerySingle(x => x.workorder == workOrder);
+            if (mfg == null)
             {
                 throw new Exception(Lang.KH2(50622, "未找到对应工单"));
             }
             
             // The colour and cell-count checks apply only while sn_qty is 0, so once codes exist
             // for the order these attributes are no longer required.
-            if (string.IsNullOrEmpty(or.mod_color) && or.sn_qty==0)
+            if (string.IsNullOrEmpty(mfg.mod_color) && mfg.sn_qty==0)
             {
                 throw new Exception("请先维护工单属性-组件颜色");
             }
-            if (string.IsNullOrEmpty(or.cell_qty)&& or.sn_qty == 0)
+            if (string.IsNullOrEmpty(mfg.cell_qty)&& mfg.sn_qty == 0)
             {
                 throw new Exception("请先维护工单属性-电池片数量");
             }
 
             // Remaining quantity is plan_qty minus sn_qty; with plan_qty 100 and sn_qty 90, a
             // request for 11 is rejected and 10 is allowed.
-            if (createCount > (or.plan_qty - or.sn_qty))
+            if (createCount > (mfg.plan_qty - mfg.sn_qty))
             {
                 throw new Exception(Lang.KH2(21021, "生码数量不得大于剩余数量"));
             }
