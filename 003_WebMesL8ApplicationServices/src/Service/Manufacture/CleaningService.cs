@@ -448,7 +448,7 @@ namespace WebMes_L8.Application.Services.Service.Manufacture
             traceWorkstationVisit.ProcessCode = process_code;
             _unitOfWork.BeginTran();
 
-            int res1 = _traceWorkstationVisitRepository.SaveTraceWorkstationVisit(traceWorkstationVisit);
+            int visitAiid = _traceWorkstationVisitRepository.SaveTraceWorkstationVisit(traceWorkstationVisit);
             // 更新组件序列号数据
             string sqlWoTypeCom = "select c.process_idx, c.process_code from assembly_status a\r\n                               left join New_WorkOrder_info b on a.workorder = b.workorder\r\n                               left join config_process c on c.process_group_id = b.ProcessGroupId \r\n                                where serial_nbr = '" + SqlText(SerialNo) + "' and c.process_code = 'N50'";
             var res3 = _assemblyStatusRepository.GetBySQL(sqlWoTypeCom);
@@ -473,7 +473,7 @@ namespace WebMes_L8.Application.Services.Service.Manufacture
             if (lotIsadequate && bomList.Count > 0)
             {
                 string sql2 = $@"  INSERT INTO dbo.trace_componnet_lot(wks_visit_aiid,serial_nbr,wks_id,wks_visit_date,part_type,part_nbr,supplier_code,lot_nbr )
-	    SELECT {res1},'{SqlText(SerialNo)}',a.wks_id,'{DateTime.Now.Lucid(true, true, true, true)}',a.part_type,a.part_nbr,b.supplier_code,a.lot_nbr
+	    SELECT {visitAiid},'{SqlText(SerialNo)}',a.wks_id,'{DateTime.Now.Lucid(true, true, true, true)}',a.part_type,a.part_nbr,b.supplier_code,a.lot_nbr
 		FROM dbo.wks_component a
 		left JOIN dbo.pack_material_lot b ON a.lot_nbr=b.lot_nbr
 		WHERE a.wks_id='{SqlText(wks_id)}' AND a.workorder='{SqlText(v_wo)}';select @@identity";
@@ -481,7 +481,7 @@ namespace WebMes_L8.Application.Services.Service.Manufacture
                 string sql3 = @$"	UPDATE pack_material_lot  SET lot_qty_remaining=lot_qty_remaining-serial_requirement
 		WHERE lot_nbr IN ( SELECT lot_nbr FROM dbo.wks_component WHERE wks_id='{SqlText(wks_id)}' AND workorder='{SqlText(v_wo)}' )  AND workorder='{SqlText(v_wo)}' ";
                 int rst3 = _packMaterialLotRepository.UpdateBySql(sql3);
-                if (res1 < 1 || rst3 < 1 || rst1 < 1)
+                if (visitAiid < 1 || rst3 < 1 || rst1 < 1)
                 {
                     _unitOfWork.RollBackTran();
                     pck.ErrMsg = Lang.KH2(20901L, "过站数据录入失败");
