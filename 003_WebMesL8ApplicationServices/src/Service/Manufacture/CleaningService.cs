@@ -451,11 +451,11 @@ namespace WebMes_L8.Application.Services.Service.Manufacture
             int visitAiid = _traceWorkstationVisitRepository.SaveTraceWorkstationVisit(traceWorkstationVisit);
             // 更新组件序列号数据
             string sqlWoTypeCom = "select c.process_idx, c.process_code from assembly_status a\r\n                               left join New_WorkOrder_info b on a.workorder = b.workorder\r\n                               left join config_process c on c.process_group_id = b.ProcessGroupId \r\n                                where serial_nbr = '" + SqlText(SerialNo) + "' and c.process_code = 'N50'";
-            var res3 = _assemblyStatusRepository.GetBySQL(sqlWoTypeCom);
+            var processRows = _assemblyStatusRepository.GetBySQL(sqlWoTypeCom);
             string updateTestingSql = string.Empty;
-            if (res3 != null && res3.Count > 0)
+            if (processRows != null && processRows.Count > 0)
             {
-                dynamic dtoList2 = res3.FirstOrDefault();
+                dynamic dtoList2 = processRows.FirstOrDefault();
                 updateTestingSql = $@"UPDATE assembly_status
                                         SET process_idx={dtoList2.process_idx}, process_code='{SqlText(Convert.ToString(dtoList2.process_code))}' WHERE serial_nbr='{SqlText(SerialNo)}'";
             }
