@@ -455,9 +455,9 @@ namespace WebMes_L8.Application.Services.Service.Manufacture
             string updateTestingSql = string.Empty;
             if (processRows != null && processRows.Count > 0)
             {
-                dynamic dtoList2 = processRows.FirstOrDefault();
+                dynamic processRow = processRows.FirstOrDefault();
                 updateTestingSql = $@"UPDATE assembly_status
-                                        SET process_idx={dtoList2.process_idx}, process_code='{SqlText(Convert.ToString(dtoList2.process_code))}' WHERE serial_nbr='{SqlText(SerialNo)}'";
+                                        SET process_idx={processRow.process_idx}, process_code='{SqlText(Convert.ToString(processRow.process_code))}' WHERE serial_nbr='{SqlText(SerialNo)}'";
             }
             if (updateTestingSql.NotEmpty())
             {
