@@ -461,8 +461,8 @@ namespace WebMes_L8.Application.Services.Service.Manufacture
             }
             if (updateTestingSql.NotEmpty())
             {
-                int rst2 = _assemblyStatusRepository.ExecuteSql(updateTestingSql);
-                if (rst2 < 1)
+                int updatedRows = _assemblyStatusRepository.ExecuteSql(updateTestingSql);
+                if (updatedRows < 1)
                 {
                     _unitOfWork.RollBackTran();
                     pck.ErrMsg = Lang.KH2(20901L, "过站数据录入失败");
