@@ -477,11 +477,11 @@ namespace WebMes_L8.Application.Services.Service.Manufacture
 		FROM dbo.wks_component a
 		left JOIN dbo.pack_material_lot b ON a.lot_nbr=b.lot_nbr
 		WHERE a.wks_id='{SqlText(wks_id)}' AND a.workorder='{SqlText(v_wo)}';select @@identity";
-                int rst1 = _traceComponnetLotRepository.InsetBySql(sql2);
+                int insertedLots = _traceComponnetLotRepository.InsetBySql(sql2);
                 string sql3 = @$"	UPDATE pack_material_lot  SET lot_qty_remaining=lot_qty_remaining-serial_requirement
 		WHERE lot_nbr IN ( SELECT lot_nbr FROM dbo.wks_component WHERE wks_id='{SqlText(wks_id)}' AND workorder='{SqlText(v_wo)}' )  AND workorder='{SqlText(v_wo)}' ";
                 int rst3 = _packMaterialLotRepository.UpdateBySql(sql3);
-                if (visitAiid < 1 || rst3 < 1 || rst1 < 1)
+                if (visitAiid < 1 || rst3 < 1 || insertedLots < 1)
                 {
                     _unitOfWork.RollBackTran();
                     pck.ErrMsg = Lang.KH2(20901L, "过站数据录入失败");
