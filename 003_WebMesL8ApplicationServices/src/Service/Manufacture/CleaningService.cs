@@ -478,9 +478,9 @@ namespace WebMes_L8.Application.Services.Service.Manufacture
 		left JOIN dbo.pack_material_lot b ON a.lot_nbr=b.lot_nbr
 		WHERE a.wks_id='{SqlText(wks_id)}' AND a.workorder='{SqlText(v_wo)}';select @@identity";
                 int insertedLots = _traceComponnetLotRepository.InsetBySql(sql2);
-                string sql3 = @$"	UPDATE pack_material_lot  SET lot_qty_remaining=lot_qty_remaining-serial_requirement
+                string consumeSql = @$"	UPDATE pack_material_lot  SET lot_qty_remaining=lot_qty_remaining-serial_requirement
 		WHERE lot_nbr IN ( SELECT lot_nbr FROM dbo.wks_component WHERE wks_id='{SqlText(wks_id)}' AND workorder='{SqlText(v_wo)}' )  AND workorder='{SqlText(v_wo)}' ";
-                int rst3 = _packMaterialLotRepository.UpdateBySql(sql3);
+                int rst3 = _packMaterialLotRepository.UpdateBySql(consumeSql);
                 if (visitAiid < 1 || rst3 < 1 || insertedLots < 1)
                 {
                     _unitOfWork.RollBackTran();
