@@ -480,8 +480,8 @@ namespace WebMes_L8.Application.Services.Service.Manufacture
                 int insertedLots = _traceComponnetLotRepository.InsetBySql(sql2);
                 string consumeSql = @$"	UPDATE pack_material_lot  SET lot_qty_remaining=lot_qty_remaining-serial_requirement
 		WHERE lot_nbr IN ( SELECT lot_nbr FROM dbo.wks_component WHERE wks_id='{SqlText(wks_id)}' AND workorder='{SqlText(v_wo)}' )  AND workorder='{SqlText(v_wo)}' ";
-                int rst3 = _packMaterialLotRepository.UpdateBySql(consumeSql);
-                if (visitAiid < 1 || rst3 < 1 || insertedLots < 1)
+                int consumedLots = _packMaterialLotRepository.UpdateBySql(consumeSql);
+                if (visitAiid < 1 || consumedLots < 1 || insertedLots < 1)
                 {
                     _unitOfWork.RollBackTran();
                     pck.ErrMsg = Lang.KH2(20901L, "过站数据录入失败");
