@@ -360,12 +360,12 @@ namespace WebMes_L8.Application.Services.Service.Manufacture
         /// <returns></returns>
         public string GetColor(string SerialNo)
         {
-            string isSupervision = $@"SELECT isnull(b.source_desc,'未找到颜色') source_desc
+            string colorSql = $@"SELECT isnull(b.source_desc,'未找到颜色') source_desc
                                     FROM[mes_main].[dbo].[assembly_status] a
                                     left join mes_main.dbo.df_source b
                                     on a.Module_Color = b.source_value and b.source_group_name = 'MOD_COLOR'
                                     where a.serial_nbr = '{SqlText(SerialNo)}'";
-            var isSupervisiondata = _assemblyStatusRepository.GetAssemblyStatusBySql(isSupervision);
+            var isSupervisiondata = _assemblyStatusRepository.GetAssemblyStatusBySql(colorSql);
             ColorData assemblyStatus = new BaseService<ColorData>().ConvertDynamicToDto(isSupervisiondata).FirstOrDefault();
 
             if (assemblyStatus == null)
