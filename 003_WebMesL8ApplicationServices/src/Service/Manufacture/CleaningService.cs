@@ -365,8 +365,8 @@ namespace WebMes_L8.Application.Services.Service.Manufacture
                                     left join mes_main.dbo.df_source b
                                     on a.Module_Color = b.source_value and b.source_group_name = 'MOD_COLOR'
                                     where a.serial_nbr = '{SqlText(SerialNo)}'";
-            var isSupervisiondata = _assemblyStatusRepository.GetAssemblyStatusBySql(colorSql);
-            ColorData assemblyStatus = new BaseService<ColorData>().ConvertDynamicToDto(isSupervisiondata).FirstOrDefault();
+            var colorRows = _assemblyStatusRepository.GetAssemblyStatusBySql(colorSql);
+            ColorData assemblyStatus = new BaseService<ColorData>().ConvertDynamicToDto(colorRows).FirstOrDefault();
 
             if (assemblyStatus == null)
             {
