@@ -503,7 +503,7 @@ namespace WebMes_L8.Application.Services.Service.Manufacture
             List<object> woBomlist = new List<object>();
             if (workorderinfo.Order_Type != "Supervision")
             {
-                string beginProcessInspect = $@" SELECT a.lot_nbr,a.lot_qty,a.part_nbr,c.part_type,
+                string lotSql = $@" SELECT a.lot_nbr,a.lot_qty,a.part_nbr,c.part_type,
                                              c.descriptions part_desc,a.supplier_code,b.descriptions supplier,a.orig_batch_nbr,
                                              a.workorder,a.schedule_nbr,a.uom,a.lot_qty_remaining,a.serial_requirement,
                                              a.create_date,a.operator,d.descriptions part_type_desc,isnull(a.supplier_lot,'') supplier_lot
@@ -513,7 +513,7 @@ namespace WebMes_L8.Application.Services.Service.Manufacture
                                              left join mes_level4_iface.dbo.df_part_type d on c.part_type=d.part_type
                                              left join mes_main.dbo.wks_component w on a.lot_nbr=w.lot_nbr 
 											 where w.wks_id='{SqlText(wks_id)}' and w.workorder='{SqlText(workorder)}' and a.workorder='{SqlText(workorder)}'";
-                woBomlist = _packMaterialLotRepository.GetDataBySql(beginProcessInspect);
+                woBomlist = _packMaterialLotRepository.GetDataBySql(lotSql);
             }
             else
             {
