@@ -366,13 +366,13 @@ namespace WebMes_L8.Application.Services.Service.Manufacture
                                     on a.Module_Color = b.source_value and b.source_group_name = 'MOD_COLOR'
                                     where a.serial_nbr = '{SqlText(SerialNo)}'";
             var colorRows = _assemblyStatusRepository.GetAssemblyStatusBySql(colorSql);
-            ColorData assemblyStatus = new BaseService<ColorData>().ConvertDynamicToDto(colorRows).FirstOrDefault();
+            ColorData color = new BaseService<ColorData>().ConvertDynamicToDto(colorRows).FirstOrDefault();
 
-            if (assemblyStatus == null)
+            if (color == null)
             {
                 return "未找到颜色";
             }
-            return assemblyStatus.source_desc;
+            return color.source_desc;
         }
         /// <summary>
         /// 判断工单线别是否已配置实绩防呆线别
