@@ -297,8 +297,8 @@ namespace WebMes_L8.Application.Services.Service.Manufacture
                 res.ErrMsg = Lang.KH2(20884, "物料数量不足，请更换批次!!!");
                 return res;
             }
-            var s = _cfgBomMfgRepository.GetBomMfgByWo(lot.v_lot_wo, lot.v_part_nbr, model.process_code);
-            if (s.Count == 0)
+            var mbomRows = _cfgBomMfgRepository.GetBomMfgByWo(lot.v_lot_wo, lot.v_part_nbr, model.process_code);
+            if (mbomRows.Count == 0)
             {
                 res.ErrMsg = Lang.KH2(20885, "物料与MBOM不符，请检查!!!");
                 return res;
