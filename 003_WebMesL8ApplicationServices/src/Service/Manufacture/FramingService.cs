@@ -308,7 +308,7 @@ namespace WebMes_L8.Application.Services.Service.Manufacture
             try
             {
                 _unitOfWork.BeginTran();
-                var s1 = _wksComponentRepository.Delete(s => s.wks_id == model.v_wks && s.workorder == model.v_wo && s.part_type == lot.v_part_type);
+                var deleted = _wksComponentRepository.Delete(s => s.wks_id == model.v_wks && s.workorder == model.v_wo && s.part_type == lot.v_part_type);
                 var wksComponent = new wks_component();
                 wksComponent.wks_id = model.v_wks;
                 wksComponent.workorder = model.v_wo;
@@ -317,7 +317,7 @@ namespace WebMes_L8.Application.Services.Service.Manufacture
                 wksComponent.lot_nbr = model.v_lot_nbr;
                 wksComponent.lot_status = 1;
                 var s2 = _wksComponentRepository.AddSingleBool(wksComponent);
-                if (s1 && s2)
+                if (deleted && s2)
                     _unitOfWork.CommitTran();
                 else
                 {
