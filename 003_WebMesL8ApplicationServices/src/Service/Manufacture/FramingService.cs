@@ -316,8 +316,8 @@ namespace WebMes_L8.Application.Services.Service.Manufacture
                 wksComponent.part_nbr = lot.v_part_nbr;
                 wksComponent.lot_nbr = model.v_lot_nbr;
                 wksComponent.lot_status = 1;
-                var s2 = _wksComponentRepository.AddSingleBool(wksComponent);
-                if (deleted && s2)
+                var added = _wksComponentRepository.AddSingleBool(wksComponent);
+                if (deleted && added)
                     _unitOfWork.CommitTran();
                 else
                 {
