@@ -343,7 +343,7 @@ namespace WebMes_L8.Application.Services.Service.Manufacture
 
             if (wo.Order_Type == "Supervision")
             {
-                var q = $@"  select  a.part_nbr v_p_part_nbr,
+                var primarySql = $@"  select  a.part_nbr v_p_part_nbr,
                                                c.descriptions v_p_part_desc,
                                                a.supplier_code v_p_supplier_code,
                                                d.descriptions v_p_supplier
@@ -365,7 +365,7 @@ namespace WebMes_L8.Application.Services.Service.Manufacture
                                       from pack_material_lot a
                                       left join config_bom_mfg b on a.part_nbr=b.bom_part_nbr and a.workorder=b.workorder
                                       where a.workorder='{EscapeLiteral(model.v_wo)}' and a.lot_nbr='{EscapeLiteral(model.v_lot_nbr)}')";
-                var o = _packMaterialLotRepository.GetDataBySql(q);
+                var o = _packMaterialLotRepository.GetDataBySql(primarySql);
                 var v = new BaseService<lotGetMode>().ConvertDynamicToDto(o).FirstOrDefault();
                 if (v == null)
                 {
