@@ -365,8 +365,8 @@ namespace WebMes_L8.Application.Services.Service.Manufacture
                                       from pack_material_lot a
                                       left join config_bom_mfg b on a.part_nbr=b.bom_part_nbr and a.workorder=b.workorder
                                       where a.workorder='{EscapeLiteral(model.v_wo)}' and a.lot_nbr='{EscapeLiteral(model.v_lot_nbr)}')";
-                var o = _packMaterialLotRepository.GetDataBySql(primarySql);
-                var v = new BaseService<lotGetMode>().ConvertDynamicToDto(o).FirstOrDefault();
+                var primaryRows = _packMaterialLotRepository.GetDataBySql(primarySql);
+                var v = new BaseService<lotGetMode>().ConvertDynamicToDto(primaryRows).FirstOrDefault();
                 if (v == null)
                 {
                     res.ErrMsg = Lang.KH2(20891, "主料批次未维护请检查!!!");
