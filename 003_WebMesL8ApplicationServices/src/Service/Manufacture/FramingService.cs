@@ -366,14 +366,14 @@ namespace WebMes_L8.Application.Services.Service.Manufacture
                                       left join config_bom_mfg b on a.part_nbr=b.bom_part_nbr and a.workorder=b.workorder
                                       where a.workorder='{EscapeLiteral(model.v_wo)}' and a.lot_nbr='{EscapeLiteral(model.v_lot_nbr)}')";
                 var primaryRows = _packMaterialLotRepository.GetDataBySql(primarySql);
-                var v = new BaseService<lotGetMode>().ConvertDynamicToDto(primaryRows).FirstOrDefault();
-                if (v == null)
+                var primaryMaterial = new BaseService<lotGetMode>().ConvertDynamicToDto(primaryRows).FirstOrDefault();
+                if (primaryMaterial == null)
                 {
                     res.ErrMsg = Lang.KH2(20891, "主料批次未维护请检查!!!");
                     return res;
                 }
-                string bomSql = @" SELECT a.lot_nbr,a.lot_qty,'" + EscapeLiteral(v.v_p_part_nbr) + @"' part_nbr,c.part_type,
-                                        '" + EscapeLiteral(v.v_p_part_desc) + @"' part_desc, '" + EscapeLiteral(v.v_p_supplier_code) + @"' supplier_code,'" + EscapeLiteral(v.v_p_supplier) + @"'  supplier, a.orig_batch_nbr,
+                string bomSql = @" SELECT a.lot_nbr,a.lot_qty,'" + EscapeLiteral(primaryMaterial.v_p_part_nbr) + @"' part_nbr,c.part_type,
+                                        '" + EscapeLiteral(primaryMaterial.v_p_part_desc) + @"' part_desc, '" + EscapeLiteral(primaryMaterial.v_p_supplier_code) + @"' supplier_code,'" + EscapeLiteral(primaryMaterial.v_p_supplier) + @"'  supplier, a.orig_batch_nbr,
                                        a.workorder,a.schedule_nbr,a.uom,a.lot_qty_remaining,a.serial_requirement,
                                        a.create_date,a.operator,d.descriptions part_type_desc, isnull(a.supplier_lot, '') supplier_lot
                                          FROM pack_material_lot a
