@@ -708,7 +708,7 @@ namespace WebMes_L8.Application.Services.Service.Manufacture
 
                 foreach (var lotNbr in lotnums)
                 {
-                    var q = $@"  select  a.part_nbr v_p_part_nbr,
+                    var primarySql = $@"  select  a.part_nbr v_p_part_nbr,
                                                c.descriptions v_p_part_desc,
                                                a.supplier_code v_p_supplier_code,
                                                d.descriptions v_p_supplier
@@ -730,7 +730,7 @@ namespace WebMes_L8.Application.Services.Service.Manufacture
                                       from pack_material_lot a
                                       left join config_bom_mfg b on a.part_nbr=b.bom_part_nbr and a.workorder=b.workorder
                                       where a.workorder='{EscapeLiteral(workorder)}' and a.lot_nbr='{EscapeLiteral(lotNbr)}')";
-                    var o = _packMaterialLotRepository.GetDataBySql(q);
+                    var o = _packMaterialLotRepository.GetDataBySql(primarySql);
                     if (o.Count != 0)
                     {
                         var v = new BaseService<lotGetMode>().ConvertDynamicToDto(o).FirstOrDefault();
