@@ -730,10 +730,10 @@ namespace WebMes_L8.Application.Services.Service.Manufacture
                                       from pack_material_lot a
                                       left join config_bom_mfg b on a.part_nbr=b.bom_part_nbr and a.workorder=b.workorder
                                       where a.workorder='{EscapeLiteral(workorder)}' and a.lot_nbr='{EscapeLiteral(lotNbr)}')";
-                    var o = _packMaterialLotRepository.GetDataBySql(primarySql);
-                    if (o.Count != 0)
+                    var primaryRows = _packMaterialLotRepository.GetDataBySql(primarySql);
+                    if (primaryRows.Count != 0)
                     {
-                        var v = new BaseService<lotGetMode>().ConvertDynamicToDto(o).FirstOrDefault();
+                        var v = new BaseService<lotGetMode>().ConvertDynamicToDto(primaryRows).FirstOrDefault();
                         string sql = @" SELECT a.lot_nbr,a.lot_qty,'" + EscapeLiteral(v.v_p_part_nbr) + @"' part_nbr,c.part_type,
                                         '" + EscapeLiteral(v.v_p_part_desc) + @"' part_desc, '" + EscapeLiteral(v.v_p_supplier_code) + @"' supplier_code,'" + EscapeLiteral(v.v_p_supplier) + @"'  supplier, a.orig_batch_nbr,
                                        a.workorder,a.schedule_nbr,a.uom,a.lot_qty_remaining,a.serial_requirement,
