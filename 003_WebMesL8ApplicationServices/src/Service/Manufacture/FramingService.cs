@@ -733,9 +733,9 @@ namespace WebMes_L8.Application.Services.Service.Manufacture
                     var primaryRows = _packMaterialLotRepository.GetDataBySql(primarySql);
                     if (primaryRows.Count != 0)
                     {
-                        var v = new BaseService<lotGetMode>().ConvertDynamicToDto(primaryRows).FirstOrDefault();
-                        string sql = @" SELECT a.lot_nbr,a.lot_qty,'" + EscapeLiteral(v.v_p_part_nbr) + @"' part_nbr,c.part_type,
-                                        '" + EscapeLiteral(v.v_p_part_desc) + @"' part_desc, '" + EscapeLiteral(v.v_p_supplier_code) + @"' supplier_code,'" + EscapeLiteral(v.v_p_supplier) + @"'  supplier, a.orig_batch_nbr,
+                        var primaryMaterial = new BaseService<lotGetMode>().ConvertDynamicToDto(primaryRows).FirstOrDefault();
+                        string sql = @" SELECT a.lot_nbr,a.lot_qty,'" + EscapeLiteral(primaryMaterial.v_p_part_nbr) + @"' part_nbr,c.part_type,
+                                        '" + EscapeLiteral(primaryMaterial.v_p_part_desc) + @"' part_desc, '" + EscapeLiteral(primaryMaterial.v_p_supplier_code) + @"' supplier_code,'" + EscapeLiteral(primaryMaterial.v_p_supplier) + @"'  supplier, a.orig_batch_nbr,
                                        a.workorder,a.schedule_nbr,a.uom,a.lot_qty_remaining,a.serial_requirement,
                                        a.create_date,a.operator,d.descriptions part_type_desc, isnull(a.supplier_lot, '') supplier_lot
                                          FROM pack_material_lot a
