@@ -155,24 +155,24 @@ namespace WebMes_L8.Application.Services.Service.Manufacture
 	                            left join df_processes f on h.process_code=f.process_code
                                 left join config_process i on i.process_group_id = {obj.v_process_group_id} and  {obj.v_current_process_idx}-1 = i.process_idx
 	                            where d.process_group_id = {obj.v_process_group_id} and {obj.v_current_process_idx} + 1 = d.process_idx";
-            var m = _cfgProcessRepository.Query<ConfigMode>(q).FirstOrDefault();
-            if (m == null)
+            var processData = _cfgProcessRepository.Query<ConfigMode>(q).FirstOrDefault();
+            if (processData == null)
             {
                 model.VErrorMsg = Lang.KH2(20899, "组件序列号【{0}】超出流程配置，请检查!!!", serialNo);
                 return model;
             }
-            if (string.IsNullOrEmpty(m.v_next_wks_type))
+            if (string.IsNullOrEmpty(processData.v_next_wks_type))
             {
                 model.VErrorMsg = Lang.KH2(20899, "组件序列号【{0}】超出流程配置，请检查!!!", serialNo);
                 return model;
             }
-            if (m.v_next_wks_type != m.v_visited_wks_type)
+            if (processData.v_next_wks_type != processData.v_visited_wks_type)
             {
-                model.VErrorMsg = Lang.KH2(20916, "此组件未过当前站点，组件【{0}】已不在装框站点，应当在【{1}】】，请检查!!!", serialNo, m.v_next_wks_type_desc);
+                model.VErrorMsg = Lang.KH2(20916, "此组件未过当前站点，组件【{0}】已不在装框站点，应当在【{1}】】，请检查!!!", serialNo, processData.v_next_wks_type_desc);
                 return model;
             }
-            model.nextProcess = m.v_next_wks_type;
-            var qtime = _pressureService.CheckPassQtime(serialNo, obj.v_wo, obj.v_area_code, wksId, m.v_last_wks_type);
+            model.nextProcess = processData.v_next_wks_type;
+            var qtime = _pressureService.CheckPassQtime(serialNo, obj.v_wo, obj.v_area_code, wksId, processData.v_last_wks_type);
             model.VErrorMsg = qtime;
 
             Apewer.RuntimeUtility.InBackground(() =>
