@@ -144,11 +144,11 @@ namespace WebMes_L8.Application.Services.Service.Report
                     _unitOfWork.RollBackTran();
                     return Lang.KH2(131692, "IV数据录入失败");
                 }
-                List<oem_assemblies> lstAdd = _ioemAssembliesRepository.QueryList(s => s.serial_nbr == asm.serial_nbr);
+                List<oem_assemblies> existingAssemblies = _ioemAssembliesRepository.QueryList(s => s.serial_nbr == asm.serial_nbr);
                 strSql = string.Empty;
                 // The oem_assemblies record follows the same upsert pattern, copying every
                 // descriptive and measured column from the row tagged with this UUID.
-                if (lstAdd.Count > 0)
+                if (existingAssemblies.Count > 0)
                 {
                     strSql = @"update a set a.pallet_nbr=b.pallet_nbr,a.plant_id=b.plant_id,a.machine_name=b.machine_name,a.create_user=b.create_user,a.create_date=b.create_date,a.workorder=b.workorder,
 		                                	a.product_code=b.product_code,a.schedule_nbr=b.schedule_nbr,a.serial_status=b.serial_status,a.exterior_grade=b.exterior_grade,a.el_grade=b.el_grade,
