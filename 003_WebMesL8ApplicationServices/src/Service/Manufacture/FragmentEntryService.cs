@@ -133,9 +133,9 @@ namespace WebMes_L8.Application.Services.Service.Manufacture
             {
                 //不存在新增
                 var entity = _mapper.Map<DefectFragmentImport>(model);
-                var wkc = _optionService.GetWorkStationOption(model.AreaCode).FirstOrDefault(a=>a.wks_id==model.WksId);
+                var workstation = _optionService.GetWorkStationOption(model.AreaCode).FirstOrDefault(a=>a.wks_id==model.WksId);
 
-                entity.LineCode = wkc?.line_id;
+                entity.LineCode = workstation?.line_id;
                 if (!_defectFragmentImportRepository.Insert(entity).IsEmpty())
                     return Lang.KH2(130841, "保存失败");
                 return "";
