@@ -519,9 +519,9 @@ WHERE a.serial_nbr = '{EscapeSql(code)}' and a.process_code = cp.process_code";
             if (woInfo != null && woInfo.customer == "JK")
             {
                 // 校验EVA分批时间
-                var db2TimeConfigValid = _dfInstanceAttributeRepository.GetAttribute("CHECK_EVA_VALID_PERIOD");
+                var evaCheckSetting = _dfInstanceAttributeRepository.GetAttribute("CHECK_EVA_VALID_PERIOD");
 
-                if (db2TimeConfigValid != null && db2TimeConfigValid.string_value == "1")
+                if (evaCheckSetting != null && evaCheckSetting.string_value == "1")
                 {
                     if (info.v_part_type == "EVA" || info.v_part_type == "EVA2")
                     {
