@@ -26,8 +26,8 @@ namespace WebMes_L8.Application.Services.Service.Manufacture
             //检查系统配置是否开启【开启后，扣料时检查eva有效期】 
             if (woModel != null && (woModel.customer == "JK"))
             {
-                var result_config = _dfInstanceAttributeRepository.GetAttribute("CHECK_EVA_VALID_PERIOD");
-                if (result_config != null && result_config.string_value == "1")
+                var evaCheckSetting = _dfInstanceAttributeRepository.GetAttribute("CHECK_EVA_VALID_PERIOD");
+                if (evaCheckSetting != null && evaCheckSetting.string_value == "1")
                 {
                     // The valid period is read per process code as whole minutes. A missing row or
                     // a null int_value stops the pass.
