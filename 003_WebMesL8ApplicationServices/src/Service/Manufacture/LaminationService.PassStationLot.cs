@@ -31,8 +31,8 @@ namespace WebMes_L8.Application.Services.Service.Manufacture
                 {
                     // The valid period is read per process code as whole minutes. A missing row or
                     // a null int_value stops the pass.
-                    var v_time = _configWorkstationAttributeRepository.GetAttributeConfig(process_code, "EVA_VALID_PERIOD");
-                    if (v_time == null || v_time.int_value == null)
+                    var evaTimeConfig = _configWorkstationAttributeRepository.GetAttributeConfig(process_code, "EVA_VALID_PERIOD");
+                    if (evaTimeConfig == null || evaTimeConfig.int_value == null)
                     {
                         result.ErrMsg = Lang.KH2(20886, "未找到EVA有效期时间, 请检查配置!!!");
                         return result;
@@ -56,7 +56,7 @@ namespace WebMes_L8.Application.Services.Service.Manufacture
                         {
                             // The comparison is strict, so a span equal to the configured period
                             // still passes.
-                            if (o_time_span.v_time_span > v_time.int_value)
+                            if (o_time_span.v_time_span > evaTimeConfig.int_value)
                             {
                                 result.ErrMsg = Lang.KH2(20887, "超过EVA有效期，距离分批时间:【{0}】分钟", o_time_span.v_time_span.ToString());
                                 return result;
