@@ -122,14 +122,14 @@ namespace WebMes_L8.Application.Services.Service.Manufacture
                     }
                     else
                     {
-                        var v_components = autoLots.FindAll(x => x.part_type == s.Key)
+                        var autoLot = autoLots.FindAll(x => x.part_type == s.Key)
                                                  .OrderByDescending(x => x.created).FirstOrDefault();
                         var trace_component = new wks_component();
                         trace_component.wks_id = wks_id;
                         trace_component.workorder = v_wo;
-                        trace_component.part_type = v_components?.part_type;
-                        trace_component.part_nbr = v_components?.part_nbr;
-                        trace_component.lot_nbr = v_components?.lot_nbr;
+                        trace_component.part_type = autoLot?.part_type;
+                        trace_component.part_nbr = autoLot?.part_nbr;
+                        trace_component.lot_nbr = autoLot?.lot_nbr;
                         trace_component.lot_status = (byte)1;
 
                         // An empty return from Insert is treated as success. Any text it returns
@@ -138,11 +138,11 @@ namespace WebMes_L8.Application.Services.Service.Manufacture
                         if (!result_Q.IsEmpty())
                         {
                             flag = false;
-                            Logger.Write("PasssStationLot", "叠层扣料", "叠层扣料", $"同步子批{v_components?.lot_nbr}上料信息失败:{result_Q}");
+                            Logger.Write("PasssStationLot", "叠层扣料", "叠层扣料", $"同步子批{autoLot?.lot_nbr}上料信息失败:{result_Q}");
                         }
                         else
                         {
-                            Logger.Write("PasssStationLot", "叠层扣料", "叠层扣料", $"同步子批{v_components?.lot_nbr}上料信息成功");
+                            Logger.Write("PasssStationLot", "叠层扣料", "叠层扣料", $"同步子批{autoLot?.lot_nbr}上料信息成功");
                         }
                     }
                 }
@@ -192,9 +192,9 @@ namespace WebMes_L8.Application.Services.Service.Manufacture
                         }
                         if (delet == true)
                         {
-                            var v_components = autoLots.FindAll(s => s.part_type == item.part_type && s.workorder == item.workorder &&
+                            var autoLot = autoLots.FindAll(s => s.part_type == item.part_type && s.workorder == item.workorder &&
                                                              s.wks_id == wks_id).OrderByDescending(x => x.created).FirstOrDefault();
-                            if (v_components == null)
+                            if (autoLot == null)
                             {
                                 result.ErrMsg = Lang.KH2(20902, "材料不足,请补充材料,子批:【{0}】", item.lot_nbr);
                                 return result;
@@ -202,20 +202,20 @@ namespace WebMes_L8.Application.Services.Service.Manufacture
                             var trace_component = new wks_component();
                             trace_component.wks_id = wks_id;
                             trace_component.workorder = v_wo;
-                            trace_component.part_type = v_components?.part_type;
-                            trace_component.part_nbr = v_components?.part_nbr;
-                            trace_component.lot_nbr = v_components?.lot_nbr;
+                            trace_component.part_type = autoLot?.part_type;
+                            trace_component.part_nbr = autoLot?.part_nbr;
+                            trace_component.lot_nbr = autoLot?.lot_nbr;
                             trace_component.lot_status = (byte)1;
                             var result_ = _wksComponentRepository.Insert(trace_component);
                             if (!result_.IsEmpty())
                             {
-                                Logger.Write("PasssStationLot", "叠层扣料", "叠层扣料", $"同步子批{v_components?.lot_nbr}上料信息失败:{result_}");
-                                result.ErrMsg = Lang.KH2(20902, "材料不足,请补充材料,子批:【{0}】", v_components?.lot_nbr);
+                                Logger.Write("PasssStationLot", "叠层扣料", "叠层扣料", $"同步子批{autoLot?.lot_nbr}上料信息失败:{result_}");
+                                result.ErrMsg = Lang.KH2(20902, "材料不足,请补充材料,子批:【{0}】", autoLot?.lot_nbr);
                                 return result;
                             }
                             else
                             {
-                                Logger.Write("PasssStationLot", "叠层扣料", "叠层扣料", $"同步子批{v_components?.lot_nbr}上料信息成功");
+                                Logger.Write("PasssStationLot", "叠层扣料", "叠层扣料", $"同步子批{autoLot?.lot_nbr}上料信息成功");
                             }
                         }
                     }
