@@ -124,17 +124,17 @@ namespace WebMes_L8.Application.Services.Service.Manufacture
                     {
                         var autoLot = autoLots.FindAll(x => x.part_type == s.Key)
                                                  .OrderByDescending(x => x.created).FirstOrDefault();
-                        var trace_component = new wks_component();
-                        trace_component.wks_id = wks_id;
-                        trace_component.workorder = v_wo;
-                        trace_component.part_type = autoLot?.part_type;
-                        trace_component.part_nbr = autoLot?.part_nbr;
-                        trace_component.lot_nbr = autoLot?.lot_nbr;
-                        trace_component.lot_status = (byte)1;
+                        var binding = new wks_component();
+                        binding.wks_id = wks_id;
+                        binding.workorder = v_wo;
+                        binding.part_type = autoLot?.part_type;
+                        binding.part_nbr = autoLot?.part_nbr;
+                        binding.lot_nbr = autoLot?.lot_nbr;
+                        binding.lot_status = (byte)1;
 
                         // An empty return from Insert is treated as success. Any text it returns
                         // is the error and is logged.
-                        var result_Q = _wksComponentRepository.Insert(trace_component);
+                        var result_Q = _wksComponentRepository.Insert(binding);
                         if (!result_Q.IsEmpty())
                         {
                             flag = false;
@@ -199,14 +199,14 @@ namespace WebMes_L8.Application.Services.Service.Manufacture
                                 result.ErrMsg = Lang.KH2(20902, "材料不足,请补充材料,子批:【{0}】", item.lot_nbr);
                                 return result;
                             }
-                            var trace_component = new wks_component();
-                            trace_component.wks_id = wks_id;
-                            trace_component.workorder = v_wo;
-                            trace_component.part_type = autoLot?.part_type;
-                            trace_component.part_nbr = autoLot?.part_nbr;
-                            trace_component.lot_nbr = autoLot?.lot_nbr;
-                            trace_component.lot_status = (byte)1;
-                            var result_ = _wksComponentRepository.Insert(trace_component);
+                            var binding = new wks_component();
+                            binding.wks_id = wks_id;
+                            binding.workorder = v_wo;
+                            binding.part_type = autoLot?.part_type;
+                            binding.part_nbr = autoLot?.part_nbr;
+                            binding.lot_nbr = autoLot?.lot_nbr;
+                            binding.lot_status = (byte)1;
+                            var result_ = _wksComponentRepository.Insert(binding);
                             if (!result_.IsEmpty())
                             {
                                 Logger.Write("PasssStationLot", "叠层扣料", "叠层扣料", $"同步子批{autoLot?.lot_nbr}上料信息失败:{result_}");
