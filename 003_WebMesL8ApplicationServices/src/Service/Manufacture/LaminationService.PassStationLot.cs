@@ -134,11 +134,11 @@ namespace WebMes_L8.Application.Services.Service.Manufacture
 
                         // An empty return from Insert is treated as success. Any text it returns
                         // is the error and is logged.
-                        var result_Q = _wksComponentRepository.Insert(binding);
-                        if (!result_Q.IsEmpty())
+                        var insertError = _wksComponentRepository.Insert(binding);
+                        if (!insertError.IsEmpty())
                         {
                             flag = false;
-                            Logger.Write("PasssStationLot", "叠层扣料", "叠层扣料", $"同步子批{autoLot?.lot_nbr}上料信息失败:{result_Q}");
+                            Logger.Write("PasssStationLot", "叠层扣料", "叠层扣料", $"同步子批{autoLot?.lot_nbr}上料信息失败:{insertError}");
                         }
                         else
                         {
