@@ -206,10 +206,10 @@ namespace WebMes_L8.Application.Services.Service.Manufacture
                             binding.part_nbr = autoLot?.part_nbr;
                             binding.lot_nbr = autoLot?.lot_nbr;
                             binding.lot_status = (byte)1;
-                            var result_ = _wksComponentRepository.Insert(binding);
-                            if (!result_.IsEmpty())
+                            var insertError = _wksComponentRepository.Insert(binding);
+                            if (!insertError.IsEmpty())
                             {
-                                Logger.Write("PasssStationLot", "叠层扣料", "叠层扣料", $"同步子批{autoLot?.lot_nbr}上料信息失败:{result_}");
+                                Logger.Write("PasssStationLot", "叠层扣料", "叠层扣料", $"同步子批{autoLot?.lot_nbr}上料信息失败:{insertError}");
                                 result.ErrMsg = Lang.KH2(20902, "材料不足,请补充材料,子批:【{0}】", autoLot?.lot_nbr);
                                 return result;
                             }
