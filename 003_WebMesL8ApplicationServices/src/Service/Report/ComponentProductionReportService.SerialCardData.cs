@@ -32,10 +32,10 @@ namespace WebMes_L8.Application.Services.Service.Report
         {
             try
             {
-                List<object> cyAssemblyStatus = repo.GetBySQL(cysql);
-                if (cyAssemblyStatus.Any())
+                List<object> cavityRows = repo.GetBySQL(cysql);
+                if (cavityRows.Any())
                 {
-                    dynamic cyRecord = cyAssemblyStatus.FirstOrDefault();
+                    dynamic cyRecord = cavityRows.FirstOrDefault();
                     if (cavity == 1)
                         record.一腔温度设定值 = cyRecord.TemperatureSettingValue;
                     else
