@@ -35,11 +35,11 @@ namespace WebMes_L8.Application.Services.Service.Report
                 List<object> cavityRows = repo.GetBySQL(cysql);
                 if (cavityRows.Any())
                 {
-                    dynamic cyRecord = cavityRows.FirstOrDefault();
+                    dynamic cavityRow = cavityRows.FirstOrDefault();
                     if (cavity == 1)
-                        record.一腔温度设定值 = cyRecord.TemperatureSettingValue;
+                        record.一腔温度设定值 = cavityRow.TemperatureSettingValue;
                     else
-                        record.二腔温度设定值 = cyRecord.TemperatureSettingValue;
+                        record.二腔温度设定值 = cavityRow.TemperatureSettingValue;
                     return true;
                 }
                 return false;
