@@ -68,10 +68,10 @@ namespace WebMes_L8.Application.Services.Service.Report
         /// </summary>
         private bool SetCompression(dynamic record, IAssemblyStatusRepository repo, string sql)
         {
-            List<object> cyAssemblyStatus = repo.GetBySQL(sql);
-            if (cyAssemblyStatus.Any())
+            List<object> testRows = repo.GetBySQL(sql);
+            if (testRows.Any())
             {
-                dynamic cyRecord = cyAssemblyStatus.FirstOrDefault();
+                dynamic cyRecord = testRows.FirstOrDefault();
                 record.耐压测试时间 = cyRecord.耐压测试时间;
                 record.耐压测试机台名称 = cyRecord.耐压测试机台名称;
                 record.耐压测试结果 = cyRecord.耐压测试结果;
