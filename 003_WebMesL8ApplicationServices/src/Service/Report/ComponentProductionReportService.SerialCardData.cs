@@ -71,10 +71,10 @@ namespace WebMes_L8.Application.Services.Service.Report
             List<object> testRows = repo.GetBySQL(sql);
             if (testRows.Any())
             {
-                dynamic cyRecord = testRows.FirstOrDefault();
-                record.耐压测试时间 = cyRecord.耐压测试时间;
-                record.耐压测试机台名称 = cyRecord.耐压测试机台名称;
-                record.耐压测试结果 = cyRecord.耐压测试结果;
+                dynamic testRow = testRows.FirstOrDefault();
+                record.耐压测试时间 = testRow.耐压测试时间;
+                record.耐压测试机台名称 = testRow.耐压测试机台名称;
+                record.耐压测试结果 = testRow.耐压测试结果;
                 return true;
             }
             return false;
