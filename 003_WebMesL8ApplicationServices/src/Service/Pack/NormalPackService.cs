@@ -742,14 +742,14 @@ VALUES('{record.Key}',1,{record.Created},{record.Created},N'{SqlText(record.pall
                                 finalGrade = _normalGearRepository.GetSnPowerGrade(avgAbcPmax);
                                 if (string.IsNullOrWhiteSpace(finalGrade))
                                 {
-                                    var encode = _normalGearRepository.QuerySingle(it => it.WorkOrder == workorder && it.Type == "StandardGear");
-                                    if (encode == null)
+                                    var standardGear = _normalGearRepository.QuerySingle(it => it.WorkOrder == workorder && it.Type == "StandardGear");
+                                    if (standardGear == null)
                                     {
                                         throw new Exception("StandardGear Is Null");
                                     }
-                                    if (avgAbcPmax < encode.Min && avgAbcPmax >= encode.Max)
+                                    if (avgAbcPmax < standardGear.Min && avgAbcPmax >= standardGear.Max)
                                     {
-                                        finalGrade = encode.Gear;
+                                        finalGrade = standardGear.Gear;
                                     }
                                     else
                                     {
