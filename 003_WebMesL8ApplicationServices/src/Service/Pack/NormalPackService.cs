@@ -753,11 +753,11 @@ VALUES('{record.Key}',1,{record.Created},{record.Created},N'{SqlText(record.pall
                                     }
                                     else
                                     {
-                                        var finalGrade1 = _configFinalGradeRepository.CheckApproveBy(mfg.product_code);
-                                        if (finalGrade1.NotNull())
+                                        var approvedGrade = _configFinalGradeRepository.CheckApproveBy(mfg.product_code);
+                                        if (approvedGrade.NotNull())
                                         {
                                             var finalGradeData = _normalGearRepository.QuerySingle(it =>
-                                                it.WorkOrder == workorder && it.Gear == finalGrade1.approve_by);
+                                                it.WorkOrder == workorder && it.Gear == approvedGrade.approve_by);
                                             if (finalGradeData == null)
                                             {
                                                 throw new Exception("FinalGradeData Is Null");
@@ -765,7 +765,7 @@ VALUES('{record.Key}',1,{record.Created},{record.Created},N'{SqlText(record.pall
                                             if (avgAbcPmax > finalGradeData.Max &&
                                                 avgAbcPmax < finalGradeData.Min)
                                             {
-                                                finalGrade = finalGrade1.approve_by;
+                                                finalGrade = approvedGrade.approve_by;
                                             }
                                         }
                                     }
