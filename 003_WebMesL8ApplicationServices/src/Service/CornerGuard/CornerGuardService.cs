@@ -44,10 +44,10 @@ namespace WebMes_L8.Application.Services.Service.CornerGuard
                 }
                 int Position = 0;
                 string justUsePacking = "";
-                var validationTrueMsg = _packProtectorSettingRepository.ExecSpSeparatorPos(model, out Position,out justUsePacking);
-                if (!string.IsNullOrEmpty(validationTrueMsg))
+                var positionError = _packProtectorSettingRepository.ExecSpSeparatorPos(model, out Position,out justUsePacking);
+                if (!string.IsNullOrEmpty(positionError))
                 {
-                    msg = validationTrueMsg;
+                    msg = positionError;
                     return null;
                 }
 
