@@ -52,12 +52,12 @@ namespace WebMes_L8.Application.Services.Service.CornerGuard
                 }
 
                 //确认是否包过护角
-                SearchPackMainModel model1 = new SearchPackMainModel()
+                SearchPackMainModel serialOnLine = new SearchPackMainModel()
                 {
                     SerialNum = model.SerialNum,
                     Line = model.Line
                 };
-                if (_packCornerProtectorRepository.CheckInsertData(model1) != 0)
+                if (_packCornerProtectorRepository.CheckInsertData(serialOnLine) != 0)
                 {
                     msg = Lang.KH2(130034, "组件：【{0}】在线别：【{1}】中已包过护角", model.SerialNum, model.Line);
                     return null;
