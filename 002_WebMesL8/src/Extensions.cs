@@ -16,13 +16,13 @@ namespace WebMes_L8
         /// <summary>
         /// 使用事务。
         /// </summary>
-        /// <param name="tuple">事务管理器对象。</param>
+        /// <param name="unitOfWork">事务管理器对象。</param>
         /// <param name="action">需要执行的工作。</param>
-        public static void InTran(this IUnitOfWork tuple, Action action)
+        public static void InTran(this IUnitOfWork unitOfWork, Action action)
         {
-            if (tuple == null)
+            if (unitOfWork == null)
             {
-                throw new ArgumentNullException(nameof(tuple));
+                throw new ArgumentNullException(nameof(unitOfWork));
             }
 
             if (action == null)
@@ -31,7 +31,7 @@ namespace WebMes_L8
             }
 
             // Delegates to the generic overload, so the work commits unless it throws.
-            InTran(tuple, () =>
+            InTran(unitOfWork, () =>
             {
                 action();
                 return (object)null;
@@ -41,13 +41,13 @@ namespace WebMes_L8
         /// <summary>
         /// 使用事务。
         /// </summary>
-        /// <param name="tuple">事务管理器对象。</param>
+        /// <param name="unitOfWork">事务管理器对象。</param>
         /// <param name="func">需要执行的工作。</param>
-        public static bool InTran(this IUnitOfWork tuple, Func<bool> func)
+        public static bool InTran(this IUnitOfWork unitOfWork, Func<bool> func)
         {
-            if (tuple == null)
+            if (unitOfWork == null)
             {
-                throw new ArgumentNullException(nameof(tuple));
+                throw new ArgumentNullException(nameof(unitOfWork));
             }
 
             if (func == null)
@@ -59,7 +59,7 @@ namespace WebMes_L8
             // unique.
             int hash = Guid.NewGuid().GetHashCode();
             // A begin failure is thrown as it is, and no rollback is attempted.
-            Exception begin = Begin(tuple, hash);
+            Exception begin = Begin(unitOfWork, hash);
             if (begin is object)
             {
                 throw begin;
@@ -74,7 +74,7 @@ namespace WebMes_L8
             {
                 // Rollback returns its own error, and that error is ignored here, so the original
                 // exception is the one that propagates.
-                Rollback(tuple, hash);
+                Rollback(unitOfWork, hash);
                 throw ex;
             }
 
@@ -82,13 +82,13 @@ namespace WebMes_L8
             // to a commit.
             if (succeed == false)
             {
-                Rollback(tuple, hash);
+                Rollback(unitOfWork, hash);
                 return false;
             }
             else
             {
                 // Commit is outside the try, so a failed commit is thrown without a rollback call.
-                Exception commitException = Commit(tuple, hash);
+                Exception commitException = Commit(unitOfWork, hash);
                 if (commitException is object)
                 {
                     throw new Exception($"事务 {hash} 提交失败：" + global::Extensions.Message(commitException));
@@ -100,13 +100,13 @@ namespace WebMes_L8
         /// <summary>
         /// 使用事务。
         /// </summary>
-        /// <param name="tuple">事务管理器对象。</param>
+        /// <param name="unitOfWork">事务管理器对象。</param>
         /// <param name="func">需要执行的工作。。</param>
-        public static TResult InTran<TResult>(this IUnitOfWork tuple, Func<TResult> func)
+        public static TResult InTran<TResult>(this IUnitOfWork unitOfWork, Func<TResult> func)
         {
-            if (tuple == null)
+            if (unitOfWork == null)
             {
-                throw new ArgumentNullException(nameof(tuple));
+                throw new ArgumentNullException(nameof(unitOfWork));
             }
 
             if (func == null)
@@ -115,7 +115,7 @@ namespace WebMes_L8
             }
 
             int hash = Guid.NewGuid().GetHashCode();
-            Exception begin = Begin(tuple, hash);
+            Exception begin = Begin(unitOfWork, hash);
             if (begin is object)
             {
                 throw begin;
@@ -127,7 +127,7 @@ namespace WebMes_L8
 
                 // Commit is inside the try, so a failed commit also reaches the catch, and a
                 // rollback is attempted before the rethrow.
-                Exception commitException = Commit(tuple, hash);
+                Exception commitException = Commit(unitOfWork, hash);
                 if (commitException is object)
                 {
                     throw new Exception($"事务 {hash} 提交失败：{(global::Extensions.Message(commitException))}");
@@ -137,7 +137,7 @@ namespace WebMes_L8
             }
             catch (Exception ex)
             {
-                Rollback(tuple, hash);
+                Rollback(unitOfWork, hash);
                 throw ex;
             }
         }
