@@ -195,8 +195,8 @@ namespace WebMes_L8
             // Duplicate detection is a linear scan over items already kept, so cost grows
             // quadratically with the number of distinct strings.
             var builder = new ArrayBuilder<string>(256);
-            bool blank = false;
-            bool allspaces = false;
+            bool nullKept = false;
+            bool emptyKept = false;
             bool space = false;
             foreach (var item in strings)
             {
@@ -226,10 +226,10 @@ namespace WebMes_L8
                             if (valid)
                                 break;
 
-                            if (blank)
+                            if (nullKept)
                                 break;
 
-                            blank = true;
+                            nullKept = true;
                             builder.Add(item);
                             break;
                         }
@@ -238,10 +238,10 @@ namespace WebMes_L8
                             if (valid)
                                 break;
 
-                            if (allspaces)
+                            if (emptyKept)
                                 break;
 
-                            allspaces = true;
+                            emptyKept = true;
                             builder.Add(item);
                             break;
                         }
