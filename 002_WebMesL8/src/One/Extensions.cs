@@ -191,9 +191,9 @@ namespace One
             {
 
                 // 构建表结构。
-                foreach (var statement in fields)
+                foreach (var field in fields)
                 {
-                    if (columns.TryGetValue(statement.Item1, out ColumnAttribute definition))
+                    if (columns.TryGetValue(field.Item1, out ColumnAttribute definition))
                     {
                         Type dt = definition.Property.PropertyType;
                         Type pt = dt;
@@ -211,7 +211,7 @@ namespace One
                     {
                         // A server column with no model property still gets a column, filled with
                         // DBNull for every row.
-                        DataColumn column = new DataColumn(statement.Item1, statement.Item2);
+                        DataColumn column = new DataColumn(field.Item1, field.Item2);
                         column.AllowDBNull = true;
                         table.Columns.Add(column);
                     }
