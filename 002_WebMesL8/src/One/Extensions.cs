@@ -289,8 +289,8 @@ namespace One
             Logger.Write(sender, $"已启动事务 {tag}。", "Level=" + source.Transaction.IsolationLevel.ToString());
 
             // 执行并回滚。
-            string preset = null;
-            try { preset = func(); }
+            string error = null;
+            try { error = func(); }
             catch (Exception e)
             {
                 string f = source.Rollback();
@@ -299,12 +299,12 @@ namespace One
             }
             // A non-empty result from func means a business failure: the work is rolled back and
             // the message is returned to the caller.
-            if (preset.NotEmpty())
+            if (error.NotEmpty())
             {
                 string f = source.Rollback();
-                if (f.IsEmpty()) Logger.Write(sender, $"已回滚事务 {tag}。", preset);
-                else Logger.Write(sender, $"回滚事务 {tag} 失败。", preset, f);
-                return preset;
+                if (f.IsEmpty()) Logger.Write(sender, $"已回滚事务 {tag}。", error);
+                else Logger.Write(sender, $"回滚事务 {tag} 失败。", error, f);
+                return error;
             }
 
             // 提交。
