@@ -293,17 +293,17 @@ namespace One
             try { error = func(); }
             catch (Exception e)
             {
-                string f = source.Rollback();
-                Logger.Write(sender, $"已回滚事务 {tag}。", e.GetType().FullName, e.Message(), f);
+                string rollback = source.Rollback();
+                Logger.Write(sender, $"已回滚事务 {tag}。", e.GetType().FullName, e.Message(), rollback);
                 throw e;
             }
             // A non-empty result from func means a business failure: the work is rolled back and
             // the message is returned to the caller.
             if (error.NotEmpty())
             {
-                string f = source.Rollback();
-                if (f.IsEmpty()) Logger.Write(sender, $"已回滚事务 {tag}。", error);
-                else Logger.Write(sender, $"回滚事务 {tag} 失败。", error, f);
+                string rollback = source.Rollback();
+                if (rollback.IsEmpty()) Logger.Write(sender, $"已回滚事务 {tag}。", error);
+                else Logger.Write(sender, $"回滚事务 {tag} 失败。", error, rollback);
                 return error;
             }
 
