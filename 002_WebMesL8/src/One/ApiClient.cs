@@ -247,10 +247,10 @@ namespace One
 
             if (global::Extensions.NotEmpty(url))
             {
-                var bu = url.Split('?');
-                var pu = bu[0].Split('/');
+                var parts = url.Split('?');
+                var segments = parts[0].Split('/');
                 var first = true;
-                foreach (var item in pu)
+                foreach (var item in segments)
                 {
                     if (!global::Extensions.IsEmpty(item))
                     {
@@ -263,10 +263,10 @@ namespace One
                 }
                 // Every "?" after the first is put back, so query values that contain "?" survive
                 // the split.
-                for (int i = 1; i < bu.Length; i++)
+                for (int i = 1; i < parts.Length; i++)
                 {
                     sb.Append("?");
-                    sb.Append(bu[i]);
+                    sb.Append(parts[i]);
                 }
             }
 
