@@ -350,16 +350,16 @@ namespace WebMes_L8
                 SortedDictionary<string, string> config = new SortedDictionary<string, string>();
                 // Config.json is read second, so its settings overwrite appsettings SysVars that
                 // have the same key.
-                string appsettings = LoadAppSettings(config);
-                string oldConfig = LoadConfig(config);
+                string appSettingsAddress = LoadAppSettings(config);
+                string configAddress = LoadConfig(config);
 
                 try
                 {
                     // The Config.json address takes precedence over the one from appsettings.json.
-                    string database = oldConfig;
+                    string database = configAddress;
                     if (database.IsEmpty())
                     {
-                        database = appsettings;
+                        database = appSettingsAddress;
                     }
 
                     if (database.IsEmpty())
