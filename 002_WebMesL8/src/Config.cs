@@ -529,11 +529,11 @@ namespace WebMes_L8
             string oldDatabase = appsettings["MesDatabase"];
             if (oldDatabase.IsEmpty())
             {
-                Json keys = appsettings.GetProperty("SqlServerConnection");
+                Json connections = appsettings.GetProperty("SqlServerConnection");
 
-                if (keys is object)
+                if (connections is object)
                 {
-                    foreach (Json config in keys.GetItems())
+                    foreach (Json config in connections.GetItems())
                     {
                         // Example: "Data Source = db01; Initial Catalog = MES_MAIN" gives the key
                         // "data source" with value "db01", and the entry matches. Only the text
