@@ -52,7 +52,7 @@ namespace One
             var originals = ListStrings(source).ToDictionary(x => x.Id);
             // ToDictionary throws on a duplicate Id in the input before anything is written.
             var newers = strings.ToDictionary(x => x.Id);
-            var remains = new List<LanguageString>();
+            var inserts = new List<LanguageString>();
             var updates = new List<LanguageString>();
             foreach (var newer in newers.Values)
             {
@@ -80,14 +80,14 @@ namespace One
                     {
                         newer.ResetKey();
                         newer.Flag = 1;
-                        remains.Add(newer);
+                        inserts.Add(newer);
                     }
                 }
             }
 
             // Inserts run before updates, each as a separate call. The first failure throws, and
             // rows already written stay.
-            foreach (LanguageString recond in remains)
+            foreach (LanguageString recond in inserts)
             {
                 string insertOut = source.Insert(recond, null, true);
                 if (insertOut.NotEmpty()) throw new Exception(insertOut);
