@@ -413,14 +413,14 @@ namespace One
             public override int GetHashCode()
             {
                 // Null becomes "", so null and empty values hash alike.
-                static string param(PropertyInfo name, object value) => value?.ToString() ?? "";
+                static string ToText(PropertyInfo property, object value) => value?.ToString() ?? "";
 
                 var props = GetProperties();
                 var list = new List<string>(props.Length);
                 foreach (PropertyInfo prop in props)
                 {
                     var value = prop.GetValue(this, null);
-                    var piece = param(prop, value);
+                    var piece = ToText(prop, value);
                     list.Add(piece);
                 }
                 string code = list.Join("\r\n");
