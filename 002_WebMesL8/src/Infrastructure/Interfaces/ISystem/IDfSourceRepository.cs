@@ -102,7 +102,7 @@ namespace WebMes_L8.Infrastructure.Interfaces.ISystem
         /// Reads entries that match the given group name and value, so a caller can see if one
         /// already exists.
         /// </summary>
-        List<df_source> GetOptionIdUnique(string sgd,string sv,string groupname);
+        List<df_source> GetOptionIdUnique(string sourceDesc,string sourceValue,string groupname);
         /// <summary>
         /// Returns true if an entry with this description, value and group already exists.
         /// </summary>

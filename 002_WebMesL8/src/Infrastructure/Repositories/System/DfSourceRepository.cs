@@ -40,22 +40,22 @@ namespace WebMes_L8.Infrastructure.Repositories.System
         /// Searches by description first and falls back to a value search only when the description
         /// search finds nothing.
         /// </summary>
-        public List<df_source> GetOptionIdUnique(string sgd,string sv,string groupname)
+        public List<df_source> GetOptionIdUnique(string sourceDesc,string sourceValue,string groupname)
         {
             // NOLOCK reads may see uncommitted rows, so results can include data from transactions
             // that later roll back.
             var data= Db.Queryable<df_source>()
                 .WhereIF(!string.IsNullOrEmpty(groupname),it=>it.source_group_name.Contains(groupname))
-                .WhereIF(!string.IsNullOrEmpty(sgd), it => it.source_desc.Contains(sgd))
+                .WhereIF(!string.IsNullOrEmpty(sourceDesc), it => it.source_desc.Contains(sourceDesc))
                 .With("WITH(NOLOCK) ")
                 .OrderBy(it=>it.source_group_name)
                 .ToList();
             if (data.Count == 0)
             {
-                // In this fallback the value filter applies when sv is non-empty.
+                // In this fallback the value filter applies when sourceValue is non-empty.
                 return Db.Queryable<df_source>()
                .WhereIF(!string.IsNullOrEmpty(groupname), it => it.source_group_name.Contains(groupname))
-               .WhereIF(!string.IsNullOrEmpty(sv), it => it.source_value.Contains(sv))
+               .WhereIF(!string.IsNullOrEmpty(sourceValue), it => it.source_value.Contains(sourceValue))
                .With("WITH(NOLOCK) ")
                .OrderBy(it => it.source_group_name)
                .ToList();
