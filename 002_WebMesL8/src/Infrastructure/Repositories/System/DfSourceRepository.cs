@@ -121,9 +121,9 @@ namespace WebMes_L8.Infrastructure.Repositories.System
             {
                 sql = sql + " WHERE source_value = @source_value";
             }
-            var nn = Db.SqlQueryable<df_source>(sql).AddParameters(new { model.source_value }).ToList();
+            var rows = Db.SqlQueryable<df_source>(sql).AddParameters(new { model.source_value }).ToList();
             // ToList returns a list even when it is empty, so the row count decides the result.
-            if(nn.Count > 0)
+            if(rows.Count > 0)
             {
                 return 1;
             }
