@@ -59,14 +59,14 @@ SET crys_type_id = @CryType,
     feature_code_desc = @FeatureDesc,
     feature_code_value = @FeatureValue
 WHERE product_code=@ProductCode";
-            var strsql2 = Db.Ado.ExecuteCommand(strsql, new
+            var rows = Db.Ado.ExecuteCommand(strsql, new
             {
                 model.CryType, model.CryTypeDesc, model.CryTypeValue, model.BusBarType, model.FamilyCode,
                 model.BusBarDesc, model.BusBarValue, model.CellQty, model.CellQtyDesc, model.CellQtyValue, model.ModSpec,
                 model.ModSpecDesc, model.ModSpecValue, model.Operator, model.ProcessType, model.ProcessDesc, model.ProcessValue,
                 model.FeatureCode, model.FeatureDesc, model.FeatureValue, model.ProductCode
             });
-            return strsql2;
+            return rows;
         }
 
         public bool DeleteProduct(string productCode)
