@@ -27,9 +27,9 @@ namespace WebMes_L8.Infrastructure.Repositories.Material
 
         public bool AddOrEditMasterSupplier(master_supplier request)
         {
-            int idt = Db.Saveable(request).ExecuteCommand();
+            int rows = Db.Saveable(request).ExecuteCommand();
 
-            return idt > 0;
+            return rows > 0;
         }
 
         public List<object> GetAllSupplierList()
