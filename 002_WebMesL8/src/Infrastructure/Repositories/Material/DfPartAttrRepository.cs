@@ -69,12 +69,12 @@ namespace WebMes_L8.Infrastructure.Repositories.Material
         public df_part_attr GetPartAttr(PartGetRequest request)
         {
             var strsql = @"select * from  [mes_level4_iface].[dbo].[df_part_attr] where   part_type=@PartType and attr_code=@AttrCode ";
-            var list = Db.SqlQueryable<df_part_attr>(strsql).AddParameters(new
+            var attr = Db.SqlQueryable<df_part_attr>(strsql).AddParameters(new
             {
                 PartType = request.part_type,
                 AttrCode = request.attr_code
             }).ToList().FirstOrDefault();
-            return list;
+            return attr;
 
         }
 
