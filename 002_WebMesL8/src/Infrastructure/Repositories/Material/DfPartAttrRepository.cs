@@ -86,12 +86,12 @@ namespace WebMes_L8.Infrastructure.Repositories.Material
 
         public bool EditPartAttr(df_part_attr request)
         {
-            var list = Db.Updateable<df_part_attr>().SetColumns(x => new df_part_attr()
+            var updated = Db.Updateable<df_part_attr>().SetColumns(x => new df_part_attr()
             {
                 attr_name = request.attr_name,active_flag = request.active_flag
             }).Where(x => x.part_type == request.part_type && x.attr_code == request.attr_code)
             .ExecuteCommand() > 0;
-            return list;
+            return updated;
 
         }
 
