@@ -741,7 +741,7 @@ namespace WebMes_L8.Application.Services.Service.Base
         public List<pallets_module_replace> PalletsModuleReplace(string org_serial)
         {
             // Newest replacement records come first.
-            var listpalletsmodulereplace = _palletsModuleReplaceRepository.GetPackPalletByMarkLabel(org_serial).OrderByDescending(S => S.create_date);
+            var listpalletsmodulereplace = _palletsModuleReplaceRepository.GetReplacementsByOrigSerial(org_serial).OrderByDescending(S => S.create_date);
             if (listpalletsmodulereplace != null) { return listpalletsmodulereplace.ToList(); }
 
             return null;

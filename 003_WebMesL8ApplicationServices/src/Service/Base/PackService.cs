@@ -953,7 +953,7 @@ namespace WebMes_L8.Application.Services.Service.Base
         public List<pallets_module_replace> PalletsModuleReplace(string org_serial)
         {
             // Replacement records come newest first.
-            var packpallets = _palletsModuleReplaceRepository.GetPackPalletByMarkLabel(org_serial).OrderByDescending(S => S.create_date);
+            var packpallets = _palletsModuleReplaceRepository.GetReplacementsByOrigSerial(org_serial).OrderByDescending(S => S.create_date);
             if (packpallets == null)
             {
                 return null;

@@ -13,8 +13,8 @@ namespace WebMes_L8.Infrastructure.Interfaces.IPack
     public interface IPalletsModuleReplaceRepository : IRepository<pallets_module_replace>
     {
         /// <summary>
-        /// Despite its name, the lookup is by pallet number.
+        /// Looks up the replacements by the serial number that was replaced.
         /// </summary>
-        List<pallets_module_replace> GetPackPalletByMarkLabel(string pallet_nbr);
+        List<pallets_module_replace> GetReplacementsByOrigSerial(string org_serial);
     }
 }

@@ -22,7 +22,7 @@ namespace WebMes_L8.Infrastructure.Repositories.Pack
       /// </summary>
       /// <param name="org_serial"></param>
       /// <returns></returns>
-        public List<pallets_module_replace> GetPackPalletByMarkLabel(string org_serial)
+        public List<pallets_module_replace> GetReplacementsByOrigSerial(string org_serial)
         {
             // WhereIF applies the filter only when org_serial is non-empty, so null or '' returns
             // every replacement record in the table.

@@ -21,7 +21,7 @@ namespace WebMes_L8.Infrastructure.Repositories.Pack
         /// </summary>
         /// <param name="org_serial"></param>
         /// <returns></returns>
-        public List<pallets_module_replace> GetPackPalletByMarkLabel(string org_serial)
+        public List<pallets_module_replace> GetReplacementsByOrigSerial(string org_serial)
         {
             // A null or empty org_serial drops the filter and returns every swap record.
             return Db.Queryable<pallets_module_replace>().WhereIF(!string.IsNullOrEmpty(org_serial), s => s.ori_serial_nbr == org_serial).ToList();
