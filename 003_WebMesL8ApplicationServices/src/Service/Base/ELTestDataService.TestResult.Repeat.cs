@@ -471,7 +471,7 @@ namespace WebMes_L8.Application.Services.Service.Base
                             }
 
                             //保存不良数据
-                            _iDefectRepository.GetCheckDataByWks(defectList);
+                            _iDefectRepository.AddDefects(defectList);
 
                             // Hold logic runs only when HelNoHold is off and the station is HEL.
                             // Other stations just commit their defect rows.
@@ -513,7 +513,7 @@ namespace WebMes_L8.Application.Services.Service.Base
                                         qcvisits[0].visit_type = "Record";
                                         _qcVisitRepository.InQCHVisist(qcvisits);
                                         //再保存不良数据
-                                        _iDefectRepository.GetCheckDataByWks(defectList);
+                                        _iDefectRepository.AddDefects(defectList);
 
                                         _logger.LogInformation(DateTime.Now.ToString() + "组件序列号:" + barCode + "当前状态不为GOOD，无法二次扣留！不良已录入");
                                         elResponse.Code = 0;

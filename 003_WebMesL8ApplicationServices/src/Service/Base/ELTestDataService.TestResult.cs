@@ -359,7 +359,7 @@ namespace WebMes_L8.Application.Services.Service.Base
                         _qcVisitRepository.InQCHVisist(holdlist);
                     }
                     //defect_type_id不存在需报错
-                    _iDefectRepository.GetCheckDataByWks(DefectsLists);
+                    _iDefectRepository.AddDefects(DefectsLists);
 
                     if (!Config.HelNoHold)
                     {
@@ -391,7 +391,7 @@ namespace WebMes_L8.Application.Services.Service.Base
                                 _unitOfWork.RollBackTran();
                                 holdlist[0].visit_type = "Record";
                                 _qcVisitRepository.InQCHVisist(holdlist);
-                                _iDefectRepository.GetCheckDataByWks(DefectsLists);
+                                _iDefectRepository.AddDefects(DefectsLists);
                                 _logger.LogInformation(DateTime.Now.ToString() + "组件序列号:" + barCode + "当前状态不为GOOD，无法二次扣留！不良已录入");
                                 response.Code = 0;
                                 if (Optionassemblyinfo.vid.NotEmpty() && Optionassemblyinfo.vid.NotNull())

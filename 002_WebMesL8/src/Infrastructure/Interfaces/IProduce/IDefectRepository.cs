@@ -20,7 +20,7 @@ namespace WebMes_L8.Infrastructure.Interfaces.IProduce
         /// </summary>
         /// <param name="defectsList"></param>
         /// <returns></returns>
-        int GetCheckDataByWks(List<defects> defectsList);
+        int AddDefects(List<defects> defectsList);
         /// <summary>
         /// Returns the defect records of one serial number, used when querying quality data.
         /// </summary>

@@ -21,10 +21,10 @@ namespace WebMes_L8.Infrastructure.Repositories.Produce
         }
 
         /// <summary>
-        /// Despite its name, inserts the whole list in one SqlSugar insert and returns the number
+        /// Inserts the whole list in one SqlSugar insert and returns the number
         /// of rows written.
         /// </summary>
-        public int GetCheckDataByWks(List<defects> defectsList)
+        public int AddDefects(List<defects> defectsList)
         {
             return Db.Insertable<defects>(defectsList).ExecuteCommand();
         }

@@ -25,7 +25,7 @@ namespace WebMes_L8.Infrastructure.Repositories.Produce
         /// Inserts every record in one command and returns the affected row count; an empty list
         /// inserts nothing.
         /// </summary>
-        public int GetCheckDataByWks(List<defects> defectsList)
+        public int AddDefects(List<defects> defectsList)
         {
             return Db.Insertable(defectsList).ExecuteCommand();
 
