@@ -103,13 +103,13 @@ namespace WebMes_L8.Infrastructure.Repositories.Produce
         /// <returns></returns>
         public string InsertVidRequestLog(vid_sel_request_log vidSelRequestLog)
         {
-            string k = "";
+            string error = "";
             // This connection is opened and disposed here, separately from Db.
             using (SqlClient d = Config.MesLevel2())
             {
-                    k = d.Insert(vidSelRequestLog, autoIncrement: true);
+                    error = d.Insert(vidSelRequestLog, autoIncrement: true);
             }
-            return k;
+            return error;
         }
 
 
@@ -123,12 +123,12 @@ namespace WebMes_L8.Infrastructure.Repositories.Produce
         /// <returns></returns>
         public string InsertDHVisit(dhqc_visit model)
         {
-            string k = "";
+            string error = "";
             using (SqlClient d = Config.MesMain())
             {
-                    k =  d.Insert(model, autoIncrement: true);
+                    error =  d.Insert(model, autoIncrement: true);
             }
-            return k;
+            return error;
         }
 
 
