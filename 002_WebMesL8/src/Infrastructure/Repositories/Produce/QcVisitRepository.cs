@@ -105,9 +105,9 @@ namespace WebMes_L8.Infrastructure.Repositories.Produce
         {
             string error = "";
             // This connection is opened and disposed here, separately from Db.
-            using (SqlClient d = Config.MesLevel2())
+            using (SqlClient client = Config.MesLevel2())
             {
-                    error = d.Insert(vidSelRequestLog, autoIncrement: true);
+                    error = client.Insert(vidSelRequestLog, autoIncrement: true);
             }
             return error;
         }
@@ -124,9 +124,9 @@ namespace WebMes_L8.Infrastructure.Repositories.Produce
         public string InsertDHVisit(dhqc_visit model)
         {
             string error = "";
-            using (SqlClient d = Config.MesMain())
+            using (SqlClient client = Config.MesMain())
             {
-                    error =  d.Insert(model, autoIncrement: true);
+                    error =  client.Insert(model, autoIncrement: true);
             }
             return error;
         }
