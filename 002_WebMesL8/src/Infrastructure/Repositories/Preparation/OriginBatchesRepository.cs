@@ -441,11 +441,11 @@ namespace WebMes_L8.Infrastructure.Repositories.Preparation
             int i = 1;
             string sql = "";
 
-            foreach (var projPart in modelList)
+            foreach (var model in modelList)
             {
                 sql = @" update agv_material_lot_agv  SET SqNo=@SqNo 
                     where lot_nbr = @SubBatch and workorder=@WorkOrder ";
-                object param = new { SqNo = i, SubBatch = projPart.SubBatch, WorkOrder = projPart.WorkOrder };
+                object param = new { SqNo = i, SubBatch = model.SubBatch, WorkOrder = model.WorkOrder };
                 i++;
                 //execute sql
                 Db.Ado.ExecuteCommand(sql, param);
