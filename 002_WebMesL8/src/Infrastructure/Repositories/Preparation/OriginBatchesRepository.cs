@@ -363,12 +363,12 @@ namespace WebMes_L8.Infrastructure.Repositories.Preparation
             LEFT JOIN pack_material_lot b ON a.orig_batch_nbr = b.orig_batch_nbr
             WHERE b.lot_nbr = @LotNbr AND a.workorder = @WorkOrder";
 
-            batches_OriginBatches qty = Db.Ado.SqlQuery<batches_OriginBatches>(query, new
+            batches_OriginBatches batch = Db.Ado.SqlQuery<batches_OriginBatches>(query, new
             {
                 LotNbr = model.lotNbr,
                 WorkOrder = model.workorder
             }).FirstOrDefault();
-            if (qty != null && Convert.ToSingle(qty.surplus_qty) >= Convert.ToSingle(model.updateQty))
+            if (batch != null && Convert.ToSingle(batch.surplus_qty) >= Convert.ToSingle(model.updateQty))
             {
                 return true;
             }
