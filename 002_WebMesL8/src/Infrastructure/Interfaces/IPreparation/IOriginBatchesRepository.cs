@@ -84,10 +84,10 @@ namespace WebMes_L8.Infrastructure.Interfaces.IPreparation
         /// </summary>
         bool UpdateLotNumber(UpdateOriginModel model);
         /// <summary>
-        /// Sets the quantity of one origin batch, found by its batch number, work order and parent
-        /// batch number.
+        /// Sets the quantity of one origin batch, found by its batch number, work order and part
+        /// number.
         /// </summary>
-        bool UpdateNumber(string origBatchNbr, decimal number, string workOrder, string pareNbr);
+        bool UpdateNumber(string origBatchNbr, decimal number, string workOrder, string partNbr);
         /// <summary>
         /// Updates the batch quantity from the model; run CheckRemainingQty first if the remaining
         /// quantity must be confirmed.
