@@ -19,9 +19,9 @@ namespace WebMes_L8.Infrastructure.Interfaces.ISystem
         /// 取隔条设置
         /// </summary>
         /// <param name="area"></param>
-        /// <param name="linId"></param>
+        /// <param name="lineId"></param>
         /// <returns></returns>
-        GetDefaultPositionAndList GetDefaultPositionAndList(string area, string linId);
+        GetDefaultPositionAndList GetDefaultPositionAndList(string area, string lineId);
 
         /// <summary>
         /// 更新隔条设置
