@@ -264,9 +264,9 @@ namespace WebMes_L8.Infrastructure.Interfaces.IWorkOrder
         /// <summary>
         /// 插入批次ATTR表
         /// </summary>
-        /// <param name="lot"></param>
+        /// <param name="cell_attr"></param>
         /// <returns></returns>
-        string InsertCellAttr(config_mat_cell_attr lot);
+        string InsertCellAttr(config_mat_cell_attr cell_attr);
 
 
         /// <summary>
