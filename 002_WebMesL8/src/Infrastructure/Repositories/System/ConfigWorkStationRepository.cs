@@ -194,14 +194,14 @@ where b.separator_pos_id is not NULL and b.line_id = @LineId and b.active_flag =
 
         public List<dynamic> ListSeparatorPositionSerial(string line_id, string serial_nbr, string position)
         {
-            string asql = "";
+            string filter = "";
             if (!serial_nbr.IsEmpty() && !serial_nbr.IsNull())
             {
-                asql = " and a.serial_nbr = @SerialNbr";
+                filter = " and a.serial_nbr = @SerialNbr";
             }
            if (!position.IsEmpty() && !position.IsNull())
             {
-                asql += " and c.separator_pos_id = @Position";
+                filter += " and c.separator_pos_id = @Position";
             }
             string sql = "select top 1000000 a.aiid,a.serial_nbr,d.descriptions area_desc,b.line_desc,a.request_time,c.separator_pos_desc,a.rule_string,a.pack_pallet,a.pack_seq,a.error_msg,a.flag from mes_level2_iface.dbo.separator_pack_log a\r\n" +
                 "left join mes_level2_iface.[dbo].[separator_lines] b\r\n" +
@@ -210,7 +210,7 @@ where b.separator_pos_id is not NULL and b.line_id = @LineId and b.active_flag =
                 "on b.line_id = c.line_id and a.return_value = c.return_value\r\n" +
                 "left join mes_main.dbo.df_areas d\r\n" +
                 "on d.area_code = b.area_code\r\n" +
-                "where a.flag = 1 and b.line_desc is not null and a.line_id = @LineId"+asql+"\r\n"+
+                "where a.flag = 1 and b.line_desc is not null and a.line_id = @LineId"+filter+"\r\n"+
                 "order by a.request_time desc";
             var result = Db.SqlQueryable<dynamic>(sql).AddParameters(new
             {
