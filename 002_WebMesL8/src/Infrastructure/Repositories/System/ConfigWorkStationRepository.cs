@@ -290,13 +290,13 @@ where b.separator_pos_id is not NULL and b.line_id = @LineId and b.active_flag =
                         where a.area_code = @AreaCode and a.line_id = @LineId
                         and b.process_code = @ProcessCode
                         order by a.process_code, b.process_seq ";
-                var li = Db.SqlQueryable<WorkstationModel>(sql).AddParameters(new
+                var workstations = Db.SqlQueryable<WorkstationModel>(sql).AddParameters(new
                 {
                     AreaCode = areaCode,
                     LineId = lineId,
                     ProcessCode = item.ProcessCode
                 }).ToList();
-                item.WorkstationList = li;
+                item.WorkstationList = workstations;
             }
             return list;
         }
