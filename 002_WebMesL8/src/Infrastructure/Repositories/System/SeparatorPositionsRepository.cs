@@ -30,14 +30,14 @@ namespace WebMes_L8.Infrastructure.Repositories.System
         public GetDefaultPositionAndList GetDefaultPositionAndList(string area,string lineId)
         {
 
-            var stationsTypes =Db.Queryable<separator_positions>()
+            var positions =Db.Queryable<separator_positions>()
                     .Where(x => x.active_flag == 1 && x.line_id == lineId).Select(b => b.return_value).ToArray();
             var stationType = Db.Queryable<separator_lines>()
                 .Where(x => x.active_flag == 1 && x.area_code == area && x.line_id == lineId).ToList().FirstOrDefault();
 
             var getDefaultPositionAndList = new GetDefaultPositionAndList()
             {
-                positionList = stationsTypes,
+                positionList = positions,
                defaultPosition = stationType?.default_position ?? ""
             };
             return getDefaultPositionAndList;
