@@ -32,13 +32,13 @@ namespace WebMes_L8.Infrastructure.Repositories.System
 
             var positions =Db.Queryable<separator_positions>()
                     .Where(x => x.active_flag == 1 && x.line_id == lineId).Select(b => b.return_value).ToArray();
-            var stationType = Db.Queryable<separator_lines>()
+            var separatorLine = Db.Queryable<separator_lines>()
                 .Where(x => x.active_flag == 1 && x.area_code == area && x.line_id == lineId).ToList().FirstOrDefault();
 
             var getDefaultPositionAndList = new GetDefaultPositionAndList()
             {
                 positionList = positions,
-               defaultPosition = stationType?.default_position ?? ""
+               defaultPosition = separatorLine?.default_position ?? ""
             };
             return getDefaultPositionAndList;
         }
