@@ -59,16 +59,16 @@ namespace WebMes_L8.Infrastructure.Repositories.System
                new global::System.Data.SqlClient.SqlParameter("@area", area ?? ""),
                new global::System.Data.SqlClient.SqlParameter("@line", line ?? "")
             };
-            var re = cn.Execute(sql, parameters, false);
+            var execute = cn.Execute(sql, parameters, false);
             // A failed statement is raised as a SqlException carrying the result.
-            if (!re.Success)
+            if (!execute.Success)
             {
-               throw new SqlException(re, null);
+               throw new SqlException(execute, null);
             }
 
             // Zero affected rows means the area/line pair does not exist, and that is reported as
             // an error rather than returning quietly.
-            if (re.Rows < 1)
+            if (execute.Rows < 1)
             {
               throw new Exception("没有找到线别。");
             }
