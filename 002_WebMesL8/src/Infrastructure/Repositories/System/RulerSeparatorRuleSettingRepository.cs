@@ -187,10 +187,10 @@ WHERE workorder = @WorkOrder
             {
                 // This runs one query per rule, and the stored ids come back in whatever order the
                 // database returns them.
-                List<int> zydefect =Db.Queryable<Ruler_SeparatorRuleSetting_defect_group>().Where(x=>x.setting_id==item.id).Select(y=>y.defect_group_id).ToList();
+                List<int> storedGroupIds =Db.Queryable<Ruler_SeparatorRuleSetting_defect_group>().Where(x=>x.setting_id==item.id).Select(y=>y.defect_group_id).ToList();
 
                 var otherDefect = defects.Select(x => x.defect_group_id).OrderBy(x => x);
-                if (zydefect.OrderBy(x => x).SequenceEqual(otherDefect))
+                if (storedGroupIds.OrderBy(x => x).SequenceEqual(otherDefect))
                 {
                     valueList.Add(item);
                 }
