@@ -345,7 +345,7 @@ namespace WebMes_L8.Infrastructure.Interfaces.IWorkOrder
         /// <summary>
         /// 标记料箱物料已消耗
         /// </summary>
-        bool UpdateSingle1(int used, long aiid);
+        bool SetEBinUsed(int used, long aiid);
         /// <summary>
         /// 组件生码至今的天数
         /// </summary>

@@ -745,7 +745,7 @@ group by a.lot_nbr,a.part_nbr,a.part_type";
                 .ToArray();
         }
 
-        public bool UpdateSingle1(int used, long aiid)
+        public bool SetEBinUsed(int used, long aiid)
         {
             return Db.Ado.ExecuteCommand("update mes_main.dbo.config_mat_cell_attr set ebin_used = @used where ebin_id = @aiid", new { used, aiid }) > 0;
         }
