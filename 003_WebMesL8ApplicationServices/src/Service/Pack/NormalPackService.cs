@@ -625,7 +625,7 @@ VALUES('{record.Key}',1,{record.Created},{record.Created},N'{SqlText(record.pall
                 {
                     decimal? avgRowP = _assemblyStatusRepository.GetAvgPmax(sn);
                     avgAbcPmax = (avgAbcPmax ?? 0) + (avgRowP ?? 0);
-                    if (_assemblyStatusRepository.UpdateSingle2(sn, avgRowP, moduleAge) == false)
+                    if (_assemblyStatusRepository.UpdateAvgPmaxAndAge(sn, avgRowP, moduleAge) == false)
                     {
                         throw new Exception($"Serial {sn} failed to update the[assembly_status.avg_pmax, module_age]");
                     }

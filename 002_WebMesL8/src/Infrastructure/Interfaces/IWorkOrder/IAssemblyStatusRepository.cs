@@ -357,7 +357,7 @@ namespace WebMes_L8.Infrastructure.Interfaces.IWorkOrder
         /// <summary>
         /// 写入组件的平均功率与天数
         /// </summary>
-        bool UpdateSingle2(string serial, decimal? avgPmax, int? moduleAge);
+        bool UpdateAvgPmaxAndAge(string serial, decimal? avgPmax, int? moduleAge);
         /// <summary>
         /// 记录成品包装条件
         /// </summary>

@@ -767,7 +767,7 @@ group by a.lot_nbr,a.part_nbr,a.part_type";
             return values.Average();
         }
 
-        public bool UpdateSingle2(string serial, decimal? avgPmax, int? moduleAge)
+        public bool UpdateAvgPmaxAndAge(string serial, decimal? avgPmax, int? moduleAge)
         {
             var sql = "update mes_main.dbo.assembly_status set avg_pmax = @avg_pmax, module_age = @module_age where serial_nbr = @serial_nbr";
             return Db.Ado.ExecuteCommand(sql, new { avg_pmax = avgPmax, module_age = moduleAge, serial_nbr = serial ?? string.Empty }) > 0;
