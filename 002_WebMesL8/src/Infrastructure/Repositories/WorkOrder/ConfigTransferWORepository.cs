@@ -21,7 +21,7 @@ namespace WebMes_L8.Infrastructure.Repositories.WorkOrder
         }
         public string DelData(config_transfer_wo model)
         {
-            int a = 100;
+            int defaultUpperCurrent = 100;
             string sql = $@"  delete from  [mes_main].[dbo].[config_transfer_wo] 
                           where  workorder=@workorder 
                                 and final_grade=@final_grade 
@@ -32,7 +32,7 @@ namespace WebMes_L8.Infrastructure.Repositories.WorkOrder
             {
                 model.current_grade = null;
                 model.lower_current = 0;
-                model.upper_current = a;
+                model.upper_current = defaultUpperCurrent;
                 sql = $@"   delete from  [mes_main].[dbo].[config_transfer_wo] 
                           where  workorder=@workorder 
                                 and final_grade=@final_grade 
@@ -89,7 +89,7 @@ namespace WebMes_L8.Infrastructure.Repositories.WorkOrder
 
         public string UpdateData(config_transfer_wo model)
         {
-            int a = 100;
+            int defaultUpperCurrent = 100;
             string sql = $@"  update [mes_main].[dbo].[config_transfer_wo] 
 
                         set lower_power=@lower_power,upper_power=@upper_power,lower_current=@lower_current,upper_current=@upper_current,ex_workorder=@ex_workorder,grade_type=@grade_type
@@ -102,7 +102,7 @@ namespace WebMes_L8.Infrastructure.Repositories.WorkOrder
             {
                 model.current_grade = null;
                 model.lower_current = 0;
-                model.upper_current = a;
+                model.upper_current = defaultUpperCurrent;
                 sql = $@"  update [mes_main].[dbo].[config_transfer_wo] 
                         set lower_power=@lower_power,upper_power=@upper_power,lower_current=@lower_current,upper_current=@upper_current,ex_workorder=@ex_workorder,grade_type=@grade_type
                          where  workorder=@workorder 
