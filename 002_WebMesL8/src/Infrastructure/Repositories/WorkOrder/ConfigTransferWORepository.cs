@@ -42,8 +42,8 @@ namespace WebMes_L8.Infrastructure.Repositories.WorkOrder
             }
             try
             {
-                int data = Db.Ado.ExecuteCommand(sql, new { workorder = model.workorder, final_grade = model.final_grade, power_grade = model.power_grade, current_grade = model.current_grade, qc_type = model.qc_type });
-                if (data > 0)
+                int rows = Db.Ado.ExecuteCommand(sql, new { workorder = model.workorder, final_grade = model.final_grade, power_grade = model.power_grade, current_grade = model.current_grade, qc_type = model.qc_type });
+                if (rows > 0)
                 {
                     return WebMes_L8.Lang.KH2(132678L, "删除成功").ToString();
                 }
