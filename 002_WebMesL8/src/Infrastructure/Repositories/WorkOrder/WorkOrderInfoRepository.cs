@@ -274,7 +274,7 @@ WHERE 1 = 1 ";
         /// <returns></returns>
         public bool UpdateWorkOrderInfo(UpdateWorkOrderModel model)
         {
-            string updateUser = DateTime.Now.Lucid();
+            string now = DateTime.Now.Lucid();
             string planDate = model.PlanDate.Lucid();
             string finishDate = model.FinishDate.Lucid();
 
@@ -294,7 +294,7 @@ WHERE 1 = 1 ";
                 model.Customer,
                 model.GoodProductGrade,
                 model.Remark,
-                FinalOperatingTime = updateUser,
+                FinalOperatingTime = now,
                 model.OrderType,
                 model.IsFootGuard,
                 model.SerialLength,
@@ -324,7 +324,7 @@ WHERE 1 = 1 ";
 
         public bool InsertWorkOrderDosage(UpdateWorkOrderAboutNumModel model)
         {
-            string updateUser = DateTime.Now.Lucid();
+            string now = DateTime.Now.Lucid();
             string sql = @"INSERT INTO [mes_main].[dbo].[wo_dosage_log] 
             (workorder,bef_plan_num,add_plan_num,bef_warn_num,add_warn_num,bef_wo_num,add_wo_num,creator,time) VALUES 
             (@Workorder,@BefPlanNum,@AddPlanNum,@BefWarnNum,@AddWarnNum,
@@ -340,7 +340,7 @@ WHERE 1 = 1 ";
                 BefWoNum = model.WorkorderNum - model.AddWorkorderNum,
                 AddWoNum = model.AddWorkorderNum,
                 model.Creator,
-                Time = updateUser
+                Time = now
             }) > 0;
         }
 
