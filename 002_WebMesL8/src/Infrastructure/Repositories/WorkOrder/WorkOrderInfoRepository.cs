@@ -384,8 +384,8 @@ WHERE 1 = 1 ";
         {
             using (IDbClient client = NewSource())
             {
-                IExecute excb = client.Execute(sql);
-                return excb.Rows > 0;
+                IExecute execute = client.Execute(sql);
+                return execute.Rows > 0;
             }
         }
 
