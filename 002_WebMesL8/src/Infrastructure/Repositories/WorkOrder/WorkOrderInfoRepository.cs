@@ -794,11 +794,11 @@ order by created desc
                             throw new Exception(qr.Message);
                         }
 
-                        long mcn = qr.Int64();
-                        mcn += value;
+                        long count = qr.Int64();
+                        count += value;
                         decimal lot_qty_remaining = qr.Decimal(0, 1);
                         lot_qty_remaining -= value;
-                        IExecute exc = ct.Execute($"update pack_material_lot set {field} = {mcn}, lot_qty_remaining = {lot_qty_remaining} where lot_nbr = '{lotNbr.Escape()}'");
+                        IExecute exc = ct.Execute($"update pack_material_lot set {field} = {count}, lot_qty_remaining = {lot_qty_remaining} where lot_nbr = '{lotNbr.Escape()}'");
                         if (!exc.Success)
                         {
                             throw new Exception(exc.Message);
