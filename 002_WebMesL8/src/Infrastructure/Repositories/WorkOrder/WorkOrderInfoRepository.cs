@@ -464,9 +464,9 @@ left join mes_level4_iface.dbo.master_part b on a.part_nbr = b.bom_part_nbr
 where a.workorder = '" + wo + @"' and b.part_type = 'CELL'
 order by a.orig_batch_nbr, a.lot_nbr
 ";
-            using (IDbClient ct = NewSource())
+            using (IDbClient client = NewSource())
             {
-                return ct.Query<LotModel>(sql).ToList();
+                return client.Query<LotModel>(sql).ToList();
             }
         }
 
@@ -498,9 +498,9 @@ where o.workorder = '" + wo + "'\r\n";
                 sql += " and o.wks_id = '" + wks.Escape() + "'  ";
             }
 
-            using (IDbClient ct = NewSource())
+            using (IDbClient client = NewSource())
             {
-                return ct.Query<LotListModel>(sql).ToList();
+                return client.Query<LotListModel>(sql).ToList();
             }
         }
 
@@ -518,9 +518,9 @@ update mes_main.dbo.pack_material_lot
 set damage_qty = damage_qty + {count}, lot_qty_remaining = lot_qty_remaining - {count}
 where lot_nbr = '{lotNbr.Escape()}'
 ";
-            using (IDbClient ct = NewSource())
+            using (IDbClient client = NewSource())
             {
-                IExecute ex = ct.Execute(sql);
+                IExecute ex = client.Execute(sql);
                 if (!ex.Success)
                 {
                     throw new Exception(ex.Message);
@@ -543,9 +543,9 @@ where lot_nbr = '{lotNbr.Escape()}'
 delete from mes_main.dbo.wks_component_auto
 where lot_nbr = '" + lot.Escape() + "' and wks_id = '" + wks.Escape() + @"'
 ";
-            using (IDbClient ct = NewSource())
+            using (IDbClient client = NewSource())
             {
-                IExecute exc = ct.Execute(sql);
+                IExecute exc = client.Execute(sql);
                 if (!exc.Success)
                 {
                     throw new Exception(exc.Message);
@@ -563,9 +563,9 @@ where lot_nbr = '" + lot.Escape() + "' and wks_id = '" + wks.Escape() + @"'
         /// </summary>
         public void BindLot(wks_component_auto info)
         {
-            using (IDbClient ct = NewSource())
+            using (IDbClient client = NewSource())
             {
-                if (ct.Insert(info).NotEmpty())
+                if (client.Insert(info).NotEmpty())
                 {
                     throw new Exception(Lang.KH2(130294, "子批号【{0}】。绑定失败", info.lot_nbr));
                 }
@@ -586,9 +586,9 @@ where lot_nbr = '" + lot.Escape() + "' and wks_id = '" + wks.Escape() + @"'
 select * from mes_main.dbo.wks_component_auto
 where wks_id = '" + wks + "' and lot_nbr = '" + lot + "' and workorder = '" + wo + @"'
 ";
-            using (IDbClient ct = NewSource())
+            using (IDbClient client = NewSource())
             {
-                return ct.Query<wks_component_auto>(sql).IsEmpty();
+                return client.Query<wks_component_auto>(sql).IsEmpty();
             }
         }
 
@@ -597,9 +597,9 @@ where wks_id = '" + wks + "' and lot_nbr = '" + lot + "' and workorder = '" + wo
         /// </summary>
         public string InsertWksComponent(wks_component_auto wks_Component)
         {
-            using (IDbClient ct = NewSource())
+            using (IDbClient client = NewSource())
             {
-                return ct.Insert(wks_Component);
+                return client.Insert(wks_Component);
             }
         }
 
@@ -608,9 +608,9 @@ where wks_id = '" + wks + "' and lot_nbr = '" + lot + "' and workorder = '" + wo
         /// </summary>
         public string InsertBatchList(batches_OriginBatches batch)
         {
-            using (IDbClient ct = NewSource())
+            using (IDbClient client = NewSource())
             {
-                return ct.Insert(batch);
+                return client.Insert(batch);
             }
         }
 
@@ -619,9 +619,9 @@ where wks_id = '" + wks + "' and lot_nbr = '" + lot + "' and workorder = '" + wo
         /// </summary>
         public string InsertLotList(pack_material_lot lot)
         {
-            using (IDbClient ct = NewSource())
+            using (IDbClient client = NewSource())
             {
-                return ct.Insert(lot);
+                return client.Insert(lot);
             }
         }
 
@@ -630,9 +630,9 @@ where wks_id = '" + wks + "' and lot_nbr = '" + lot + "' and workorder = '" + wo
         /// </summary>
         public string InsertCellAttr(config_mat_cell_attr cell_attr)
         {
-            using (IDbClient ct = NewSource())
+            using (IDbClient client = NewSource())
             {
-                return ct.Insert(cell_attr);
+                return client.Insert(cell_attr);
             }
         }
 
@@ -645,9 +645,9 @@ where wks_id = '" + wks + "' and lot_nbr = '" + lot + "' and workorder = '" + wo
             lot = lot.Escape();
             wo = wo.Escape();
             string sql = "select * from mes_main.dbo.pack_material_lot where lot_nbr = '" + lot + "' and workorder='" + wo + "'";
-            using (IDbClient ct = NewSource())
+            using (IDbClient client = NewSource())
             {
-                return ct.Query<pack_material_lot>(sql).FirstOrDefault();
+                return client.Query<pack_material_lot>(sql).FirstOrDefault();
             }
         }
 
@@ -659,9 +659,9 @@ where wks_id = '" + wks + "' and lot_nbr = '" + lot + "' and workorder = '" + wo
             if (wks.IsEmpty()) throw new ArgumentNullException(nameof(wks), "未指定机台号。");
             wks = wks.Escape();
             string sql = "select * from mes_main.dbo.config_workstation where wks_id = '" + wks + "'";
-            using (IDbClient ct = NewSource())
+            using (IDbClient client = NewSource())
             {
-                return ct.Query<config_workstation>(sql).FirstOrDefault();
+                return client.Query<config_workstation>(sql).FirstOrDefault();
             }
         }
 
@@ -673,9 +673,9 @@ where wks_id = '" + wks + "' and lot_nbr = '" + lot + "' and workorder = '" + wo
             if (partType.IsEmpty()) throw new ArgumentNullException(nameof(partType), "物料类别无效");
             partType = partType.Escape();
             string sql = "select * from mes_level4_iface.dbo.MaterialBindStation where PartTypeCode = '" + partType + "'";
-            using (IDbClient ct = NewSource())
+            using (IDbClient client = NewSource())
             {
-                return ct.Query<MaterialBindStation>(sql).FirstOrDefault();
+                return client.Query<MaterialBindStation>(sql).FirstOrDefault();
             }
         }
 
@@ -687,9 +687,9 @@ where wks_id = '" + wks + "' and lot_nbr = '" + lot + "' and workorder = '" + wo
             if (processCode.IsEmpty()) throw new ArgumentNullException(nameof(processCode), "流程代码");
             processCode = processCode.Escape();
             string sql = "select * from mes_level4_iface.dbo.MaterialBindStation where ProcessCode = '" + processCode + "'";
-            using (IDbClient ct = NewSource())
+            using (IDbClient client = NewSource())
             {
-                return ct.Query<MaterialBindStation>(sql).Map(item => item.PartTypeCode).ToList();
+                return client.Query<MaterialBindStation>(sql).Map(item => item.PartTypeCode).ToList();
             }
         }
 
@@ -701,9 +701,9 @@ where wks_id = '" + wks + "' and lot_nbr = '" + lot + "' and workorder = '" + wo
             if (partNbr.IsEmpty()) throw new ArgumentNullException(nameof(partNbr), "料号无效");
             partNbr = partNbr.Escape();
             string sql = "select * from mes_level4_iface.dbo.master_part where bom_part_nbr = '" + partNbr + "'";
-            using (IDbClient ct = NewSource())
+            using (IDbClient client = NewSource())
             {
-                return ct.Query<master_part>(sql).FirstOrDefault();
+                return client.Query<master_part>(sql).FirstOrDefault();
             }
         }
 
@@ -724,9 +724,9 @@ from mes_main.dbo.wks_component_auto
 where part_type = '" + partType + "' and workorder = '" + wo + "' and wks_id = '" + wks + @"'
 order by created desc
 ";
-            using (IDbClient ct = NewSource())
+            using (IDbClient client = NewSource())
             {
-                return ct.Query<wks_component_auto>(sql).First(null);
+                return client.Query<wks_component_auto>(sql).First(null);
             }
         }
 
@@ -740,9 +740,9 @@ order by created desc
             string sql = "select a.*,b.lot_qty_remaining,b.serial_requirement,b.supplier_code from mes_main.dbo.wks_component_auto a\r\n" +
                          "left join pack_material_lot b on a.lot_nbr = b.lot_nbr AND b.workorder = a.workorder\r\n" +
                          "where a.wks_id = '" + wks + "' and a.workorder = '" + wo + "'";
-            using (IDbClient ct = NewSource())
+            using (IDbClient client = NewSource())
             {
-                return ct.Query<ComponentWksInfo>(sql).ToList();
+                return client.Query<ComponentWksInfo>(sql).ToList();
             }
         }
 
@@ -753,9 +753,9 @@ order by created desc
             lots = lots?.Select(x => x.Escape()).ToArray();
             string sql = $@"select a.* from mes_main.dbo.wks_component_auto a left join mes_main.dbo.config_workstation b on a.wks_id = b.wks_id 
                 where workorder = '{wo}' and b.line_id = '{lineid}' and lot_nbr in ('{lots.Join("','")}')";
-            using (IDbClient ct = NewSource())
+            using (IDbClient client = NewSource())
             {
-                return ct.Query<wks_component_auto>(sql.ToString()).ToList();
+                return client.Query<wks_component_auto>(sql.ToString()).ToList();
             }
         }
 
@@ -785,9 +785,9 @@ order by created desc
 
             lock (PlusDicingCountLocker)
             {
-                using (IDbClient ct = NewSource())
+                using (IDbClient client = NewSource())
                 {
-                    using (IQuery qr = ct.Query("select " + field + ", lot_qty_remaining from pack_material_lot where lot_nbr = '" + lotNbr.Escape() + "'"))
+                    using (IQuery qr = client.Query("select " + field + ", lot_qty_remaining from pack_material_lot where lot_nbr = '" + lotNbr.Escape() + "'"))
                     {
                         if (!qr.Success)
                         {
@@ -798,7 +798,7 @@ order by created desc
                         count += value;
                         decimal lot_qty_remaining = qr.Decimal(0, 1);
                         lot_qty_remaining -= value;
-                        IExecute exc = ct.Execute($"update pack_material_lot set {field} = {count}, lot_qty_remaining = {lot_qty_remaining} where lot_nbr = '{lotNbr.Escape()}'");
+                        IExecute exc = client.Execute($"update pack_material_lot set {field} = {count}, lot_qty_remaining = {lot_qty_remaining} where lot_nbr = '{lotNbr.Escape()}'");
                         if (!exc.Success)
                         {
                             throw new Exception(exc.Message);
