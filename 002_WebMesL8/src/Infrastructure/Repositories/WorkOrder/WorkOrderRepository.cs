@@ -238,16 +238,16 @@ FROM mes_main.dbo.pack_pallets A
 
         public List<object> CheckDuplicate(string prefix, string suffix, int waterCode, string beginSeries, string endSeries)
         {
-            int prevLen = prefix.Length;
+            int prefixLen = prefix.Length;
             int sufLen = suffix.Length;
             string sql = $@"
                     SELECT [serial_nbr],create_date
                     FROM [mes_main].[dbo].[assembly_status]
-                    where len(serial_nbr) = {prevLen}+{sufLen}+{waterCode}
-                    and left(serial_nbr,{prevLen})=@Prefix 
+                    where len(serial_nbr) = {prefixLen}+{sufLen}+{waterCode}
+                    and left(serial_nbr,{prefixLen})=@Prefix 
                     AND RIGHT(serial_nbr, {sufLen})=@Suffix
-                    AND substring([serial_nbr], {prevLen}+1,{waterCode})>=@BeginSeries 
-                    AND substring([serial_nbr], {prevLen}+1,{waterCode})<=@EndSeries
+                    AND substring([serial_nbr], {prefixLen}+1,{waterCode})>=@BeginSeries 
+                    AND substring([serial_nbr], {prefixLen}+1,{waterCode})<=@EndSeries
                 ";
 
             return Db.Ado.SqlQuery<object>(sql, new { Prefix = prefix, Suffix = suffix, BeginSeries = beginSeries, EndSeries = endSeries }).ToList();
