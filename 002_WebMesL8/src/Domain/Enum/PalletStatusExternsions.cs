@@ -16,10 +16,10 @@ namespace WebMes_L8.Domain.Enum
             var resultStr = string.Empty;
             switch (value)
             {
-                case 0: resultStr = Lang.KH2(132653, "正在包装-打开"); break;
-                case 1: resultStr = Lang.KH2(132654, "已封箱-满箱"); break;
-                case 3: resultStr = Lang.KH2(132655, "已入库"); break;
-                case 4: resultStr = Lang.KH2(132656, "已拼柜"); break;
+                case (int)PalletStatusEnum.正在包装: resultStr = Lang.KH2(132653, "正在包装-打开"); break;
+                case (int)PalletStatusEnum.已封箱: resultStr = Lang.KH2(132654, "已封箱-满箱"); break;
+                case (int)PalletStatusEnum.已入库: resultStr = Lang.KH2(132655, "已入库"); break;
+                case (int)PalletStatusEnum.已拼柜: resultStr = Lang.KH2(132656, "已拼柜"); break;
                 default: resultStr = Lang.KH2(132657, "未知状态"); break;
             }
 
