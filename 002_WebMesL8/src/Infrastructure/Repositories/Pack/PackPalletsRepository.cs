@@ -6,6 +6,7 @@ using Apewer.Source;
 using WebMes_L8.Infrastructure.Interfaces.IPack;
 using WebMes_L8.Infrastructure.unitOfWork;
 using SqlSugar;
+using WebMes_L8.Domain.Enum;
 
 namespace WebMes_L8.Infrastructure.Repositories.Pack
 {
@@ -39,7 +40,7 @@ namespace WebMes_L8.Infrastructure.Repositories.Pack
             List<string> codesList = codes.ToList();
             // Only pallets with pallet_status 3 are returned; codes with any other status are left
             // out silently.
-            return Db.Queryable<pack_pallets>().Where(it => codesList.Contains(it.pallet_nbr)&&it.pallet_status==3).ToList();
+            return Db.Queryable<pack_pallets>().Where(it => codesList.Contains(it.pallet_nbr)&&it.pallet_status==(int)PalletStatusEnum.已入库).ToList();
         }
 
         /// <summary>
