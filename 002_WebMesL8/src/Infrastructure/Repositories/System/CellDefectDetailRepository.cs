@@ -27,11 +27,11 @@ namespace WebMes_L8.Infrastructure.Repositories.System
             // Example: 2023-05-01T17:00Z converts to 2023-05-02 01:00 China time, so Time2 becomes
             // "2023-05-02".
             DateTime chinatime =TimeZoneInfo.ConvertTimeFromUtc(time, chinaTimZone);
-            var time2 = chinatime.ToString("yyyy-MM-dd");
+            var chinaDate = chinatime.ToString("yyyy-MM-dd");
             string sql = $@"select * from mes_level2_iface.dbo.cell_defect_detail where _flag = 1 and area_code = @AreaCode and belong_date = @Time 
                         UNION
                         select * from mes_level2_iface.dbo.cell_defect_detail where _flag = 1 and area_code = @AreaCode and belong_date = @Time2";
-            return Db.SqlQueryable<cell_defect_detail>(sql).AddParameters(new { AreaCode = requst.AreaCode, Time = requst.Time, Time2 = time2 }).ToList();
+            return Db.SqlQueryable<cell_defect_detail>(sql).AddParameters(new { AreaCode = requst.AreaCode, Time = requst.Time, Time2 = chinaDate }).ToList();
         }
 
 
