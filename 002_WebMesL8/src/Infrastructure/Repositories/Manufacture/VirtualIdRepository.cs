@@ -77,12 +77,12 @@ and c.wks_id = @wksid
         {
             if (wksId.NotEmpty())
             {
-                string ex = "";
-                if (after != 0) { ex += $" and _created > {after} "; }
+                string filter = "";
+                if (after != 0) { filter += $" and _created > {after} "; }
                 string sql = $@"
 select *
 from virtualid_print_request
-where _flag = 1 and wks_id = @wksid {ex}
+where _flag = 1 and wks_id = @wksid {filter}
 order by _created desc";
                 var conditions = new global::System.Collections.Generic.Dictionary<string, object>()
                 {
@@ -92,25 +92,25 @@ order by _created desc";
             }
             else if (areaCode.NotEmpty())
             {
-                string ex = "";
-                if (after != 0) { ex += $" and r._created > {after} "; }
+                string filter = "";
+                if (after != 0) { filter += $" and r._created > {after} "; }
                 var conditions = new global::System.Collections.Generic.Dictionary<string, object>();
-                if (areaCode.NotEmpty()) { ex += " and w.area_code = @areacode "; conditions.Add("@areacode", areaCode); }
-                if (lineId.NotEmpty()) { ex += " and w.line_id = @lineid "; conditions.Add("@lineid", lineId); }
+                if (areaCode.NotEmpty()) { filter += " and w.area_code = @areacode "; conditions.Add("@areacode", areaCode); }
+                if (lineId.NotEmpty()) { filter += " and w.line_id = @lineid "; conditions.Add("@lineid", lineId); }
                 string sql = $@"
 select r.*
 from virtualid_print_request r 
 inner join config_workstation w on r.wks_id = w.wks_id
-where r._flag = 1 and w.area_code = @areacode {ex}
+where r._flag = 1 and w.area_code = @areacode {filter}
 order by r._created desc
 ";
                 return Query<VirtualIdPrintRequest>(sql, conditions);
             }
             else
             {
-                string ex = "";
-                if (after != 0) { ex += $" and _created > {after} "; }
-                string sql = "select * from virtualid_print_request where _flag = 1 " + ex + " order by _created desc";
+                string filter = "";
+                if (after != 0) { filter += $" and _created > {after} "; }
+                string sql = "select * from virtualid_print_request where _flag = 1 " + filter + " order by _created desc";
                 return Query<VirtualIdPrintRequest>(sql);
             }
         }
