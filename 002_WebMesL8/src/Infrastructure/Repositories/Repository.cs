@@ -147,10 +147,10 @@ namespace WebMes_L8.Infrastructure.Repositories
 
         public IExecute Execute(string sql)
         {
-            var ex = UseSource(source => source.Execute(sql));
-            if (!ex.Success)
-                throw new Exception(ex.Message);
-            return ex;
+            var execute = UseSource(source => source.Execute(sql));
+            if (!execute.Success)
+                throw new Exception(execute.Message);
+            return execute;
         }
 
         /// <summary>
@@ -158,18 +158,18 @@ namespace WebMes_L8.Infrastructure.Repositories
         /// </summary>
         public IExecute Execute(string sql, bool throwEx)
         {
-            var ex = UseSource(source => source.Execute(sql));
-            if (throwEx && !ex.Success)
-                throw new Exception(ex.Message);
-            return ex;
+            var execute = UseSource(source => source.Execute(sql));
+            if (throwEx && !execute.Success)
+                throw new Exception(execute.Message);
+            return execute;
         }
 
         public IExecute Execute(string sql, IEnumerable<IDataParameter> parameters)
         {
-            var ex = UseSource(source => source.Execute(sql, parameters));
-            if (!ex.Success)
-                throw new Exception(ex.Message);
-            return ex;
+            var execute = UseSource(source => source.Execute(sql, parameters));
+            if (!execute.Success)
+                throw new Exception(execute.Message);
+            return execute;
         }
 
         public string Insert<TRecord>(TRecord record)
@@ -333,12 +333,12 @@ namespace WebMes_L8.Infrastructure.Repositories
             // The table, key and flag names come from the model attributes, so only the key value
             // comes from the caller.
             var sql = $"update {table} set {flagField} = {flag} where {keyField} = '{safeKey}'";
-            var ex = Execute(sql);
+            var execute = Execute(sql);
             // Success with zero rows touched means that no record has that key; this returns a
             // message and is not an error.
-            if (ex.Success && ex.Rows < 1)
+            if (execute.Success && execute.Rows < 1)
                 return Lang.KH2(132671L, "未修改任何记录");
-            return ex.Message;
+            return execute.Message;
         }
 
         public object[] Dynamic(string sql)
