@@ -520,12 +520,12 @@ where lot_nbr = '{lotNbr.Escape()}'
 ";
             using (IDbClient client = NewSource())
             {
-                IExecute ex = client.Execute(sql);
-                if (!ex.Success)
+                IExecute execute = client.Execute(sql);
+                if (!execute.Success)
                 {
-                    throw new Exception(ex.Message);
+                    throw new Exception(execute.Message);
                 }
-                if (ex.Rows < 1)
+                if (execute.Rows < 1)
                 {
                     throw new Exception(Lang.KH2(130296, "未找到子批号。【{0}】", lotNbr));
                 }
