@@ -545,13 +545,13 @@ where lot_nbr = '" + lot.Escape() + "' and wks_id = '" + wks.Escape() + @"'
 ";
             using (IDbClient client = NewSource())
             {
-                IExecute exc = client.Execute(sql);
-                if (!exc.Success)
+                IExecute execute = client.Execute(sql);
+                if (!execute.Success)
                 {
-                    throw new Exception(exc.Message);
+                    throw new Exception(execute.Message);
                 }
 
-                if (exc.Rows < 1)
+                if (execute.Rows < 1)
                 {
                     throw new Exception(Lang.KH2(130295, "子批号【{0}】。解绑失败", lot));
                 }
@@ -798,12 +798,12 @@ order by created desc
                         count += value;
                         decimal lot_qty_remaining = qr.Decimal(0, 1);
                         lot_qty_remaining -= value;
-                        IExecute exc = client.Execute($"update pack_material_lot set {field} = {count}, lot_qty_remaining = {lot_qty_remaining} where lot_nbr = '{lotNbr.Escape()}'");
-                        if (!exc.Success)
+                        IExecute execute = client.Execute($"update pack_material_lot set {field} = {count}, lot_qty_remaining = {lot_qty_remaining} where lot_nbr = '{lotNbr.Escape()}'");
+                        if (!execute.Success)
                         {
-                            throw new Exception(exc.Message);
+                            throw new Exception(execute.Message);
                         }
-                        if (exc.Rows < 1)
+                        if (execute.Rows < 1)
                         {
                             throw new Exception(Lang.KH2(130296, "未找到子批号。【{0}】", lotNbr));
                         }
