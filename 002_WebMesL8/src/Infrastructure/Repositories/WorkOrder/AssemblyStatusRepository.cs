@@ -475,24 +475,24 @@ ON 1=1
 
         public DataColumn ExecSpMarkLabelZx(string palletNbr)
         {
-            var d = Db.Ado.UseStoredProcedure().GetDataTable("sp_marklabel4_zx", new { PalletNbr = palletNbr });
-            return d.Columns[0];
+            var table = Db.Ado.UseStoredProcedure().GetDataTable("sp_marklabel4_zx", new { PalletNbr = palletNbr });
+            return table.Columns[0];
         }
         public DataColumn ExecSpMarkLabelJy(string palletNbr)
         {
-            var d = Db.Ado.UseStoredProcedure().GetDataTable("sp_marklabel4_jy", new { PalletNbr = palletNbr });
-            return d.Columns[0];
+            var table = Db.Ado.UseStoredProcedure().GetDataTable("sp_marklabel4_jy", new { PalletNbr = palletNbr });
+            return table.Columns[0];
         }
 
         public DataColumn ExecSpMarkLabelOem(string palletNbr)
         {
-            var d = Db.Ado.UseStoredProcedure().GetDataTable("sp_marklabel4_jy_oem", new { palletNbr = palletNbr, remark = "0" });
-            return d.Columns[0];
+            var table = Db.Ado.UseStoredProcedure().GetDataTable("sp_marklabel4_jy_oem", new { palletNbr = palletNbr, remark = "0" });
+            return table.Columns[0];
         }
         public DataColumn ExecSpMarkLabelRemark(string palletNbr, string remark)
         {
-            var d = Db.Ado.UseStoredProcedure().GetDataTable("sp_marklabel4_jy_oem", new { palletNbr = palletNbr, remark = remark });
-            return d.Columns[0];
+            var table = Db.Ado.UseStoredProcedure().GetDataTable("sp_marklabel4_jy_oem", new { palletNbr = palletNbr, remark = remark });
+            return table.Columns[0];
         }
 
         public object GetMaxSerialNbr(string workOrder, string prefix, string suffix)
