@@ -15,7 +15,7 @@ namespace WebMes_L8.Infrastructure.Interfaces.IManufacture
         /// Finds the single setting that matches family, power, module size, fuse and weight
         /// together.
         /// </summary>
-        nameplate_check ListNameplateCheckByFamily(string family,string power, string module_size, string fuse, string weigh);
+        nameplate_check ListNameplateCheckByFamily(string family,string power, string module_size, string fuse, string weight);
         /// <summary>
         /// Returns every power row for one family and module size.
         /// </summary>
