@@ -32,12 +32,12 @@ namespace WebMes_L8.Infrastructure.Interfaces.IWorkOrder
         /// <summary>
         /// Nameplate lookup by work order, product, family, current grade and power grade.
         /// </summary>
-        List<NameplatePowerGradeConfig> GetNamePlate(string workorder, string product_code, string family_code, string current_grade, string power_gradem);
+        List<NameplatePowerGradeConfig> GetNamePlate(string workorder, string product_code, string family_code, string current_grade, string power_grade);
 
         /// <summary>
         /// The same lookup as GetNamePlate, narrowed further by final grade.
         /// </summary>
-        List<NameplatePowerGradeConfig> GetNamePlateByFinalGrade(string workorder, string product_code, string family_code, string current_grade, string power_gradem, string final_grade);
+        List<NameplatePowerGradeConfig> GetNamePlateByFinalGrade(string workorder, string product_code, string family_code, string current_grade, string power_grade, string final_grade);
 
         /// <summary>
         /// Updates one nameplate power grade setting.
