@@ -209,9 +209,9 @@ namespace WebMes_L8.Infrastructure.Repositories.Preparation
             // Each lot is updated by its own statement. The loop stops and returns false at the
             // first lot that matches no row; lots already debited stay debited unless the
             // surrounding unit of work rolls back.
-            foreach (var a in lotNbrList)
+            foreach (var lotNbr in lotNbrList)
             {
-                if (Db.Ado.ExecuteCommand(sql, new { number = number, lot_nbr = a, workorder = workOrder }) <= 0)
+                if (Db.Ado.ExecuteCommand(sql, new { number = number, lot_nbr = lotNbr, workorder = workOrder }) <= 0)
                 {
                     return false;
                 }
@@ -258,9 +258,9 @@ namespace WebMes_L8.Infrastructure.Repositories.Preparation
 			                SET lot_qty_remaining = lot_qty_remaining + serial_requirement * @number
 			                WHERE lot_nbr = @lot_nbr and  workorder=@workorder";
 
-            foreach (var a in lotNbrList)
+            foreach (var lotNbr in lotNbrList)
             {
-                if(Db.Ado.ExecuteCommand(sql, new { number = number, lot_nbr = a, workorder = workOrder }) <= 0)
+                if(Db.Ado.ExecuteCommand(sql, new { number = number, lot_nbr = lotNbr, workorder = workOrder }) <= 0)
                 {
                     return false;
                 }
