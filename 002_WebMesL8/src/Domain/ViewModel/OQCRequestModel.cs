@@ -721,13 +721,13 @@ namespace WebMes_L8.Domain.ViewModel
         /// <summary>
         /// 返回的编码为小包装箱的排序方式
         /// </summary>
-        public string position_data { get { return modification(zr21000); } }
+        public string position_data { get { return RemoveSpacesAndDigits(zr21000); } }
         /// <summary>
         /// 正则表达式过滤空格和数字
         /// </summary>
         /// <param name="data"></param>
         /// <returns></returns>
-        public string modification(string data)
+        public string RemoveSpacesAndDigits(string data)
         {
             // Null input stays null so that position_data reads as null when zr21000 is unset,
             // rather than throwing from Replace.
