@@ -29,8 +29,8 @@ namespace WebMes_L8.Infrastructure.Repositories.Manufacture
         {
             // When several other serials used this code, only the one with the newest create_date
             // is checked.
-            var UndupInfo = Db.Queryable<wks_SerialSecurityCode_Log>().Where(s => s.SecurityCode == securityCode && s.serial_nbr != serial_nbr).ToList().OrderByDescending(x => x.create_date);
-            var oldcode = UndupInfo.FirstOrDefault();
+            var otherSerialLogs = Db.Queryable<wks_SerialSecurityCode_Log>().Where(s => s.SecurityCode == securityCode && s.serial_nbr != serial_nbr).ToList().OrderByDescending(x => x.create_date);
+            var oldcode = otherSerialLogs.FirstOrDefault();
             if (oldcode.NotNull())
             {
                 // newcode cannot be null here, because oldcode is itself a row of that serial.
