@@ -126,12 +126,12 @@ namespace WebMes_L8
             var list = new List<string>(array.Length);
             foreach (var item in array)
             {
-                string k = item.ToTrim(false);
+                string trimmed = item.ToTrim(false);
                 // Blank pieces after trimming are dropped, so "a,,b" yields two values.
-                if (k.IsEmpty())
+                if (trimmed.IsEmpty())
                     continue;
 
-                list.Add(k);
+                list.Add(trimmed);
             }
 
             return list.ToArray();
