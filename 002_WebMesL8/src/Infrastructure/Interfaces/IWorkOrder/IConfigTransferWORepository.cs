@@ -12,9 +12,9 @@ namespace WebMes_L8.Infrastructure.Interfaces.IWorkOrder
         List<config_transfer_wo> GetList();
 
         /// <summary>
-        /// Despite its name, the parameter is a string filter, not a model object.
+        /// Lists the transfer settings of one work order.
         /// </summary>
-        List<config_transfer_wo> GetDetailList(string model);
+        List<config_transfer_wo> GetDetailList(string workOrder);
 
         /// <summary>
         /// Add returns a count, while update and delete return a string result.

@@ -62,10 +62,10 @@ namespace WebMes_L8.Infrastructure.Repositories.WorkOrder
 
 
 
-        public List<config_transfer_wo> GetDetailList(string model)
+        public List<config_transfer_wo> GetDetailList(string workOrder)
         {
             string sql = "select * from [mes_main].[dbo].[config_transfer_wo] WITH(NOLOCK) where workorder = @workorder";
-            return Db.SqlQueryable<config_transfer_wo>(sql).AddParameters(new { workorder = model }).ToList();
+            return Db.SqlQueryable<config_transfer_wo>(sql).AddParameters(new { workorder = workOrder }).ToList();
 
 
         }
