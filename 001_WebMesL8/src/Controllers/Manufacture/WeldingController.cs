@@ -711,13 +711,13 @@ namespace WebMes_L8.Controllers.Manufacture
                 return Failure(Lang.Line2(130693L, "无效的机台号", Array.Empty<string>()));
             }
 
-            var msg = string.Empty;
+            var vid = string.Empty;
             var userName = this.UserName;
             var areaCode = _laminationService.GetAreaByWks(ICBcode).FirstOrDefault();
-            var vid = _laminationService.FetchIcbData(ICBcode, serialNo, userName, areaCode, ref msg);
-            if (!string.IsNullOrEmpty(msg))
+            var icbMsg = _laminationService.FetchIcbData(ICBcode, serialNo, userName, areaCode, ref vid);
+            if (!string.IsNullOrEmpty(vid))
             {
-                Apewer.Logger.Write("serialNo", Lang.KH2(110643L, "焊接过站", Array.Empty<string>()), Lang.KH2(50617L, "叠层焊接过站", Array.Empty<string>()), Lang.KH2(50618L, "获取到", Array.Empty<string>()) + serialNo + Lang.KH2(80121L, "虚拟Id", Array.Empty<string>()) + msg + ", " + Lang.KH2(50619L, "开始过焊接站点", Array.Empty<string>()));
+                Apewer.Logger.Write("serialNo", Lang.KH2(110643L, "焊接过站", Array.Empty<string>()), Lang.KH2(50617L, "叠层焊接过站", Array.Empty<string>()), Lang.KH2(50618L, "获取到", Array.Empty<string>()) + serialNo + Lang.KH2(80121L, "虚拟Id", Array.Empty<string>()) + vid + ", " + Lang.KH2(50619L, "开始过焊接站点", Array.Empty<string>()));
 
                 //读取配置的长度
                 var len = Config.WeldingWkdIdPrefixLength;
@@ -725,26 +725,26 @@ namespace WebMes_L8.Controllers.Manufacture
                 //根据配置的长度截取虚拟ID为工位ID
                 if (len>0)
                 {
-                    vwksId = msg.Substring(0,Convert.ToInt32(len));
+                    vwksId = vid.Substring(0,Convert.ToInt32(len));
                 }
                 
 
-                var result = _laminationService.WeldVisit(serialNo, msg, vwksId);
+                var result = _laminationService.WeldVisit(serialNo, vid, vwksId);
                 if (!string.IsNullOrEmpty(result))
                 {
                     Apewer.Logger.Write("serialNo", Lang.KH2(110643L, "焊接过站", Array.Empty<string>()), Lang.KH2(50617L, "叠层焊接过站", Array.Empty<string>()), result);
                 }
                 else
                 {
-                    Apewer.Logger.Write("serialNo", Lang.KH2(110643L, "焊接过站", Array.Empty<string>()), Lang.KH2(50617L, "叠层焊接过站", Array.Empty<string>()), Lang.KH2(50618L, "叠层焊接过站", Array.Empty<string>()) + serialNo + Lang.KH2(80121L, "虚拟Id", Array.Empty<string>()) + msg + ", " + Lang.KH2(50619L, "焊接过站成功", Array.Empty<string>()));
+                    Apewer.Logger.Write("serialNo", Lang.KH2(110643L, "焊接过站", Array.Empty<string>()), Lang.KH2(50617L, "叠层焊接过站", Array.Empty<string>()), Lang.KH2(50618L, "叠层焊接过站", Array.Empty<string>()) + serialNo + Lang.KH2(80121L, "虚拟Id", Array.Empty<string>()) + vid + ", " + Lang.KH2(50619L, "焊接过站成功", Array.Empty<string>()));
                 }
 
 
             }
 
-            if (!string.IsNullOrEmpty(vid))
+            if (!string.IsNullOrEmpty(icbMsg))
             {
-                Apewer.Logger.Write("serialNo", Lang.KH2(110720L, "叠层过站", Array.Empty<string>()), Lang.KH2(50620L, "获取虚拟id", Array.Empty<string>()), vid);
+                Apewer.Logger.Write("serialNo", Lang.KH2(110720L, "叠层过站", Array.Empty<string>()), Lang.KH2(50620L, "获取虚拟id", Array.Empty<string>()), icbMsg);
             }
             return Success();
         }
