@@ -713,8 +713,8 @@ namespace WebMes_L8.Controllers.Manufacture
 
             var vid = string.Empty;
             var userName = this.UserName;
-            var areaCode = _laminationService.GetAreaByWks(ICBcode).FirstOrDefault();
-            var icbMsg = _laminationService.FetchIcbData(ICBcode, serialNo, userName, areaCode, ref vid);
+            var areaInfo = _laminationService.GetAreaByWks(ICBcode).FirstOrDefault();
+            var icbMsg = _laminationService.FetchIcbData(ICBcode, serialNo, userName, areaInfo, ref vid);
             if (!string.IsNullOrEmpty(vid))
             {
                 Apewer.Logger.Write("serialNo", Lang.KH2(110643L, "焊接过站", Array.Empty<string>()), Lang.KH2(50617L, "叠层焊接过站", Array.Empty<string>()), Lang.KH2(50618L, "获取到", Array.Empty<string>()) + serialNo + Lang.KH2(80121L, "虚拟Id", Array.Empty<string>()) + vid + ", " + Lang.KH2(50619L, "开始过焊接站点", Array.Empty<string>()));
