@@ -78,8 +78,8 @@ namespace WebMes_L8.Controllers.Report
                                 global::System.IO.Directory.CreateDirectory(p);
                             }
                             var dd = dataList.Find(s => s.Sort== i.process_code);
-                            var dsda = "ftp://" + dd.Address + href;
-                            DownloadFile(filePath, dsda, dd.Address, dd.Account, dd.Password);
+                            var ftpUrl = "ftp://" + dd.Address + href;
+                            DownloadFile(filePath, ftpUrl, dd.Address, dd.Account, dd.Password);
                         }
                     }
                 }
