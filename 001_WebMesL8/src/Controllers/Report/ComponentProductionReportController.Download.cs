@@ -77,9 +77,9 @@ namespace WebMes_L8.Controllers.Report
                             {
                                 global::System.IO.Directory.CreateDirectory(p);
                             }
-                            var dd = dataList.Find(s => s.Sort== i.process_code);
-                            var ftpUrl = "ftp://" + dd.Address + href;
-                            DownloadFile(filePath, ftpUrl, dd.Address, dd.Account, dd.Password);
+                            var ftpSetting = dataList.Find(s => s.Sort== i.process_code);
+                            var ftpUrl = "ftp://" + ftpSetting.Address + href;
+                            DownloadFile(filePath, ftpUrl, ftpSetting.Address, ftpSetting.Account, ftpSetting.Password);
                         }
                     }
                 }
