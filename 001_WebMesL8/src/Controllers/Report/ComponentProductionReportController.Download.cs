@@ -53,7 +53,7 @@ namespace WebMes_L8.Controllers.Report
                 string condition = serials.Replace("\n", "','");
                 string basePath = AppDomain.CurrentDomain.BaseDirectory;
                 List<ELData> data = _componentProductionReportService.GetELInfor(model.elType, model.elSource, model.isList, condition, model.barcodeType, model.isDelegate, model.startTime, model.endTime, model.wksid).ToList();
-                string pathx = basePath + "EL下载" + "/EL_" + DateTime.Now.ToString("yyyyMMddHHmmss");
+                string downloadDir = basePath + "EL下载" + "/EL_" + DateTime.Now.ToString("yyyyMMddHHmmss");
                 foreach (string ser in paramArr)
                 {
                     string ser2 = ser;
@@ -71,8 +71,8 @@ namespace WebMes_L8.Controllers.Report
                             //nomeStr为下载时的文件名字
                             string nomeStr = href.Substring(href.LastIndexOf('/')).Replace("/", "");
                             //文件路径
-                            string filePath = pathx + $"/download/{ser2}" + "/" + nomeStr;
-                            string p = pathx + $"/download/{ser2}";
+                            string filePath = downloadDir + $"/download/{ser2}" + "/" + nomeStr;
+                            string p = downloadDir + $"/download/{ser2}";
                             if (!global::System.IO.Directory.Exists(p))
                             {
                                 global::System.IO.Directory.CreateDirectory(p);
@@ -84,9 +84,9 @@ namespace WebMes_L8.Controllers.Report
                     }
                 }
                 string zipPath = basePath + "EL下载" + "/" + "ELDown" + DateTime.Now.ToString("yyyyMMddHHmmss") + ".zip";
-                new ZipClass().ZipFileFromDirectory(pathx, zipPath, 3);
+                new ZipClass().ZipFileFromDirectory(downloadDir, zipPath, 3);
 
-                if (Directory.Exists(pathx)) Directory.Delete(pathx, true);
+                if (Directory.Exists(downloadDir)) Directory.Delete(downloadDir, true);
                 MemoryStream ms = new MemoryStream();
                 using (FileStream stream = new FileStream(zipPath, FileMode.Open))
                 {
