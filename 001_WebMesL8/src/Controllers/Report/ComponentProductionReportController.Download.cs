@@ -72,10 +72,10 @@ namespace WebMes_L8.Controllers.Report
                             string nomeStr = href.Substring(href.LastIndexOf('/')).Replace("/", "");
                             //文件路径
                             string filePath = downloadDir + $"/download/{ser2}" + "/" + nomeStr;
-                            string p = downloadDir + $"/download/{ser2}";
-                            if (!global::System.IO.Directory.Exists(p))
+                            string serialDir = downloadDir + $"/download/{ser2}";
+                            if (!global::System.IO.Directory.Exists(serialDir))
                             {
-                                global::System.IO.Directory.CreateDirectory(p);
+                                global::System.IO.Directory.CreateDirectory(serialDir);
                             }
                             var ftpSetting = dataList.Find(s => s.Sort== i.process_code);
                             var ftpUrl = "ftp://" + ftpSetting.Address + href;
