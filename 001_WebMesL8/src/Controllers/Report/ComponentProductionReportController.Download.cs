@@ -63,9 +63,9 @@ namespace WebMes_L8.Controllers.Report
                     if (model.barcodeType == "CONTAINER") item = data.FindAll((ELData s) => s.container_nbr == ser2);
                     if (model.barcodeType == "WMSCONTAINER") item = data.FindAll((ELData s) => s.container_nbr == ser2);
                     if (model.barcodeType == "CHKNBR") item = data;
-                    foreach (ELData i in item)
+                    foreach (ELData el in item)
                     {
-                        string href = i.el_path;
+                        string href = el.el_path;
                         if (!string.IsNullOrEmpty(href))
                         {
                             //nomeStr为下载时的文件名字
@@ -77,7 +77,7 @@ namespace WebMes_L8.Controllers.Report
                             {
                                 global::System.IO.Directory.CreateDirectory(serialDir);
                             }
-                            var ftpSetting = dataList.Find(s => s.Sort== i.process_code);
+                            var ftpSetting = dataList.Find(s => s.Sort== el.process_code);
                             var ftpUrl = "ftp://" + ftpSetting.Address + href;
                             DownloadFile(filePath, ftpUrl, ftpSetting.Address, ftpSetting.Account, ftpSetting.Password);
                         }
