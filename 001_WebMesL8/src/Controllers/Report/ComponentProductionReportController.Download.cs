@@ -57,13 +57,13 @@ namespace WebMes_L8.Controllers.Report
                 foreach (string ser in paramArr)
                 {
                     string ser2 = ser;
-                    var item = new List<ELData>();
-                    if (model.barcodeType == "SERIAL") item = data.FindAll((ELData s) => s.serial_nbr == ser2);
-                    if (model.barcodeType == "PALLET") item = data.FindAll((ELData s) => s.pallet_nbr == ser2);
-                    if (model.barcodeType == "CONTAINER") item = data.FindAll((ELData s) => s.container_nbr == ser2);
-                    if (model.barcodeType == "WMSCONTAINER") item = data.FindAll((ELData s) => s.container_nbr == ser2);
-                    if (model.barcodeType == "CHKNBR") item = data;
-                    foreach (ELData el in item)
+                    var rows = new List<ELData>();
+                    if (model.barcodeType == "SERIAL") rows = data.FindAll((ELData s) => s.serial_nbr == ser2);
+                    if (model.barcodeType == "PALLET") rows = data.FindAll((ELData s) => s.pallet_nbr == ser2);
+                    if (model.barcodeType == "CONTAINER") rows = data.FindAll((ELData s) => s.container_nbr == ser2);
+                    if (model.barcodeType == "WMSCONTAINER") rows = data.FindAll((ELData s) => s.container_nbr == ser2);
+                    if (model.barcodeType == "CHKNBR") rows = data;
+                    foreach (ELData el in rows)
                     {
                         string href = el.el_path;
                         if (!string.IsNullOrEmpty(href))
