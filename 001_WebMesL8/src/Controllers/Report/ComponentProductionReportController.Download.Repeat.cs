@@ -505,13 +505,13 @@ namespace WebMes_L8.Controllers.Report
         // 擷取檔案：from ftp/http
 
         [NonAction]
-        public void DownloadFile(string filePath, string fileName, string RemoteHost, string RemoteUser, string RemotePass)
+        public void DownloadFile(string filePath, string url, string RemoteHost, string RemoteUser, string RemotePass)
         {
             try
             {
                 using (FileStream outputStream = new FileStream(filePath, FileMode.Create))
                 {
-                    FtpWebRequest ftpRequest = (FtpWebRequest)WebRequest.Create(new Uri(fileName));
+                    FtpWebRequest ftpRequest = (FtpWebRequest)WebRequest.Create(new Uri(url));
                     ftpRequest.Method = WebRequestMethods.Ftp.DownloadFile;
                     ftpRequest.UseBinary = true;
                     ftpRequest.Credentials = new NetworkCredential(RemoteUser, RemotePass);

@@ -161,12 +161,12 @@ namespace WebMes_L8.Controllers.Report
             return t;
         }
         [NonAction]
-        public void DownloadFile(string filePath, string fileName, string RemoteHost, string RemoteUser, string RemotePass)
+        public void DownloadFile(string filePath, string url, string RemoteHost, string RemoteUser, string RemotePass)
         {
             try
             {
                 using FileStream outputStream = new FileStream(filePath, FileMode.Create);
-                FtpWebRequest request = (FtpWebRequest)WebRequest.Create(new Uri(fileName));
+                FtpWebRequest request = (FtpWebRequest)WebRequest.Create(new Uri(url));
                 request.Method = WebRequestMethods.Ftp.DownloadFile;
                 request.UseBinary = true;
                 request.Credentials = new NetworkCredential(RemoteUser, RemotePass);
