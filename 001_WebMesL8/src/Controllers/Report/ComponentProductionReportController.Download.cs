@@ -230,8 +230,8 @@ namespace WebMes_L8.Controllers.Report
         [Route("api/report/getComponentVerdict")]
         public IActionResult GetComponentVerdictInfo(searchComponentVerdictList model)
         {
-            var ssse = _componentProductionReportService.GetComponentVerdict(model.serial_nbr, model.grade, model.create_date, model.endtime);
-            return Success(ssse);
+            var verdicts = _componentProductionReportService.GetComponentVerdict(model.serial_nbr, model.grade, model.create_date, model.endtime);
+            return Success(verdicts);
         }
     }
 }
