@@ -125,13 +125,13 @@ namespace WebMes_L8.Controllers.Report
         public FileContentResult ExportExcel(List<IVData> dt, string path, string filename, string names)
         {
             DataTable dt2 = ListToDataTable(dt);
-            string[] nbs = names.Split(",");
+            string[] headers = names.Split(",");
             int i = 0;
-            foreach (string top in nbs)
+            foreach (string top in headers)
             {
                 dt2.Columns[i++].ColumnName = top;
             }
-            byte[] file = ExcelExportHelper.ExportExcel(dt2, "", false, nbs.ToArray());
+            byte[] file = ExcelExportHelper.ExportExcel(dt2, "", false, headers.ToArray());
             FileStream sw = new FileStream(path + "/el" + DateTime.Now.ToString("yyyy-MM-dd") + ".xls", FileMode.Create, FileAccess.Write);
             sw.Write(file, 0, file.Length);
             sw.Flush();
