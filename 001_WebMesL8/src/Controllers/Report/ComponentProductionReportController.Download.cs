@@ -127,9 +127,9 @@ namespace WebMes_L8.Controllers.Report
             DataTable dt2 = ListToDataTable(dt);
             string[] headers = names.Split(",");
             int i = 0;
-            foreach (string top in headers)
+            foreach (string header in headers)
             {
-                dt2.Columns[i++].ColumnName = top;
+                dt2.Columns[i++].ColumnName = header;
             }
             byte[] file = ExcelExportHelper.ExportExcel(dt2, "", false, headers.ToArray());
             FileStream sw = new FileStream(path + "/el" + DateTime.Now.ToString("yyyy-MM-dd") + ".xls", FileMode.Create, FileAccess.Write);
