@@ -124,14 +124,14 @@ namespace WebMes_L8.Controllers.Report
         [NonAction]
         public FileContentResult ExportExcel(List<IVData> dt, string path, string filename, string names)
         {
-            DataTable dt2 = ListToDataTable(dt);
+            DataTable table = ListToDataTable(dt);
             string[] headers = names.Split(",");
             int i = 0;
             foreach (string header in headers)
             {
-                dt2.Columns[i++].ColumnName = header;
+                table.Columns[i++].ColumnName = header;
             }
-            byte[] file = ExcelExportHelper.ExportExcel(dt2, "", false, headers.ToArray());
+            byte[] file = ExcelExportHelper.ExportExcel(table, "", false, headers.ToArray());
             FileStream sw = new FileStream(path + "/el" + DateTime.Now.ToString("yyyy-MM-dd") + ".xls", FileMode.Create, FileAccess.Write);
             sw.Write(file, 0, file.Length);
             sw.Flush();
