@@ -122,9 +122,9 @@ namespace WebMes_L8.Controllers.Report
         }
         //下载查询出来的数据（excel）
         [NonAction]
-        public FileContentResult ExportExcel(List<IVData> dt, string path, string filename, string names)
+        public FileContentResult ExportExcel(List<IVData> rows, string path, string filename, string names)
         {
-            DataTable table = ListToDataTable(dt);
+            DataTable table = ListToDataTable(rows);
             string[] headers = names.Split(",");
             int i = 0;
             foreach (string header in headers)
