@@ -132,10 +132,10 @@ namespace WebMes_L8.Controllers.Report
                 table.Columns[i++].ColumnName = header;
             }
             byte[] file = ExcelExportHelper.ExportExcel(table, "", false, headers.ToArray());
-            FileStream sw = new FileStream(path + "/el" + DateTime.Now.ToString("yyyy-MM-dd") + ".xls", FileMode.Create, FileAccess.Write);
-            sw.Write(file, 0, file.Length);
-            sw.Flush();
-            sw.Close();
+            FileStream stream = new FileStream(path + "/el" + DateTime.Now.ToString("yyyy-MM-dd") + ".xls", FileMode.Create, FileAccess.Write);
+            stream.Write(file, 0, file.Length);
+            stream.Flush();
+            stream.Close();
             return File(file, ExcelContentType, path + ".xlsx");
         }
         //支持多样数据(list转datatable)
