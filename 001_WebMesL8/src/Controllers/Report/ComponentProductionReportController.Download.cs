@@ -43,8 +43,8 @@ namespace WebMes_L8.Controllers.Report
                 {
                     return Failure(validationResult.Errors[0].ErrorMessage);
                 }
-                var dataList = _ielTestDataService.GetFtpSetting();
-                if (dataList.Count == 0)
+                var ftpSettings = _ielTestDataService.GetFtpSetting();
+                if (ftpSettings.Count == 0)
                 {
                     return Failure(Lang.KH2(130602L, "未获取服务器配置数据，请检查FTPSetting表"));
                 }
@@ -77,7 +77,7 @@ namespace WebMes_L8.Controllers.Report
                             {
                                 global::System.IO.Directory.CreateDirectory(serialDir);
                             }
-                            var ftpSetting = dataList.Find(s => s.Sort== el.process_code);
+                            var ftpSetting = ftpSettings.Find(s => s.Sort== el.process_code);
                             var ftpUrl = "ftp://" + ftpSetting.Address + href;
                             DownloadFile(filePath, ftpUrl, ftpSetting.Address, ftpSetting.Account, ftpSetting.Password);
                         }
