@@ -60,8 +60,8 @@ namespace WebMes_L8.Controllers.Report
                 }
                 // Each serial has its quotes doubled and the list is joined with "', '", so the
                 // service must add the outer quotes. For example, a and b'c become a', 'b''c.
-                string ss = string.Join("', '", serials.Select(x => x.Replace("'", "''")));
-                ELData[] arr = _componentProductionReportService.GetELInfor(model.elType, model.elSource, model.isList, ss, model.barcodeType, model.isDelegate, model.startTime, model.endTime, model.wksid);
+                string quotedSerials = string.Join("', '", serials.Select(x => x.Replace("'", "''")));
+                ELData[] arr = _componentProductionReportService.GetELInfor(model.elType, model.elSource, model.isList, quotedSerials, model.barcodeType, model.isDelegate, model.startTime, model.endTime, model.wksid);
 
                 //接口调用正常返回日志
                 ApiLog.Received("api/report/ELReportDownByDownloadDog", JsonConvert.SerializeObject(model), "1", ",得到EL下载数据数量:" + arr.Length);
