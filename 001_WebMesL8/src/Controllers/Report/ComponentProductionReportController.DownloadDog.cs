@@ -71,7 +71,7 @@ namespace WebMes_L8.Controllers.Report
                 {
                     serials = arr.Select(x => x.serial_nbr.ToTrim()).Distinct().ToArray();
                 }
-                List<ELData> arr1 = arr.ToList();
+                List<ELData> elList = arr.ToList();
                 // The folder name carries the local time to the second, as EL_yyyyMMddHHmmss.
                 string parentpath = "EL下载\\EL_" + DateTime.Now.ToString("yyyyMMddHHmmss");
                 List<ELdownloaddogModel> lst = new List<ELdownloaddogModel>();
@@ -81,29 +81,29 @@ namespace WebMes_L8.Controllers.Report
                     var models = new List<ELData>();
                     if (model.barcodeType == "SERIAL")
                     {
-                        models = arr1.FindAll(s => s.serial_nbr.ToLower() == ser.ToLower());
+                        models = elList.FindAll(s => s.serial_nbr.ToLower() == ser.ToLower());
                     }
                     if (model.barcodeType == "PALLET")
                     {
-                        models = arr1.FindAll(s => s.pallet_nbr.ToLower() == ser.ToLower());
+                        models = elList.FindAll(s => s.pallet_nbr.ToLower() == ser.ToLower());
                     }
                     if (model.barcodeType == "CONTAINER")
                     {
-                        models = arr1.FindAll(s => s.container_nbr.ToLower() == ser.ToLower());
+                        models = elList.FindAll(s => s.container_nbr.ToLower() == ser.ToLower());
                     }
                     if (model.barcodeType == "WMSCONTAINER")
                     {
-                        models = arr1.FindAll(s => s.container_nbr.ToLower() == ser.ToLower());
+                        models = elList.FindAll(s => s.container_nbr.ToLower() == ser.ToLower());
                     }
                     if (model.barcodeType == "CHKNBR")
                     {
                         // Every row is added once for each input value, and repeats are renamed
                         // below.
-                        models = arr1;
+                        models = elList;
                     }
                     if (model.barcodeType == "WO")
                     {
-                        models = arr1.FindAll(s => s.workorder.ToLower() == ser.ToLower());
+                        models = elList.FindAll(s => s.workorder.ToLower() == ser.ToLower());
                     }
                     foreach (var item in models)
                     {
