@@ -61,17 +61,17 @@ namespace WebMes_L8.Controllers.Report
                 // Each serial has its quotes doubled and the list is joined with "', '", so the
                 // service must add the outer quotes. For example, a and b'c become a', 'b''c.
                 string quotedSerials = string.Join("', '", serials.Select(x => x.Replace("'", "''")));
-                ELData[] arr = _componentProductionReportService.GetELInfor(model.elType, model.elSource, model.isList, quotedSerials, model.barcodeType, model.isDelegate, model.startTime, model.endTime, model.wksid);
+                ELData[] elRows = _componentProductionReportService.GetELInfor(model.elType, model.elSource, model.isList, quotedSerials, model.barcodeType, model.isDelegate, model.startTime, model.endTime, model.wksid);
 
                 //接口调用正常返回日志
-                ApiLog.Received("api/report/ELReportDownByDownloadDog", JsonConvert.SerializeObject(model), "1", ",得到EL下载数据数量:" + arr.Length);
+                ApiLog.Received("api/report/ELReportDownByDownloadDog", JsonConvert.SerializeObject(model), "1", ",得到EL下载数据数量:" + elRows.Length);
                 // With only a time range given, the serial list is rebuilt from the serial numbers
                 // of the returned rows.
                 if (instring.IsEmpty())
                 {
-                    serials = arr.Select(x => x.serial_nbr.ToTrim()).Distinct().ToArray();
+                    serials = elRows.Select(x => x.serial_nbr.ToTrim()).Distinct().ToArray();
                 }
-                List<ELData> elList = arr.ToList();
+                List<ELData> elList = elRows.ToList();
                 // The folder name carries the local time to the second, as EL_yyyyMMddHHmmss.
                 string parentpath = "EL下载\\EL_" + DateTime.Now.ToString("yyyyMMddHHmmss");
                 List<ELdownloaddogModel> lst = new List<ELdownloaddogModel>();
