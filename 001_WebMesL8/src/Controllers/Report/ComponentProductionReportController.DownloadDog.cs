@@ -170,8 +170,8 @@ namespace WebMes_L8.Controllers.Report
                         // The count of earlier identical paths is inserted before every '.' in the
                         // path. The second "x.jpg" becomes "x-1.jpg" and the third becomes
                         // "x-2.jpg".
-                        var ress = listpath.FindAll(s => s == newpath);
-                        int? cout = ress?.Count;
+                        var samePaths = listpath.FindAll(s => s == newpath);
+                        int? cout = samePaths?.Count;
                         listpath.Add(newpath);
                         if (cout != 0)
                         {
