@@ -163,10 +163,10 @@ namespace WebMes_L8.Controllers.Report
 
                         // Without a usable ELHTTPPORT address, a row whose Sort equals the item's
                         // process_code must exist to supply the host.
-                        var ftp1 = ftpSetting.Find(s => s.Sort == item.process_code);
+                        var processFtp = ftpSetting.Find(s => s.Sort == item.process_code);
 
                         //本地下载是一个路径，用于打包
-                        string url = "http://" + (onlyftpaddr == null ? ftp1.Address : onlyftpaddr) + onlyftpport + newshareaddress;
+                        string url = "http://" + (onlyftpaddr == null ? processFtp.Address : onlyftpaddr) + onlyftpport + newshareaddress;
                         // The count of earlier identical paths is inserted before every '.' in the
                         // path. The second "x.jpg" becomes "x-1.jpg" and the third becomes
                         // "x-2.jpg".
