@@ -42,9 +42,9 @@ namespace WebMes_L8.Controllers.Report
                     return Failure(result.Errors[0].ErrorMessage);
                 }
 
-                var sftp = _ielTestDataService.GetFtpSetting();
+                var ftpSetting = _ielTestDataService.GetFtpSetting();
 
-                if (sftp.Count == 0)
+                if (ftpSetting.Count == 0)
                 {
                     return Failure(Lang.KH2(130602, "未获取服务器配置数据，请检查FTPSetting表"));
                 }
@@ -156,7 +156,7 @@ namespace WebMes_L8.Controllers.Report
 
                             string Port = "";
 
-                            var ftp = sftp.Find(s => s.Sort == "ELHTTPPORT");
+                            var ftp = ftpSetting.Find(s => s.Sort == "ELHTTPPORT");
 
                             string Address = null;
 
@@ -170,7 +170,7 @@ namespace WebMes_L8.Controllers.Report
                                 Port = ":" + ftp.Port;
                             }
 
-                            var downport = sftp.Find(s => s.Sort == el.process_code);
+                            var downport = ftpSetting.Find(s => s.Sort == el.process_code);
 
                             //将项目号和子文件夹名称拼接为URL
 
@@ -202,7 +202,7 @@ namespace WebMes_L8.Controllers.Report
                     }
                 }
 
-                return Success(new { data = listurl, address = sftp[0].Address });
+                return Success(new { data = listurl, address = ftpSetting[0].Address });
             }
             catch (Exception)
             {
