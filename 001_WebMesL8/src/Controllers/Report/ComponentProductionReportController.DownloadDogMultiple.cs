@@ -121,7 +121,7 @@ namespace WebMes_L8.Controllers.Report
                         {
                             newpath = newdir + "\\" + el.process_code;
 
-                            var wo = fullpath.Substring(fullpath.LastIndexOf('/')).Replace("/", "");
+                            var fileName = fullpath.Substring(fullpath.LastIndexOf('/')).Replace("/", "");
 
                             if (!string.IsNullOrEmpty(el.container_nbr) && model.barcodeType == "CONTAINER")
                             {
@@ -149,7 +149,7 @@ namespace WebMes_L8.Controllers.Report
                                 string dirName = fullpath.Split('/')[fullpath.Split('/').Length - 2];
                                 newpath += "\\" + dirName;
                             }
-                            newpath = newpath + "\\" + wo;
+                            newpath = newpath + "\\" + fileName;
 
                             string add = string.Join("/", fullpath.Split('/').Select(x => x.EncodeUrl().Replace("+", "%20")).ToArray());
                             add = add.AssureStarts(@"/");
