@@ -151,8 +151,8 @@ namespace WebMes_L8.Controllers.Report
                             }
                             newpath = newpath + "\\" + fileName;
 
-                            string add = string.Join("/", fullpath.Split('/').Select(x => x.EncodeUrl().Replace("+", "%20")).ToArray());
-                            add = add.AssureStarts(@"/");
+                            string sharePath = string.Join("/", fullpath.Split('/').Select(x => x.EncodeUrl().Replace("+", "%20")).ToArray());
+                            sharePath = sharePath.AssureStarts(@"/");
 
                             string Port = "";
 
@@ -174,7 +174,7 @@ namespace WebMes_L8.Controllers.Report
 
                             //将项目号和子文件夹名称拼接为URL
 
-                            var downURL = "http://" + (Address ?? downport.Address) + Port + add;
+                            var downURL = "http://" + (Address ?? downport.Address) + Port + sharePath;
 
                             //是否有相同工位的文件，并添加编号
 
