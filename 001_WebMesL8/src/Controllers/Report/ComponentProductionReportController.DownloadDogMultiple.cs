@@ -170,11 +170,11 @@ namespace WebMes_L8.Controllers.Report
                                 Port = ":" + ftp.Port;
                             }
 
-                            var downport = ftpSetting.Find(s => s.Sort == el.process_code);
+                            var processFtp = ftpSetting.Find(s => s.Sort == el.process_code);
 
                             //将项目号和子文件夹名称拼接为URL
 
-                            var downURL = "http://" + (Address ?? downport.Address) + Port + sharePath;
+                            var downURL = "http://" + (Address ?? processFtp.Address) + Port + sharePath;
 
                             //是否有相同工位的文件，并添加编号
 
