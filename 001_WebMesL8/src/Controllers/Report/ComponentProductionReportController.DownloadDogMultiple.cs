@@ -49,8 +49,8 @@ namespace WebMes_L8.Controllers.Report
                     return Failure(Lang.KH2(130602, "未获取服务器配置数据，请检查FTPSetting表"));
                 }
 
-                var testSplit = (model.inputSerials ?? "").Trim().Replace("\r", "");
-                string[] serials = testSplit.Split(new char[] { '\r', '\n' }).Select(x => x.ToTrim()).Distinct();
+                var inputText = (model.inputSerials ?? "").Trim().Replace("\r", "");
+                string[] serials = inputText.Split(new char[] { '\r', '\n' }).Select(x => x.ToTrim()).Distinct();
                 ApiLog.Received("api/report/ELReportMultipleDownByDownloadDog", Newtonsoft.Json.JsonConvert.SerializeObject(model), "1", "得到查询组件数量" + serials.Length);
 
                 if (serials.IsEmpty())
@@ -65,7 +65,7 @@ namespace WebMes_L8.Controllers.Report
                 ApiLog.Received("api/report/ELReportMultipleDownByDownloadDog", Newtonsoft.Json.JsonConvert.SerializeObject(model), "1", ",得到EL下载数据数量:" + listdata.Length);
 
 
-                if (testSplit.IsEmpty())
+                if (inputText.IsEmpty())
                 {
                     //若输入条件为产线、开始结束时间，需找到对应组件序列号
                     serials = listdata.Select(x => x.serial_nbr.ToTrim()).Distinct().ToArray();
