@@ -179,13 +179,13 @@ namespace WebMes_L8.Controllers.Report
                             //是否有相同工位的文件，并添加编号
 
                             var filter = path_list.FindAll(s => s == newpath);
-                            int? a = filter?.Count;
+                            int? samePathCount = filter?.Count;
                             path_list.Add(newpath);
 
 
-                            if (a != 0)
+                            if (samePathCount != 0)
                             {
-                                newpath = newpath.Replace(".", "-" + a + ".");
+                                newpath = newpath.Replace(".", "-" + samePathCount + ".");
                             }
 
                             ELdownloaddogModel model1 = new ELdownloaddogModel();
