@@ -188,14 +188,14 @@ namespace WebMes_L8.Controllers.Report
                                 newpath = newpath.Replace(".", "-" + samePathCount + ".");
                             }
 
-                            ELdownloaddogModel model1 = new ELdownloaddogModel();
+                            ELdownloaddogModel elModel = new ELdownloaddogModel();
                             {
-                                model1.url = downURL;
-                                model1.size = 0;
-                                model1.path = newpath;
+                                elModel.url = downURL;
+                                elModel.size = 0;
+                                elModel.path = newpath;
                             };
 
-                            listurl.Add(model1);
+                            listurl.Add(elModel);
 
 
                         }
