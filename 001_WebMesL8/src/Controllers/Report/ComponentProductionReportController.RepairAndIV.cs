@@ -25,11 +25,11 @@ namespace WebMes_L8.Controllers.Report
 
             
             var path =   "ftp://"+ftpseting.Address ;
-            var ss = model.inputSerials.Trim().Replace("\r","").Replace("\n","','");
+            var quotedSerials = model.inputSerials.Trim().Replace("\r","").Replace("\n","','");
             var report = new RepairElModel();
              report.pathPrefix= path;
 
-            var list = _componentProductionReportService.GetELInfor(model.elType, model.elSource, model.isList, ss,
+            var list = _componentProductionReportService.GetELInfor(model.elType, model.elSource, model.isList, quotedSerials,
                 model.barcodeType, model.isDelegate,model.startTime,model.endTime,model.wksid);
             report.ELlist = list.Select(x => new ELInfos
             {
@@ -97,9 +97,9 @@ namespace WebMes_L8.Controllers.Report
             {
                 return Failure(validator.Errors[0].ErrorMessage);
             }
-            var ss1 = model.inputSerials.Trim().Replace("\r", "").Replace("\n", "','");
+            var quotedSerials = model.inputSerials.Trim().Replace("\r", "").Replace("\n", "','");
             var report = new ReportResponseModel();
-            var list = _componentProductionReportService.GetIVInfo(model.isList, ss1,
+            var list = _componentProductionReportService.GetIVInfo(model.isList, quotedSerials,
                 model.barcodeType, model.isDelegate,model.isIVMore,model.startTime,model.endTime,model.elType);
             report.IVlist = list;
                ApiLog.Received("mes/lot/getIVReport", Newtonsoft.Json.JsonConvert.SerializeObject(model), "1", "得到IV查询结果数量:" + report.IVlist.Count().ToString());
@@ -120,7 +120,7 @@ namespace WebMes_L8.Controllers.Report
             {
                 return Failure(validator.Errors[0].ErrorMessage);
             }
-            var ss1 = model.inputSerials.Trim().Replace("\r", "").Replace("\n", "','");
+            var quotedSerials = model.inputSerials.Trim().Replace("\r", "").Replace("\n", "','");
            
 
             string exportPath = AppDomain.CurrentDomain.BaseDirectory + "IV_" + DateTime.Now.ToString("yyyy-MM-dd");
@@ -129,7 +129,7 @@ namespace WebMes_L8.Controllers.Report
                 Directory.CreateDirectory(exportPath);
             }
             //生成excel
-            var excelModel = _componentProductionReportService.GetIVInfo(model.isList, ss1,
+            var excelModel = _componentProductionReportService.GetIVInfo(model.isList, quotedSerials,
                 model.barcodeType, model.isDelegate, model.isIVMore, model.startTime, model.endTime, model.elType);
             var list = new BaseService<IVData>().ConvertDynamicToDto(excelModel);
             string headerName = string.Join(",", Lang.KH2(20254, "组件序列号"), Lang.KH2(40181, "托盘号"), Lang.KH2(50179, "报检单号"), Lang.KH2(60075, "柜号"), Lang.KH2(90103, "站点"), Lang.KH2(70010, "测试时间"), Lang.KH2(40532, "Pmax"), Lang.KH2(40904, "IPM"), Lang.KH2(40903, "VPM"), Lang.KH2(40902, "ISC"), Lang.KH2(40901, "VOC"), Lang.KH2(40905, "FF"), Lang.KH2(40628, "订单号"), Lang.KH2(50034, "EL等级"), Lang.KH2(50187, "组件等级"), Lang.KH2(70011, "组件温度"));
@@ -137,7 +137,7 @@ namespace WebMes_L8.Controllers.Report
             {
                 return Failure(Lang.KH2(130746, "未查到数据"));
             }
-            var result = ExportExcel(list, exportPath, ss1, headerName);
+            var result = ExportExcel(list, exportPath, quotedSerials, headerName);
 
             return Success(result);
         }
