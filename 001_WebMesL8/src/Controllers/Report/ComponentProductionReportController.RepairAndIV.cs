@@ -87,10 +87,10 @@ namespace WebMes_L8.Controllers.Report
                 {
                     return Failure(Lang.KH2(130747, "查询时间间隔不能大于7天"));
                 }
-                var ss = _ielTestDataService.GetElSerial(model.startTime, model.endTime, model.elType);
+                var elSerials = _ielTestDataService.GetElSerial(model.startTime, model.endTime, model.elType);
                 model.isList = true;
-                model.inputSerials = ss;
-                ApiLog.Received("api/report/getIVReport", Newtonsoft.Json.JsonConvert.SerializeObject(model), "1", "得到查询组件数量" + ss.Split("\n").Count().ToString());
+                model.inputSerials = elSerials;
+                ApiLog.Received("api/report/getIVReport", Newtonsoft.Json.JsonConvert.SerializeObject(model), "1", "得到查询组件数量" + elSerials.Split("\n").Count().ToString());
             }
             var validator = new GetELReportModelValidator().Validate(model);
             if (!validator.IsValid)
