@@ -92,10 +92,10 @@ namespace WebMes_L8.Controllers.Report
                 model.inputSerials = elSerials;
                 ApiLog.Received("api/report/getIVReport", Newtonsoft.Json.JsonConvert.SerializeObject(model), "1", "得到查询组件数量" + elSerials.Split("\n").Count().ToString());
             }
-            var validator = new GetELReportModelValidator().Validate(model);
-            if (!validator.IsValid)
+            var validationResult = new GetELReportModelValidator().Validate(model);
+            if (!validationResult.IsValid)
             {
-                return Failure(validator.Errors[0].ErrorMessage);
+                return Failure(validationResult.Errors[0].ErrorMessage);
             }
             var quotedSerials = model.inputSerials.Trim().Replace("\r", "").Replace("\n", "','");
             var report = new ReportResponseModel();
@@ -115,10 +115,10 @@ namespace WebMes_L8.Controllers.Report
         [HttpPost, Route("api/report/IVReportDown")]
         public IActionResult GetIVInfoDown(GetELReportModel model)
         {
-            var validator = new GetELReportModelValidator().Validate(model);
-            if (!validator.IsValid)
+            var validationResult = new GetELReportModelValidator().Validate(model);
+            if (!validationResult.IsValid)
             {
-                return Failure(validator.Errors[0].ErrorMessage);
+                return Failure(validationResult.Errors[0].ErrorMessage);
             }
             var quotedSerials = model.inputSerials.Trim().Replace("\r", "").Replace("\n", "','");
            
