@@ -60,9 +60,9 @@ namespace WebMes_L8.Controllers.Report
             string itemsToFind = model.inputSerials.Trim().Replace("\r", "").Replace("\n", "','");
             ReportResponseModel reportResponseModel = new ReportResponseModel();
             reportResponseModel.pathPrefix = pathPrefix;
-            var tempHsitoryVar = (model.elType, model.elSource, model.isList, itemsToFind, model.barcodeType, model.isDelegate, model.startTime, model.endTime, model.wksid);
-            var historyVar = tempHsitoryVar;
-            ELData[] ELdata = _componentProductionReportService.GetELInfor(tempHsitoryVar.elType, tempHsitoryVar.elSource, tempHsitoryVar.isList, tempHsitoryVar.itemsToFind, tempHsitoryVar.barcodeType, tempHsitoryVar.isDelegate, tempHsitoryVar.startTime, tempHsitoryVar.endTime,historyVar.wksid);
+            var elQuery = (model.elType, model.elSource, model.isList, itemsToFind, model.barcodeType, model.isDelegate, model.startTime, model.endTime, model.wksid);
+            var historyVar = elQuery;
+            ELData[] ELdata = _componentProductionReportService.GetELInfor(elQuery.elType, elQuery.elSource, elQuery.isList, elQuery.itemsToFind, elQuery.barcodeType, elQuery.isDelegate, elQuery.startTime, elQuery.endTime,historyVar.wksid);
             reportResponseModel.ELlist = ELdata.ToList();
             ApiLog.Received("api/report/getELReport", JsonConvert.SerializeObject(model), "1", "得到EL查询结果数量:" + reportResponseModel.ELlist.Count().ToString());
             //IV查询结果
