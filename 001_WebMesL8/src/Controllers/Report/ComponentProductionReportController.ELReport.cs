@@ -61,8 +61,8 @@ namespace WebMes_L8.Controllers.Report
             ReportResponseModel reportResponseModel = new ReportResponseModel();
             reportResponseModel.pathPrefix = pathPrefix;
             var elQuery = (model.elType, model.elSource, model.isList, itemsToFind, model.barcodeType, model.isDelegate, model.startTime, model.endTime, model.wksid);
-            var historyVar = elQuery;
-            ELData[] ELdata = _componentProductionReportService.GetELInfor(elQuery.elType, elQuery.elSource, elQuery.isList, elQuery.itemsToFind, elQuery.barcodeType, elQuery.isDelegate, elQuery.startTime, elQuery.endTime,historyVar.wksid);
+            var elQueryCopy = elQuery;
+            ELData[] ELdata = _componentProductionReportService.GetELInfor(elQuery.elType, elQuery.elSource, elQuery.isList, elQuery.itemsToFind, elQuery.barcodeType, elQuery.isDelegate, elQuery.startTime, elQuery.endTime,elQueryCopy.wksid);
             reportResponseModel.ELlist = ELdata.ToList();
             ApiLog.Received("api/report/getELReport", JsonConvert.SerializeObject(model), "1", "得到EL查询结果数量:" + reportResponseModel.ELlist.Count().ToString());
             //IV查询结果
