@@ -74,14 +74,14 @@ namespace WebMes_L8.Controllers.WorkOrder
                 }
 
                 int serialProcessIdx = (workorderJson.serial_process_idx.HasValue ? workorderJson.serial_process_idx.Value : 0);    
-                int bidx = (workorderJson.wo_process_idx.HasValue ? workorderJson.wo_process_idx.Value : 0);
+                int woProcessIdx = (workorderJson.wo_process_idx.HasValue ? workorderJson.wo_process_idx.Value : 0);
 
                 //若站点工艺顺序 大于或等于 条码工艺顺序报错
-                if (serialProcessIdx + 1 > bidx)
+                if (serialProcessIdx + 1 > woProcessIdx)
                 {
                     return Failure(Lang.KH2(130773, "当前站点已过站，请不要重复过站"));
                 }
-                if (serialProcessIdx + 1 < bidx)
+                if (serialProcessIdx + 1 < woProcessIdx)
                 {
                     return Failure(Lang.KH2(130770, "不可跳跃过站，请检查"));
                 }
