@@ -148,8 +148,8 @@ namespace WebMes_L8.Controllers
         {
             // If afterId or beforeId is missing, it binds to 0. Both bounds are passed through
             // unchanged.
-            var beforeutoVisit = _ielTestDataService.QueryAutoVisit(wksId, afterId, beforeId);
-            return Success(beforeutoVisit);
+            var autoVisits = _ielTestDataService.QueryAutoVisit(wksId, afterId, beforeId);
+            return Success(autoVisits);
         }
   
     }
