@@ -296,8 +296,8 @@ namespace WebMes_L8.Controllers.Report
         [HttpGet, Route("api/dianziDataQueryNew/queryAllImage")]
         public IActionResult QueryAllImage(string serialNum)
         {
-            var sres= _componentProductionReportService.QueryAllImage(serialNum);
-            return Success(sres);
+            var images= _componentProductionReportService.QueryAllImage(serialNum);
+            return Success(images);
         }
 
 
