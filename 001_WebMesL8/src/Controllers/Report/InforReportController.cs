@@ -256,9 +256,9 @@ namespace WebMes_L8.Controllers.Report
                 return Failure(Lang.KH2(132075L, "请输入序列号"));
             }
 
-            var percentDefect = _componentProductionReportService.GetSerialCard(mode.SerialNum);
+            var serialCard = _componentProductionReportService.GetSerialCard(mode.SerialNum);
 
-            return Success(percentDefect);
+            return Success(serialCard);
         }
 
 
@@ -273,9 +273,9 @@ namespace WebMes_L8.Controllers.Report
                 return Failure(Lang.KH2(132075L, "请输入序列号"));
             }
 
-            var percentDefect = _componentProductionReportService.GetSerialData(mode.SerialNum);
+            var serialData = _componentProductionReportService.GetSerialData(mode.SerialNum);
 
-            return Success(percentDefect);
+            return Success(serialData);
         }
 
 
