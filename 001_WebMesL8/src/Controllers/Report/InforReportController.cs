@@ -808,8 +808,8 @@ namespace WebMes_L8.Controllers.Report
                     return Failure("请选择车间、时间再进行查询。");
                 }
                 var userName = UserName;
-                var effectRow = _componentProductionReportService.ListGetCellDefectDetail(requst, userName);
-                return Success(effectRow);
+                var details = _componentProductionReportService.ListGetCellDefectDetail(requst, userName);
+                return Success(details);
             }
             catch (Exception ex)
             {
