@@ -160,12 +160,12 @@ namespace WebMes_L8.Controllers.Report
                 // All rows go to the service in one SaveData call, and only a true result counts
                 // as success. A sheet with no usable rows still reaches the service with an empty
                 // list.
-                bool row = _componentProductionReportService.SaveData(oes);
+                bool saved = _componentProductionReportService.SaveData(oes);
                 stream.Flush();
 
-                if (row)
+                if (saved)
                 {
-                    return Success(row);
+                    return Success(saved);
                 }
 
                 return Failure(Lang.KH2(132011L, "保存失败", Array.Empty<string>()));
