@@ -241,10 +241,10 @@ namespace WebMes_L8.Controllers.Production
                 // This block runs only when the module has defects and a vid.
                 if (zB.Count > 0 && !string.IsNullOrEmpty(vid))
                 {
-                    var db = _repairService.GetDhQcVisit(vid);
+                    var dhQcVisits = _repairService.GetDhQcVisit(vid);
                     // A manual re-judgement record, when present, replaces the machine defect
                     // list, and only its first result is shown.
-                    if (db.Count == 0)
+                    if (dhQcVisits.Count == 0)
                     {
                         var qcData = _repairService.GetDhDefects(vid);
                         if (qcData.Count > 0)
@@ -257,7 +257,7 @@ namespace WebMes_L8.Controllers.Production
                     }
                     else
                     {
-                        response.DHBadInfomation = "叠焊人工复判" + db.FirstOrDefault().result;
+                        response.DHBadInfomation = "叠焊人工复判" + dhQcVisits.FirstOrDefault().result;
                     }
                 }
             }
