@@ -237,9 +237,9 @@ namespace WebMes_L8.Controllers.Production
             {
                 var vid = result.vid;
 
-                var zB = badInfo;
+                var repairDefects = badInfo;
                 // This block runs only when the module has defects and a vid.
-                if (zB.Count > 0 && !string.IsNullOrEmpty(vid))
+                if (repairDefects.Count > 0 && !string.IsNullOrEmpty(vid))
                 {
                     var dhQcVisits = _repairService.GetDhQcVisit(vid);
                     // A manual re-judgement record, when present, replaces the machine defect
