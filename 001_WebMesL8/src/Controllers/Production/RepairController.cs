@@ -303,11 +303,11 @@ namespace WebMes_L8.Controllers.Production
                     // the URL path.
                     string urlPath = picurl.Split('/').Select(x => x.EncodeUrl().Replace("+", "%20")).ToArray().Join("/");
                     urlPath = Apewer.TextUtility.AssureStarts(urlPath, "/", true);//组成图片地址
-                    List<dynamic> sss = _ielTestDataService.GetFtpSetting();
+                    List<dynamic> ftpSettings = _ielTestDataService.GetFtpSetting();
 
                     // An empty settings table fails the whole request, even after the defect text
                     // has been built.
-                    if (sss.Count == 0)
+                    if (ftpSettings.Count == 0)
                     {
                         return Failure(Lang.标("未获取服务器配置数据，请检查FTPSetting表"));
                     }
@@ -315,7 +315,7 @@ namespace WebMes_L8.Controllers.Production
                     var port = "";
                     // The ELHTTPPORT row is the only source of the port; without it the URL
                     // carries no port. Its Address is used for every image type unless it is "-".
-                    var httpPort = sss.Find(s => s.Sort == "ELHTTPPORT");
+                    var httpPort = ftpSettings.Find(s => s.Sort == "ELHTTPPORT");
                     if (httpPort != null)
                     {
                         port = ":" + httpPort.Port;//图片端口
@@ -323,7 +323,7 @@ namespace WebMes_L8.Controllers.Production
                     if (httpPort != null && httpPort.Address != "-")
                         ftpip = httpPort.Address;
                     else //未配置统一地址时，取对应类型的地址
-                        ftpip = sss.Find(s => s.Sort == type).Address;
+                        ftpip = ftpSettings.Find(s => s.Sort == type).Address;
 
                     var resultt = "http://" + ftpip + port + urlPath;
 
@@ -388,15 +388,15 @@ namespace WebMes_L8.Controllers.Production
 
                     string urlPath = picurl.Split('/').Select(x => x.EncodeUrl().Replace("+", "%20")).ToArray().Join("/");
                     urlPath = Apewer.TextUtility.AssureStarts(urlPath, "/", true);//组成图片地址
-                    List<dynamic> sss = _ielTestDataService.GetFtpSetting();
+                    List<dynamic> ftpSettings = _ielTestDataService.GetFtpSetting();
 
-                    if (sss.Count == 0)
+                    if (ftpSettings.Count == 0)
                     {
                         return Failure(Lang.标("未获取服务器配置数据，请检查FTPSetting表"));
                     }
                     var ftpip = "";
                     var port = "";
-                    var httpPort = sss.Find(s => s.Sort == "ELHTTPPORT");
+                    var httpPort = ftpSettings.Find(s => s.Sort == "ELHTTPPORT");
                     if (httpPort != null)
                     {
                         port = ":" + httpPort.Port;//图片端口
@@ -404,7 +404,7 @@ namespace WebMes_L8.Controllers.Production
                     if (httpPort != null && httpPort.Address != "-")
                         ftpip = httpPort.Address;
                     else //未配置统一地址时，取对应类型的地址
-                        ftpip = sss.Find(s => s.Sort == type).Address;
+                        ftpip = ftpSettings.Find(s => s.Sort == type).Address;
 
                     var resultt = "http://" + ftpip + port + urlPath;
 
