@@ -325,18 +325,18 @@ namespace WebMes_L8.Controllers.Production
                     else //未配置统一地址时，取对应类型的地址
                         ftpip = ftpSettings.Find(s => s.Sort == type).Address;
 
-                    var resultt = "http://" + ftpip + port + urlPath;
+                    var picAddress = "http://" + ftpip + port + urlPath;
 
                     switch (type)
                     {
                         case "QEL":
-                            response.PicUrl.QEL = resultt;
+                            response.PicUrl.QEL = picAddress;
                             break;
                         case "ZWG":
-                            response.PicUrl.ZWG = resultt;
+                            response.PicUrl.ZWG = picAddress;
                             break;
                         case "FWG":
-                            response.PicUrl.FWG = resultt;
+                            response.PicUrl.FWG = picAddress;
                             break;
                     }
                 }
@@ -406,15 +406,15 @@ namespace WebMes_L8.Controllers.Production
                     else //未配置统一地址时，取对应类型的地址
                         ftpip = ftpSettings.Find(s => s.Sort == type).Address;
 
-                    var resultt = "http://" + ftpip + port + urlPath;
+                    var picAddress = "http://" + ftpip + port + urlPath;
 
                     switch (type)
                     {
                         case "CYHLCHECKZUPLOAD":
-                            response.PicUrl.ZWG = resultt;
+                            response.PicUrl.ZWG = picAddress;
                             break;
                         case "CYHLCHECKFUPLOAD":
-                            response.PicUrl.FWG = resultt;
+                            response.PicUrl.FWG = picAddress;
                             break;
                     }
                 }
