@@ -37,11 +37,11 @@ namespace WebMes_L8.Controllers.Inspection
         /// any other list is wrapped in a JsonResult, and an exception becomes a failure carrying
         /// its message.
         /// </summary>
-        private IActionResult Json(List<object> func)
+        private IActionResult Json(List<object> list)
         {
             try
             {
-                var result = func;
+                var result = list;
 
                 if (result == null)
                 {

@@ -24,11 +24,11 @@ namespace WebMes_L8.Controllers.Inspection
         /// the list is serialized as is. The catch only covers building the JsonResult, not
         /// producing the list.
         /// </summary>
-        private IActionResult Json(List<object> func)
+        private IActionResult Json(List<object> list)
         {
             try
             {
-                var c = func;
+                var c = list;
                 if (c == null)
                 {
                     return Failure("系统错误，请联系技术支持部门。");
