@@ -28,12 +28,12 @@ namespace WebMes_L8.Controllers.Inspection
         {
             try
             {
-                var c = list;
-                if (c == null)
+                var result = list;
+                if (result == null)
                 {
                     return Failure("系统错误，请联系技术支持部门。");
                 }
-                return new JsonResult(c);
+                return new JsonResult(result);
             }
             catch (Exception e)
             {
