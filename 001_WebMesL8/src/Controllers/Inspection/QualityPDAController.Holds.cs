@@ -28,9 +28,9 @@ namespace WebMes_L8.Controllers.Inspection
             // The posted body is bound as object, so it is turned back into JSON text and parsed
             // dynamically; a missing holdInfo or module field fails only at runtime.
             var pareent = Convert.ToString(para);
-            dynamic moudle = JsonConvert.DeserializeObject(pareent);
-            string module = moudle.holdInfo.module;
-            dynamic holdInfo1 = moudle.holdInfo;//新增数据的内容
+            dynamic json = JsonConvert.DeserializeObject(pareent);
+            string module = json.holdInfo.module;
+            dynamic holdInfo1 = json.holdInfo;//新增数据的内容
                                                 //待审核
             holdInfo1.serial_status = "H";
             // Server local time is stamped, overriding any create_time the device sent.
