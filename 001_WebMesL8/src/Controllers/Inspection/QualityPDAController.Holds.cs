@@ -27,8 +27,8 @@ namespace WebMes_L8.Controllers.Inspection
         {
             // The posted body is bound as object, so it is turned back into JSON text and parsed
             // dynamically; a missing holdInfo or module field fails only at runtime.
-            var pareent = Convert.ToString(para);
-            dynamic json = JsonConvert.DeserializeObject(pareent);
+            var bodyText = Convert.ToString(para);
+            dynamic json = JsonConvert.DeserializeObject(bodyText);
             string module = json.holdInfo.module;
             dynamic holdInfo1 = json.holdInfo;//新增数据的内容
                                                 //待审核
