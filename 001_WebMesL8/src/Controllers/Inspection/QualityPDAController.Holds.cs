@@ -40,10 +40,10 @@ namespace WebMes_L8.Controllers.Inspection
             // Empty string rather than null, so the record is saved with no operator.
             holdInfo1.operators = "";
             holdInfo1.wks_id = "QC";//默认都是QC部门
-            dynamic dsAdd = _qualityPDAService.holds(module, holdInfo1);
+            dynamic rowCount = _qualityPDAService.holds(module, holdInfo1);
 
             // The batch updates the module and inserts the hold record: two rows when both were written.
-            if (dsAdd == 2)
+            if (rowCount == 2)
             {
                 return new JsonResult(new { message = "success" });
             }
