@@ -39,10 +39,10 @@ namespace WebMes_L8.Controllers.Inspection
             }
             // Only the first row is used when several match.
             releaseInfo.finalGrade = data[0].final_grade;
-            dynamic op = _qualityPDAService.Release(module, releaseInfo);
+            dynamic rowCount = _qualityPDAService.Release(module, releaseInfo);
             // The batch writes three rows (status, grades, release record); any other count is returned
             // as a plain fail.
-            if(op == 3) {
+            if(rowCount == 3) {
                 return new JsonResult(new { state = "success" });
             } else {
                 return new JsonResult(new { state = "fail" });
