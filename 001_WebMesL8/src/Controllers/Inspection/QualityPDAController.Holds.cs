@@ -30,17 +30,17 @@ namespace WebMes_L8.Controllers.Inspection
             var bodyText = Convert.ToString(para);
             dynamic json = JsonConvert.DeserializeObject(bodyText);
             string module = json.holdInfo.module;
-            dynamic holdInfo1 = json.holdInfo;//新增数据的内容
+            dynamic holdInfo = json.holdInfo;//新增数据的内容
                                                 //待审核
-            holdInfo1.serial_status = "H";
+            holdInfo.serial_status = "H";
             // Server local time is stamped, overriding any create_time the device sent.
-            holdInfo1.create_time = DateTime.Now;
+            holdInfo.create_time = DateTime.Now;
             //PQC,未区分
-            holdInfo1.visit_type = "H";
+            holdInfo.visit_type = "H";
             // Empty string rather than null, so the record is saved with no operator.
-            holdInfo1.operators = "";
-            holdInfo1.wks_id = "QC";//默认都是QC部门
-            dynamic rowCount = _qualityPDAService.holds(module, holdInfo1);
+            holdInfo.operators = "";
+            holdInfo.wks_id = "QC";//默认都是QC部门
+            dynamic rowCount = _qualityPDAService.holds(module, holdInfo);
 
             // The batch updates the module and inserts the hold record: two rows when both were written.
             if (rowCount == 2)
