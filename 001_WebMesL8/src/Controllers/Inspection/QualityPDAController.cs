@@ -50,10 +50,10 @@ namespace WebMes_L8.Controllers.Inspection
         public IActionResult ModuleInfo(object para)
         {
             // The body arrives as an untyped object; it is turned back into JSON text and reparsed
-            // so its properties can be read dynamically. If "module" is absent, symbol.module is
+            // so its properties can be read dynamically. If "module" is absent, request.module is
             // null and Convert.ToString yields an empty string, which is passed on as is.
-            dynamic symbol = JsonConvert.DeserializeObject(Convert.ToString(para));
-            string Module = Convert.ToString(symbol.module);  //组件号
+            dynamic request = JsonConvert.DeserializeObject(Convert.ToString(para));
+            string Module = Convert.ToString(request.module);  //组件号
             return new JsonResult(_qualityPDAService.ModuleInfo(Module));
         }
 
@@ -66,8 +66,8 @@ namespace WebMes_L8.Controllers.Inspection
         [Route("api/ModuleInfoTwo/ModuleInfoTwo")]
         public IActionResult ModuleInfoTwo(object para)
         {
-            dynamic symbol = JsonConvert.DeserializeObject(Convert.ToString(para));
-            string Module = Convert.ToString(symbol.module);  //组件号
+            dynamic request = JsonConvert.DeserializeObject(Convert.ToString(para));
+            string Module = Convert.ToString(request.module);  //组件号
             return new JsonResult(_qualityPDAService.ModuleInfoTwo(Module));
         }
         /// <summary>
@@ -77,10 +77,10 @@ namespace WebMes_L8.Controllers.Inspection
         [Route("api/ModuleInfo/IvElInfo")]
         public IActionResult IvElInfo(object para)
         {
-            dynamic symbol = JsonConvert.DeserializeObject(Convert.ToString(para));
+            dynamic request = JsonConvert.DeserializeObject(Convert.ToString(para));
             // Reads the "serial" property, not "module", so callers of this route must send that
             // key.
-            string _serial = Convert.ToString(symbol.serial);//组件号
+            string _serial = Convert.ToString(request.serial);//组件号
             return new JsonResult(_qualityPDAService.IvElInfo(_serial));
         }
     }
