@@ -39,32 +39,32 @@ namespace WebMes_L8.Controllers
 
             using (var mes = Config.MesMain())
             {
-                var code = mes.Query(commandText);
-                if (!code.Success)
+                var query = mes.Query(commandText);
+                if (!query.Success)
                 {
-                    Apewer.Logger.Write("RFID", "GetTagInfo", "Error", logPrefix, code.Message);
-                    return Failure(code.Message);
+                    Apewer.Logger.Write("RFID", "GetTagInfo", "Error", logPrefix, query.Message);
+                    return Failure(query.Message);
                 }
 
-                if (code.Rows < 1)
+                if (query.Rows < 1)
                 {
                     Apewer.Logger.Write("RFID", "GetTagInfo", "Error", logPrefix, "查询的组件序列号不存在。");
                     return Failure("查询的组件序列号不存在。");
                 }
 
-                var m = code.Text(0, "ModuleID");
-                var t = code.Text(0, "Product_Type");
-                var pmax = code.Double(0, "pmax");
-                var voc = code.Double(0, "voc");
-                var isc = code.Double(0, "isc");
-                var vm = code.Double(0, "vpm");
-                var im = code.Double(0, "ipm");
-                var ff = code.Double(0, "ff");
+                var m = query.Text(0, "ModuleID");
+                var t = query.Text(0, "Product_Type");
+                var pmax = query.Double(0, "pmax");
+                var voc = query.Double(0, "voc");
+                var isc = query.Double(0, "isc");
+                var vm = query.Double(0, "vpm");
+                var im = query.Double(0, "ipm");
+                var ff = query.Double(0, "ff");
 
-                var module = code.DateTime(0, "ModuleDate");
+                var module = query.DateTime(0, "ModuleDate");
                 var moduleDate = module == null ? null : global::Extensions.Lucid(module.Value, true, true, true, false);
 
-                var cell = code.DateTime(0, "CellDate");
+                var cell = query.DateTime(0, "CellDate");
                 var cellDate = cell == null ? null : global::Extensions.Lucid(cell.Value.AddMonths(month), true, true, true, false);
 
                 var result = new
