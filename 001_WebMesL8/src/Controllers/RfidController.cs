@@ -52,7 +52,7 @@ namespace WebMes_L8.Controllers
                     return Failure("查询的组件序列号不存在。");
                 }
 
-                var m = query.Text(0, "ModuleID");
+                var moduleId = query.Text(0, "ModuleID");
                 var t = query.Text(0, "Product_Type");
                 var pmax = query.Double(0, "pmax");
                 var voc = query.Double(0, "voc");
@@ -69,7 +69,7 @@ namespace WebMes_L8.Controllers
 
                 var result = new
                 {
-                    moduleID = m,
+                    moduleID = moduleId,
                     product_Type = t,
                     pmax,
                     voc,
