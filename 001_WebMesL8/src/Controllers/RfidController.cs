@@ -53,7 +53,7 @@ namespace WebMes_L8.Controllers
                 }
 
                 var moduleId = query.Text(0, "ModuleID");
-                var t = query.Text(0, "Product_Type");
+                var productType = query.Text(0, "Product_Type");
                 var pmax = query.Double(0, "pmax");
                 var voc = query.Double(0, "voc");
                 var isc = query.Double(0, "isc");
@@ -70,7 +70,7 @@ namespace WebMes_L8.Controllers
                 var result = new
                 {
                     moduleID = moduleId,
-                    product_Type = t,
+                    product_Type = productType,
                     pmax,
                     voc,
                     isc,
