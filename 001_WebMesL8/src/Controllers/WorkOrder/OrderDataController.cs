@@ -90,10 +90,10 @@ namespace WebMes_L8.Controllers.WorkOrder
             {
                 // The service returns null or empty on success and otherwise the error text, which
                 // is sent to the client unchanged.
-                var isSuccess = this._orderDataService.AddOrderData(model);
-                if (!string.IsNullOrEmpty(isSuccess))
+                var error = this._orderDataService.AddOrderData(model);
+                if (!string.IsNullOrEmpty(error))
                 {
-                    return Failure(isSuccess);
+                    return Failure(error);
                 }
                 // A successful add replies with the sales-order number taken from the request, not
                 // a generated key.
@@ -120,10 +120,10 @@ namespace WebMes_L8.Controllers.WorkOrder
             try
             {
                 // Same contract as AddOrderData: any non-empty string is a failure message.
-                var isSuccess = _orderDataService.UpdateOrderData(model);
-                if (!string.IsNullOrEmpty(isSuccess))
+                var error = _orderDataService.UpdateOrderData(model);
+                if (!string.IsNullOrEmpty(error))
                 {
-                    return Failure(isSuccess);
+                    return Failure(error);
                 }
                 // Replies with the Id taken from the request model.
                 return Success(model.Id);
@@ -147,10 +147,10 @@ namespace WebMes_L8.Controllers.WorkOrder
             try
             {
                 // Same contract as AddOrderData: any non-empty string is a failure message.
-                var isSuccess = this._orderDataService.DeleteOrderData(model);
-                if (!string.IsNullOrEmpty(isSuccess))
+                var error = this._orderDataService.DeleteOrderData(model);
+                if (!string.IsNullOrEmpty(error))
                 {
-                    return Failure(isSuccess);
+                    return Failure(error);
                 }
                 // Delete has nothing to return, so success carries an empty string.
                 return Success("");
