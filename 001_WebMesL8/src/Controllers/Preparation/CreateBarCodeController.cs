@@ -354,11 +354,11 @@ namespace WebMes_L8.Controllers.Preparation
                 {
                     return Failure("未获取到有效条码");
                 }
-                var msg = _createBarCodeService.DisableSN(request);
+                var disabledCount = _createBarCodeService.DisableSN(request);
                 // The service returns a number. Any value above zero counts as success and is sent
                 // back as the payload, while zero or a negative value gives the retry message.
-                if (msg > 0)
-                    return Success(msg);
+                if (disabledCount > 0)
+                    return Success(disabledCount);
                 else
                 {
                     return Failure("禁用失败,请重试");
