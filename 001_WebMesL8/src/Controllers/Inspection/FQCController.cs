@@ -140,8 +140,8 @@ namespace WebMes_L8.Controllers.Inspection
                     }
                 }
 
-                int nextWoksId = _passingStationService.GetPassWorkstationVisit(request.wksId, Convert.ToByte(request.shiftType), Convert.ToDateTime(request.ClassTime));
-                return Success(nextWoksId);
+                int passNumber = _passingStationService.GetPassWorkstationVisit(request.wksId, Convert.ToByte(request.shiftType), Convert.ToDateTime(request.ClassTime));
+                return Success(passNumber);
             }
             catch (Exception ex)
             {
