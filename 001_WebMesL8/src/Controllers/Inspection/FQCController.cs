@@ -163,11 +163,11 @@ namespace WebMes_L8.Controllers.Inspection
             _unitOfWork.BeginTran();
             try
             {
-                string isNormal = _fullInspectionService.CheckSerial(req.serialNo, "Normal");
-                if (!String.IsNullOrEmpty(isNormal))
+                string serialRecipeMsg = _fullInspectionService.CheckSerial(req.serialNo, "Normal");
+                if (!String.IsNullOrEmpty(serialRecipeMsg))
                 {
                     _unitOfWork.RollBackTran();
-                    return Failure(isNormal);
+                    return Failure(serialRecipeMsg);
                 }
                 string printData = _fullInspectionService.CheckCurrent(req.serialNo);
                 if (String.IsNullOrEmpty(printData))
