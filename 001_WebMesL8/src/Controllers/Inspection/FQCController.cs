@@ -57,12 +57,12 @@ namespace WebMes_L8.Controllers.Inspection
             var actionCode = _fQCService.GetActionByCode(mode.code);
             if(actionCode == null)
             {
-                var code = _fQCService.GetDefectByCode(mode.code);
-                if(code == null)
+                var defect = _fQCService.GetDefectByCode(mode.code);
+                if(defect == null)
                 {
                     return Failure("无效的输入");
                 }
-                return Success(code);
+                return Success(defect);
             }
             if(actionCode.action_desc != "SAVE")
             {
