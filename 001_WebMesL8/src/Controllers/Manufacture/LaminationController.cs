@@ -228,7 +228,7 @@ namespace WebMes_L8.Controllers.Manufacture
                 // time.
                 var sPassedQty = _passingStationService.GetPassWorkstationVisit(model.WksId, Convert.ToByte(model.ShiftType), Convert.ToDateTime(model.ClassTime));
 
-                var stuff_num = _passingStationService.GetInfoBySerial(model.SerialNo).FirstOrDefault();
+                var productInfo = _passingStationService.GetInfoBySerial(model.SerialNo).FirstOrDefault();
 
                 var recordList = _passingStationService.GetRecordBySerial(model.SerialNo);
 
@@ -251,7 +251,7 @@ namespace WebMes_L8.Controllers.Manufacture
                 // shift give 42.
                 responseObj.PassNum = sPassedQty + 1;
                 responseObj.WorkOrder = checkResponse.VWo;
-                responseObj.ProductInfo = stuff_num;
+                responseObj.ProductInfo = productInfo;
                 responseObj.RecordList = recordList;
                 responseObj.WeddingMsg = WeddingMsg;
                 responseObj.IcbMsg = icbMsg;
