@@ -500,17 +500,17 @@ namespace WebMes_L8.Controllers.Manufacture
         [Route("api/lamination/GetLotData")]
         public IActionResult changeLot(visitlogRequet requet)
         {
-            List<dynamic> obj = _laminationService.GetWoBomNew(requet.lotNo);
+            List<dynamic> bomRows = _laminationService.GetWoBomNew(requet.lotNo);
             // Without BOM rows there is no work order to read the lot list from, so this fails
             // early.
-            if (obj.Count == 0)
+            if (bomRows.Count == 0)
             {
                 return Failure(Lang.KH2(130665, "未获取到子批次工单BOM信息"));
             }
             // The first BOM row's work order decides which lots are listed.
-            List<LotListModel> lotdata = _laminationService.GetLotList(obj.FirstOrDefault().workorder);
+            List<LotListModel> lotdata = _laminationService.GetLotList(bomRows.FirstOrDefault().workorder);
             // wksId is null when the work order has no lots.
-            var res = new { bomlist = obj, Lotlist = lotdata, wksId = lotdata.FirstOrDefault()?.wks_id, workorder = obj.FirstOrDefault()?.workorder };
+            var res = new { bomlist = bomRows, Lotlist = lotdata, wksId = lotdata.FirstOrDefault()?.wks_id, workorder = bomRows.FirstOrDefault()?.workorder };
             return Success(res);
            
         }
