@@ -38,8 +38,8 @@ namespace WebMes_L8.Controllers
                     // Whitespace-only ids still pass through.
                     return Failure(Lang.KH2(130702L, "请传入机台编码"));
                 }
-                var IList = _IapplyStoreService.GetApplyRule(wksId);
-                return Success(IList);
+                var rule = _IapplyStoreService.GetApplyRule(wksId);
+                return Success(rule);
             }
             catch (Exception ex)
             {
