@@ -64,12 +64,12 @@ namespace WebMes_L8.Controllers
                 }
                 // The rule string is passed through unchecked and may be null. The current user is
                 // recorded as the updater.
-                var IList = _IapplyStoreService.UpdateApplyRule(wksId, rule, useName);
+                var updated = _IapplyStoreService.UpdateApplyRule(wksId, rule, useName);
                 // UpdateApplyRule returns a bool. When it is false the caller gets a failure
                 // message and not Success(false), so Success here always carries true.
-                if (!IList)
+                if (!updated)
                     return Failure(Lang.KH2(130753L, "更新失败"));
-                return Success(IList);
+                return Success(updated);
             }
             catch (Exception ex)
             {
