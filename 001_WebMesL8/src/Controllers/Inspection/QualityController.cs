@@ -151,8 +151,8 @@ namespace WebMes_L8.Controllers.Inspection
         {
             try
             {
-                string uc = UserName;
-                string checkOut = _qualityControlService.AddDefect(model, uc);
+                string userName = UserName;
+                string checkOut = _qualityControlService.AddDefect(model, userName);
                 if (!string.IsNullOrEmpty(checkOut))
                 {
                     return Failure(checkOut);
@@ -180,8 +180,8 @@ namespace WebMes_L8.Controllers.Inspection
         {
             try
             {
-                string uc = UserName;
-                string checkOut = _qualityControlService.DoHold(serialNbr, uc);
+                string userName = UserName;
+                string checkOut = _qualityControlService.DoHold(serialNbr, userName);
                 if (!string.IsNullOrEmpty(checkOut))
                 {
                     return Failure(checkOut);
@@ -209,8 +209,8 @@ namespace WebMes_L8.Controllers.Inspection
         {
             try
             {
-                string uc = UserName;
-                string checkOut = _qualityControlService.DoZF(model, uc);
+                string userName = UserName;
+                string checkOut = _qualityControlService.DoZF(model, userName);
                 if (!string.IsNullOrEmpty(checkOut))
                 {
                     return Failure(checkOut);
@@ -238,8 +238,8 @@ namespace WebMes_L8.Controllers.Inspection
         {
             try
             {
-                string uc = UserName;
-                string checkOut = _qualityControlService.DoPending(serialNbr, uc);
+                string userName = UserName;
+                string checkOut = _qualityControlService.DoPending(serialNbr, userName);
                 if (!string.IsNullOrEmpty(checkOut))
                 {
                     return Failure(checkOut);
@@ -267,8 +267,8 @@ namespace WebMes_L8.Controllers.Inspection
         {
             try
             {
-                string uc = UserName;
-                string checkOut = _qualityControlService.DoReworked(serialNbr, uc);
+                string userName = UserName;
+                string checkOut = _qualityControlService.DoReworked(serialNbr, userName);
                 if (!string.IsNullOrEmpty(checkOut))
                 {
                     return Failure(checkOut);
@@ -296,8 +296,8 @@ namespace WebMes_L8.Controllers.Inspection
         {
             try
             {
-                string uc = UserName;
-                string checkOut = _qualityControlService.DoScrap(serialNbr, uc);
+                string userName = UserName;
+                string checkOut = _qualityControlService.DoScrap(serialNbr, userName);
                 if (!string.IsNullOrEmpty(checkOut))
                 {
                     return Failure(checkOut);
@@ -325,8 +325,8 @@ namespace WebMes_L8.Controllers.Inspection
         {
             try
             {
-                string uc = UserName;
-                string checkOut = _qualityControlService.DoRestore(serialNbr, uc);
+                string userName = UserName;
+                string checkOut = _qualityControlService.DoRestore(serialNbr, userName);
                 if (!string.IsNullOrEmpty(checkOut))
                 {
                     return Failure(checkOut);
@@ -354,8 +354,8 @@ namespace WebMes_L8.Controllers.Inspection
         {
             try
             {
-                string uc = UserName;
-                string checkOut = _qualityControlService.DoRelease(model, uc);
+                string userName = UserName;
+                string checkOut = _qualityControlService.DoRelease(model, userName);
                 if (!string.IsNullOrEmpty(checkOut))
                 {
                     return Failure(checkOut);
@@ -454,8 +454,8 @@ namespace WebMes_L8.Controllers.Inspection
 
                     return Failure(Lang.KH2(130650, "托盘号不能为空"));
                 }
-                string uc = UserName;
-                List<object> resultList = _qualityControlService.getPalletListbyPalletnbr(model.pallets, uc);
+                string userName = UserName;
+                List<object> resultList = _qualityControlService.getPalletListbyPalletnbr(model.pallets, userName);
                 return Success(resultList);
 
                
@@ -686,8 +686,8 @@ namespace WebMes_L8.Controllers.Inspection
                     return Failure(Lang.KH2(130647, "type不能为空"));
                 }
                 string pallets = model.pallets.Trim().Replace("\r", "").Replace(",", "','");
-                string uc = UserName;
-                string checkOut = _qualityControlService.UpdateCheckstatus(model.type, model.checknbr, pallets, uc, model.pallets);
+                string userName = UserName;
+                string checkOut = _qualityControlService.UpdateCheckstatus(model.type, model.checknbr, pallets, userName, model.pallets);
                 if (!string.IsNullOrEmpty(checkOut))
                 {
 
@@ -842,8 +842,8 @@ namespace WebMes_L8.Controllers.Inspection
         {
             try
             {
-                string uc = UserName;
-                model.UserName = uc;
+                string userName = UserName;
+                model.UserName = userName;
                 string checkOut = _qualityControlService.InsertBunchDefects(model);
                 return !string.IsNullOrEmpty(checkOut) ? Failure(checkOut) : Success(null, "串不良录入完成");
             }
@@ -950,8 +950,8 @@ namespace WebMes_L8.Controllers.Inspection
                 else
                 {
                     string checkout = "";
-                    var uc = UserName;
-                    checkout = _qualityControlService.QrCodeInsert(model, uc);
+                    var userName = UserName;
+                    checkout = _qualityControlService.QrCodeInsert(model, userName);
                         
                     if (!string.IsNullOrEmpty(checkout))
                     {
@@ -1013,8 +1013,8 @@ namespace WebMes_L8.Controllers.Inspection
         {
             try
             {
-                string uc = UserName;
-                model.UserName = uc;
+                string userName = UserName;
+                model.UserName = userName;
                 string checkOut = _qualityControlService.insertStringRepair(model);
                 return !string.IsNullOrEmpty(checkOut) ? Failure(checkOut) : Success(null, Lang.KH2(130659, "串不良录入完成"));
             }
