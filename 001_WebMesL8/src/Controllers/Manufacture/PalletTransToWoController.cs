@@ -108,12 +108,12 @@ namespace WebMes_L8.Controllers.Manufacture
             {
                 // UserName, inherited from BaseController, is read once here and used both for the
                 // service call and for the audit log line.
-                var userId = UserName;
-                var msg = _palletTransToWoService.ConfirmTrans(model, userId);
+                var userName = UserName;
+                var msg = _palletTransToWoService.ConfirmTrans(model, userName);
                 // The audit entry records the user, the time and the serialized request, and it is
                 // written whether or not the service returned a message. If ConfirmTrans throws,
                 // this line is skipped and only the error is logged.
-                _logger.LogInformation($"{userId}于{DateTime.Now}执行托盘转工单{JsonConvert.SerializeObject(model)}");
+                _logger.LogInformation($"{userName}于{DateTime.Now}执行托盘转工单{JsonConvert.SerializeObject(model)}");
                 if (!string.IsNullOrEmpty(msg))
                 {
                     return Failure(msg);
@@ -141,8 +141,8 @@ namespace WebMes_L8.Controllers.Manufacture
                 // The list starts empty and is filled by the service. On success its contents
                 // become the response data, and when a message is returned it is dropped.
                 List<object> list = new List<object>();
-                var userId = UserName;
-                var msg = _palletTransToWoService.SerialTransWo(model, list, userId);
+                var userName = UserName;
+                var msg = _palletTransToWoService.SerialTransWo(model, list, userName);
                 if (!string.IsNullOrEmpty(msg))
                 {
                     return Failure(msg);
@@ -170,10 +170,10 @@ namespace WebMes_L8.Controllers.Manufacture
             try
             {
                 List<object> list = new List<object>();
-                var userId = UserName;
+                var userName = UserName;
                 // The list is filled by WoTransWo and returned as the data for the localized
                 // completion message.
-                var msg = _palletTransToWoService.WoTransWo(model, list, userId);
+                var msg = _palletTransToWoService.WoTransWo(model, list, userName);
                 if (!string.IsNullOrEmpty(msg))
                 {
                     return Failure(msg);
@@ -199,10 +199,10 @@ namespace WebMes_L8.Controllers.Manufacture
             try
             {
                 List<object> list = new List<object>();
-                var userId = UserName;
+                var userName = UserName;
                 // This action takes the same WoTransWoModel as WoTransWo and differs only in the
                 // service method it calls.
-                var msg = _palletTransToWoService.TransMoonTransWo(model, list, userId);
+                var msg = _palletTransToWoService.TransMoonTransWo(model, list, userName);
                 if (!string.IsNullOrEmpty(msg))
                 {
                     return Failure(msg);
