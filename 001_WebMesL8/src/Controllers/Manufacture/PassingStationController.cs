@@ -44,7 +44,7 @@ namespace WebMes_L8.Controllers.Manufacture
                 // When several rules fail, only the first error message reaches the client.
                 return Failure(result.Errors[0].ErrorMessage);
             }
-            var userID = UserName;
+            var userName = UserName;
             CheckResponse response = _passingStationService.WksVisitCheck(model.SerialNo, model.WksId);
             // Only process codes N50 and M45 look up the serial's color; for other codes,
             // response.Color is left as WksVisitCheck set it.
@@ -72,7 +72,7 @@ namespace WebMes_L8.Controllers.Manufacture
                 // result becomes the success payload.
                 LotInfoResponse lotInfo =
                     _passingStationService.PasssStationLot(response.VWo, model.ProcessCode, model.WksId, model.SerialNo,
-                        model.ShiftType, model.OperationInfo, model.ClassTime, userID);
+                        model.ShiftType, model.OperationInfo, model.ClassTime, userName);
                 // The lot list for this station and order is attached only when the request has no
                 // PreviousNo; otherwise LotList stays as PasssStationLot set it.
                 if (model.PreviousNo == null)
