@@ -49,9 +49,9 @@ namespace WebMes_L8.Controllers.Manufacture
             {
                 return Failure(result.Errors[0].ErrorMessage);
             }
-            var userID = UserName;
+            var userName = UserName;
             // isTest is set by the check and passed unchanged to PasssStationLot below.
-            var response = _pressureService.WksVisitCheck(model.SerialNo, model.WksId, model.ShiftType,userID,out bool isTest);
+            var response = _pressureService.WksVisitCheck(model.SerialNo, model.WksId, model.ShiftType,userName,out bool isTest);
            
             if (response == null)
             {
@@ -69,7 +69,7 @@ namespace WebMes_L8.Controllers.Manufacture
                 // receives what the check determined.
                 var lotInfo =
                     _pressureService.PasssStationLot(response.VWo, model.ProcessCode, model.WksId, model.SerialNo,
-                        model.ShiftType, model.OperationInfo, model.ClassTime, userID, response.nextProcess,isTest,model.ClassTypeName);
+                        model.ShiftType, model.OperationInfo, model.ClassTime, userName, response.nextProcess,isTest,model.ClassTypeName);
                 // The work order, the count (with ShiftType converted to a byte and ClassTime to a
                 // DateTime, either of which can throw) and the equipment configuration are added
                 // before returning.
