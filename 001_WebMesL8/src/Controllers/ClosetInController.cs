@@ -298,15 +298,15 @@ namespace WebMes_L8.Controllers
         [Route("api/containers/remove")]
         public IActionResult Remove(string pallet_nbr)
         {
-            string List = _closetInService.RemoveContainers(pallet_nbr);
+            string error = _closetInService.RemoveContainers(pallet_nbr);
             // An empty string from the service means success; any other text is the error to show.
-            if (string.IsNullOrEmpty(List))
+            if (string.IsNullOrEmpty(error))
             {
-                return Success(List);
+                return Success(error);
             }
             else
             {
-                return Failure(List);
+                return Failure(error);
             }
         }
 
