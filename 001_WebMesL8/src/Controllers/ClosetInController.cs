@@ -370,14 +370,14 @@ namespace WebMes_L8.Controllers
         {
             try
             {
-                var List = _closetInService.RetureBack(packList);
+                var returned = _closetInService.RetureBack(packList);
                 // A false result and an exception give different messages, which tells a rejected
                 // return apart from an unexpected error.
-                if (List == false)
+                if (returned == false)
                 {
                     return Failure("退库出错");
                 }
-                return Success(List);
+                return Success(returned);
             }
             catch (Exception ex)
             {
