@@ -253,8 +253,8 @@ namespace WebMes_L8.Controllers
             {
                 return Failure("先选择站点");
             }
-            var List = _closetInService.UpdateContainerCondation(request);
-            return Success(List);
+            var error = _closetInService.UpdateContainerCondation(request);
+            return Success(error);
         }
 
         /// <summary>
