@@ -110,9 +110,9 @@ namespace WebMes_L8.Controllers.WorkOrder
             {
                 return Failure(Lang.KH2(130766, "请输入报废条码！"));
             }
-            string result = request.BarCodes.Replace("'", "''").Replace(",", @"','");
+            string quotedBarCodes = request.BarCodes.Replace("'", "''").Replace(",", @"','");
 
-            var error = _barCodeService.GetAssemblyStatus(result, request.UserId);
+            var error = _barCodeService.GetAssemblyStatus(quotedBarCodes, request.UserId);
 
             if (error == "报废成功")
             return Success(Lang.KH2(130769, "报废成功"));
@@ -133,8 +133,8 @@ namespace WebMes_L8.Controllers.WorkOrder
             {
                 return Failure(Lang.KH2(130765, "请输入恢复条码！"));
             }
-            string result = request.BarCodes.Replace("'", "''").Replace(",", @"','");
-            var error = _barCodeService.RecoverBarcode(result, request.UserId);
+            string quotedBarCodes = request.BarCodes.Replace("'", "''").Replace(",", @"','");
+            var error = _barCodeService.RecoverBarcode(quotedBarCodes, request.UserId);
             if (error == "恢复成功")
             {
                 return Success("恢复成功");
@@ -179,8 +179,8 @@ namespace WebMes_L8.Controllers.WorkOrder
             {
                 return Failure(Lang.KH2(130766, "请输入退回条码，进行查询！"));
             }
-            string result = request.BarCodes.Replace("'", "''").Replace(",", @"','");
-            var error = _barCodeService.SerialReturn(result, request.UserId);
+            string quotedBarCodes = request.BarCodes.Replace("'", "''").Replace(",", @"','");
+            var error = _barCodeService.SerialReturn(quotedBarCodes, request.UserId);
             if (error == "退回成功")
             {
                 return Success(Lang.KH2(1, "条码退回生码站点成功"));
