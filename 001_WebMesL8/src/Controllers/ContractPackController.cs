@@ -304,16 +304,16 @@ namespace WebMes_L8.Controllers
         public IActionResult PalletSerialRemove(string serial_nbr)
         {
             var username = this.UserName;
-            var pkg_nbr = string.Empty;
-            // pkg_nbr comes back through ref as an error message. A non-empty value means the
+            var error = string.Empty;
+            // error comes back through ref as an error message. A non-empty value means the
             // removal failed.
-            var isok = _contractPackService.RemoveSerial(serial_nbr, ref pkg_nbr);
+            var isok = _contractPackService.RemoveSerial(serial_nbr, ref error);
             // This log line is written before the error check, so it also appears for failed
             // removals.
             _logger.LogInformation(username + "于" + DateTime.Now.ToString() + "成功移除组件" + serial_nbr);
-            if (!string.IsNullOrEmpty(pkg_nbr))
+            if (!string.IsNullOrEmpty(error))
             {
-                return this.Failure(pkg_nbr);
+                return this.Failure(error);
             }
             return this.Success(isok);
         }
