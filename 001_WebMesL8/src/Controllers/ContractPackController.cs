@@ -1075,9 +1075,9 @@ namespace WebMes_L8.Controllers
             var pallet = PalletLabelService.GetPallet(palletNbr);
             var retVal = PalletLabelService.GenerateBarTenderText(pallet);
 
-            var pp_data = new printresponse();
-            pp_data.printData = retVal;
-            pp_data.palletInfo = pallet;
+            var printResponse = new printresponse();
+            printResponse.printData = retVal;
+            printResponse.palletInfo = pallet;
             using (var service = new DravafenService())
             {
                 // The module name change is flagged only when this pallet needs the extra handling
@@ -1087,12 +1087,12 @@ namespace WebMes_L8.Controllers
                     //记录是否需要修改品名
                     if (Config.Profile == "prironia")
                     {
-                        pp_data.changeModuleName = true;
+                        printResponse.changeModuleName = true;
                     }
                 }
             }
 
-            return this.Success(pp_data);
+            return this.Success(printResponse);
         }
     }
 }
