@@ -442,14 +442,14 @@ namespace WebMes_L8.Controllers
         public IActionResult GetMarkLabel(string serial_nbr)
         {
             //获取工单唛头标签工单信息
-            var mode = _contractPackService.GetMarkeLabelByWorkOrder(serial_nbr);
+            var markLabels = _contractPackService.GetMarkeLabelByWorkOrder(serial_nbr);
             // Returns the mark label templates for the module's work order. An empty list means no
             // template is set up.
-            if (mode.Count == 0)
+            if (markLabels.Count == 0)
             {
                 return this.Failure(Lang.KH2(130719, "工单模板未配置！"));
             }
-            return this.Success(mode);
+            return this.Success(markLabels);
         }
 
         /// <summary>
