@@ -1073,10 +1073,10 @@ namespace WebMes_L8.Controllers
             // The label text is built from the stored pallet. A pallet that is not found is not
             // checked before pallet_nbr is read.
             var pallet = PalletLabelService.GetPallet(palletNbr);
-            var retVal = PalletLabelService.GenerateBarTenderText(pallet);
+            var barTenderText = PalletLabelService.GenerateBarTenderText(pallet);
 
             var printResponse = new printresponse();
-            printResponse.printData = retVal;
+            printResponse.printData = barTenderText;
             printResponse.palletInfo = pallet;
             using (var service = new DravafenService())
             {
