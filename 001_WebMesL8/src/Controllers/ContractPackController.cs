@@ -83,10 +83,10 @@ namespace WebMes_L8.Controllers
             //1.1.测试数据重新采集
             if (checkserial.IsNeedUpdataSerialInfo == "Y")
             {
-                var isUpdateInfo = _packService.UpdateAssemblyPackInfo(request.serial_nbr, 1);
-                if (!string.IsNullOrEmpty(isUpdateInfo))
+                var packInfoError = _packService.UpdateAssemblyPackInfo(request.serial_nbr, 1);
+                if (!string.IsNullOrEmpty(packInfoError))
                 {
-                    return this.Failure(isUpdateInfo);
+                    return this.Failure(packInfoError);
                 }
                 //1.1.1更新主批次(组件和相关非组件的)
                 var updateBasisLot = _packService.UpdateAssemblyBasisLot(request.serial_nbr);
@@ -362,10 +362,10 @@ namespace WebMes_L8.Controllers
           {
               if (checkserial.IsNeedUpdataSerialInfo == "Y")
               {
-                  var isUpdateInfo = _packService.UpdateAssemblyPackInfo(mode.DestSerial, 1);
-                  if (!string.IsNullOrEmpty(isUpdateInfo))
+                  var packInfoError = _packService.UpdateAssemblyPackInfo(mode.DestSerial, 1);
+                  if (!string.IsNullOrEmpty(packInfoError))
                   {
-                      throw new Exception(isUpdateInfo);
+                      throw new Exception(packInfoError);
                   }
                   //1.1.1更新主批次(组件和相关非组件的)
                   var updateBasisLot = _packService.UpdateAssemblyBasisLot(mode.DestSerial);
@@ -484,10 +484,10 @@ namespace WebMes_L8.Controllers
             {
                 // Unlike NameplateCheck, which always passes 1, this refresh uses the client's
                 // PackModel.
-                var isUpdateInfo = _packService.UpdateAssemblyPackInfo(request.serial_nbr, request.PackModel);
-                if (!string.IsNullOrEmpty(isUpdateInfo))
+                var packInfoError = _packService.UpdateAssemblyPackInfo(request.serial_nbr, request.PackModel);
+                if (!string.IsNullOrEmpty(packInfoError))
                 {
-                    return this.Failure(isUpdateInfo);
+                    return this.Failure(packInfoError);
                 }
                 //1.1.1更新主批次(组件和相关非组件的)
                 var updateBasisLot = _packService.UpdateAssemblyBasisLot(request.serial_nbr);
@@ -893,10 +893,10 @@ namespace WebMes_L8.Controllers
             //1.1.测试数据重新采集
             if (checkserial.IsNeedUpdataSerialInfo == "Y")
             {
-                var isUpdateInfo = _packService.UpdateAssemblyPackInfo(request.serial_nbr, request.PackModel);
-                if (!string.IsNullOrEmpty(isUpdateInfo))
+                var packInfoError = _packService.UpdateAssemblyPackInfo(request.serial_nbr, request.PackModel);
+                if (!string.IsNullOrEmpty(packInfoError))
                 {
-                    return this.Failure(isUpdateInfo);
+                    return this.Failure(packInfoError);
                 }
                 //1.1.1更新主批次(组件和相关非组件的)
                 var updateBasisLot = _packService.UpdateAssemblyBasisLot(request.serial_nbr);
