@@ -7,6 +7,7 @@ using Microsoft.Extensions.Logging;
 using WebMes_L8.Application.Services.IService.Pack;
 using WebMes_L8.Application.Services.Service.Pack;
 using WebMes_L8.Configurations;
+using WebMes_L8.Domain.Enum;
 using WebMes_L8.Domain.ViewModel;
 using WebMes_L8.Domain.Validator;
 using System;
@@ -156,7 +157,7 @@ namespace WebMes_L8.Controllers
 
             _unitOfWork.InTran(() =>
             {
-                resultMsg = _packService.UpdateAssemblyPackInfo(request.serial_new, 1);
+                resultMsg = _packService.UpdateAssemblyPackInfo(request.serial_new, (int)PackTypeEnum.正常包装);
                 if (!string.IsNullOrEmpty(resultMsg))
                 {
                     return;
