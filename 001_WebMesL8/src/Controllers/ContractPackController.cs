@@ -15,6 +15,7 @@ using WebMes_L8.Application.Services.IService;
 using WebMes_L8.Application.Services.IService.IEL;
 using WebMes_L8.Application.Services.IService.Pack;
 using WebMes_L8.Application.Services.Service;
+using WebMes_L8.Domain.Enum;
 using WebMes_L8.Domain.ViewModel;
 using WebMes_L8.Infrastructure;
 using WebMes_L8.Infrastructure.Entity.L8;
@@ -83,7 +84,7 @@ namespace WebMes_L8.Controllers
             //1.1.测试数据重新采集
             if (checkserial.IsNeedUpdataSerialInfo == "Y")
             {
-                var packInfoError = _packService.UpdateAssemblyPackInfo(request.serial_nbr, 1);
+                var packInfoError = _packService.UpdateAssemblyPackInfo(request.serial_nbr, (int)PackTypeEnum.正常包装);
                 if (!string.IsNullOrEmpty(packInfoError))
                 {
                     return this.Failure(packInfoError);
@@ -362,7 +363,7 @@ namespace WebMes_L8.Controllers
           {
               if (checkserial.IsNeedUpdataSerialInfo == "Y")
               {
-                  var packInfoError = _packService.UpdateAssemblyPackInfo(mode.DestSerial, 1);
+                  var packInfoError = _packService.UpdateAssemblyPackInfo(mode.DestSerial, (int)PackTypeEnum.正常包装);
                   if (!string.IsNullOrEmpty(packInfoError))
                   {
                       throw new Exception(packInfoError);
