@@ -673,7 +673,7 @@ namespace WebMes_L8.Controllers
             else
             {
                 //托盘不是打开状态 那么就不能出现包装了                
-                if (palletinfo.pallet_status != 0)
+                if (palletinfo.pallet_status != (byte)PalletStatusEnum.正在包装)
                 {
                     return this.Failure(Lang.KH2(130728, "该托盘不是打开状态，请更换托盘号"));
                 }
@@ -999,7 +999,7 @@ namespace WebMes_L8.Controllers
             else
             {
                 //托盘不是打开状态 那么就不能出现包装了                
-                if (palletinfo.pallet_status != 0)
+                if (palletinfo.pallet_status != (byte)PalletStatusEnum.正在包装)
                 {
                     return this.Failure("该托盘不是打开状态，请更换托盘号");
                 }
