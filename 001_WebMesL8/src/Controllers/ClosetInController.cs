@@ -5,6 +5,7 @@ using Microsoft.AspNetCore.Mvc;
 using Microsoft.Extensions.Logging;
 using WebMes_L8.Application.Services.IService.IEL;
 using WebMes_L8.Domain.Validator;
+using WebMes_L8.Domain.Enum;
 using WebMes_L8.Domain.ViewModel;
 using WebMes_L8.Infrastructure.Entity.L8;
 using WebMes_L8.Controllers;
@@ -77,7 +78,7 @@ namespace WebMes_L8.Controllers
                         container.mod_color = closetInfo.mod_color;
                         // New containers always start at status 0; ContainersList sorts on this
                         // status ascending.
-                        container.container_status = 0;
+                        container.container_status = (byte)ContainerStatusEnum.正在拼柜;
                         // Convert.ToByte throws on values outside 0..255 or non-numeric text,
                         // which rolls back the batch like any other failure.
                         container.shift_type = Convert.ToByte(request.shift_type);
