@@ -12,8 +12,8 @@ namespace WebMes_L8.Utils
         /// <returns></returns>
         public static int GetUserId(HttpContext context)
         {
-            var re = context.Request.Headers.TryGetValue("uid", out var value);
-            if (re)
+            var found = context.Request.Headers.TryGetValue("uid", out var value);
+            if (found)
             {
                 return Convert.ToInt32(value.ToString());
             }
@@ -27,8 +27,8 @@ namespace WebMes_L8.Utils
         /// <returns></returns>
         public static int GetFactoryId(HttpContext context)
         {
-            var re = context.Request.Headers.TryGetValue("factoryId", out var value);
-            if (re)
+            var found = context.Request.Headers.TryGetValue("factoryId", out var value);
+            if (found)
             {
                 return Convert.ToInt32(value.ToString());
             }
@@ -43,8 +43,8 @@ namespace WebMes_L8.Utils
         /// <returns></returns>
         public static string GetDbName(HttpContext context)
         {
-            var re = context.Request.Headers.TryGetValue("dbName", out var value);
-            if (re)
+            var found = context.Request.Headers.TryGetValue("dbName", out var value);
+            if (found)
             {
                 return value.ToString();
             }
@@ -59,8 +59,8 @@ namespace WebMes_L8.Utils
         /// <returns></returns>
         public static string GetUserName(HttpContext context)
         {
-            var re = context.Request.Headers.TryGetValue("name", out var value);
-            if (re)
+            var found = context.Request.Headers.TryGetValue("name", out var value);
+            if (found)
             {
                 return value.ToString();
             }
