@@ -25,7 +25,7 @@ namespace WebMes_L8 {
                 // Arguments are lowercased first, so "--PORT=8080" also matches; Substring(7)
                 // skips "--port=". A later match overrides an earlier one, and a zero, negative or
                 // unparsable value keeps the default.
-                for (int index = args.Length, i = 0; i < index; i++) {
+                for (int count = args.Length, i = 0; i < count; i++) {
                     string txt = args[i].Lower();
                     if (!txt.IsEmpty()) {
                         if (txt.StartsWith("--port=")) {
