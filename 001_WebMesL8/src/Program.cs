@@ -29,8 +29,8 @@ namespace WebMes_L8 {
                     string txt = args[i].Lower();
                     if (!txt.IsEmpty()) {
                         if (txt.StartsWith("--port=")) {
-                            int v = txt.Substring(7).Int32();
-                            if (v > 0) { Port = v; }
+                            int port = txt.Substring(7).Int32();
+                            if (port > 0) { Port = port; }
                         }
                     }
                 }
