@@ -41,7 +41,7 @@ namespace WebMes_L8 {
             Logger.Write(typeof(Program), $"进程已启动，PID={Process.GetCurrentProcess().Id}。");
             // 读取配置。
             Config.Load();
-            var p = Config.Profile;
+            var profile = Config.Profile;
             // The tables are created before this returns; the seed data and the language load are
             // queued in the background, so requests can arrive before the seed data exists.
             InitDatabase();         // 先于 Web 服务器初始化数据库。
