@@ -38,14 +38,14 @@ namespace WebMes_L8.Configurations
             
             // The client gets status 0, the message and the type name. The stack trace goes only
             // to the log.
-            var rest = new
+            var reply = new
             {
                 status = 0,
                 msg = errorMessange,
                 ex = new { type = typeName }
             };
         
-            string json = Json.SerializeObject(rest, null, false, null);
+            string json = Json.SerializeObject(reply, null, false, null);
             // Setting Result makes MVC send this JSON in place of its default error response.
             context.Result = RawResult.Text(json, "application/json");
             
