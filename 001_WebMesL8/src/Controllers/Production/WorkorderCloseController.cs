@@ -66,13 +66,13 @@ namespace WebMes_L8.Controllers.Production
         {
             try
             {
-                var  disWo = _workOrderCloseService.DisposeWorkorder(model);
+                var  error = _workOrderCloseService.DisposeWorkorder(model);
 
                 // The service reports problems as a message string, so null or empty means the
                 // work order was handled and an empty payload is returned.
-                if (!string.IsNullOrEmpty(disWo))
+                if (!string.IsNullOrEmpty(error))
                 {
-                    return Failure(disWo);
+                    return Failure(error);
                 }
 
                 return Success(""); 
