@@ -697,8 +697,8 @@ namespace WebMes_L8.Controllers.Inspection
             {
                 // Returns the cell information from the service unchanged. Errors come back as
                 // their message.
-                var help_data = _fullInspectionService.GetCellInfo(serial);
-                return Success(help_data);
+                var cellInfo = _fullInspectionService.GetCellInfo(serial);
+                return Success(cellInfo);
             }
             catch (Exception ex)
             {
