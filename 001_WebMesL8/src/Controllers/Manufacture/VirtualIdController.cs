@@ -71,8 +71,8 @@ public class VirtualIdController : BaseController
     [HttpPost, Route("api/virtualId/query")]
     public IActionResult QueryConfig(VirtualIdConfigQueryModel request)
     {
-        var r = _virtualIdService.QueryVirtualIdConfig(request);
-        return Success(r);
+        var config = _virtualIdService.QueryVirtualIdConfig(request);
+        return Success(config);
     }
 
     /// <summary>
@@ -166,8 +166,8 @@ public class VirtualIdController : BaseController
         // all records.
         if (after == 0)
             return Failure(Lang.KH2(130689, "没有指定起始时间。"));
-        var r = _virtualIdService.LatestWriteDetail(wksId, after);
-        return Success(r, "ok");
+        var details = _virtualIdService.LatestWriteDetail(wksId, after);
+        return Success(details, "ok");
     }
 
     /// <summary>
@@ -204,8 +204,8 @@ public class VirtualIdController : BaseController
     [HttpGet, Route("api/virtualId/dispathPrint")]
     public IActionResult DispatchPrint(string areaCode, string lineId, string wksId,long after)
     {
-        var r = _virtualIdService.DispatchPrint(areaCode,lineId,wksId,after);
-        return Success(r);
+        var printRequests = _virtualIdService.DispatchPrint(areaCode,lineId,wksId,after);
+        return Success(printRequests);
     }
 
     /// <summary>
