@@ -63,14 +63,14 @@ namespace WebMes_L8.Controllers.Material
                 // Page is 1-based. For example, Page 3 with PageSize 20 skips 40 rows and takes
                 // 20. LINQ treats a negative skip as zero, so Page 0 returns the first page.
                 var dataList = list.Skip((request.Page - 1) * request.PageSize).Take(request.PageSize).ToList();
-                PageItem<df_part_attr> p = new PageItem<df_part_attr>()
+                PageItem<df_part_attr> page = new PageItem<df_part_attr>()
                 {
                     DataList = dataList,
                     Page = request.Page,
                     Total = cnt,
                     PageSize = request.PageSize
                 };
-                return Success(p);
+                return Success(page);
             }
             catch (Exception e)
             {
