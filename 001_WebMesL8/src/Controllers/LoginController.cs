@@ -175,8 +175,8 @@ namespace WebMes_L8.Controllers
 
             if (employee_id.NotEmpty())
             {
-                var user1 = _loginService.GetUser(employee_id);
-                if (user1 != null) return Login(user1);
+                var employeeUser = _loginService.GetUser(employee_id);
+                if (employeeUser != null) return Login(employeeUser);
             }
             if (username.NotEmpty())
             {
