@@ -180,8 +180,8 @@ namespace WebMes_L8.Controllers
             }
             if (username.NotEmpty())
             {
-                var user2 = _loginService.GetUser(username);
-                if (user2 != null) return Login(user2);
+                var namedUser = _loginService.GetUser(username);
+                if (namedUser != null) return Login(namedUser);
             }
 
             return Failure($"未找到对应的用户名，请检查 MES 中是否存在当前用户名。（Response：{response}）");
