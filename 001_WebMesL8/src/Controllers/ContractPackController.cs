@@ -415,16 +415,16 @@ namespace WebMes_L8.Controllers
               getserialinfo.pack_seq = getsourse.pack_seq;
               getserialinfo.packrule_string = getsourse.packrule_string;
               getserialinfo.pack_date = DateTime.Now;
-              var result1 = _contractPackService.SaveAssemblyStatus(getserialinfo);
+              var destSaved = _contractPackService.SaveAssemblyStatus(getserialinfo);
 
               //原序列号解除绑定
               getsourse.pallet_nbr = null;
               getsourse.pack_seq = null;
               getsourse.packrule_string = null;
               getsourse.pack_date = null;
-              var result2 = _contractPackService.SaveAssemblyStatus(getsourse);
+              var sourceSaved = _contractPackService.SaveAssemblyStatus(getsourse);
               // Both saves must succeed. A single false rolls back the whole replacement.
-              if (!(result1 && result2))
+              if (!(destSaved && sourceSaved))
               {
                   throw new Exception(Lang.KH2(130727, "组件替换失败!!"));
               }
