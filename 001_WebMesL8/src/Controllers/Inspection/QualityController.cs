@@ -867,8 +867,8 @@ namespace WebMes_L8.Controllers.Inspection
             try
             {
                 
-                config_Cell_qty rlist = new config_Cell_qty();
-                string checkOut = _qualityControlService.CheckSnIsExist(sn, out rlist);
+                config_Cell_qty cellQty = new config_Cell_qty();
+                string checkOut = _qualityControlService.CheckSnIsExist(sn, out cellQty);
                 if (!string.IsNullOrEmpty(checkOut))
                 {
 
@@ -877,7 +877,7 @@ namespace WebMes_L8.Controllers.Inspection
                 else
                 {
                    
-                    return Success(rlist);
+                    return Success(cellQty);
                 }
              }
             catch (Exception ex)
