@@ -425,12 +425,12 @@ namespace WebMes_L8.Controllers
                 // An empty string from the delegate means success; any other text is the failure
                 // message. That text goes to Failure(string, Exception), the overload chosen for a
                 // single string argument, so it is logged.
-                string flag = func();
-                if (flag.IsEmpty())
+                string error = func();
+                if (error.IsEmpty())
                     return Success();
 
                 else
-                    return Failure(flag);
+                    return Failure(error);
             }
 
             catch (Exception e)
