@@ -68,10 +68,10 @@ namespace WebMes_L8.Controllers
                 {
                     for (int c = 1; c <= colNum; c++)
                     {
-                        var one = worksheet.Cells[r, c].Value;
-                        if (one != null)
+                        var cellValue = worksheet.Cells[r, c].Value;
+                        if (cellValue != null)
                         {
-                            one.ToString();
+                            cellValue.ToString();
                         }
                     }
                 }
