@@ -256,10 +256,10 @@ namespace WebMes_L8.Controllers.Inspection
         {
             return _unitOfWork.InTran(() =>
             {
-                foreach (var a in req)
+                foreach (var item in req)
                 {
                     var validator = new BadDefectsModeValidator();
-                    var validationResult = validator.Validate(a);
+                    var validationResult = validator.Validate(item);
 
                     if (!validationResult.IsValid)
                     {
@@ -267,23 +267,23 @@ namespace WebMes_L8.Controllers.Inspection
                     }
 
                     string account = UserName;
-                    dynamic qcVisit = _qcVisitRepository.GetUni(a.serialNber);
+                    dynamic qcVisit = _qcVisitRepository.GetUni(item.serialNber);
                     if (qcVisit == null)
                     {
-                        throw new Exception("【序列号（" + a.serialNber + "）】在 qc_visit中没有扣留记录");
+                        throw new Exception("【序列号（" + item.serialNber + "）】在 qc_visit中没有扣留记录");
                     }
                     defects bd = new defects();
-                    bd.serial_nbr = a.serialNber;
-                    bd.wks_id = a.wksId;
+                    bd.serial_nbr = item.serialNber;
+                    bd.wks_id = item.wksId;
                     bd.create_date = DateTime.Now;
-                    bd.defect_type_id = Convert.ToInt32(a.defectTypeId);
-                    bd.remark = a.remark;
-                    bd.defect_position = a.defectPosition;
+                    bd.defect_type_id = Convert.ToInt32(item.defectTypeId);
+                    bd.remark = item.remark;
+                    bd.defect_position = item.defectPosition;
                     bd.according_std = "";
                     bd.Operator = account;
                     bd.process_code = "N40";
                     bd.process_code_desc = "层压后检验";
-                    bd.defect_cell_qty = string.IsNullOrEmpty(a.defectPosition) ? 0 : a.defectPosition.Split(',').Length;//不良电池数
+                    bd.defect_cell_qty = string.IsNullOrEmpty(item.defectPosition) ? 0 : item.defectPosition.Split(',').Length;//不良电池数
                     bd.UniqueId = qcVisit.uni;
                     bd.Mark = "层压后检验不良录入:AfterLamination 235";
                     _afterLaminationService.ClickDefect(bd);
