@@ -272,21 +272,21 @@ namespace WebMes_L8.Controllers.Inspection
                     {
                         throw new Exception("【序列号（" + item.serialNber + "）】在 qc_visit中没有扣留记录");
                     }
-                    defects bd = new defects();
-                    bd.serial_nbr = item.serialNber;
-                    bd.wks_id = item.wksId;
-                    bd.create_date = DateTime.Now;
-                    bd.defect_type_id = Convert.ToInt32(item.defectTypeId);
-                    bd.remark = item.remark;
-                    bd.defect_position = item.defectPosition;
-                    bd.according_std = "";
-                    bd.Operator = account;
-                    bd.process_code = "N40";
-                    bd.process_code_desc = "层压后检验";
-                    bd.defect_cell_qty = string.IsNullOrEmpty(item.defectPosition) ? 0 : item.defectPosition.Split(',').Length;//不良电池数
-                    bd.UniqueId = qcVisit.uni;
-                    bd.Mark = "层压后检验不良录入:AfterLamination 235";
-                    _afterLaminationService.ClickDefect(bd);
+                    defects defect = new defects();
+                    defect.serial_nbr = item.serialNber;
+                    defect.wks_id = item.wksId;
+                    defect.create_date = DateTime.Now;
+                    defect.defect_type_id = Convert.ToInt32(item.defectTypeId);
+                    defect.remark = item.remark;
+                    defect.defect_position = item.defectPosition;
+                    defect.according_std = "";
+                    defect.Operator = account;
+                    defect.process_code = "N40";
+                    defect.process_code_desc = "层压后检验";
+                    defect.defect_cell_qty = string.IsNullOrEmpty(item.defectPosition) ? 0 : item.defectPosition.Split(',').Length;//不良电池数
+                    defect.UniqueId = qcVisit.uni;
+                    defect.Mark = "层压后检验不良录入:AfterLamination 235";
+                    _afterLaminationService.ClickDefect(defect);
                 }
                 return Success(true);
             });
