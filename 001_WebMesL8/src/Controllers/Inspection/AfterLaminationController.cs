@@ -404,26 +404,26 @@ namespace WebMes_L8.Controllers.Inspection
                 {
                     throw new Exception("【序列号（" + req.serialNber + "）】没有在 qc_visit中没有扣留记录");
                 }
-                defects d = new defects();
+                defects defect = new defects();
                 dynamic v = _qcVisitRepository.GetUni(req.serialNber);
                 if (v == null)
                 {
                     throw new Exception("【序列号（" + req.serialNber + "）】没有在 qc_visit中没有扣留记录");
                 }
-                d.serial_nbr = req.serialNber;
-                d.wks_id = req.wksId;
-                d.create_date = DateTime.Now;
-                d.defect_type_id = Convert.ToInt32(req.defectTypeId);
-                d.remark = "";
-                d.defect_position = "";
-                d.according_std = "";
-                d.Operator = account;
-                d.process_code = "N40";
-                d.process_code_desc = "层压后检验";
-                d.defect_cell_qty = null; //不良电池数
-                d.UniqueId = qcVisit.uni;
-                d.Mark = "层压后检验，不良项点击：AfterLamination 376";
-                if (!_afterLaminationService.ClickDefect(d))
+                defect.serial_nbr = req.serialNber;
+                defect.wks_id = req.wksId;
+                defect.create_date = DateTime.Now;
+                defect.defect_type_id = Convert.ToInt32(req.defectTypeId);
+                defect.remark = "";
+                defect.defect_position = "";
+                defect.according_std = "";
+                defect.Operator = account;
+                defect.process_code = "N40";
+                defect.process_code_desc = "层压后检验";
+                defect.defect_cell_qty = null; //不良电池数
+                defect.UniqueId = qcVisit.uni;
+                defect.Mark = "层压后检验，不良项点击：AfterLamination 376";
+                if (!_afterLaminationService.ClickDefect(defect))
                 {
                     throw new Exception("小不良表插入失败!!");
                 }
