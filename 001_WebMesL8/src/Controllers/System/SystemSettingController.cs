@@ -1008,8 +1008,8 @@ namespace WebMes_L8.Controllers.System
             {
                 // The user name comes from the session, not from the request. The response echoes
                 // the three inputs along with the list the service returns.
-                var trueList = _systemSettingService.CopySeparatorRuleSetting(request.SeparatorLine, request.Workorder, request.Reference, UserName);
-                return Success(new {request.SeparatorLine, request.Workorder, request.Reference, Target = trueList});
+                var copiedRules = _systemSettingService.CopySeparatorRuleSetting(request.SeparatorLine, request.Workorder, request.Reference, UserName);
+                return Success(new {request.SeparatorLine, request.Workorder, request.Reference, Target = copiedRules});
             });
         }
 
