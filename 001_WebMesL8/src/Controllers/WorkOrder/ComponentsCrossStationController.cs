@@ -34,9 +34,9 @@ namespace WebMes_L8.Controllers.WorkOrder
             {
                 var process = model.Process;//站点
                 var user = UserName;
-                var scorcejsonModelList = _createBarCodeService.GetAssemblyStatusList(model.SerialSource);
+                var sourceStatusList = _createBarCodeService.GetAssemblyStatusList(model.SerialSource);
 
-                if (scorcejsonModelList.Count == 0)
+                if (sourceStatusList.Count == 0)
                 {
                     return Failure(Lang.KH2(130775, "找不到源序列号，请检查"));
                 }
@@ -61,7 +61,7 @@ namespace WebMes_L8.Controllers.WorkOrder
                     return Failure("请检查条码是否正常状态");
                 }
 
-                var scorceJson = scorcejsonModelList.FirstOrDefault();
+                var scorceJson = sourceStatusList.FirstOrDefault();
                 var destJson = destjsonModelList.FirstOrDefault();
                 if (scorceJson.workorder != destJson.workorder)
                 {
