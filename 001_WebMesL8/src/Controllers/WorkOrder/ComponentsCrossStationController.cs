@@ -41,8 +41,8 @@ namespace WebMes_L8.Controllers.WorkOrder
                     return Failure(Lang.KH2(130775, "找不到源序列号，请检查"));
                 }
 
-                var destjsonModelList = _createBarCodeService.GetAssemblyStatusList(model.SerialDest);
-                if (destjsonModelList.Count == 0)
+                var destStatusList = _createBarCodeService.GetAssemblyStatusList(model.SerialDest);
+                if (destStatusList.Count == 0)
                 {
                     return Failure(Lang.KH2(130776, "找不到目标序列号，请检查"));
                 }
@@ -62,12 +62,12 @@ namespace WebMes_L8.Controllers.WorkOrder
                 }
 
                 var scorceJson = sourceStatusList.FirstOrDefault();
-                var destJson = destjsonModelList.FirstOrDefault();
+                var destJson = destStatusList.FirstOrDefault();
                 if (scorceJson.workorder != destJson.workorder)
                 {
                     return Failure(Lang.KH2(130772, "工单不一致"));
                 }
-                var workorderJson = destjsonModelList.Where(item => item.process_code == model.Process).FirstOrDefault();
+                var workorderJson = destStatusList.Where(item => item.process_code == model.Process).FirstOrDefault();
                 if (workorderJson == null)
                 {
                     return Failure(Lang.KH2(130774, "所选站点不属于此组件，请检查"));
