@@ -61,9 +61,9 @@ namespace WebMes_L8.Controllers.WorkOrder
                     return Failure("请检查条码是否正常状态");
                 }
 
-                var scorceJson = sourceStatusList.FirstOrDefault();
+                var sourceStatus = sourceStatusList.FirstOrDefault();
                 var destJson = destStatusList.FirstOrDefault();
-                if (scorceJson.workorder != destJson.workorder)
+                if (sourceStatus.workorder != destJson.workorder)
                 {
                     return Failure(Lang.KH2(130772, "工单不一致"));
                 }
