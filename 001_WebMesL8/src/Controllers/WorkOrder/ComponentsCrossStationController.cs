@@ -62,8 +62,8 @@ namespace WebMes_L8.Controllers.WorkOrder
                 }
 
                 var sourceStatus = sourceStatusList.FirstOrDefault();
-                var destJson = destStatusList.FirstOrDefault();
-                if (sourceStatus.workorder != destJson.workorder)
+                var destStatus = destStatusList.FirstOrDefault();
+                if (sourceStatus.workorder != destStatus.workorder)
                 {
                     return Failure(Lang.KH2(130772, "工单不一致"));
                 }
