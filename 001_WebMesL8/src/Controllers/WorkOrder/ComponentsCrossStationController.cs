@@ -67,14 +67,14 @@ namespace WebMes_L8.Controllers.WorkOrder
                 {
                     return Failure(Lang.KH2(130772, "工单不一致"));
                 }
-                var workorderJson = destStatusList.Where(item => item.process_code == model.Process).FirstOrDefault();
-                if (workorderJson == null)
+                var destProcessStatus = destStatusList.Where(item => item.process_code == model.Process).FirstOrDefault();
+                if (destProcessStatus == null)
                 {
                     return Failure(Lang.KH2(130774, "所选站点不属于此组件，请检查"));
                 }
 
-                int serialProcessIdx = (workorderJson.serial_process_idx.HasValue ? workorderJson.serial_process_idx.Value : 0);    
-                int woProcessIdx = (workorderJson.wo_process_idx.HasValue ? workorderJson.wo_process_idx.Value : 0);
+                int serialProcessIdx = (destProcessStatus.serial_process_idx.HasValue ? destProcessStatus.serial_process_idx.Value : 0);    
+                int woProcessIdx = (destProcessStatus.wo_process_idx.HasValue ? destProcessStatus.wo_process_idx.Value : 0);
 
                 //若站点工艺顺序 大于或等于 条码工艺顺序报错
                 if (serialProcessIdx + 1 > woProcessIdx)
