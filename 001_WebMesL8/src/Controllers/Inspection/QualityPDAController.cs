@@ -80,8 +80,8 @@ namespace WebMes_L8.Controllers.Inspection
             dynamic request = JsonConvert.DeserializeObject(Convert.ToString(para));
             // Reads the "serial" property, not "module", so callers of this route must send that
             // key.
-            string _serial = Convert.ToString(request.serial);//组件号
-            return new JsonResult(_qualityPDAService.IvElInfo(_serial));
+            string serial = Convert.ToString(request.serial);//组件号
+            return new JsonResult(_qualityPDAService.IvElInfo(serial));
         }
     }
 }
