@@ -578,7 +578,7 @@ namespace WebMes_L8.Controllers.Inspection
         {
             try
             {
-                var UserInfo = this.UserName;
+                var userName = this.UserName;
                 // Returns the serial's exterior grade as the service gives it. Errors come back as
                 // their message.
                 var exterior = _fullInspectionService.GetSerialExteriorGrade(serial);
