@@ -610,10 +610,10 @@ namespace WebMes_L8.Controllers.Inspection
             {
                 //校验铭牌代码
                 string data = _fullInspectionService.GetWorkorderruleCode(serialNo);
-                Grear model = new Grear();
+                Grear gear = new Grear();
                 // The Grear record's power_greade fills the "***" placeholder in the rule before
                 // comparing.
-                model = ModelsInitializer.GetPower(serialNo);
+                gear = ModelsInitializer.GetPower(serialNo);
                 nameplatecodecheck_log _nameplatecodecheck_log = new nameplatecodecheck_log();
                 _nameplatecodecheck_log.serial_nbr = serialNo;
                 _nameplatecodecheck_log.create_date = DateTime.Now.Lucid();
@@ -637,8 +637,8 @@ namespace WebMes_L8.Controllers.Inspection
                     // stays in the rule and is compared literally.
                     if (data.Contains("***"))
                     {
-                        if (!string.IsNullOrEmpty(model.power_greade))
-                            data = data.Replace("***", model.power_greade);
+                        if (!string.IsNullOrEmpty(gear.power_greade))
+                            data = data.Replace("***", gear.power_greade);
                         if (data != Label)
                         {
                             _nameplatecodecheck_log.result = "NG";
