@@ -614,9 +614,9 @@ namespace WebMes_L8.Controllers.Inspection
                 // The Grear record's power_greade fills the "***" placeholder in the rule before
                 // comparing.
                 gear = ModelsInitializer.GetPower(serialNo);
-                nameplatecodecheck_log _nameplatecodecheck_log = new nameplatecodecheck_log();
-                _nameplatecodecheck_log.serial_nbr = serialNo;
-                _nameplatecodecheck_log.create_date = DateTime.Now.Lucid();
+                nameplatecodecheck_log checkLog = new nameplatecodecheck_log();
+                checkLog.serial_nbr = serialNo;
+                checkLog.create_date = DateTime.Now.Lucid();
                 // A missing rule or a length mismatch returns before any log row is written. Only
                 // actual code comparisons are logged.
                 if (string.IsNullOrEmpty(data))
@@ -641,11 +641,11 @@ namespace WebMes_L8.Controllers.Inspection
                             data = data.Replace("***", gear.power_greade);
                         if (data != Label)
                         {
-                            _nameplatecodecheck_log.result = "NG";
-                            _nameplatecodecheck_log.msg = "实时铭牌代码:" + data + "与扫入铭牌代码:" + Label + "不符";
+                            checkLog.result = "NG";
+                            checkLog.msg = "实时铭牌代码:" + data + "与扫入铭牌代码:" + Label + "不符";
                             // A failure to write the NG log replaces the mismatch message in the
                             // response.
-                            var message = _fullInspectionService.insertnpcodechecklog(_nameplatecodecheck_log);
+                            var message = _fullInspectionService.insertnpcodechecklog(checkLog);
                             if (!string.IsNullOrEmpty(message))
                             {
                                 return Failure(message);
@@ -659,9 +659,9 @@ namespace WebMes_L8.Controllers.Inspection
                         // label.
                         if (data != Label)
                         {
-                            _nameplatecodecheck_log.result = "NG";
-                            _nameplatecodecheck_log.msg = "实时铭牌代码:" + data + "与扫入铭牌代码:" + Label + "不符";
-                            var message = _fullInspectionService.insertnpcodechecklog(_nameplatecodecheck_log);
+                            checkLog.result = "NG";
+                            checkLog.msg = "实时铭牌代码:" + data + "与扫入铭牌代码:" + Label + "不符";
+                            var message = _fullInspectionService.insertnpcodechecklog(checkLog);
                             if (!string.IsNullOrEmpty(message))
                             {
                                 return Failure(message);
@@ -671,8 +671,8 @@ namespace WebMes_L8.Controllers.Inspection
                     }
                     // Reaching this point means the codes matched, so an OK row is logged. An
                     // error while writing it still fails the request.
-                    _nameplatecodecheck_log.result = "OK";
-                    var msg = _fullInspectionService.insertnpcodechecklog(_nameplatecodecheck_log);
+                    checkLog.result = "OK";
+                    var msg = _fullInspectionService.insertnpcodechecklog(checkLog);
                     if (!string.IsNullOrEmpty(msg))
                     {
                         return Failure(msg);
