@@ -160,22 +160,10 @@ where b.return_value is not null and a.active_flag = '1' and b.line_id = '{SqlTe
                 // Unlike AddSeparatorLog, this count does not filter on flag.
                 var sql = $" select * from mes_level2_iface.dbo.separator_pack_log where (pack_pallet is null or pack_pallet='' ) and line_id='{SqlText(line)}' and return_value ='{SqlText(model.sep_pos)}' ";
                 var alllist = _separatorPacklogRepository.Query<separator_pack_log>(sql);
-                var list = fullPosition.Find(s => s.position == model.sep_pos);
-                // If the open count is neither zero nor the slot's quantity, the number comes from the database count.
-                if (alllist.Count() == 0)
-                {
-                    log.pack_seq = 1;
-                    _separatorPacklogRepository.Addlog(log);
-                }
-                else if (alllist.Count() == list?.quantity)
-                {
-                    _separatorPacklogRepository.Addlog(log);
-                }
-                else
-                {
-                    log.pack_seq = alllist.Count() + 1;
-                    _separatorPacklogRepository.Addlog(log);
-                }
+                // The sequence follows the pile's unpacked count, so a pile with no unpacked logs
+                // restarts at seq 1.
+                log.pack_seq = alllist.Count() + 1;
+                _separatorPacklogRepository.Addlog(log);
             }
             else _separatorPacklogRepository.Addlog(log);
             // Returns true whatever Addlog reports.

@@ -63,28 +63,10 @@ namespace WebMes_L8.Application.Services.Service.Base
                 // Quotes in line and sep_pos are doubled before being inserted into the SQL text.
                 var sql1 = $" select * from mes_level2_iface.dbo.separator_pack_log where (pack_pallet is null or pack_pallet='' ) and line_id='{line?.Replace("'", "''")}' and return_value ='{model.sep_pos?.Replace("'", "''")}' ";
                 var datalogs = _separatorPacklogRepository.Query<separator_pack_log>(sql1);
-                var pilePosition = fullPosition.Find(s => s.position == model.sep_pos);
-
-                // With graded packaging, a pile with no unpacked logs always restarts at seq 1.
-                // Otherwise, when the unpacked count differs from the pile's quantity, the
-                // sequence follows the unpacked count.
-                if (datalogs.Count() == 0)
-                {
-                    log.pack_seq = 1;
-                    _separatorPacklogRepository.Addlog(log);
-                }
-                else
-                {
-                    if (datalogs.Count() == pilePosition?.quantity)
-                    {
-                        _separatorPacklogRepository.Addlog(log);
-                    }
-                    else
-                    {
-                        log.pack_seq = datalogs.Count() + 1;
-                        _separatorPacklogRepository.Addlog(log);
-                    }
-                }
+                // With graded packaging, the sequence follows the pile's unpacked count, so a pile
+                // with no unpacked logs restarts at seq 1.
+                log.pack_seq = datalogs.Count() + 1;
+                _separatorPacklogRepository.Addlog(log);
             }
             else
             {
