@@ -426,38 +426,9 @@ namespace WebMes_L8.Application.Services.Service.WorkOrder
                             // The rollback applies the exact opposite of each delta written above,
                             // using the same back quantities, so balances return to their earlier
                             // values.
-                            var batchRollback = new StringBuilder();
-                            var lotRollback = new StringBuilder();
-                            foreach (var item in batchBackList)
-                            {
-                                double qty = Convert.ToDouble(item.BackQty);
-                                batchRollback.Append(string.Format("  UPDATE mes_main.dbo.batches_OriginBatches SET back_qty = ISNULL(back_qty, 0) - {0}," +
-                                    "surplus_qty = ISNULL(surplus_qty, 0) + {1} ,used_qty =ISNULL(used_qty, 0) - {2} where orig_batch_nbr = '{3}' and Id = {4} and workorder = '{5}';",
-                                    qty, qty, qty, EscapeSql(item.OrigLot), Convert.ToInt64(item.OrigId), EscapeSql(model.WorkOrder)));
-                            }
-                            foreach (var item in zpBackList)
-                            {
-                                double qty = Convert.ToDouble(item.BackQty);
-                                lotRollback.Append(string.Format("  UPDATE [mes_main].[dbo].[pack_material_lot] SET back_qty = ISNULL(back_qty, 0) - {0},lot_qty_remaining = ISNULL(lot_qty_remaining, 0) + {1} " +
-                                    "where lot_nbr = '{2}' and workorder = '{3}' ;",
-                                    qty, qty, EscapeSql(item.LotNbr), EscapeSql(model.WorkOrder)));
-                            }
                             // The header and both detail tables are cleared for this request
                             // number, which lets the same number be submitted again.
-                            _unitOfWork.InTran(() =>
-                            {
-                                _cfgBomMfgRepository.ExecuteSql("delete MaterialBack where backNum = '" + EscapeSql(model.backNum) + "'");
-                                _cfgBomMfgRepository.ExecuteSql("delete BatchMaterialBack where backNum = '" + EscapeSql(model.backNum) + "'");
-                                _cfgBomMfgRepository.ExecuteSql("delete ZPMaterialBack where backNum = '" + EscapeSql(model.backNum) + "'");
-                                if (!string.IsNullOrEmpty(batchRollback.ToString()))
-                                {
-                                    _cfgBomMfgRepository.ExecuteSql(batchRollback.ToString());
-                                }
-                                if (!string.IsNullOrEmpty(lotRollback.ToString()))
-                                {
-                                    _cfgBomMfgRepository.ExecuteSql(lotRollback.ToString());
-                                }
-                            });
+                            MaterialBackRollBack(batchBackList, zpBackList, model.backNum, model.WorkOrder);
                             return message;
                         }
                         // Status 2 marks the request as accepted by the ERP. Here the affected-row
