@@ -224,11 +224,6 @@ namespace WebMes_L8.Application.Services.Service.Base
                             result.ErrorMsg = Lang.KH2(1, "序列号【{0}】耐压数据不存在", v_serial);
                             return result;
                         }
-                        if (pvm.ny_result != "PASS" && pvm.ny_result !="合格")
-                        {
-                            result.ErrorMsg = Lang.KH2(1, "序列号【{0}】耐压数据不合格", v_serial);
-                            return result;
-                        }
                     }
                     if (pvm.ny_result != "PASS" && pvm.ny_result != "合格")
                     {
