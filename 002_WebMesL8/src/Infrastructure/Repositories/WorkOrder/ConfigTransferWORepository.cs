@@ -108,7 +108,7 @@ namespace WebMes_L8.Infrastructure.Repositories.WorkOrder
                          where  workorder=@workorder 
                                 and final_grade=@final_grade 
                                 and power_grade=@power_grade
-                                and current_grade is null
+                                and (current_grade is null OR current_grade='')
                                 and qc_type=@qc_type  ";
             }
             int num = Db.Ado.ExecuteCommand(sql, new { workorder = model.workorder, final_grade = model.final_grade, lower_power = model.lower_power, upper_power = model.upper_power, power_grade = model.power_grade, lower_current = model.lower_current, upper_current = model.upper_current, current_grade = model.current_grade, qc_type = model.qc_type, ex_workorder = model.ex_workorder, grade_type = model.grade_type });
