@@ -546,6 +546,10 @@ namespace WebMes_L8.Application.Services.Service.Manufacture
                                       where a.workorder='{SqlText(workorder)}' and a.lot_nbr='{SqlText(itemlot_nbr)}')";
                     var dataUnion = _packMaterialLotRepository.GetDataBySql(sql);
                     var primaryMaterial = new BaseService<lotGetMode>().ConvertDynamicToDto(dataUnion).FirstOrDefault();
+                    if (primaryMaterial == null)
+                    {
+                        continue;
+                    }
                     string woAllBom = $@" SELECT a.lot_nbr,a.lot_qty,'{SqlText(primaryMaterial.v_p_part_nbr)}' part_nbr,c.part_type,
                                         '{SqlText(primaryMaterial.v_p_part_desc)}' part_desc, '{SqlText(primaryMaterial.v_p_supplier_code)}' supplier_code,'{SqlText(primaryMaterial.v_p_supplier)}'  supplier, a.orig_batch_nbr,
                                        a.workorder,a.schedule_nbr,a.uom,a.lot_qty_remaining,a.serial_requirement,
