@@ -93,6 +93,7 @@ namespace WebMesL8.Tests
 
             var group = await client.Call("POST", "/api/schedule/addgroup?areaCode=A7&shiftCode=1&scheduleTime=2026-12-01%2008:00:00&scheduleEndTime=2026-12-01%2020:00:00");
             Assert.Equal("", (string)group.Json["data"]);
+            Assert.Equal(0, (int)(await client.Call("POST", "/api/schedule/addgroup?shiftCode=1&scheduleTime=2026-12-01%2008:00:00&scheduleEndTime=2026-12-01%2020:00:00")).Json["status"]);
             var key = (string)(await client.Call("GET", "/api/schedule/loadgroup")).Json["data"].First(g => (string)g["userName"] == "us-lead")["groupKey"];
             Assert.False(string.IsNullOrEmpty(key));
 

@@ -1128,7 +1128,7 @@ namespace WebMes_L8.Controllers.User
             {
                 string user = UserName;
                 string msg = _userSettingService.AddScheduleGroup(areaCode, shiftCode, scheduleTime, user, scheduleEndTime);
-                return Success(msg);
+                return msg.IsEmpty() ? Success(msg) : Failure(msg);
             }
             catch (Exception e)
             {
