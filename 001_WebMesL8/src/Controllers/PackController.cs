@@ -160,7 +160,7 @@ namespace WebMes_L8.Controllers
                 resultMsg = _packService.UpdateAssemblyPackInfo(request.serial_new, (int)PackTypeEnum.正常包装);
                 if (!string.IsNullOrEmpty(resultMsg))
                 {
-                    return;
+                    return false;
                 }
                 string msg = _packService.UpdateAssemblyBasisLot(request.serial_new);
                 if (!string.IsNullOrEmpty(msg))
@@ -168,6 +168,7 @@ namespace WebMes_L8.Controllers
                     throw new Exception(msg);
                 }
                 _packService.ReplaceModuleInPallet(request);
+                return true;
             });
 
             if (!string.IsNullOrEmpty(resultMsg))
