@@ -133,7 +133,7 @@ WHERE p.active_flag = 1 and w.active_flag = 1";
 
         public List<config_workstation> GetWorkStationOption()
         {
-            string[] code = new[] { "QEL", "HEL", "P100", "IV", "P01", "P02", "PDA" };
+            var code = new List<string> { "QEL", "HEL", "P100", "IV", "P01", "P02", "PDA" };
             return Db.Queryable<config_workstation>().Where(it => it.active_flag == 1 && !code.Contains(it.process_code)).ToList();
         }
 
