@@ -46,16 +46,16 @@ namespace WebMes_L8.Controllers.Manufacture
             }
             var userName = UserName;
             CheckResponse response = _passingStationService.WksVisitCheck(model.SerialNo, model.WksId);
-            // Only process codes N50 and M45 look up the serial's color; for other codes,
-            // response.Color is left as WksVisitCheck set it.
-            if (response != null && (model.ProcessCode == "N50" || model.ProcessCode == "M45"))
-            {
-                var color= _passingStationService.GetColor(model.SerialNo);
-                response.Color = color;
-            }
             if (response == null)
             {
                 return Failure();
+            }
+            // Only process codes N50 and M45 look up the serial's color; for other codes,
+            // response.Color is left as WksVisitCheck set it.
+            if (model.ProcessCode == "N50" || model.ProcessCode == "M45")
+            {
+                var color= _passingStationService.GetColor(model.SerialNo);
+                response.Color = color;
             }
 
             // An error message from the visit check wins over any work order, so PasssStationLot
