@@ -181,7 +181,7 @@ WHERE workorder = @WorkOrder
         public List<Ruler_SeparatorRuleSetting> GetRulerSeparatorRuleSettingGroupUnique(
             List<Ruler_SeparatorRuleSetting> model, List<config_defect_group> defects)
         {
-            var defectsList = Db.Queryable<Ruler_SeparatorRuleSetting_defect_group>();
+            var otherDefect = defects.Select(x => x.defect_group_id).OrderBy(x => x).ToList();
             List<Ruler_SeparatorRuleSetting> valueList = new List<Ruler_SeparatorRuleSetting>();
             foreach (var item in model)
             {
@@ -189,7 +189,6 @@ WHERE workorder = @WorkOrder
                 // database returns them.
                 List<int> storedGroupIds =Db.Queryable<Ruler_SeparatorRuleSetting_defect_group>().Where(x=>x.setting_id==item.id).Select(y=>y.defect_group_id).ToList();
 
-                var otherDefect = defects.Select(x => x.defect_group_id).OrderBy(x => x);
                 if (storedGroupIds.OrderBy(x => x).SequenceEqual(otherDefect))
                 {
                     valueList.Add(item);
