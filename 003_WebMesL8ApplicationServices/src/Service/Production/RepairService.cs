@@ -433,8 +433,6 @@ order by x.wks_visit_date desc) y ";
 
             string msg = string.Empty;
 
-            try
-            {
             _unitOfWork.InTran(() =>
             {
 
@@ -442,7 +440,7 @@ order by x.wks_visit_date desc) y ";
                 if (_idefectsRepository.ExecuteSql(sql) < 1)
                 {
                     msg = Lang.Get(20905, "替换记录添加失败！请检查不良是否需要换片");
-                    return;
+                    return false;
                 }
 
                 //扣减片数
@@ -453,7 +451,7 @@ order by x.wks_visit_date desc) y ";
                     if (_packMaterialLotRepository.ExecuteSql(strsql1) < 1)
                     {
                         msg = Lang.Get(20906, "物料扣减失败");
-                        throw new Exception(msg);
+                        return false;
                     }
                 }
 
@@ -463,21 +461,18 @@ order by x.wks_visit_date desc) y ";
                 if (_idefectsRepository.ExecuteSql(strsql) < 1)
                 {
                     msg = Lang.Get(130737, "未找到不良表扣留信息");
-                    throw new Exception(msg);
+                    return false;
                 }
 
 
                 if (_qcVisitRepository.InsertQCVisistFX(qclist) < 1)
                 {
                     msg = Lang.Get(20907, "新增已返记录失败");
-                    throw new Exception(msg);
+                    return false;
                 }
 
+                return true;
             });
-            }
-            catch (Exception) when (msg.Length > 0)
-            {
-            }
 
 
 
@@ -500,8 +495,6 @@ order by x.wks_visit_date desc) y ";
 
             string msg = string.Empty;
 
-            try
-            {
             _unitOfWork.InTran(() =>
             {
                 //不良表扣留状态变更
@@ -510,21 +503,18 @@ order by x.wks_visit_date desc) y ";
                 if (_idefectsRepository.ExecuteSql(strsql) < 1)
                 {
                     msg = Lang.Get(130737, "未找到不良表扣留信息");
-                    throw new Exception(msg);
+                    return false;
                 }
 
 
                 if (_qcVisitRepository.InsertQCVisistFX(qclist) < 1)
                 {
                     msg = Lang.Get(20907, "新增已返记录失败");
-                    throw new Exception(msg);
+                    return false;
                 }
 
+                return true;
             });
-            }
-            catch (Exception) when (msg.Length > 0)
-            {
-            }
 
 
 
