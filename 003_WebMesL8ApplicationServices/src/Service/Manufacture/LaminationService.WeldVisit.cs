@@ -233,12 +233,6 @@ UPDATE pack_material_lot
 SET lot_qty_remaining=lot_qty_remaining-serial_requirement
 WHERE lot_nbr IN ('{string.Join("','", lotNbrs.Select(s => s?.Replace("'", "''")))}') 
 AND workorder='{snInfo.workorder?.Replace("'", "''")}' ";
-                string restoreSql = $@"	
-UPDATE pack_material_lot 
-SET lot_qty_remaining=lot_qty_remaining+serial_requirement
-WHERE lot_nbr IN ({string.Join(",", lotNbrs.Select((s, i) => "@lot" + i))}) 
-AND workorder=@wo ";
-                var restoreParams = lotNbrs.Select((s, i) => _traceComponnetLotRepository.Parameter("@lot" + i, s)).Append(_traceComponnetLotRepository.Parameter("@wo", snInfo.workorder)).ToList();
 
                 #region 录入数据
                 // Visit type P and system operator mark an automatic pass record.
@@ -255,8 +249,9 @@ AND workorder=@wo ";
                 };
                 string result = string.Empty;
                 int trace_aiid = 0;
-                bool consumed = false;
-                try
+                // The visit row, its component lot rows, the quantity deduction and the serial's
+                // step commit or roll back together; the exception is rethrown to the caller.
+                _unitOfWork.InTran(() =>
                 {
                     // The visit id must exist before lot rows are written, since each lot row
                     // carries it.
@@ -277,7 +272,6 @@ AND workorder=@wo ";
 
                     //扣料
                     _traceComponnetLotRepository.ExecuteSql(consumeSql);
-                    consumed = true;
 
                     // Advances the serial to the welding step index; failure aborts and removes
                     // the visit row.
@@ -286,21 +280,7 @@ AND workorder=@wo ";
                     {
                         throw new Exception(Lang.KH2(132047, "生码表更新失败！！"));
                     }
-                }
-                catch
-                {
-                    // On failure the visit row and its component lot rows are removed and an
-                    // executed quantity deduction is reversed; the exception is rethrown to
-                    // the caller.
-                    if (consumed)
-                        _traceComponnetLotRepository.Execute(restoreSql, restoreParams);
-                    if (trace_aiid > 0)
-                    {
-                        _traceComponnetLotRepository.Delete(x => x.wks_visit_aiid == trace_aiid);
-                        _traceWorkstationVisitRepository.Delete(x => x.aiid == trace_aiid);
-                    }
-                    throw;
-                }
+                });
                 #endregion
 
                 // Null means success; any returned string is an error message for the caller.
