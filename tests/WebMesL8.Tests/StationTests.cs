@@ -303,6 +303,8 @@ namespace WebMesL8.Tests
             Assert.Equal(1, (int)(await client.Call("GET", "/api/virtualId/lineWriteBack?key=" + (string)first.Json["data"]["key"] + "&result=")).Json["status"]);
             var second = await client.Call("GET", "/api/virtualId/get?wksId=T10Q");
             Assert.Equal("T10Q-2", (string)second.Json["data"]["serialNbr"]);
+            await client.Call("GET", "/api/virtualId/lineWriteBack?key=" + (string)second.Json["data"]["key"] + "&result=");
+            Assert.Equal("T10Q-2", (string)(await client.Call("POST", "/api/virtualId/query", new { WksId = "T10Q" })).Json["data"]["lastWriteNumber"]);
         }
     }
 }

@@ -18,7 +18,7 @@ namespace WebMes_L8.Infrastructure.Repositories.Manufacture
 
         public VirtualIdWriteDetail[] QueryDetialByConfigKey(string configKey)
         {
-            string sql = "select * from mes_main.dbo.virtualId_write_detail where _flag = 1 and write_results!=2 and config_key = @configkey";
+            string sql = "select * from mes_main.dbo.virtualId_write_detail where _flag = 1 and write_results!=3 and config_key = @configkey";
             var conditions = new Dictionary<string, object>() { { "@configkey", configKey ?? "" } };
             return Query<VirtualIdWriteDetail>(sql, conditions);
         }
