@@ -1779,12 +1779,10 @@ namespace WebMes_L8.Application.Services.Service.Preparation
             if (model.Batch.IsEmpty()) return Lang.KH2(41048, "批次号不能为空");
             try
             {
-                _unitOfWork.BeginTran();
                 // An empty detail list returns before any SQL runs.
                 var batchInfo = _packMaterialLotRepository.GetLotNumberList(model.WorkOrder, model.Batch);
                 if (batchInfo.Count == 0)
                 {
-                    _unitOfWork.RollBackTran();
                     return Lang.KH2(41049, "工单【{0}】、批次【{1}】不存在明细信息", model.WorkOrder, model.Batch);
                 }
                 //  批次号，只能在一个线体内
@@ -1794,23 +1792,17 @@ namespace WebMes_L8.Application.Services.Service.Preparation
                         left join mes_main.dbo.config_workstation b on a.wks_id = b.wks_id
                         where b.area_code = '{SqlValue(model.AreaCode)}' and b.line_id = '{SqlValue(model.LineId)}' and a.lot_nbr in ('{batchInfo.Select(x => SqlValue(x.lot_nbr)).Join("','")}') and a.workorder = '{SqlValue(model.WorkOrder)}'";
 
-                // The delete uses its own MesMain connection, separate from the unit of work
-                // started above. Zero deleted rows counts as a failure.
+                // The delete uses its own MesMain connection and commits on its own; the unit of
+                // work only reads. Zero deleted rows counts as a failure.
                 using (var mesMain = Config.MesMain())
                 {
                     var result2 = mesMain.Execute(sql);
-                    if (!result2.Success)
-                    {
-                        _unitOfWork.RollBackTran();
-                        return result2.Message;
-                    }
+                    if (!result2.Success) return result2.Message;
                     if (result2.Rows < 1)
                     {
-                        _unitOfWork.RollBackTran();
                         return Lang.KH2(41050, "工单【{0}】、批号【{0}】。解绑失败", model.WorkOrder, model.Batch);
                     }
                 }
-                _unitOfWork.CommitTran();
             }
             catch (Exception ex)
             {
