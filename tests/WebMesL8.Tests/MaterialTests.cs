@@ -209,6 +209,18 @@ namespace WebMesL8.Tests
         }
 
         [Fact]
+        public async Task CellAttributesAreImportedOnlyWhenEveryLotExists()
+        {
+            using (var db = Config.MesMain())
+                Exec(db, "insert into pack_material_lot (lot_nbr, workorder, part_nbr) values ('ca-lot', 'ca-wo', 'ca-p')");
+            var attrs = new[] { "ca-lot", "ca-none" }.Select(l => new { PartNbr = "ca-p", PartType = "CELL", AttrCode = "ca-eff", LotNbr = l, NewAttrValue = "22.5" });
+            var import = await _app.Client("mt-user").Call("POST", "/api/materialIssue/importChildAttr", new { AttrList = attrs });
+            Assert.Equal("子批ca-none不存在,请先分批再导入属性", (string)import.Json["msg"]);
+            using (var db = Config.MesMain())
+                Assert.Equal("0", Scalar(db, "select count(*) from config_mat_cell_attr where lot_nbr = 'ca-lot'"));
+        }
+
+        [Fact]
         public async Task AFormulaBindingWithoutAnAgvCodeIsRefused()
         {
             var bind = await _app.Client("mt-user").Call("POST", "/api/materialIssue/setMaterialLotBind", new { WorkOrder = "mf-wo", SubBatch = "mf-lot", AGVCode = "" });

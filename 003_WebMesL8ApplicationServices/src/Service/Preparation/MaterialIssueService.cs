@@ -798,6 +798,11 @@ namespace WebMes_L8.Application.Services.Service.Preparation
             {
                 foreach (var item in model.AttrList)
                 {
+                    if (lotDbList.Find(s => s.lot_nbr == item.LotNbr).IsNull())
+                    {
+                        return "子批" + item.LotNbr + "不存在,请先分批再导入属性";
+                    }
+
                     //电池属性和材料属性区分 表也不一样 电池关联子批号 材料耗材关联物料编码
                     if (item.PartType == "CELL")
                     {
