@@ -68,5 +68,14 @@ namespace WebMesL8.Tests
             Assert.Contains(options, o => (string)o["wks_id"] == "op-EL1");
             Assert.DoesNotContain(options, o => (string)o["wks_id"] == "op-QEL1");
         }
+
+        [Fact]
+        public async Task TheStationsBeforeASiteSkipAStationWithNoProcessCode()
+        {
+            using (var db = Config.MesMain())
+                Assert.True(db.Execute("insert into config_workstation (wks_id, wks_desc, process_code, area_code, active_flag) values ('op-P12', 'P12', 'P12', 'op-A9', 1), ('op-none', 'none', '', 'op-A9', 1)").Success);
+            var stations = (JArray)(await _app.Client("op-admin").Call("GET", "/api/option/getBeforeWorkStation?siteCode=S12&areaCode=op-A9")).Json["data"];
+            Assert.Equal("op-P12", (string)stations.Single()["wks_id"]);
+        }
     }
 }

@@ -529,8 +529,8 @@ namespace WebMes_L8.Controllers.System
                 // character, so a process_code of "P12" matches id 12. A code whose remainder
                 // fails the pattern is mapped to 99999 so it never matches an ordinary site
                 // number, although a site number of 99999 would match all of those rows. A
-                // process_code that is null or empty throws here.
-                var output = workstationList.Where(item => id == (isNumberic.IsMatch(item.process_code.Substring(1)) && int.TryParse(item.process_code.Substring(1), out int code) ? code : 99999));
+                // process_code that is null or empty maps to 99999 too.
+                var output = workstationList.Where(item => id == (item.process_code?.Length > 0 && isNumberic.IsMatch(item.process_code.Substring(1)) && int.TryParse(item.process_code.Substring(1), out int code) ? code : 99999));
                 return Success(output);
             }
             else
