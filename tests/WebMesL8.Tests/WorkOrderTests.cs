@@ -90,6 +90,16 @@ namespace WebMesL8.Tests
         }
 
         [Fact]
+        public async Task ATransferRuleWithABlankCurrentGradeIsUpdated()
+        {
+            using (var db = Config.MesMain())
+                Exec(db, "insert into config_transfer_wo (workorder, final_grade, power_grade, current_grade, qc_type, ex_workorder) values ('tw-wo', 'A', 400, '', 'Q', 'tw-old')");
+            await _app.Client("tester").Call("POST", "/api/ConfigTransferWO/UpdateData", new { workorder = "tw-wo", final_grade = "A", power_grade = 400, current_grade = "", qc_type = "Q", ex_workorder = "tw-new", lower_power = 1, upper_power = 2 });
+            using (var db = Config.MesMain())
+                Assert.Equal("tw-new", Cell(db, "select ex_workorder from config_transfer_wo where workorder = 'tw-wo'"));
+        }
+
+        [Fact]
         public async Task OrderDataListsTheOrderWithWhatRemainsAndRefusesARepeat()
         {
             using (var db = Config.MesLevel4()) Exec(db, "insert into master_part (bom_part_nbr, part_type, descriptions) values ('P-A8', 'MODULE', 'module A8')");
