@@ -32,12 +32,14 @@ namespace WebMesL8.Tests
             await client.Call("POST", "/api/userSetting/addBtnGroupBatch", new { BtnGroupId = groupId, UserName = new[] { "us-worker" } });
             await client.Call("POST", "/api/userSetting/updateBtnGroupUser", new { GroupId = groupId.ToString(), BtnName = new[] { "us-release" } });
 
-            var granted = await client.Call("GET", "/api/userSetting/checkUser?user=us-worker&password=p4ss&btnName=us-release");
+            var granted = await client.Call("POST", "/api/userSetting/checkUser", new { user = "us-worker", password = "p4ss", btnName = "us-release" });
             Assert.Equal(1, (int)granted.Json["status"]);
-            var otherButton = await client.Call("GET", "/api/userSetting/checkUser?user=us-worker&password=p4ss&btnName=us-scrap");
+            var otherButton = await client.Call("POST", "/api/userSetting/checkUser", new { user = "us-worker", password = "p4ss", btnName = "us-scrap" });
             Assert.Equal("没有权限", (string)otherButton.Json["msg"]);
-            var wrongPassword = await client.Call("GET", "/api/userSetting/checkUser?user=us-worker&password=nope&btnName=us-release");
+            var wrongPassword = await client.Call("POST", "/api/userSetting/checkUser", new { user = "us-worker", password = "nope", btnName = "us-release" });
             Assert.Equal("密码错误", (string)wrongPassword.Json["msg"]);
+            var queryPassword = await client.Call("POST", "/api/userSetting/checkUser?password=p4ss", new { user = "us-worker", btnName = "us-release" });
+            Assert.Equal("密码错误", (string)queryPassword.Json["msg"]);
         }
 
         [Fact]

@@ -585,15 +585,13 @@ namespace WebMes_L8.Controllers.User
         /// <summary>
         /// 权限校验
         /// </summary>
-        /// <param name="user"></param>
-        /// <param name="password"></param>
-        /// <param name="btnName"></param>
+        /// <param name="model"></param>
         /// <returns></returns>
-        [HttpGet]
+        [HttpPost]
         [Route("api/userSetting/checkUser")]
-        public IActionResult CheckUser(string user, string password,string btnName)
+        public IActionResult CheckUser(CheckUserModel model)
         {
-            var jsonResult = _userSettingService.CheckUser(user, password, btnName);
+            var jsonResult = _userSettingService.CheckUser(model.User, model.Password, model.BtnName);
             if(!string.IsNullOrEmpty(jsonResult)){
                 return Failure(jsonResult);
             }else{

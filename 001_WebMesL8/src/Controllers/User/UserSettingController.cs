@@ -795,13 +795,13 @@ namespace WebMes_L8.Controllers.User
         /// 人工授权验证
         /// </summary>
         /// <returns></returns>
-        [HttpGet]
+        [HttpPost]
         [Route("api/userSetting/checkUser")]
-        public IActionResult CheckUser(string user, string password, string btnName)
+        public IActionResult CheckUser(CheckUserModel model)
         {
             try
             {
-                var msg = _userSettingService.CheckUser(user, password, btnName);
+                var msg = _userSettingService.CheckUser(model.User, model.Password, model.BtnName);
                 return !string.IsNullOrEmpty(msg) ? Failure(msg) : Success("");
             }
             catch (Exception e)

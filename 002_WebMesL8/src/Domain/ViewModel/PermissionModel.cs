@@ -19,6 +19,12 @@ namespace WebMes_L8.Domain.ViewModel
         public string UserName { get; set; }
         public string Password { get; set; }
     }
+    public class CheckUserModel
+    {
+        public string User { get; set; }
+        public string Password { get; set; }
+        public string BtnName { get; set; }
+    }
     public class AddRoleModel
     {
         public string Name { get; set; }
