@@ -1,9 +1,12 @@
 using System;
 using System.Data;
 using System.Data.SqlClient;
+using System.IO;
 using System.Linq;
+using System.Net.Http;
 using System.Threading.Tasks;
 using Apewer.Source;
+using NPOI.XSSF.UserModel;
 using WebMes_L8;
 using Xunit;
 
@@ -305,6 +308,20 @@ namespace WebMesL8.Tests
             Assert.Equal("T10Q-2", (string)second.Json["data"]["serialNbr"]);
             await client.Call("GET", "/api/virtualId/lineWriteBack?key=" + (string)second.Json["data"]["key"] + "&result=");
             Assert.Equal("T10Q-2", (string)(await client.Call("POST", "/api/virtualId/query", new { WksId = "T10Q" })).Json["data"]["lastWriteNumber"]);
+        }
+
+        [Fact]
+        public async Task ANameplateWorkbookWithOnlyTheLabelSheetIsImported()
+        {
+            var book = new XSSFWorkbook();
+            var row = book.CreateSheet("标签形式").CreateRow(1);
+            row.CreateCell(0).SetCellValue("H35d-NP-***W");
+            row.CreateCell(4).SetCellValue("450");
+            var stream = new MemoryStream();
+            book.Write(stream, true);
+            var import = await (await _app.Client("np-user").PostAsync("/api/nameplate/importNameplateCheck", new ByteArrayContent(stream.ToArray()))).Content.ReadAsStringAsync();
+            Assert.True(import.Contains("\"status\":1"), import);
+            Assert.Equal("H35d-NP-450W", Cell("select family_code_power from mes_level2_iface.dbo.nameplate_check where family_code = 'H35d-NP-***W'"));
         }
     }
 }

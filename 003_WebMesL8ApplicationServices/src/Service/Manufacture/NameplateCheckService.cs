@@ -91,7 +91,7 @@ namespace WebMes_L8.Application.Services.Service.Manufacture
         /// <returns></returns>
         public nameplate ParseNameplate(byte[] bytes)
         {
-            // The first sheet must be the label-form sheet and the second the energy-efficiency
+            // The first sheet must be the label-form sheet and the second, if any, the energy-efficiency
             // sheet. The layout matches GenerateNameplateCheck, with row 0 as the header and data
             // from row 1.
             if (bytes.IsEmpty()) throw new ArgumentNullException("bytes", "未提供有效的文件。");
@@ -166,8 +166,8 @@ namespace WebMes_L8.Application.Services.Service.Manufacture
                 }
 
                 // 第二张工作表为能效参数
-                var NxParameter = workbook.GetSheetAt(1);
-                if (NxParameter.LastRowNum < 1) // 索引 1 开始读录入，0 为标记或者列表头
+                var NxParameter = workbook.NumberOfSheets > 1 ? workbook.GetSheetAt(1) : null;
+                if (NxParameter == null || NxParameter.LastRowNum < 1) // 索引 1 开始读录入，0 为标记或者列表头
                 {
                     model.nx_parameter = new nx_parameter[0];
                 }
