@@ -24,6 +24,20 @@ namespace WebMesL8.Tests
                 db.Execute("insert into df_source_group (source_group_name, source_group_desc, active_flag) select '" + name + "', '" + name + "', 1 where not exists (select 1 from df_source_group where source_group_name = '" + name + "')");
         }
 
+        static string Cell(System.Func<Apewer.Source.SqlClient> open, string sql)
+        {
+            using (var db = open())
+            using (var query = db.Query(sql))
+                return query.Text(0, 0);
+        }
+
+        static int Option(string group, string value)
+        {
+            using (var db = Config.MesMain())
+                Assert.True(db.Execute("insert into df_source (source_group_name, source_desc, source_value, active_flag) values ('" + group + "', '" + value + "', '" + value + "', 1)").Success);
+            return int.Parse(Cell(Config.MesMain, "select source_id from df_source where source_value = '" + value + "'"));
+        }
+
         [Fact]
         public async Task AnOptionAddedToAGroupIsListedUntilItIsDeleted()
         {
@@ -76,6 +90,17 @@ namespace WebMesL8.Tests
                 Assert.True(db.Execute("insert into config_workstation (wks_id, wks_desc, process_code, area_code, active_flag) values ('op-P12', 'P12', 'P12', 'op-A9', 1), ('op-none', 'none', '', 'op-A9', 1)").Success);
             var stations = (JArray)(await _app.Client("op-admin").Call("GET", "/api/option/getBeforeWorkStation?siteCode=S12&areaCode=op-A9")).Json["data"];
             Assert.Equal("op-P12", (string)stations.Single()["wks_id"]);
+        }
+
+        [Fact]
+        public async Task AForcedDeleteClearsTheOptionOnTheProductsThatUseIt()
+        {
+            int used = Option("crys_type", "H35d-M"), unused = Option("crys_type", "H35d-N");
+            using (var db = Config.MesMain())
+                Assert.True(db.Execute("insert into config_products (product_code, crys_type_id, crys_type_desc, crys_type_value) values ('H35d-P1', " + used + ", 'H35d-M', 'H35d-M')").Success);
+            var deleted = await _app.Client("op-admin").Call("POST", "/api/option/DelOption", new { Ids = new[] { used, unused }, IsCheck = 1 });
+            Assert.Equal("", (string)deleted.Json["data"]);
+            Assert.Equal("0", Cell(Config.MesMain, "select crys_type_id from config_products where product_code = 'H35d-P1'"));
         }
     }
 }

@@ -159,7 +159,7 @@ namespace WebMes_L8.Application.Services.Service.System
                 {
                     _unitOfWork.BeginTran();
 
-                    if (!flag && !_cfgProductRepository.UpdateProductOption(id))
+                    if (_cfgProductRepository.GetOptionProduct(id).Any() && !_cfgProductRepository.UpdateProductOption(id))
                     {
                         msgList.Add($"【id：{id}】更新产品状态失败");
                         _unitOfWork.RollBackTran();
