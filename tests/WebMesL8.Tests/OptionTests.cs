@@ -102,5 +102,30 @@ namespace WebMesL8.Tests
             Assert.Equal("", (string)deleted.Json["data"]);
             Assert.Equal("0", Cell(Config.MesMain, "select crys_type_id from config_products where product_code = 'H35d-P1'"));
         }
+
+        [Fact]
+        public async Task AForcedUnitDeleteClearsTheUnitOnTheMaterialsAndBomsThatUseIt()
+        {
+            int material = Option("uom", "H35d-KG"), bom = Option("uom", "H35d-PC");
+            using (var db = Config.MesLevel4())
+                Assert.True(db.Execute("insert into df_part_type (part_type, part_type_uom, active_flag) values ('H35d-T1', 'H35d-KG', 1)").Success);
+            using (var db = Config.MesMain())
+                Assert.True(db.Execute("insert into config_bom (product_code, bom_part_nbr, uom) values ('H35d-P2', 'H35d-B1', 'H35d-PC')").Success);
+            var deleted = await _app.Client("op-admin").Call("POST", "/api/option/DelOptionUom", new { Ids = new[] { material, bom }, IsCheck = 1 });
+            Assert.Equal("", (string)deleted.Json["data"]);
+            Assert.Equal("", Cell(Config.MesLevel4, "select part_type_uom from df_part_type where part_type = 'H35d-T1'"));
+            Assert.Equal("", Cell(Config.MesMain, "select uom from config_bom where product_code = 'H35d-P2'"));
+        }
+
+        [Fact]
+        public async Task AForcedProcessTypeDeleteClearsItOnTheProductFlowsThatUseIt()
+        {
+            var id = Option("process_type", "H35d-PT");
+            using (var db = Config.MesMain())
+                Assert.True(db.Execute("insert into config_product_process (product_code, ProcessTypeId, ProcessTypeName) values ('H35d-P3', " + id + ", 'H35d-PT')").Success);
+            var deleted = await _app.Client("op-admin").Call("POST", "/api/option/DelOptionProcessType", new { Ids = new[] { id }, IsCheck = 1 });
+            Assert.Equal("", (string)deleted.Json["data"]);
+            Assert.Equal("0", Cell(Config.MesMain, "select ProcessTypeId from config_product_process where product_code = 'H35d-P3'"));
+        }
     }
 }

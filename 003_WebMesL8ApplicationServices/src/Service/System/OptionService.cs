@@ -229,15 +229,15 @@ namespace WebMes_L8.Application.Services.Service.System
                 {
                     _unitOfWork.BeginTran();
 
-                    if (!flag)
+                    if (model.IsCheck != 0)
                     {
-                        if (!_partTypeRepository.UpdateUom(value))
+                        if (_partTypeRepository.CheckUom(value).Any() && !_partTypeRepository.UpdateUom(value))
                         {
                             msgList.Add("【单位：" + value + "】更新材料单位失败");
                             _unitOfWork.RollBackTran();
                             continue;
                         }
-                        if (!_cfgBomRepository.UpdateUom(value))
+                        if (_cfgBomRepository.CheckUom(value).Any() && !_cfgBomRepository.UpdateUom(value))
                         {
                             msgList.Add("【单位：" + value + "】更新Bom单位失败");
                             _unitOfWork.RollBackTran();
@@ -458,7 +458,7 @@ namespace WebMes_L8.Application.Services.Service.System
                 {
                     _unitOfWork.BeginTran();
 
-                    if (!flag && !_productProcessRepository.UpdateProcessType(id))
+                    if (_productProcessRepository.GetProductProcessByProcessType(id).Any() && !_productProcessRepository.UpdateProcessType(id))
                     {
                         msgList.Add(Lang.KH2(130406L, "【id：【{0}】】更新流程类型失败", new[] {id.ToString()}));
                         _unitOfWork.RollBackTran();
