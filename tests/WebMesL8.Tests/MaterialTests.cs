@@ -268,5 +268,45 @@ namespace WebMesL8.Tests
             var log = (await client.Call("GET", "/api/wms/getUnapprovalLog")).Json["data"].Single(l => (string)l["pallet_nbr"] == "wm-p1");
             Assert.Equal(3, (int)log["old_status"]);
         }
+
+        /// <summary>Under the AGV profile (sylerex), with a group API that answers the cart call with a bare 502; no other test runs alongside.</summary>
+        [Collection("PartnerProfile")]
+        public class AgvProfile
+        {
+            [Fact]
+            public async Task ACartCallThatTheGroupApiRefusesWithoutAMessageIsAFailureAndLeavesTheLot()
+            {
+                var app = TestApp.Shared;
+                var group = Microsoft.AspNetCore.Builder.WebApplication.CreateBuilder().Build();
+                group.Urls.Add("http://127.0.0.1:0");
+                Microsoft.AspNetCore.Builder.RunExtensions.Run(group, context => { context.Response.StatusCode = 502; return Task.CompletedTask; });
+                await group.StartAsync();
+                var url = Config.GroupApiUrl;
+                using (var db = Config.MesMain())
+                {
+                    Exec(db, "insert into agv_material_lot_agv (workorder, lot_nbr, wks_id, status, agv_code) values ('H35b-wo', 'H35b-lot', 'H35b-wks', 1, 'H35b-agv')");
+                    Exec(db, "insert into batches_OriginBatches (workorder, orig_batch_nbr) values ('H35b-wo', 'H35b-ob')");
+                    Exec(db, "insert into New_WorkOrder_info (workorder, area_code) values ('H35b-wo', 'H35b-a')");
+                    Exec(db, "insert into agv_line_workOrder (line_id, workOrder) values ('H35b-l', 'H35b-wo')");
+                    Exec(db, "insert into config_workstation (wks_id, area_code, line_id, active_flag) values ('H35b-wks', 'H35b-a', 'H35b-l', 1)");
+                    Exec(db, $"update config_system_variable set value = case name when 'profile' then 'sylerex' else '{group.Urls.First()}' end where name in ('profile', 'group-api')");
+                }
+                Config.Load(true);
+                try
+                {
+                    var call = await app.Client("mt-user").Call("GET", "/api/materialIssue/callAgv?areaCode=H35b-a&wksId=H35b-wks&lineId=H35b-l&agvCode=H35b-agv&workOrder=H35b-wo");
+                    Assert.Equal(0, (int)call.Json["status"]);
+                    using (var db = Config.MesMain())
+                        Assert.Equal("1", Scalar(db, "select status from agv_material_lot_agv where lot_nbr = 'H35b-lot'"));
+                }
+                finally
+                {
+                    using (var db = Config.MesMain())
+                        Exec(db, $"update config_system_variable set value = case name when 'profile' then '{app.SysVars["profile"]}' else '{url}' end where name in ('profile', 'group-api')");
+                    Config.Load(true);
+                    await group.StopAsync();
+                }
+            }
+        }
     }
 }

@@ -53,7 +53,7 @@ namespace WebMes_L8.Application.Services.Service.Custom
                 }
                 if (apiResult.Status.Lower() != "ok")
                 {
-                    return apiResult.Message;
+                    return apiResult.Message.IsEmpty() ? "AGV 叫料失败" : apiResult.Message;
                 }
                 taskId = apiResult.Data["taskId"];
                 return null;
