@@ -317,6 +317,31 @@ namespace WebMesL8.Tests
             }
         }
 
+        [Fact]
+        public async Task AModuleOfCustomerJkIsGradedFromItsPowerGroupWhenItReplacesAPackedOne()
+        {
+            WorkOrder("H35c-WO", "JK", "H35c-PC", 3501);
+            Module("H35c-O1", "H35c-WO", "H35c-PC", 450);
+            Module("H35c-N1", "H35c-WO", "H35c-PC", 450);
+            using (var db = Config.MesMain())
+            {
+                Ins(db, "New_WorkOrder_info", new { workorder = "H35c-WO", ProcessGroupId = "3501" });
+                Ins(db, "config_process", new { process_group_id = 3501, process_code = "P100", process_idx = 4 });
+                Exec(db, "insert into df_processes (process_code, descriptions) select 'P100', 'P100' where not exists (select 1 from df_processes where process_code = 'P100')");
+                Ins(db, "config_power_group", new { power_grade_group_id = 3501, descriptions = "JK", current_var = "IPM" });
+                Ins(db, "config_power", new { power_grade_group_id = 3501, power_grade = 450, lower_power = 440, upper_power = 460 });
+                Ins(db, "config_power_current", new { power_grade_group_id = 3501, power_grade = 450, current_grade = "I1", lower_current = 9, upper_current = 10 });
+                Ins(db, "config_finalgrade", new { customer = "JK", exterior_grade = "1", el_grade = "1", final_grade = "A" });
+                Ins(db, "pack_pallets", new { pallet_nbr = "H35c-PL", pallet_status = 1 });
+                Exec(db, "update assembly_status set pallet_nbr = 'H35c-PL', power_grade = 450, current_grade = 'I1' where serial_nbr = 'H35c-O1'");
+                Exec(db, "insert into assembly_basis (serial_nbr) values ('H35c-O1'), ('H35c-N1')");
+            }
+            var reply = await _app.Client("packer").Call("POST", "/api/serial/moduleReplace", new { serial_original = "H35c-O1", serial_new = "H35c-N1", configPackRule = "check_power" });
+            Assert.True(1 == (int)reply.Json["status"], reply.Text);
+            using (var db = Config.MesMain())
+                Assert.Equal("I1", Scalar(db, "select current_grade from assembly_status where serial_nbr = 'H35c-N1'"));
+        }
+
         /// <summary>Under the partner (foundry) profile, which the test sets for its run: no other test runs alongside.</summary>
         [Collection("PartnerProfile")]
         public class PartnerProfile

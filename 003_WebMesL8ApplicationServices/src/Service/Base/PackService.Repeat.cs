@@ -385,6 +385,9 @@ namespace WebMes_L8.Application.Services.Service.Base
 				left join config_power_current k on k.power_grade_group_id=j.power_grade_group_id and k.power_grade=j.power_grade
 					and " + v_isc + ">=k.lower_current and " + v_isc + "<k.upper_current" +
                  @"  where a.serial_nbr='" + SqlValue(v_serial_new) + "'";
+                var powerResult = new BaseService<PowerInfo>().ConvertDynamicToDto(_assemblyStatusRepository.GetAssemblyStatusBySql(powerSql)).FirstOrDefault();
+                powergrade = powerResult?.v_power_grade;
+                currentgrade = powerResult?.v_current_grade;
                 #endregion
             }
             else

@@ -392,6 +392,10 @@ namespace WebMes_L8.Application.Services.Service.Base
 				left join config_power_current k on k.power_grade_group_id=j.power_grade_group_id and k.power_grade=j.power_grade
 					and {current}>=k.lower_current and {current}<k.upper_current
 				  where a.serial_nbr='{SqlText(v_serial_new)}'";
+                var l_data5 = _assemblyStatusRepository.GetAssemblyStatusBySql(l_sql5);
+                var l_mode5 = new BaseService<PowerInfo>().ConvertDynamicToDto(l_data5).FirstOrDefault();
+                powergrade = l_mode5?.v_power_grade;
+                current_grade = l_mode5?.v_current_grade;
             }
             else
             {
