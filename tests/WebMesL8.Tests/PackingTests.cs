@@ -342,6 +342,16 @@ namespace WebMesL8.Tests
                 Assert.Equal("I1", Scalar(db, "select current_grade from assembly_status where serial_nbr = 'H35c-N1'"));
         }
 
+        [Fact]
+        public async Task ACornerScanOfAnUnknownSerialLeavesNoCornerRecord()
+        {
+            using (var db = Config.MesMain())
+                Exec(db, "insert into PackProtectorSetting (MaxCount, Position, Place, IsPack, Line) values (3, 0, 1, 1, 'H35c-L'), (3, 0, 2, 1, 'H35c-L')");
+            var client = _app.Client("packer");
+            for (var i = 0; i < 2; i++)
+                Assert.Equal("序列号【H35c-S404】基本信息获取失败", (string)(await client.Call("POST", "/api/corner/getpackinfocorner", new { SerialNum = "H35c-S404", Line = "H35c-L" })).Json["msg"]);
+        }
+
         /// <summary>Under the partner (foundry) profile, which the test sets for its run: no other test runs alongside.</summary>
         [Collection("PartnerProfile")]
         public class PartnerProfile

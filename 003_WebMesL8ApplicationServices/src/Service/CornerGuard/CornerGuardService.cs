@@ -73,6 +73,13 @@ namespace WebMes_L8.Application.Services.Service.CornerGuard
                     msg = Lang.KH2(130035, "获取不到第【{0}】位第【{1}】个的配置", Position.ToString(), place.ToString());
                     return null;
                 }
+                //获取电池箱中的某些维护信息
+                var infoModel = _assemblyStatusRepository.QuerySingle(x => x.serial_nbr == model.SerialNum);
+                if (infoModel == null)
+                {
+                    msg = Lang.KH2(130033, "序列号【{0}】基本信息获取失败", model.SerialNum);
+                    return null;
+                }
                 int isPack = nowPosition.IsPack;
                 List<string> errList = new List<string>();
                 PackCornerProtector packCornerProtector = new PackCornerProtector();
@@ -115,13 +122,6 @@ namespace WebMes_L8.Application.Services.Service.CornerGuard
                     _packCornerProtectorRepository.DeleteExact(x => x.Line == model.Line && x.Position == Position);
                 }
 
-                //获取电池箱中的某些维护信息
-                var infoModel = _assemblyStatusRepository.QuerySingle(x => x.serial_nbr == model.SerialNum);
-                if (infoModel == null)
-                {
-                    msg = Lang.KH2(130033, "序列号【{0}】基本信息获取失败", model.SerialNum);
-                    return null;
-                }
                 return new List<object>() { new { SerialNum= model.SerialNum, Workorder = infoModel.workorder, ELGrade = infoModel.el_grade, Grade = infoModel.exterior_grade, PalletNbr = infoModel.pallet_nbr, Repair = infoModel.final_grade, IsPack = isPack, Position = Position, Data = retList, msg = string.Join(",", errList) } };
             }
             catch (Exception)
