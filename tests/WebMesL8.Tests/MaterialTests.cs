@@ -308,5 +308,34 @@ namespace WebMesL8.Tests
                 }
             }
         }
+
+        /// <summary>Under a second WMS profile, which the test sets for its run: no other test runs alongside.</summary>
+        [Collection("PartnerProfile")]
+        public class SecondProfile
+        {
+            [Fact]
+            public async Task TheSecondProfileIsAskedForTheSameApplicationOnly()
+            {
+                WmsStandIn.Start();
+                var wms = new One.ApiClient(Config.WmsApiUrl);
+                var keys = new[] { "H35c-A1", "H35c-A2" }.Select(a => (string)JObject.Parse((string)wms.Post("WhOpen", "ApplyStorageIn", new { profile = "H35c-p2", applyMode = new { ApplyId = a }, palletApplyMode = new[] { new { Pallet = a + "P", PackNumber = "30" } } }).Data)["applyKey"]).ToArray();
+                using (var db = Config.MesMain())
+                    Exec(db, "insert into config_system_variable (_key, _flag, name, value) values ('h35c-second', '1', 'scecond_profile', 'H35c-p2')");
+                Config.Load(true);
+                try
+                {
+                    var client = TestApp.Shared.Client("mt-user");
+                    var list = (await client.Call("POST", "/api/ApplyStorageIn/GetApplyStorageInList", new { applyno = "H35c-A1", page = 1, pagesize = 10 })).Json["data"];
+                    Assert.Equal(new[] { "H35c-A1" }, list.Select(a => (string)a["applyId"]));
+                    Assert.Equal("H35c-A1P", (string)(await client.Call("POST", "/api/ApplyStorageIn/GetApplyDetailList", new { applykey = keys[0] })).Json["data"].Single()["pallet_nbr"]);
+                }
+                finally
+                {
+                    using (var db = Config.MesMain())
+                        Exec(db, "delete from config_system_variable where _key = 'h35c-second'");
+                    Config.Load(true);
+                }
+            }
+        }
     }
 }

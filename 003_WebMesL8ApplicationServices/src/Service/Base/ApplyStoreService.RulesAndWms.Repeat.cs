@@ -384,8 +384,8 @@ namespace WebMes_L8.Application.Services.Service.Base
         }
 
         /// <summary>
-        /// Type, paging and application number go only to the main profile. The main response is
-        /// read from "dataList", while the second profile's response is read from "list".
+        /// Type, paging and application number go to both profiles. The main response is read
+        /// from "dataList", while the second profile's response is read from "list".
         /// </summary>
         public List<ApplyResponse> GetApplyStorageInList(string type, int page, int pagesize, string applyno, ref string msg)
         {
@@ -418,7 +418,11 @@ namespace WebMes_L8.Application.Services.Service.Base
             {
                 var secres = api.Post(controller: "WhOpen", post: "GetApplyStorageInList", args: new
                                                                                 {
-                                                                                    profile = secproject
+                                                                                    profile = secproject,
+                                                                                    ApplyType = type,
+                                                                                    pageNum = page,
+                                                                                    pagesize = pagesize,
+                                                                                    applyno = applyno
                                                                                 }
                        , timeoutSecond: 30000);
                 if (secres.Status == "ok")
@@ -436,7 +440,7 @@ namespace WebMes_L8.Application.Services.Service.Base
 
         /// <summary>
         /// Here the whole Data string is the JSON array of detail rows, not a member of an object.
-        /// The application key goes only to the main profile's request.
+        /// The application key goes to both profiles' requests.
         /// </summary>
         public List<ApplyDetailResponse> GetApplyDetailList(string applykey, ref string msg)
         {
@@ -465,7 +469,8 @@ namespace WebMes_L8.Application.Services.Service.Base
             {
                 var secres = api.Post(controller: "WhOpen", post: "GetApplyDetailList", args: new
                                                                                 {
-                                                                                    profile = secproject
+                                                                                    profile = secproject,
+                                                                                    applykey = applykey
                                                                                 }
                        , timeoutSecond: 30000);
                 if (secres.Status == "ok")

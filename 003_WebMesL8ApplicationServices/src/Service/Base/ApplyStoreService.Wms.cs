@@ -290,7 +290,7 @@ namespace WebMes_L8.Application.Services.Service.Base
 			var Profile1 = Config.SecondProfile;
 			if (Profile1.NotEmpty())
 			{
-				var jsonResponse1 = client.Post("WhOpen", "GetApplyStorageInList", new { profile = Profile1}, null, timeout: 30000);
+				var jsonResponse1 = client.Post("WhOpen", "GetApplyStorageInList", new { profile = Profile1, type = type, page = page, pagesize = pagesize, applyno = applyno }, null, timeout: 30000);
 				if (jsonResponse1.Status == "ok")
 				{
 					var dataList = Newtonsoft.Json.JsonConvert.DeserializeObject<List<ApplyResponse>>(Apewer.Json.From((string)jsonResponse1.Data)["list"]);
@@ -320,7 +320,7 @@ namespace WebMes_L8.Application.Services.Service.Base
 			var Profile1 = Config.SecondProfile;
 			if (Profile1.NotEmpty())
 			{
-				var jsonResponse1 = client.Post("WhOpen", "GetApplyDetailList", new { profile = Profile1 }, null, timeout: 30000);
+				var jsonResponse1 = client.Post("WhOpen", "GetApplyDetailList", new { profile = Profile1, applykey = applykey }, null, timeout: 30000);
 				if (jsonResponse1.Status == "ok")
 				{
 					var dataList = JsonConvert.DeserializeObject<List<ApplyDetailResponse>>((string)Apewer.Json.From((string)jsonResponse1.Data));
