@@ -27,8 +27,7 @@ namespace WebMesL8.Tests
         static string Cell(System.Func<Apewer.Source.SqlClient> open, string sql)
         {
             using (var db = open())
-            using (var query = db.Query(sql))
-                return query.Text(0, 0);
+                return db.Cell(sql);
         }
 
         static int Option(string group, string value)
