@@ -337,5 +337,39 @@ namespace WebMesL8.Tests
                 }
             }
         }
+
+        /// <summary>With auto-trace-mode on, which the test sets for its run: no other test runs alongside.</summary>
+        [Collection("PartnerProfile")]
+        public class AutoTrace
+        {
+            [Fact]
+            public async Task AddingToAMotherBatchAddsToItsLoadingSubLotOnly()
+            {
+                var app = TestApp.Shared;
+                using (var db = Config.MesMain())
+                {
+                    Exec(db, "insert into batches_OriginBatches (workorder, part_nbr, orig_batch_nbr, uom, originIssue_qty, surplus_qty, used_qty) values ('H37b-wo', 'H37b-p', 'H37b-ob', 'PCS', 100, 60, 0)");
+                    Exec(db, "insert into pack_material_lot (lot_nbr, workorder, part_nbr, orig_batch_nbr, lot_qty, lot_qty_remaining, source) values ('H37b-feed', 'H37b-wo', 'H37b-p', 'H37b-ob', 10, 10, '上料'), ('H37b-lot', 'H37b-wo', 'H37b-p', 'H37b-ob', 30, 30, null)");
+                    Exec(db, "update config_system_variable set value = 'true' where name = 'auto-trace-mode'");
+                }
+                Config.Load(true);
+                try
+                {
+                    var added = await app.Client("mt-user").Call("POST", "/api/materialIssue/UpdateOriginNumber", new { WorkOrder = "H37b-wo", OrigBatchNbr = "H37b-ob", Number = 5 });
+                    Assert.True(1 == (int)added.Json["status"], added.Text);
+                    using (var db = Config.MesMain())
+                    {
+                        Assert.Equal("15", Scalar(db, "select cast(lot_qty_remaining as int) from pack_material_lot where lot_nbr = 'H37b-feed'"));
+                        Assert.Equal("30", Scalar(db, "select cast(lot_qty_remaining as int) from pack_material_lot where lot_nbr = 'H37b-lot'"));
+                    }
+                }
+                finally
+                {
+                    using (var db = Config.MesMain())
+                        Exec(db, $"update config_system_variable set value = '{app.SysVars["auto-trace-mode"]}' where name = 'auto-trace-mode'");
+                    Config.Load(true);
+                }
+            }
+        }
     }
 }

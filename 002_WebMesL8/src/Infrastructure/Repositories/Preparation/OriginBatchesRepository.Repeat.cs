@@ -316,12 +316,12 @@ namespace WebMes_L8.Infrastructure.Repositories.Preparation
             // or several such lots return false without any change.
             if(Db.Ado.SqlQuery<int>("select count(1) from mes_main.dbo.pack_material_lot where workorder = @WorkOrder and orig_batch_nbr = @OrigBatchNbr and source = '上料'", para).FirstOrDefault() == 1)
             {
-                // Adds Number to the remaining and total quantities alike, for every lot of the
-                // batch and work order.
+                // Adds Number to the remaining and total quantities alike, for that one loading
+                // lot of the batch and work order.
                 string sqlParam = @"UPDATE mes_main.dbo.pack_material_lot 
                 SET lot_qty_remaining = lot_qty_remaining + @Number,
                     lot_qty = lot_qty + @Number
-                WHERE workorder = @WorkOrder and orig_batch_nbr = @OrigBatchNbr";
+                WHERE workorder = @WorkOrder and orig_batch_nbr = @OrigBatchNbr and source = '上料'";
 
                 bool flag = Db.Ado.ExecuteCommand(sqlParam, para) > 0;
                 if (!flag)

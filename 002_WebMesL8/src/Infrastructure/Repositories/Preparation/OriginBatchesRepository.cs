@@ -295,12 +295,12 @@ namespace WebMes_L8.Infrastructure.Repositories.Preparation
             int OrginExits = Db.Ado.SqlQuery<int>("select count(1) from mes_main.dbo.pack_material_lot where workorder = @WorkOrder and orig_batch_nbr = @OrigBatchNbr and source = '上料'", param).FirstOrDefault();
             if (OrginExits == 1)
             {
-                // The update itself does not filter on source, so every sub-lot of the batch in
-                // this work order changes.
+                // Only that one loading sub-lot changes; sub-lots of other sources keep their
+                // quantities.
                 string query = @"UPDATE mes_main.dbo.pack_material_lot 
                 SET lot_qty_remaining = lot_qty_remaining + @Number,
                     lot_qty = lot_qty + @Number
-                WHERE workorder = @WorkOrder and orig_batch_nbr = @OrigBatchNbr";
+                WHERE workorder = @WorkOrder and orig_batch_nbr = @OrigBatchNbr and source = '上料'";
 
                 var result = Db.Ado.ExecuteCommand(query, param) > 0;
                 if (!result)
