@@ -465,6 +465,7 @@ namespace WebMes_L8.Application.Services.Service.Inspection
                 _unitOfWork.BeginTran();
                 if (qrCode.Count>0&&_defectRepository.AddqrCode(qrCode) != qrCode.Count)
                 {
+                    _unitOfWork.RollBackTran();
                     res = Lang.KH2(20715L, "二维码导入失败", Array.Empty<string>());
                     return res;
                 }
