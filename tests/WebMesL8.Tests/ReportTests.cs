@@ -90,6 +90,24 @@ namespace WebMesL8.Tests
         }
 
         [Fact]
+        public async Task ElDownloadsLeaveOutTheImagesOfAProcessWithNoFtpSetting()
+        {
+            // FTPSetting holds H37dA only: the H37dB image is left out, the H37dA image is still listed.
+            Exec(Config.MesMain(), "insert into ftpsetting (Account, Password, Port, Address, Sort) values ('u', 'p', '21', '127.0.0.1:53307', 'H37dA')");
+            foreach (var process in new[] { "H37dA", "H37dB" })
+                Exec(Config.MesLevel2(), "insert into el (serial_nbr, wks_id, wks_visit_date, el_grade, process_code, el_path) values ('H37d-SN1', 'H37d-W', '2026-12-03 10:00:00.000', 'A', @p, @e)", ("@p", process), ("@e", "/el/" + process + ".jpg"));
+            var client = _app.Client("reporter");
+            var query = new { elType = "H37dB", elSource = "el", isList = true, inputSerials = "H37d-SN1", barcodeType = "SERIAL" };
+
+            var zip = await client.SendAsync(new HttpRequestMessage(HttpMethod.Post, "/api/report/ELReportDown") { Content = new StringContent(JObject.FromObject(query).ToString(), System.Text.Encoding.UTF8, "application/json") });
+            using (var archive = new ZipArchive(await zip.Content.ReadAsStreamAsync()))
+                Assert.Empty(archive.Entries);
+            Assert.Empty((await client.Call("POST", "/api/report/ELReportDownByDownloadDog", query)).Json["data"]["data"]);
+            var both = await client.Call("POST", "/api/report/ELReportMultipleDownByDownloadDog", new { elType = new[] { "H37dA", "H37dB" }, query.elSource, query.isList, query.inputSerials, query.barcodeType });
+            Assert.Equal("http://127.0.0.1:53307/el/H37dA.jpg", (string)both.Json["data"]["data"].Single()["url"]);
+        }
+
+        [Fact]
         public async Task ElReportOverADateRangeListsTheElRowsOfThatRange()
         {
             Exec(Config.MesMain(), "insert into ftpsetting (Account, Password, Port, Address, Sort) values ('u', 'p', '21', '127.0.0.1:53307', 'QEL')");

@@ -122,6 +122,7 @@ namespace WebMes_L8.Controllers.Report
                             }
                             
                             var ftp = ftpSettings.Find(s => s.Sort == item.process_code);
+                            if (ftp == null) continue;
                             DownloadFile(destinationPath, "ftp://" + ftp.Address + el_path, ftp.Address, ftp.Account, ftp.Password);
                         }
                     }
@@ -238,6 +239,7 @@ namespace WebMes_L8.Controllers.Report
                             }
 
                             var ftp = ftpSettings.Find(s => s.Sort == item.process_code);
+                            if (ftp == null) continue;
 
                             //根据wksid匹配文件下载工具 使用下载狗 调用相应代码执行文件下载
                             DownloadFile(destinationPath, "ftp://" + ftp.Address + el_path, ftp.Address, ftp.Account, ftp.Password);
@@ -396,6 +398,7 @@ namespace WebMes_L8.Controllers.Report
                                 }
 
                                 var ftp = ftpSettings.Find(s => s.Sort == item.process_code);
+                                if (ftp == null) continue;
 
                                 //如果文件明中带本体，替换成本体对应的序号
                                 var index = path1.IndexOf("_本体.bmp");

@@ -78,6 +78,7 @@ namespace WebMes_L8.Controllers.Report
                                 global::System.IO.Directory.CreateDirectory(serialDir);
                             }
                             var ftpSetting = ftpSettings.Find(s => s.Sort== el.process_code);
+                            if (ftpSetting == null) continue;
                             var ftpUrl = "ftp://" + ftpSetting.Address + href;
                             DownloadFile(filePath, ftpUrl, ftpSetting.Address, ftpSetting.Account, ftpSetting.Password);
                         }

@@ -164,6 +164,7 @@ namespace WebMes_L8.Controllers.Report
                         // Without a usable ELHTTPPORT address, a row whose Sort equals the item's
                         // process_code must exist to supply the host.
                         var processFtp = ftpSetting.Find(s => s.Sort == item.process_code);
+                        if (onlyftpaddr == null && processFtp == null) continue;
 
                         //本地下载是一个路径，用于打包
                         string url = "http://" + (onlyftpaddr == null ? processFtp.Address : onlyftpaddr) + onlyftpport + newshareaddress;

@@ -171,6 +171,7 @@ namespace WebMes_L8.Controllers.Report
                             }
 
                             var processFtp = ftpSetting.Find(s => s.Sort == el.process_code);
+                            if (Address == null && processFtp == null) continue;
 
                             //将项目号和子文件夹名称拼接为URL
 
