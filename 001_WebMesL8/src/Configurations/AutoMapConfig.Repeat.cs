@@ -18,16 +18,16 @@ namespace WebMes_L8.Configurations
                 .ForMember(dest => dest.TotalDefect, src => src.MapFrom(src => src.PurchaseDefect + src.MachineDefect + src.ArtificialDefect + src.BunchBackDefect + src.LaminateDefect))
                 .ForMember(dest => dest.LineCode, src => src.Ignore());
 
-            // Both dicing input maps fix input_date to 1 and Flag to 1L whatever the model holds.
+            // Both dicing input maps take input_date as the stamp of the model's date and fix Flag to 1L.
             // Created and Updated are left for the caller to fill.
             CreateMap<DicingInfoModel, DicingInfoInput>()
-                .ForMember(dest => dest.input_date, src => src.MapFrom(src => 1))
+                .ForMember(dest => dest.input_date, src => src.MapFrom(src => System.DateTime.Parse(src.input_date).Stamp()))
                 .ForMember(dest => dest.Flag, src => src.MapFrom(src => 1L))
                 .ForMember(dest => dest.Created, src => src.Ignore())
                 .ForMember(dest => dest.Updated, src => src.Ignore());
 
             CreateMap<DicingEditModel, DicingInfoInput>()
-                .ForMember(dest => dest.input_date, src => src.MapFrom(src => 1))
+                .ForMember(dest => dest.input_date, src => src.MapFrom(src => System.DateTime.Parse(src.input_date).Stamp()))
                 .ForMember(dest => dest.Flag, src => src.MapFrom(src => 1L))
                 .ForMember(dest => dest.Created, src => src.Ignore())
                 .ForMember(dest => dest.Updated, src => src.Ignore());
