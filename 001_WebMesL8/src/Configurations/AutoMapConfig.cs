@@ -36,7 +36,7 @@ namespace WebMes_L8.Configurations
             // DateTime.Parse throws on text it cannot read. Flag is always 1, and Created and
             // Updated are not taken from the model.
             CreateMap<DicingInfoModel, DicingInfoInput>()
-                .ForMember(dest => dest.input_date, opt => { opt.MapFrom(src => DateTime.Parse(src.input_date).Stamp(true)); })
+                .ForMember(dest => dest.input_date, opt => { opt.MapFrom(src => DateTime.Parse(src.input_date).Stamp()); })
                 .ForMember(dest => dest.Flag, opt => { opt.MapFrom(src => 1L); })
                 .ForMember(dest => dest.Created, opt => { opt.Ignore(); })
                 .ForMember(dest => dest.Updated, opt => { opt.Ignore(); });
@@ -45,7 +45,7 @@ namespace WebMes_L8.Configurations
             // This map applies the same rules as the DicingInfoModel map and should change with
             // it.
             CreateMap<DicingEditModel, DicingInfoInput>()
-                .ForMember(dest => dest.input_date, opt => { opt.MapFrom(src => DateTime.Parse(src.input_date).Stamp(true)); })
+                .ForMember(dest => dest.input_date, opt => { opt.MapFrom(src => DateTime.Parse(src.input_date).Stamp()); })
                 .ForMember(dest => dest.Flag, opt => { opt.MapFrom(src => 1L); }).ForMember(dest => dest.Created,
                     opt => { opt.Ignore(); }).ForMember(dest => dest.Updated, opt => { opt.Ignore(); });
 
