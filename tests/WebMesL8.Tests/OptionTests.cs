@@ -126,5 +126,18 @@ namespace WebMesL8.Tests
             Assert.Equal("", (string)deleted.Json["data"]);
             Assert.Equal("0", Cell(Config.MesMain, "select ProcessTypeId from config_product_process where product_code = 'H35d-P3'"));
         }
+
+        [Fact]
+        public async Task AForcedLabelDeleteClearsTheLabelOnTheProductsThatUseIt()
+        {
+            using (var db = Config.MesMain())
+            {
+                Assert.True(db.Execute("insert into df_familys (family_code, descriptions, active_flag) values ('H37a-F1', 'H37a-F1', 1)").Success);
+                Assert.True(db.Execute("insert into config_products (product_code, family_code) values ('H37a-P1', 'H37a-F1')").Success);
+            }
+            var deleted = await _app.Client("op-admin").Call("POST", "/api/option/deleteDfFamily", new { Codes = new[] { "H37a-F1" }, IsCheck = 1 });
+            Assert.Equal("", (string)deleted.Json["data"]);
+            Assert.Equal("", Cell(Config.MesMain, "select family_code from config_products where product_code = 'H37a-P1'"));
+        }
     }
 }

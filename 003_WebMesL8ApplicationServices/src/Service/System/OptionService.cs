@@ -975,7 +975,7 @@ namespace WebMes_L8.Application.Services.Service.System
                 {
                     _unitOfWork.BeginTran();
 
-                    if (!flag && !_cfgProductRepository.UpdateProductFamilyCode(code))
+                    if (_cfgProductRepository.GetProductByFamilyCode(code).Any() && !_cfgProductRepository.UpdateProductFamilyCode(code))
                     {
                         msgList.Add($"【标签：{code}】产品更新标签失败");
                         _unitOfWork.RollBackTran();
