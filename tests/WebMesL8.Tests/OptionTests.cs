@@ -139,5 +139,15 @@ namespace WebMesL8.Tests
             Assert.Equal("", (string)deleted.Json["data"]);
             Assert.Equal("", Cell(Config.MesMain, "select family_code from config_products where product_code = 'H37a-P1'"));
         }
+
+        [Fact]
+        public async Task AWorkOrderAttributeOptionIsRenamedToANewName()
+        {
+            var client = _app.Client("op-admin");
+            var id = (string)(await client.Call("POST", "/api/option/addWoAttributeOption", new { Code = "H37a-C1", Name = "H37a-old", UserName = "op-admin" })).Json["data"];
+            var renamed = await client.Call("POST", "/api/option/updateWoAttributeOption", new { Id = int.Parse(id), Name = "H37a-new" });
+            Assert.Equal(1, (int)renamed.Json["status"]);
+            Assert.Equal("H37a-new", Cell(Config.MesMain, "select Name from WoAttributeOption where Id = " + id));
+        }
     }
 }

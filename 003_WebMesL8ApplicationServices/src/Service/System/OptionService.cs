@@ -1346,7 +1346,7 @@ namespace WebMes_L8.Application.Services.Service.System
                     return res.Errors[0].ErrorMessage;
                 }
 
-                if (!_woAttributeOptionRepository.GetAttributeOptionList("", model.Name, "").Any())
+                if (!_woAttributeOptionRepository.GetAttributeOptionList(new List<int> {model.Id}).Any())
                 {
                     return "不存在，无法修改";
                 }
