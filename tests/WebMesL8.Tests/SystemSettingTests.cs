@@ -122,5 +122,17 @@ namespace WebMesL8.Tests
             var listed = (JArray)(await client.Call("POST", "/api/sysSetting/getWoControllerList", new { AreaCode = "ss-Q", WksCode = "ssQ" })).Json["data"];
             Assert.Equal("ss-QWO", (string)Assert.Single(listed)["workorder"]);
         }
+
+        [Fact]
+        public async Task TheSourceListIsSearchedByTheOptionDescriptionOrValue()
+        {
+            using (var db = Config.MesMain())
+                Assert.True(db.Execute("insert into df_source (source_group_name, source_group_desc, source_desc, source_value, active_flag) values ('H37a-G', 'H37a-group', 'H37a-blue', 'H37a-B', 1), ('H37a-G', 'H37a-group', 'H37a-red', 'H37a-R', 1)").Success);
+            var client = _app.Client("ss-admin");
+            var byDesc = (JArray)(await client.Call("POST", "/api/sysSetting/getSourceList", new { GroupName = "H37a-G", SourceDesc = "H37a-blue", Flag = 1 })).Json["data"];
+            Assert.Equal("H37a-B", (string)Assert.Single(byDesc)["source_value"]);
+            var byValue = (JArray)(await client.Call("POST", "/api/sysSetting/getSourceList", new { GroupName = "H37a-G", SourceDesc = "H37a-R", Flag = 1 })).Json["data"];
+            Assert.Equal("H37a-red", (string)Assert.Single(byValue)["source_desc"]);
+        }
     }
 }

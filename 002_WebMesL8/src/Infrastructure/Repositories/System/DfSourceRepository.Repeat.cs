@@ -138,7 +138,7 @@ namespace WebMes_L8.Infrastructure.Repositories.System
             }
             if (!string.IsNullOrEmpty(model.SourceDesc))
             {
-                sql += " AND a.source_group_desc = @SourceDesc";
+                sql += " AND (a.source_desc = @SourceDesc OR a.source_value = @SourceDesc)";
             }
             sql += " ORDER BY a.source_group_name";
             return Db.SqlQueryable<object>(sql).AddParameters(new { model.Flag, model.GroupName, model.SourceDesc}).ToList();
