@@ -123,6 +123,34 @@ namespace WebMesL8.Tests
         }
 
         [Fact]
+        public async Task GradingPackTakesEachModulesMaterialFromAnEBinThatHoldsEnough()
+        {
+            using (var db = Config.MesMain())
+            {
+                Ins(db, "config_workstation", new { wks_id = "H37c-MG", wks_desc = "grading", process_code = "P100", area_code = "H37cM", active_flag = 1 });
+                Ins(db, "wo_mfg", new { workorder = "H37c-WM", product_code = "H37c-PM", customer = "H37c-CM", wo_status = "O", plan_qty = 10, target_qty = 10, warnning_qty = 9, sn_qty = 0, pack_qty = 2, create_date = Now, plan_date = Now, seriallength = 0 });
+                Ins(db, "config_finalgrade", new { customer = "H37c-CM", exterior_grade = "1", el_grade = "1", final_grade = "1" });
+                Ins(db, "config_pack_rule", new { wks_id = "H37c-MW", pack_qty = 2, packrule = "E_BIN BOX" });
+                Ins(db, "WoPackCondition", new { WorkOrder = "H37c-WM", PartNeeded = "BOX", Qty = 1 });
+                Ins(db, "config_mat_cell_attr", new { lot_nbr = "H37c-LOT", part_nbr = "H37c-PN", attr_code = "E_BIN", attr_value = "BOX", attr_valuecode = "H37c-EB", ebin_id = 37001, fifo_nbr = 5, ebin_used = 0 });
+                foreach (var s in new[] { "H37c-M1", "H37c-M2" })
+                    Ins(db, "trace_workstation_visit", new { serial_nbr = s, wks_id = "H37c-MW", wks_visit_date = Now, visit_type = "P" });
+            }
+            Module("H37c-M1", "H37c-WM", "H37c-PM", 451, "1");
+            Module("H37c-M2", "H37c-WM", "H37c-PM", 452, "1");
+
+            var graded = await _app.Client("packer").Call("POST", "/api/pack/doGradingPack", new { WksId = "H37c-MG", SerialNbr = new[] { "H37c-M1", "H37c-M2" }, PalletNbr = "H37c-EB" });
+            Assert.True(1 == (int)graded.Json["status"], graded.Text);
+            using (var db = Config.MesMain())
+            {
+                var bin = db.Query("select fifo_nbr, ebin_used from config_mat_cell_attr where ebin_id = 37001");
+                Assert.Equal(3, bin.Int32(0, "fifo_nbr"));
+                Assert.Equal(0, bin.Int32(0, "ebin_used"));
+                Assert.Equal(2L, Convert.ToInt64(Scalar(db, "select count(*) from config_mat_cell_attr_log where orderid = 'H37c-WM' and Pata = 'H37c-LOT' and usenumber = 1")));
+            }
+        }
+
+        [Fact]
         public async Task CheckRefusesEmptyInputAndAPalletWithoutPartnerRecord()
         {
             var client = _app.Client("checker");

@@ -566,9 +566,9 @@ VALUES('{record.Key}',1,{record.Created},{record.Created},N'{SqlText(record.pall
                                     foreach (var st in countMat)
                                     {
                                         matOne = filterRows.FirstOrDefault();
-                                        if ((int)st.fifo_nbr < matOne.Qty)
+                                        if ((int)st.fifo_nbr >= matOne.Qty)
                                         {
-                                            _assemblyStatusRepository.SetEBinUsed(1, (long)st.aiid);// 消耗物料放入数据库
+                                            _assemblyStatusRepository.SetEBinUsed(st.fifo_nbr - matOne.Qty == 0 ? 1 : 0, (long)st.aiid);// 消耗物料放入数据库
 
                                             _configMatCellAttrLogRepository.AddSingle(new config_mat_cell_attr_log//记录物料消耗记录
                                             {
