@@ -123,6 +123,31 @@ namespace WebMesL8.Tests
         }
 
         [Fact]
+        public async Task GradingPackGivesAnSlpModuleTheStandardGearOrElseTheApprovedGradeThatHoldsItsPower()
+        {
+            using (var db = Config.MesMain())
+            {
+                Ins(db, "config_workstation", new { wks_id = "H37c-GW", wks_desc = "grading", process_code = "P100", area_code = "H37cS", active_flag = 1 });
+                Ins(db, "wo_mfg", new { workorder = "H37c-WS", product_code = "H37c-PS", customer = "H37c-CS", wo_status = "O", plan_qty = 10, target_qty = 10, warnning_qty = 9, sn_qty = 0, pack_qty = 2, create_date = Now, plan_date = Now, seriallength = 0 });
+                Ins(db, "config_finalgrade", new { customer = "H37c-CS", exterior_grade = "1", el_grade = "1", final_grade = "1", product_code = "H37c-PS", approve_by = "S620" });
+                Ins(db, "config_products", new { product_code = "H37c-PS", family_code = "F-H37c", process_type_value = "SLP", create_date = Now, last_update = Now });
+                Ins(db, "NormalGear", new { WorkOrder = "H37c-WS", Gear = "S600", Min = 590, Max = 610, Type = "StandardGear", CreateTime = Now });
+                Ins(db, "NormalGear", new { WorkOrder = "H37c-WS", Gear = "S620", Min = 615, Max = 625, Type = "ApprovedGear", CreateTime = Now });
+            }
+            Module("H37c-G1", "H37c-WS", "H37c-PS", 600, "1");
+            Module("H37c-G2", "H37c-WS", "H37c-PS", 620, "1");
+            var client = _app.Client("packer");
+
+            foreach (var serial in new[] { "H37c-G1", "H37c-G2" })
+                Assert.Equal(1, (int)(await client.Call("POST", "/api/pack/doGradingPack", new { WksId = "H37c-GW", SerialNbr = new[] { serial } })).Json["status"]);
+            using (var db = Config.MesMain())
+            {
+                Assert.Equal("S600", Scalar(db, "select final_grade from assembly_status where serial_nbr = 'H37c-G1'"));
+                Assert.Equal("S620", Scalar(db, "select final_grade from assembly_status where serial_nbr = 'H37c-G2'"));
+            }
+        }
+
+        [Fact]
         public async Task GradingPackTakesEachModulesMaterialFromAnEBinThatHoldsEnough()
         {
             using (var db = Config.MesMain())

@@ -747,7 +747,7 @@ VALUES('{record.Key}',1,{record.Created},{record.Created},N'{SqlText(record.pall
                                     {
                                         throw new Exception("StandardGear Is Null");
                                     }
-                                    if (avgAbcPmax < standardGear.Min && avgAbcPmax >= standardGear.Max)
+                                    if (avgAbcPmax < standardGear.Max && avgAbcPmax >= standardGear.Min)
                                     {
                                         finalGrade = standardGear.Gear;
                                     }
@@ -762,8 +762,8 @@ VALUES('{record.Key}',1,{record.Created},{record.Created},N'{SqlText(record.pall
                                             {
                                                 throw new Exception("FinalGradeData Is Null");
                                             }
-                                            if (avgAbcPmax > finalGradeData.Max &&
-                                                avgAbcPmax < finalGradeData.Min)
+                                            if (avgAbcPmax > finalGradeData.Min &&
+                                                avgAbcPmax < finalGradeData.Max)
                                             {
                                                 finalGrade = approvedGrade.approve_by;
                                             }
