@@ -559,15 +559,14 @@ namespace WebMes_L8.Controllers
                 newcreate.v_container_nbr = request.container_nbr ?? "";
 
                 string errmsg = string.Empty;
-                // A CreatFixPallet error is stored in errmsg rather than thrown, so packing is
-                // still attempted in the same transaction. The error is returned after the upload
-                // step.
+                // A CreatFixPallet error, or a blank pallet number, is thrown, so the transaction
+                // rolls back and no module is packed.
                 _unitOfWork.InTran(() =>
                 {
                     var pallet_nbr_create = _contractPackService.CreatFixPallet(newcreate);
                     if (!string.IsNullOrEmpty(pallet_nbr_create.ErrorMsg) || string.IsNullOrEmpty(pallet_nbr_create.palletNum))
                     {
-                        errmsg = pallet_nbr_create.ErrorMsg;
+                        throw new Exception(pallet_nbr_create.ErrorMsg);
                     }
                     pallet_nbr = pallet_nbr_create.palletNum;
                     number = request.PackCloseNum;
@@ -967,7 +966,7 @@ namespace WebMes_L8.Controllers
                    pallet_nbr_create = _contractPackService.CreatFixPallet(newcreate);
                    if (!string.IsNullOrEmpty(pallet_nbr_create.ErrorMsg) || string.IsNullOrEmpty(pallet_nbr_create.palletNum))
                    {
-                       errmsg = pallet_nbr_create.ErrorMsg;
+                       errmsg = pallet_nbr_create.ErrorMsg ?? "托盘号不能为空";
                        return false;
                    }
                    pallet_nbr = pallet_nbr_create.palletNum;
