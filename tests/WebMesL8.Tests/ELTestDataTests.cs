@@ -34,6 +34,24 @@ namespace WebMesL8.Tests
         }
 
         [Fact]
+        public async Task AnOkModuleFirstInTheBatchLeavesTheNextModulesDefectsRecorded()
+        {
+            Module("H37e-OK");
+            Module("H37e-NG");
+            using (var db = Config.MesMain())
+            {
+                Exec(db, "insert into config_workstation (wks_id, wks_desc, process_code, area_code, line_id, active_flag) values ('H37e-MEL', 'mid EL', 'MEL', 'IN-A', 'IN-L', 1)");
+                Exec(db, "insert into config_defect_type (defect_type_id, defect_type_name, defect_type_desc, defect_group_id, active_flag, need_ChangeCell_flag) values (9371, 'H37e-DARK', 'dark', 901, 1, 0)");
+            }
+            var batch = new object[] { new { BarCode = "H37e-OK", MachineNo = "H37e-MEL", Result = "1" },
+                new { BarCode = "H37e-NG", DateTime = "2026-01-01 08:00:00", MachineNo = "H37e-MEL", Result = "2", Description = "dark", DefectTypes = "H37e-DARK", NgPosition = "A1" } };
+            var reply = await _app.Client().Call("POST", "/mes/lot/lotDispatch", batch);
+            Assert.Equal("虚拟ID:V-H37e-OK,V-H37e-NG组件H37e-NG过站成功,状态为WAITING", (string)reply.Json["data"]["msg"]);
+            using (var db = Config.MesMain())
+                Assert.Equal(new[] { "9371", "A1" }, Row(db, "select defect_type_id, defect_position from defects where serial_nbr = 'H37e-NG'", "defect_type_id", "defect_position"));
+        }
+
+        [Fact]
         public async Task NameplateCheckNamesAModuleWhoseProductIsMissing()
         {
             Module("EL-NP-1");

@@ -145,6 +145,7 @@ namespace WebMes_L8.Application.Services.Service.Base
                             elResponse.Msg = "组件:" + barCode + "为OK数据!";
                         }
 
+                        if (item != model.Last()) continue;
                         return elResponse;
                     }
 
@@ -161,6 +162,7 @@ namespace WebMes_L8.Application.Services.Service.Base
                             elResponse.Msg = "组件:" + barCode + "为OK数据!";
                         }
 
+                        if (item != model.Last()) continue;
                         return elResponse;
                     }
 

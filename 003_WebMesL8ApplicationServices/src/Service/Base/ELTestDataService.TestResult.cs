@@ -17,10 +17,10 @@ namespace WebMes_L8.Application.Services.Service.Base
     public partial class ELTestDataService : IELTestDataService
     {
         /// <summary>
-        /// Handles the requests in order and stops at the first one that fails, is reported OK or
-        /// is already held, so later requests are left unprocessed. Each panel commits its own
-        /// transaction, so panels handled before that point stay written even though the response
-        /// carries only the one message.
+        /// Handles the requests in order and stops at the first one that fails or is already held,
+        /// so later requests are left unprocessed; a request reported OK moves on to the next one.
+        /// Each panel commits its own transaction, so panels handled before that point stay
+        /// written even though the response carries only the one message.
         /// </summary>
         public ELTestDataResponse SetBarcodeInfo(List<ELTestDataRequest> model)
         {
@@ -75,8 +75,8 @@ namespace WebMes_L8.Application.Services.Service.Base
                     }
                     return response;
                 }
-                // Both OK checks run before validation, so an OK panel is never validated, and
-                // returning here also ends the loop for the remaining requests.
+                // Both OK checks run before validation, so an OK panel is never validated. An OK
+                // panel moves on to the next request, and the last one returns its OK message.
                 if (result == "1" && requst.ViResult == "1")
                 {
                     response.Code = 0;
@@ -88,6 +88,7 @@ namespace WebMes_L8.Application.Services.Service.Base
                     {
                         response.Msg = "组件:" + barCode + "为OK数据!";
                     }
+                    if (requst != model.Last()) continue;
                     return response;
                 }
                 //如果result==1并且viresult为空，视为EL为OK数据
@@ -102,6 +103,7 @@ namespace WebMes_L8.Application.Services.Service.Base
                     {
                         response.Msg = "组件:" + barCode + "为OK数据!";
                     }
+                    if (requst != model.Last()) continue;
                     return response;
                 }
 
