@@ -52,6 +52,20 @@ namespace WebMesL8.Tests
         }
 
         [Fact]
+        public async Task AStringPassedOkByTheStringerElLeavesAnOkVisit()
+        {
+            using (var db = Config.MesMain())
+            {
+                Exec(db, "insert into config_workstation (wks_id, wks_desc, process_code, area_code, line_id, active_flag) values ('H37e-SEL', 'stringer EL', 'SEL', 'IN-A', 'IN-L', 1)");
+                Exec(db, "insert into df_shift_type (descriptions, active_flag, shift_time, end_time, is_nextday) values ('H37e-day', 1, '00:00', '23:59', 0)");
+            }
+            var reply = await _app.Client().Call("POST", "/mes/el/strandELDefects", new { equipKey = "H37e-SEL", virtulBarcode = "H37e-STR1", passTime = "2026-01-01 08:00:00", aiResult = "OK", attribute3 = "H37e-day" });
+            Assert.True((bool)reply.Json["success"], reply.Text);
+            using (var db = Config.MesMain())
+                Assert.Equal(new[] { "H37e-SEL", "0" }, Row(db, "select wks_id, status from Strandel_trace_workstation_visit where strandCode = 'H37e-STR1'", "wks_id", "status"));
+        }
+
+        [Fact]
         public async Task NameplateCheckNamesAModuleWhoseProductIsMissing()
         {
             Module("EL-NP-1");

@@ -284,8 +284,8 @@ namespace WebMes_L8.Application.Services.Service.Base
                     }
                 }
                 // The defect rows and the visit row are written in one transaction, so a failed
-                // insert of either rolls back both. The visit row is written only when at least
-                // one defect was parsed.
+                // insert of either rolls back both. The defect rows are written only when at least
+                // one defect was parsed; the visit row is written for every pass, OK ones too.
                 var saved = _unitOfWork.InTran(() =>
                 {
                     if (ellist.Count > 0)
@@ -294,11 +294,11 @@ namespace WebMes_L8.Application.Services.Service.Base
                         {
                             return false;
                         }
-                        if (!_strandelTraceWorkstationVisitRepository.Saveable(strandVisit))
-                        {
+                    }
+                    if (!_strandelTraceWorkstationVisitRepository.Saveable(strandVisit))
+                    {
 
-                            return false;
-                        }
+                        return false;
                     }
 
                     return true;
