@@ -384,8 +384,8 @@ namespace WebMes_L8.Application.Services.Service.Base
         }
 
         /// <summary>
-        /// Type, paging and application number go to both profiles. The main response is read
-        /// from "dataList", while the second profile's response is read from "list".
+        /// Type, paging and application number go to both profiles, and both responses are read
+        /// from "dataList".
         /// </summary>
         public List<ApplyResponse> GetApplyStorageInList(string type, int page, int pagesize, string applyno, ref string msg)
         {
@@ -427,7 +427,7 @@ namespace WebMes_L8.Application.Services.Service.Base
                        , timeoutSecond: 30000);
                 if (secres.Status == "ok")
                 {
-                    var wmsdata = JsonConvert.DeserializeObject<List<ApplyResponse>>(Apewer.Json.From((string)secres.Data)["list"]);
+                    var wmsdata = JsonConvert.DeserializeObject<List<ApplyResponse>>(Apewer.Json.From((string)secres.Data)["dataList"]);
                     retlist.AddRange(wmsdata);
                 }
                 else

@@ -293,7 +293,7 @@ namespace WebMes_L8.Application.Services.Service.Base
 				var jsonResponse1 = client.Post("WhOpen", "GetApplyStorageInList", new { profile = Profile1, type = type, page = page, pagesize = pagesize, applyno = applyno }, null, timeout: 30000);
 				if (jsonResponse1.Status == "ok")
 				{
-					var dataList = Newtonsoft.Json.JsonConvert.DeserializeObject<List<ApplyResponse>>(Apewer.Json.From((string)jsonResponse1.Data)["list"]);
+					var dataList = Newtonsoft.Json.JsonConvert.DeserializeObject<List<ApplyResponse>>(Apewer.Json.From((string)jsonResponse1.Data)["dataList"]);
 					DataList.AddRange(dataList);
 				}
 				else
