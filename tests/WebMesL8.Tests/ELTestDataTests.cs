@@ -175,5 +175,37 @@ namespace WebMesL8.Tests
             var log = await client.Call("GET", "/api/mes/GetAutoVisitLog?wksId=EL-NOWKS&afterId=0&beforeId=0");
             Assert.Empty(log.Json["data"]);
         }
+
+        /// <summary>With holds at the high EL (hel-nohold off), which the test sets for its run: no other test runs alongside.</summary>
+        [Collection("PartnerProfile")]
+        public class HelHold
+        {
+            [Fact]
+            public async Task AModuleHeldAlreadyFirstInTheBatchLeavesTheNextModuleHeldWithItsDefects()
+            {
+                Module("H37e-HELD", "H");
+                Module("H37e-HG");
+                using (var db = Config.MesMain())
+                {
+                    Exec(db, "insert into config_workstation (wks_id, wks_desc, process_code, area_code, line_id, active_flag) values ('H37e-HEL', 'high EL', 'HEL', 'IN-A', 'IN-L', 1)");
+                    Exec(db, "insert into config_defect_type (defect_type_id, defect_type_name, defect_type_desc, defect_group_id, active_flag, need_ChangeCell_flag) values (9372, 'H37e-HOT', 'hot', 901, 1, 0)");
+                    Exec(db, "update config_system_variable set value = 'no' where name = 'hel-nohold'");
+                }
+                Config.Load(true);
+                try
+                {
+                    var batch = new[] { "H37e-HELD", "H37e-HG" }.Select(s => new { BarCode = s, DateTime = "2026-01-01 08:00:00", MachineNo = "H37e-HEL", Result = "2", Description = "hot", DefectTypes = "H37e-HOT", NgPosition = "A1" });
+                    await TestApp.Shared.Client().Call("POST", "/mes/lot/lotDispatch", batch);
+                    using (var db = Config.MesMain())
+                        Assert.Equal(new[] { "H", "A1" }, Row(db, "select a.serial_status, d.defect_position from assembly_status a left join defects d on d.serial_nbr = a.serial_nbr where a.serial_nbr = 'H37e-HG'", "serial_status", "defect_position"));
+                }
+                finally
+                {
+                    using (var db = Config.MesMain())
+                        Exec(db, $"update config_system_variable set value = '{TestApp.Shared.SysVars["hel-nohold"]}' where name = 'hel-nohold'");
+                    Config.Load(true);
+                }
+            }
+        }
     }
 }

@@ -531,6 +531,7 @@ namespace WebMes_L8.Application.Services.Service.Base
                                             elResponse.Msg = "组件" + allResult.TrimEnd(',') + "过站成功,状态为WAITING";
                                         }
 
+                                        if (item != model.Last()) continue;
                                         return elResponse;
                                     }
 

@@ -17,8 +17,8 @@ namespace WebMes_L8.Application.Services.Service.Base
     public partial class ELTestDataService : IELTestDataService
     {
         /// <summary>
-        /// Handles the requests in order and stops at the first one that fails or is already held,
-        /// so later requests are left unprocessed; a request reported OK moves on to the next one.
+        /// Handles the requests in order and stops at the first one that fails, so later requests
+        /// are left unprocessed; a request reported OK or already held moves on to the next one.
         /// Each panel commits its own transaction, so panels handled before that point stay
         /// written even though the response carries only the one message.
         /// </summary>
@@ -385,9 +385,9 @@ namespace WebMes_L8.Application.Services.Service.Base
                             }
                             // A panel whose status is no longer G is not held a second time. The
                             // transaction is rolled back, then a "Record" visit and the defects
-                            // are written again with no new BeginTran. Code 0 is returned, and the
-                            // message lists only earlier barcodes because this one is not yet in
-                            // realsucess.
+                            // are written again with no new BeginTran. The next request follows;
+                            // the last one returns Code 0, and the message lists only earlier
+                            // barcodes because this one is not yet in realsucess.
                             if (panel.serial_status != "G")
                             {
                                 _unitOfWork.RollBackTran();
@@ -404,6 +404,7 @@ namespace WebMes_L8.Application.Services.Service.Base
                                 {
                                     response.Msg = "组件" + realsucess.TrimEnd(',') + "过站成功,状态为WAITING";
                                 }
+                                if (requst != model.Last()) continue;
                                 return response;
                             }
 
