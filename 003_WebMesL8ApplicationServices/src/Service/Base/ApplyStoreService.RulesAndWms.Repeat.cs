@@ -183,9 +183,9 @@ namespace WebMes_L8.Application.Services.Service.Base
             else
             {
                 // The first barcode of the day for this prefix ends in "0001", and the counter row
-                // is created with 1.
+                // is created with 2, the next serial.
                 barcode = prefix + "1".PadLeft(4, '0');
-                var sqlup = "INSERT mes_main.dbo.rule_ApplyId (id,[prefix], [NowWaterCode]) VALUES ('" + Apewer.TextUtility.Key() + "', N'" + SqlText(prefix) + "',1)";
+                var sqlup = "INSERT mes_main.dbo.rule_ApplyId (id,[prefix], [NowWaterCode]) VALUES ('" + Apewer.TextUtility.Key() + "', N'" + SqlText(prefix) + "',2)";
                 if (_itrawruleapplyidRepository.ExecuteSql(sqlup) < 1)
                 {
                     return null;
@@ -236,9 +236,9 @@ namespace WebMes_L8.Application.Services.Service.Base
             else
             {
                 // The first request of the day gets "-01", and a new counter row with a generated
-                // key is inserted holding 1.
+                // key is inserted holding 2, the next serial.
                 barcode = prefix + "-01";
-                var sqlup = "INSERT mes_main.dbo.rule_ApplyId (id,[prefix], [NowWaterCode]) VALUES ('" + Apewer.TextUtility.Key() + "', N'" + prefix + "',1)";
+                var sqlup = "INSERT mes_main.dbo.rule_ApplyId (id,[prefix], [NowWaterCode]) VALUES ('" + Apewer.TextUtility.Key() + "', N'" + prefix + "',2)";
                 _itrawruleapplyidRepository.ExecuteSql(sqlup);
                 return barcode;
             }
