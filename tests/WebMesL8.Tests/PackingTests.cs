@@ -399,7 +399,7 @@ namespace WebMesL8.Tests
         public async Task ACornerScanOfAnUnknownSerialLeavesNoCornerRecord()
         {
             using (var db = Config.MesMain())
-                Exec(db, "insert into PackProtectorSetting (MaxCount, Position, Place, IsPack, Line) values (3, 0, 1, 1, 'H35c-L'), (3, 0, 2, 1, 'H35c-L')");
+                Exec(db, "insert into PackProtectorSetting (Id, MaxCount, Position, Place, IsPack, Line) values (3501, 3, 0, 1, 1, 'H35c-L'), (3502, 3, 0, 2, 1, 'H35c-L')");
             var client = _app.Client("packer");
             for (var i = 0; i < 2; i++)
                 Assert.Equal("序列号【H35c-S404】基本信息获取失败", (string)(await client.Call("POST", "/api/corner/getpackinfocorner", new { SerialNum = "H35c-S404", Line = "H35c-L" })).Json["msg"]);
