@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using WebMes_L8;
@@ -189,22 +190,14 @@ namespace WebMesL8.Tests
                 {
                     Exec(db, "insert into config_workstation (wks_id, wks_desc, process_code, area_code, line_id, active_flag) values ('H37e-HEL', 'high EL', 'HEL', 'IN-A', 'IN-L', 1)");
                     Exec(db, "insert into config_defect_type (defect_type_id, defect_type_name, defect_type_desc, defect_group_id, active_flag, need_ChangeCell_flag) values (9372, 'H37e-HOT', 'hot', 901, 1, 0)");
-                    Exec(db, "update config_system_variable set value = 'no' where name = 'hel-nohold'");
                 }
-                Config.Load(true);
-                try
+                await TestApp.Shared.WithSysVars(new Dictionary<string, string> { ["hel-nohold"] = "no" }, async () =>
                 {
                     var batch = new[] { "H37e-HELD", "H37e-HG" }.Select(s => new { BarCode = s, DateTime = "2026-01-01 08:00:00", MachineNo = "H37e-HEL", Result = "2", Description = "hot", DefectTypes = "H37e-HOT", NgPosition = "A1" });
                     await TestApp.Shared.Client().Call("POST", "/mes/lot/lotDispatch", batch);
                     using (var db = Config.MesMain())
                         Assert.Equal(new[] { "H", "A1" }, Row(db, "select a.serial_status, d.defect_position from assembly_status a left join defects d on d.serial_nbr = a.serial_nbr where a.serial_nbr = 'H37e-HG'", "serial_status", "defect_position"));
-                }
-                finally
-                {
-                    using (var db = Config.MesMain())
-                        Exec(db, $"update config_system_variable set value = '{TestApp.Shared.SysVars["hel-nohold"]}' where name = 'hel-nohold'");
-                    Config.Load(true);
-                }
+                });
             }
         }
     }

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using Apewer.Source;
@@ -281,7 +282,6 @@ namespace WebMesL8.Tests
                 group.Urls.Add("http://127.0.0.1:0");
                 Microsoft.AspNetCore.Builder.RunExtensions.Run(group, context => { context.Response.StatusCode = 502; return Task.CompletedTask; });
                 await group.StartAsync();
-                var url = Config.GroupApiUrl;
                 using (var db = Config.MesMain())
                 {
                     Exec(db, "insert into agv_material_lot_agv (workorder, lot_nbr, wks_id, status, agv_code) values ('H35b-wo', 'H35b-lot', 'H35b-wks', 1, 'H35b-agv')");
@@ -289,21 +289,19 @@ namespace WebMesL8.Tests
                     Exec(db, "insert into New_WorkOrder_info (workorder, area_code) values ('H35b-wo', 'H35b-a')");
                     Exec(db, "insert into agv_line_workOrder (line_id, workOrder) values ('H35b-l', 'H35b-wo')");
                     Exec(db, "insert into config_workstation (wks_id, area_code, line_id, active_flag) values ('H35b-wks', 'H35b-a', 'H35b-l', 1)");
-                    Exec(db, $"update config_system_variable set value = case name when 'profile' then 'sylerex' else '{group.Urls.First()}' end where name in ('profile', 'group-api')");
                 }
-                Config.Load(true);
                 try
                 {
-                    var call = await app.Client("mt-user").Call("GET", "/api/materialIssue/callAgv?areaCode=H35b-a&wksId=H35b-wks&lineId=H35b-l&agvCode=H35b-agv&workOrder=H35b-wo");
-                    Assert.Equal(0, (int)call.Json["status"]);
-                    using (var db = Config.MesMain())
-                        Assert.Equal("1", Scalar(db, "select status from agv_material_lot_agv where lot_nbr = 'H35b-lot'"));
+                    await app.WithSysVars(new Dictionary<string, string> { ["profile"] = "sylerex", ["group-api"] = group.Urls.First() }, async () =>
+                    {
+                        var call = await app.Client("mt-user").Call("GET", "/api/materialIssue/callAgv?areaCode=H35b-a&wksId=H35b-wks&lineId=H35b-l&agvCode=H35b-agv&workOrder=H35b-wo");
+                        Assert.Equal(0, (int)call.Json["status"]);
+                        using (var db = Config.MesMain())
+                            Assert.Equal("1", Scalar(db, "select status from agv_material_lot_agv where lot_nbr = 'H35b-lot'"));
+                    });
                 }
                 finally
                 {
-                    using (var db = Config.MesMain())
-                        Exec(db, $"update config_system_variable set value = case name when 'profile' then '{app.SysVars["profile"]}' else '{url}' end where name in ('profile', 'group-api')");
-                    Config.Load(true);
                     await group.StopAsync();
                 }
             }
@@ -319,22 +317,13 @@ namespace WebMesL8.Tests
                 WmsStandIn.Start();
                 var wms = new One.ApiClient(Config.WmsApiUrl);
                 var keys = new[] { "H35c-A1", "H35c-A2" }.Select(a => (string)JObject.Parse((string)wms.Post("WhOpen", "ApplyStorageIn", new { profile = "H35c-p2", applyMode = new { ApplyId = a }, palletApplyMode = new[] { new { Pallet = a + "P", PackNumber = "30" } } }).Data)["applyKey"]).ToArray();
-                using (var db = Config.MesMain())
-                    Exec(db, "insert into config_system_variable (_key, _flag, name, value) values ('h35c-second', '1', 'scecond_profile', 'H35c-p2')");
-                Config.Load(true);
-                try
+                await TestApp.Shared.WithSysVars(new Dictionary<string, string> { ["scecond_profile"] = "H35c-p2" }, async () =>
                 {
                     var client = TestApp.Shared.Client("mt-user");
                     var list = (await client.Call("POST", "/api/ApplyStorageIn/GetApplyStorageInList", new { applyno = "H35c-A1", page = 1, pagesize = 10 })).Json["data"];
                     Assert.Equal(new[] { "H35c-A1" }, list.Select(a => (string)a["applyId"]));
                     Assert.Equal("H35c-A1P", (string)(await client.Call("POST", "/api/ApplyStorageIn/GetApplyDetailList", new { applykey = keys[0] })).Json["data"].Single()["pallet_nbr"]);
-                }
-                finally
-                {
-                    using (var db = Config.MesMain())
-                        Exec(db, "delete from config_system_variable where _key = 'h35c-second'");
-                    Config.Load(true);
-                }
+                });
             }
         }
 
@@ -350,10 +339,8 @@ namespace WebMesL8.Tests
                 {
                     Exec(db, "insert into batches_OriginBatches (workorder, part_nbr, orig_batch_nbr, uom, originIssue_qty, surplus_qty, used_qty) values ('H37b-wo', 'H37b-p', 'H37b-ob', 'PCS', 100, 60, 0)");
                     Exec(db, "insert into pack_material_lot (lot_nbr, workorder, part_nbr, orig_batch_nbr, lot_qty, lot_qty_remaining, source) values ('H37b-feed', 'H37b-wo', 'H37b-p', 'H37b-ob', 10, 10, '上料'), ('H37b-lot', 'H37b-wo', 'H37b-p', 'H37b-ob', 30, 30, null)");
-                    Exec(db, "update config_system_variable set value = 'true' where name = 'auto-trace-mode'");
                 }
-                Config.Load(true);
-                try
+                await app.WithSysVars(new Dictionary<string, string> { ["auto-trace-mode"] = "true" }, async () =>
                 {
                     var added = await app.Client("mt-user").Call("POST", "/api/materialIssue/UpdateOriginNumber", new { WorkOrder = "H37b-wo", OrigBatchNbr = "H37b-ob", Number = 5 });
                     Assert.True(1 == (int)added.Json["status"], added.Text);
@@ -362,13 +349,7 @@ namespace WebMesL8.Tests
                         Assert.Equal("15", Scalar(db, "select cast(lot_qty_remaining as int) from pack_material_lot where lot_nbr = 'H37b-feed'"));
                         Assert.Equal("30", Scalar(db, "select cast(lot_qty_remaining as int) from pack_material_lot where lot_nbr = 'H37b-lot'"));
                     }
-                }
-                finally
-                {
-                    using (var db = Config.MesMain())
-                        Exec(db, $"update config_system_variable set value = '{app.SysVars["auto-trace-mode"]}' where name = 'auto-trace-mode'");
-                    Config.Load(true);
-                }
+                });
             }
         }
     }

@@ -413,10 +413,7 @@ namespace WebMesL8.Tests
             public async Task ConfirmingTwoPalletsGivesThemConsecutiveCertificateNumbers()
             {
                 var app = TestApp.Shared;
-                using (var db = Config.MesMain())
-                    Exec(db, "update config_system_variable set value = '测试_DRAVAFEN' where name = 'profile'");
-                Config.Load(true);
-                try
+                await app.WithSysVars(new Dictionary<string, string> { ["profile"] = "测试_DRAVAFEN" }, async () =>
                 {
                     using (var service = new WebMes_L8.Application.Services.Service.DravafenService())
                     {
@@ -428,13 +425,7 @@ namespace WebMesL8.Tests
                     var prefix = "LRDVX" + DateTime.Now.ToString("yyyyMMdd");
                     Assert.True(reply.Json["data"] is JArray, reply.Text);
                     Assert.Equal(new[] { prefix + "0001", prefix + "0002" }, reply.Json["data"].Select(x => (string)x["g_no_s"]).ToArray());
-                }
-                finally
-                {
-                    using (var db = Config.MesMain())
-                        Assert.True(db.Execute("update config_system_variable set value = @p0 where name = 'profile'", new IDataParameter[] { new SqlParameter("@p0", app.SysVars["profile"]) }).Success);
-                    Config.Load(true);
-                }
+                });
             }
         }
     }

@@ -6,6 +6,7 @@ using System.Net.Http;
 using System.Net.Http.Headers;
 using System.Text;
 using System.Threading.Tasks;
+using Apewer.Source;
 using Microsoft.AspNetCore.Hosting;
 using Microsoft.AspNetCore.TestHost;
 using Microsoft.Extensions.Hosting;
@@ -70,6 +71,41 @@ namespace WebMesL8.Tests
                 client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", token);
             }
             return client;
+        }
+
+        /// <summary>
+        /// Runs a test's calls with the given system variables set in config_system_variable and loaded, then puts back
+        /// what the table held (a variable that it did not hold is deleted again) and loads that. The callers are in the
+        /// "PartnerProfile" collection, so no other test runs while the values are set.
+        /// </summary>
+        public async Task WithSysVars(IDictionary<string, string> values, Func<Task> calls)
+        {
+            var held = new Dictionary<string, string>();
+            using (var db = Config.MesMain())
+                foreach (var v in values)
+                {
+                    var row = db.Query("select value from config_system_variable where name = @name", new Dictionary<string, object> { ["@name"] = v.Key });
+                    held[v.Key] = row.Rows > 0 ? row.Text() : null;
+                    Set(db, v.Key, v.Value, held[v.Key] == null ? "insert into config_system_variable (_key, _flag, name, value) values (@key, '1', @name, @value)" : "update config_system_variable set value = @value where name = @name");
+                }
+            Config.Load(true);
+            try
+            {
+                await calls();
+            }
+            finally
+            {
+                using (var db = Config.MesMain())
+                    foreach (var v in held)
+                        Set(db, v.Key, v.Value ?? "", v.Value == null ? "delete from config_system_variable where name = @name" : "update config_system_variable set value = @value where name = @name");
+                Config.Load(true);
+            }
+        }
+
+        static void Set(SqlClient db, string name, string value, string sql)
+        {
+            var done = db.Execute(sql, new Dictionary<string, object> { ["@key"] = "test-" + name, ["@name"] = name, ["@value"] = value });
+            if (!done.Success) throw new InvalidOperationException(done.Message);
         }
     }
 
