@@ -558,7 +558,6 @@ namespace WebMes_L8.Controllers
                 //箱号
                 newcreate.v_container_nbr = request.container_nbr ?? "";
 
-                string errmsg = string.Empty;
                 // A CreatFixPallet error, or a blank pallet number, is thrown, so the transaction
                 // rolls back and no module is packed.
                 _unitOfWork.InTran(() =>
@@ -659,11 +658,6 @@ namespace WebMes_L8.Controllers
 
                         Logger.Write("PackFixedPallet", "代工包装固定托盘", "组件序列号" + request.serial_nbr + "隆基订单数据更新执行完成。");
                     }
-                }
-
-                if (errmsg.NotEmpty())
-                {
-                    return this.Failure(errmsg);
                 }
 
                 //托盘总数量
