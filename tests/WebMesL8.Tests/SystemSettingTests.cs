@@ -134,5 +134,18 @@ namespace WebMesL8.Tests
             var byValue = (JArray)(await client.Call("POST", "/api/sysSetting/getSourceList", new { GroupName = "H37a-G", SourceDesc = "H37a-R", Flag = 1 })).Json["data"];
             Assert.Equal("H37a-red", (string)Assert.Single(byValue)["source_desc"]);
         }
+
+        [Fact]
+        public async Task AnEquipmentParameterUpdateChangesThatParameterOnly()
+        {
+            var client = _app.Client("ss-admin");
+            await client.Call("POST", "/api/sysSetting/addEquipmentParam", new { EqpId = "H39a-E", ParaName = "temp", StandardValues = "100", CurrentValues = "99" });
+            await client.Call("POST", "/api/sysSetting/addEquipmentParam", new { EqpId = "H39a-E", ParaName = "press", StandardValues = "5", CurrentValues = "4" });
+            var updated = await client.Call("POST", "/api/sysSetting/updateEquipmentParam", new { EqpId = "H39a-E", ParaName = "temp", StandardValues = "120", CurrentValues = "118" });
+            Assert.Equal(1, (int)updated.Json["status"]);
+            var listed = ((JArray)(await client.Call("GET", "/api/sysSetting/getEquipmentParamList")).Json["data"]).Where(r => (string)r["eqpID"] == "H39a-E").ToDictionary(r => (string)r["paraName"], r => (string)r["standardValues"] + "/" + (string)r["currentValues"]);
+            Assert.Equal("120/118", listed["temp"]);
+            Assert.Equal("5/4", listed["press"]);
+        }
     }
 }

@@ -33,8 +33,8 @@ namespace WebMes_L8.Infrastructure.Repositories.System
         /// <summary>修改html数据</summary>
         public bool UpdateEquipmentParam(UpdateEquipmentParamModel model)
         {
-            var sql = @"UPDATE [mes_main].[dbo].[df_eqp_paraconfig] SET StandardValues = @StandardValues, CurrentValues = @CurrentValues WHERE EqpID = @EqpId";
-            return Db.Ado.ExecuteCommand(sql, new { StandardValues = model.StandardValues, CurrentValues = model.CurrentValues, EqpId = model.EqpId }) > 0;
+            var sql = @"UPDATE [mes_main].[dbo].[df_eqp_paraconfig] SET StandardValues = @StandardValues, CurrentValues = @CurrentValues WHERE EqpID = @EqpId AND ParaName = @ParaName";
+            return Db.Ado.ExecuteCommand(sql, new { StandardValues = model.StandardValues, CurrentValues = model.CurrentValues, EqpId = model.EqpId, ParaName = model.ParaName }) > 0;
         }
 
         public bool DeleteEquipmentParam(string eqpId, string paramName)

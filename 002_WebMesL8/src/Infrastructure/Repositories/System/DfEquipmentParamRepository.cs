@@ -31,12 +31,13 @@ namespace WebMes_L8.Infrastructure.Repositories.System
 
         public bool UpdateEquipmentParam(UpdateEquipmentParamModel model)
         {
-            string sql = @"UPDATE [mes_main].[dbo].[df_eqp_paraconfig] SET StandardValues = @StandardValues, CurrentValues = @CurrentValues WHERE EqpID = @EqpId";
+            string sql = @"UPDATE [mes_main].[dbo].[df_eqp_paraconfig] SET StandardValues = @StandardValues, CurrentValues = @CurrentValues WHERE EqpID = @EqpId AND ParaName = @ParaName";
             return Db.Ado.ExecuteCommand(sql, new
             {
                 StandardValues = model.StandardValues,
                 CurrentValues = model.CurrentValues,
-                EqpId = model.EqpId
+                EqpId = model.EqpId,
+                ParaName = model.ParaName
             }) > 0;
         }
 
