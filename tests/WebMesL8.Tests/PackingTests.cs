@@ -92,12 +92,12 @@ namespace WebMesL8.Tests
         }
 
         [Fact]
-        public async Task GradingPackPutsTheModulesOfOneGradeOnANewPallet()
+        public async Task GradingPackPutsTheModulesOfOneGradeOnANewPalletUpToTheWorkOrdersTarget()
         {
             using (var db = Config.MesMain())
             {
                 Ins(db, "config_workstation", new { wks_id = "GP-WKS", wks_desc = "grading", process_code = "P100", area_code = "GP", active_flag = 1 });
-                Ins(db, "wo_mfg", new { workorder = "WO-GP", product_code = "P-GP", customer = "C-GP", wo_status = "O", plan_qty = 10, target_qty = 10, warnning_qty = 9, sn_qty = 0, pack_qty = 2, create_date = Now, plan_date = Now, seriallength = 0 });
+                Ins(db, "wo_mfg", new { workorder = "WO-GP", product_code = "P-GP", customer = "C-GP", wo_status = "O", plan_qty = 10, target_qty = 10, actual_qty = 8, warnning_qty = 9, sn_qty = 0, pack_qty = 2, create_date = Now, plan_date = Now, seriallength = 0 });
                 Ins(db, "config_finalgrade", new { customer = "C-GP", exterior_grade = "1", el_grade = "1", final_grade = "1" });
             }
             Module("GP-1", "WO-GP", "P-GP", 450.5m, "1");

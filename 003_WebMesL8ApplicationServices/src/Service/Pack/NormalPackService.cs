@@ -490,7 +490,7 @@ VALUES('{record.Key}',1,{record.Created},{record.Created},N'{SqlText(record.pall
                 var mfgQty = mfg.actual_qty;
                 if (!mfgQty.HasValue) { mfgQty = 0; }
 
-                if ((targetQty > 0) && ((mfgQty + count) >= targetQty)) { throw new Exception($"Exceeded the quantity of work order"); }
+                if ((targetQty > 0) && ((mfgQty + count) > targetQty)) { throw new Exception($"Exceeded the quantity of work order"); }
                 if (mfg.status == 4)
                 {
                     WoAttributeData newData = new WoAttributeData();
