@@ -222,6 +222,20 @@ namespace WebMesL8.Tests
         }
 
         [Fact]
+        public async Task MaterialAttributesAreImportedForTheMaterialRowOfAPartThatAlsoHasABomIdRow()
+        {
+            using (var db = Config.MesLevel4())
+            {
+                Exec(db, "insert into master_part (bom_part_nbr, part_type, descriptions, active_flag) values ('H39b-P', 'BOMID', 'bom', 1), ('H39b-P', 'H39b-GLASS', 'glass', 1)");
+                Exec(db, "insert into df_part_attr (part_type, descriptions, attr_code, attr_name, active_flag) values ('H39b-GLASS', 'glass', 'H39b-T', 'thickness', 1)");
+            }
+            var import = await _app.Client("mt-user").Call("POST", "/api/materialIssue/importAttr", new { AttrList = new[] { new { PartNbr = "H39b-P", AttrCode = "H39b-T", AttrValue = "3.2", AttrValueCode = "32" } } });
+            Assert.True(1 == (int)import.Json["status"], import.Text);
+            using (var db = Config.MesMain())
+                Assert.Equal("H39b-GLASS", Scalar(db, "select part_type from config_mat_attr where part_nbr = 'H39b-P' and attr_code = 'H39b-T'"));
+        }
+
+        [Fact]
         public async Task AFormulaBindingWithoutAnAgvCodeIsRefused()
         {
             var bind = await _app.Client("mt-user").Call("POST", "/api/materialIssue/setMaterialLotBind", new { WorkOrder = "mf-wo", SubBatch = "mf-lot", AGVCode = "" });

@@ -866,7 +866,7 @@ namespace WebMes_L8.Application.Services.Service.Preparation
             string strsql2 = $"SELECT * FROM [mes_level4_iface].[dbo].[df_part_attr] WHERE active_flag = '1'";
             // The whole config_mat_attr table is loaded once and checked in memory for each row.
             string strsql3 = $"SELECT * FROM [mes_main].[dbo].[config_mat_attr]";
-            string strsql4 = $"select distinct * from mes_level4_iface.dbo.master_part where bom_part_nbr in ('{partarr}') and (part_type !='MODULE'or part_type !='BOMID')";
+            string strsql4 = $"select distinct * from mes_level4_iface.dbo.master_part where bom_part_nbr in ('{partarr}') and (part_type !='MODULE' and part_type !='BOMID')";
             var dfpaartattr = _dfPartAttrRepository.Query<df_part_attr>(strsql2).ToArray();
             var configmatattrlist = _configMatAttrLogRepository.Query<config_mat_attr>(strsql3).ToArray();
             var partsingleall = _dfPartAttrRepository.Query<master_part>(strsql4).ToArray();

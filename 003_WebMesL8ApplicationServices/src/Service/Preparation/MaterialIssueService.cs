@@ -869,9 +869,7 @@ namespace WebMes_L8.Application.Services.Service.Preparation
             var partNbrs = string.Join("','", model.AttrList.Select(s => SqlValue(s.PartNbr)));
             string part_attr_sql = "SELECT * FROM [mes_level4_iface].[dbo].[df_part_attr] WHERE active_flag = '1'";
             string config_attr_sql = "SELECT * FROM [mes_main].[dbo].[config_mat_attr]";
-            // The part_type condition uses "or" across two inequalities, so it is true for every
-            // row and does not narrow the result.
-            string partmasterSql = $"select distinct * from mes_level4_iface.dbo.master_part where bom_part_nbr in ('{partNbrs}') and (part_type !='MODULE'or part_type !='BOMID')";
+            string partmasterSql = $"select distinct * from mes_level4_iface.dbo.master_part where bom_part_nbr in ('{partNbrs}') and (part_type !='MODULE' and part_type !='BOMID')";
             //查询所有属性
             var partattrList = _dfPartAttrRepository.Query<df_part_attr>(part_attr_sql);
             //查询导入属性
