@@ -508,18 +508,18 @@ namespace WebMes_L8.Application.Services.Service.Base
             // tested once.
             var yd9860DataRuless = _context.Rule_YD9860Data.Where(m => m.Enabled == true).OrderBy(m => m.SerialNum).ToList();
             var fileDelimiterList = yd9860DataRuless.GroupBy(x => new { x.FileTypeName, x.FileDelimiter }).Select(x => x.Key).ToList();
+            var flg = false;
             foreach (var item in fileDelimiterList)
             {
-                // Separatorcode is cleared for every delimiter that does not match before the
-                // first one that does. If none match, CodeString is empty and the code comparison
-                // below fails unless isBay is set.
-                var flg = SegmentationMethod.IsTxtDocument(ocrResult, item.FileDelimiter);
+                // Separatorcode is cleared only when no delimiter matches; CodeString is then empty
+                // and the code comparison below fails unless isBay is set.
+                flg = SegmentationMethod.IsTxtDocument(ocrResult, item.FileDelimiter);
                 if (flg)
                 {
                     break;
                 }
-                Separatorcode = string.Empty;
             }
+            if (!flg) Separatorcode = string.Empty;
             string CodeString = Separatorcode;
             bool success = false;
             string caseString = SegmentationMethod.IsPerformance(ocrResult);
