@@ -127,6 +127,18 @@ namespace WebMesL8.Tests
         }
 
         [Fact]
+        public async Task ASupervisionOrdersPassingStationLeavesOutALotWithNoMainMaterialRecord()
+        {
+            Line("H39c", 1039);
+            Exec(Config.MesMain, "update wo_mfg set Order_Type = 'Supervision' where workorder = 'H39c-WO'");
+            Exec(Config.MesMain, "insert into wks_component (wks_id, workorder, part_type, part_nbr, lot_nbr, lot_status) values ('H39c-W', 'H39c-WO', 'CELL', 'H39c-CELL', 'H39c-LOT', 1)");
+
+            var reply = await _app.Client("passer").Call("POST", "/api/passingStation/serialEnter", new { SerialNo = "H39c-1", WksId = "H39c-W", ProcessCode = "M10", ShiftType = "1", ClassTime = DateTime.Today.ToString("yyyy-MM-dd"), OperationInfo = "op" });
+            Assert.True(1 == (int)reply.Json["status"], reply.Text);
+            Assert.Empty(reply.Json["data"]["lotList"]);
+        }
+
+        [Fact]
         public async Task PassingStationHoldsAModuleThatWaitedLongerThanTheMaximumQueueTime()
         {
             Line("T10M", 1031);

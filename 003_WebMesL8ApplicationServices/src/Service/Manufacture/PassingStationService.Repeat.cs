@@ -678,6 +678,7 @@ namespace WebMes_L8.Application.Services.Service.Manufacture
                                       where a.workorder='" + SqlText(workorder) + "' and a.lot_nbr='" + SqlText(item) + "')";
                     List<dynamic> lotlist = _packMaterialLotRepository.GetDataBySql(sql_find);
                     lotGetMode lotInfo = new BaseService<lotGetMode>().ConvertDynamicToDto(lotlist).FirstOrDefault();
+                    if (lotInfo == null) continue;
                     string sql = " SELECT a.lot_nbr,a.lot_qty,'" + SqlText(lotInfo.v_p_part_nbr) + "' part_nbr,c.part_type," + @"
                                         '" + SqlText(lotInfo.v_p_part_desc) + "' part_desc, '" + SqlText(lotInfo.v_p_supplier_code) + "' supplier_code,'" + SqlText(lotInfo.v_p_supplier) + @"'  supplier, a.orig_batch_nbr,
                                        a.workorder,a.schedule_nbr,a.uom,a.lot_qty_remaining,a.serial_requirement,

@@ -933,6 +933,7 @@ namespace WebMes_L8.Application.Services.Service.Manufacture
                                       where a.workorder='" + workorder + "' and a.lot_nbr='" + lotnbr + "')";
                     var data1 = _packMaterialLotRepository.GetDataBySql(sql1);
                     var partInfo = new BaseService<lotGetMode>().ConvertDynamicToDto(data1).FirstOrDefault();
+                    if (partInfo == null) continue;
 
                     var sql2 = @" SELECT a.lot_nbr,a.lot_qty,'" + partInfo.v_p_part_nbr + @"' part_nbr,c.part_type,
                                         '" + partInfo.v_p_part_desc + @"' part_desc, '" + partInfo.v_p_supplier_code + @"' supplier_code,'" + partInfo.v_p_supplier + @"'  supplier, a.orig_batch_nbr,
