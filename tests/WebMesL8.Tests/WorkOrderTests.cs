@@ -90,13 +90,18 @@ namespace WebMesL8.Tests
         }
 
         [Fact]
-        public async Task ATransferRuleWithABlankCurrentGradeIsUpdated()
+        public async Task ATransferRuleWithABlankCurrentGradeIsUpdatedAndAChangeOrDeleteThatMatchesNoRuleFails()
         {
             using (var db = Config.MesMain())
                 Exec(db, "insert into config_transfer_wo (workorder, final_grade, power_grade, current_grade, qc_type, ex_workorder) values ('tw-wo', 'A', 400, '', 'Q', 'tw-old')");
-            await _app.Client("tester").Call("POST", "/api/ConfigTransferWO/UpdateData", new { workorder = "tw-wo", final_grade = "A", power_grade = 400, current_grade = "", qc_type = "Q", ex_workorder = "tw-new", lower_power = 1, upper_power = 2 });
+            var client = _app.Client("tester");
+            await client.Call("POST", "/api/ConfigTransferWO/UpdateData", new { workorder = "tw-wo", final_grade = "A", power_grade = 400, current_grade = "", qc_type = "Q", ex_workorder = "tw-new", lower_power = 1, upper_power = 2 });
             using (var db = Config.MesMain())
                 Assert.Equal("tw-new", Cell(db, "select ex_workorder from config_transfer_wo where workorder = 'tw-wo'"));
+
+            var noRule = new { workorder = "tw-wo", final_grade = "A", power_grade = 405, current_grade = "", qc_type = "Q", ex_workorder = "tw-other" };
+            Assert.Equal("更新失败", (string)(await client.Call("POST", "/api/ConfigTransferWO/UpdateData", noRule)).Json["msg"]);
+            Assert.Equal("删除失败", (string)(await client.Call("POST", "/api/ConfigTransferWO/DelData", noRule)).Json["msg"]);
         }
 
         [Fact]

@@ -48,7 +48,7 @@ namespace WebMes_L8.Infrastructure.Repositories.WorkOrder
                 {
                     return Lang.KH2(132678L, "删除成功");
                 }
-                return Lang.KH2(132678L, "删除异常");
+                return "";
             }
             catch (Exception ex)
             {
@@ -119,7 +119,7 @@ namespace WebMes_L8.Infrastructure.Repositories.WorkOrder
                 ex_workorder = model.ex_workorder,
                 grade_type = model.grade_type
             });
-            return i.ToString();
+            return i > 0 ? i.ToString() : "";
 
         }
 

@@ -49,7 +49,7 @@ namespace WebMes_L8.Infrastructure.Repositories.WorkOrder
                 }
                 else
                 {
-                    return WebMes_L8.Lang.KH2(132678L, "删除异常").ToString();
+                    return "";
                 }
 
             }
@@ -112,7 +112,7 @@ namespace WebMes_L8.Infrastructure.Repositories.WorkOrder
                                 and qc_type=@qc_type  ";
             }
             int num = Db.Ado.ExecuteCommand(sql, new { workorder = model.workorder, final_grade = model.final_grade, lower_power = model.lower_power, upper_power = model.upper_power, power_grade = model.power_grade, lower_current = model.lower_current, upper_current = model.upper_current, current_grade = model.current_grade, qc_type = model.qc_type, ex_workorder = model.ex_workorder, grade_type = model.grade_type });
-            return num.ToString();
+            return num > 0 ? num.ToString() : "";
 
         }
 
